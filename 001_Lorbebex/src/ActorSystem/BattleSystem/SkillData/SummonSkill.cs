@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using LorbebexCore;
+
+namespace BattleSystem
+{
+    public class SummonSkill : BattleSkill
+    {
+        public override void OnEvent(Avatar avatar, Dictionary<string, object> processData)
+        {
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using LorbebexCore;
+
+namespace BattleSystem
+{
+    public class DeathEffect : Effect
+    {
+        public DeathEffect() : base(0) 
+        {
+            Duration = 0;
+        }
+
+        public override bool Cover
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override uint EffectStatusMask
+        {
+            get
+            {
+                return 1u;
+            }
+        }
+
+        public override void SetData(params object[] args)
+        {
+        }
+
+        public override void OnEffectStart(Avatar target)
+        {
+            base.OnEffectStart(target);
+            target.Data[ERoleProperty.Hp] = 0;
+        }
+    }
+}

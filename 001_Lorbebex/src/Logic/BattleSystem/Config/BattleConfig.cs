@@ -1,0 +1,12 @@
+using System;
+using LorbebexCore;
+
+namespace BattleSystem
+{
+    [Serializable]
+    public class BattleConfig : Config
+    {
+        [ConfigCommentAttribute("战斗站位配置")]
+        public readonly BattlePointsConfig BattlePoints;
+    }
+}

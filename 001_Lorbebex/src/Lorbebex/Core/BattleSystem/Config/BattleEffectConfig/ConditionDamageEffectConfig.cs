@@ -1,0 +1,25 @@
+using System;
+using LorbebexCore;
+
+namespace BattleSystem
+{
+    public class ConditionDamageEffectConfig : BattleEffectConfig
+    {
+        protected override Type GetEffectType()
+        {
+            return typeof (ConditionDamageEffect);
+        }
+
+        [ConfigComment("设定条件组")]
+        public readonly BattleComparerConfig[] Conditions;
+
+        [ConfigComment("是否同时满足条件，如果是，则必须满足所有状态条件，如果否，则满足至少一个即可")]
+        public readonly bool IsCombine;
+
+        [ConfigComment("是否自己是被施加效果的角色")]
+        public readonly bool IsForSelf;
+
+        [ConfigComment("伤害系数")]
+        public readonly double DamageFactor;
+    }
+}

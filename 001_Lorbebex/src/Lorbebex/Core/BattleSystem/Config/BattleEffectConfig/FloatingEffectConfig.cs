@@ -1,0 +1,17 @@
+using System;
+using LorbebexCore;
+
+namespace BattleSystem
+{
+    [Serializable]
+    public class FloatingEffectConfig : BattleEffectConfig
+    {
+        protected override Type GetEffectType()
+        {
+            return typeof (FloatingEffect);
+        }
+
+        [ConfigComment("浮动值")]
+        public readonly double FloatingValue;
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using LorbebexCore;
+
+namespace BattleSystem
+{
+    [Serializable]
+    public class RageEffectConfig : BattleEffectConfig
+    {
+        protected override Type GetEffectType()
+        {
+            return typeof (RageEffect);
+        }
+
+        [ConfigComment("怒气")]
+        public readonly double RageValue;
+    }
+}

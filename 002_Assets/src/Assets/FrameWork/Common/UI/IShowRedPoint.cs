@@ -1,0 +1,4 @@
+public interface IShowRedPoint
+{
+		bool OnShowRedPoint ();
+}

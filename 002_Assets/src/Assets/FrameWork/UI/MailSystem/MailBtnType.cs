@@ -1,0 +1,7 @@
+public enum MailBtnType
+{
+    BattleReport,
+    System,
+    Normal,
+    end,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MSGQueueShowType
+{
+	InternalAffairs,
+	Others,
+	Formation,
+}

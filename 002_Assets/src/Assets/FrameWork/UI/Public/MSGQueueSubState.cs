@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public enum MSGQueueSubState
+{
+	Locked,
+	Canlocked,
+	Idle,
+	InQueue,
+	Garrison,
+	/// <summary>
+	/// 未编辑
+	/// </summary>
+	NotEdited,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum MonarchQueueState
+{
+	Free,
+	Prepare,
+	Valid,
+	ColdDown,
+}

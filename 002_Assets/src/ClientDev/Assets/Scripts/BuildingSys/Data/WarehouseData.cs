@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using YoukiaCore;
+using UnityEngine;
+
+public class WarehouseData : BuildingItemData
+{
+    private WarehouseConfig nowLvConfig;
+
+    private List<WarehouseConfig> m_nConfigs = new List<WarehouseConfig>();
+
+    public WarehouseData(long sid) : base(sid)
+    {
+        WarehouseConfig[] config = YoukiaCore.ConfigManager.Instance.GetConfigDic<WarehouseConfig>();
+        for (int i = 0; i < config.Length; i++)
+        {
+            this.m_nConfigs.Add(config[i]);
+        }
+    }
+
+    public WarehouseConfig GetConfigByLv(int lv)
+    {
+        if (lv > this.m_nConfigs.Count)
+        {
+            lv = this.m_nConfigs.Count;
+        }
+        if (lv == this.LV)
+        {
+            if (this.nowLvConfig == null || this.nowLvConfig.id != lv)
+            {
+                this.nowLvConfig = this.GetConfigById(lv);
+            }
+            return this.nowLvConfig;
+        }
+        return this.GetConfigById(lv);
+    }
+    
+    private WarehouseConfig GetConfigById(int lv)
+    {
+        for (int i = 0; i < this.m_nConfigs.Count; i++)
+        {
+            if (this.m_nConfigs[i].id == lv)
+            {
+                return this.m_nConfigs[i];
+            }
+        }
+        return null;
+    }
+
+    public long GetProtectedLimit(ResType type, int lv = -1, bool _IsAddPromotion = true)
+    {
+        if (lv < 0)
+        {
+            lv = BuildingManager.Inst.GetBuildingLv(BuildingSID.WareHouse);
+        }
+        WarehouseConfig config = this.GetConfigByLv(lv);
+        for (int i = 0; i < config.protectedLimit.Length; i++)
+        {
+            if (config.protectedLimit[i][0] == (int)type)
+            {
+                long num = config.protectedLimit[i][1];
+                BuildingItemData MatchBuildingModel = BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.WareHouse);
+                double linkRoleAddSpeedPercent = MatchBuildingModel.GetLinkRoleAddSpeedPercent();
+                double finalValueAfterAttrInfluence = AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)num, AddAttrType.WareHorse_Protect) + (double)num * linkRoleAddSpeedPercent;
+                double num2 = (!_IsAddPromotion) ? ((double)num) : finalValueAfterAttrInfluence;
+                return (long)num2;
+            }
+        }
+        return 0L;
+    }
+    
+    public long GetStorageLimit(ResType type, int lv = -1, bool _IsAddPromotion = true)
+    {
+        if (lv < 1)
+        {
+            lv = BuildingManager.Inst.GetBuildingLv(BuildingSID.WareHouse);
+        }
+        WarehouseConfig config = this.GetConfigByLv(lv);
+        for (int i = 0; i < config.storageLimit.Length; i++)
+        {
+            if (config.storageLimit[i][0] == (int)type)
+            {
+                long num = config.storageLimit[i][1];
+                double num2 = ((!_IsAddPromotion) ? ((double)num) : AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)num, AddAttrType.WareHorse_Storage));
+                return (long)num2;
+            }
+        }
+        return 0L;
+    }
+
+    
+    public long GetOverFlow(ResType type, int lv = -1, bool _IsAddPromotion = true)
+    {
+        if (lv < 1)
+        {
+            lv = BuildingManager.Inst.GetBuildingLv(BuildingSID.WareHouse);
+        }
+        WarehouseConfig config = this.GetConfigByLv(lv);
+        for (int i = 0; i < config.overFlow.Length; i++)
+        {
+            if (config.overFlow[i][0] == (int)type)
+            {
+                long num = config.overFlow[i][1];
+                double num2 = ((!_IsAddPromotion) ? ((double)num) : AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)num, AddAttrType.WareHorse_Storage));
+                return (long)num2;
+            }
+        }
+        return 0L;
+    }
+
+    
+    public long GetStorageAndOverflow(ResType type, int lv = -1, bool _IsAddPromotion = true)
+    {
+        return this.GetStorageLimit(type, lv, _IsAddPromotion) + this.GetOverFlow(type, lv, _IsAddPromotion);
+    }
+    
+    public long GetOutProtectedRes(ResType type)
+    {
+        long num = PlayerModel.Inst.GetCoinCount(type) - this.GetProtectedLimit(type, -1, true);
+        num = ((num >= 0L) ? num : 0L);
+        return num;
+    }
+    
+    public bool IsNeedOverflowCheck(ResType type)
+    {
+        WarehouseConfig config = this.GetConfigByLv(base.LV);
+        if (config.overFlow != null && config.overFlow.Length != 0)
+        {
+            for (int i = 0; i < config.overFlow.Length; i++)
+            {
+                if (config.overFlow[i][0] == (int)type)
+                {
+                    long num = config.overFlow[i][1];
+                    return num >= config.storageLimit[i][1];
+                }
+            }
+        }
+        return false;
+    }
+}

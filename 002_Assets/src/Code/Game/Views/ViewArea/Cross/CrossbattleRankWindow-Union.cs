@@ -1,0 +1,59 @@
+using UnityEngine;
+using YoukiaCore;
+
+public class CrossBattleRankWindow_Union
+{
+    private GameObject m_objWgt;
+    private CrossBattleRankWindow m_parent;
+    private MyScrollList m_kMyScrollList;
+    private CrossBattleRankData m_nCurRankData;
+    private GameObject[] m_objTitleGroup = new GameObject[3];
+
+    public CrossBattleRankWindow_Union(GameObject obj, CrossBattleRankWindow parent)
+    {
+        m_objWgt = obj;
+        m_parent = parent;
+        m_kMyScrollList = GameUtils.GetChild<MyScrollList>(m_objWgt, "ScrollList");
+        for (int i = 0; i < 3; i++)
+        {
+            m_objTitleGroup[i] = GameUtils.GetChild(m_objWgt, string.Format("Top/{0}", i + 1));
+        }
+    }
+
+    public void UpdateView(CrossBattleRankType rankType, int curSeason, int curRound)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            if ((int)rankType == i)
+            {
+                m_objTitleGroup[i].SetActive(true);
+            }
+            else
+            {
+                m_objTitleGroup[i].SetActive(false);
+            }
+        }
+        CrossBattleRankModel.Instance.GetCrossBattleRankListData(CrossBattleRankSourceType.Union, rankType, curSeason, curRound, (data) =>
+        {
+            m_nCurRankData = data;
+            m_kMyScrollList.StartUpdataDragInfo(m_nCurRankData.UnionRankList.Count, RefreshItem, Def.PATH_CROSS_RANK_UNION_ITEM);
+
+        });
+    }
+
+    private void RefreshItem(Transform obj, int index)
+    {
+        var item = obj.GetComponent<CrossBattleRankUnionItem>();
+        item.UpdateItem(m_nCurRankData.UnionRankList[index]);
+    }
+
+    public void Show()
+    {
+        m_objWgt.SetActive(true);
+    }
+
+    public void Hide()
+    {
+        m_objWgt.SetActive(false);
+    }
+}

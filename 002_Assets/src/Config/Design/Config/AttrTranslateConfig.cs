@@ -1,0 +1,10 @@
+using LorbebexCore;
+
+public class AttrTranslateConfig : Config
+{
+    public readonly string serverAttrName;
+
+    public readonly int clientAttrId;
+
+    public readonly bool isPercentAttr;
+}

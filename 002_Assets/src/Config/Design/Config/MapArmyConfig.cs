@@ -1,0 +1,11 @@
+using LorbebexCore;
+using UnityEngine;
+
+/// <summary>
+/// 军队模型相关配置
+/// </summary>
+public class MapArmyConfig : Config
+{
+    public readonly string modelPath;
+    public readonly string[] animNameFormatStr;
+}

@@ -1,0 +1,9 @@
+using LorbebexCore;
+
+public class AgreeMentConfig : Config
+{
+	public readonly long id;
+
+	public readonly string txt;
+
+}

@@ -1,0 +1,11 @@
+using LorbebexCore;
+using UnityEngine;
+
+public class RebirthConfig : Config
+{
+	public readonly int cost;
+
+	public readonly int riseStageReqLv;
+
+	public readonly int riseStageReqStage;
+}

@@ -1,0 +1,11 @@
+using LorbebexCore;
+
+public class RedPackConfig:Config
+{
+	/// <summary>
+	/// 单次红包钻石数量的下限
+	/// </summary>
+	public readonly int min;
+
+    public readonly int itemId;
+}

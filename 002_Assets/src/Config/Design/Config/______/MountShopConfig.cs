@@ -1,0 +1,26 @@
+using LorbebexCore;
+using UnityEngine;
+
+
+public class MountShopConfig : Config
+{
+	public readonly string name;
+
+	public readonly int type;
+
+	public readonly int cd;
+
+	public readonly int vipLimit;
+
+	public readonly long itemId;
+
+	public readonly int onceCost;
+
+	public readonly int tenCost;
+
+	public readonly int tenOriginal;
+
+	public readonly int timeLimit;
+
+	public readonly int vipLvCheck;
+}

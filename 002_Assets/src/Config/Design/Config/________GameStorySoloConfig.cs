@@ -1,0 +1,8 @@
+using LorbebexCore;
+using UnityEngine;
+
+
+public class GameStorySoloConfig: Config
+{
+	public readonly long[] StoryItemList;
+}

@@ -1,0 +1,70 @@
+using DataAccess;
+using LorbebexCore;
+using p4;
+
+public class ChangeCountryNet : GameNetBase
+    {
+        private LorbebexCore.CallBack m_Callback1;
+
+        public void SendChangeCountry(int country, LorbebexCore.CallBack back)
+        {
+            ErlKVMessage _msg;
+            _msg = new ErlKVMessage("/game/role/change_country");
+            _msg.addValue("country", new ErlInt(country));
+
+            m_Callback1 = back;
+
+            Access(_msg, OnChangeCountryCallback, NetDef.SendType.PROMPTLY);
+        }
+        public void OnChangeCountryCallback(Connect c, object obj, NetDef.ReceiveFunState state)
+        {
+            if (state != NetDef.ReceiveFunState.OK)
+                return;
+            ErlKVMessage msg = obj as ErlKVMessage;
+            GameUtils.PrintCmdInfo(msg);
+            if (msg != null && m_Callback1 != null) m_Callback1();
+        }
+
+        public void SendChangeCountr2(int country, LorbebexCore.CallBack back)
+        {
+            ErlKVMessage _msg;
+            _msg = new ErlKVMessage("/game/role/change_country2");
+            _msg.addValue("country", new ErlInt(country));
+
+            m_Callback1 = back;
+
+            Access(_msg, OnChangeCountryCallback2, NetDef.SendType.PROMPTLY);
+        }
+
+        public void OnChangeCountryCallback2(Connect c, object obj, NetDef.ReceiveFunState state)
+        {
+            if (state != NetDef.ReceiveFunState.OK)
+                return;
+            ErlKVMessage msg = obj as ErlKVMessage;
+            GameUtils.PrintCmdInfo(msg);
+            if (msg != null && m_Callback1 != null) m_Callback1();
+        }
+
+        public void GetChangeCountryInfo(LorbebexCore.CallBack<ErlArray> back)
+        {
+            ErlKVMessage _msg;
+            _msg = new ErlKVMessage("/game/role/get_change_country_info2");
+
+            Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
+            {
+                if (state != NetDef.ReceiveFunState.OK)
+                    return;
+                ErlKVMessage msg = obj as ErlKVMessage;
+                GameUtils.PrintCmdInfo(msg);
+                if (msg != null)
+                {
+                    ErlArray _msg1 = msg.getValue("msg") as ErlArray;
+                    if (back != null)
+                    {
+                        back(_msg1);
+                    }
+                }
+            }, NetDef.SendType.PROMPTLY);
+        }
+
+    }

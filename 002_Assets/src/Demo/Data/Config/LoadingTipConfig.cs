@@ -1,0 +1,5 @@
+using LorbebexCore;
+
+public class LoadingTipConfig : Config {
+    public readonly string content;
+} // LoadingTipConfig

@@ -1,0 +1,8 @@
+using LorbebexCore;
+
+public class LordMansionConfig : Config {
+    public readonly int unlockLv;
+    public readonly int type;
+    public readonly string name;
+    public readonly string[][] attr;
+} // LordMansionConfig

@@ -1,0 +1,7 @@
+using LorbebexCore;
+
+public class MintageConfig : Config {
+    public readonly int level;
+    public readonly int ratio;
+    public readonly int time;
+} // MintageConfig

@@ -1,0 +1,6 @@
+using LorbebexCore;
+
+public class RechargeAwardConfig : Config {
+    public readonly int cash;
+    public readonly string[][] award;
+} // RechargeAwardConfig

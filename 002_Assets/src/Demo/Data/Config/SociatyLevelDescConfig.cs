@@ -1,0 +1,5 @@
+using LorbebexCore;
+
+public class SociatyLevelDescConfig : Config {
+     public readonly string desc;
+} // SociatyLevelDescConfig

@@ -1,0 +1,14 @@
+using LitJson;
+using LorbebexCore;
+
+public class SociatySystemContributeConfig : Config {
+    public readonly string name;
+    public readonly string icon;
+
+    public readonly int[] ContributeTimesMax;
+    public readonly int[] Cost;
+
+    public readonly int[] getExp;
+    public readonly int[] getContribution;
+    public readonly int[] getCoin;
+} // SociatySystemContributeConfig

@@ -1,0 +1,5 @@
+using LorbebexCore;
+
+public class SociatySystemDonateConfig : Config {
+    public readonly int[] CostWithTimes;
+} // SociatySystemDonateConfig

@@ -1,0 +1,6 @@
+using LorbebexCore;
+
+public class SociatySystemInfoHelpConfig : Config {
+    [ConfigCommentAttribute("信息")]
+    public readonly string info;
+} // SociatySystemInfoHelpConfig

@@ -1,0 +1,6 @@
+using LorbebexCore;
+
+public class SociatySystemMemberHelpConfig : Config {
+    [ConfigCommentAttribute("信息")]
+    public readonly string info;
+} // SociatySystemMemberHelpConfig

@@ -1,0 +1,7 @@
+using YoukiaCore;
+
+public class MysteriousShopData
+{
+    public int rank;
+    public int getNum;
+}

@@ -1,0 +1,11 @@
+public class NationalTerritoryTownData
+{
+    public MapAreaTownConfig ThisMapAreaTownConfig = null;
+    public TownState ThisTownState = null;
+
+    public NationalTerritoryTownData(MapAreaTownConfig _Config, TownState _TownState)
+    {
+        ThisMapAreaTownConfig = _Config;
+        ThisTownState = _TownState;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using YoukiaUnity;
+using YoukiaUnity.App;
+
+public class DistortionSupport : MonoSwitch
+{
+}
