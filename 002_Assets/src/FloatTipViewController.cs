@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.Core;
+using YoukiaCore;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.Core;
 
 /// <summary>
 /// 界面飘字
@@ -289,7 +289,7 @@ class FloatTipViewController : GuiTreeController
 
     List<SpecFloatItem> m_kFloatList = new List<SpecFloatItem>();
 
-    LorbebexUnity.GUI.AorUI.layout.AorWindowBase m_kWindow;
+    YoukiaUnity.GUI.AorUI.layout.AorWindowBase m_kWindow;
 
     protected override void Initialization()
     {
@@ -297,7 +297,7 @@ class FloatTipViewController : GuiTreeController
 
         m_objItemPref = transform.Find("Content/Item").gameObject;
         m_objItemParent = transform.Find("Content").gameObject;
-        m_kWindow = GetComponent<LorbebexUnity.GUI.AorUI.layout.AorWindowBase>();
+        m_kWindow = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
         Main.Inst.GlobalEvent.AddEvent(eNameUI.FloatTipClear, OnReceiveClose);
         Main.Inst.GlobalEvent.AddEvent(eNameUI.FloatTipUpdate, OnReceiveUpdate);
         OnOpen();

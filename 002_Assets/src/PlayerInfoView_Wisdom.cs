@@ -2,8 +2,8 @@ using GameProtocol;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity;
+using YoukiaCore;
+using YoukiaUnity;
 
 /// <summary>
 /// 智慧界面

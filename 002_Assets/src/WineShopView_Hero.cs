@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using LorbebexCore;
+using YoukiaCore;
 
 public class WineShopView_Hero_HighQuality
 {
@@ -199,8 +199,8 @@ public class WineShopView_Hero_HighQuality
         this.m_kModel = WineShopModel.Instance;
         this.m_nCoinData = this.m_kModel.GetData(LotteryType.Hero_CoinLottery);
         this.m_nGoldData = this.m_kModel.GetData(LotteryType.Hero_GoldLottery);
-        this.m_nCoinItemConfig = LorbebexCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.m_nCoinData.GetItemID(), null);
-        this.m_nGoldItemConfig = LorbebexCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.m_nGoldData.GetItemID(), null);
+        this.m_nCoinItemConfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.m_nCoinData.GetItemID(), null);
+        this.m_nGoldItemConfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.m_nGoldData.GetItemID(), null);
         this.m_nResultVecList.Add(new Vector3(-750f, 0f, 0f));
         this.m_nResultVecList.Add(new Vector3(350f, -1000f, 0f));
         this.m_nResultVecList.Add(new Vector3(1450f, 0f, 0f));

@@ -4,12 +4,12 @@ using UnityEngine.UI;
 using System;
 using DG.Tweening;
 using FrameWork;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.PrisatroUI.Core;
-using LorbebexUnity.GUI.PrisatroUI.layout;
-using Def;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI.AorUI.layout;
+using static Def;
 
 
 
@@ -97,7 +97,7 @@ public class RoleModelView : MonoBehaviour
     {
         var roleParent = m_Transform.Find("Camera/roleRoot");
         GameUtils.ClearChildren(roleParent);
-        PrisatroUIAssetLoader.LoadPrefabFromPool(data.BaseData.model[0], (obj) =>
+        AorUIAssetLoader.LoadPrefabFromPool(data.BaseData.model[0], (obj) =>
         {
             if (null == this && null != obj)
             {
@@ -145,7 +145,7 @@ public class RoleModelView : MonoBehaviour
 
         if (showRole)
         {
-            PrisatroUIAssetLoader.LoadPrefabFromPool(roleConfig.model + "_show", (obj) =>
+            AorUIAssetLoader.LoadPrefabFromPool(roleConfig.model + "_show", (obj) =>
             {
                 if (null == this || null == obj || null == roleParent)
                 {
@@ -174,7 +174,7 @@ public class RoleModelView : MonoBehaviour
 
         if (showHorse)
         {
-            PrisatroUIAssetLoader.LoadPrefabFromPool(roleConfig.mountModel, (obj) =>
+            AorUIAssetLoader.LoadPrefabFromPool(roleConfig.mountModel, (obj) =>
             {
                 if (null == this && null != obj)
                 {
@@ -214,7 +214,7 @@ public class RoleModelView : MonoBehaviour
             {
                 int _index = i;
 
-                YKApplication.Instance.GetManager<LorbebexUnity.Resource.ResourcesManager>().LoadObject(roleConfig.soldierModel, new CallBack<System.Object>(
+                YKApplication.Instance.GetManager<YoukiaUnity.Resource.ResourcesManager>().LoadObject(roleConfig.soldierModel, new CallBack<System.Object>(
                 (obj) =>
                 {
                     if (null == obj)
@@ -250,7 +250,7 @@ public class RoleModelView : MonoBehaviour
 
                     var tempBillboard = clone.transform.Find("Root/Billboard");
                     tempBillboard.localScale = new Vector3(1, 1, 1);
-                    var _Billboard = tempBillboard.GetComponent<LorbebexUnity.Billboard>();
+                    var _Billboard = tempBillboard.GetComponent<YoukiaUnity.Billboard>();
                     _Billboard.SetCamera(cCamera);
 
                     _Billboard.gameObject.SetActive(false);
@@ -402,7 +402,7 @@ public class MainView_Marquee : MonoSwitch
 public class MarqueeView : MonoSwitch
 {
     #region Static Private Fields
-    static PrisatroWindowBase m_kWindowBase;
+    static AorWindowBase m_kWindowBase;
     #endregion Static Private Fields
 
     #region Private Methods
@@ -543,7 +543,7 @@ public class MarqueeView : MonoSwitch
     protected override void Initialization()
     {
         base.Initialization();
-        m_kWindowBase = gameObject.GetComponent<PrisatroWindowBase>();
+        m_kWindowBase = gameObject.GetComponent<AorWindowBase>();
 
         m_objMarquee = GameUtils.GetChild(gameObject, "Info", true);
         m_txtMarquee = GameUtils.GetChild<Text>(gameObject, "Info/Mask/Text", true);
@@ -662,7 +662,7 @@ public class ShopMallModel
 
 public class ShopMallController : GuiTreeController
 {
-    private PrisatroButton m_close;
+    private AorButton m_close;
     /// <summary>
     /// 滑动Panel
     /// </summary>
@@ -688,7 +688,7 @@ public class ShopMallController : GuiTreeController
 
     #region 资源cost
     private Transform ResTans;
-    private PrisatroImage resIcon;
+    private AorImage resIcon;
     private Text coinCount;
     #endregion
 
@@ -720,14 +720,14 @@ public class ShopMallController : GuiTreeController
             CommonModel.Inst.SetFakeCenterPiovot(transform.Find("Window").GetComponent<RectTransform>());
         }
         window = transform.Find("Window");
-        m_close = transform.Find("closeBtn").GetComponent<PrisatroButton>();
+        m_close = transform.Find("closeBtn").GetComponent<AorButton>();
         scrollview = window.Find("scrollView").GetComponent<ScrollRect>();
         scrollList = scrollview.transform.GetComponent<MyScrollList>();
         PageTagManager = window.Find("RightPageTagPref").GetComponent<PageTagManager>();
         refreshText = window.Find("AutoRefreshTime/Writing").GetComponent<Text>();
         ResTans = window.Find("ResShow");
         coinCount = ResTans.Find("Text").GetComponent<Text>();
-        resIcon = ResTans.Find("ResIcon").GetComponent<PrisatroImage>();
+        resIcon = ResTans.Find("ResIcon").GetComponent<AorImage>();
     }
 
     //模板方法

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 
 using BattleSystem;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 using UnityEngine;
 using System.Reflection;
-using LorbebexUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI.AorUI.Core;
 using Avatar = BattleSystem.Avatar;
 
 

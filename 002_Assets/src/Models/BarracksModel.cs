@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using YoukiaUnity.App;
-using Def;
+using static Def;
 using Logic;
 using YoukiaCore;
 

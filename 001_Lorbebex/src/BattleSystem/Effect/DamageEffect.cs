@@ -1,5 +1,5 @@
 using System;
-using LorbebexCore;
+using YoukiaCore;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem

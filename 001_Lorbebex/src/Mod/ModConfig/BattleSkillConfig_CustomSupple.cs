@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 using BattleSystem;
 using System.Collections.Generic;
 

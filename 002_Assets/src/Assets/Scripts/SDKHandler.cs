@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Def;
+using static Def;
 using YoukiaCore;
 using YoukiaUnity.App;
 using UnityEngine;

@@ -4,12 +4,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using LorbebexUnity;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.GUI.AorUI.layout;
-using LorbebexCore;
+using YoukiaUnity;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI.AorUI.layout;
+using YoukiaCore;
 
 
 public class SociatyInfoWindow : MonoSwitch

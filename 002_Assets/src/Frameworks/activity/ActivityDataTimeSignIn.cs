@@ -37,7 +37,7 @@ public class TimeSignInActivityData : ActivityDataBase
             }
             else if (i == CurrentDay)
             {
-                TimeSignInActivityRechargeDatas[i].ItemState = LastDay == LorbebexCore.TimeKit.GetNowDateTime().DayOfYear ? eItemstate.CANCLICK : eItemstate.NOTYET;
+                TimeSignInActivityRechargeDatas[i].ItemState = LastDay == YoukiaCore.TimeKit.GetNowDateTime().DayOfYear ? eItemstate.CANCLICK : eItemstate.NOTYET;
             }
             else
             {

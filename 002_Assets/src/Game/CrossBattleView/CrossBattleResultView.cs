@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexUnity.GUI;
-using LorbebexCore;
+using YoukiaUnity.GUI;
+using YoukiaCore;
 using UnityEngine.UI;
 
 public class CrossBattleResultView : GuiTreeController

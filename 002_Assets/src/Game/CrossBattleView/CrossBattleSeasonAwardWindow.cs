@@ -1,7 +1,7 @@
 using UnityEngine;
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI;
 using UnityEngine.UI;
-using LorbebexCore;
+using YoukiaCore;
 
 /// <summary>
 /// 跨服战赛季排名奖励独立窗

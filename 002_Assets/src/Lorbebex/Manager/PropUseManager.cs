@@ -19,7 +19,7 @@ public class PropUseManager
     /// <summary>
     /// 使用道具
     /// </summary>
-    public void BuyAndUseProp(Def.ShopType _type, long _sid, long itemId, int buyCount = 1, LorbebexCore.CallBack<ErlArray> back = null)
+    public void BuyAndUseProp(Def.ShopType _type, long _sid, long itemId, int buyCount = 1, YoukiaCore.CallBack<ErlArray> back = null)
     {
         var item = ItemData.GetNewItemData(itemId, null, buyCount);
         var pType = (ItemChildType)item.baseData.childType;
@@ -47,7 +47,7 @@ public class PropUseManager
         ItemChildType itemType = (ItemChildType)_data.baseData.childType;
         if (_data.baseData.onceUse == 0)
         {
-            LorbebexCore.Log.Warning("配置君表示不可使用:" + _data.sid);
+            YoukiaCore.Log.Warning("配置君表示不可使用:" + _data.sid);
             return;
         }
 
@@ -144,7 +144,7 @@ public class PropUseManager
                         {
                             if (_count <= 0)
                             {
-                                LorbebexCore.Log.Warning("不可使用0个道具");
+                                YoukiaCore.Log.Warning("不可使用0个道具");
                                 return;
                             }
                             GameNetBase.getNet<BagNet>().UseBagPropInfo(_data.sid, _count, (obj) =>

@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.ResLoad;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.ResLoad;
 
 public class ChatResSkinItem : MonoSwitch
 {

@@ -3,11 +3,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Lorbebex;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity.ResLoad;
+using Youkia;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.ResLoad;
 using Core;
 
 public class SociatyPositionAwardWindow : GuiTreeController

@@ -1,7 +1,7 @@
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.UI;
-using LorbebexCore;
+using YoukiaCore;
 using System.Collections.Generic;
 
 /// <summary>

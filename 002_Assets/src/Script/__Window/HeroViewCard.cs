@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Def;
+using static Def;
 using YoukiaUnity.Scene;
 using FrameWork;
 using YoukiaCore;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using LorbebexCore;
+using YoukiaCore;
 using System.Linq;
 
 public class MonarchModel : ModelBase

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using LorbebexCore;
+using YoukiaCore;
 
 public class BagNet : GameNetBase
 {
@@ -121,7 +121,7 @@ public class BagNet : GameNetBase
 			}
 			else
 			{
-				LorbebexCore.Log.Warning("道具使用未返回信息数据");
+				YoukiaCore.Log.Warning("道具使用未返回信息数据");
 				PopViewManager.Instance.ShowFloatView(Lang.get("BagNet_1"));
 			}
 			break;
@@ -137,7 +137,7 @@ public class BagNet : GameNetBase
 			}
 			else
 			{
-				LorbebexCore.Log.Warning("道具使用未返回信息数据");
+				YoukiaCore.Log.Warning("道具使用未返回信息数据");
 				PopViewManager.Instance.ShowFloatView(Lang.get("BagNet_1"));
 			}
 			break;
@@ -167,7 +167,7 @@ public class BagNet : GameNetBase
 			}
 			else
 			{
-				LorbebexCore.Log.Warning("道具使用未返回信息数据");
+				YoukiaCore.Log.Warning("道具使用未返回信息数据");
 				PopViewManager.Instance.ShowFloatView(Lang.get("BagNet_1"));
 			}
 			break;
@@ -180,7 +180,7 @@ public class BagNet : GameNetBase
 			int time = int.Parse(erlArray2.Value[2].getValueString()) - num;
 			GameAudioManager.Inst.PlaySoundWithConfigID(18L);
 			BuffModel.Instance.AddBuffQueue(buff_id, num, time);
-			LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnResUpdate, ResType.Res_Rmb, 0);
+			YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnResUpdate, ResType.Res_Rmb, 0);
 			break;
 		}
 		case ItemChildType.protect_goods:

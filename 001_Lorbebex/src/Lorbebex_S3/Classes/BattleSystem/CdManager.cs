@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using LorbebexCore;
+using YoukiaCore;
 
 namespace BattleSystem
 {

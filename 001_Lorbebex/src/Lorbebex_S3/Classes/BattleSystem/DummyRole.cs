@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 
 namespace BattleSystem
 {

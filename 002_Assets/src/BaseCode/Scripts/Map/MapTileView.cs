@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 using UnityEngine.EventSystems;
 using MsgStruct;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI.PrisatroUI.layout;
-using LorbebexUnity.GUI.PrisatroUI.Core;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI.AorUI.layout;
+using YoukiaUnity.GUI.AorUI.Core;
 using UnityEngine.UI;
 using SimpleJson;
 using LuaInterface;
@@ -17,20 +17,20 @@ public class MapArmyFuncWindow : MonoSwitch
     }
 
     private Text titleText;
-    private PrisatroImage titleIcon;
+    private AorImage titleIcon;
     private Text Inof1;
     private Text InofPosText;
-    private PrisatroButton InofPosBtn;
+    private AorButton InofPosBtn;
     private Text Inof2;
     private Text Inof3;
     private Text Inof4;
     private Text Inof5;
 
     private Text SpeedUpVipTip;
-    private PrisatroButton SpeedUpVipBtn;
+    private AorButton SpeedUpVipBtn;
     private Slider timeSlider;
     private Text timerText;
-    private PrisatroButton sureBtn;
+    private AorButton sureBtn;
     private Text sureBtnName;
     private Text sureBtnCost;
 
@@ -50,14 +50,14 @@ public class MapArmyFuncWindow : MonoSwitch
     {
         base.OnAwake();
         Transform Confirm = transform.Find("Confirm");
-        PrisatroButton btn_close = Confirm.Find("btn_close").GetComponent<PrisatroButton>();
+        AorButton btn_close = Confirm.Find("btn_close").GetComponent<AorButton>();
         ((Button)btn_close).onClick.AddListener(Close);
         titleText = Confirm.Find("Title/Text").GetComponent<Text>();
-        titleIcon = Confirm.Find("Title/Icon").GetComponent<PrisatroImage>();
+        titleIcon = Confirm.Find("Title/Icon").GetComponent<AorImage>();
 
         Inof1 = Confirm.Find("Info/Info1").GetComponent<Text>();
         InofPosText = Inof1.transform.Find("Text").GetComponent<Text>();
-        InofPosBtn = InofPosText.GetComponent<PrisatroButton>();
+        InofPosBtn = InofPosText.GetComponent<AorButton>();
         InofPosBtn.onClick.AddListener(() =>
         {
             if (ShowData == null) return;
@@ -73,12 +73,12 @@ public class MapArmyFuncWindow : MonoSwitch
         timeSlider = Inof2.transform.Find("Slider").GetComponent<Slider>();
         timerText = timeSlider.transform.Find("Timer").GetComponent<Text>();
 
-        sureBtn = Confirm.Find("Btn_Sure").GetComponent<PrisatroButton>();
+        sureBtn = Confirm.Find("Btn_Sure").GetComponent<AorButton>();
         sureBtnName = sureBtn.transform.Find("Text").GetComponent<Text>();
         sureBtnCost = sureBtn.transform.Find("Cost/Text").GetComponent<Text>();
 
         SpeedUpVipTip = Confirm.Find("Lbl_Tip").GetComponent<Text>();
-        SpeedUpVipBtn = SpeedUpVipTip.GetComponent<PrisatroButton>();
+        SpeedUpVipBtn = SpeedUpVipTip.GetComponent<AorButton>();
         nowVipConfig = ConfigManager.Instance.GetConfigFromDic<VipConfig>(PlayerModel.Inst.VipLv);
         SpeedUpVipBtn.onClick.AddListener(() =>
         {
@@ -101,7 +101,7 @@ public class MapArmyFuncWindow : MonoSwitch
     protected override void Initialization()
     {
         base.Initialization();
-        object[] showDataArr = GetComponent<PrisatroWindowBase>().StartArgs;
+        object[] showDataArr = GetComponent<AorWindowBase>().StartArgs;
         NowState = (State)showDataArr[0];
         ShowData = showDataArr[1] as MapArmyData;
 

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 using UnityEngine;
 using SimpleJson;
 using UnityEngine.UI;
-using LorbebexUnity.GUI.PrisatroUI.Core;
+using YoukiaUnity.GUI.AorUI.Core;
 
 public class MapTownTaskWindow : MonoSwitch
 {
@@ -18,7 +18,7 @@ public class MapTownTaskWindow : MonoSwitch
     private Slider cityExpSlider;
     private Text cityExpInfo;
 
-    private PrisatroButton helpBtn;
+    private AorButton helpBtn;
 
     private ScrollRect techList;
     private List<Transform> techItemList;
@@ -52,14 +52,14 @@ public class MapTownTaskWindow : MonoSwitch
     {
         base.OnAwake();
         var Confirm = transform.Find("Confirm");
-        ((Button)transform.Find("Confirm/btn_close").GetComponent<PrisatroButton>()).onClick.AddListener(Close);
+        ((Button)transform.Find("Confirm/btn_close").GetComponent<AorButton>()).onClick.AddListener(Close);
         mAwardTitle = Confirm.Find("AwardTitle").gameObject;
         var TopPanel = Confirm.Find("TopPanel");
         cityInfo = TopPanel.Find("Name").GetComponent<Text>();
         cityExpSlider = cityInfo.transform.Find("Slider").GetComponent<Slider>();
         cityExpInfo = cityExpSlider.transform.Find("Num").GetComponent<Text>();
 
-        helpBtn = Confirm.Find("HelpBtn").GetComponent<PrisatroButton>();
+        helpBtn = Confirm.Find("HelpBtn").GetComponent<AorButton>();
 
         techList = Confirm.Find("TechList").GetComponent<ScrollRect>();
         techItemList = new List<Transform>();
@@ -176,7 +176,7 @@ public class MapTownTaskWindow : MonoSwitch
             var dataIndex = index / 2;
             if (_i + 1 > techList.content.childCount)
             {
-                PrisatroUIAssetLoader.LoadPrefabFromPool("TSUprefabs/MapView/MapTownTechItem",
+                AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/MapView/MapTownTechItem",
                     (GameObject gobj) =>
                     {
                         if (null == this.gameObject || null == this)
@@ -239,7 +239,7 @@ public class MapTownTaskWindow : MonoSwitch
         {
             tempItemPos.x += 140;
 
-            var icon = item.Find("Arrow").GetComponent<PrisatroImage>();
+            var icon = item.Find("Arrow").GetComponent<AorImage>();
             icon.LoadImage("Ui/MapView/MapView_RGB",
                 showData.Lv < lv ? "MapTownTask_Arrow_1" : "MapTownTask_Arrow_2"
                 );

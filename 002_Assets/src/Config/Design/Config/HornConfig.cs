@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 /// <summary>
 /// 喇叭配置

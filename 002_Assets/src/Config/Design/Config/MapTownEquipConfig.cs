@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 /// <summary>
 /// 地图-城市中心角 装备配置

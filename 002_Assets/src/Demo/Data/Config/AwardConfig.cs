@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 
 public class AwardConfig : Config {
     public readonly int type;

@@ -1,6 +1,6 @@
 using System;
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 
 public class EquipStrengthConfig : ItemConfig {

@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class ExploreTypeConfig : Config {
     [ConfigCommentAttribute("事件描述")]

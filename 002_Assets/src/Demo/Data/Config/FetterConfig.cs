@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 /// <summary>
 /// 羁绊基础表（用于存储羁绊Icon及羁绊条目的对应）
 /// </summary>

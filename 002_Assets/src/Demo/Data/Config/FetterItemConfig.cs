@@ -1,5 +1,5 @@
 using System;
-using LorbebexCore;
+using YoukiaCore;
 /// <summary>
 /// 羁绊配置表
 /// </summary>

@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class GameStoryConfig : Config {
      public readonly long LevelId;

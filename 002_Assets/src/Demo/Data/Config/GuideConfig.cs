@@ -1,5 +1,5 @@
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 public class GuideConfig : Config {
      [ConfigCommentAttribute("下一步Id")]

@@ -1,5 +1,5 @@
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 
 

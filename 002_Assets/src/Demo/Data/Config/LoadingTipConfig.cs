@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class LoadingTipConfig : Config {
     public readonly string content;

@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class LordMansionConfig : Config {
     public readonly int unlockLv;

@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class MapAreaConfig : Config {
     [ConfigCommentAttribute("区域名字")]

@@ -1,5 +1,5 @@
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 public class MapMonsterConfig : Config {
     [ConfigCommentAttribute("怪物类型")]

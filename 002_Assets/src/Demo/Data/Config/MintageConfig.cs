@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class MintageConfig : Config {
     public readonly int level;

@@ -1,6 +1,6 @@
 using System;
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 public class MountExpConfig : Config, IStringDataSource {
     public readonly long Exp;

@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class RechargeAwardConfig : Config {
     public readonly int cash;

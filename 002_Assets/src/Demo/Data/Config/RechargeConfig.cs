@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class RechargeConfig : Config {
     public readonly string name;

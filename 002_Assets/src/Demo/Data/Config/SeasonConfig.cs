@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class SeasonConfig : Config {
     public readonly string name;

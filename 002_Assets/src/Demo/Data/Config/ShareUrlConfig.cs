@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 
 public class ShareUrlConfig : Config {
     [ConfigCommentAttribute("分享平台类型")]

@@ -1,5 +1,5 @@
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 public class SociatySystemContributeConfig : Config {
     public readonly string name;

@@ -1,5 +1,5 @@
 using LitJson;
-using LorbebexCore;
+using YoukiaCore;
 
 public class SoldierConfig : Config {
     public readonly string name;

@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 
 public class TownBuildingUnlockConfig : Config {
     [ConfigCommentAttribute("解锁建筑及数量")]

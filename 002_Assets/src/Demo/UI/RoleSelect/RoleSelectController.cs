@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.Core;
+using YoukiaCore;
+using YoukiaUnity;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.Core;
 
 class RoleSelectController : GuiTreeController
 {

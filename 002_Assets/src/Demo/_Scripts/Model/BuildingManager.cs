@@ -50,7 +50,7 @@ public class BuildingManager
     private BuildingManager()
     {
         mBuildingAreaModel = new Dictionary<long, BuildingAreaItemData>();       
-        ConfigManager config = LorbebexCore.ConfigManager.Instance;
+        ConfigManager config = YoukiaCore.ConfigManager.Instance;
         foreach (BuildingAreaConfig cfg in config.GetConfigDic<BuildingAreaConfig>())
         {
             long buildingSID = cfg.BuildingSID;
@@ -86,9 +86,9 @@ public class BuildingManager
             BuildingAreaItemData buildingArea = new BuildingAreaItemData(cfg.id, buildingItemData,cfg);
             mBuildingAreaModel.Add(buildingArea.BuildingAreaSID, buildingArea);
         }
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, HandleBuildingUpgrade);
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.StartBuild, StartBuild);
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.CancelBuild, CancelBuild);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, HandleBuildingUpgrade);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.StartBuild, StartBuild);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.CancelBuild, CancelBuild);
         
        
     }
@@ -153,7 +153,7 @@ public class BuildingManager
             Inst.FinishUpgrade(areaItemData.BuildingAreaSID, buildingSID, BuildingUpgradeType.NormalUpgrade,
                 delegate
                 {
-                    LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(BuildingStateChange.NormalUpgradeTimeOver, MSGQueueType.BuildingUpgrade, buildingSID);
+                    YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(BuildingStateChange.NormalUpgradeTimeOver, MSGQueueType.BuildingUpgrade, buildingSID);
                 });
         }
     }
@@ -558,7 +558,7 @@ public class BuildingManager
     /// </summary>
     /// <param name="_BuildingSID"></param>
     /// <param name="callBack"></param>
-    public void StartUpgradeOrDirectlyFinish(long _BuildingAreaSID, long _BuildingSID, BuildingUpgradeType _UpgradeType, LorbebexCore.CallBack _CallBack = null)
+    public void StartUpgradeOrDirectlyFinish(long _BuildingAreaSID, long _BuildingSID, BuildingUpgradeType _UpgradeType, YoukiaCore.CallBack _CallBack = null)
     {
         int posIndex = _UpgradeType == BuildingUpgradeType.DirectlyFinish ? 1 : GetIdleBuildingQueuePos();
         GameNetBase.getNet<BuildingNet>().UpgradeBuilding(_BuildingAreaSID, _BuildingSID, (int)_UpgradeType, posIndex, delegate(int _UpgradeStartTime, int _UpgradeNeedTime, object _ReturnAward)
@@ -570,14 +570,14 @@ public class BuildingManager
                 if (areaItemData.BuildingItemData.IsFake)
                 {
                     areaItemData.BuildingItemData.IsFake = false;
-                    LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.HasBuilded, _BuildingAreaSID, _BuildingSID);
+                    YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.HasBuilded, _BuildingAreaSID, _BuildingSID);
                     
                 }
                 GameAudioManager.Inst.PlaySoundWithConfigID(8);
                 BuildingAccountingCenter.DeductGoldIngot(_BuildingSID, false);
                 itemData.Upgrade();
                 UnlockInteractiveBuildingS(false);
-                LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(MSGQueueState.QueueChange, MSGQueueType.BuildingUpgrade, _BuildingSID,null);
+                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(MSGQueueState.QueueChange, MSGQueueType.BuildingUpgrade, _BuildingSID,null);
                 ErlArray awardArray = _ReturnAward as ErlArray;
                 List<AwardData> _List = PlayerModel.Inst.ParseAward(awardArray,2);
                 GetAwardManager.Instance.ShowGetAwardWindow(_List);
@@ -587,7 +587,7 @@ public class BuildingManager
                 if (Inst.IsResourceBuilding((BuildingSID)_BuildingSID) && areaItemData.BuildingItemData.LV == 1)
                 {
                     // 计算推荐提示时间
-                    areaItemData.BuildingItemData.OutputStartTime = LorbebexCore.TimeKit.GetSecondTime();
+                    areaItemData.BuildingItemData.OutputStartTime = YoukiaCore.TimeKit.GetSecondTime();
                     int hasHarvestTime = areaItemData.BuildingItemData.OutputStartTime + areaItemData.BuildingItemData.GetNullToFullOutputTime();
                     if (hasHarvestTime > 0)
                     {
@@ -604,7 +604,7 @@ public class BuildingManager
             {
                 GameAudioManager.Inst.PlaySoundWithConfigID(9);
                 BuildingAccountingCenter.DeductUpgradeResourceCost(_BuildingSID);
-                MSGQueueItemData msgQueueItemData = new MSGQueueItemData(MSGQueueType.BuildingUpgrade, _BuildingSID, LorbebexCore.TimeKit.GetSecondTime(), _UpgradeNeedTime);
+                MSGQueueItemData msgQueueItemData = new MSGQueueItemData(MSGQueueType.BuildingUpgrade, _BuildingSID, YoukiaCore.TimeKit.GetSecondTime(), _UpgradeNeedTime);
                 msgQueueItemData.DisplayTitle = itemData.GetName() + Lang.get("BuildingUpgrade_LV1") + (itemData.LV + 1) + "  ";
                 msgQueueItemData.BuildingQueuePosIndex = posIndex;
                 MSGQuequeManager.Inst.AddToMSGQueue(msgQueueItemData);
@@ -676,7 +676,7 @@ public class BuildingManager
     /// </summary>
     /// <param name="_BuildingSID"></param>
     /// <param name="_CallBack"></param>
-    public void FinishUpgrade(long _BuildingAreaSID, long _BuildingSID, BuildingUpgradeType _UpgradeType, LorbebexCore.CallBack _CallBack = null)
+    public void FinishUpgrade(long _BuildingAreaSID, long _BuildingSID, BuildingUpgradeType _UpgradeType, YoukiaCore.CallBack _CallBack = null)
     {
         GameNetBase.getNet<BuildingNet>().FinishBuildingUpgrade(_BuildingAreaSID, _BuildingSID, (int)_UpgradeType, delegate(int _ReturnBuildingSID, int _CostRMB, object _ReturnAward)
         {
@@ -685,7 +685,7 @@ public class BuildingManager
             if (areaItemData.BuildingItemData.IsFake) 
             {
                 areaItemData.BuildingItemData.IsFake = false;
-                LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.HasBuilded, _BuildingAreaSID, _BuildingSID);                
+                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.HasBuilded, _BuildingAreaSID, _BuildingSID);                
             }
             areaItemData.BuildingItemData.Upgrade();
             UnlockInteractiveBuildingS(false);
@@ -696,7 +696,7 @@ public class BuildingManager
                 // 计算推荐提示时间
                 if (areaItemData.BuildingItemData.LV == 1)
                 {
-                    areaItemData.BuildingItemData.OutputStartTime = LorbebexCore.TimeKit.GetSecondTime();
+                    areaItemData.BuildingItemData.OutputStartTime = YoukiaCore.TimeKit.GetSecondTime();
                     int hasHarvestTime = areaItemData.BuildingItemData.OutputStartTime + areaItemData.BuildingItemData.GetNullToFullOutputTime();
                     if (hasHarvestTime > 0)
                     {
@@ -716,7 +716,7 @@ public class BuildingManager
             }
             else
             {
-                LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(MSGQueueState.QueueChange, MSGQueueType.BuildingUpgrade, _BuildingSID);
+                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(MSGQueueState.QueueChange, MSGQueueType.BuildingUpgrade, _BuildingSID);
             }
             
             GetAwardManager.Instance.ShowGetAwardWindow(_List);
@@ -738,7 +738,7 @@ public class BuildingManager
     /// 取消队列中的升级
     /// </summary>
     /// <param name="_BuildingSID"></param>
-    public void CancleUpgradeQueue(long _BuildingSID, long _FunctionSID, long _BuildingAreaSID, LorbebexCore.CallBack _CallBack = null)
+    public void CancleUpgradeQueue(long _BuildingSID, long _FunctionSID, long _BuildingAreaSID, YoukiaCore.CallBack _CallBack = null)
     {    //_BuildingSID 是 MSGQueueType
         MSGQuequeManager.Inst.CancleQueue((MSGQueueType)_BuildingSID, _FunctionSID,_BuildingAreaSID,_CallBack);       
     }
@@ -809,7 +809,7 @@ public class BuildingManager
     /// </summary>
     /// <param name="_BuildingSID"></param>
     /// <param name="_IsHarvestSameType"></param>
-    public void HarvestResource(long _BuildingSID, bool _IsHarvestSameType, LorbebexCore.CallBack _CallBack = null)
+    public void HarvestResource(long _BuildingSID, bool _IsHarvestSameType, YoukiaCore.CallBack _CallBack = null)
     {
         BuildingItemData itemData = GetMatchBuildingModel(_BuildingSID);
         ResType outputResType = (ResType)itemData.GetOutputType();
@@ -869,7 +869,7 @@ public class BuildingManager
             }
             GameAudioManager.Inst.PlaySoundWithConfigID(clip);
             List<int> _passtime = new List<int>();
-            int current = LorbebexCore.TimeKit.GetSecondTime();
+            int current = YoukiaCore.TimeKit.GetSecondTime();
             for (int i = 0; i < needHarvestData.Count; ++i)
             {
                 BuildingItemData _data = needHarvestData[i];
@@ -1187,7 +1187,7 @@ public class BuildingManager
     /// <returns></returns>
     public int GetNeedVIPLVOfUnlockBuildingUpgradeQueueCountOf(int _UnlockQueueCount)
     {
-        VipConfig[] vipConfigs = LorbebexCore.ConfigManager.Instance.GetConfigDic<VipConfig>();
+        VipConfig[] vipConfigs = YoukiaCore.ConfigManager.Instance.GetConfigDic<VipConfig>();
         for (int i = 0; i < vipConfigs.Length; ++i)
         {
             if (vipConfigs[i].BuildingQueue >= _UnlockQueueCount)
@@ -1195,7 +1195,7 @@ public class BuildingManager
                 return i;
             }
         }
-        LorbebexCore.Log.Warning("数据错误！");
+        YoukiaCore.Log.Warning("数据错误！");
         return int.MaxValue;
     }
     #endregion
@@ -1590,7 +1590,7 @@ public class BuildingManager
     /// <param name="_TechnologySID"></param>
     /// <param name="_DevelopmentType"></param>
     /// <param name="_CallBack"></param>
-    public void StartDevelopment(long _BuildingSID, long _TechnologySID, BuildingDevelopmentType _DevelopmentType, LorbebexCore.CallBack<long, int, int> _CallBack = null)
+    public void StartDevelopment(long _BuildingSID, long _TechnologySID, BuildingDevelopmentType _DevelopmentType, YoukiaCore.CallBack<long, int, int> _CallBack = null)
     {
         GameNetBase.getNet<BuildingNet>().StartDevelopment(_BuildingSID, _TechnologySID, (int)_DevelopmentType, delegate(int _UpgradeStartTime, int _EndTime)
             {
@@ -1608,7 +1608,7 @@ public class BuildingManager
     /// <param name="_TechnologySID"></param>
     /// <param name="_DevelopmentType"></param>
     /// <param name="_CallBack"></param>
-    public void FinishDevelopment(long _BuildingSID, long _TechnologySID, BuildingDevelopmentType _DevelopmentType, LorbebexCore.CallBack<int, int, int> _CallBack = null)
+    public void FinishDevelopment(long _BuildingSID, long _TechnologySID, BuildingDevelopmentType _DevelopmentType, YoukiaCore.CallBack<int, int, int> _CallBack = null)
     {
         GameNetBase.getNet<BuildingNet>().FinishDevelopment(_BuildingSID, _TechnologySID, (int)_DevelopmentType, delegate(int _ReturnBuildingSID, int _SID, int _CostRmb)
         {
@@ -1630,9 +1630,9 @@ public class BuildingManager
         }
         mBuildingAreaModel.Clear();
         MainHasCheckTempQueue = false;
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, HandleBuildingUpgrade);
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.StartBuild, StartBuild);
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.CancelBuild, CancelBuild);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, HandleBuildingUpgrade);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.StartBuild, StartBuild);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.CancelBuild, CancelBuild);
         mInst = null;
     }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexCore;
+using YoukiaCore;
 
 public class EquipData : ItemData
 {

@@ -1,7 +1,7 @@
-using LorbebexCore;
+using YoukiaCore;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 
 public class MaskWindowModel
 {

@@ -4,8 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 public class AddAttrModel : ModelBase
 {

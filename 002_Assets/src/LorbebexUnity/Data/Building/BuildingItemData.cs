@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 public class BuildingItemData
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexBridge;
+using YoukiaCore;
+using YoukiaBridge;
 using System.Linq;
 
 /// <summary>
@@ -149,7 +149,7 @@ public class ShopModel : ModelBase
     /// <summary>
     /// 商店购买
     /// </summary>
-    public void OnShopBuy(Def.ShopType type, int sid, int number, LorbebexCore.CallBack callBack)
+    public void OnShopBuy(Def.ShopType type, int sid, int number, YoukiaCore.CallBack callBack)
     {
         string serverType = ShopNet.GetServerTypeWithShopType(type);
 
@@ -168,7 +168,7 @@ public class ShopModel : ModelBase
     /// <summary>
     /// 商店购买物品并马上使用
     /// </summary>
-    public void OnShopBuyAndUse(Def.ShopType type, long sid, long itemId, int number, LorbebexCore.CallBack callBack)
+    public void OnShopBuyAndUse(Def.ShopType type, long sid, long itemId, int number, YoukiaCore.CallBack callBack)
     {
         PropUseManager.Inst.BuyAndUseProp(type, sid, itemId, number, (erlArray =>
           {

@@ -2,8 +2,8 @@ using SimpleFramework;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 /// <summary>
 /// 军事队列
 /// 训兵加工伤兵

@@ -2,7 +2,7 @@ using Games.GlobeDefine;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using LorbebexCore;
+using YoukiaCore;
 
 public class QuickQueuGroup
 {

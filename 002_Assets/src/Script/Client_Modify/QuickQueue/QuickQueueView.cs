@@ -5,10 +5,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI.Window;
-using LorbebexCore;
-using LorbebexUnity.GUI.AorUI.events;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI.Window;
+using YoukiaCore;
+using YoukiaUnity.GUI.AorUI.events;
 
 /// <summary>
 /// 快速队列展示界面

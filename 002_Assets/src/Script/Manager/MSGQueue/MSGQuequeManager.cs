@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 public class MSGQuequeManager
 {

@@ -1,8 +1,8 @@
 using System;
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.Resource;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.Resource;
 using BattleSystem;
 using FrameWork;
 using UnityEngine.UI;
@@ -108,7 +108,7 @@ public class CommonModelView : MonoBehaviour
             AnimSprite animSprite = keeper.GetComponentInChildren<AnimSprite>();
             if (animSprite != null)
             {
-                LorbebexUnity.Billboard _billBoard = animSprite.transform.GetComponentInChildren<LorbebexUnity.Billboard>();
+                YoukiaUnity.Billboard _billBoard = animSprite.transform.GetComponentInChildren<YoukiaUnity.Billboard>();
                 if (null != _billBoard)
                 {
                     _billBoard.transform.localScale = new Vector3(-1f, 1f, 1f);

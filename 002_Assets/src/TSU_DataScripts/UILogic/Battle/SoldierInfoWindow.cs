@@ -7,7 +7,7 @@ using YoukiaUnity.App;
 using YoukiaUnity.GUI.AorUI.layout;
 using YoukiaCore;
 using FrameWork;
-using Def;
+using static Def;
 
 /// <summary>
 /// 武将详情

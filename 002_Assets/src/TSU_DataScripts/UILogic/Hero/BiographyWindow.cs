@@ -8,7 +8,7 @@ using YoukiaUnity.App;
 using YoukiaUnity.Resource;
 using YoukiaUnity.GUI.AorUI.Core;
 
-using Def;
+using static Def;
 
 public class BiographyWindow : GuiTreeController
 {

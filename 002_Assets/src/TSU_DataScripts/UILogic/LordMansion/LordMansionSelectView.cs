@@ -1,7 +1,7 @@
 /// <summary>
 /// 武将选择界面
 /// </summary>
-using Def;
+using static Def;
 using YoukiaCore;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI.AorUI;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.GUI.AorUI.layout;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI.AorUI;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI.AorUI.layout;
 
 
 public class NationalWindow : MonoSwitch

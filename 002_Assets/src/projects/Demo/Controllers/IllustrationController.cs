@@ -2,7 +2,7 @@ using UnityEngine;
 using YoukiaUnity.Resource;
 using YoukiaUnity.App;
 using YoukiaUnity.GUI;
-using Def;
+using static Def;
 using YoukiaCore;
 using System.Collections.Generic;
 using FrameWork;

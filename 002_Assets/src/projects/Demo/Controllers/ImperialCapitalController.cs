@@ -1,4 +1,4 @@
-using Def;
+using static Def;
 using UnityEngine.UI;
 using UnityEngine;
 using YoukiaUnity.GUI;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI.Core;
-using Def;
+using static Def;
 using YoukiaCore;
 using UnityEngine.UI;
 using YoukiaUnity.App;

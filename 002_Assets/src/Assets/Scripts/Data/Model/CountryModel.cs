@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Def;
+using static Def;
 using YoukiaCore;
 using YoukiaUnity.App;
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity.GUI;
 
 /// <summary>
 /// 成长基金界面

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Def;
+using static Def;
 using YoukiaUnity.App;
 using YoukiaCore;
 using PureMVC.Interfaces;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using LorbebexUnity;
-using LorbebexUnity.App;
-using LorbebexCore;
-using LorbebexUnity.Stage;
+using YoukiaUnity;
+using YoukiaUnity.App;
+using YoukiaCore;
+using YoukiaUnity.Stage;
 using System.Linq;
 using DG.Tweening;
 

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using AorBaseUtility;
-using Def;
+using static Def;
 using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI.Core;
 using YoukiaUnity.App;

@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.layout;
-using LorbebexUnity;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.layout;
+using YoukiaUnity;
 
 public class BlackListWindow : GuiTreeController
 {

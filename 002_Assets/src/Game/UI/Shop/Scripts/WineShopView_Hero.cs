@@ -1,8 +1,8 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity;
+using YoukiaCore;
+using YoukiaUnity;
 
 /*
     挂载点：WineShopController:Hero/Info

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI;
 using UnityEngine.UI;
-using LorbebexCore;
+using YoukiaCore;
 using System;
 public class MapResCheckWindow: GuiTreeController
 {

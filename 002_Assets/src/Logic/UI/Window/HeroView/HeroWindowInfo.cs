@@ -4,9 +4,9 @@ using DG.Tweening;
 using FrameWork;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.Resource;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.Resource;
 
 internal class HeroWindowInfo : HeroChildPanel
 {

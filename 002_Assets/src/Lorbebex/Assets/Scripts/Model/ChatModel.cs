@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 public class ChatModel : ModelBase
 {
@@ -926,16 +926,16 @@ public class ChatModel : ModelBase
         // 语音播放期间关闭背景声    双语音时不关闭背景声
         if (!m_bIsPlayingAudio)
         {
-            m_bCacheMusicVolume = LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume;
-            m_bCacheSoundVolume = LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume;
-            LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume = 0f;
-            Main.Inst.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume = 0f;
+            m_bCacheMusicVolume = YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume;
+            m_bCacheSoundVolume = YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume;
+            YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume = 0f;
+            Main.Inst.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume = 0f;
         }
         else
         {
             TimerManager.RemoveTimer(OnPlayAudioFinish);
         }
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatplayerStart, CurChooseItemId);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatplayerStart, CurChooseItemId);
         m_bIsPlayingAudio = true;
         //播放完毕后要恢复播放背景音
         TimerManager.AddTimer(m_nCacheAudioLength + 0.1f, OnPlayAudioFinish);
@@ -945,9 +945,9 @@ public class ChatModel : ModelBase
     {
         // 语音播放完毕后，打开背景声
         m_bIsPlayingAudio = false;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatplayerEnd);
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatplayerEnd);
     }
 
     #endregion
@@ -956,8 +956,8 @@ public class ChatModel : ModelBase
     public void StopRecordVedio( )
     {
         SDKHandler.inst.stopRecordVedio();
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
     }
 
     public void StarRecordAudio(string targetUid = "")
@@ -967,10 +967,10 @@ public class ChatModel : ModelBase
         string serverAndroid = string.Format("{0}{1}", CHAT_AUDIO_SERVER, "/game_center/center_chat/chat_by_android");
         string serverIOS = string.Format("{0}{1}", CHAT_AUDIO_SERVER, "/game_center/center_chat/chat_by_ios");
         SDKHandler.inst.startRecordVedio(serverAndroid,serverIOS,AUDIO_QUALITY,AUDIO_MAX_LENGTH);
-        m_bCacheMusicVolume = LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume;
-        m_bCacheSoundVolume = LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume = 0f;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume = 0f;
+        m_bCacheMusicVolume = YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume;
+        m_bCacheSoundVolume = YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume = 0f;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume = 0f;
     }
 
 
@@ -988,15 +988,15 @@ public class ChatModel : ModelBase
     public void OnRecordAuioSucceed(string vedioUrl, int vedioTime)
     {
         string sendUid = m_strCacheSendUid.Dequeue();
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
 
         if (vedioTime >= AUDIO_MAX_LENGTH)
         {
             PopViewManager.Instance.ShowFloatView(Lang.get("Chat_AudioTimeTooLong", AUDIO_MAX_LENGTH));
         }
 
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_RecordSucceed, vedioUrl, vedioTime, sendUid);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_RecordSucceed, vedioUrl, vedioTime, sendUid);
     }
 
     public void OnRecordAudioFail(string failInfo)
@@ -1004,10 +1004,10 @@ public class ChatModel : ModelBase
         string sendUid = m_strCacheSendUid.Dequeue();
         PopViewManager.Instance.ShowFloatView(failInfo);
 
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
-        LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().MusicVolume = m_bCacheMusicVolume;
+        YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().AudioVolume = m_bCacheSoundVolume;
 
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_RecordFail, sendUid);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_RecordFail, sendUid);
     }
     #endregion
 
@@ -1779,7 +1779,7 @@ public class ChatModel : ModelBase
                     SGGame.ReportBattleRet = data.Result;
 
                     LoadingController.LoadingImage = "Textures/loadingbg";
-                    LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Stage.StageManager>().CurrentStage.ShowLoading(() =>
+                    YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Stage.StageManager>().CurrentStage.ShowLoading(() =>
                     {
                         FromChatModel = true;
                         ShowWindowManager.Instance.HideWindow(Def.eWindowType.ChatView);

@@ -1,11 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.App;
-using LorbebexCore;
+using YoukiaUnity.App;
+using YoukiaCore;
 using YKBattle;
 using CSV;
-using LorbebexCore.CLGame;
-using LorbebexCore.Parsers;
+using YoukiaCore.CLGame;
+using YoukiaCore.Parsers;
 public class FormationQuickQueueItem : MonoSwitch 
 {
     

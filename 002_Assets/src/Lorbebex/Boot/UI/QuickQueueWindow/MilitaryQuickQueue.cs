@@ -1,9 +1,9 @@
 using UnityEngine;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.App;
-using LorbebexCore;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.App;
+using YoukiaCore;
 using System.Collections.Generic;
-using LorbebexUnity.GUI;using UnityEngine.UI;
+using YoukiaUnity.GUI;using UnityEngine.UI;
 using CSV;
 
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DataAccess;
-using LorbebexCore;
+using YoukiaCore;
 using p4;
 
 public class FetterNet : GameNetBase

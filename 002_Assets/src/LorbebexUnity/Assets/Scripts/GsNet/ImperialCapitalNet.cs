@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 using DataAccess;
 using p4;
 using UnityEngine;
@@ -9,7 +9,7 @@ public class ImperialCapitalNet : GameNetBase
     /// 获取帝都战信息
     /// </summary>
     /// <param name="back"></param>
-    public void SendGetImperialCapitalInfo(LorbebexCore.CallBack<ErlArray> back)
+    public void SendGetImperialCapitalInfo(YoukiaCore.CallBack<ErlArray> back)
     {
         ErlKVMessage _msg;
         _msg = new ErlKVMessage("/game/town_port/get_cycle_town_info");
@@ -33,7 +33,7 @@ public class ImperialCapitalNet : GameNetBase
     /// <param name="itemId"></param>
     /// <param name="num"></param>
     /// <param name="back"></param>
-    public void SendExchangeItem(int itemId, int num, LorbebexCore.CallBack<ErlArray> back)
+    public void SendExchangeItem(int itemId, int num, YoukiaCore.CallBack<ErlArray> back)
     {
         ErlKVMessage _msg;
         _msg = new ErlKVMessage("/game/town_port/shop_cycle_town_exchange");

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DataAccess;
-using LorbebexCore;
+using YoukiaCore;
 using p4;
 
 public class MapBuildingNet : GameNetBase

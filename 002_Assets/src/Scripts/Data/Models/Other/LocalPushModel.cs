@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using LorbebexUnity.Event;
-using LorbebexCore;
+using YoukiaUnity.Event;
+using YoukiaCore;
 using UnityEngine;
 
 public class LocalPushModel
@@ -67,7 +67,7 @@ public class LocalPushModel
                 return;
         }
 
-        int curTime = LorbebexCore.TimeKit.GetSecondTime();
+        int curTime = YoukiaCore.TimeKit.GetSecondTime();
         int[] entryIds = new int[entryList.Count];
         entryList.Keys.CopyTo(entryIds, 0);
 
@@ -110,7 +110,7 @@ public class LocalPushModel
 
     public void SendLocalPush(PushType type, string tips, int time, int uniqueId)
     {
-        int curTime = LorbebexCore.TimeKit.GetSecondTime();
+        int curTime = YoukiaCore.TimeKit.GetSecondTime();
         if (time <= curTime)
         {
             if (entryList.ContainsKey(uniqueId) && entryList[uniqueId].isEnable)
@@ -150,7 +150,7 @@ public class LocalPushModel
 
     public void CleanLocalPush(int uniqueid)
     {
-        int curTime = LorbebexCore.TimeKit.GetSecondTime();
+        int curTime = YoukiaCore.TimeKit.GetSecondTime();
         if (!entryList.ContainsKey(uniqueid))
         {
             return;

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexUnity.Event;
-using LorbebexCore;
-using LorbebexUnity;
-using LorbebexUnity.App;
+using YoukiaUnity.Event;
+using YoukiaCore;
+using YoukiaUnity;
+using YoukiaUnity.App;
 
 public class LimitcuLiBao
 {

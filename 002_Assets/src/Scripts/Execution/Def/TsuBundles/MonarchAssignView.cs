@@ -4,7 +4,7 @@ using YoukiaCore;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Def;
+using static Def;
 using DG.Tweening;
 using YoukiaUnity.GUI;
 

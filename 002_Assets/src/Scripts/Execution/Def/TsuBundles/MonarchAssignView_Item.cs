@@ -2,7 +2,7 @@ using UnityEngine;
 using LitJson;
 using YoukiaCore;
 using UnityEngine.UI;
-using Def;
+using static Def;
 using DG.Tweening;
 using YoukiaUnity.App;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using workspace.cbexcel.bean;
-using LorbebexCore;
+using YoukiaCore;
 
 /// <summary>
 /// 队伍系统model

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using workspace.cbexcel.bean;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 
 public class SignInData : System.ICloneable

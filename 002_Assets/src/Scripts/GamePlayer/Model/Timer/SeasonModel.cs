@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 using workspace.cbexcel.bean;
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 /// <summary>
 /// 季节数据，活动数据
 /// </summary>

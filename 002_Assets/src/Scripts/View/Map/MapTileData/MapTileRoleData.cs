@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexUnity.Stage;
-using Def;
+using YoukiaCore;
+using YoukiaUnity.Stage;
+using static Def;
 
 public class MapTileRoleData : MapTileData
 {
@@ -263,7 +263,7 @@ public class MapTileRoleData : MapTileData
                             PopViewManager.Instance.ShowFloatView(Lang.get("Map_Func_Tip4"));
                             MapEffectManage.Inst.ShowSpyEffect(u, v);
 
-                            Main.Inst.GlobalEvent.DispatchEvent(LorbebexCore.eName.SpySuccess);
+                            Main.Inst.GlobalEvent.DispatchEvent(YoukiaCore.eName.SpySuccess);
                         });
                     }, null, resType, cost1);
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using YoukiaUnity.Config;
 using YoukiaUnity.App;
-using Def;
+using static Def;
 using YoukiaUnity.GUI.AorUI;
 using YoukiaUnity.GUI.AorUI.events;
 using UnityEngine;

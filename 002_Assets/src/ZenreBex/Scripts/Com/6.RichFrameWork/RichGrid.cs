@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
 /// <summary>
 /// Lays out child objects in a grid format.
 /// you can put gird with any object of different size in a timer

@@ -1,13 +1,13 @@
 using System;
-using LorbebexCore;
+using YoukiaCore;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.GUI.AorUI.layout;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI.AorUI.layout;
 
 
 public class VisitRecallView : GuiTreeController

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Def;
+using static Def;
 using YoukiaCore;
 using UnityEngine;
 using UnityEngine.UI;

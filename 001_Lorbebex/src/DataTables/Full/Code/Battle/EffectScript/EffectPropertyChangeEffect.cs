@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 namespace BattleSystem{
 	public class EffectPropertyChangeEffect:BattleEffect {
 		public long TargetEffectId;
@@ -6,7 +6,7 @@ namespace BattleSystem{
 		public string [] ChangeValues;
 		public string [] Operators;
 		private BattleEffectConfig _targetEffectConfig;
-		private LorbebexCore.VaryingExtension _ex;
+		private YoukiaCore.VaryingExtension _ex;
 	public override void SetData(params object [] args) {
 	base.SetData (args);
 	var config = (EffectPropertyChangeEffectConfig)args[0];
@@ -15,7 +15,7 @@ namespace BattleSystem{
 	ChangeValues = config.ChangeValues.Split('^');
 	Operators = config.Operators.Split('^');
 	_ex = config.VaryingExtension;
-	LorbebexCore.Log.Assert(EffectProperties.Length == ChangeValues.Length &&
+	YoukiaCore.Log.Assert(EffectProperties.Length == ChangeValues.Length &&
 						 ChangeValues.Length == Operators.Length,
 						  "修改的属性名称数量(EffectProperties)属性值数量(ChangeValues)是否加算数量（Operators）不一致！ id : " + config.id);
 	}
@@ -39,9 +39,9 @@ namespace BattleSystem{
 	var opeRator = System.Enum.Parse(typeof(ConfigUtils.OperatorCode),Operators[i]);
 	object changeValue;
 	if (ex!=null&&opeRator is ConfigUtils.OperatorCode &&(ConfigUtils.OperatorCode)opeRator == ConfigUtils.OperatorCode.Wave)
-		changeValue = LorbebexCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),ex);
+		changeValue = YoukiaCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),ex);
 		else
-	changeValue=LorbebexCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),_ex);
+	changeValue=YoukiaCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),_ex);
 	if (opeRator is ConfigUtils.OperatorCode)
 	ConfigUtils.SetConfigValue(config, EffectProperties[i], ConfigUtils.ConfigOperator(originValue, changeValue, (ConfigUtils.OperatorCode)opeRator));
 	}

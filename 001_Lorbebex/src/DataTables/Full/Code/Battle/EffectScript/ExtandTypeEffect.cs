@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 namespace BattleSystem {
 public class ExtandTypeEffect:BattleEffect {
 	public override void SetData(params object [] args) {

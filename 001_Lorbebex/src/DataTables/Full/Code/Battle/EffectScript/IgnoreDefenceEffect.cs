@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 namespace BattleSystem {
 public class IgnoreDefenceEffect:BattleEffect {
 	public override void SetData (params object[] args)

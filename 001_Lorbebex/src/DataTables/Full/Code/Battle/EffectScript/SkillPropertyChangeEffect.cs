@@ -1,4 +1,4 @@
-using LorbebexCore;
+using YoukiaCore;
 namespace BattleSystem{
 	public class SkillPropertyChangeEffect:BattleEffect {
 		public long TargetSkillId;
@@ -16,7 +16,7 @@ namespace BattleSystem{
 	ChangeValues = config.ChangeValues.Split('^');
 	Operators=config.Operators.Split('^');
 	_ex = config.VaryingExtension;
-	LorbebexCore.Log.Assert (SkillProperties.Length == ChangeValues.Length && ChangeValues.Length == Operators.Length, "修改的属性名称数量(EffectProperties)属性值数量(ChangeValues)是否加算数量（Operators）不一致！ id : " + config.id);
+	YoukiaCore.Log.Assert (SkillProperties.Length == ChangeValues.Length && ChangeValues.Length == Operators.Length, "修改的属性名称数量(EffectProperties)属性值数量(ChangeValues)是否加算数量（Operators）不一致！ id : " + config.id);
 
 	}
 		public SkillPropertyChangeEffect(long id) : base(id) {
@@ -36,12 +36,12 @@ namespace BattleSystem{
 	for (int i = 0; i < SkillProperties.Length; i++)
 	{
 	var originValue = config.GetType().GetField(SkillProperties[i]).GetValue(config);
-	var opeRator = System.Enum.Parse(typeof(LorbebexCore.ConfigUtils.OperatorCode),Operators[i]);
+	var opeRator = System.Enum.Parse(typeof(YoukiaCore.ConfigUtils.OperatorCode),Operators[i]);
 	object changeValue;
 	if (ex!=null&&opeRator is ConfigUtils.OperatorCode &&(ConfigUtils.OperatorCode)opeRator == ConfigUtils.OperatorCode.Wave)
-		changeValue = LorbebexCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),ex);
+		changeValue = YoukiaCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),ex);
 		else
-	changeValue=LorbebexCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),_ex);
+	changeValue=YoukiaCore.ConfigManager.ParseConfigField(config,ChangeValues[i],originValue.GetType(),_ex);
 	if(opeRator is ConfigUtils.OperatorCode)
 	ConfigUtils.SetConfigValue(config,SkillProperties[i],ConfigUtils.ConfigOperator(originValue,changeValue,(ConfigUtils.OperatorCode)opeRator));
 	}

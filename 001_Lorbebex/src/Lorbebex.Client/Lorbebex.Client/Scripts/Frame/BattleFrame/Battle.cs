@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using LorbebexCore;
+using YoukiaCore;
 
 namespace BattleSystem
 {

@@ -1,5 +1,5 @@
 using System;
-using LorbebexCore;
+using YoukiaCore;
 
 namespace BattleSystem
 {

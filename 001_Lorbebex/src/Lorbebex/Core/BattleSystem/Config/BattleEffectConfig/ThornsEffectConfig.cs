@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 
 namespace BattleSystem
 {

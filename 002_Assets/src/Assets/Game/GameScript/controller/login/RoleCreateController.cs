@@ -2,12 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Text;
-using LorbebexUnity;
-using LorbebexUnity.GUI;
-using LorbebexUnity.App;
-using LorbebexCore;
+using YoukiaUnity;
+using YoukiaUnity.GUI;
+using YoukiaUnity.App;
+using YoukiaCore;
 using DG.Tweening;
-using LorbebexUnity.Stage;
+using YoukiaUnity.Stage;
 
 public class RoleCreateController : GuiTreeController
 {
@@ -318,7 +318,7 @@ public class RoleCreateController : GuiTreeController
 
                     SDKHandler.inst.SendCreateRole();
                     SDKHandler.inst.SendEnterGame();
-                    LorbebexUnity.App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
+                    YoukiaUnity.App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
                     {
                         if (Main.Inst.IsShowTeach)
                         {
@@ -338,7 +338,7 @@ public class RoleCreateController : GuiTreeController
                 SDKHandler.inst.SendCreateRole();
                 SDKHandler.inst.SendEnterGame();
 
-                LorbebexUnity.App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
+                YoukiaUnity.App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
                 {
                     if (Main.Inst.IsShowTeach)
                     {

@@ -1,15 +1,15 @@
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using LorbebexBridge;
-using LorbebexCore;
-using LorbebexGame.Def;
+using YoukiaBridge;
+using YoukiaCore;
+using YoukiaGame.Def;
 
 public class MapBuildingSelectBuildWindow : MonoSwitch
 {
-    PrisatroButton closeBtn;
-    PrisatroText titleText;
+    AorButton closeBtn;
+    AorText titleText;
     MapBuildingInfoPanel infoPanel;
     MapTileTownData townData;
     TileMapData45R dataTile;
@@ -19,9 +19,9 @@ public class MapBuildingSelectBuildWindow : MonoSwitch
     {
         base.OnAwake();
         var trans = transform;
-        closeBtn = trans.Find("closeBtn").GetComponent<PrisatroButton>();
+        closeBtn = trans.Find("closeBtn").GetComponent<AorButton>();
         closeBtn.onClick.AddListener(Close);
-        titleText = trans.Find("Title/Text").GetComponent<PrisatroText>();
+        titleText = trans.Find("Title/Text").GetComponent<AorText>();
         infoPanel = trans.Find("InfoPanel").GetComponent<MapBuildingInfoPanel>();
     }
 
@@ -44,7 +44,7 @@ public class MapBuildingSelectBuildWindow : MonoSwitch
 
     void SureClick(MapBuildingConfig config)
     {
-        ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildAndMoveView, mapview, Lang.get("BuildingUpgrade_Build"), (LorbebexCore.CallBack<object[]>)MapBuildingModel.Inst.BuildMapBuilding, config, townData != null ? townData.GetMiniMapData() : null);
+        ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildAndMoveView, mapview, Lang.get("BuildingUpgrade_Build"), (YoukiaCore.CallBack<object[]>)MapBuildingModel.Inst.BuildMapBuilding, config, townData != null ? townData.GetMiniMapData() : null);
         Close();
     }
 

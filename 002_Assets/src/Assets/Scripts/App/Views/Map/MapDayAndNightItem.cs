@@ -1,12 +1,12 @@
-using LorbebexCore;
-using LorbebexGame.Def;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaGame.Def;
+using YoukiaUnity.App;
 using UnityEngine.UI;
 using UnityEngine;
 
 public class MapDayAndNightItem : MonoSwitch
 {
-    PrisatroImage icon;
+    AorImage icon;
     Text infoText1;
     Text infoText2;
 
@@ -14,7 +14,7 @@ public class MapDayAndNightItem : MonoSwitch
     public override void OnAwake()
     {
         base.OnAwake();
-        icon = transform.Find("Icon").GetComponent<PrisatroImage>();
+        icon = transform.Find("Icon").GetComponent<AorImage>();
         infoText1 = transform.Find("Bg_Value/Txt_Name").GetComponent<Text>();
         infoText2 = transform.Find("Txt_Desc").GetComponent<Text>();
     }

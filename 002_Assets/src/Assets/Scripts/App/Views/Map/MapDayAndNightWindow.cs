@@ -1,10 +1,10 @@
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI;
 using UnityEngine.UI;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine;
-using LorbebexUnity.CA;
-using LorbebexCore;
-using LorbebexGame.Def;
+using YoukiaUnity.CA;
+using YoukiaCore;
+using YoukiaGame.Def;
 
 public class MapDayAndNightWindow : GuiTreeController
 {
@@ -15,7 +15,7 @@ public class MapDayAndNightWindow : GuiTreeController
     MapDayAndNightItem dayItem;
     MapDayAndNightItem nightItem;
 
-    PrisatroButton maskBtn;
+    AorButton maskBtn;
 
     public override void OnAwake()
     {
@@ -27,7 +27,7 @@ public class MapDayAndNightWindow : GuiTreeController
         timerText = temp.Find("Txt_Time/Text").GetComponent<Text>();
         dayItem = temp.Find("Day").GetComponent<MapDayAndNightItem>();
         nightItem = temp.Find("Night").GetComponent<MapDayAndNightItem>();
-        maskBtn = transform.Find("Mask").GetComponent<PrisatroButton>();
+        maskBtn = transform.Find("Mask").GetComponent<AorButton>();
         maskBtn.onClick.AddListener(Close);
     }
 

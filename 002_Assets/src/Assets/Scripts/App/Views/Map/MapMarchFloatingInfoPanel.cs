@@ -1,45 +1,45 @@
 using UnityEngine;
-using LorbebexUnity.App;
-using LorbebexCore;
+using YoukiaUnity.App;
+using YoukiaCore;
 using UnityEngine.UI;
-using LorbebexGame.Def;
-using LorbebexGame.Interface;
+using YoukiaGame.Def;
+using YoukiaGame.Interface;
 
 public class MapMarchFloatingInfoPanel : MonoSwitch
 {
-    PrisatroButton _btnLook;
-    PrisatroImage _countryIcon;
+    AorButton _btnLook;
+    AorImage _countryIcon;
     Text _nameSelf;
     Text _nameOther;
-    PrisatroText _power;
-    PrisatroText _groupName;
-    PrisatroText _noGroupText;
+    AorText _power;
+    AorText _groupName;
+    AorText _noGroupText;
     Text _remainMarchTime;
     Slider _marchTimeSlider;
-    PrisatroButton _btnStartPos;
-    PrisatroButton _btnTargetPos;
-    PrisatroText _startPos;
-    PrisatroText _targetPos;
+    AorButton _btnStartPos;
+    AorButton _btnTargetPos;
+    AorText _startPos;
+    AorText _targetPos;
     MapArmyData _armyData;
 
     public override void OnAwake()
     {
         base.OnAwake();
-        _btnLook = transform.Find("BtnLook").GetComponent<PrisatroButton>();
-        _countryIcon = transform.Find("Country").GetComponent<PrisatroImage>();
+        _btnLook = transform.Find("BtnLook").GetComponent<AorButton>();
+        _countryIcon = transform.Find("Country").GetComponent<AorImage>();
         _nameSelf = transform.Find("Txt_name_self").GetComponent<Text>();
         _nameOther = transform.Find("Txt_name_other").GetComponent<Text>();
-        _power = transform.Find("Txt_power").GetComponent<PrisatroText>();
-        _groupName = transform.Find("Txt_groupName").GetComponent<PrisatroText>();
-        _noGroupText = transform.Find("Txt_NotUnion").GetComponent<PrisatroText>();
+        _power = transform.Find("Txt_power").GetComponent<AorText>();
+        _groupName = transform.Find("Txt_groupName").GetComponent<AorText>();
+        _noGroupText = transform.Find("Txt_NotUnion").GetComponent<AorText>();
 
         _marchTimeSlider = transform.Find("TimeProgress").GetComponent<Slider>();
         _remainMarchTime = _marchTimeSlider.transform.Find("Txt_time").GetComponent<Text>();
 
-        _btnStartPos = transform.Find("StartPosBtn").GetComponent<PrisatroButton>();
-        _btnTargetPos = transform.Find("TargetPosBtn").GetComponent<PrisatroButton>();
-        _startPos = _btnStartPos.transform.Find("Text").GetComponent<PrisatroText>();
-        _targetPos = _btnTargetPos.transform.Find("Text").GetComponent<PrisatroText>();
+        _btnStartPos = transform.Find("StartPosBtn").GetComponent<AorButton>();
+        _btnTargetPos = transform.Find("TargetPosBtn").GetComponent<AorButton>();
+        _startPos = _btnStartPos.transform.Find("Text").GetComponent<AorText>();
+        _targetPos = _btnTargetPos.transform.Find("Text").GetComponent<AorText>();
 
 
 

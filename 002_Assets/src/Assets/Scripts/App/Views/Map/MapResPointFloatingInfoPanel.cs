@@ -1,25 +1,25 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.UI;
-using LorbebexBridge;
-using LorbebexGame.Def;
+using YoukiaBridge;
+using YoukiaGame.Def;
 
 public class MapResPointFloatingInfoPanel : MonoSwitch
 {
-    PrisatroText _resPointName;
-    PrisatroText _resPointLevel;
-    PrisatroImage _resTypeIcon;
-    PrisatroText _resCollectRate;
+    AorText _resPointName;
+    AorText _resPointLevel;
+    AorImage _resTypeIcon;
+    AorText _resCollectRate;
     MyScrollList _scrollList;
 
     public override void OnAwake()
     {
         base.OnAwake();
-        _resPointName = transform.Find("Txt_resPointName").GetComponent<PrisatroText>();
-        _resPointLevel = _resPointName.transform.Find("Txt_resPointLevel").GetComponent<PrisatroText>();
-        _resTypeIcon = transform.Find("resTypeIcon").GetComponent<PrisatroImage>();
-        _resCollectRate = transform.Find("Txt_resCollectRate").GetComponent<PrisatroText>();
+        _resPointName = transform.Find("Txt_resPointName").GetComponent<AorText>();
+        _resPointLevel = _resPointName.transform.Find("Txt_resPointLevel").GetComponent<AorText>();
+        _resTypeIcon = transform.Find("resTypeIcon").GetComponent<AorImage>();
+        _resCollectRate = transform.Find("Txt_resCollectRate").GetComponent<AorText>();
         _scrollList = transform.Find("ScrollList").GetComponent<MyScrollList>();
     }
 
@@ -69,7 +69,7 @@ public class MapResPointFloatingInfoPanel : MonoSwitch
             }
             _scrollList.StartUpdataDragInfo(infos.Count, (trans, index) =>
            {
-               trans.GetComponent<PrisatroText>().text = infos[index];
+               trans.GetComponent<AorText>().text = infos[index];
            });
         });
         _resCollectRate.text = Lang.get("ResPointInfoPanel_CollectRate", ColorTools.HandlerTextAddColor(_numColor, string.Format("+{0}", dataRes.GetLocalAmryCollectSpeedAdditionFortype(0))));

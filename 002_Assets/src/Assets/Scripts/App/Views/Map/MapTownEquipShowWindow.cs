@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI;
 
 public class MapTownEquipShowWindow : GuiTreeController
 {
     Text mDesc;
     GameObject mItem;
     Transform mAllCitys;
-    PrisatroButton mCloseBtn;
+    AorButton mCloseBtn;
 
     List<MapTwonEquipItem> mAllCityItem;
 
@@ -19,10 +19,10 @@ public class MapTownEquipShowWindow : GuiTreeController
         mDesc = transform.Find("Desc").GetComponent<Text>();
         mItem = transform.Find("Item").gameObject;
         mAllCitys = transform.Find("AllCitys");
-        mCloseBtn = transform.Find("CloseBtn").GetComponent<PrisatroButton>();
+        mCloseBtn = transform.Find("CloseBtn").GetComponent<AorButton>();
         mCloseBtn.onClick.AddListener(Close);
 
-        LorbebexCore.TimerManager.AddTimer(1.0f, OnItemRefreshTimer);
+        YoukiaCore.TimerManager.AddTimer(1.0f, OnItemRefreshTimer);
 
         startTime = MapTownModel.Inst.MapTownEquipStartTime;
         RefreshView();
@@ -32,7 +32,7 @@ public class MapTownEquipShowWindow : GuiTreeController
     {
         mDesc.text = Lang.get("MapTownEquipShowWindow_Desc");
         mAllCityItem = new List<MapTwonEquipItem>();
-        foreach (var kv in LorbebexCore.ConfigManager.Instance.GetConfigDic<MapTownEquipConfig>())
+        foreach (var kv in YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownEquipConfig>())
         {
             var mConfig = (MapTownEquipConfig)kv;
             var item = GameUtils.addChild(mItem, mAllCitys);
@@ -47,7 +47,7 @@ public class MapTownEquipShowWindow : GuiTreeController
 
     void OnItemRefreshTimer()
     {
-        int now = LorbebexCore.TimeKit.GetSecondTime();
+        int now = YoukiaCore.TimeKit.GetSecondTime();
 
         int needTime = now - startTime;
 
@@ -63,7 +63,7 @@ public class MapTownEquipShowWindow : GuiTreeController
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        LorbebexCore.TimerManager.RemoveTimer(OnItemRefreshTimer);
+        YoukiaCore.TimerManager.RemoveTimer(OnItemRefreshTimer);
     }
 
     class MapTwonEquipItem

@@ -1,15 +1,15 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using LorbebexUnity.GUI;
-using LorbebexUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.App;
 
 
 public class MapTownOpenFightTimeWindow : GuiTreeController
 {
     GameObject m_objItem;
     GameObject m_objGrid;
-    PrisatroButton m_btnClose;
+    AorButton m_btnClose;
 
     List<MapTownItem> m_kAllCityItem;
 
@@ -22,10 +22,10 @@ public class MapTownOpenFightTimeWindow : GuiTreeController
         m_objItem = GameUtils.GetChild(gameObj, "Item");
         m_objGrid = GameUtils.GetChild(gameObj, "ScrollRect/Grid");
 
-        m_btnClose = GameUtils.GetChild<PrisatroButton>(gameObj, "CloseBtn");
+        m_btnClose = GameUtils.GetChild<AorButton>(gameObj, "CloseBtn");
         m_btnClose.onClick.AddListener(OnBtnCloseClick);
 
-        LorbebexCore.TimerManager.AddTimer(1.0f, OnItemRefreshTimer);
+        YoukiaCore.TimerManager.AddTimer(1.0f, OnItemRefreshTimer);
 
         RefreshView();
     }
@@ -33,7 +33,7 @@ public class MapTownOpenFightTimeWindow : GuiTreeController
     public void RefreshView()
     {
         m_kAllCityItem = new List<MapTownItem>();
-        foreach (var kv in LorbebexCore.ConfigManager.Instance.GetConfigDic<MapTownOpenFightTimeConfig>())
+        foreach (var kv in YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownOpenFightTimeConfig>())
         {
             var mConfig = (MapTownOpenFightTimeConfig)kv;
             GameObject item = GameUtils.addChild(m_objItem, m_objGrid.transform);
@@ -45,7 +45,7 @@ public class MapTownOpenFightTimeWindow : GuiTreeController
 
 	void OnItemRefreshTimer()
 	{
-        int now = LorbebexCore.TimeKit.GetSecondTime();
+        int now = YoukiaCore.TimeKit.GetSecondTime();
 
         for (int i = 0; i < m_kAllCityItem.Count; ++i)
             m_kAllCityItem[i].Refresh();
@@ -59,7 +59,7 @@ public class MapTownOpenFightTimeWindow : GuiTreeController
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        LorbebexCore.TimerManager.RemoveTimer(OnItemRefreshTimer);
+        YoukiaCore.TimerManager.RemoveTimer(OnItemRefreshTimer);
     }
 
     class MapTownItem
@@ -82,14 +82,14 @@ public class MapTownOpenFightTimeWindow : GuiTreeController
 
         public void Refresh()
         {
-            if (LorbebexCore.TimeKit.GetNowUnixTime() >= CommonModel.Inst.GetServerCombineTime() + m_nConfigData.time)
+            if (YoukiaCore.TimeKit.GetNowUnixTime() >= CommonModel.Inst.GetServerCombineTime() + m_nConfigData.time)
             {
                 m_txtSlider.text = Lang.get("QunXiongZhuLu_HasOpen");
                 m_slider.value = 1;
                 return;
             }
 
-            long HasTime = LorbebexCore.TimeKit.GetNowUnixTime() - CommonModel.Inst.GetServerCombineTime();
+            long HasTime = YoukiaCore.TimeKit.GetNowUnixTime() - CommonModel.Inst.GetServerCombineTime();
             m_slider.value = (float)HasTime / (float)m_nConfigData.time;
             m_txtSlider.text = Lang.get("QunXiongZhuLu_NotOpenTime", GameUtils.GetTimeFormatForChinese(m_nConfigData.time - HasTime,4 ,3));
         }

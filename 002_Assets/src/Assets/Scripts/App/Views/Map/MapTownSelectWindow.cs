@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI;
 using UnityEngine.EventSystems;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexBridge;
-using LorbebexGame.Def;
+using YoukiaCore;
+using YoukiaBridge;
+using YoukiaGame.Def;
 
 public class MapTownSelectWindow : GuiTreeController
 {
@@ -17,7 +17,7 @@ public class MapTownSelectWindow : GuiTreeController
 
     UnityEngine.UI.Text title;
     MyScrollList scrollList;
-    PrisatroButton m_Close;
+    AorButton m_Close;
 
     public override void OnAwake()
     {
@@ -26,7 +26,7 @@ public class MapTownSelectWindow : GuiTreeController
         Transform confirm = transform.Find("Confirm");
         title = confirm.Find("Title").GetComponent<Text>();
         scrollList = confirm.Find("ScrollList").GetComponent<MyScrollList>();
-        m_Close  = confirm.Find("btn_close").GetComponent<PrisatroButton>();
+        m_Close  = confirm.Find("btn_close").GetComponent<AorButton>();
 
         m_Close.onClick.AddListener(delegate { ShowWindowManager.Instance.CloseUI(Def.eWindowType.MapTownSelectWindow); });
     }
@@ -101,7 +101,7 @@ public class MapTownSelectWindow : GuiTreeController
         string lvText = ColorTools.HandlerTextAddColor(new Color32(219, 219, 219, 0), "Lv." + itemdata.Lv);
         Color32 namecolor = itemdata.GetNameColor();
         //图标
-        trans.Find("Icon").GetComponent<PrisatroImage>().LoadImage("Ui/TagIcon/TagIcon2_RGB", itemdata.IconSpriteName, (_ret) => { _ret.SetNativeSize(); }, "Ui/TagIcon/TagIcon4");
+        trans.Find("Icon").GetComponent<AorImage>().LoadImage("Ui/TagIcon/TagIcon2_RGB", itemdata.IconSpriteName, (_ret) => { _ret.SetNativeSize(); }, "Ui/TagIcon/TagIcon4");
         //等级
         trans.Find("Info1").GetComponent<Text>().text = ColorTools.HandlerTextAddColor(namecolor, itemdata.config.name) + lvText;
         string countryText = "";
@@ -115,7 +115,7 @@ public class MapTownSelectWindow : GuiTreeController
             countryText = ColorTools.HandlerTextAddColor(countryColor, string.Format("[{0}]", GameUtils.GetCountryName(country)));
         }
         trans.Find("Info2").GetComponent<Text>().text = itemdata.SociatyName + countryText;
-        var btnPoint = trans.Find("Point").GetComponent<PrisatroButton>();
+        var btnPoint = trans.Find("Point").GetComponent<AorButton>();
         btnPoint.GetComponent<Text>().text = Lang.get("Common_PositionShow", itemdata.config.UVCoord[0], itemdata.config.UVCoord[1]);
         btnPoint.onClick = new Button.ButtonClickedEvent();
         btnPoint.onClick.AddListener(delegate

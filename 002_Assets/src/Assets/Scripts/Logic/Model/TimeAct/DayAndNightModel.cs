@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexUnity;
+using YoukiaCore;
+using YoukiaUnity;
 using System.Linq;
 using UnityEngine;
 

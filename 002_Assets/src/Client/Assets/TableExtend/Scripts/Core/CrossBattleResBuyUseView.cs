@@ -3,14 +3,14 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity;
-using LorbebexUnity.Resource;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity;
+using YoukiaUnity.Resource;
 using UnityEngine.UI;
-using LorbebexCore;
+using YoukiaCore;
 using FrameWork;
-using LorbebexUnity.GUI.AorUI.effects;
+using YoukiaUnity.GUI.AorUI.effects;
 
 public class CrossBattleResBuyUseView : GuiTreeController
 {
@@ -142,7 +142,7 @@ public class CrossBattleResBuyUseView : GuiTreeController
             if (m_mapTileResourceData != null)
             {
                 m_kIcon.SetData(m_mapTileResourceData, true, false);
-                m_kIcon.GetComponent<LorbebexUnity.GUI.AorUI.events.AorUIEventListener>().Click = false;
+                m_kIcon.GetComponent<YoukiaUnity.GUI.AorUI.events.AorUIEventListener>().Click = false;
                 m_root.gameObject.SetActive(false);
                 m_rootResBuilding.SetActive(true);
                 MapResourseConfig config = m_mapTileResourceData.Config;
@@ -160,7 +160,7 @@ public class CrossBattleResBuyUseView : GuiTreeController
             if (m_mapRoleBuildingData != null)
             {
                 m_kIcon.SetData(m_mapRoleBuildingData, true, false);
-                m_kIcon.GetComponent<LorbebexUnity.GUI.AorUI.events.AorUIEventListener>().Click = false;
+                m_kIcon.GetComponent<YoukiaUnity.GUI.AorUI.events.AorUIEventListener>().Click = false;
                 m_root.gameObject.SetActive(false);
                 m_rootResBuilding.SetActive(true);
                 m_buildingLvTxt.text = Lang.get("ResBuyUseView_18", new object[] { m_mapBuildingConfig.name, m_mapRoleBuildingData.Lv.ToString() });

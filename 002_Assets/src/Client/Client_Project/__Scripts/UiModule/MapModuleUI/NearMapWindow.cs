@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using LorbebexUnity;
-using LorbebexUnity.GUI;
-using LorbebexCore;
+using YoukiaUnity;
+using YoukiaUnity.GUI;
+using YoukiaCore;
 
 public class NearMapWindow : GuiTreeController
 {

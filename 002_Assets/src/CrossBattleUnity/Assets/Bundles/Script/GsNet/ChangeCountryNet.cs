@@ -1,12 +1,12 @@
 using DataAccess;
-using LorbebexCore;
+using YoukiaCore;
 using p4;
 
 public class ChangeCountryNet : GameNetBase
     {
-        private LorbebexCore.CallBack m_Callback1;
+        private YoukiaCore.CallBack m_Callback1;
 
-        public void SendChangeCountry(int country, LorbebexCore.CallBack back)
+        public void SendChangeCountry(int country, YoukiaCore.CallBack back)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/role/change_country");
@@ -25,7 +25,7 @@ public class ChangeCountryNet : GameNetBase
             if (msg != null && m_Callback1 != null) m_Callback1();
         }
 
-        public void SendChangeCountr2(int country, LorbebexCore.CallBack back)
+        public void SendChangeCountr2(int country, YoukiaCore.CallBack back)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/role/change_country2");
@@ -45,7 +45,7 @@ public class ChangeCountryNet : GameNetBase
             if (msg != null && m_Callback1 != null) m_Callback1();
         }
 
-        public void GetChangeCountryInfo(LorbebexCore.CallBack<ErlArray> back)
+        public void GetChangeCountryInfo(YoukiaCore.CallBack<ErlArray> back)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/role/get_change_country_info2");

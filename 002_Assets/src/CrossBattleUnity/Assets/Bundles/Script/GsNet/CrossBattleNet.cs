@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using DataAccess;
-using LorbebexCore;
+using YoukiaCore;
 using p4;
 
 public class CrossBattleNet : GameNetBase
@@ -33,7 +33,7 @@ public class CrossBattleNet : GameNetBase
         /// 登录信息
         /// </summary>
         /// <param name="callBack"></param>
-        public void GetLoginInfo(LorbebexCore.CallBack callBack = null)
+        public void GetLoginInfo(YoukiaCore.CallBack callBack = null)
         {
             ErlKVMessage _msg = new ErlKVMessage("/game/cross_battle_port/get_battle_server");
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
@@ -64,7 +64,7 @@ public class CrossBattleNet : GameNetBase
                                 CrossBattleModel.Inst.timestamp = _erlArr.Value[1].getValueString();
                                 break;
                             default:
-                                LorbebexCore.Log.Warning("unknown Type:" + _erlArr.Value[0].getValueString());
+                                YoukiaCore.Log.Warning("unknown Type:" + _erlArr.Value[0].getValueString());
                                 break;
                         }
                     }
@@ -78,7 +78,7 @@ public class CrossBattleNet : GameNetBase
         /// 查看跨服战某轮次分组情况
         /// </summary>
         /// <param name="callBack"></param>
-        public void GetGroundSeasonInfo(int _Ground, LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void GetGroundSeasonInfo(int _Ground, YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_port/get_battle_group");
@@ -106,7 +106,7 @@ public class CrossBattleNet : GameNetBase
         /// 获取跨服战赛季状态
         /// </summary>
         /// <param name="callBack"></param>
-        public void GetSeasonInfo(LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void GetSeasonInfo(YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_port/get_battle_info");
@@ -134,7 +134,7 @@ public class CrossBattleNet : GameNetBase
         /// </summary>
         /// <param name="str"></param>
         /// <param name="callBack"></param>
-        public void CrossBattleRemovalGoods(string str, LorbebexCore.CallBack callBack = null)
+        public void CrossBattleRemovalGoods(string str, YoukiaCore.CallBack callBack = null)
         {
             ErlKVMessage _msg = new ErlKVMessage("/game/cross_battle_area_port/transfer_res");
             _msg.addValue("str", new ErlString(str));
@@ -157,7 +157,7 @@ public class CrossBattleNet : GameNetBase
         /// </summary>
         /// <param name="str"></param>
         /// <param name="callBack"></param>
-        public void LocalRemovalGoods(string str, LorbebexCore.CallBack callBack = null)
+        public void LocalRemovalGoods(string str, YoukiaCore.CallBack callBack = null)
         {
             ErlKVMessage _msg = new ErlKVMessage("/game/cross_battle_port/transfer_res");
             _msg.addValue("str", new ErlString(str));
@@ -179,7 +179,7 @@ public class CrossBattleNet : GameNetBase
         /// 获取可搬运资源数
         /// </summary>
         /// <param name="callBack"></param>
-        public void GetRemovableGoodsCount(string sid, LorbebexCore.CallBack<int> callBack = null)
+        public void GetRemovableGoodsCount(string sid, YoukiaCore.CallBack<int> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_area_port/get_transter_info");
@@ -221,7 +221,7 @@ public class CrossBattleNet : GameNetBase
         /// 获取本轮该赛区公会排行信息
         /// </summary>
         /// <param name="callBack"></param>
-        public void GetCurGroundSociatyRankInfo(LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void GetCurGroundSociatyRankInfo(YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_area_port/get_corps_rank_info");
@@ -252,7 +252,7 @@ public class CrossBattleNet : GameNetBase
         /// <param name="season">获取赛季信息 （starttime,stoptime,status赛季状态）</param>
         /// <param name="round">获取第几轮信息（1~5）</param>
         /// <param name="callBack"></param>
-        public void SendGetMyServerRankList(int type, int startRank, int endRank, int season, int round, LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void SendGetMyServerRankList(int type, int startRank, int endRank, int season, int round, YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_port/get_battle_progress");
@@ -288,7 +288,7 @@ public class CrossBattleNet : GameNetBase
         /// <param name="round"></param>
         /// <param name="onlyShowUnion">是否只显示联盟发布行为</param>
         /// <param name="callBack"></param>
-        public void SendGetAllServerRankList(int type, int startRank, int endRank, int season, int round, bool onlyShowUnion,LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void SendGetAllServerRankList(int type, int startRank, int endRank, int season, int round, bool onlyShowUnion,YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_area_port/get_cross_battle_rank");
@@ -337,7 +337,7 @@ public class CrossBattleNet : GameNetBase
         /// <param name="season">获取赛季信息 （starttime,stoptime,status赛季状态）</param>
         /// <param name="round">获取第几轮信息（1~5）</param>
         /// <param name="callBack"></param>
-        public void SendGetCrossBattleProgress(int type, int season, int round, LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void SendGetCrossBattleProgress(int type, int season, int round, YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_area_port/get_cross_battle_progress");
@@ -375,7 +375,7 @@ public class CrossBattleNet : GameNetBase
         /// <param name="season">获取赛季信息 （starttime,stoptime,status赛季状态）</param>
         /// <param name="uid"></param>
         /// <param name="callBack"></param>
-        public void SendGetCrossBattleSingleRoundInfo(int type, int season, string uid, LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void SendGetCrossBattleSingleRoundInfo(int type, int season, string uid, YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_area_port/get_single_info");
@@ -403,7 +403,7 @@ public class CrossBattleNet : GameNetBase
         /// 获取跨服战结算情况
         /// </summary>
         /// <param name="callBack"></param>
-        public void SendGetCrossBattleResultInfo(LorbebexCore.CallBack<ErlArray> callBack = null)
+        public void SendGetCrossBattleResultInfo(YoukiaCore.CallBack<ErlArray> callBack = null)
         {
             ErlKVMessage _msg;
             _msg = new ErlKVMessage("/game/cross_battle_port/get_end_rank_info");

@@ -3,7 +3,7 @@ using UnityEngine;
 using YoukiaUnity.App;
 using YoukiaUnity.Graphic;
 using YoukiaUnity.GUI;
-using Def;
+using static Def;
 using UnityEngine.UI;
 using YoukiaUnity.GUI.AorUI.layout;
 

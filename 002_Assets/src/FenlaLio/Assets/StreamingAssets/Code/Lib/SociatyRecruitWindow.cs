@@ -1,4 +1,4 @@
-using Def;
+using static Def;
 using UnityEngine;
 using UnityEngine.UI;
 using YoukiaUnity.GUI;

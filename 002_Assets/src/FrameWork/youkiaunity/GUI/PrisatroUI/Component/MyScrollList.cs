@@ -3,10 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.GUI.PrisatroUI.Core;
-using LorbebexCore;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaCore;
 
-public class MyScrollList : PrisatroUIComponent
+public class MyScrollList : AorUIComponent
 {
     public bool ItemSortIsInverse;
 
@@ -406,7 +406,7 @@ public class MyScrollList : PrisatroUIComponent
         {
             if (!string.IsNullOrEmpty(prefPath))
             {
-                PrisatroUIAssetLoader.LoadPrefabFromPool(prefPath, (go) =>
+                AorUIAssetLoader.LoadPrefabFromPool(prefPath, (go) =>
                 {
                     if (this == null || gameObject == null)
                     {
@@ -447,7 +447,7 @@ public class MyScrollList : PrisatroUIComponent
             }
             else
             {
-                GameObject go = PrisatroUIAssetLoader.Instantiate(ItemPref) as GameObject;
+                GameObject go = AorUIAssetLoader.Instantiate(ItemPref) as GameObject;
 
                 go.SetActive(true);
 

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Def;
+using static Def;
 using YoukiaCore;
 using YoukiaUnity.Resource;
 using YoukiaUnity.GUI.AorUI.layout;

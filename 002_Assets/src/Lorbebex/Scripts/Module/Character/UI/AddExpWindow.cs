@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using LorbebexCore;
+using YoukiaCore;
 using UnityEngine.UI;
-using LorbebexUnity.GUI.AorUI;
-using LorbebexUnity.GUI.AorUI.layout;
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI.AorUI;
+using YoukiaUnity.GUI.AorUI.layout;
+using YoukiaUnity.GUI;
 
 public class AddExpWindow : GuiTreeController
 {
@@ -18,7 +18,7 @@ public class AddExpWindow : GuiTreeController
 		//关闭
 		m_closeBtn.onClick.AddListener (()=>{
 			this.GetComponent<AorWindowBase>().Close(null);
-			LorbebexUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.RoleExpUpdate,RoleExpUpdate);
+			YoukiaUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.RoleExpUpdate,RoleExpUpdate);
 			string rolist="";
 			var nums = new int[m_costDic.Count];
 			m_costDic.Values.CopyTo(nums, 0);
@@ -37,7 +37,7 @@ public class AddExpWindow : GuiTreeController
 				});
 			}
 		});
-		LorbebexUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eName.RoleExpUpdate,RoleExpUpdate);
+		YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eName.RoleExpUpdate,RoleExpUpdate);
 	}
 
 	void RoleExpUpdate(params object[] args){

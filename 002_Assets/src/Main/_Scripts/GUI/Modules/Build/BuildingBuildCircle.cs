@@ -1,19 +1,19 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using LorbebexUnity.Resource;
+using YoukiaUnity.Resource;
 using DG.Tweening;
-using LorbebexUnity.Config;
+using YoukiaUnity.Config;
  
-public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
+public class BuildingBuildCircle : YoukiaUnity.App.MonoSwitch
 {
     private GameObject mBtnItemPref;
     private CanvasGroup mBackGround;
     private CircleLayout mCircleLayout;
-    private LorbebexUnity.GUI.AorUI.Components.FloatingItemHandler mFloatingHandler;
+    private YoukiaUnity.GUI.AorUI.Components.FloatingItemHandler mFloatingHandler;
     private long mSelectBuildingAreaSID;
     private MajorCityBuildingItemData mMajorCityItemData;
-    private LorbebexCore.CallBack mCallBack; 
+    private YoukiaCore.CallBack mCallBack; 
     public override void OnAwake()
     {
         base.OnAwake();
@@ -27,9 +27,9 @@ public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
     {
         base.Initialization();
     }
-    public void PassClickEvent(MajorCityBuildingItemData _MajorCityBuildingData, LorbebexCore.CallBack _CallBack)
+    public void PassClickEvent(MajorCityBuildingItemData _MajorCityBuildingData, YoukiaCore.CallBack _CallBack)
     {
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.DisableEventSystem);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.DisableEventSystem);
         mCallBack = _CallBack;
 
         mMajorCityItemData = _MajorCityBuildingData;
@@ -120,10 +120,10 @@ public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
             mMajorCityItemData.BuildingAreaItemData. BuildingItemData.SID = (int)_MinBuildingSID;
             mMajorCityItemData.BuildingAreaItemData.BuildingItemData.IsFake = true;//初始化为假的，即显示 修建、拆除、取消 和详情按钮
             mMajorCityItemData.BuildingShowItem.InitBuildingBubble();
-            LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.StartBuild, this.mMajorCityItemData.BuildingAreaSID);
+            YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.StartBuild, this.mMajorCityItemData.BuildingAreaSID);
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, this.mMajorCityItemData.BuildingAreaSID, this.mMajorCityItemData.BuildingAreaItemData.BuildingAreaSID);//打开修建详情
 
-            LorbebexUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(MainGame.GotoBuilding, mSelectBuildingAreaSID, BuildingLocateType.UpgradeView);
+            YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(MainGame.GotoBuilding, mSelectBuildingAreaSID, BuildingLocateType.UpgradeView);
 
             HideFunctionCircle();
         });
@@ -131,7 +131,7 @@ public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
     private void ShowFuncitonCircle(MajorCityBuildingItemData _ItemData)
     {
         this.gameObject.SetActive(false);
-        mFloatingHandler = mFloatingHandler ?? this.transform.GetComponent<LorbebexUnity.GUI.AorUI.Components.FloatingItemHandler>();
+        mFloatingHandler = mFloatingHandler ?? this.transform.GetComponent<YoukiaUnity.GUI.AorUI.Components.FloatingItemHandler>();
         mFloatingHandler.ItemScaleDef = _ItemData.BuildingAreaItemData.BuildingItemData.GetFunctionShowScale();
         int[] _posAdd = _ItemData.BuildingAreaItemData.BuildingItemData.GetFunctionShowOffset();
         mFloatingHandler.SrceenOffset = new Vector2(_posAdd[0], _posAdd[1]);
@@ -161,7 +161,7 @@ public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
         }
     }
 
-    private void ShowCircleEffect(float _StartValue, float _EndValue, float _Duration, bool _IsActive, LorbebexCore.CallBack _OnCompelete = null)
+    private void ShowCircleEffect(float _StartValue, float _EndValue, float _Duration, bool _IsActive, YoukiaCore.CallBack _OnCompelete = null)
     {
         List<RectTransform> ChildrenBtnS = GetActiveChildren(mCircleLayout.transform);
         Sequence _Sequence = DOTween.Sequence();
@@ -176,7 +176,7 @@ public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
             string AudioPath = mMajorCityItemData.BuildingAreaItemData.BuildingItemData.GetCircleFunctionAudioPath();
             if (!string.IsNullOrEmpty(AudioPath))
             {
-                LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Audio.AudioManager>().PlaySound(AudioPath, null);
+                YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Audio.AudioManager>().PlaySound(AudioPath, null);
             }
             this.gameObject.SetActive(true);
         });
@@ -197,7 +197,7 @@ public class BuildingBuildCircle : LorbebexUnity.App.MonoSwitch
         }
     }
 
-    private void HideCircleEffect(float _StartValue, float _EndValue, float _Duration, bool _IsActive, LorbebexCore.CallBack _OnCompelete = null)
+    private void HideCircleEffect(float _StartValue, float _EndValue, float _Duration, bool _IsActive, YoukiaCore.CallBack _OnCompelete = null)
     {
         List<RectTransform> ChildrenBtnS = GetActiveChildren(mCircleLayout.transform);
         Sequence _Sequence = DOTween.Sequence();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI.AorUI.events;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI.AorUI.events;
 
 public class RotateController : MonoSwitch
 {

@@ -1,12 +1,12 @@
 using System;
 using UnityEngine;
-using LorbebexUnity.GUI;
+using YoukiaUnity.GUI;
 using FrameWork;
 using BattleSystem;
-using LorbebexUnity.App;
-using LorbebexCore;
+using YoukiaUnity.App;
+using YoukiaCore;
 
-public class ThirtySixStrategiesView :LorbebexUnity.GUI.GuiTreeController{
+public class ThirtySixStrategiesView :YoukiaUnity.GUI.GuiTreeController{
 
     private AorButton _button;
     private AorRawImage _icon;
@@ -60,7 +60,7 @@ public class ThirtySixStrategiesView :LorbebexUnity.GUI.GuiTreeController{
         }
         else
         {
-            LorbebexCore.Log.Error("没有sid为 "+strategyId+" 的36计！！！");
+            YoukiaCore.Log.Error("没有sid为 "+strategyId+" 的36计！！！");
         }
         isLock = !(_bm.Battle.isCanManual);
         _effectDuration = ConfigManager.Instance.GetConfigFromDic<StrategyTextConfig>(_bm.Battle.ThirtySixStratagems.Infos[_index].Id).IconEffectDuration;
@@ -74,7 +74,7 @@ public class ThirtySixStrategiesView :LorbebexUnity.GUI.GuiTreeController{
         }, false);
 
 
-        YKApplication.Instance.GetManager<LorbebexUnity.Resource.ResourcesManager>().LoadObject("Effect/Ui_effect/36ji_effect/sanshiliuji01_effect", delegate(object obj)
+        YKApplication.Instance.GetManager<YoukiaUnity.Resource.ResourcesManager>().LoadObject("Effect/Ui_effect/36ji_effect/sanshiliuji01_effect", delegate(object obj)
         {
             if(obj!=null)
             {
@@ -90,7 +90,7 @@ public class ThirtySixStrategiesView :LorbebexUnity.GUI.GuiTreeController{
                 _fullEffect.SetActive(false);
             }
         });
-        YKApplication.Instance.GetManager<LorbebexUnity.Resource.ResourcesManager>().LoadObject("Effect/Ui_effect/36ji_effect/sanshiliuji_effect", delegate(object obj)
+        YKApplication.Instance.GetManager<YoukiaUnity.Resource.ResourcesManager>().LoadObject("Effect/Ui_effect/36ji_effect/sanshiliuji_effect", delegate(object obj)
         {
             if (obj != null)
             {

@@ -1,10 +1,10 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.GUI;
-using LorbebexCore;
-using LorbebexUnity.Resource;
-using LorbebexUnity.GUI.AorUI.Components.Assets;
+using YoukiaUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity.Resource;
+using YoukiaUnity.GUI.AorUI.Components.Assets;
 
 public class CountryManorItem : ListItem{
 	private GameObject m_objItem;

@@ -9,7 +9,7 @@ public class InternalAffairsItem
 
     ItemPref m_kItemPref;
     //按钮实施一级增益
-    private PrisatroButton m_btnImplement;
+    private AorButton m_btnImplement;
     //正在升级 进度条
     private GameObject m_objUpgrading;
     private Slider m_sldProgress;
@@ -29,7 +29,7 @@ public class InternalAffairsItem
         m_kItemPref.PrefType = ItemPref.ItemPrefType.internalAffair;
         m_objUpgrading = GameUtils.GetChild(m_objItem, "Img_Upgrading");
         m_txtDesc = GameUtils.GetChild<Text>(m_objItem, "Lbl_Desc");
-        m_btnImplement = GameUtils.GetChild<PrisatroButton>(m_objItem, "ImplementBtn");
+        m_btnImplement = GameUtils.GetChild<AorButton>(m_objItem, "ImplementBtn");
         m_btnImplement.onClick.AddListener(OnImplementClick);
         m_sldProgress = GameUtils.GetChild<Slider>(m_objItem, "Sld_Progress");
         m_txtProgressTime = GameUtils.GetChild<Text>(m_sldProgress.gameObject, "Txt_Time");

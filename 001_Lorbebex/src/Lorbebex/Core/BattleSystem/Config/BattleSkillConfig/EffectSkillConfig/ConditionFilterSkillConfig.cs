@@ -1,6 +1,6 @@
 using System;
 using BattleSystem;
-using LorbebexCore;
+using YoukiaCore;
 
 namespace BattleSystem
 {

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.Components;
-using LorbebexUnity.GUI.AorUI.layout;
+using YoukiaCore;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.Components;
+using YoukiaUnity.GUI.AorUI.layout;
 
 public class QueueSpeedWindow : GuiTreeController
 {

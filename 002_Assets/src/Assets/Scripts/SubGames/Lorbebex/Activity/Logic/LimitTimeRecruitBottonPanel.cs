@@ -1,10 +1,10 @@
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using LorbebexUnity.DataModule;
-using LorbebexCore;
+using YoukiaUnity.DataModule;
+using YoukiaCore;
 
 public class LimitTimeRecruitBottonPanel : MonoSwitch
 {

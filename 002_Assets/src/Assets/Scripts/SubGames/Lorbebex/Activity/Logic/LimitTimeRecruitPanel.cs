@@ -1,9 +1,9 @@
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using LorbebexUnity.DataModule;
+using YoukiaUnity.DataModule;
 
 public class LimitTimeRecruitPanel : MonoSwitch
 {

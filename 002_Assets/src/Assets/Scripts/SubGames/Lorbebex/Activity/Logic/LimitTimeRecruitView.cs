@@ -1,10 +1,10 @@
 using UnityEngine;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using LorbebexUnity.DataModule;
+using YoukiaUnity.DataModule;
 using System;
-using LorbebexCore;
+using YoukiaCore;
 
 class LimitTimeRecruitView : MonoSwitch
 {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 
 public class MapBuildingUpgradeView : MonoSwitch
 {

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 ///  巡访操作界面
 /// </summary>
-public class MapXunFangInfoWindow : LorbebexUnity.App.MonoSwitch
+public class MapXunFangInfoWindow : YoukiaUnity.App.MonoSwitch
 {
     private MapTileTownData showdata;
     private RectTransform backGround;

@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.GUI.AorUI;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI.AorUI;
+using YoukiaUnity.App;
 using DG.Tweening;
 using UnityEngine.UI;
 

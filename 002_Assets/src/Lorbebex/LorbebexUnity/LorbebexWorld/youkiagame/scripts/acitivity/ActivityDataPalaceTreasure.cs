@@ -14,11 +14,11 @@ public class ActivityDataPalaceTreasure : ActivityDataBase
 
     public long mExchageLeftDataSID;
 
-    public void GetShopDatas(LorbebexCore.CallBack<List<PalaceTreasureShopData>> _CallBack)
+    public void GetShopDatas(YoukiaCore.CallBack<List<PalaceTreasureShopData>> _CallBack)
     {
         if (mShopDatas == null)
         {
-            GameNetBase.getNet<ActivityNet>().GetPalaceTreasureIntegralShopData(sid,new LorbebexCore.CallBack<ErlArray>(_Ret =>
+            GameNetBase.getNet<ActivityNet>().GetPalaceTreasureIntegralShopData(sid,new YoukiaCore.CallBack<ErlArray>(_Ret =>
             {
                 mShopDatas = new List<PalaceTreasureShopData>();
                 ErlArray _RetArray = _Ret.Value[0] as ErlArray;
@@ -45,7 +45,7 @@ public class ActivityDataPalaceTreasure : ActivityDataBase
 
     public void AddRecordAward(List<AwardData> _Data)
     {
-        int CurTimeStamp = LorbebexCore.TimeKit.GetSecondTime();
+        int CurTimeStamp = YoukiaCore.TimeKit.GetSecondTime();
 
         for (int i = 0; i < _Data.Count; i++)
         {
@@ -141,7 +141,7 @@ public class ActivityDataPalaceTreasure : ActivityDataBase
 
         OwnedIntegral = GameUtils.Str2Int(_userData.Value[1].getValueString());
         int _lastDrawSecondTime = GameUtils.Str2Int(_userData.Value[2].getValueString());
-        int _curDayofYear = LorbebexCore.TimeKit.GetNowDateTime().DayOfYear;
+        int _curDayofYear = YoukiaCore.TimeKit.GetNowDateTime().DayOfYear;
         if (_lastDrawSecondTime != _curDayofYear)
         {
             CurHasDrawCount = 0;

@@ -13,7 +13,7 @@ public class ActivityDataVipLimitLottery : ActivityDataBase
 
     public override void InitActivityInfo(ErlArray _erlArray)
     {
-        LorbebexCore.Log.Warning("ActivityDataVipLimitLottery InitActivityInfo:" + _erlArray.getValueString());
+        YoukiaCore.Log.Warning("ActivityDataVipLimitLottery InitActivityInfo:" + _erlArray.getValueString());
         
         base.InitActivityInfo(_erlArray);
 

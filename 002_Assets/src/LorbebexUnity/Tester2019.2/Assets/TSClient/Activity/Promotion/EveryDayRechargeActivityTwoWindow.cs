@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
 using YKBridge;
 
 public class EveryDayRechargeActivityTwoWindow : MonoSwitch

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
 using YKBridge;
 
 public class ExchangeActivityWindow : GuiTreeController

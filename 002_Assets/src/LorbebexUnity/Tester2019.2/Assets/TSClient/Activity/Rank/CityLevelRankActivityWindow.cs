@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity.GUI;
 using YKBridge;
 
 class CityLevelRankActivityWindow : GuiTreeController

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
-using LorbebexCore;
+using YoukiaCore;
 public class ArtificeView_Rebirth
 {
     GameObject m_objWgt;

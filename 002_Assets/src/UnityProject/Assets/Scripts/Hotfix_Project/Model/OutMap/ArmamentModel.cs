@@ -1,8 +1,8 @@
-using LorbebexUnity.App;
-using App = LorbebexUnity.App;
+using YoukiaUnity.App;
+using App = YoukiaUnity.App;
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
+using YoukiaCore;
 /// <summary>  
 /// 属性数据  
 /// </summary>  

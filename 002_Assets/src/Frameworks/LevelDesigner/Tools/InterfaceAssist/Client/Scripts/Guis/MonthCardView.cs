@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Events;
-using LorbebexCore;
+using YoukiaCore;
 
-public class MonthCardView:LorbebexUnity.GUI.GuiTreeController
+public class MonthCardView:YoukiaUnity.GUI.GuiTreeController
 {
 	private AorButton m_btnClose;
-	private LorbebexUnity.GUI.AorUI.layout.AorWindowBase m_kAorWindow;
+	private YoukiaUnity.GUI.AorUI.layout.AorWindowBase m_kAorWindow;
     private GameObject m_objTecentCoin;
     private AorButton m_btnTecentCoin;
     private RectTransform m_rectTecentCoin;
@@ -151,7 +151,7 @@ public class MonthCardView:LorbebexUnity.GUI.GuiTreeController
     {
         base.Initialization();
 
-        m_kAorWindow = GetComponent<LorbebexUnity.GUI.AorUI.layout.AorWindowBase>();
+        m_kAorWindow = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
 
         npcIcon = transform.Find("Background/npcIcon").GetComponent<AorImage>();
         npcIcon.LoadImage("Textures/NPC/bg_shop2_RGB", "bg_shop2_RGB", null, "Textures/NPC/bg_shop2_Mat");
@@ -170,7 +170,7 @@ public class MonthCardView:LorbebexUnity.GUI.GuiTreeController
 
         if (Main.Inst.IsOpenRecharge && Main.Inst.IsShowTecentCoin)
         {
-            LorbebexUnity.App.YKApplication.Instance.GetManager<LorbebexUnity.Resource.ResourcesManager>().LoadObject("TSUprefabs/Common/TecentCoin", delegate (object obj)
+            YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Resource.ResourcesManager>().LoadObject("TSUprefabs/Common/TecentCoin", delegate (object obj)
             {
                 if (obj == null)
                 {
@@ -191,7 +191,7 @@ public class MonthCardView:LorbebexUnity.GUI.GuiTreeController
                 m_objTecentCoin.SetActive(false);
 
                 Main.Inst.GlobalEvent.AddEvent(eSDKEvent.GetTencentQSuccess, OnGetTencentQSuccess);
-                LorbebexUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eSDKEvent.pay_success, ChenkGouMaiSuccesed);
+                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(eSDKEvent.pay_success, ChenkGouMaiSuccesed);
 
                 SDKHandler.inst.SendSDKMsg("selectMoney");
 
@@ -208,7 +208,7 @@ public class MonthCardView:LorbebexUnity.GUI.GuiTreeController
         base.OnDestroy();
 
         Main.Inst.GlobalEvent.RemoveEvent(eName.Recharge_MonthCardUpdate, OnReceiveCardUpdate);
-        LorbebexUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eSDKEvent.pay_success, ChenkGouMaiSuccesed);
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(eSDKEvent.pay_success, ChenkGouMaiSuccesed);
 
         TimerManager.RemoveTimer(OnTimer);
 

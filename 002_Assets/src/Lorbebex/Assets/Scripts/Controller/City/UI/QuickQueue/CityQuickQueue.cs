@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using UnityEngine.UI;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.GUI;
-using LorbebexUnity.Message;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.GUI;
+using YoukiaUnity.Message;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 public class CityQuickQueue : GuiTreeController {
 

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexUnity.App;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI;
+using YoukiaUnity.App;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI;
 
 public class MapMiniBGView : MonoSwitch
 {

@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexCore.Equation;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaCore.Equation;
 
 public class MountEquipModel : ModelBase
 {

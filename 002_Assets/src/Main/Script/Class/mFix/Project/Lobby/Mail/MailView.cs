@@ -1,13 +1,13 @@
-using LorbebexCore;
-using LorbebexUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity.GUI;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
 using ShowWindowManagerNS;
-using LorbebexVm;
+using YoukiaVm;
 using System.Security.Cryptography;
-using LorbebexUnity.App;
+using YoukiaUnity.App;
 
 public class MailView : GuiTreeController
 {

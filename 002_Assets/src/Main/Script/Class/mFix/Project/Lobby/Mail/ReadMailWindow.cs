@@ -1,16 +1,16 @@
-using LorbebexCore;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.layout;
+using YoukiaCore;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.layout;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
 using ShowWindowManagerNS;
 using DG.Tweening;
-using LorbebexUnity.HttpWww;
+using YoukiaUnity.HttpWww;
 using RenderHeads.Media.AVProVideo;
-using LorbebexUnity.GUI.AorUI.Core;
-using LorbebexUnity.App;
+using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaUnity.App;
 
 public class ReadMailWindow : GuiTreeController
 {

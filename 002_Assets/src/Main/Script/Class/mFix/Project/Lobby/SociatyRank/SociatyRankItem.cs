@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
+using YoukiaCore;
 using Binding;
 
-public class SociatyRankItem : LorbebexUnity.App.MonoSwitch
+public class SociatyRankItem : YoukiaUnity.App.MonoSwitch
 {
     private Text m_order;
     private Text m_name;

@@ -4,10 +4,10 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity.Mission;
-using LorbebexUnity;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.Mission;
+using YoukiaUnity;
+using YoukiaUnity.App;
 
 public class MapBuildingInfoPanel : MonoSwitch
 {

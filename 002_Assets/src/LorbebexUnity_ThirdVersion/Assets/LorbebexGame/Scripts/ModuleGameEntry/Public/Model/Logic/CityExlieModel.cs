@@ -1,9 +1,9 @@
 using System;
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity.App;
-using LorbebexUnity.ResourceDepot;
-using LorbebexCore.Equation;
+using YoukiaCore;
+using YoukiaUnity.App;
+using YoukiaUnity.ResourceDepot;
+using YoukiaCore.Equation;
 
 
 public class CityExlieModel : ModelBase

@@ -1,6 +1,6 @@
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity.App;
+using YoukiaCore;
+using YoukiaUnity.App;
 
 public class HeroNet : GameNetBase
 {

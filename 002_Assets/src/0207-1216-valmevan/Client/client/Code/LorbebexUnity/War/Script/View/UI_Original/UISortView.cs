@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorbebexCore;
-using LorbebexUnity;
-using LorbebexUnity.GUI;
+using YoukiaCore;
+using YoukiaUnity;
+using YoukiaUnity.GUI;
 
 public class UISortView : GuiTreeController
 {

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LorbebexCore;
-using LorbebexUnity;
-using LorbebexUnity.GUI;
-using LorbebexUnity.GUI.AorUI.layout;
-using LorbebexUnity.GUI.AorUI.events;
+using YoukiaCore;
+using YoukiaUnity;
+using YoukiaUnity.GUI;
+using YoukiaUnity.GUI.AorUI.layout;
+using YoukiaUnity.GUI.AorUI.events;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using LorbebexUnity.GUI.AorUI;
+using YoukiaUnity.GUI.AorUI;
 
 public class UseExperienceBookView : GuiTreeController
 {
@@ -221,12 +221,12 @@ public class UseExperienceBookView : GuiTreeController
     private void OnBtnAddPress()
     {
         m_nPressTime = Time.realtimeSinceStartup;
-        LorbebexCore.TimerManager.AddTimer(0.2f, OnAddPressing);
+        YoukiaCore.TimerManager.AddTimer(0.2f, OnAddPressing);
     }
 
     private void OnAddUp()
     {
-        LorbebexCore.TimerManager.RemoveTimer(OnAddPressing);
+        YoukiaCore.TimerManager.RemoveTimer(OnAddPressing);
         if (m_sldNum.value > m_roleBookActurallGet)
         {
             m_sldNum.value = m_roleBookActurallGet;
@@ -245,12 +245,12 @@ public class UseExperienceBookView : GuiTreeController
     private void OnBtnSubPress()
     {
         m_nPressTime = Time.realtimeSinceStartup;
-        LorbebexCore.TimerManager.AddTimer(0.2f, OnSubPressing);
+        YoukiaCore.TimerManager.AddTimer(0.2f, OnSubPressing);
     }
 
     private void OnSubUp()
     {
-        LorbebexCore.TimerManager.RemoveTimer(OnSubPressing);
+        YoukiaCore.TimerManager.RemoveTimer(OnSubPressing);
     }
 
     private void OnAddPressing()
