@@ -82,6 +82,18 @@ namespace UnityEngine
             Time.ResetClock();
         }
 
+        /// <summary>At the end of the frame destroys every scene root that DontDestroyOnLoad does not keep (a single-mode scene load).</summary>
+        internal static void UnloadScene()
+        {
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                if (go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad)
+                {
+                    ScheduleDestroy(go, 0f);
+                }
+            }
+        }
+
         internal static GameObject[] AllGameObjects()
         {
             return s_Objects.ToArray();

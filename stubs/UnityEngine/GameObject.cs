@@ -325,38 +325,27 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>An active object by name, or by a path "a/b/c" that ends at it ("/a/b/c": a is a root).</summary>
         public static GameObject Find(string name)
         {
-            if (name.StartsWith("/"))
-            {
-                name = name.Substring(1);
-            }
-            int slash = name.IndexOf('/');
-            string first = slash < 0 ? name : name.Substring(0, slash);
+            bool rooted = name.StartsWith("/");
+            string[] parts = name.Trim('/').Split('/');
             foreach (GameObject go in EngineLoop.AllGameObjects())
             {
-                if (go.m_Transform.m_Parent != null || go.m_Name != first || !go.m_ActiveSelf)
+                if (!go.activeInHierarchy)
                 {
                     continue;
                 }
-                if (slash < 0)
+                Transform t = go.m_Transform;
+                int i = parts.Length - 1;
+                while (i >= 0 && t != null && t.m_GameObject.m_Name == parts[i])
+                {
+                    t = t.m_Parent;
+                    i--;
+                }
+                if (i < 0 && (!rooted || t == null))
                 {
                     return go;
-                }
-                Transform t = go.m_Transform.Find(name.Substring(slash + 1));
-                if (t != null && t.gameObject.activeInHierarchy)
-                {
-                    return t.gameObject;
-                }
-            }
-            if (slash < 0)
-            {
-                foreach (GameObject go in EngineLoop.AllGameObjects())
-                {
-                    if (go.m_Name == name && go.activeInHierarchy)
-                    {
-                        return go;
-                    }
                 }
             }
             return null;

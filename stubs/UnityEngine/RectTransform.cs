@@ -93,11 +93,21 @@ namespace UnityEngine
             get
             {
                 Vector2 size = Vector2.Scale(ParentSize(), m_AnchorMax - m_AnchorMin) + m_SizeDelta;
-                if (m_Parent == null && m_GameObject.GetComponent<Canvas>() != null)
+                if (IsScreenCanvas)
                 {
                     size = new Vector2(Screen.width, Screen.height);
                 }
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+            }
+        }
+
+        /// <summary>A root canvas drawn over the screen: it covers the screen, its world units are screen pixels.</summary>
+        bool IsScreenCanvas
+        {
+            get
+            {
+                Canvas c = m_Parent == null ? m_GameObject.GetComponent<Canvas>() : null;
+                return c != null && c.renderMode != RenderMode.WorldSpace;
             }
         }
 
@@ -114,6 +124,10 @@ namespace UnityEngine
         // The anchored position is the stored truth; the local position is derived from it and the parent's rect.
         internal override Vector3 GetLocalPosition()
         {
+            if (IsScreenCanvas)
+            {
+                return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            }
             Vector2 xy = AnchorReference() + m_AnchoredPosition;
             return new Vector3(xy.x, xy.y, m_LocalPosition.z);
         }
