@@ -897,6 +897,7 @@ public class MapMiniWindow : MonoSwitch
     }
 }
 
+#if false // second copy of MiniMapCountryHintColor; the build uses the fuller one in Assets/MyScripts/MapRes.cs
 public class MiniMapCountryHintColor
 {
     public int CountryIndex;
@@ -909,3 +910,4 @@ public class MiniMapCountryHintColor
         ShowString = _ShowString;
     }
 }
+#endif

@@ -6,6 +6,7 @@ using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI;
 using YoukiaUnity.GUI.AorUI.Common;
 
+#if false // second copy of IphoneOffsetDir; the build uses Assets/FrameWork/Misc/IphoneOffsetDir.cs, whose members the callers use
 public enum IphoneOffsetDir
 {
 	None,
@@ -13,6 +14,7 @@ public enum IphoneOffsetDir
 	Y,
 	Z
 }
+#endif
 
 
 public class IphoneOffset : MonoSwitch
