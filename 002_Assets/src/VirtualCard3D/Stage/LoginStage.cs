@@ -5,7 +5,6 @@ using UnityEngine;
 using YoukiaUnity.App;
 using YoukiaCore;
 using YoukiaUnity.Assets;
-using YoukiaCore.Log;
 using YoukiaUnity.Count;
 
 namespace Demo.Stage
