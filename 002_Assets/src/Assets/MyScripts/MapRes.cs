@@ -35,13 +35,13 @@ public class MiniMapCountryHintColor
         string ret = "";
         switch (Country)
         {
-            case (int) PlayerCountry.Country_Blue:
+            case (int) PlayerCountry.Wei:
                 ret = "Blue_";
                 break;
-            case (int)PlayerCountry.Country_Green:
+            case (int)PlayerCountry.Shu:
                 ret = "Green_";
                 break;
-            case (int)PlayerCountry.Country_Red:
+            case (int)PlayerCountry.Wu:
                 ret = "Red_";
                 break;
         }

@@ -204,7 +204,7 @@ public class SociatyInfoWindow : MonoSwitch
         {
             m_selectedIconNameList.Clear();
         }
-        if (SociatySystemModel.Inst.MySelf.Position < SociatyPositionType.BasicMember)
+        if (SociatySystemModel.Inst.MySelf.Position < SociatyPositionType.Normal)
         {
             for (var i = 0; i < 5; i++)
             {
@@ -290,7 +290,7 @@ public class SociatyInfoWindow : MonoSwitch
             return;
         }
         var btnWriteMail = panel.Find("BtnRoot/BtnWriteMail").GetComponent<AorButton>();
-        if (SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Lider)
+        if (SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President)
         {
             ///帮主和副帮主显示群发邮件按钮
             btnWriteMail.onClick.RemoveAllListeners();
@@ -506,7 +506,7 @@ public class SociatyInfoWindow : MonoSwitch
 
         var recruitBtn = panel.Find("infoRoot/recruitBtn").GetComponent<AorButton>();
         _BtnSendNotice.onClick.RemoveAllListeners();
-        if (SociatySystemModel.Inst.MySelf.Position < SociatyPositionType.BasicMember)
+        if (SociatySystemModel.Inst.MySelf.Position < SociatyPositionType.Normal)
         {
             ///公会信息权限
             recruitBtn.gameObject.SetActive(true);
@@ -1458,7 +1458,7 @@ public class SociatyInfoWindow : MonoSwitch
         }
         else if (m_currentIndex.Equals(3))
         {
-            if (SociatySystemModel.Inst.MySelf.Position < SociatyPositionType.BasicMember)
+            if (SociatySystemModel.Inst.MySelf.Position < SociatyPositionType.Normal)
             {
                 InitPanel3(m_currentPanel);
             }

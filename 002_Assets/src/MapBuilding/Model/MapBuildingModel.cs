@@ -695,7 +695,7 @@ public class MapBuildingModel
         List<int> tPos = new List<int>();
         Vector2 citySize = MapModel.Inst.myCityMapPos;
         FormationData data = FormationManager.Instance.FormationDic[armySid];
-        if (data.CurrentState == FormationState.NormalIDLE)
+        if (data.CurrentState == FormationState.Idle)
         {
             tPos = MapModel.Inst.GetCityAllPosInt(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
         }
@@ -1012,7 +1012,7 @@ public class MapBuildingModel
         mineMapStagList.Add(PlayerMapFunc.ZhaoHuiZiYuanDian);
         mineMapStagList.Add(PlayerMapFunc.FangQiZiYuanDian);
 
-        if (CrossBattleModel.Inst.ChooseBuildType == ChoseState.None)
+        if (CrossBattleModel.Inst.ChooseBuildType == ChooseBuildType.None)
         {
             if (data is MapTileResourceData)
             {

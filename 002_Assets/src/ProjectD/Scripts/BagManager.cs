@@ -1097,7 +1097,7 @@ public class BagManager : ModelBase {
 
         public bool HasRelativeSpeedItem(BuildingSpeedOnType _mUpgradeOrFucntion,BuildingSID _BuildingSID) {
             List<ItemData> _GoodsList = GetItemListWithBagTypeAndChildType(ItemBagType.goods, ItemChildType.speed_item);
-            if (_mUpgradeOrFucntion == BuildingSpeedOnType.BuilingUpgrade) {
+            if (_mUpgradeOrFucntion == BuildingSpeedOnType.BuildingUpgrade) {
                 for (int i = 0; i < _GoodsList.Count; i++) {
                     Dictionary<MSGQueueType, int> QueueInfo = _GoodsList[i].GetQueueSpeedItemUseResult();
                     if (QueueInfo.ContainsKey(MSGQueueType.All)) {

@@ -71,7 +71,7 @@ public class MapTileData : TileMapData45R
         }
         else if (TileMapData.IsRoleStation(spriteId))
         {
-            if (MapModel.Inst.currMapType == MapViewType.MainMap)
+            if (MapModel.Inst.currMapType == MapType.Local)
             {
                 data = new MapTileStationData();
             }
@@ -104,7 +104,7 @@ public class MapTileData : TileMapData45R
                 return new MapTileData();
             case MapInfoType.role_show:
             {
-                if (MapModel.Inst.currMapType == MapViewType.MainMap)
+                if (MapModel.Inst.currMapType == MapType.Local)
                 {
                     return new MapTileRoleData();
                 }

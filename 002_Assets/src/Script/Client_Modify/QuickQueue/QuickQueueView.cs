@@ -208,7 +208,7 @@ public class QuickQueueView : MonoSwitch
                     continue;
                 }
                 mMaxNum++;
-                if (mFormationItem.CurrentState != FormationState.Owned)
+                if (mFormationItem.CurrentState != FormationState.Idle)
                 {
                     mNowNum++;
                 }

@@ -307,7 +307,7 @@ public class LoginNet : GameNetBase
 
             PlayerCountry country = (PlayerCountry)int.Parse(arr.Value[0].getValueString());
             //0初始化中立 1暗夜 2光明,4龙沼
-            if (country != PlayerCountry.Neutral)
+            if (country != PlayerCountry.None)
             {
                 List<AwardData> datas = PlayerModel.Inst.ParseAward(arr.Value[1] as ErlArray, 1);//award_type   1 list
                 RoleCreateModel.Instance.SetCountryAward(country, datas);

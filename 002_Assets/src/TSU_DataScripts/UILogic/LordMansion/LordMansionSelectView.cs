@@ -70,7 +70,7 @@ public class LordMansionSelectView : GuiTreeController
         m_callBack = m_kAorWindowBase.StartArgs[1] as CallBack;
 
         // 首次初始化，排序要刷新数据
-        m_curretnSortOrder = RoleSortOrder.Lv;
+        m_curretnSortOrder = RoleSortOrder.Level;
         ShowRole(m_curretnSortOrder);
 
         InitBtnList();
@@ -90,7 +90,7 @@ public class LordMansionSelectView : GuiTreeController
             {
                 txt.text = Lang.get("IllustrateHandBook_SortQuality");
             }
-            if (m_curretnSortOrder == RoleSortOrder.Lv)
+            if (m_curretnSortOrder == RoleSortOrder.Level)
             {
                 txt.text = Lang.get("FormationSelectRoleView_1");
             }

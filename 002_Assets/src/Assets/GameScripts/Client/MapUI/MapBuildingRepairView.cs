@@ -214,9 +214,9 @@ public class MapBuildingRepairView : YoukiaUnity.App.MonoSwitch
             }
                 
             bool check = CrossBattleModel.Inst.IsInServer;
-            int aNum=GetUseValueForType( check ?ResType.CS_P_GUILD_RESOURCE1:ResType.P_GUILD_RESOURCE1);
-            int bNum=GetUseValueForType(check ?ResType.CS_P_GUILD_RESOURCE3:ResType.P_GUILD_RESOURCE3);
-            int cNum=GetUseValueForType(check ? ResType.CS_P_GUILD_RESOURCE2:ResType.P_GUILD_RESOURCE2);
+            int aNum=GetUseValueForType( check ?ResType.Res_cb_wood:ResType.Res_Wood);
+            int bNum=GetUseValueForType(check ?ResType.Res_cb_mineral:ResType.Res_Mineral);
+            int cNum=GetUseValueForType(check ? ResType.Res_cb_iron:ResType.Res_Iron);
                 
 
             if (aNum+bNum+cNum<=0){
@@ -227,13 +227,13 @@ public class MapBuildingRepairView : YoukiaUnity.App.MonoSwitch
             var net = GameNetBase.getNet<MapBuildingNet>();
             net.RepairDonateMapBuilding(mapBuildingData.GetPosInt, aNum, bNum,cNum,(arr)=>{                        
                 if(aNum>0){
-                    PlayerModel.Inst.UseCoinResource((check ?ResType.CS_P_GUILD_RESOURCE1:ResType.P_GUILD_RESOURCE1) ,aNum);
+                    PlayerModel.Inst.UseCoinResource((check ?ResType.Res_cb_wood:ResType.Res_Wood) ,aNum);
                 }
                 if(bNum>0){
-                    PlayerModel.Inst.UseCoinResource((check ?ResType.CS_P_GUILD_RESOURCE3:ResType.P_GUILD_RESOURCE3),  bNum);
+                    PlayerModel.Inst.UseCoinResource((check ?ResType.Res_cb_mineral:ResType.Res_Mineral),  bNum);
                 }
                 if(cNum>0){
-                    PlayerModel.Inst.UseCoinResource((check ? ResType.CS_P_GUILD_RESOURCE2:ResType.P_GUILD_RESOURCE2) ,cNum);
+                    PlayerModel.Inst.UseCoinResource((check ? ResType.Res_cb_iron:ResType.Res_Iron) ,cNum);
                 }
                 ErlArray ErlArr = arr as ErlArray;
                 mapBuildingData = MapModel.Inst.GetMapTileData(mapBuildingData.GetPosInt) as MapTileBuildingData;

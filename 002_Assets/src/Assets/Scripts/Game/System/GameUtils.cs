@@ -2546,7 +2546,7 @@ public class GameUtils
     /// </summary>
     public static string GetCountryName(PlayerCountry country)
     {
-        if (country == PlayerCountry.Null)
+        if (country == PlayerCountry.None)
         {
             return Lang.get("Counrty_Null");
         }
@@ -2574,7 +2574,7 @@ public class GameUtils
     /// </summary>
     public static string GetColorCountryName(PlayerCountry _PlayerCoutry)
     {
-        if (_PlayerCoutry == PlayerCountry.Null)
+        if (_PlayerCoutry == PlayerCountry.None)
         {
             return ColorTools.HandlerTextAddColor(Def.NeutralColor, Lang.get("Counrty_Null"));
         }
@@ -2602,7 +2602,7 @@ public class GameUtils
     /// </summary>
     public static Color32 GetCountryNameColor(PlayerCountry country)
     {
-        if (country == PlayerCountry.Null)
+        if (country == PlayerCountry.None)
         {
             return Def.NeutralColor;
         }
@@ -3496,7 +3496,7 @@ public class GameUtils
     /// <returns></returns>
     public static string GetTagIconName(TagIconType _IconType, TagState _TagState)
     {
-         string _ResultString = _TagState == TagState.Unselected ? "" : "Un";
+         string _ResultString = _TagState == TagState.UnSelect ? "" : "Un";
          _ResultString += _IconType.ToString();
         return _ResultString;
     }

@@ -202,7 +202,7 @@ class EquipmentStrengthWindowController : GuiTreeController
         else//默认选择第一件装备
         {
             m_EquipData = null;
-            for (int i = 1; i <= EquipPart.jiao.GetHashCode(); i++)
+            for (int i = 1; i <= EquipPart.YUJU.GetHashCode(); i++)
             {
                 EquipData board = m_RoleData.FindEquipmentWithPart((EquipPart)i);
                 if (board != null)

@@ -646,7 +646,7 @@ public class FormationViewController : GuiTreeController
             PopViewManager.Instance.ShowFloatView(Lang.get("FormationViewController_2"));
             return;
         }
-        if (_FormationData.CurrentState != FormationState.Free)
+        if (_FormationData.CurrentState != FormationState.Idle)
         {
             FormationManager.Instance.ShowFormationStateTip(_FormationData);
             return;

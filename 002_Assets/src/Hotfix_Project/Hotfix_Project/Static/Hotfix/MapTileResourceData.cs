@@ -74,7 +74,7 @@ public class MapTileResourceData :MapTileData
             List<AddAttrSource> addAttrSources = new List<AddAttrSource>();
             addAttrSources.Add(AddAttrSource.SocialCity);
             addAttrSources.Add(AddAttrSource.ActivityBuff);
-            List<AddAttrInfo> influenceAllList = AddAttrModel.Instance.GetAllfluenceListForSource(addAttrSources);
+            List<AddAttrSource> influenceAllList = AddAttrModel.Instance.GetAllfluenceListForSource(addAttrSources);
             return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(
                 baseValue,
                 resType
@@ -563,7 +563,7 @@ public class MapTileResourceData :MapTileData
                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.SelectFormationWindow, true, new CallBack<int>(delegate (int formationIndex)
                     {
                         FormationData data = FormationManager.Instance.FormationDic[formationIndex];
-                        if (data.CurrentState != FormationState.Free)
+                        if (data.CurrentState != FormationState.Idle)
                         {
                             FormationManager.Instance.ShowFormationStateTip(data);
                             return;
@@ -711,7 +711,7 @@ public class MapTileResourceData :MapTileData
         ShowWindowManager.Instance.OpenUI(Def.eWindowType.SelectFormationWindow, true, new CallBack<int>(delegate (int formationIndex)
         {
             FormationData data = FormationManager.Instance.FormationDic[formationIndex];
-            if (data.CurrentState != FormationState.Free)
+            if (data.CurrentState != FormationState.Idle)
             {
                 FormationManager.Instance.ShowFormationStateTip(data);
                 return;

@@ -188,7 +188,7 @@ public class MapBuildingNet : GameNetBase
             {
                 ErlArray erlData = erlArr as ErlArray;
                 List<MapTileData> allMapDatas = MapNet.HandleMapInfo(erlData);
-                if (CrossBattleModel.Inst.ChooseBuildType == ChooseBuildType.Personal)
+                if (CrossBattleModel.Inst.ChooseBuildType == ChooseBuildType.personal)
                 {
                     MapBuildingModel.Inst.GetPersonal_listdata1 = new List<MapTileRoleResBuildingData>();
                     for (int i = 0; i < allMapDatas.Count; ++i)

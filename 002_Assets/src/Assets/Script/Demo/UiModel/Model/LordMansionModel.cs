@@ -147,7 +147,7 @@ public class LordMansionModel : ModelBase
                 if (FormationManager.Instance.FormationDic.ContainsKey(index))
                 {
                     FormationData formationData = FormationManager.Instance.FormationDic[index];
-                    if (formationData.CurrentState != FormationState.Guard && formationData.CurrentState != FormationState.Garrison)
+                    if (formationData.CurrentState != FormationState.Idle && formationData.CurrentState != FormationState.Garrison)
                     {
                         PopViewManager.Instance.ShowFloatView(Lang.get("LordMansion_Tips_3"));
                         return;
@@ -166,7 +166,7 @@ public class LordMansionModel : ModelBase
                 if (FormationManager.Instance.FormationDic.ContainsKey(index))
                 {
                     FormationData formationData = FormationManager.Instance.FormationDic[index];
-                    if (formationData.CurrentState != FormationState.Guard && formationData.CurrentState != FormationState.Garrison)
+                    if (formationData.CurrentState != FormationState.Idle && formationData.CurrentState != FormationState.Garrison)
                     {
                         PopViewManager.Instance.ShowFloatView(Lang.get("LordMansion_Tips_4"));
                         return;
@@ -247,7 +247,7 @@ public class LordMansionModel : ModelBase
                 if (FormationManager.Instance.FormationDic.ContainsKey(index))
                 {
                     FormationData formationData = FormationManager.Instance.FormationDic[index];
-                    if (formationData.CurrentState != FormationState.Guard && formationData.CurrentState != FormationState.Garrison)
+                    if (formationData.CurrentState != FormationState.Idle && formationData.CurrentState != FormationState.Garrison)
                     {
                         PopViewManager.Instance.ShowFloatView(Lang.get("LordMansion_Tips_3"));
                         return;
@@ -268,7 +268,7 @@ public class LordMansionModel : ModelBase
                 if (FormationManager.Instance.FormationDic.ContainsKey(index))
                 {
                     FormationData formationData = FormationManager.Instance.FormationDic[index];
-                    if (formationData.CurrentState != FormationState.Guard && formationData.CurrentState != FormationState.Garrison)
+                    if (formationData.CurrentState != FormationState.Idle && formationData.CurrentState != FormationState.Garrison)
                     {
                         PopViewManager.Instance.ShowFloatView(Lang.get("LordMansion_Tips_3"));
                         return;

@@ -66,7 +66,7 @@ public class MapResCheckModel : ModelBase
     {
         get
         {
-            PlayerUserConfig cfg;
+            UserConfig cfg;
 
             for (int i = PlayerModel.Inst.Lv + 1; i < PlayerModel.Inst.MaxLv; i++)
             {

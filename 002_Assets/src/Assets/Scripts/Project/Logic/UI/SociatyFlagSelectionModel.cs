@@ -337,7 +337,7 @@ public class MapFloatingItem : MonoSwitch
         nameText.color = _data.OtherplayerInfo.GetNameColor();
         lvText.text = _data.Lv.ToString();
 
-        if(_data.OtherplayerInfo.Country != PlayerCountry.Country_none) 
+        if(_data.OtherplayerInfo.Country != PlayerCountry.None) 
         {
             country.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName(_data.OtherplayerInfo.Country), null);
         }
@@ -535,7 +535,7 @@ public class MapFloatingItem : MonoSwitch
         flag.LoadImage("Ui/MapView/MapView_RGB", flagName);
         flagNumText.text = _data.FormationCount.ToString();
 
-        if (_data.Country != (int)PlayerCountry.Country_none) // 跨服国战不显示国旗
+        if (_data.Country != (int)PlayerCountry.None) // 跨服国战不显示国旗
         {
             country.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName((PlayerCountry)_data.Country), null);
         }
@@ -678,7 +678,7 @@ public class MapFloatingItem : MonoSwitch
         if (state == MapBuildingState.Destory)
         {
             //自己的建筑在文字和取消文字中间在摧毁中显示取消按钮
-            bool ourRoleBuilding = (!_data.Config.IsRoleBuilding && _data.IsOurBuilding && SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.refiner);
+            bool ourRoleBuilding = (!_data.Config.IsRoleBuilding && _data.IsOurBuilding && SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Elite);
 
             //过期建筑在摧毁中按钮
             bool roleBuild = _data.Config.IsRoleBuilding && (_data as MapTileRoleResBuildingData).IsMineBuilding;

@@ -149,7 +149,7 @@ public class SociatyAllyModel : ModelBase
                 Instance.AllyData.Icon = int.Parse(enu.Value[3].getValueString());
                
                 //军团信息中  有没有加入联盟  只有官方长才能看到。
-                if (SociatySystemModel.Inst.MySelf != null && SociatySystemModel.Inst.MySelf.Position == SociatyPosition.Leader)
+                if (SociatySystemModel.Inst.MySelf != null && SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President)
                 {
                     Instance.AllyData.PresidentName = enu.Value[4].getValueString();
                     Instance.AllyData.level = int.Parse(enu.Value[5].getValueString());

@@ -274,7 +274,7 @@ public class CityDefence_Garrison
     private void OnBtnSelfGarrisonClick() 
     {
         FormationData form = m_kFormationManager.FormationDic[m_nCurTeamIndex];
-        if (form.CurrentState != FormationState.Normal)
+        if (form.CurrentState != FormationState.Idle)
         {
             FormationManager.Instance.ShowFormationStateTip(form);
             return;

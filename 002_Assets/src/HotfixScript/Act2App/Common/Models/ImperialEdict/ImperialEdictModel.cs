@@ -237,7 +237,7 @@ public class ImperialEdictModel : ModelBase
         }
 
         if (SociatySystemModel.Inst.HasSociaty() && 
-            SociatySystemModel.Inst.MySelf.Position == SociatyMemberPosition.PRESIDENT)
+            SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President)
         {
             List<long> occupylist = MapTownModel.Inst.GetOccupyTownsForSociatyUidList(SociatySystemModel.Inst.MySociatyData.Uid);
             _canInthrone = occupylist.IndexOf(MonarchConfig.city) > -1;

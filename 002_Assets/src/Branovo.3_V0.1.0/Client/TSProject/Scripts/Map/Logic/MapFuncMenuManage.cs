@@ -611,7 +611,7 @@ public class MapFuncMenuManage
 					CallBack<int> _formationCallBack = delegate (int formationIndex)
 					{
 						FormationData formant = FormationManager.Instance.FormationDic[formationIndex];
-						if (formant.CurrentState != FormationState.Wait)
+						if (formant.CurrentState != FormationState.Idle)
 						{
 							FormationManager.Instance.ShowFormationStateTip(formant);
 							return;
@@ -885,7 +885,7 @@ public class MapFuncMenuManage
         {
 			callback.Invoke();
 		}
-		else if(_formantion.CurrentState != FormationState.Wait)
+		else if(_formantion.CurrentState != FormationState.Idle)
         {
 			FormationManager.Instance.ShowFormationStateTip(_formantion);
 		}

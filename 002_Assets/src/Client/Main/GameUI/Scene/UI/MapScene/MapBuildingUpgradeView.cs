@@ -232,7 +232,7 @@ public class MapBuildingUpgradeView : MonoSwitch
                 return;
             }
             var isUseWar = CrossBattleModel.Inst.IsInServer;
-            int wnum = GetUseValueForType(isUseWar?ResType.WS:ResType.W), mnum = GetUseValueForType(isUseWar? ResType.MS:ResType.M), inum = GetUseValueForType(isUseWar? ResType.IS:ResType.I);
+            int wnum = GetUseValueForType(isUseWar?ResType.Res_cb_wood:ResType.Res_Wood), mnum = GetUseValueForType(isUseWar? ResType.Res_cb_mineral:ResType.Res_Mineral), inum = GetUseValueForType(isUseWar? ResType.Res_cb_iron:ResType.Res_Iron);
             if (wnum + mnum + inum <= 0)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_17"), 0.5f, 0, false);
@@ -243,11 +243,11 @@ public class MapBuildingUpgradeView : MonoSwitch
                 {
                     var isUseWars = CrossBattleModel.Inst.IsInServer;
                     if (wnum > 0)
-                        PlayerModel.Inst.UseCoinResource(isUseWars ?ResType.WS:ResType.W, wnum);
+                        PlayerModel.Inst.UseCoinResource(isUseWars ?ResType.Res_cb_wood:ResType.Res_Wood, wnum);
                     if (mnum > 0)
-                        PlayerModel.Inst.UseCoinResource(isUseWars?ResType.MS:ResType.M, mnum);
+                        PlayerModel.Inst.UseCoinResource(isUseWars?ResType.Res_cb_mineral:ResType.Res_Mineral, mnum);
                     if (inum > 0)
-                        PlayerModel.Inst.UseCoinResource(isUseWars? ResType.IS:ResType.I, inum);
+                        PlayerModel.Inst.UseCoinResource(isUseWars? ResType.Res_cb_iron:ResType.Res_Iron, inum);
                     var zippedArr = arr as ErlArray;
                     mapBuildingData = MapModel.Inst.GetMapTileData(mapBuildingData.GetPosInt, true) as MapTileBuildingData;
                     mapBuildingData.servceDonateValue = GameUtils.Str2Int(zippedArr.Value[0].getValueString());

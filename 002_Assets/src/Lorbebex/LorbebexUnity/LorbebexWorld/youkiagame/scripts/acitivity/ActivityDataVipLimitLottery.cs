@@ -27,9 +27,9 @@ public class ActivityDataVipLimitLottery : ActivityDataBase
         m_nVipLimit_Watch = GameUtils.Str2Int(Erlarray_config_1.Value[__index++].getValueString());
         m_nVipLimit_Use = GameUtils.Str2Int(Erlarray_config_1.Value[__index++].getValueString());
 
-        WineShop.WineShopModel.Instance.UpdateLotteryDataSid(LotteryType.Hero_GoldLottery_High, sid);
-        WineShop.WineShopModel.Instance.UpdateLotteryDataGiftSid(LotteryType.Hero_GoldLottery_High, m_nLotteryAwardItem_1);
-        WineShop.WineShopModel.Instance.UpdateWineShopActivity();
+        WineShopModel.Instance.UpdateLotteryDataSid(LotteryType.Hero_GoldLottery_High, sid);
+        WineShopModel.Instance.UpdateLotteryDataGiftSid(LotteryType.Hero_GoldLottery_High, m_nLotteryAwardItem_1);
+        WineShopModel.Instance.UpdateWineShopActivity();
     }
 
     public override void InitActivityUserInfo(ErlArray _erlArray)
@@ -38,7 +38,7 @@ public class ActivityDataVipLimitLottery : ActivityDataBase
 
         ErlArray Erlarray_UserData = _erlArray.Value[1] as ErlArray;
 
-        WineShop.WineShopModel.Instance.UpdateLotteryDataTime(LotteryType.Hero_GoldLottery_High, Erlarray_UserData);
+        WineShopModel.Instance.UpdateLotteryDataTime(LotteryType.Hero_GoldLottery_High, Erlarray_UserData);
     }
 
     public string GetLotteryGetItemDesc_1()

@@ -300,7 +300,7 @@ public class FormationSelectRoleView : GuiTreeController
         }), new CallBack(() =>
             {
                 //显示武将信息界面
-                HeroInfoModel.Instance.OpenPanel(nowDataList,nowDataList[index], RoleSortOrder.Lv,true);
+                HeroInfoModel.Instance.OpenPanel(nowDataList,nowDataList[index], RoleSortOrder.Level,true);
                
             }), m_formationIndex);       
     }

@@ -458,7 +458,7 @@ public class PopIconViewController : GuiTreeController
         }
         m_txtSure.spacing = GetSpacingByContent(m_txtSure.text);
 
-        if (m_curInfo.m_nCostType != ResType.Res_None && m_curInfo.m_nCostNum > 0)
+        if (m_curInfo.m_nCostType != ResType.Null && m_curInfo.m_nCostNum > 0)
         {
             m_txtSureFree.gameObject.SetActive(false);
             m_objSureCost.SetActive(true);
@@ -487,7 +487,7 @@ public class PopIconViewController : GuiTreeController
 			}
 
         }
-        else if (m_curInfo.m_nCostType != ResType.Res_None && m_curInfo.m_nCostNum == 0)
+        else if (m_curInfo.m_nCostType != ResType.Null && m_curInfo.m_nCostNum == 0)
         {
             m_txtSureFree.gameObject.SetActive(true);
             m_objSureCost.SetActive(false);
@@ -585,7 +585,7 @@ public class PopIconViewController : GuiTreeController
 		bool bShowBottomTip = false;
 		bool bShowNumAdjust = false;
 
-		if (m_curInfo.m_nCostType != ResType.Res_None)
+		if (m_curInfo.m_nCostType != ResType.Null)
 		{
 			height += 30;
 			bShowSureCost = true;
@@ -687,7 +687,7 @@ public class PopIconViewController : GuiTreeController
 
 	private void UpdateCost()	//更新花费
 	{
-		if (m_curInfo.m_nCostType == ResType.Res_None)
+		if (m_curInfo.m_nCostType == ResType.Null)
 		{
 			return;
 		}

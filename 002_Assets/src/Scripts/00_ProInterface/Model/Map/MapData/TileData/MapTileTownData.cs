@@ -645,7 +645,7 @@ public class MapTileTownData : MapTileData
             {
                 funcList.Add(PlayerMapFunc.ChengChiZhaohui);
             }
-            if (isOurCity && MapModel.Inst.currMapType == EMapType.World)
+            if (isOurCity && MapModel.Inst.currMapType == MapType.Local)
             {
                 funcList.Add(PlayerMapFunc.JingRuChengChi);
             }

@@ -546,9 +546,9 @@ public class MapBuildingInfoPanel : MonoSwitch
                 return;
             }
             bool _isCross = CrossBattleModel.Inst.IsInServer;
-            int _wnum = GetUseValueForType(_isCross ? ResType.CROSS_BUILD_WOOD : ResType.WOOD);
-            int _mnum = GetUseValueForType(_isCross ? ResType.CROSS_BUILD_METAL : ResType.METAL);
-            int _inum = GetUseValueForType(_isCross ? ResType.CROSS_BUILD_IRON : ResType.IRON);
+            int _wnum = GetUseValueForType(_isCross ? ResType.Res_cb_wood : ResType.Res_Wood);
+            int _mnum = GetUseValueForType(_isCross ? ResType.Res_cb_mineral : ResType.Res_Mineral);
+            int _inum = GetUseValueForType(_isCross ? ResType.Res_cb_iron : ResType.Res_Iron);
             if ((_wnum + _mnum + _inum) <= 0)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_17"));
@@ -562,15 +562,15 @@ public class MapBuildingInfoPanel : MonoSwitch
                     bool _isCross2 = CrossBattleModel.Inst.IsInServer;
                     if (_wnum > 0)
                     {
-                        PlayerModel.Inst.UseCoinResource(_isCross2 ? ResType.CROSS_BUILD_WOOD : ResType.WOOD, _wnum);
+                        PlayerModel.Inst.UseCoinResource(_isCross2 ? ResType.Res_cb_wood : ResType.Res_Wood, _wnum);
                     }
                     if (_mnum > 0)
                     {
-                        PlayerModel.Inst.UseCoinResource(_isCross2 ? ResType.CROSS_BUILD_METAL : ResType.METAL, _mnum);
+                        PlayerModel.Inst.UseCoinResource(_isCross2 ? ResType.Res_cb_mineral : ResType.Res_Mineral, _mnum);
                     }
                     if (_inum > 0)
                     {
-                        PlayerModel.Inst.UseCoinResource(_isCross2 ? ResType.CROSS_BUILD_IRON : ResType.IRON, _inum);
+                        PlayerModel.Inst.UseCoinResource(_isCross2 ? ResType.Res_cb_iron : ResType.Res_Iron, _inum);
                     }
                     ErlType _erlType = arr as ErlType;
                     currBuildingData.currDonateValue = GameUtils.Str2Int(_erlType.getValueString());
@@ -581,10 +581,10 @@ public class MapBuildingInfoPanel : MonoSwitch
         });
         //建筑按钮
         btn2.SetGray(_unlockLv == -1 || _needLv < _unlockLv
-            || SociatySystemModel.Inst.MySelf.Position > SociatyPosition.Elite
+            || SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Elite
             || currBuildingData.currBuildNum >= currBuildingData.GetBuildMaxNum()
             || !(currBuildingData.currBuildNum < currBuildingData.GetCanBuildNum()));
-        btn2.gameObject.SetActive(SociatySystemModel.Inst.MySelf.Position <= SociatyPosition.Elite);
+        btn2.gameObject.SetActive(SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Elite);
         btn2.onClick.RemoveAllListeners();
         btn2.onClick.AddListener(delegate
         {
@@ -599,7 +599,7 @@ public class MapBuildingInfoPanel : MonoSwitch
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_23"));
                 return;
             }
-            if (SociatySystemModel.Inst.MySelf.Position > SociatyPosition.Elite)
+            if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Elite)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_16"));
                 return;

@@ -1,0 +1,8 @@
+public enum ArtificeFunction
+{
+    RoleRebirth,
+    RoleResolve,
+    EquipmentResolve,
+    TreasureResolve,
+    TreasureResolveBluePrint
+}

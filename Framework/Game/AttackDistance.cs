@@ -1,0 +1,5 @@
+public enum AttackDistance
+{
+    Near,
+    Far
+}

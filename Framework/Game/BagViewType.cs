@@ -1,0 +1,10 @@
+public enum BagViewType
+{
+    None,
+    info,
+    treasure,
+    goods,
+    mount,
+    equipment,
+    material
+}

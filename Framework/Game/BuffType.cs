@@ -1,0 +1,6 @@
+public enum BuffType
+{
+    None,
+    MonarchBenefit,
+    FightBenefit
+}

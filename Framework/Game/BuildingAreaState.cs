@@ -1,0 +1,7 @@
+public enum BuildingAreaState
+{
+    UnOpen,
+    IsInUnLocking,
+    Unlock,
+    Lock
+}

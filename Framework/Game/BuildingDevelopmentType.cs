@@ -1,0 +1,5 @@
+public enum BuildingDevelopmentType
+{
+    Normal,
+    UseGold
+}

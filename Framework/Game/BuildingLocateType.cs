@@ -1,0 +1,7 @@
+public enum BuildingLocateType
+{
+    UpgradeView,
+    Rewind,
+    CentreView,
+    MainRoadMiddle
+}

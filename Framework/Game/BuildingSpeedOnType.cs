@@ -1,0 +1,5 @@
+public enum BuildingSpeedOnType
+{
+    BuildingFunction,
+    BuildingUpgrade
+}

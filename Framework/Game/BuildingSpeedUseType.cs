@@ -1,0 +1,5 @@
+public enum BuildingSpeedUseType
+{
+    ItemSpeed,
+    RMBSpeed
+}

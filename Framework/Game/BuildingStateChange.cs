@@ -1,0 +1,6 @@
+// Global event keys.
+public enum BuildingStateChange
+{
+    NormalUpgradeTimeOver,
+    LVChange
+}

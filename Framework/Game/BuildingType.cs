@@ -1,0 +1,8 @@
+public enum BuildingType
+{
+    House,
+    Cropland,
+    Sawmill,
+    IronMine,
+    StonePit
+}

@@ -1,0 +1,5 @@
+public enum BuildingUpgradeType
+{
+    DirectlyFinish,
+    NormalUpgrade
+}

@@ -1,0 +1,6 @@
+public enum ChamberlainOffceType
+{
+    BenefitOffice,
+    DebuffOffice,
+    Lord
+}

@@ -1,0 +1,7 @@
+public enum ChooseBuildType
+{
+    None,
+    personal,
+    armygroup,
+    City
+}

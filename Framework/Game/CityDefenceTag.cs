@@ -1,0 +1,6 @@
+public enum CityDefenceTag
+{
+    Garrison,
+    CityDefenceUpgrade,
+    Team
+}

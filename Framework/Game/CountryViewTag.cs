@@ -1,0 +1,7 @@
+public enum CountryViewTag
+{
+    Basic,
+    Manor,
+    Official,
+    Spy
+}

@@ -1,0 +1,5 @@
+public enum CrossBattleRankSourceType
+{
+    Person,
+    Union
+}

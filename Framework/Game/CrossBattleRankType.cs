@@ -1,0 +1,9 @@
+public enum CrossBattleRankType
+{
+    GroupScore,
+    Score,
+    AttackCity,
+    Feats,
+    GroupAttackCity,
+    GroupFeats
+}

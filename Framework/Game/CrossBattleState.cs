@@ -1,0 +1,12 @@
+public enum CrossBattleState
+{
+    Closed,
+    RestClearData,
+    ClearState,
+    Rest,
+    SynData,
+    SynData2,
+    Opened,
+    preparing,
+    Close
+}

@@ -1,0 +1,5 @@
+public enum DuelFightType
+{
+    Left,
+    Right
+}

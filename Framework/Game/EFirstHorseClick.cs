@@ -1,0 +1,6 @@
+public enum EFirstHorseClick
+{
+    City,
+    Horse,
+    FIRST_YES
+}

@@ -1,0 +1,7 @@
+public enum ELanguage
+{
+    DEFAULT,
+    Chinese,
+    English,
+    Japanese
+}

@@ -1,0 +1,6 @@
+public enum ETroopsHide
+{
+    Image,
+    Horse,
+    HIDE_NO
+}

@@ -1,0 +1,7 @@
+namespace YoukiaUnity.GUI.AorUI
+{
+    public enum EUiSwitchType
+    {
+        CloseParent
+    }
+}

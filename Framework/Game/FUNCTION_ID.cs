@@ -1,0 +1,24 @@
+public enum FUNCTION_ID
+{
+    Equip_Strength,
+    StrategyAcademy,
+    MainTask,
+    ActivityTask,
+    SociatySystem_Task,
+    TreasureLottery,
+    SociatySystem,
+    Role_Station,
+    Battle_Pass,
+    Battle_SpeedUp,
+    NormalLevel,
+    EleteLevel,
+    PurgatoryLevel,
+    Chat_World,
+    Chat_Country,
+    Chat_Union,
+    Chat_Private,
+    Chat_Cross,
+    Treasury,
+    Treasure_Resolve,
+    TreasureBluePrint_Resolve
+}

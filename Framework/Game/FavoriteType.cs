@@ -1,0 +1,7 @@
+public enum FavoriteType
+{
+    Other,
+    Resourse,
+    Friend,
+    Hostility
+}

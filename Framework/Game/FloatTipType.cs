@@ -1,0 +1,6 @@
+public enum FloatTipType
+{
+    Text,
+    Item,
+    Attr
+}

@@ -1,0 +1,6 @@
+public enum MapTownType
+{
+    PlayerTown_OpturningIn,
+    PlayerTown_OpturningOut,
+    PlayerTown_Junction
+}

@@ -1,0 +1,6 @@
+public enum POP_TYPE
+{
+    NONE,
+    BazaarRefresh,
+    ExchangeActivity
+}

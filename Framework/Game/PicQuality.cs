@@ -1,0 +1,6 @@
+public enum PicQuality
+{
+    Normal,
+    Better,
+    Quality_High
+}

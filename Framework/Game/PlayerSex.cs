@@ -1,0 +1,5 @@
+public enum PlayerSex
+{
+    Female,
+    Male
+}

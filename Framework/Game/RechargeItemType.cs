@@ -1,0 +1,6 @@
+public enum RechargeItemType
+{
+    Normal,
+    Card,
+    Cash
+}

@@ -1,0 +1,6 @@
+public enum RechargeType
+{
+    LimitLiBao,
+    LimitLiBaoYuanZhu,
+    MonthCard
+}

@@ -1,0 +1,5 @@
+public enum RecycleType
+{
+    Treasure,
+    Equip
+}

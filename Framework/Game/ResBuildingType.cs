@@ -1,0 +1,8 @@
+public enum ResBuildingType
+{
+    CropLand,
+    Sawmill,
+    StonePit,
+    IronMine,
+    House
+}

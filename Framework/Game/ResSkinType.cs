@@ -1,0 +1,6 @@
+public enum ResSkinType
+{
+    MapCity,
+    HAIR,
+    Chat
+}

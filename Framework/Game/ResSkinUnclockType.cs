@@ -1,0 +1,9 @@
+public enum ResSkinUnclockType
+{
+    Prop,
+    Cost,
+    Other,
+    Default,
+    VipLv,
+    UserLv
+}

@@ -1,0 +1,11 @@
+public enum RiseStageLimitType
+{
+    None,
+    Material,
+    HeroLevel,
+    MaxLevel,
+    PlayerLevel,
+    StageCell,
+    Card,
+    end
+}

@@ -1,0 +1,6 @@
+public enum RoleExcludeOrder
+{
+    InFormation,
+    Assgined,
+    Dispatch
+}

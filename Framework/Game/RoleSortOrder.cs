@@ -1,0 +1,9 @@
+public enum RoleSortOrder
+{
+    Quality,
+    Level,
+    SoldierType,
+    Cost,
+    Aptitude,
+    end
+}

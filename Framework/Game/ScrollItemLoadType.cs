@@ -1,0 +1,6 @@
+public enum ScrollItemLoadType
+{
+    Line,
+    Single,
+    All
+}

@@ -1,0 +1,7 @@
+public enum SearchUserOp
+{
+    None,
+    CallBackUserData,
+    OpenUserInfoWindow,
+    ShowUserData
+}

@@ -1,0 +1,5 @@
+public enum ShareType
+{
+    Localization,
+    BattleReport
+}

@@ -1,0 +1,6 @@
+public enum ShopGoodsType
+{
+    Buff,
+    All,
+    Res
+}

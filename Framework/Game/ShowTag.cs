@@ -1,0 +1,5 @@
+public enum ShowTag
+{
+    Round,
+    Season
+}

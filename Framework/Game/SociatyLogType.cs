@@ -1,0 +1,8 @@
+public enum SociatyLogType
+{
+    Annoucement,
+    City,
+    Task,
+    Donate,
+    Other
+}

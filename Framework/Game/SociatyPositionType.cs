@@ -1,0 +1,8 @@
+// Lower value, higher rank (callers compare with <=).
+public enum SociatyPositionType
+{
+    President = 1,
+    Vice_President,
+    Elite,
+    Normal
+}

@@ -1,0 +1,16 @@
+namespace BattleSystem
+{
+    public enum StoryTriggerCondition
+    {
+        AfterGameOver,
+        HpPercent,
+        GameOver,
+        BattleRoundReady,
+        BattleStart,
+        UseSkill,
+        Die,
+        AfterSolo,
+        GameStoryTrigger,
+        Handle
+    }
+}

@@ -1,0 +1,5 @@
+public enum TagState
+{
+    UnSelect,
+    Select
+}

@@ -1,0 +1,6 @@
+public enum TaskAwardBoxState
+{
+    HasGetAward,
+    CanGetAward,
+    CanTGetAward
+}

@@ -1,0 +1,6 @@
+// Global event keys.
+public enum TaskChangeEvent
+{
+    RefreshTaskModel,
+    RefreshView
+}

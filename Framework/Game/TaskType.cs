@@ -1,0 +1,7 @@
+public enum TaskType
+{
+    MapTownTask,
+    SociatyTask,
+    MainTask,
+    ActiveTask
+}

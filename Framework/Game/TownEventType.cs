@@ -1,0 +1,6 @@
+public enum TownEventType
+{
+    AbandonChange,
+    BelongChange,
+    LVChange
+}

@@ -1,0 +1,6 @@
+public enum TownState
+{
+    Owned,
+    Attacking,
+    Defencing
+}

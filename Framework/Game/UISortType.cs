@@ -1,0 +1,12 @@
+public enum UISortType
+{
+    None,
+    HeroView,
+    NearMapResource,
+    NearMapArmy,
+    NearMapArmy_interServer,
+    ArtificeSelectHero,
+    FormationSelect,
+    HeroPiece,
+    End
+}

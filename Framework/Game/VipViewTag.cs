@@ -1,0 +1,5 @@
+public enum VipViewTag
+{
+    Recharge,
+    Vip
+}

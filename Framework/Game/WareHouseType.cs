@@ -1,0 +1,8 @@
+public enum WareHouseType
+{
+    Null,
+    Forage,
+    Mineral,
+    IronGain,
+    WoodGain
+}

@@ -1,0 +1,5 @@
+public enum WineShop_Tag
+{
+    Hero,
+    Treasure
+}

@@ -1,0 +1,5 @@
+public enum WisdomType
+{
+    Military,
+    Affair
+}

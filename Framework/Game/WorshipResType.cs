@@ -1,0 +1,7 @@
+public enum WorshipResType
+{
+    Forage,
+    Wood,
+    Mineral,
+    Iron
+}

@@ -1,0 +1,9 @@
+public enum eEquipmentQuality
+{
+    white,
+    green,
+    blue,
+    orange,
+    gold,
+    purple
+}

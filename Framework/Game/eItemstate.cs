@@ -1,0 +1,8 @@
+public enum eItemstate
+{
+    ALREADY,
+    CANNOT,
+    CAN,
+    CANCLICK,
+    NOTYET
+}

@@ -1,0 +1,7 @@
+public enum eSceneType
+{
+    PVE,
+    Sociaty,
+    BattleReport,
+    end
+}
