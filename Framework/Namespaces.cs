@@ -257,6 +257,7 @@ namespace YoukiaUnity.Widget { }
 namespace YoukiaUnity.WindowAdmin { }
 namespace YoukiaUnity.World { }
 namespace YoukiaUnity.YoukiaBridge { }
+namespace YoukiaUnity.YoukiaGame { }
 namespace YoukiaUnityDemo.Manager { }
 namespace YoukiaVm { }
 namespace com.brirora.av1.enums { }

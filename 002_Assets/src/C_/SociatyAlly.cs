@@ -248,7 +248,7 @@ public class SociatyAlly : GuiTreeController
             InitTagGray(true);
             m_AllyTimeTxt.text = Lang.get("SociatyAlly_RelieveAllyTip");
         }
-        else if(SociatyAllyModel.Instance.AllyState == SociatyAllyModel.EAllyState.None)
+        else if(SociatyAllyModel.Instance.AllyState == SociatyAllyModel.EAllyState.No)
         {
             //无联盟状态
             InitTagGray(false);
@@ -391,7 +391,7 @@ public class SociatyAlly : GuiTreeController
 
     void InitBtnRoot(SociatyAllyModel.EAllyState state)
     {
-        if(state == SociatyAllyModel.EAllyState.None)
+        if(state == SociatyAllyModel.EAllyState.No)
         {
             m_BtnRootObj.SetActive(true);
             m_AllyTipTxt.text = Lang.get("SociatyAlly_NoAllyTip");

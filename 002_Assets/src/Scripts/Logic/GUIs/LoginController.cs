@@ -599,7 +599,7 @@ public class LoginController : GuiTreeController
     private void CheckAgreementVersion()
     {
         int version = PlayerPrefsManager.Instance.GetAgreeMentVersion();
-        int newestVersion = int.Parse(YoukiaCore.ConfigManager.Instance.GetConfigFromDic<YoukiaBridge.GlobalConfig>(54, null).value);
+        int newestVersion = int.Parse(YoukiaCore.ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(54, null).value);
         if (version != newestVersion)
         {
             GameUtils.DelayFrameExcute(2, OnAgreementClick);//游戏启动时调用界面因为动画问题显示错位所以延迟调用

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using YoukiaCore;
 using YoukiaUnity.App;
 
-namespace YoukiaUnity.YoukiaGame
-{
     /// <summary>
     /// 玩家编队
     /// </summary>
@@ -182,4 +180,3 @@ namespace YoukiaUnity.YoukiaGame
         }
         public bool needRefresh;
     }
-}

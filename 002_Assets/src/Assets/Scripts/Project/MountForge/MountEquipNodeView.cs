@@ -48,23 +48,23 @@ public class MountEquipNodeView : YoukiaUnity.GUI.GuiTreeController
 
     private ItemData mSelectItemData;
 
-    private ShowType m_PanelState;
+    private MountDataNodeView.ShowType m_PanelState;
     //设置左右移动状态（根据状态来处理移动，及关闭和显示）
-    public ShowType PanelState
+    public MountDataNodeView.ShowType PanelState
     {
         get
         {
             if (m_RectTransform.anchoredPosition.x > (m_HideNum - 1) && m_RectTransform.anchoredPosition.x < (m_HideNum + 1))
             {
-                m_PanelState = ShowType.Hide;
+                m_PanelState = MountDataNodeView.ShowType.Hide;
             }
             else if (m_RectTransform.anchoredPosition.x > (m_ShowAllNum - 1) && m_RectTransform.anchoredPosition.x < (m_ShowAllNum + 1))
             {
-                m_PanelState = ShowType.ShowAll;
+                m_PanelState = MountDataNodeView.ShowType.ShowAll;
             }
             else if (m_RectTransform.anchoredPosition.x > (m_ShowHalfNum - 1) && m_RectTransform.anchoredPosition.x < (m_ShowHalfNum + 1))
             {
-                m_PanelState = ShowType.ShowHalf;
+                m_PanelState = MountDataNodeView.ShowType.ShowHalf;
             }
             return m_PanelState;
         }
@@ -125,7 +125,7 @@ public class MountEquipNodeView : YoukiaUnity.GUI.GuiTreeController
     // 左侧按钮
     private void OnLeftBtn()
     {
-        if (PanelState == ShowType.ShowAll)
+        if (PanelState == MountDataNodeView.ShowType.ShowAll)
         {
             YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.MountEquipNodeHide);
         }
@@ -184,7 +184,7 @@ public class MountEquipNodeView : YoukiaUnity.GUI.GuiTreeController
     /// </summary>
     public void Show()
     {
-        if (PanelState == ShowType.Hide)
+        if (PanelState == MountDataNodeView.ShowType.Hide)
         {
             ShowHalf();
         }
@@ -210,7 +210,7 @@ public class MountEquipNodeView : YoukiaUnity.GUI.GuiTreeController
 
     public void Hide()
     {
-        if (PanelState == ShowType.ShowAll)
+        if (PanelState == MountDataNodeView.ShowType.ShowAll)
         {
             HideHalf();
         }

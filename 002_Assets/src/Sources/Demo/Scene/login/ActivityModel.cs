@@ -195,7 +195,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
     public int JudgeActivity(YoukiaUnity.ErlArray erlArray)
     {
         int judegResult = 0;
-        ActivityDataBase _data = new YoukiaUnity.ActivityDataBase();
+        ActivityDataBase _data = new ActivityDataBase();
         var ddata = erlArray.Value[0] as YoukiaUnity.ErlArray;
         var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
         _data.ParseBaseInfo(ddData);
@@ -214,7 +214,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
 
     public void AddActivity(YoukiaUnity.ErlArray erlArray)
     {
-        ActivityDataBase _data = new YoukiaUnity.ActivityDataBase();
+        ActivityDataBase _data = new ActivityDataBase();
         var ddata = erlArray.Value[0] as YoukiaUnity.ErlArray;
         var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
         _data.ParseBaseInfo(ddData);
@@ -260,7 +260,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
 
     public void ModifyActivity(YoukiaUnity.ErlArray erlArray)
     {
-        ActivityDataBase _data = new YoukiaUnity.ActivityDataBase();
+        ActivityDataBase _data = new ActivityDataBase();
         var ddata = erlArray.Value[0] as YoukiaUnity.ErlArray;
         var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
         _data.ParseBaseInfo(ddData);

@@ -8,6 +8,7 @@ using YoukiaUnity.Resource;
 using FrameWork;
 using YoukiaUnity.GUI.AorUI;
 using Demo.Graphic;
+using BattleSystem;
 using YoukiaUnity.Graphics;
 using YoukiaUnity.App;
 using YoukiaUnity.Stage;

@@ -639,11 +639,11 @@ public class MapFloatingItem : MonoSwitch
         int currtime = YoukiaCore.TimeKit.GetSecondTime();
 
         MapBuildingState state = _data.GetBuildingState();
-        stateLabel.gameObject.SetActive(state != MapBuildingState.None);
+        stateLabel.gameObject.SetActive(state != MapBuildingState.Idle);
         int cdTime = 0;
         int totalTime = 0;
 
-        if (state != MapBuildingState.None)
+        if (state != MapBuildingState.Idle)
         {
             stateText1.text = Lang.get("MapBuildingState_" + (int)state);
 
@@ -744,7 +744,7 @@ public class MapFloatingItem : MonoSwitch
         }
         else if (_data.BuildingType == MapBuildingEffectType.PatrolTheCamp)//巡防
         {
-            if (state == MapBuildingState.None)
+            if (state == MapBuildingState.Idle)
             {
                 int dur = _data.GetAttrValue(_data.Lv, MapBuildingAttributeType.CD);
                 int delta = ((currtime - _data.lastPatrolTime) % dur + dur) % dur;

@@ -1,5 +1,4 @@
 using System;
-using SDK_ServerListInfo = BarO.Module.SDK.result.SDK_ServerListInfo;
 using YoukiaCore;
 using YoukiaUnity.GUI.AorUI.layout;
 using UInt64 = System.UInt64;

@@ -48,7 +48,7 @@ public class TreasureBluePrintSelectView : WindowBase
         m_toggleBlue = GetComponent<Toggle>("QualityBlue");
         m_togglePurple = GetComponent<Toggle>("QualityPurple");
 
-        addToggle(m_toggleWhite, ItemQuality.white);
+        addToggle(m_toggleWhite, ItemQuality.gray);
         addToggle(m_toggleGreen, ItemQuality.green);
         addToggle(m_toggleBlue, ItemQuality.blue);
         addToggle(m_togglePurple, ItemQuality.purple);
@@ -102,7 +102,7 @@ public class TreasureBluePrintSelectView : WindowBase
             {
                 switch (qualityList[i])
                 {
-                    case ItemQuality.white:
+                    case ItemQuality.gray:
 
                         m_toggleWhite.isOn = false;
                         break;
@@ -174,7 +174,7 @@ public class TreasureBluePrintSelectView : WindowBase
         m_nQualities.Clear();
 
         if (m_toggleWhite.isOn)
-            m_nQualities.Add(ItemQuality.white);
+            m_nQualities.Add(ItemQuality.gray);
         if (m_toggleGreen.isOn)
             m_nQualities.Add(ItemQuality.green);
         if (m_toggleBlue.isOn)

@@ -58,14 +58,14 @@ public class AudioAction  {
     /// </summary>
     public void StopSound(string path)
     {
-        YoukiaUnity.GameAudioManager.Inst.StopSound(path);
+        GameAudioManager.Inst.StopSound(path);
     }
     /// <summary>
     /// 暂停所有音效
     /// </summary>
     public void StopAllSound()
     {
-        YoukiaUnity.GameAudioManager.Inst.StopAllSound();
+        GameAudioManager.Inst.StopAllSound();
     }
     /// <summary>
     /// 背景音乐淡出效果

@@ -1335,7 +1335,7 @@ public class SociatyData
                 SociatyBuildingUnlockConfig[] configs = ConfigManager.Instance.GetConfigDic<SociatyBuildingUnlockConfig>();
                 foreach (var item in configs)
                 {
-                    var unlockBuilding = MapModel.Inst.currMapType == MapType.ServerMap ? item.unlockBuilding : item.crossServerUnlockBuilding;
+                    var unlockBuilding = MapModel.Inst.currMapType == MapType.Local ? item.unlockBuilding : item.crossServerUnlockBuilding;
                     if (unlockBuilding != null && unlockBuilding.Length > 0)
                     {
                         for (int i = 0; i < unlockBuilding.Length; i++)
@@ -1375,7 +1375,7 @@ public class SociatyData
         {
             CanBuildSocityBuildingDic[lv] = new Dictionary<long, int>();
             SociatyBuildingUnlockConfig config = GetSocBuildingUnlockCConfigByLv(lv);
-            var unlockBuilding = MapModel.Inst.currMapType == MapType.ServerMap ? config.unlockBuilding : config.crossServerUnlockBuilding;
+            var unlockBuilding = MapModel.Inst.currMapType == MapType.Local ? config.unlockBuilding : config.crossServerUnlockBuilding;
             if (unlockBuilding != null)
             {
                 for (int i = 0; i < unlockBuilding.Length; i++)
@@ -1430,7 +1430,7 @@ public class SociatyData
             SociatyBuildingUnlockConfig[] configs = ConfigManager.Instance.GetConfigDic<SociatyBuildingUnlockConfig>();
             for (int i = 0; i < configs.Length; i++)
             {
-                var unlockBuilding = MapModel.Inst.currMapType == MapType.ServerMap ? configs[i].unlockBuilding : configs[i].crossServerUnlockBuilding;
+                var unlockBuilding = MapModel.Inst.currMapType == MapType.Local ? configs[i].unlockBuilding : configs[i].crossServerUnlockBuilding;
 
                 if (unlockBuilding != null)
                 {
