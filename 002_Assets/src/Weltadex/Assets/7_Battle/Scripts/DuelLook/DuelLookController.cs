@@ -114,7 +114,7 @@ public class DuelLookController : GuiTreeController
 		if(GameNetBase.isLogin==false)
 		{
 			_close.gameObject.SetActive(false);
-			Youkia.Reflection2.LauncherComplete();
+			YoukiaUnity.App.Reflection2.LauncherComplete();
 		}
 	}
 

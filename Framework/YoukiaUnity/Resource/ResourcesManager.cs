@@ -1,0 +1,67 @@
+using System;
+using FrameWork;
+using UnityEngine;
+using YoukiaCore;
+
+namespace YoukiaUnity.Resource
+{
+    /// <summary>
+    /// 资源管理器：从Resources加载资源，预制体实例化后回调其FResourceRefKeeper，其他资源回调FResourceRef，找不到时回调null
+    /// </summary>
+    public class ResourcesManager : MonoBehaviour
+    {
+        /// <summary>
+        /// 热更新资源根目录（空：只用包内资源）
+        /// </summary>
+        public static string RESROOT = "";
+
+        PoolManager _poolMg;
+
+        public PoolManager PoolMg
+        {
+            get
+            {
+                if (_poolMg == null)
+                {
+                    _poolMg = new PoolManager(this);
+                }
+                return _poolMg;
+            }
+        }
+
+        /// <summary>
+        /// 只加载资源，不实例化
+        /// </summary>
+        public void CacheObject(string path, Type type, CallBack<object> callBack, bool isAsync = true)
+        {
+            UnityEngine.Object asset = Resources.Load(path, type);
+            callBack(asset == null ? null : new FResourceRef(path, asset));
+        }
+
+        /// <summary>
+        /// 加载资源，预制体则实例化
+        /// </summary>
+        public void LoadObject(string path, CallBack<object> callBack, bool isAsync = true)
+        {
+            UnityEngine.Object asset = Resources.Load(path);
+            if (asset == null)
+            {
+                Log.Warning("ResourcesManager: no resource " + path);
+                callBack(null);
+                return;
+            }
+            FResourceRef resRef = new FResourceRef(path, asset);
+            GameObject prefab = asset as GameObject;
+            if (prefab == null)
+            {
+                callBack(resRef);
+                return;
+            }
+            GameObject go = Instantiate(prefab);
+            go.name = prefab.name;
+            FResourceRefKeeper keeper = go.AddComponent<FResourceRefKeeper>();
+            keeper.Ref = resRef;
+            callBack(keeper);
+        }
+    }
+}
