@@ -2,7 +2,7 @@ using FrameWork;
 using System.Collections.Generic;
 using UnityEngine;
 using YoukiaCore;
-using YoukiaUnity.App.YKApplication;
+using YoukiaUnity.App;
 
 public class LoginNet : GameNetBase
 {
