@@ -1,0 +1,83 @@
+using UnityEngine;
+using UnityEngine.UI;
+using YoukiaCore;
+using YoukiaUnity.GUI.AorUI.Core;
+
+/// <summary>
+/// The kit's image: shows a sprite of an atlas (with the atlas' material where one is named), can be grayed.
+/// In the global namespace: most callers import no namespace for it.
+/// </summary>
+public class AorImage : Image
+{
+    public float Alpha
+    {
+        get { return color.a; }
+        set { Color c = color; c.a = value; color = c; }
+    }
+
+    public bool CanRaycast
+    {
+        set { raycastTarget = value; }
+    }
+
+    public bool IsGray
+    {
+        get { return GrayManager.IsGray(this); }
+    }
+
+    public void SetGray(bool gray)
+    {
+        GrayManager.SetGray(this, gray);
+    }
+
+    /// <summary>
+    /// Shows the sprite spriteName of the atlas atlasPath; then loads materialPath as its material if one is named.
+    /// Without an atlas it shows nothing.
+    /// </summary>
+    public void LoadImage(string atlasPath = null, string spriteName = null, CallBack<AorImage> callback = null, string materialPath = null)
+    {
+        if (atlasPath == null)
+        {
+            sprite = null;
+            return;
+        }
+        AorUIAssetLoader.LoadAllSprites(atlasPath, delegate (Sprite[] sprites, object[] refs)
+        {
+            if (this == null)
+            {
+                return;
+            }
+            if (sprites != null)
+            {
+                foreach (Sprite s in sprites)
+                {
+                    if (s.name == spriteName)
+                    {
+                        sprite = s;
+                        break;
+                    }
+                }
+            }
+            if (string.IsNullOrEmpty(materialPath))
+            {
+                if (callback != null)
+                {
+                    callback(this);
+                }
+                return;
+            }
+            AorUIAssetLoader.LoadUIAssetAsync(materialPath, delegate (Object asset, object[] matRefs)
+            {
+                if (this == null)
+                {
+                    return;
+                }
+                material = asset as Material;
+                if (callback != null)
+                {
+                    callback(this);
+                }
+            });
+        });
+    }
+}
