@@ -177,7 +177,7 @@ namespace BattleSystem
             BattleAI ai = new BattleAI();
             ai.Init(role);
             int alertRange = 36;
-            if (data.ArmsType == EArmsType.Archer || data.PositionIndex == (int)ERolePosType.Reserve)
+            if (data.ArmsType == EArmsType.Archer || data.PositionIndex == (int)ERolePosType.Far)
             {
                 alertRange += 10;
             }

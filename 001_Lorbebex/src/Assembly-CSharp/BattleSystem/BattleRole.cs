@@ -273,7 +273,7 @@ namespace BattleSystem
                     {
                         Battle.Scene.DispatchEvent(EBattleRoleEvent.RoleDead, this);
                         DoBehavior(BattleBehaviors[EBehaviorType.Death], true);
-                        if(Data.BattleRoleType == EBattleRoleType.Master)
+                        if(Data.BattleRoleType == EBattleRoleType.Chief)
                         {
                             base.Update();
                         }

@@ -21,7 +21,7 @@ namespace BattleSystem
         {
             base.OnEffectStart(target);
             _target = target;
-            if (ConditionType == EThornsConditionType.CauseDamage)
+            if (ConditionType == EThornsConditionType.Hurt)
             {
                 target.AddEvent(EActionEvent.Hurt, OnCauseDamage, false, false);
             }
@@ -46,7 +46,7 @@ namespace BattleSystem
             DamageEffect effect = (DamageEffect)args[3];
             if (AttackTypes.Contains(effect.AttackType))
             {
-                if (ConditionType == EThornsConditionType.CauseDamage && enemy == _target)
+                if (ConditionType == EThornsConditionType.Hurt && enemy == _target)
                 {
                     OnTriggerDamage(enemy, self, damage, effect);
                 }

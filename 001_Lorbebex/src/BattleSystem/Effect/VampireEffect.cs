@@ -19,7 +19,7 @@ namespace BattleSystem
         {
             base.OnEffectStart(target);
             _target = target;
-            if (conditionType == EVampireConditionType.CauseDamage)
+            if (conditionType == EVampireConditionType.Hurt)
             {
                 _event = EActionEvent.Hurt;
             }
@@ -76,7 +76,7 @@ namespace BattleSystem
             DamageEffect effect = (DamageEffect)args[3];
             if (effect.AttackType == attackType)
             {
-                if (conditionType == EVampireConditionType.CauseDamage
+                if (conditionType == EVampireConditionType.Hurt
                     || conditionType == EVampireConditionType.AtkBeCrit
                     || conditionType == EVampireConditionType.AtkBeHit
                     || conditionType == EVampireConditionType.SkillBeCrit

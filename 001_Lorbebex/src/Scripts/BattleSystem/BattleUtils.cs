@@ -353,7 +353,7 @@ namespace BattleSystem
                             var t1 = obj1 as BattleRole;
                             var t2 = obj2 as BattleRole;
                             int rt = t1.Data[ERoleProperty.Hp].CompareTo(t2.Data[ERoleProperty.Hp]);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 rt *= -1;
                             }
@@ -368,7 +368,7 @@ namespace BattleSystem
                             var t1 = a1 as BattleRole;
                             var t2 = a2 as BattleRole;
                             int rt = t1.Aggro.AggroValue.CompareTo(t2.Aggro.AggroValue);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 rt *= -1;
                             }
@@ -390,7 +390,7 @@ namespace BattleSystem
                             double hpp1 = (double)(role1.Data[ERoleProperty.Hp]) / role1.Data[ERoleProperty.MaxHp];
                             double hpp2 = (double)(role2.Data[ERoleProperty.Hp]) / role2.Data[ERoleProperty.MaxHp];
                             int rt = hpp1.CompareTo(hpp2);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 rt *= -1;
                             }
@@ -407,7 +407,7 @@ namespace BattleSystem
                             double hpc1 = role1.Data[ERoleProperty.MaxHp] - role1.Data[ERoleProperty.Hp];
                             double hpc2 = role2.Data[ERoleProperty.MaxHp] - role2.Data[ERoleProperty.Hp];
                             int rt = hpc1.CompareTo(hpc2);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 rt *= -1;
                             }
@@ -422,7 +422,7 @@ namespace BattleSystem
                             BattleRole role1 = obj1 as BattleRole;
                             BattleRole role2 = obj2 as BattleRole;
                             int value1 = role1.Data[ERoleProperty.Strength].CompareTo(role2.Data[ERoleProperty.Strength]);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 value1 *= -1;
                             }
@@ -437,7 +437,7 @@ namespace BattleSystem
                             BattleRole role1 = obj1 as BattleRole;
                             BattleRole role2 = obj2 as BattleRole;
                             int value2 = role1.Data[ERoleProperty.Intellect].CompareTo(role2.Data[ERoleProperty.Intellect]);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 value2 *= -1;
                             }
@@ -452,7 +452,7 @@ namespace BattleSystem
                             BattleRole role1 = obj1 as BattleRole;
                             BattleRole role2 = obj2 as BattleRole;
                             int value3 = role1.Data[ERoleProperty.Leadership].CompareTo(role2.Data[ERoleProperty.Leadership]);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 value3 *= -1;
                             }
@@ -467,7 +467,7 @@ namespace BattleSystem
                             BattleRole role1 = obj1 as BattleRole;
                             BattleRole role2 = obj2 as BattleRole;
                             int value5 = role1.Data[ERoleProperty.Rage].CompareTo(role2.Data[ERoleProperty.Rage]);
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 value5 *= -1;
                             }
@@ -480,7 +480,7 @@ namespace BattleSystem
                         YKUtils.BubbleSort<SceneObject>(targets, (SceneObject a1, SceneObject a2) =>
                         {
                             int rt = a1.Position.Distance(role.Position).CompareTo(a2.Position.Distance(role.Position));
-                            if (sortType == ESortOrderType.DESC)
+                            if (sortType == ESortOrderType.HightToLow)
                             {
                                 rt *= -1;
                             }

@@ -213,7 +213,7 @@ namespace BattleSystem
                     List<BattleRole> alRoles1 = role.Camp == 0 ? role.Battle.Attackers : role.Battle.Defensers[role.Battle.BattleIndex];
                     for (int i = 0; i < alRoles1.Count; i++)
                     {
-                        if (!alRoles1[i].CheckDeath() && alRoles1[i].Data.BattleRoleType == EBattleRoleType.Troops)
+                        if (!alRoles1[i].CheckDeath() && alRoles1[i].Data.BattleRoleType == EBattleRoleType.Troop)
                         {
                             if (alRoles1[i].Data.PosType == ERolePosType.Far || alRoles1[i].Data.PosType == ERolePosType.Near)
                             {
@@ -226,7 +226,7 @@ namespace BattleSystem
                     List<BattleRole> alRoles2 = role.Camp == 1 ? role.Battle.Attackers : role.Battle.Defensers[role.Battle.BattleIndex];
                     for (int i = 0; i < alRoles2.Count; i++)
                     {
-                        if (!alRoles2[i].CheckDeath() && alRoles2[i].Data.BattleRoleType == EBattleRoleType.Troops)
+                        if (!alRoles2[i].CheckDeath() && alRoles2[i].Data.BattleRoleType == EBattleRoleType.Troop)
                         {
                             if (alRoles2[i].Data.PosType == ERolePosType.Far || alRoles2[i].Data.PosType == ERolePosType.Near)
                             {

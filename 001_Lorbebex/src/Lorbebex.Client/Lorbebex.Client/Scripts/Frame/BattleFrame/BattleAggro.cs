@@ -78,7 +78,7 @@ namespace BattleSystem
 
             if (LockTarget != null)
             {
-                if (!LockTarget.StatusCheck((uint)ERoleStatus.Dead))
+                if (!LockTarget.StatusCheck((uint)ERoleStatus.Death))
                 {
                     Target = LockTarget;
                     return;

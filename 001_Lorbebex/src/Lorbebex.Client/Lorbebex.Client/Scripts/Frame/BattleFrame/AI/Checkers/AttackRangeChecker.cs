@@ -107,8 +107,8 @@ namespace BattleSystem
         {
             return role.StatusCheck((uint)ERoleStatus.Stun)
                     || role.StatusCheck((uint)ERoleStatus.Freeze)
-                    || role.StatusCheck((uint)ERoleStatus.Frozen)
-                    || role.StatusCheck((uint)ERoleStatus.Float)
+                    || role.StatusCheck((uint)ERoleStatus.Freeze)
+                    || role.StatusCheck((uint)ERoleStatus.Stillness)
                     || role.CurrentBehavior is UncontrollableBehavior;
         }
     }
