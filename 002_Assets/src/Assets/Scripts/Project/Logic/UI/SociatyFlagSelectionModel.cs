@@ -337,7 +337,7 @@ public class MapFloatingItem : MonoSwitch
         nameText.color = _data.OtherplayerInfo.GetNameColor();
         lvText.text = _data.Lv.ToString();
 
-        if(_data.OtherplayerInfo.Country != PlayerCountry.Country_none) 
+        if(_data.OtherplayerInfo.Country != PlayerCountry.None) 
         {
             country.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName(_data.OtherplayerInfo.Country), null);
         }
@@ -535,7 +535,7 @@ public class MapFloatingItem : MonoSwitch
         flag.LoadImage("Ui/MapView/MapView_RGB", flagName);
         flagNumText.text = _data.FormationCount.ToString();
 
-        if (_data.Country != (int)PlayerCountry.Country_none) // 跨服国战不显示国旗
+        if (_data.Country != (int)PlayerCountry.None) // 跨服国战不显示国旗
         {
             country.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName((PlayerCountry)_data.Country), null);
         }
@@ -639,11 +639,11 @@ public class MapFloatingItem : MonoSwitch
         int currtime = YoukiaCore.TimeKit.GetSecondTime();
 
         MapBuildingState state = _data.GetBuildingState();
-        stateLabel.gameObject.SetActive(state != MapBuildingState.None);
+        stateLabel.gameObject.SetActive(state != MapBuildingState.Idle);
         int cdTime = 0;
         int totalTime = 0;
 
-        if (state != MapBuildingState.None)
+        if (state != MapBuildingState.Idle)
         {
             stateText1.text = Lang.get("MapBuildingState_" + (int)state);
 
@@ -678,7 +678,7 @@ public class MapFloatingItem : MonoSwitch
         if (state == MapBuildingState.Destory)
         {
             //自己的建筑在文字和取消文字中间在摧毁中显示取消按钮
-            bool ourRoleBuilding = (!_data.Config.IsRoleBuilding && _data.IsOurBuilding && SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.refiner);
+            bool ourRoleBuilding = (!_data.Config.IsRoleBuilding && _data.IsOurBuilding && SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Elite);
 
             //过期建筑在摧毁中按钮
             bool roleBuild = _data.Config.IsRoleBuilding && (_data as MapTileRoleResBuildingData).IsMineBuilding;
@@ -744,7 +744,7 @@ public class MapFloatingItem : MonoSwitch
         }
         else if (_data.BuildingType == MapBuildingEffectType.PatrolTheCamp)//巡防
         {
-            if (state == MapBuildingState.None)
+            if (state == MapBuildingState.Idle)
             {
                 int dur = _data.GetAttrValue(_data.Lv, MapBuildingAttributeType.CD);
                 int delta = ((currtime - _data.lastPatrolTime) % dur + dur) % dur;
