@@ -21,26 +21,11 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool isMobilePlatform
-        {
-            get { return false; }
-        }
-
         public static int targetFrameRate { get; set; } = -1;
 
-        public static bool runInBackground { get; set; }
-
-        public static string version { get; set; } = "1.0";
-
-        public static string productName { get; set; } = "Lorbebex";
-
-        public static string companyName { get; set; } = "Youkia";
-
-        public static string identifier { get; set; } = "com.youkia.lorbebex";
-
-        public static SystemLanguage systemLanguage
+        public static string version
         {
-            get { return SystemLanguage.ChineseSimplified; }
+            get { return "1.0"; }
         }
 
         public static NetworkReachability internetReachability
@@ -64,16 +49,13 @@ namespace UnityEngine
             get { return Path.Combine(Path.GetTempPath(), "Lorbebex", "persistent"); }
         }
 
-        public static string temporaryCachePath
-        {
-            get { return Path.Combine(Path.GetTempPath(), "Lorbebex", "cache"); }
-        }
-
-        public static bool isQuitting { get; private set; }
+        /// <summary>Raised when the player quits (the launcher ends its loop on it).</summary>
+        public static event Action quitting;
 
         public static void Quit()
         {
-            isQuitting = true;
+            PlayerPrefs.Save();
+            quitting?.Invoke();
         }
 
         public static void OpenURL(string url)
@@ -86,21 +68,8 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 96f;
-        public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 
     public static class SleepTimeout
@@ -125,16 +94,5 @@ namespace UnityEngine
         NotReachable,
         ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
-    }
-
-    public enum SystemLanguage
-    {
-        Chinese = 6,
-        English = 10,
-        Japanese = 22,
-        Korean = 23,
-        Unknown = 42,
-        ChineseSimplified = 40,
-        ChineseTraditional = 41
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity: Camera, its projection maths only (nothing is rendered).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum CameraClearFlags
@@ -22,7 +20,6 @@ namespace UnityEngine
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -70,19 +67,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in FindObjectsOfType<Camera>())
-                {
-                    list.Add(c);
-                }
-                return list.ToArray();
-            }
-        }
-
         public void Render()
         {
         }
@@ -122,23 +106,12 @@ namespace UnityEngine
             return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-        }
-
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 vp = ScreenToViewportPoint(position);
             Vector3 near = ViewportToWorldPoint(new Vector3(vp.x, vp.y, nearClipPlane));
             Vector3 far = ViewportToWorldPoint(new Vector3(vp.x, vp.y, farClipPlane));
             return new Ray(near, far - near);
-        }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            return ScreenPointToRay(ViewportToScreenPoint(position));
         }
     }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
                 {
                     dir = Path.GetTempPath();
                 }
-                return Path.Combine(dir, Application.companyName, Application.productName, "PlayerPrefs.txt");
+                return Path.Combine(dir, "Lorbebex", "PlayerPrefs.txt");
             }
         }
 

@@ -12,11 +12,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
-        internal static float s_LevelLoadTime;
 
         internal static void ResetClock()
         {
@@ -28,7 +23,6 @@ namespace UnityEngine
             fixedTime = 0f;
             frameCount = 0;
             timeScale = 1f;
-            s_LevelLoadTime = 0f;
         }
     }
 }

@@ -55,7 +55,6 @@ namespace UnityEngine.SceneManagement
             {
                 EngineLoop.UnloadScene();
                 s_Active = scene;
-                Time.s_LevelLoadTime = Time.time;
             }
             sceneLoaded?.Invoke(scene, mode);
         }
