@@ -51,16 +51,6 @@ namespace UnityEngine
             return GetPixel(Mathf.FloorToInt(u * width), Mathf.FloorToInt(v * height));
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])m_Pixels.Clone();
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            m_Pixels = (Color[])colors.Clone();
-        }
-
         public void Apply()
         {
         }
@@ -73,13 +63,6 @@ namespace UnityEngine
         {
         }
 
-        public bool Resize(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-            m_Pixels = new Color[width * height];
-            return true;
-        }
     }
 
     public sealed class Sprite : Object
@@ -87,22 +70,10 @@ namespace UnityEngine
         public Texture2D texture { get; internal set; }
         public Rect rect { get; internal set; }
         public Vector2 pivot { get; internal set; }
-        public float pixelsPerUnit { get; internal set; } = 100f;
-        public Vector4 border { get; internal set; }
-
-        public Bounds bounds
-        {
-            get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); }
-        }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return Create(texture, rect, pivot, 100f);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -127,23 +98,10 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }
             set { SetTexture("_MainTex", value); }
-        }
-
-        public int renderQueue { get; set; } = 2000;
-
-        public bool HasProperty(string name)
-        {
-            return m_Properties.ContainsKey(name);
         }
 
         T Get<T>(string name)
@@ -156,15 +114,8 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { m_Properties[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
-        public int GetInt(string name) { return Get<int>(name); }
-        public void SetInt(string name, int value) { m_Properties[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name); }
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
-        public Vector4 GetVector(string name) { return Get<Vector4>(name); }
-        public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
-        public void EnableKeyword(string keyword) { m_Properties["#" + keyword] = true; }
-        public void DisableKeyword(string keyword) { m_Properties.Remove("#" + keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Properties.ContainsKey("#" + keyword); }
     }
 
     public sealed class Shader : Object
@@ -174,10 +125,6 @@ namespace UnityEngine
             return new Shader { name = name };
         }
 
-        public static int PropertyToID(string name)
-        {
-            return name.GetHashCode();
-        }
     }
 
     public sealed class Font : Object
@@ -191,8 +138,6 @@ namespace UnityEngine
             this.name = name;
         }
 
-        public int fontSize { get; set; } = 14;
-        public bool dynamic { get { return true; } }
     }
 
     public class TextAsset : Object

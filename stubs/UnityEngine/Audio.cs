@@ -23,7 +23,6 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool playOnAwake { get; set; } = true;
         public AudioRolloffMode rolloffMode { get; set; }
 

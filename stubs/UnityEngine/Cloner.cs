@@ -75,7 +75,6 @@ namespace UnityEngine
             go.m_ActiveSelf = srcGo.m_ActiveSelf;
             go.layer = srcGo.layer;
             go.tag = srcGo.tag;
-            go.isStatic = srcGo.isStatic;
             go.hideFlags = srcGo.hideFlags;
             map[srcGo] = go;
             map[src] = go.transform;

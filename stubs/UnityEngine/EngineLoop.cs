@@ -323,33 +323,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool CallMessage(MonoBehaviour mb, string method, object value)
-        {
-            MethodInfo m = null;
-            if (value != null)
-            {
-                m = FindMethod(mb.GetType(), method, true);
-            }
-            if (m == null)
-            {
-                m = FindMethod(mb.GetType(), method, false);
-                if (m == null)
-                {
-                    m = FindMethod(mb.GetType(), method, true);
-                }
-            }
-            if (m == null)
-            {
-                return false;
-            }
-            object r = Invoke(mb, m, m.GetParameters().Length == 1 ? new[] { value } : null);
-            if (r is IEnumerator routine && mb.m_GameObject.activeInHierarchy)
-            {
-                StartCoroutine(mb, routine, null);
-            }
-            return true;
-        }
-
         // ----- coroutines -----
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)

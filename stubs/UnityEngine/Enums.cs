@@ -17,12 +17,6 @@ namespace UnityEngine
         HideAndDontSave = 61
     }
 
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
-    }
-
     public enum RuntimePlatform
     {
         OSXEditor = 0,

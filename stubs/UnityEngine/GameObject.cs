@@ -65,8 +65,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public bool isStatic { get; set; }
-
         public bool activeSelf
         {
             get { return m_ActiveSelf; }
@@ -180,12 +178,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            Collect(this, typeof(T), results);
-        }
-
         public Component[] GetComponents(Type type)
         {
             List<Component> list = new List<Component>();
@@ -241,12 +233,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(this, typeof(T), includeInactive, results);
-        }
-
         public Component[] GetComponentsInChildren(Type type)
         {
             return GetComponentsInChildren(type, false);
@@ -278,24 +264,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (includeInactive || t.m_GameObject.activeInHierarchy)
-                {
-                    Collect(t.m_GameObject, typeof(T), list);
-                }
-            }
-            return list.ToArray();
         }
 
         static void Collect<T>(GameObject go, Type type, List<T> list)
@@ -351,17 +319,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             List<GameObject> list = new List<GameObject>();
@@ -375,58 +332,5 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (Component c in m_Components.ToArray())
-            {
-                if (c is MonoBehaviour mb && !c.m_Destroyed)
-                {
-                    received |= EngineLoop.CallMessage(mb, methodName, value);
-                }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>())
-            {
-                EngineLoop.CallMessage(mb, methodName, parameter);
-            }
-        }
     }
 }

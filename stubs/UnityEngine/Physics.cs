@@ -18,14 +18,8 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
 
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
     }
 
     public static class Physics
@@ -53,18 +47,6 @@ namespace UnityEngine
     {
         static readonly System.Collections.Generic.List<string> s_Layers = new System.Collections.Generic.List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
 
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            return new LayerMask { value = intVal };
-        }
-
         /// <summary>Unity's built-in layers; the project's own layer names (its tag manager is not here) take user layers 8..31 as first asked for.</summary>
         public static int NameToLayer(string layerName)
         {
@@ -77,9 +59,5 @@ namespace UnityEngine
             return i;
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_Layers.Count ? s_Layers[layer] : "";
-        }
     }
 }

@@ -3,42 +3,29 @@ namespace UnityEngine
 {
     public static class Random
     {
-        public struct State
-        {
-            internal uint s0, s1, s2, s3;
-        }
+        static uint s0, s1, s2, s3;
 
-        static State s_State = Seeded(System.Environment.TickCount);
-
-        public static State state
+        static Random()
         {
-            get { return s_State; }
-            set { s_State = value; }
+            InitState(System.Environment.TickCount);
         }
 
         public static void InitState(int seed)
         {
-            s_State = Seeded(seed);
-        }
-
-        static State Seeded(int seed)
-        {
-            State s;
-            s.s0 = (uint)seed;
-            s.s1 = s.s0 * 1812433253u + 1u;
-            s.s2 = s.s1 * 1812433253u + 1u;
-            s.s3 = s.s2 * 1812433253u + 1u;
-            return s;
+            s0 = (uint)seed;
+            s1 = s0 * 1812433253u + 1u;
+            s2 = s1 * 1812433253u + 1u;
+            s3 = s2 * 1812433253u + 1u;
         }
 
         static uint Next()
         {
-            uint t = s_State.s0 ^ (s_State.s0 << 11);
-            s_State.s0 = s_State.s1;
-            s_State.s1 = s_State.s2;
-            s_State.s2 = s_State.s3;
-            s_State.s3 = s_State.s3 ^ (s_State.s3 >> 19) ^ t ^ (t >> 8);
-            return s_State.s3;
+            uint t = s0 ^ (s0 << 11);
+            s0 = s1;
+            s1 = s2;
+            s2 = s3;
+            s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+            return s3;
         }
 
         /// <summary>In [0, 1], both ends included.</summary>

@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material sharedMaterial { get; set; }
 
         /// <summary>Like Unity, the first read makes this renderer's own copy of the shared material.</summary>
@@ -46,7 +44,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public sealed class LineRenderer : Renderer
@@ -69,10 +66,6 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
     }
 
     public sealed class Mesh : Object
@@ -104,7 +97,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get; set; }
     }
 
     public sealed class ParticleSystem : Component
@@ -118,20 +110,11 @@ namespace UnityEngine
             isPlaying = true;
         }
 
-        public void Play(bool withChildren)
-        {
-            isPlaying = true;
-        }
-
         public void Stop()
         {
             isPlaying = false;
         }
 
-        public void Stop(bool withChildren)
-        {
-            isPlaying = false;
-        }
     }
 
     public static class RenderSettings

@@ -61,23 +61,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            return LoadAsync(path, typeof(T));
-        }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest request = new ResourceRequest { asset = Load(path, type) };
-            request.Complete();
-            return request;
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             s_Loaded.Clear();
@@ -183,8 +166,4 @@ namespace UnityEngine
         }
     }
 
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
 }

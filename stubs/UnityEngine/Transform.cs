@@ -121,11 +121,6 @@ namespace UnityEngine
             return m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
@@ -133,73 +128,9 @@ namespace UnityEngine
             return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, vector);
-            return m_Parent == null ? v : m_Parent.TransformVector(v);
-        }
-
         static float Div(float a, float b)
         {
             return b == 0f ? 0f : a / b;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = m_LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle));
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
         }
 
         public void LookAt(Transform target)
@@ -219,12 +150,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.LookRotation(d, worldUp);
             }
-        }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
         }
 
         public void SetParent(Transform p)
@@ -310,11 +235,6 @@ namespace UnityEngine
             return m_Children[index];
         }
 
-        public int GetChildCount()
-        {
-            return m_Children.Count;
-        }
-
         public int GetSiblingIndex()
         {
             return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
@@ -373,18 +293,6 @@ namespace UnityEngine
             return Find(n);
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public void DetachChildren()
         {
             foreach (Transform child in m_Children.ToArray())
@@ -400,11 +308,5 @@ namespace UnityEngine
                 yield return m_Children[i];
             }
         }
-    }
-
-    public enum Space
-    {
-        World,
-        Self
     }
 }
