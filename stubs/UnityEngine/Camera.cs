@@ -106,6 +106,12 @@ namespace UnityEngine
             return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
         }
 
+        public Vector3 ViewportToScreenPoint(Vector3 position)
+        {
+            Rect r = pixelRect;
+            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+        }
+
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 vp = ScreenToViewportPoint(position);

@@ -110,7 +110,17 @@ namespace UnityEngine
             isPlaying = true;
         }
 
+        public void Play(bool withChildren)
+        {
+            isPlaying = true;
+        }
+
         public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public void Stop(bool withChildren)
         {
             isPlaying = false;
         }

@@ -61,6 +61,34 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>The assets of type T in the folder at path: views, texts, or (for art) any other file as a placeholder.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<T> all = new List<T>();
+            string dir = Locate(path.TrimEnd('/'), true);
+            if (dir == null)
+            {
+                return all.ToArray();
+            }
+            List<string> files = new List<string>(Directory.GetFiles(dir));
+            files.Sort(StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                bool view = ext == ".prefab", text = Array.IndexOf(s_TextExtensions, ext) >= 0;
+                bool art = !view && !text && !typeof(TextAsset).IsAssignableFrom(typeof(T)) && typeof(T) != typeof(GameObject) && !typeof(Component).IsAssignableFrom(typeof(T));
+                if (view || text || art)
+                {
+                    T asset = Load(path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(file), typeof(T)) as T;
+                    if (asset != null)
+                    {
+                        all.Add(asset);
+                    }
+                }
+            }
+            return all.ToArray();
+        }
+
         public static AsyncOperation UnloadUnusedAssets()
         {
             s_Loaded.Clear();
@@ -130,11 +158,11 @@ namespace UnityEngine
             return asset;
         }
 
-        /// <summary>The file under Root for a relative path, matching names without regard to case like Unity.</summary>
-        static string Locate(string relative)
+        /// <summary>The file (or folder) under Root for a relative path, matching names without regard to case like Unity.</summary>
+        static string Locate(string relative, bool directory = false)
         {
             string exact = Path.Combine(Root, relative);
-            if (File.Exists(exact))
+            if (directory ? Directory.Exists(exact) : File.Exists(exact))
             {
                 return exact;
             }
@@ -147,7 +175,7 @@ namespace UnityEngine
                     return null;
                 }
                 string match = null;
-                IEnumerable<string> entries = i == parts.Length - 1 ? Directory.EnumerateFiles(dir) : Directory.EnumerateDirectories(dir);
+                IEnumerable<string> entries = i == parts.Length - 1 && !directory ? Directory.EnumerateFiles(dir) : Directory.EnumerateDirectories(dir);
                 foreach (string entry in entries)
                 {
                     if (string.Equals(Path.GetFileName(entry), parts[i], StringComparison.OrdinalIgnoreCase))
