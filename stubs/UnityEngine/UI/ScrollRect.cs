@@ -1,0 +1,143 @@
+// Stand-in for Unity's UI ScrollRect: holds the settings; drags move the content, and the normalized positions are
+// read and set from the content's place in the view, as Unity does.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public enum MovementType
+        {
+            Unrestricted,
+            Elastic,
+            Clamped
+        }
+
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
+        [SerializeField] private RectTransform m_Content;
+        [SerializeField] private RectTransform m_Viewport;
+        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+
+        public RectTransform content
+        {
+            get { return m_Content; }
+            set { m_Content = value; }
+        }
+
+        public RectTransform viewport
+        {
+            get { return m_Viewport; }
+            set { m_Viewport = value; }
+        }
+
+        public ScrollRectEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public bool inertia { get; set; } = true;
+        public float decelerationRate { get; set; } = 0.135f;
+        public Vector2 velocity { get; set; }
+
+        public void StopMovement()
+        {
+            velocity = Vector2.zero;
+        }
+
+        private RectTransform viewRect
+        {
+            get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
+        }
+
+        // The content's rect in the view's space (the content is a child of the view).
+        private Rect ContentBounds()
+        {
+            Rect r = m_Content.rect;
+            Vector3 p = m_Content.localPosition;
+            Vector3 s = m_Content.localScale;
+            return new Rect(p.x + r.x * s.x, p.y + r.y * s.y, r.width * s.x, r.height * s.y);
+        }
+
+        private float GetNormalizedPosition(int axis)
+        {
+            if (m_Content == null)
+                return 0;
+            Rect view = viewRect.rect;
+            Rect bounds = ContentBounds();
+            float viewMin = axis == 0 ? view.xMin : view.yMin;
+            float contentMin = axis == 0 ? bounds.xMin : bounds.yMin;
+            float hidden = axis == 0 ? bounds.width - view.width : bounds.height - view.height;
+            if (hidden <= 0)
+                return viewMin > contentMin ? 1 : 0;
+            return (viewMin - contentMin) / hidden;
+        }
+
+        private void SetNormalizedPosition(float value, int axis)
+        {
+            if (m_Content == null)
+                return;
+            Rect view = viewRect.rect;
+            Rect bounds = ContentBounds();
+            float viewMin = axis == 0 ? view.xMin : view.yMin;
+            float contentMin = axis == 0 ? bounds.xMin : bounds.yMin;
+            float hidden = axis == 0 ? bounds.width - view.width : bounds.height - view.height;
+            float offset = viewMin - value * hidden - contentMin;
+            if (Mathf.Abs(offset) <= 0.01f)
+                return;
+            Vector2 position = m_Content.anchoredPosition;
+            if (axis == 0)
+                position.x += offset;
+            else
+                position.y += offset;
+            m_Content.anchoredPosition = position;
+            velocity = Vector2.zero;
+            m_OnValueChanged.Invoke(normalizedPosition);
+        }
+
+        public Vector2 normalizedPosition
+        {
+            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get { return GetNormalizedPosition(0); }
+            set { SetNormalizedPosition(value, 0); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return GetNormalizedPosition(1); }
+            set { SetNormalizedPosition(value, 1); }
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            velocity = Vector2.zero;
+        }
+
+        // The content follows the pointer along the axes that scroll.
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (m_Content == null || !IsActive())
+                return;
+            Vector2 delta = eventData.delta;
+            m_Content.anchoredPosition += new Vector2(horizontal ? delta.x : 0, vertical ? delta.y : 0);
+            m_OnValueChanged.Invoke(normalizedPosition);
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+        }
+    }
+}
