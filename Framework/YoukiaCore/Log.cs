@@ -27,10 +27,7 @@ namespace YoukiaCore
 
         public static void Assert(bool condition, string message)
         {
-            if (!condition)
-            {
-                UnityEngine.Debug.LogError("Assert failed: " + message);
-            }
+            UnityEngine.Debug.Assert(condition, message);
         }
 
         private static string Join(object[] args)

@@ -64,6 +64,18 @@ namespace Game.Tests
             Assert.Equal("300", ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(3).Get("Exp"));
         }
 
+        [Fact]
+        public void ReferenceToAnotherTableResolvesWhenTakenAndAMissingOneNamesTheCell()
+        {
+            // tables come in any order: the referenced table may be imported later
+            ConfigManager.Instance.ImportStrInfo<BattleConfig>(Table("id\tBattlePoints", "9001\t9007", "9002\t9999"));
+            ConfigManager.Instance.ImportStrInfo<BattlePointsConfig>(Table("id\tStartPoints", "9007\t0+0|1.5+2"));
+
+            Assert.Equal(2f, ConfigManager.Instance.GetConfigFromDic<BattleConfig>(9001).BattlePoints.StartPoints[1][1]);
+            System.Exception e = Assert.ThrowsAny<System.Exception>(() => ConfigManager.Instance.GetConfigFromDic<BattleConfig>(9002));
+            Assert.Contains("BattlePoints", e.Message);
+        }
+
         public class TestSkillConfig : Config, IConfigRef, IVaryingExtensionRef
         {
             public readonly double Damage;
@@ -81,9 +93,8 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ListsReferencesAndLevelValues()
+        public void ListsAndLevelValuesFollowTheLevelTheConfigIsTakenWith()
         {
-            // tables may come in any order: references and $level values resolve when the config is taken
             ConfigManager.Instance.ImportStrInfo<TestBehaviorConfig>(Table("id\tSkills", "1\t11+12"));
             ConfigManager.Instance.ImportStrInfo<TestSkillConfig>(Table("id\tDamage\tTimes", "11\t$7\t0.5+1.5", "12\t40\t"));
             ConfigManager.Instance.ImportStrInfo<ConfigLevelVar>(Table("id\tValues", "7\t10+20+30"));
@@ -97,17 +108,9 @@ namespace Game.Tests
             TestBehaviorConfig level2 = ConfigManager.Instance.GetConfigFromDic<TestBehaviorConfig>(1, new LevelVaryingExtension(2));
             Assert.Equal(20, level2.Skills[0].Damage);
             Assert.IsType<LevelVaryingExtension>(level2.Skills[0].VaryingExtension);
+            Assert.Equal(40, level2.Skills[1].Damage);
             Assert.Equal(30, ConfigManager.Instance.GetConfigFromDic<TestSkillConfig>(11, new LevelVaryingExtension(9)).Damage);
             Assert.Equal(10, level1.Skills[0].Damage);
-            Assert.Equal(40, level2.Skills[1].Damage);
-        }
-
-        [Fact]
-        public void MissingReferenceNamesTheCell()
-        {
-            ConfigManager.Instance.ImportStrInfo<TestBehaviorConfig>(Table("id\tSkills", "2\t99"));
-            System.Exception e = Assert.ThrowsAny<System.Exception>(() => ConfigManager.Instance.GetConfigFromDic<TestBehaviorConfig>(2));
-            Assert.Contains("Skills", e.Message);
         }
     }
 }
