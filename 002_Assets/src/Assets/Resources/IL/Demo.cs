@@ -483,7 +483,7 @@ public class MapTileBuildingData : MapTileData {
 			{
 				funcs.Add(PlayerMapFunc.ZhaoHui_DiTuJianZhu);	//召回
 			}
-			if(SociatySystemModel.Inst.MySelf.Position <= SocPosition.SOC_POSITION_FOUR
+			if(SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Normal
 				&& this.buildingServceState != MapBuildingState.Destory)
 			{
 				funcs.Add(PlayerMapFunc.CuiHui_DiTuJianZhu);	//摧毁

@@ -31,7 +31,7 @@ public class TreasureMaterialModel
     public int CalcCompoundCostResNum(CompoundConfig compoundConf, int num, ResType resType = ResType.Null)
     {
         int cost = 0;
-        if (resType == ResType.Cent)
+        if (resType == ResType.Null)
         {
             cost = AddAttrModel.Instance.GetTimeAfterSpeed(MSGQueueType.TreasureMaterial, compoundConf.CostTime * num);
         }
