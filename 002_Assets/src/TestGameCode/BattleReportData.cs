@@ -525,7 +525,7 @@ public class BattleReportData:ICloneable
                 MapResourseConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapResourseConfig>(defenseSid);
                 RoleBaseInfo baseInfo = new RoleBaseInfo();
                 baseInfo.Uid = 0;
-                baseInfo.Name = Skyunion.Lang.get("BattleReport_Name_2", config.name);
+                baseInfo.Name = Lang.get("BattleReport_Name_2", config.name);
                 baseInfo.Level = config.Lv;
                 this.DefenderBaseInfoList.Add(baseInfo);
             }
@@ -655,7 +655,7 @@ public class BattleReportData:ICloneable
             MapAreaTownConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(AreaTownSid);
             RoleBaseInfo baseInfo = new RoleBaseInfo();
             baseInfo.Uid = 0;
-            baseInfo.Name = Skyunion.Lang.get("BattleReport_Name_3", config.name);
+            baseInfo.Name = Lang.get("BattleReport_Name_3", config.name);
             baseInfo.Level = cityLv;
             this.DefenderBaseInfoList.Add(baseInfo);
         }
@@ -693,7 +693,7 @@ public class BattleReportData:ICloneable
             MapAreaTownConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(AreaTownSid);
             RoleBaseInfo baseInfo = new RoleBaseInfo();
             baseInfo.Uid = 0;
-            baseInfo.Name = Skyunion.Lang.get("BattleReport_Name_3", config.name);
+            baseInfo.Name = Lang.get("BattleReport_Name_3", config.name);
             baseInfo.Level = cityLv;
             this.AttackerBaseInfo = baseInfo;
         }
@@ -842,7 +842,7 @@ public class BattleReportData:ICloneable
             MapBuildingConfig resdGlobalConfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapBuildingConfig>(max);
             RoleBaseInfo baseInfo = new RoleBaseInfo();
             baseInfo.Uid = 0;
-            baseInfo.Name = Skyunion.Lang.get("BattleReport_Name_2", resdGlobalConfig.name);
+            baseInfo.Name = Lang.get("BattleReport_Name_2", resdGlobalConfig.name);
             this.DefenderBaseInfoList.Add(baseInfo);
         }
             

@@ -140,7 +140,7 @@ class PopViewController : GuiTreeController
             m_btnSure.transform.localPosition = Vector3.zero;
         }
         // 弹出类型需要显示checkbox
-        if (info.m_PopType != PopType.NONE)
+        if (info.m_PopType != POP_TYPE.NONE)
         {
             m_togShow.gameObject.SetActive(true);
         }

@@ -147,7 +147,7 @@ public class MapRoleBuildingModel : ModelBase
 		List<MapBuildingConfig> buildingConfigs = new List<MapBuildingConfig> ();
 		MapBuildingConfig[] configs = ConfigManager.Instance.GetConfigDic<MapBuildingConfig> ();
 		for (int i = 0; i < configs.Length; i++) {
-			if (configs[i].type == (int)MapBuildingType.ROLE) {
+			if (configs[i].type == (int)MapInfoType.RoleResBuilding) {
 				buildingConfigs.Add (configs[i]);
 			}
 		}
@@ -184,7 +184,7 @@ public class MapRoleBuildingModel : ModelBase
 	{
 		MapTileData data = (MapTileData)args [0];
 		//移除的 删除道数据中
-		if (data.Type == MapTileType.MapEmpty) {
+		if (data.Type == MapInfoType.None) {
 			foreach (var dict in _roleBuildingDic.Values.ToArray()) {
 				MapRoleBuildingData[] roleBuildingData = dict.Values.ToArray ();
 				for (int i = 0; i < roleBuildingData.Length; i++) {

@@ -1,0 +1,8 @@
+namespace YoukiaUnity.Tools
+{
+    // TreasureInfoPanel.State.
+    public static class DragState
+    {
+        public const int InWorld = 0;
+    }
+}

@@ -1,0 +1,9 @@
+namespace YoukiaUnity
+{
+    public enum PopView_Type
+    {
+        Confirm,
+        Sure,
+        Cost
+    }
+}

@@ -1,0 +1,11 @@
+namespace Games.GlobeDefine
+{
+    public enum QuickQueueType
+    {
+        Building,
+        Formation,
+        Military,
+        Spy,
+        MapRes
+    }
+}
