@@ -1,15 +1,16 @@
 namespace BattleSystem
 {
+    // TriggerCondition[0] of the game story config.
     public enum StoryTriggerCondition
     {
-        AfterGameOver,
-        HpPercent,
-        GameOver,
+        BattleStart = 1,
         BattleRoundReady,
-        BattleStart,
         UseSkill,
+        HpPercent,
         Die,
         AfterSolo,
+        GameOver,
+        AfterGameOver,
         GameStoryTrigger,
         Handle
     }
