@@ -98,7 +98,7 @@ public class SociatyAlly : GuiTreeController
 
         Main.Inst.GlobalEvent.AddEvent(eName.SociatyAllyInvite, BroadcastSociatyAllyInvite);
         Main.Inst.GlobalEvent.AddEvent(eName.SociatyAllyAgree, BroadcastSociatyAllyAgree);
-        ConnectManager.manager().NetEvent.AddEvent(eYKNetEvent.NET_RECONNECT, OnReconnect);
+        ConnectManager.manager().NetEvent.AddEvent(eYKNetEvent.ReConnected, OnReconnect);
 
         ShowPanel();
     }
@@ -107,7 +107,7 @@ public class SociatyAlly : GuiTreeController
     {
         base.OnDestroy();
         TimerManager.RemoveTimer(TimeCountDown);
-        ConnectManager.manager().NetEvent.RemoveEvent(eYKNetEvent.NET_RECONNECT, OnReconnect);
+        ConnectManager.manager().NetEvent.RemoveEvent(eYKNetEvent.ReConnected, OnReconnect);
         Main.Inst.GlobalEvent.RemoveEvent(eName.SociatyAllyAgree, BroadcastSociatyAllyAgree);
         Main.Inst.GlobalEvent.RemoveEvent(eName.SociatyAllyInvite, BroadcastSociatyAllyInvite);
     }

@@ -530,7 +530,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/get_base");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -542,7 +542,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     public void GetSociatyOther(string uid, CallBack<ErlArray> callback)
@@ -551,7 +551,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("uid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -562,7 +562,7 @@ public class SociatySystemNet : GameNetBase{
 			{
                 callback(val);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     public void GetRecommend(string uid, CallBack<ErlArray> callback)
@@ -571,7 +571,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("cuid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -581,7 +581,7 @@ public class SociatySystemNet : GameNetBase{
 			{
                 callback(msg.getValue("msg") as ErlArray);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     public void GetInitation(CallBack<ErlArray> callback)
@@ -589,7 +589,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/get_role_invite_list");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -599,7 +599,7 @@ public class SociatySystemNet : GameNetBase{
 			{
                 callback(msg.getValue("msg") as ErlArray);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     public void CheckInvite(string uid, int type, CallBack<object> callback)
@@ -609,7 +609,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("type", new ErlInt(type));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -619,7 +619,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback(msg.getValue("msg") as ErlArray);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -633,7 +633,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("cuid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -650,7 +650,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -664,7 +664,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("cuid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -674,7 +674,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -689,7 +689,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("name", new ErlString(name));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -699,7 +699,7 @@ public class SociatySystemNet : GameNetBase{
 			{
                 callback(msg.getValue("msg") as ErlArray);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -717,7 +717,7 @@ public class SociatySystemNet : GameNetBase{
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -730,7 +730,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback(uid);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -744,7 +744,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("banner", new ErlInt(banner));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -754,7 +754,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -766,7 +766,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/quit");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -776,7 +776,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     public void DelayGetMember(CallBack callback, int delayTime = 15){
@@ -798,7 +798,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/get_corps_member");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -820,7 +820,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -832,7 +832,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/get_corps_requests");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -853,7 +853,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -869,7 +869,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("type", new ErlInt(type));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -880,7 +880,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback(val);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -894,7 +894,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("ruid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -904,7 +904,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -920,7 +920,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("pos", new ErlInt(pos));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -930,7 +930,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -944,7 +944,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("ruid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -954,7 +954,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -968,7 +968,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("name", new ErlString(name));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -986,7 +986,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback(val);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1001,7 +1001,7 @@ public class SociatySystemNet : GameNetBase{
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1012,7 +1012,7 @@ public class SociatySystemNet : GameNetBase{
 			{
                 callback(val);
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
 
@@ -1038,7 +1038,7 @@ public class SociatySystemNet : GameNetBase{
         msg.addValue("type", new ErlInt(typeId));
         Access(msg, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1050,7 +1050,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
 
@@ -1067,7 +1067,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("context", new ErlString(content));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1077,7 +1077,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1092,7 +1092,7 @@ public class SociatySystemNet : GameNetBase{
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1102,7 +1102,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1139,7 +1139,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/get_corps_town");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1159,7 +1159,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1173,7 +1173,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("town_sid", new ErlInt(sid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1183,7 +1183,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1197,7 +1197,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("town_sid", new ErlInt(sid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 		{
-			if(state != ReceiveFunState.Ok)
+			if(state != ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -1207,7 +1207,7 @@ public class SociatySystemNet : GameNetBase{
 			{
 				callback();
 			}
-		}, SendType.MustHaveOne);
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1222,14 +1222,14 @@ public class SociatySystemNet : GameNetBase{
 		message.addValue("corps_sid", new ErlString(sociatyUid));
 		Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
 	    {
-	        if(state != ReceiveFunState.Ok)
+	        if(state != ReceiveFunState.ok)
 	        {
 	            return;
 	        }
 	        ErlKVMessage msg = obj as ErlKVMessage;
 	        GameUtils.PrintCmdInfo(msg, "AbandonTownAssist");
 
-	    }, SendType.MustHaveOne);
+	    }, SendType.block);
 	}
 
     public void GetCondition(string uid, CallBack<ErlArray> callback)
@@ -1238,7 +1238,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("cuid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1249,7 +1249,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback(arr);
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     } 
 
     public void SetCondition(int joinCondition, int applyCondition, int lordMansionLv, int lordLv, CallBack callback)
@@ -1261,7 +1261,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("rlv", new ErlInt(lordLv));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1272,7 +1272,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne); 
+        }, SendType.block); 
     }
     
     /// <summary>
@@ -1284,7 +1284,7 @@ public class SociatySystemNet : GameNetBase{
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state)
                {
-                   if (state != ReceiveFunState.Ok)
+                   if (state != ReceiveFunState.ok)
                    {
                        return;
                    }
@@ -1298,7 +1298,7 @@ public class SociatySystemNet : GameNetBase{
                        callback(arr);
                    }
 
-               }, SendType.MustHaveOne);
+               }, SendType.block);
     }
 
     ///公会告示监听===========
@@ -1337,7 +1337,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("bsid", new ErlInt(_BuildingSID));
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-                   if (state != ReceiveFunState.Ok)
+                   if (state != ReceiveFunState.ok)
                    {
                        return;
                    }
@@ -1347,7 +1347,7 @@ public class SociatySystemNet : GameNetBase{
                    {
                        _CallBack();
                    }
-               }, SendType.MustHaveOne);
+               }, SendType.block);
     }
 
     /// <summary>
@@ -1359,7 +1359,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/get_help");
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-                   if (state != ReceiveFunState.Ok)
+                   if (state != ReceiveFunState.ok)
                    {
                        return;
                    }
@@ -1370,7 +1370,7 @@ public class SociatySystemNet : GameNetBase{
                    {
                        _CallBack();
                    }
-               }, SendType.MustHaveOne);
+               }, SendType.block);
     }
 
     /// <summary>
@@ -1384,7 +1384,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("id", new ErlString(_AllSpeedIDs));
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-                   if (state != ReceiveFunState.Ok)
+                   if (state != ReceiveFunState.ok)
                    {
                        return;
                    }
@@ -1392,7 +1392,7 @@ public class SociatySystemNet : GameNetBase{
                    {
                        _CallBack();
                    }
-               }, SendType.MustHaveOne);
+               }, SendType.block);
     }
 
     /// <summary>
@@ -1408,7 +1408,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("number", new ErlInt(number));
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-            if(state != ReceiveFunState.Ok)
+            if(state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1419,7 +1419,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callBack(arr);
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     /// <summary>
@@ -1431,7 +1431,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("role_uid", new ErlString(uid));
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-            if(state != ReceiveFunState.Ok)
+            if(state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1442,7 +1442,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callBack(arr);
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     /// <summary>
@@ -1459,7 +1459,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("props", new ErlString(items));
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-            if(state != ReceiveFunState.Ok)
+            if(state != ReceiveFunState.ok)
             {
                 if(ex != null)
                 {
@@ -1473,7 +1473,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callBack();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void GetPositionAward(CallBack<ErlArray> callback)
@@ -1482,7 +1482,7 @@ public class SociatySystemNet : GameNetBase{
 
         Access(message,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1493,7 +1493,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback(arr);
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     /// <summary>
@@ -1507,7 +1507,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("ruid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1518,7 +1518,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback(arr);
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void GetSociatyAllyData (CallBack callback)
@@ -1526,7 +1526,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage message = new ErlKVMessage("/game/corps/ally_get_corps_info");
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1537,7 +1537,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void RelieveSociatyAlly (string uid, CallBack callback)
@@ -1546,7 +1546,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("corps_uid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1561,7 +1561,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void GetSociatyAllyInvite (string uid, CallBack callback)
@@ -1570,7 +1570,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("cuid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1581,7 +1581,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void SeedSociatyAllyInvite (string uid, CallBack callback)
@@ -1590,7 +1590,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("corps_uid", new ErlString(uid));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1601,7 +1601,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     // ally_reply  0 拒绝 1 同意
@@ -1612,7 +1612,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("reply", new ErlInt(reply));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 if (errorCallBack != null)
                 {
@@ -1626,7 +1626,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void AllySearchSociaty (string name, CallBack callback)
@@ -1635,7 +1635,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("name", new ErlString(name));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1665,7 +1665,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 callback();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     public void BroadcastInviteSociatyAlly ()
@@ -1752,7 +1752,7 @@ public class SociatySystemNet : GameNetBase{
         ErlKVMessage msg = new ErlKVMessage("/game/corps/get_corps_donate_num");
         Access(msg,
                delegate(Connect conn, object obj, ReceiveFunState state) {
-                   if (state != ReceiveFunState.Ok)
+                   if (state != ReceiveFunState.ok)
                    {
                        return;
                    }
@@ -1763,7 +1763,7 @@ public class SociatySystemNet : GameNetBase{
                    {
                        _CallBack(null);
                    }
-               }, SendType.MustHaveOne);
+               }, SendType.block);
     }
 
     /// <summary>
@@ -1777,7 +1777,7 @@ public class SociatySystemNet : GameNetBase{
         message.addValue("name", new ErlString(newName));
         Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
         {
-            if (state != ReceiveFunState.Ok)
+            if (state != ReceiveFunState.ok)
             {
                 return;
             }
@@ -1787,7 +1787,7 @@ public class SociatySystemNet : GameNetBase{
             {
                 _CallBack();
             }
-        }, SendType.MustHaveOne);
+        }, SendType.block);
     }
 
     /// <summary>

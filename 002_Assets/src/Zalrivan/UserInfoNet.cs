@@ -99,7 +99,7 @@ public class UserInfoNet : GameNetBase
             {
                 callBack(returnArray);
             }
-        },NetDef.SendType.NeedNetWaitConnection);
+        },NetDef.SendType.block);
     }
     /// <summary>
     /// 领取玩家等级奖励
@@ -109,11 +109,11 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_level_award");
         mCallback13 = _CallBack;
         Access(rKVMsg, OnGetUserLVUpAwardCallBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
     private void OnGetUserLVUpAwardCallBack(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
     {
-        if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
+        if (_ReceiveState != NetDef.ReceiveFunState.ok)
             return;
 
         ErlKVMessage msg = _ReturnMessage as ErlKVMessage;
@@ -135,7 +135,7 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("set_key", new ErlInt(1));
         rKVMsg.addValue("set_value",new ErlInt(_RemotePushValue));
         Access(rKVMsg, OnSendRemotePushSettingCallBack,
-               NetDef.SendType.NeedNetWaitConnection);
+               NetDef.SendType.block);
     }
     private void OnSendRemotePushSettingCallBack(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
     {
@@ -150,7 +150,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/drama/set_data");
         rKVMsg.addValue("data", new ErlInt(_Data));
         Access(rKVMsg, OnSendSelfDataCallBack,
-               NetDef.SendType.NeedNetWaitConnection);
+               NetDef.SendType.block);
     }
     private void OnSendSelfDataCallBack(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
     {
@@ -162,7 +162,7 @@ public class UserInfoNet : GameNetBase
     public void GetUserInfo(CallBack callback){
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_user");
         mCallback1 = callback;
-        Access(rKVMsg, OnGetUserInfoCallBack, NetDef.SendType.NotNeedNetWaitConnection);
+        Access(rKVMsg, OnGetUserInfoCallBack, NetDef.SendType.nonblock);
     }
 
     /// <summary>
@@ -172,7 +172,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     private void OnGetUserInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
 
         ErlKVMessage msg = obj as ErlKVMessage;
@@ -426,7 +426,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_extra_user");
         mCallback2 = callback;
         Access(rKVMsg, OnGetUserExtraInfoCallBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -436,7 +436,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     private void OnGetUserExtraInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         msg.PrintCmdInfo("GetUserExtraInfo");
@@ -641,7 +641,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_data");
         mCallback20 = callBack;
         Access(rKVMsg, GetUserAfterExtraInfoCallBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -651,7 +651,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     private void GetUserAfterExtraInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         msg.PrintCmdInfo("GetUserAfterExtraInfo");
@@ -913,7 +913,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_style");
         mCallBack6 = back;
         Access(rKVMsg, OnRecieveUserIconListBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -923,7 +923,7 @@ public class UserInfoNet : GameNetBase
     {
         ErlKVMessage msg = obj as ErlKVMessage;
         msg.PrintCmdInfo();
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         if (msg != null && msg.getValue("msg") is ErlArray)
         {
@@ -947,7 +947,7 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("style", new ErlInt((int)iconId));
         mCallBack8 = back;
         Access(rKVMsg, OnRecieveUnlockUserIconBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -955,7 +955,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     private void OnRecieveUnlockUserIconBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         if (msg != null)
@@ -979,12 +979,12 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("name", new ErlString(_Name));
         mCallBack11 = _CallBack;
         Access(rKVMsg, OnReceiveUpdateUserNickNameBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     public void OnReceiveUpdateUserNickNameBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             if (mCallBack11 != null)
             {
@@ -1012,7 +1012,7 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("style", new ErlInt((int)id));
         mCallBack7 = back;
         Access(rKVMsg, OnReceiveUpdateUserIconBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -1020,7 +1020,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     public void OnReceiveUpdateUserIconBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         if (msg != null)
@@ -1042,7 +1042,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/card_port/get_treasure_record");
         Access(rKVMsg, (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState) =>
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -1059,7 +1059,7 @@ public class UserInfoNet : GameNetBase
                 }
                 _CallBack.Invoke(hasGetListData);
             }
-        }, NetDef.SendType.NeedNetWaitConnection);
+        }, NetDef.SendType.block);
     }
 
     #region 服务器推送
@@ -1176,11 +1176,11 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/official/get_award");
         mCallBack3 = callback;
         Access(rKVMsg, OnGetSalaryBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
     private void OnGetSalaryBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             if (mCallBack3 != null)
             {
@@ -1220,11 +1220,11 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/official/get_official");
         mCallBack4 = callback;
         Access(rKVMsg, OnGetOfficialInfoBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
     private void OnGetOfficialInfoBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             if (mCallBack4 != null)
             {
@@ -1286,11 +1286,11 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("sid", new ErlInt((int)sid));
         mCallBack5 = callback;
         Access(rKVMsg, OnWisdomUpgradeBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
     private void OnWisdomUpgradeBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             if (mCallBack5 != null)
             {
@@ -1313,12 +1313,12 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/wisdom_port/reset");
         mCallBack12 = back;
         Access(rKVMsg, OnWisdomResetBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
     
     private void OnWisdomResetBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state == NetDef.ReceiveFunState.Succeed)
+        if (state == NetDef.ReceiveFunState.ok)
         {
             ErlKVMessage msg = obj as ErlKVMessage;
             if (msg != null && msg.getValue("msg") is ErlArray)
@@ -1344,7 +1344,7 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("name", new ErlString(name));
         mCallBack9 = callBack;
         Access(rKVMsg, OnReceiveOtherUserInfo,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -1356,12 +1356,12 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("uid", new ErlString(_UID.ToString()));
         mCallBack9 = _CallBack;
         Access(rKVMsg, OnReceiveOtherUserInfo,
-               NetDef.SendType.NeedNetWaitConnection);
+               NetDef.SendType.block);
     }
 
     private void OnReceiveOtherUserInfo(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         msg.PrintCmdInfo();
@@ -1384,12 +1384,12 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/restore/buy");
         mCallBack10 = callback;
         Access(rKVMsg, OnReceivePurchaseBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     private void OnReceivePurchaseBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
 
         ErlKVMessage msg = obj as ErlKVMessage;
@@ -1417,7 +1417,7 @@ public class UserInfoNet : GameNetBase
         rKVMsg.addValue("str", new ErlString(content));
         Access(rKVMsg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -1429,7 +1429,7 @@ public class UserInfoNet : GameNetBase
                     back();
                 }
             }
-        }, NetDef.SendType.NeedNetWaitConnection);
+        }, NetDef.SendType.block);
     }
     #endregion
     /// <summary>
@@ -1445,7 +1445,7 @@ public class UserInfoNet : GameNetBase
         Access(rKVMsg, (Connect connect, object obj, NetDef.ReceiveFunState state) =>
         {
             isSend = false;
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -1453,7 +1453,7 @@ public class UserInfoNet : GameNetBase
             ErlArray array = (ErlArray)msg.getValue("msg");
             Log.Warning("------------进行资源监测");
             PlayerModel.Inst.CheckUserResForService(array, needSync);
-        }, NetDef.SendType.NeedNetWaitConnection);
+        }, NetDef.SendType.block);
         isSend = true;
     }
     #region 重连后获取玩家数据
@@ -1497,7 +1497,7 @@ public class UserInfoNet : GameNetBase
     {
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_user");
         m_CallBack_1 = back;
-        Access(rKVMsg, ReGetUserInfoBack, NetDef.SendType.NotNeedNetWaitConnection);
+        Access(rKVMsg, ReGetUserInfoBack, NetDef.SendType.nonblock);
     }
 
     CallBack m_CallBack_1;
@@ -1505,7 +1505,7 @@ public class UserInfoNet : GameNetBase
     // 玩家信息获取回调
     private void ReGetUserInfoBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
 
         ErlKVMessage msg = obj as ErlKVMessage;
@@ -1752,7 +1752,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_extra_user");
         mCallback2 = callback;
         Access(rKVMsg, OnReGetUserExtraInfoCallBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -1762,7 +1762,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     private void OnReGetUserExtraInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         msg.PrintCmdInfo("GetUserExtraInfo");
@@ -1959,7 +1959,7 @@ public class UserInfoNet : GameNetBase
         ErlKVMessage rKVMsg = new ErlKVMessage("/game/role/get_data");
         mCallback20 = callBack;
         Access(rKVMsg, ReGetUserAfterExtraInfoCallBack,
-            NetDef.SendType.NeedNetWaitConnection);
+            NetDef.SendType.block);
     }
 
     /// <summary>
@@ -1969,7 +1969,7 @@ public class UserInfoNet : GameNetBase
     /// </summary>
     private void ReGetUserAfterExtraInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Succeed)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage msg = obj as ErlKVMessage;
         msg.PrintCmdInfo("GetUserAfterExtraInfo");

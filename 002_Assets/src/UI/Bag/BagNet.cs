@@ -18,7 +18,7 @@ public class BagNet : GameNetBase
 		ErlKVMessage msg = new ErlKVMessage("/game/storage/get_storage");
 		msg.addValue("storage_type", new ErlString(_bagtype));
 		m_ObjCallback = _callback;
-		Access(msg, OnGetOneBagInfoCallBack, NetDef.SendType.ST_CONNECT_ONCE);
+		Access(msg, OnGetOneBagInfoCallBack, NetDef.SendType.block);
 	}
 
     /// <summary>
@@ -46,7 +46,7 @@ public class BagNet : GameNetBase
 	{
 		ErlKVMessage msg = new ErlKVMessage("/game/storage/get");
 		m_callback = _callback;
-		Access(msg, OnGetAllBagInfoCallBack, NetDef.SendType.ST_CONNECT_ONCE);
+		Access(msg, OnGetAllBagInfoCallBack, NetDef.SendType.block);
 	}
 
     /// <summary>
@@ -96,7 +96,7 @@ public class BagNet : GameNetBase
 			{
 				_callback(erlArray);
 			}
-		}, NetDef.SendType.ST_CONNECT_ONCE);
+		}, NetDef.SendType.block);
 	}
 
 	public ErlArray HandleBagItemUse(ErlKVMessage message, ItemData data)
@@ -215,7 +215,7 @@ public class BagNet : GameNetBase
 		erlKVMessage.addValue("props", new ErlString(string.Format("{0},{1}", _sid, _count)));
 		m_ObjCallback = _callback;
 		m_callBack2 = null;
-		Access(erlKVMessage, OnRemoveBagPropCallBack, NetDef.SendType.ST_CONNECT_ONCE);
+		Access(erlKVMessage, OnRemoveBagPropCallBack, NetDef.SendType.block);
 	}
 
     /// <summary>
@@ -235,7 +235,7 @@ public class BagNet : GameNetBase
         erlKVMessage.addValue("props", new ErlString(msgstr));
         m_ObjCallback = _callback;
         m_callBack2 = _failBack;
-        Access(erlKVMessage, OnRemoveBagPropCallBack, NetDef.SendType.ST_CONNECT_ONCE);
+        Access(erlKVMessage, OnRemoveBagPropCallBack, NetDef.SendType.block);
     }
 
     /// <summary>

@@ -92,7 +92,7 @@ public class ActivityNet : GameNetBase
         ErlKVMessage kv = new ErlKVMessage("/game/sign_in/get_info");
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -106,7 +106,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack();
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void SignInIn(CallBack<ErlArray> callBack)
@@ -114,7 +114,7 @@ public class ActivityNet : GameNetBase
         ErlKVMessage kv = new ErlKVMessage("/game/sign_in/sign_in");
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -126,7 +126,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(result);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
     #endregion
 
@@ -137,7 +137,7 @@ public class ActivityNet : GameNetBase
         ErlKVMessage kv = new ErlKVMessage("/game/funds/get");
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -150,7 +150,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack();
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void BuyFunds(CallBack callBack)
@@ -158,7 +158,7 @@ public class ActivityNet : GameNetBase
         ErlKVMessage kv = new ErlKVMessage("/game/funds/buy");
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -170,7 +170,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack();
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void GetFunds(int sid, CallBack callBack)
@@ -180,7 +180,7 @@ public class ActivityNet : GameNetBase
 
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -192,7 +192,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack();
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
     #endregion
 
@@ -203,7 +203,7 @@ public class ActivityNet : GameNetBase
         ErlKVMessage kv = new ErlKVMessage("/game/active_port/get_short_actives");
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -218,7 +218,7 @@ public class ActivityNet : GameNetBase
                 callBack(param);
             }
 			
-		},NetDef.SendType.C);
+		},NetDef.SendType.block);
     }
 
     public void GetActivityInfoByMod(string scriptName, CallBack<ErlArray> callBack)
@@ -227,7 +227,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("mod", new ErlString(scriptName));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -240,7 +240,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
 
     }
 
@@ -250,7 +250,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("sid", new ErlString(sid));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -262,7 +262,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void GetGiftPack(string code, CallBack<ErlArray> callBack)
@@ -271,7 +271,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("code", new ErlString(code));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -283,7 +283,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void ExchangeThing(int active_sid, int sid, int number, int index, CallBack<ErlArray> callBack)
@@ -295,7 +295,7 @@ public class ActivityNet : GameNetBase
 		kv.addValue("index", new ErlInt(index));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
 				return;
 			}
@@ -308,7 +308,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void Get(int active_sid, int sid, int index, CallBack<ErlArray> callBack)
@@ -320,7 +320,7 @@ public class ActivityNet : GameNetBase
 
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -334,7 +334,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     #endregion
@@ -345,7 +345,7 @@ public class ActivityNet : GameNetBase
         ErlKVMessage kv = new ErlKVMessage("/game/getpve_port/info");
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -357,7 +357,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void GetPvePortGetPve(int sid,int type, CallBack<ErlArray> callBack)
@@ -367,7 +367,7 @@ public class ActivityNet : GameNetBase
 		kv.addValue("type",new ErlInt(type));
 		Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -379,7 +379,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     //寻宝
@@ -391,7 +391,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("times", new ErlInt(_Times));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 if (callBack != null)
                 {
@@ -407,7 +407,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(true, param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     public void PalaceTreasureExchageBuy(int _ActivitySID, int _BuyCount, CallBack<ErlArray> callBack)
@@ -417,7 +417,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("num", new ErlInt(_BuyCount));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -428,7 +428,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     //寻宝商店积分购买
@@ -440,7 +440,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("num", new ErlInt(_BuyCount));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -452,7 +452,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     //寻宝商店获取数据
@@ -463,7 +463,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("active_sid", new ErlInt(_ActivitySID));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -475,7 +475,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
 
@@ -499,7 +499,7 @@ public class ActivityNet : GameNetBase
 
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -511,7 +511,7 @@ public class ActivityNet : GameNetBase
             {
                 callBack(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     #region 红包
@@ -604,11 +604,11 @@ public class ActivityNet : GameNetBase
         kv.addValue("num", new ErlInt(count));
         Access(kv, delegate(Connect connect, object kvmsg, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.SUCCESS)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     if (null != back) back();
                 }
-            }, NetDef.SendType.VC);
+            }, NetDef.SendType.block);
     }
     /// <summary>
     /// 领取红包
@@ -625,7 +625,7 @@ public class ActivityNet : GameNetBase
         kv.addValue("uid", new ErlString(uid.ToString()));
         Access(kv, delegate(Connect connect, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.SUCCESS)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage message = obj as ErlKVMessage;
                     if (null != message && message.getValue(SysDefine.SYS_MSG) is ErlArray)
@@ -640,7 +640,7 @@ public class ActivityNet : GameNetBase
                         if (null != call) call();
                     }
                 }
-            }, NetDef.SendType.VC);
+            }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -658,13 +658,13 @@ public class ActivityNet : GameNetBase
         kv.addValue("uid", new ErlString(item_id.ToString()));
         Access(kv, delegate(Connect connect, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.SUCCESS)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage message = obj as ErlKVMessage;
                     if (null != back)
                         back(message.getValue(SysDefine.SYS_MSG) as ErlArray);
                 }
-            }, NetDef.SendType.VC);
+            }, NetDef.SendType.block);
     }
     #endregion
 }

@@ -10,7 +10,7 @@ public class ArtificeNet : GameNetBase
         kv.addValue("uids", new ErlString(roleUids));
         Access(kv, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 if (errorCallBack != null)
                 {
@@ -27,7 +27,7 @@ public class ArtificeNet : GameNetBase
             {
                 callback(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
     //重置卡牌
@@ -37,7 +37,7 @@ public class ArtificeNet : GameNetBase
         kv.addValue("card_uid", new ErlString(roleUid));
         Access(kv, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 if (errorCallBack != null)
                 {
@@ -55,7 +55,7 @@ public class ArtificeNet : GameNetBase
             {
                 callback(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 
 
@@ -67,7 +67,7 @@ public class ArtificeNet : GameNetBase
         kv.addValue("uids", new ErlString(treasureUids));
         Access(kv, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.SUCCESS)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 if (errorCallBack != null)
                 {
@@ -84,6 +84,6 @@ public class ArtificeNet : GameNetBase
             {
                 callback(param);
             }
-        }, NetDef.SendType.VC);
+        }, NetDef.SendType.block);
     }
 }

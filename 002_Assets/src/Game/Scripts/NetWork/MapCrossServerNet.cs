@@ -18,7 +18,7 @@ public class MapCrossServerNet : GameNetBase
         ErlKVMessage data = new ErlKVMessage("/game/cross_battle_area_port/get_horizon");
         Access(data, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -111,7 +111,7 @@ public class MapCrossServerNet : GameNetBase
         ErlKVMessage data = new ErlKVMessage("/game/map_spy_port/get_recruit_info");
         Access(data, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -154,7 +154,7 @@ public class MapCrossServerNet : GameNetBase
         data.addValue("type",new ErlInt(type));
         Access(data, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -174,7 +174,7 @@ public class MapCrossServerNet : GameNetBase
         data.addValue("type", new ErlInt(type));
         Access(data, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -193,7 +193,7 @@ public class MapCrossServerNet : GameNetBase
         ErlKVMessage data = new ErlKVMessage("/game/map_spy_port/cancel");
         Access(data, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -217,7 +217,7 @@ public class MapCrossServerNet : GameNetBase
         data.addValue("point_uid", new ErlString(puid));
         Access(data, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Succeed)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -261,7 +261,7 @@ public class MapCrossServerNet : GameNetBase
         Access(req, (c, o, s) =>
         {
             ErlKVMessage rsp = o as ErlKVMessage;
-            if (s != NetDef.ReceiveFunState.Succeed)
+            if (s != NetDef.ReceiveFunState.ok)
                 return;
 
             GameUtils.PrintCmdInfo(rsp);
@@ -269,7 +269,7 @@ public class MapCrossServerNet : GameNetBase
             if (callBack != null)
                 callBack(rsp.getValue ("msg") as ErlArray);
            
-        }, NetDef.SendType.WhenDisconnectedStore);   
+        }, NetDef.SendType.block);   
     }
 
     #endregion

@@ -17,11 +17,11 @@ public class MountNet : GameNetBase
         req.addValue("equipment_uid", new ErlString(equipUid));
         Access(req, (c, o, s) =>
         {
-            if (s != NetDef.ReceiveFunState.Succeed)
+            if (s != NetDef.ReceiveFunState.ok)
                 return;
             if (callback != null)
                 callback();
-        }, NetDef.SendType.Guarantee);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -35,11 +35,11 @@ public class MountNet : GameNetBase
         req.addValue("equipment_uid", new ErlString(equipUid));
         Access(req, (c, o, s) =>
         {
-            if (s != NetDef.ReceiveFunState.Succeed)
+            if (s != NetDef.ReceiveFunState.ok)
                 return;
             if (callback != null)
                 callback();
-        }, NetDef.SendType.Guarantee);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -52,7 +52,7 @@ public class MountNet : GameNetBase
         req.addValue("props", new ErlString(props));
         Access(req, (c, o, s) =>
         {
-            if (s != NetDef.ReceiveFunState.Succeed)
+            if (s != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage rsp = o as ErlKVMessage;
@@ -60,6 +60,6 @@ public class MountNet : GameNetBase
             YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
             if (callback != null)
                 callback();
-        }, NetDef.SendType.Guarantee);
+        }, NetDef.SendType.block);
     }
 }

@@ -2,7 +2,7 @@ using FrameWork;
 using System.Collections.Generic;
 using UnityEngine;
 using YoukiaCore;
-using YoukiaUnity.App.YKApplication;
+using YoukiaUnity.App;
 
 public class LoginNet : GameNetBase
 {
@@ -279,7 +279,7 @@ public class LoginNet : GameNetBase
                     }
                 }
             }
-        }, NetDef.SendType.normal);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ public class TaskSystemNet : GameNetBase
             {
                 _callBack(array);
             }
-        }, NetDef.SendType.normal);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -112,7 +112,7 @@ public class TaskSystemNet : GameNetBase
             {
                 _callBack();
             }
-        }, NetDef.SendType.normal);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>

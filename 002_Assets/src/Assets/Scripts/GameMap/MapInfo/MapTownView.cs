@@ -117,7 +117,7 @@ public class MapTownView : MonoSwitch
         Main.Inst.GlobalEvent.AddEvent(eNameUI.CloseMapTownView, Close);
         Main.Inst.GlobalEvent.AddEvent(eNameUI.UpdateMapTownView, RefreshView);
         Main.Inst.GlobalEvent.AddEvent(MSGQueueState.QueueChange, RefreshViewForFormation);
-        ConnectManager.manager().NetEvent.AddEvent(eYKNetEvent.ReconnectionSuccess, OnReconnect);
+        ConnectManager.manager().NetEvent.AddEvent(eYKNetEvent.ReConnected, OnReconnect);
     }
 
     void OnReconnect(object[] args)
@@ -191,6 +191,6 @@ public class MapTownView : MonoSwitch
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.CloseMapTownView, Close);
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.UpdateMapTownView, RefreshView);
         Main.Inst.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, RefreshViewForFormation);
-        ConnectManager.manager().NetEvent.RemoveEvent(eYKNetEvent.ReconnectionSuccess, OnReconnect);
+        ConnectManager.manager().NetEvent.RemoveEvent(eYKNetEvent.ReConnected, OnReconnect);
     }
 }

@@ -14,7 +14,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -40,7 +40,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -63,7 +63,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -87,7 +87,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -111,7 +111,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -135,7 +135,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             if (_CallBack != null)
@@ -152,7 +152,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -177,7 +177,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -202,7 +202,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -227,7 +227,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -255,7 +255,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -279,7 +279,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -305,7 +305,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -326,7 +326,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -351,7 +351,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -401,7 +401,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -446,7 +446,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -475,7 +475,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -514,7 +514,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -542,7 +542,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -572,7 +572,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
@@ -600,7 +600,7 @@ public class BuildingNet : GameNetBase
 
         Access(sendMessage, new ReceiveFun(delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != NetDef.ReceiveFunState.Success)
+            if (_ReceiveState != NetDef.ReceiveFunState.ok)
                 return;
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;

@@ -9,12 +9,12 @@ public class ChatNet : GameNetBase
     {
         ErlKVMessage sendMessage = new ErlKVMessage("/game/chat/get_chat_info");
         m_callBack0 = back;
-        Access(sendMessage, new ReceiveFun(this.OnReceiveAllChatInfo), NetDef.SendType.Failed_Timeout_ReSend_5_2);
+        Access(sendMessage, new ReceiveFun(this.OnReceiveAllChatInfo), NetDef.SendType.block);
     }
     private YoukiaCore.CallBack m_callBack0 = null;
     private void OnReceiveAllChatInfo(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != Youkia.NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage message = obj as ErlKVMessage;
 
@@ -41,12 +41,12 @@ public class ChatNet : GameNetBase
         sendMessage.addValue("str", new ErlString(content));
         sendMessage.addValue("uid", new ErlString(uid));
         m_callBack1 = back;
-        Access(sendMessage, new ReceiveFun(this.OnReceiveSendChatInfo), NetDef.SendType.Failed_Timeout_ReSend_5_2);
+        Access(sendMessage, new ReceiveFun(this.OnReceiveSendChatInfo), NetDef.SendType.block);
     }
     private YoukiaCore.CallBack m_callBack1 = null;
     private void OnReceiveSendChatInfo(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != Youkia.NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage message = obj as ErlKVMessage;
         if (message != null)
@@ -103,12 +103,12 @@ public class ChatNet : GameNetBase
     {
         ErlKVMessage sendMessage = new ErlKVMessage("/game/chat/get_chat_blanck");
         m_callBack2 = back;
-        Access(sendMessage, new ReceiveFun(this.OnReceiveGetBlackList), NetDef.SendType.Failed_Timeout_ReSend_5_2);
+        Access(sendMessage, new ReceiveFun(this.OnReceiveGetBlackList), NetDef.SendType.block);
     }
     private YoukiaCore.CallBack m_callBack2 = null;
     private void OnReceiveGetBlackList(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != Youkia.NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage message = obj as ErlKVMessage;
         GameUtils.PrintCmdInfo(message);
@@ -136,12 +136,12 @@ public class ChatNet : GameNetBase
         ErlKVMessage sendMessage = new ErlKVMessage("/game/chat/add_chat_blanck");
         sendMessage.addValue("uid", new ErlString(roleUid));
         m_callBack3 = back;
-        Access(sendMessage, new ReceiveFun(this.OnReceiveBlackList_Add), NetDef.SendType.Failed_Timeout_ReSend_5_2);
+        Access(sendMessage, new ReceiveFun(this.OnReceiveBlackList_Add), NetDef.SendType.block);
     }
     private YoukiaCore.CallBack m_callBack3 = null;
     private void OnReceiveBlackList_Add(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != Youkia.NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage message = obj as ErlKVMessage;
         if (message != null)
@@ -158,12 +158,12 @@ public class ChatNet : GameNetBase
         ErlKVMessage sendMessage = new ErlKVMessage("/game/chat/delete_chat_blanck");
         sendMessage.addValue("uid", new ErlString(roleUid));
         m_callBack4 = back;
-        Access(sendMessage, new ReceiveFun(this.OnReceiveBlackList_Remove), NetDef.SendType.Failed_Timeout_ReSend_5_2);
+        Access(sendMessage, new ReceiveFun(this.OnReceiveBlackList_Remove), NetDef.SendType.block);
     }
     private YoukiaCore.CallBack m_callBack4 = null;
     private void OnReceiveBlackList_Remove(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != Youkia.NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
             return;
         ErlKVMessage message = obj as ErlKVMessage;
         if (message != null)

@@ -12,7 +12,7 @@ public class MonarchNet : GameNetBase {
         ErlKVMessage km = new ErlKVMessage("/game/monarch_port/get_monarch");
         km.addValue("country", new ErlInt(_countryType));
         Access(km, (c, _obj, _state) =>{
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -25,7 +25,7 @@ public class MonarchNet : GameNetBase {
     public void GetPolicesInfo(CallBack<ErlArray> callBack) {
         ErlKVMessage km = new ErlKVMessage("/game/monarch_port/get_polices");
         Access(km, (c, _obj, _state) =>{
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -40,7 +40,7 @@ public class MonarchNet : GameNetBase {
         km.addValue("country", new ErlInt(_countryType));
         km.addValue("type", new ErlInt(_settype));
         Access(km, (c, _obj, _state) =>{
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -54,7 +54,7 @@ public class MonarchNet : GameNetBase {
         ErlKVMessage km = new ErlKVMessage("/game/monarch_port/search_set_official");
         km.addValue("name", new ErlString(_searchInfo));
         Access(km, (c, _obj, _state) => {
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -68,7 +68,7 @@ public class MonarchNet : GameNetBase {
         ErlKVMessage km = new ErlKVMessage("/game/monarch_port/search_set_police");
         km.addValue("name", new ErlString(_searchInfo));
         Access(km, (c, _obj, _state) => {
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -84,7 +84,7 @@ public class MonarchNet : GameNetBase {
         km.addValue("country", new ErlInt(_countryType));
         km.addValue("ruid", new ErlString(roleUid));
         Access(km, (c, _obj, _state) => {
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -99,7 +99,7 @@ public class MonarchNet : GameNetBase {
         km.addValue("ruid", new ErlString(roleUid));
         km.addValue("official", new ErlInt(_officialID));
         Access(km, (c, _obj, _state) => {
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -114,7 +114,7 @@ public class MonarchNet : GameNetBase {
         km.addValue("pid", new ErlInt((int)_uid));
         km.addValue("v", new ErlString(_info));
         Access(km, (c, _obj, _state) => {
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -128,7 +128,7 @@ public class MonarchNet : GameNetBase {
         km.addValue("pid", new ErlInt((int)_uid));
         km.addValue("v", new ErlString(_info));
         Access(km, (c, _obj, _state) => {
-            if (_state != NetDef.ReceiveFunState.OK) {
+            if (_state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = _obj as ErlKVMessage;
@@ -232,7 +232,7 @@ public class MountForgeNet : GameNetBase {
         km.addValue("sid", new ErlString(sid));
         km.addValue("num", new ErlString(num));
         Access(km, (c, obj, state) => {
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -253,7 +253,7 @@ public class MountForgeNet : GameNetBase {
         ErlKVMessage km = new ErlKVMessage("/game/mount_port/exchange");
         km.addValue("sid", new ErlString(sid));
         Access(km, (c, obj, state) => {
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -277,7 +277,7 @@ public class MountForgeNet : GameNetBase {
         km.addValue("sid", new ErlString(sid));
         km.addValue("type", new ErlString(type));
         Access(km, (c, obj, state) => {
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -314,7 +314,7 @@ public class MountForgeNet : GameNetBase {
         km.addValue("building_sid", new ErlString(BuildID));
         km.addValue("sid", new ErlString(sid));
         Access(km, (c, obj, state) => {
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlKVMessage msg = obj as ErlKVMessage;
@@ -360,7 +360,7 @@ public class MyseriousShopNet : GameNetBase
         Access(ekm, (c, obj, state) =>
         {
 
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -399,7 +399,7 @@ public class MyseriousShopNet : GameNetBase
 
         Access(ekm, (c, obj, state) =>
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -424,7 +424,7 @@ public class ShareNet : GameNetBase {
     }
 
     private void OnReceiveShareInfo(Connect c, object obj, NetDef.ReceiveFunState state) {
-        if (state != NetDef.ReceiveFunState.OK) {
+        if (state != NetDef.ReceiveFunState.ok) {
             return;
         }
         ErlKVMessage msg = obj as ErlKVMessage;
@@ -451,7 +451,7 @@ public class ResSkinNet : GameNetBase {
         Access(km, (c, obj, state) => {
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             ErlArray _result = msg.getValue("msg") as ErlArray;
@@ -471,7 +471,7 @@ public class ResSkinNet : GameNetBase {
         Access(km, (c, obj, state) => {
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             if (callback != null) {
@@ -489,7 +489,7 @@ public class ResSkinNet : GameNetBase {
         Access(km, (c, obj, state) => {
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
-            if (state != NetDef.ReceiveFunState.OK) {
+            if (state != NetDef.ReceiveFunState.ok) {
                 return;
             }
             if (callback != null) {

@@ -1,5 +1,4 @@
 using YoukiaCore;
-using DataAccess;
 using p4;
 using UnityEngine;
 
@@ -16,7 +15,7 @@ public class ImperialCapitalNet : GameNetBase
 
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             ErlArray _msg1 = msg.getValue("msg") as ErlArray;
@@ -24,7 +23,7 @@ public class ImperialCapitalNet : GameNetBase
             if (back != null)
                 back(_msg1);
 
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
 
     }
     /// <summary>
@@ -41,7 +40,7 @@ public class ImperialCapitalNet : GameNetBase
         _msg.addValue("number", new ErlInt(num));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             ErlArray _msg1 = msg.getValue("msg") as ErlArray;
@@ -49,7 +48,7 @@ public class ImperialCapitalNet : GameNetBase
             if (back != null)
                 back(_msg1);
 
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
 
     }
     /// <summary>

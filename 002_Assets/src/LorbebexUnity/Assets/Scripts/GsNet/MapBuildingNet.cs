@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DataAccess;
 using YoukiaCore;
 using p4;
 
@@ -29,14 +28,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("tsid", new ErlInt(tSid));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
 
@@ -58,14 +57,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("inum", new ErlInt(ironNum));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlType args = msg.getValue("msg") as ErlType;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -90,14 +89,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("inum", new ErlInt(ironNum));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlType args = msg.getValue("msg") as ErlType;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -121,14 +120,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("inum", new ErlInt((int)(ironNum)));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -152,14 +151,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("inum", new ErlInt((int)(C_num)));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     #endregion request
@@ -177,7 +176,7 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("type", new ErlInt(_type));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg, "/game/map_build_port/cross_battle_view", Color.red);
@@ -221,7 +220,7 @@ public class MapBuildingNet : GameNetBase
             }
             if (callBack != null)
                 callBack();
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
 
     }
     private int SetSort(MapTileBuildingData data)
@@ -265,14 +264,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("puid", new ErlInt(puid));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -286,14 +285,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("puid", new ErlInt(puid));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -309,14 +308,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("sindex", new ErlInt(sindex));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
@@ -332,14 +331,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("bsid", new ErlInt(bsid));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
     #endregion data
     public void MapArmyRecall(int gid, int startPosInt, CallBack<object> callBack = null)
@@ -350,14 +349,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("point_uid", new ErlString(startPosInt.ToString()));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     public void AtkFlyOtherCity(int pos,int tpuid,CallBack<object> callBack = null)
@@ -368,14 +367,14 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("puid", new ErlInt(tpuid));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
             ErlArray args = msg.getValue("msg") as ErlArray;
             if (callBack != null)
                 callBack(args);
-        }, NetDef.SendType.PROMPTLY);
+        }, NetDef.SendType.block);
     }
 
     public void MapFightingStateUpdateBroadcast()

@@ -80,7 +80,7 @@ public class RechargeModel :  ModelBase
     {
         // 注册零点后事件用于检查月卡领取状态
         YKApplication.Instance.GlobalEvent.AddEvent(eName.OnAcrossDay, OnReceiveAcrossDay);
-        YKApplication.Instance.GlobalEvent.AddEvent(eYKNetEvent.Reconnection_ok, OnReceiveReconnect);
+        YKApplication.Instance.GlobalEvent.AddEvent(eYKNetEvent.ReConnected, OnReceiveReconnect);
 
         m_nMonthCardDic = ConfigManager.Instance.GetConfigDic<MonthCardConfig>();
 
@@ -647,7 +647,7 @@ public class RechargeModel :  ModelBase
         m_nGoodList = null;
         m_nMonthCardDic = null;
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.OnAcrossDay, OnReceiveAcrossDay);
-        YKApplication.Instance.GlobalEvent.RemoveEvent(eYKNetEvent.Reconnection_ok, OnReceiveReconnect);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eYKNetEvent.ReConnected, OnReceiveReconnect);
         if (Main.Inst.IsOpenRecharge && Main.Inst.IsShowTecentCoin)
         {
             Main.Inst.GlobalEvent.RemoveEvent(eSDKEvent.GetTencentQSuccess, OnGetTencentQSuccess);

@@ -192,12 +192,12 @@ public class ActivityModel : ModelBase, IShowRedPoint
         return config;
     }
 
-    public int JudgeActivity(YoukiaUnity.ErlArray erlArray)
+    public int JudgeActivity(ErlArray erlArray)
     {
         int judegResult = 0;
         ActivityDataBase _data = new YoukiaUnity.ActivityDataBase();
-        var ddata = erlArray.Value[0] as YoukiaUnity.ErlArray;
-        var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
+        var ddata = erlArray.Value[0] as ErlArray;
+        var ddData = ddata.Value[0] as ErlArray;
         _data.ParseBaseInfo(ddData);
 
         if (IsActivityOpen(_data.sid))
@@ -212,11 +212,11 @@ public class ActivityModel : ModelBase, IShowRedPoint
 
     }
 
-    public void AddActivity(YoukiaUnity.ErlArray erlArray)
+    public void AddActivity(ErlArray erlArray)
     {
         ActivityDataBase _data = new YoukiaUnity.ActivityDataBase();
-        var ddata = erlArray.Value[0] as YoukiaUnity.ErlArray;
-        var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
+        var ddata = erlArray.Value[0] as ErlArray;
+        var ddData = ddata.Value[0] as ErlArray;
         _data.ParseBaseInfo(ddData);
         _data = GetActivityDataModelByName(_data.scriptName);
         _data.ParseBaseInfo(ddData);
@@ -258,11 +258,11 @@ public class ActivityModel : ModelBase, IShowRedPoint
         Main.Inst.GlobalEvent.DispatchEvent(eName.DeletActivity, _shortData);
     }
 
-    public void ModifyActivity(YoukiaUnity.ErlArray erlArray)
+    public void ModifyActivity(ErlArray erlArray)
     {
         ActivityDataBase _data = new YoukiaUnity.ActivityDataBase();
-        var ddata = erlArray.Value[0] as YoukiaUnity.ErlArray;
-        var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
+        var ddata = erlArray.Value[0] as ErlArray;
+        var ddData = ddata.Value[0] as ErlArray;
         _data.ParseBaseInfo(ddData);
         ActivityShortInfo _shortData = new ActivityShortInfo(_data, true, false);
         if (ActivityShortInfoList.Exists(v => v.sid == _shortData.sid))
@@ -287,7 +287,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
         }
     }
 
-    public void ActivitySocreUpdate(YoukiaUnity.ErlArray erlArray)
+    public void ActivitySocreUpdate(ErlArray erlArray)
     {
         int _sid = GameUtils.Str2Int(erlArray.Value[0].getValueString());
         int value = GameUtils.Str2Int(erlArray.Value[1].getValueString());
@@ -439,7 +439,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
         }
         for (int i = 0, count = erlArray.Value.Length; i < count; i++)
         {
-            ActivityShortInfo _shortData = new ActivityShortInfo(erlArray.Value[i] as YoukiaUnity.ErlArray);
+            ActivityShortInfo _shortData = new ActivityShortInfo(erlArray.Value[i] as ErlArray);
             if (!ActivityShortInfoList.Exists(v => v.sid == _shortData.sid))
             {
                 ActivityShortInfoList.Add(_shortData);
@@ -481,10 +481,10 @@ public class ActivityModel : ModelBase, IShowRedPoint
         int _index = ActivityShortInfoList.Count;
         for (int i = 0; i < erlArray.Value.Length; i++)
         {
-            var _data = erlArray.Value[i] as YoukiaUnity.ErlArray;
+            var _data = erlArray.Value[i] as ErlArray;
             ActivityDataBase _activityData = GetActivityDataModelByName(scriptName);
-            var ddata = _data.Value[0] as YoukiaUnity.ErlArray;
-            var ddData = ddata.Value[0] as YoukiaUnity.ErlArray;
+            var ddata = _data.Value[0] as ErlArray;
+            var ddData = ddata.Value[0] as ErlArray;
             _activityData.ParseBaseInfo(ddData);
             _activityData.InitActivityInfo(_data);
             _activityData.InitActivityUserInfo(_data);

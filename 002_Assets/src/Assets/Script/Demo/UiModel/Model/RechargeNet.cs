@@ -97,7 +97,7 @@ public class RechargeNet : GameNetBase
         ErlKVMessage sendKVMessage = new ErlKVMessage("/game/monthcard/get_daily_award");
         sendKVMessage.addValue("item_id", new ErlString(id));
         m_CallBack_2 = back;
-        this.Access(sendKVMessage, OnReceiveGetMonthCardAward, NetDef.SendType.Wait);
+        this.Access(sendKVMessage, OnReceiveGetMonthCardAward, NetDef.SendType.block);
     }
 
     private void OnReceiveGetMonthCardAward(Connect c, object obj, NetDef.ReceiveFunState state)
@@ -121,7 +121,7 @@ public class RechargeNet : GameNetBase
         ErlKVMessage sendKVMessage = new ErlKVMessage("/game/cash/cash_award");
         sendKVMessage.addValue("sid", new ErlInt(id));
         m_CallBack_3 = back;
-        this.Access(sendKVMessage, OnReceiveGetCashAward, NetDef.SendType.Wait);
+        this.Access(sendKVMessage, OnReceiveGetCashAward, NetDef.SendType.block);
     }
 
     private void OnReceiveGetCashAward(Connect c, object obj, NetDef.ReceiveFunState state)

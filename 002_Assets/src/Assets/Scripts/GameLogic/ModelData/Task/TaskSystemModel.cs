@@ -339,7 +339,7 @@ public class TaskSystemModel:ModelBase
         YKApplication.Instance.GlobalEvent.AddEvent((Enum)TaskChangeEvent.RefreshTaskModel,RefreshAllTaskSEvent);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.OnFunctionUpdate,RefreshAllTaskSEvent);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.OnAcrossDay,ResetActiveTaskEvent);
-        ConnectManager.manager().NetEvent.AddEvent(eYKNetEvent.ReconnectInitGame,OnReConnectRefresh);
+        ConnectManager.manager().NetEvent.AddEvent(eYKNetEvent.ReConnected,OnReConnectRefresh);
     }
 
     public override void Dispose()
@@ -352,7 +352,7 @@ public class TaskSystemModel:ModelBase
         YKApplication.Instance.GlobalEvent.RemoveEvent((Enum)TaskChangeEvent.RefreshTaskModel,RefreshAllTaskSEvent);
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.OnFunctionUpdate,RefreshAllTaskSEvent);
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.OnAcrossDay,ResetActiveTaskEvent);
-        ConnectManager.manager().NetEvent.RemoveEvent(eYKNetEvent.ReconnectInitGame,OnReConnectRefresh);
+        ConnectManager.manager().NetEvent.RemoveEvent(eYKNetEvent.ReConnected,OnReConnectRefresh);
         mInst=null;
     }
     #region ServerTaskData

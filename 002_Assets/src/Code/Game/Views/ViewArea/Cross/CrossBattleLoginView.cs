@@ -71,7 +71,7 @@ public class CrossBattleLoginView : GuiTreeController
             UpdateLoadingProcress(10);
             GameNetBase.isCounectEd = true;
             GameNetBase.isReCounecting = false;
-            YKApplication.Instance.GlobalEvent.DispatchEvent(eYKNetEvent.EventCounect);
+            YKApplication.Instance.GlobalEvent.DispatchEvent(eYKNetEvent.Connect);
 
             if (Main.Inst.IsSDK)
             {

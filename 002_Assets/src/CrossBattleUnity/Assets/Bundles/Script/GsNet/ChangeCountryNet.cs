@@ -1,4 +1,3 @@
-using DataAccess;
 using YoukiaCore;
 using p4;
 
@@ -14,11 +13,11 @@ public class ChangeCountryNet : GameNetBase
 
             m_Callback1 = back;
 
-            Access(_msg, OnChangeCountryCallback, NetDef.SendType.PROMPTLY);
+            Access(_msg, OnChangeCountryCallback, NetDef.SendType.block);
         }
         public void OnChangeCountryCallback(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
@@ -33,12 +32,12 @@ public class ChangeCountryNet : GameNetBase
 
             m_Callback1 = back;
 
-            Access(_msg, OnChangeCountryCallback2, NetDef.SendType.PROMPTLY);
+            Access(_msg, OnChangeCountryCallback2, NetDef.SendType.block);
         }
 
         public void OnChangeCountryCallback2(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.ok)
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
@@ -52,7 +51,7 @@ public class ChangeCountryNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.ok)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 GameUtils.PrintCmdInfo(msg);
@@ -64,7 +63,7 @@ public class ChangeCountryNet : GameNetBase
                         back(_msg1);
                     }
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
     }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DataAccess;
 using YoukiaCore;
 using p4;
 
@@ -38,7 +37,7 @@ public class CrossBattleNet : GameNetBase
             ErlKVMessage _msg = new ErlKVMessage("/game/cross_battle_port/get_battle_server");
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -71,7 +70,7 @@ public class CrossBattleNet : GameNetBase
                     if (callBack != null)
                         callBack();
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -86,7 +85,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     GameUtils.PrintCmdInfo(msg, "kuafuxinxi", Color.red);
@@ -98,7 +97,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
@@ -114,7 +113,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     GameUtils.PrintCmdInfo(msg, "NetCmd.GET_CROSS_BATTLE_SEASON_INFO", Color.red);
@@ -126,7 +125,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -141,14 +140,14 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     if (callBack != null)
                     {
                         callBack();
                     }
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
@@ -164,14 +163,14 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     if (callBack != null)
                     {
                         callBack();
                     }
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
@@ -186,7 +185,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -214,7 +213,7 @@ public class CrossBattleNet : GameNetBase
                     
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -228,7 +227,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     GameUtils.PrintCmdInfo(msg, "GET_CROSS_BATTLE_MY_SOCIATY_RANK_INFO", Color.red);
@@ -240,7 +239,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -264,7 +263,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -275,7 +274,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -307,7 +306,7 @@ public class CrossBattleNet : GameNetBase
             }
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -318,7 +317,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -346,7 +345,7 @@ public class CrossBattleNet : GameNetBase
             _msg.addValue("wheel", new ErlInt(round));
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -357,7 +356,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -385,7 +384,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -396,7 +395,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -410,7 +409,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -421,7 +420,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 

@@ -10,7 +10,7 @@ public class FirstWeekNet : GameNetBase
 		
 		Access(msg, (Connect connect, object kvmsg, NetDef.ReceiveFunState state) => {
 			
-			if(NetDef.ReceiveFunState.SUCC != state){
+			if(NetDef.ReceiveFunState.ok != state){
 				return ;
 			}
 			
@@ -35,7 +35,7 @@ public class FirstWeekNet : GameNetBase
 		
 		Access(msg, (Connect connect, object kvmsg, NetDef.ReceiveFunState state) => {
 			
-			if(NetDef.ReceiveFunState.SUCC != state){
+			if(NetDef.ReceiveFunState.ok != state){
 				return ;
 			}
 			
@@ -64,7 +64,7 @@ public class FirstWeekNet : GameNetBase
 		
 		Access(msg, (Connect connect, object kvmsg, NetDef.ReceiveFunState state) => {
 			
-			if(NetDef.ReceiveFunState.SUCC != state){
+			if(NetDef.ReceiveFunState.ok != state){
 				return ;
 			}
 			
@@ -89,7 +89,7 @@ public class FirstWeekNet : GameNetBase
 		
 		Access(msg, (Connect connect, object kvmsg, NetDef.ReceiveFunState state) => {
 			
-			if(NetDef.ReceiveFunState.SUCC != state){
+			if(NetDef.ReceiveFunState.ok != state){
 				return ;
 			}
 			

@@ -13,7 +13,7 @@ public class GuideNet : GameNetBase
         Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) => 
         {
             ErlKVMessage kvmsg = obj as ErlKVMessage;
-            if (state != NetDef.ReceiveFunState.SUCC)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 ErlType msgBack = kvmsg.getValue("msg") as ErlType;
                 if (msgBack.getValueString().Equals(CommonModel.NET_ERROR_TIP_NEED_RELOGIN))
@@ -32,7 +32,7 @@ public class GuideNet : GameNetBase
 
     private void OnGetStepCallBack(Connect c, object obj, NetDef.ReceiveFunState state) 
     {
-        if (state != NetDef.ReceiveFunState.SUCC)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             return;
         }
@@ -66,7 +66,7 @@ public class GuideNet : GameNetBase
     /// </summary>
     private void OnGuideAward(Connect c, object obj, NetDef.ReceiveFunState state) 
     {
-        if (state != NetDef.ReceiveFunState.SUCC)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             if (callBack1 != null)
             {

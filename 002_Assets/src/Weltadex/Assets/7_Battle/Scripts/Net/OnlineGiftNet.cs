@@ -16,7 +16,7 @@ public class OnlineGiftNet : GameNetBase
 		Access(msg, (Connect c, object kvmsg, NetDef.ReceiveFunState state) =>
 		        {
 					isOnGetGift = false;
-			if(NetDef.ReceiveFunState.SUCC != state){
+			if(NetDef.ReceiveFunState.ok != state){
 				if(state == NetDef.ReceiveFunState.TIP_WORDS_ERROR)
 				{
 					GetOnlineGiftInfo();
@@ -48,7 +48,7 @@ public class OnlineGiftNet : GameNetBase
 		
 		Access(msg, (Connect c, object kvmsg, NetDef.ReceiveFunState state) =>
 		       {
-			if(NetDef.ReceiveFunState.SUCC != state){
+			if(NetDef.ReceiveFunState.ok != state){
 				return ;
 			}
 			

@@ -14,7 +14,7 @@ public class RankNet : GameNetBase
 		
 		Access(msg, (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState) => {
 			   
-			if(NetDef.ReceiveFunState.SUCC != _ReceiveState){
+			if(NetDef.ReceiveFunState.ok != _ReceiveState){
 				return ;
 			}
 			
@@ -37,7 +37,7 @@ public class RankNet : GameNetBase
         msg.addValue("name",new ErlString(name));
         Access(msg, (Connect c, object kvmsg, NetDef.ReceiveFunState state) =>
         {
-            if(state != NetDef.ReceiveFunState.SUCC)
+            if(state != NetDef.ReceiveFunState.ok)
             {
                 return ;
             }

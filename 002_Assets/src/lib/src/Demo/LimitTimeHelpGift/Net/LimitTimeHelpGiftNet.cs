@@ -13,7 +13,7 @@ public class LimitTimeHelpGiftNet : GameNetBase
         erl.addValue( "item_id", new ErlString( id ) );
 
         Access( erl, delegate( Connect connect, Object kvmsg, NetDef.ReceiveFunState state ) {
-            if ( state != NetDef.ReceiveFunState.Normal ) return;
+            if ( state != NetDef.ReceiveFunState.ok ) return;
 
             ErlKVMessage msg = kvmsg as ErlKVMessage;
             ErlArray MsgArray = msg.getValue( "msg" ) as ErlArray;
@@ -21,7 +21,7 @@ public class LimitTimeHelpGiftNet : GameNetBase
             GameUtils.PrintCmdInfo( msg );
             LimitTimeGiftHelpModel.Instance.GetPushGiftData( MsgArray );
             if ( callBack != null ) callBack( );
-        }, NetDef.SendType.N1_F0 );
+        }, NetDef.SendType.block );
     }
 
     public void RegistActivityBroadcast( )

@@ -29,7 +29,7 @@ public class FightNet : GameNetBase
             ErlKVMessage recvmsg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(recvmsg);
 
-            if (state != NetDef.ReceiveFunState.Success)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 ErlType sta = recvmsg.getValue("msg") as ErlType;
                 if (sta.getValueString().Equals("garray_error"))

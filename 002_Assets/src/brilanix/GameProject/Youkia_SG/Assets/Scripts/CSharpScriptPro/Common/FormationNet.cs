@@ -19,7 +19,7 @@ public class FormationNet : GameNetBase
         {
             ErlKVMessage recvmsg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(recvmsg);
-            if (state != NetDef.ReceiveFunState.Success) return;
+            if (state != NetDef.ReceiveFunState.ok) return;
             ErlArray ret = recvmsg.getValue("msg") as ErlArray;
             int len = ret.Value.Length;
             for (int i = 0; i < len; i++)
@@ -198,7 +198,7 @@ public class FormationNet : GameNetBase
             ErlKVMessage recvmsg = obj as ErlKVMessage;        
             ErlArray ret = recvmsg.getValue("msg") as ErlArray;
             GameUtils.PrintCmdInfo(recvmsg, "Onkey_+++++++++++++++");
-            if (state != NetDef.ReceiveFunState.Success)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 if (callback != null)
                 {
@@ -309,7 +309,7 @@ public class FormationNet : GameNetBase
         Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
         {
             ErlKVMessage recvmsg = obj as ErlKVMessage;
-            if (state != NetDef.ReceiveFunState.Success)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 ErlType sta = recvmsg.getValue("msg") as ErlType;
                 if (sta.getValueString().Equals("garray_error"))
@@ -338,7 +338,7 @@ public class FormationNet : GameNetBase
     }
     private void OnReceiveCancelGarrisonTeamBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             return;
         }
@@ -368,7 +368,7 @@ public class FormationNet : GameNetBase
     }
     private void OnReceiveRepatriatelGarrisonTeamBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             return;
         }
@@ -396,7 +396,7 @@ public class FormationNet : GameNetBase
     }
     private void OnReceiveChangeGarrisonTeamPos(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             return;
         }
@@ -424,7 +424,7 @@ public class FormationNet : GameNetBase
     }
     private void OnReceiveGarrisonSetAutoSupplyBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             return;
         }

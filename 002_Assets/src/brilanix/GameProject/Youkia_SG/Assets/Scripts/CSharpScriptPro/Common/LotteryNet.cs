@@ -19,7 +19,7 @@ public class LotteryNet : GameNetBase
     private CallBack<object> m_CallBack;
     private void OnReceviveLotteryBack(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             if (m_CallBack != null)
             {
@@ -51,7 +51,7 @@ public class LotteryNet : GameNetBase
     }
     private void OnGetLotteryInfo(Connect c, object obj, NetDef.ReceiveFunState state)
     {
-        if (state != NetDef.ReceiveFunState.Success)
+        if (state != NetDef.ReceiveFunState.ok)
         {
             return;
         }

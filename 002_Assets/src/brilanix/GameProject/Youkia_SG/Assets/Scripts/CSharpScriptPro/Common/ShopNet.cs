@@ -109,7 +109,7 @@ public class ShopNet : GameNetBase
             ErlKVMessage recvmsg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(recvmsg);
             
-            if (state != NetDef.ReceiveFunState.Success) return;
+            if (state != NetDef.ReceiveFunState.ok) return;
 
             ErlArray retArray = recvmsg.getValue("msg") as ErlArray;
             if (callback != null)
@@ -136,7 +136,7 @@ public class ShopNet : GameNetBase
         {
             ErlKVMessage recvmsg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(recvmsg);
-            if (state != NetDef.ReceiveFunState.Success) return;
+            if (state != NetDef.ReceiveFunState.ok) return;
             ErlArray ret = recvmsg.getValue("msg") as ErlArray;
             if (callback != null)
             {
@@ -158,7 +158,7 @@ public class ShopNet : GameNetBase
         {
             ErlKVMessage recvmsg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(recvmsg);
-            if (state != NetDef.ReceiveFunState.Success) return;
+            if (state != NetDef.ReceiveFunState.ok) return;
             ErlArray retArray = recvmsg.getValue("msg") as ErlArray;
             if (callback != null)
             {
@@ -185,7 +185,7 @@ public class ShopNet : GameNetBase
         {
             ErlKVMessage recvmsg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(recvmsg);
-            if (state != NetDef.ReceiveFunState.Success) return;
+            if (state != NetDef.ReceiveFunState.ok) return;
 
             ErlArray ret = GameNetBase.getNet<BagNet>().HandleBagItemUse(recvmsg, null);
             if (callback != null)

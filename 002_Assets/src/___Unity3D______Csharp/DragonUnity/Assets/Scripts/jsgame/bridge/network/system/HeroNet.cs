@@ -11,7 +11,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("mount_uid", new ErlString(mountUid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -19,7 +19,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void PutMountOff(string roleUid, string mountUid, CallBack callback)
     {
@@ -28,7 +28,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("mount_uid", new ErlString(mountUid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -36,7 +36,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void PutEquipment(string roleUid, string equipUid, CallBack callback)
     {
@@ -45,7 +45,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("equipment_uid", new ErlString(equipUid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -53,7 +53,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void OffEquipment(string roleUid, int index, CallBack callback)
     {
@@ -62,7 +62,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("index", new ErlInt(index));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -70,7 +70,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void PutOnTreasure(string roleUid, string treasureUid, CallBack callback)
     {
@@ -79,7 +79,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("treasure_uid", new ErlString(treasureUid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -87,7 +87,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void PutOffTreasure(string roleUid, CallBack callback)
     {
@@ -95,7 +95,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("card_uid", new ErlString(roleUid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -103,7 +103,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void UPExp(string roleUid, string props, CallBack callback)
     {
@@ -112,7 +112,7 @@ public class HeroNet : GameNetBase
         erlKVMessage.addValue("props", new ErlString(props));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -123,7 +123,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void RiseStageCell(string card_uid, string grid_sid, CallBack callback)
     {
@@ -139,7 +139,7 @@ public class HeroNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void RiseStage(string card_uid, string uids, CallBack<object> callback)
     {
@@ -160,7 +160,7 @@ public class HeroNet : GameNetBase
             {
                 callback(arg);
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void RiseStar(string card_uid, string uids, CallBack<object> callback)
     {
@@ -181,7 +181,7 @@ public class HeroNet : GameNetBase
             {
                 callback(arg);
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void HeroSummon(string sid, CallBack<object> callback)
     {
@@ -200,6 +200,6 @@ public class HeroNet : GameNetBase
             {
                 callback(arg);
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
 }

@@ -32,7 +32,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("max", new ErlString(maxUid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -89,7 +89,7 @@ public class MailNet : GameNetBase
                 MailModel.Instance.NeedRequesMail = false;
                 MailModel.Instance.GetAllUnreadOrUnattachCount();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void ReadMail(string uid, CallBack<ErlArray> callback)
     {
@@ -97,7 +97,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("uid", new ErlString(uid));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -108,7 +108,7 @@ public class MailNet : GameNetBase
             {
                 callback(arg);
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void SendMail(int type, string title, string content, string roleUids, CallBack callback)
     {
@@ -119,7 +119,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("uids", new ErlString(roleUids));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -127,7 +127,7 @@ public class MailNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void TakeMailAttachment(string uids, CallBack<ErlArray> callback)
     {
@@ -135,7 +135,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("uids", new ErlString(uids));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -146,7 +146,7 @@ public class MailNet : GameNetBase
             {
                 callback(arg);
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void SetMailFlag(string uids, int flag, CallBack callback)
     {
@@ -155,7 +155,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("flag", new ErlInt(flag));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -163,7 +163,7 @@ public class MailNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void SetMailReaded(string uids, CallBack callback)
     {
@@ -171,7 +171,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("uids", new ErlString(uids));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -179,7 +179,7 @@ public class MailNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
     public void DeletMail(string uids, CallBack callback)
     {
@@ -187,7 +187,7 @@ public class MailNet : GameNetBase
         erlKVMessage.addValue("uids", new ErlString(uids));
         this.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.ok)
             {
                 return;
             }
@@ -195,6 +195,6 @@ public class MailNet : GameNetBase
             {
                 callback();
             }
-        }, NetDef.SendType.controller);
+        }, NetDef.SendType.block);
     }
 }
