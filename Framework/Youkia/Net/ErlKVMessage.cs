@@ -73,9 +73,9 @@ public class ErlKVMessage
         return sb.ToString();
     }
 
-    public void PrintCmdInfo()
+    public void PrintCmdInfo(string cmdName = "")
     {
-        Log.Info(getLogStr());
+        Log.Info(cmdName + " " + getLogStr());
     }
 
     public byte[] Encode()
