@@ -1,0 +1,220 @@
+// Stand-in for the game's server: the accounts' state and the answer to each request path, built from that state and the request.
+using System;
+using System.Collections.Generic;
+
+public class Account
+{
+    public string UserId;
+    public long Uid;
+    public string Name;
+    public int Style;
+    public int Sex;
+    public int Country;
+    public int CastlePoint;
+    public int Exp;
+    public int VipExp;
+    public int Money;
+    public int Rmb;
+    public int Wood;
+    public int Forage;
+    public int Mineral;
+    public int Iron;
+
+    public bool HasRole
+    {
+        get { return Name != null; }
+    }
+}
+
+public class GameWorld
+{
+    delegate ErlType Handler(Session s, ErlKVMessage req);
+
+    readonly Dictionary<string, string> settings;
+    readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+    readonly Dictionary<string, Handler> handlers;
+    readonly long startTime = Now();
+    long lastUid;
+    int lastCastlePoint;
+
+    public GameWorld(Dictionary<string, string> settings)
+    {
+        this.settings = settings;
+        handlers = new Dictionary<string, Handler>
+        {
+            { "echo", (s, req) => new ErlString(Now().ToString()) },
+            { "/game/user_login", Login },
+            { "/game/get_time", (s, req) => Array(new ErlString(Now().ToString()), new ErlInt((int)startTime)) },
+            { "/game/create_role", CreateRole },
+            { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
+            { "/game/role/get_castle_point", SelectCountry },
+            { "/game/role/get_user", (s, req) => Array(Array(new ErlString("role"), RoleInfo(Role(s)))) },
+            { "/game/role/get_extra_user", (s, req) => Array() },
+            { "/game/role/get_data", (s, req) => Array() },
+            { "/game/shop/get", Shop },
+            { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
+            { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
+        };
+    }
+
+    public ErlType Handle(Session s, ErlKVMessage req)
+    {
+        Handler handler;
+        if (!handlers.TryGetValue(req.Cmd, out handler))
+        {
+            throw new RefusedException("unknown_request");
+        }
+        if (s.Account == null && req.Cmd != "/game/user_login" && req.Cmd != "echo" && req.Cmd != "/game/get_time")
+        {
+            throw new RefusedException("no_login");
+        }
+        lock (accounts)
+        {
+            return handler(s, req);
+        }
+    }
+
+    /// <summary>
+    /// [uid 或 no_role, 服务器时间, 资源版本, 客户端发来的时间戳, 有角色时：是否需转国]
+    /// </summary>
+    ErlType Login(Session s, ErlKVMessage req)
+    {
+        string userId = Text(req, "userid");
+        if (string.IsNullOrEmpty(userId))
+        {
+            throw new RefusedException("input_error");
+        }
+        Account account;
+        if (!accounts.TryGetValue(userId, out account))
+        {
+            account = new Account { UserId = userId };
+            accounts.Add(userId, account);
+        }
+        s.Account = account;
+        ErlType now = new ErlInt((int)Now()), version = new ErlString(settings["resVersion"]), stamp = req.getValue("timestamp");
+        if (!account.HasRole)
+        {
+            return Array(new ErlString("no_role"), now, version, stamp);
+        }
+        return Array(new ErlString(account.Uid.ToString()), now, version, stamp, new ErlInt(0));
+    }
+
+    ErlType CreateRole(Session s, ErlKVMessage req)
+    {
+        Account account = s.Account;
+        string name = Text(req, "name");
+        if (account.HasRole)
+        {
+            throw new RefusedException("exist");
+        }
+        if (string.IsNullOrEmpty(name))
+        {
+            throw new RefusedException("input_error");
+        }
+        foreach (Account other in accounts.Values)
+        {
+            if (other.Name == name)
+            {
+                throw new RefusedException("same_name");
+            }
+        }
+        account.Uid = ++lastUid;
+        account.Name = name;
+        account.Style = Int(req, "style");
+        account.Sex = Int(req, "sex");
+        account.Money = int.Parse(settings["money"]);
+        account.Rmb = int.Parse(settings["rmb"]);
+        account.Wood = int.Parse(settings["wood"]);
+        account.Forage = int.Parse(settings["forage"]);
+        account.Mineral = int.Parse(settings["mineral"]);
+        account.Iron = int.Parse(settings["iron"]);
+        return new ErlString(account.Uid.ToString());
+    }
+
+    /// <summary>
+    /// 选国家：[出生奖励, 主城位置]，并推送 new_castle_point
+    /// </summary>
+    ErlType SelectCountry(Session s, ErlKVMessage req)
+    {
+        Account account = Role(s);
+        if (account.Country != 0)
+        {
+            throw new RefusedException("have_country");
+        }
+        int country = Int(req, "country");
+        if (country <= 0)
+        {
+            throw new RefusedException("born_point_error");
+        }
+        account.Country = country;
+        account.CastlePoint = ++lastCastlePoint;
+        s.Push("new_castle_point", new ErlInt(account.CastlePoint));
+        return Array(Array(), new ErlInt(account.CastlePoint));
+    }
+
+    /// <summary>
+    /// 商店：[[商品, 热销, 折扣], 已购次数, 全服限购, 免费刷新次数, 上次刷新时间, 刷新次数, 元宝刷新次数]；这里的商店没有上架商品
+    /// </summary>
+    ErlType Shop(Session s, ErlKVMessage req)
+    {
+        Text(req, "sname");
+        return Array(Array(Array(), Array(), Array()), Array(), Array(), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 角色信息，次序同客户端 PlayerModel.InitUserInfo
+    /// </summary>
+    static ErlType RoleInfo(Account a)
+    {
+        int[] numbers =
+        {
+            a.Country, a.Style, a.Exp, a.VipExp, a.Money, a.Rmb, a.Wood, a.Forage, a.Mineral, a.Iron,
+            0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
+        };
+        List<ErlType> values = new List<ErlType> { new ErlString(a.Uid.ToString()), new ErlString(a.Name), new ErlInt(a.Sex) };
+        foreach (int n in numbers)
+        {
+            values.Add(new ErlInt(n));
+        }
+        return new ErlArray(values.ToArray());
+    }
+
+    static Account Role(Session s)
+    {
+        if (!s.Account.HasRole)
+        {
+            throw new RefusedException("no_role");
+        }
+        return s.Account;
+    }
+
+    static string Text(ErlKVMessage req, string key)
+    {
+        ErlType v = req.getValue(key);
+        if (v == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        return v.getValueString();
+    }
+
+    static int Int(ErlKVMessage req, string key)
+    {
+        int n;
+        if (!int.TryParse(Text(req, key), out n))
+        {
+            throw new RefusedException("input_error");
+        }
+        return n;
+    }
+
+    static ErlArray Array(params ErlType[] items)
+    {
+        return new ErlArray(items);
+    }
+
+    static long Now()
+    {
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+}

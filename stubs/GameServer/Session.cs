@@ -1,0 +1,77 @@
+// Stand-in for the game's server: one client connection, its logged-in account, its replies and pushes.
+using System;
+using System.IO;
+using System.Net.Sockets;
+
+public class Session
+{
+    readonly GameWorld world;
+    readonly TcpClient client;
+    readonly Stream stream;
+
+    public Account Account;
+
+    public Session(GameWorld world, TcpClient client)
+    {
+        this.world = world;
+        this.client = client;
+        stream = client.GetStream();
+    }
+
+    public void Run()
+    {
+        try
+        {
+            ErlKVMessage request;
+            while ((request = ErlKVMessage.ReadFrame(stream)) != null)
+            {
+                ErlKVMessage reply;
+                try
+                {
+                    reply = new ErlKVMessage(ErlKVMessage.REPLY_OK);
+                    reply.addValue("msg", world.Handle(this, request));
+                }
+                catch (RefusedException e)
+                {
+                    reply = new ErlKVMessage(ErlKVMessage.REPLY_ERROR);
+                    reply.addValue("msg", new ErlString(e.Message));
+                }
+                Console.WriteLine(request.getLogStr() + " -> " + reply.getLogStr());
+                reply.Serial = request.Serial;
+                Send(reply);
+            }
+        }
+        catch (IOException)
+        {
+        }
+        client.Close();
+    }
+
+    /// <summary>
+    /// A push: a message with no serial, named after what changed
+    /// </summary>
+    public void Push(string cmd, ErlType value)
+    {
+        ErlKVMessage push = new ErlKVMessage(cmd);
+        push.addValue("msg", value);
+        Send(push);
+    }
+
+    void Send(ErlKVMessage msg)
+    {
+        lock (stream)
+        {
+            ErlKVMessage.WriteFrame(stream, msg);
+        }
+    }
+}
+
+/// <summary>
+/// A request that the server refuses; the message is the error code that the client shows
+/// </summary>
+public class RefusedException : Exception
+{
+    public RefusedException(string code) : base(code)
+    {
+    }
+}
