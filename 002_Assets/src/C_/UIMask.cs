@@ -16,7 +16,7 @@ public class UIMaskView : GuiTreeController
         m_Mask = m_Transform.Find("Mask");
 
         Main.Inst.GlobalEvent.AddEvent(eNameUI.StartOpenUI, StartOpenUI);
-        YKApplication.Instance.GlobalEvent.AddEvent(GameEvent.UI_OPEN, OnUIOpened, false, true);
+        YKApplication.Instance.GlobalEvent.AddEvent(GameEvent.UIOpened, OnUIOpened, false, true);
     }
     
     void StartOpenUI(params object[] args)
@@ -56,6 +56,6 @@ public class UIMaskView : GuiTreeController
     {
         base.OnDestroy();
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.StartOpenUI, StartOpenUI);
-        YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UI_OPEN, OnUIOpened);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnUIOpened);
     }
 }
