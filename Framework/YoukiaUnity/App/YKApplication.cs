@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using YoukiaCore;
 using YoukiaUnity.Audio;
 using YoukiaUnity.GUI.AorUI;
@@ -50,12 +51,13 @@ namespace YoukiaUnity.App
         }
 
         /// <summary>
-        /// 创建框架管理器
+        /// 创建框架管理器与界面的输入（EventSystem）
         /// </summary>
         public virtual void Init()
         {
             AddManager(gameObject.AddComponent<ResourcesManager>());
             AddManager(new GameObject("AorUIManager").AddComponent<AorUIManager>());
+            new GameObject("EventSystem").AddComponent<EventSystem>();
             AddManager(new GraphicsManager());
             AddManager(gameObject.AddComponent<AudioManager>());
             AddManager(new SceneManager());
