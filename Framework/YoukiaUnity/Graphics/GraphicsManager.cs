@@ -22,6 +22,13 @@ namespace YoukiaUnity.Graphics
 
         public GlobalProjectorManager.ShadowType ShadowType;
 
+        public readonly ShadowManager ShadowMgr = new ShadowManager();
+
+        /// <summary>
+        /// 曝光度
+        /// </summary>
+        public float Exposure = 1f;
+
         public Camera MainCamera
         {
             get { return Camera.main; }
@@ -41,6 +48,27 @@ namespace YoukiaUnity.Graphics
                     MainCamera.enabled = !value;
                 }
             }
+        }
+
+        /// <summary>
+        /// 让对象投射阴影
+        /// </summary>
+        public void AddShadow(GameObject caster)
+        {
+            if (!ShadowMgr.Casters.Contains(caster))
+            {
+                ShadowMgr.Casters.Add(caster);
+            }
+        }
+
+        public void SetShadowCamera(Camera camera)
+        {
+            ShadowMgr.ShadowCamera = camera;
+        }
+
+        public void SetExposure(float exposure)
+        {
+            Exposure = exposure;
         }
     }
 }
