@@ -5,7 +5,7 @@ namespace YoukiaGame
 {
     /// <summary>
     /// 界面树的栈式导航：当前节点由根出发的路径（"A/B/C"）表示；
-    /// 切换时派发 UpdateUIHierarchal 与 GameTreeNodeChanged，参数为 (节点, 是否激活) 列表
+    /// 切换时先派发 GameTreeNodeChanged 再派发 UpdateUIHierarchal（打开舞台），参数为 (节点, 是否激活) 列表
     /// </summary>
     public class GUIStackManager : YKEvent
     {
@@ -77,8 +77,8 @@ namespace YoukiaGame
             CurrentPath = path;
             if (sendMsg)
             {
-                DispatchEvent(GameEvent.UpdateUIHierarchal, list);
                 DispatchEvent(GameEvent.GameTreeNodeChanged, list);
+                DispatchEvent(GameEvent.UpdateUIHierarchal, list);
             }
             return target;
         }
