@@ -58,21 +58,8 @@ public class AorImage : Image
                     }
                 }
             }
-            if (string.IsNullOrEmpty(materialPath))
+            AorUIAssetLoader.LoadMaterial(this, materialPath, delegate
             {
-                if (callback != null)
-                {
-                    callback(this);
-                }
-                return;
-            }
-            AorUIAssetLoader.LoadUIAssetAsync(materialPath, delegate (Object asset, object[] matRefs)
-            {
-                if (this == null)
-                {
-                    return;
-                }
-                material = asset as Material;
                 if (callback != null)
                 {
                     callback(this);

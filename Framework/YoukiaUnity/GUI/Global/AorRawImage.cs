@@ -25,8 +25,8 @@ public class AorRawImage : RawImage
         GrayManager.SetGray(this, gray);
     }
 
-    /// <summary>Shows the texture at path; without a path it shows nothing.</summary>
-    public void LoadImage(string path = null, CallBack<AorRawImage> callback = null)
+    /// <summary>Shows the texture at path, with materialPath as its material if one is named; without a path it shows nothing.</summary>
+    public void LoadImage(string path = null, CallBack<AorRawImage> callback = null, string materialPath = null)
     {
         if (path == null)
         {
@@ -40,10 +40,13 @@ public class AorRawImage : RawImage
                 return;
             }
             texture = asset as Texture;
-            if (callback != null)
+            AorUIAssetLoader.LoadMaterial(this, materialPath, delegate
             {
-                callback(this);
-            }
+                if (callback != null)
+                {
+                    callback(this);
+                }
+            });
         });
     }
 }

@@ -50,6 +50,24 @@ namespace YoukiaUnity.GUI.AorUI.Core
             callback(Resources.LoadAll<Sprite>(path), null);
         }
 
+        /// <summary>Gives the graphic the material at materialPath (when one is named), then calls back.</summary>
+        internal static void LoadMaterial(UnityEngine.UI.Graphic graphic, string materialPath, CallBack done)
+        {
+            if (string.IsNullOrEmpty(materialPath))
+            {
+                done();
+                return;
+            }
+            LoadUIAssetAsync(materialPath, delegate (Object asset, object[] refs)
+            {
+                if (graphic != null)
+                {
+                    graphic.material = asset as Material;
+                    done();
+                }
+            });
+        }
+
         public static void SoundPlay(string path)
         {
             YKApplication.Instance.GetManager<AudioManager>().PlaySound(path);
