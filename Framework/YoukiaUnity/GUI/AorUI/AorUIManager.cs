@@ -178,7 +178,7 @@ namespace YoukiaUnity.GUI.AorUI
             return layer;
         }
 
-        /// <summary>Loads the UI prefab at path, named after the last part of the path, and hands back its AorSwitchableUI.</summary>
+        /// <summary>Loads the UI prefab at path and hands back its AorSwitchableUI.</summary>
         public void GetUI(string path, CallBack<object> callback)
         {
             YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(path, delegate (object obj)
@@ -189,9 +189,7 @@ namespace YoukiaUnity.GUI.AorUI
                     callback(null);
                     return;
                 }
-                GameObject go = keeper.gameObject;
-                go.name = path.Substring(path.LastIndexOf('/') + 1);
-                AorSwitchableUI ui = go.GetComponent<AorSwitchableUI>();
+                AorSwitchableUI ui = keeper.GetComponent<AorSwitchableUI>();
                 AorPage page = ui as AorPage;
                 if (page != null)
                 {

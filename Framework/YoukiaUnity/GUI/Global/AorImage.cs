@@ -31,7 +31,7 @@ public class AorImage : Image
     }
 
     /// <summary>
-    /// Shows the sprite spriteName of the atlas atlasPath; then loads materialPath as its material if one is named.
+    /// Shows the sprite spriteName of the atlas atlasPath, with materialPath as its material if one is named.
     /// Without an atlas it shows nothing.
     /// </summary>
     public void LoadImage(string atlasPath = null, string spriteName = null, CallBack<AorImage> callback = null, string materialPath = null)
@@ -41,23 +41,13 @@ public class AorImage : Image
             sprite = null;
             return;
         }
-        AorUIAssetLoader.LoadAllSprites(atlasPath, delegate (Sprite[] sprites, object[] refs)
+        AorUIAssetLoader.LoadSprite(atlasPath + "/" + spriteName, delegate (Sprite loaded, object[] refs)
         {
             if (this == null)
             {
                 return;
             }
-            if (sprites != null)
-            {
-                foreach (Sprite s in sprites)
-                {
-                    if (s.name == spriteName)
-                    {
-                        sprite = s;
-                        break;
-                    }
-                }
-            }
+            sprite = loaded;
             AorUIAssetLoader.LoadMaterial(this, materialPath, delegate
             {
                 if (callback != null)

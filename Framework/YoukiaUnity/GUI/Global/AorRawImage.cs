@@ -33,7 +33,7 @@ public class AorRawImage : RawImage
             texture = null;
             return;
         }
-        AorUIAssetLoader.LoadUIAssetAsync(path, delegate (Object asset, object[] refs)
+        AorUIAssetLoader.LoadAsset(path, typeof(Texture), delegate (Object asset, object[] refs)
         {
             if (this == null)
             {

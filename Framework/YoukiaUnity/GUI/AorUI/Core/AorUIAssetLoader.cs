@@ -1,15 +1,19 @@
+using System;
 using UnityEngine;
+using UnityEngine.UI;
 using FrameWork;
 using YoukiaCore;
 using YoukiaUnity.App;
 using YoukiaUnity.Audio;
 using YoukiaUnity.Resource;
+using Object = UnityEngine.Object;
 
 namespace YoukiaUnity.GUI.AorUI.Core
 {
     /// <summary>
     /// Loads what the UI shows through the game's resource manager: prefabs (from its pool), assets, sprites and sounds.
-    /// The refs handed back are the resource references that keep an asset loaded while they are held.
+    /// The refs handed back are the resource references that keep an asset loaded while they are held (null: nothing
+    /// was found). The sprites of an atlas stand under the atlas' path: atlas/spriteName.
     /// </summary>
     public class AorUIAssetLoader : MonoBehaviour
     {
@@ -24,7 +28,34 @@ namespace YoukiaUnity.GUI.AorUI.Core
 
         public static void LoadUIAssetAsync(string path, CallBack<Object, object[]> callback)
         {
-            YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(path, delegate (object obj)
+            LoadAsset(path, typeof(Object), callback);
+        }
+
+        public static void LoadSprite(string path, CallBack<Sprite, object[]> callback)
+        {
+            LoadAsset(path, typeof(Sprite), delegate (Object asset, object[] refs)
+            {
+                callback(asset as Sprite, refs);
+            });
+        }
+
+        /// <summary>The sprites of the atlas at path (as many as the resource manager holds there).</summary>
+        public static void LoadAllSprites(string path, CallBack<Sprite[], object[]> callback)
+        {
+            LoadAsset(path, typeof(Sprite), delegate (Object asset, object[] refs)
+            {
+                callback(asset != null ? new Sprite[] { (Sprite)asset } : new Sprite[0], refs);
+            });
+        }
+
+        public static void SoundPlay(string path)
+        {
+            YKApplication.Instance.GetManager<AudioManager>().PlaySound(path);
+        }
+
+        internal static void LoadAsset(string path, Type type, CallBack<Object, object[]> callback)
+        {
+            YKApplication.Instance.GetManager<ResourcesManager>().CacheObject(path, type, delegate (object obj)
             {
                 FResourceRef resRef = obj as FResourceRef;
                 if (resRef == null)
@@ -36,29 +67,15 @@ namespace YoukiaUnity.GUI.AorUI.Core
             });
         }
 
-        public static void LoadSprite(string path, CallBack<Sprite, object[]> callback)
-        {
-            LoadUIAssetAsync(path, delegate (Object asset, object[] refs)
-            {
-                callback(asset as Sprite, refs);
-            });
-        }
-
-        /// <summary>Every sprite of an atlas; no refs: the sprites are held by the caller.</summary>
-        public static void LoadAllSprites(string path, CallBack<Sprite[], object[]> callback)
-        {
-            callback(Resources.LoadAll<Sprite>(path), null);
-        }
-
         /// <summary>Gives the graphic the material at materialPath (when one is named), then calls back.</summary>
-        internal static void LoadMaterial(UnityEngine.UI.Graphic graphic, string materialPath, CallBack done)
+        internal static void LoadMaterial(Graphic graphic, string materialPath, CallBack done)
         {
             if (string.IsNullOrEmpty(materialPath))
             {
                 done();
                 return;
             }
-            LoadUIAssetAsync(materialPath, delegate (Object asset, object[] refs)
+            LoadAsset(materialPath, typeof(Material), delegate (Object asset, object[] refs)
             {
                 if (graphic != null)
                 {
@@ -66,11 +83,6 @@ namespace YoukiaUnity.GUI.AorUI.Core
                     done();
                 }
             });
-        }
-
-        public static void SoundPlay(string path)
-        {
-            YKApplication.Instance.GetManager<AudioManager>().PlaySound(path);
         }
     }
 }
