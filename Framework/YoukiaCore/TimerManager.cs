@@ -26,6 +26,11 @@ namespace YoukiaCore
         private static TimerManagerUpdater _updater;
 
         /// <summary>
+        /// 战斗场景更新时设置：期间添加的定时器交给场景，按战斗帧计时（参数：间隔、回调、调用次数）
+        /// </summary>
+        public static Action<float, Action, int> FrameTimer;
+
+        /// <summary>
         /// 添加定时器
         /// </summary>
         /// <param name="nDuration">间隔（秒）</param>
@@ -36,6 +41,11 @@ namespace YoukiaCore
         /// <param name="bIgonreTimeScale">同 isUseUnScaleTime</param>
         public static void AddTimer(float nDuration, Action actionFunc, bool isOnce = false, bool isUseUnScaleTime = false, int nLoop = 0, bool bIgonreTimeScale = false)
         {
+            if (FrameTimer != null)
+            {
+                FrameTimer(nDuration, actionFunc, isOnce ? 1 : nLoop);
+                return;
+            }
             if (_updater == null)
             {
                 GameObject go = new GameObject("TimerManager");

@@ -2,15 +2,11 @@ using System;
 
 namespace YoukiaCore
 {
-    /// <summary>A mutable 2D vector in double precision: the battle's ground plane (x, y).</summary>
-    public partial class YKVector2d
+    /// <summary>A 2D vector in double precision (a value): the battle's ground plane (x, y). Set and Add change the vector they are called on.</summary>
+    public partial struct YKVector2d
     {
         public double x;
         public double y;
-
-        public YKVector2d()
-        {
-        }
 
         public YKVector2d(double x, double y)
         {
@@ -18,15 +14,9 @@ namespace YoukiaCore
             this.y = y;
         }
 
-        public static YKVector2d Zero
-        {
-            get { return new YKVector2d(0, 0); }
-        }
+        public static readonly YKVector2d Zero = new YKVector2d(0, 0);
 
-        public static YKVector2d One
-        {
-            get { return new YKVector2d(1, 1); }
-        }
+        public static readonly YKVector2d One = new YKVector2d(1, 1);
 
         public double this[int index]
         {
@@ -121,6 +111,26 @@ namespace YoukiaCore
         public static YKVector2d operator /(YKVector2d a, double d)
         {
             return new YKVector2d(a.x / d, a.y / d);
+        }
+
+        public static bool operator ==(YKVector2d a, YKVector2d b)
+        {
+            return a.x == b.x && a.y == b.y;
+        }
+
+        public static bool operator !=(YKVector2d a, YKVector2d b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is YKVector2d && this == (YKVector2d)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (y.GetHashCode() << 1);
         }
 
         public override string ToString()
