@@ -8,7 +8,7 @@ public class BattleTests
 {
     static bool _loaded;
 
-    /// <summary>The battle tables, imported as Main.setupBattleSystem imports them.</summary>
+    /// <summary>The battle tables, imported as Main.setupBattleSystem imports them (a table that is not there is left out, as there).</summary>
     internal static void LoadTables()
     {
         if (_loaded)
@@ -18,18 +18,30 @@ public class BattleTests
         while (!File.Exists(Path.Combine(dir, "Lorbebex.sln")))
             dir = Path.GetDirectoryName(dir);
         dir = Path.Combine(dir, "Resources", "BattleSystem");
-        string T(string name) => File.ReadAllText(Path.Combine(dir, name + ".txt"));
-        ConfigManager.Instance.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(T("Skills/CircleSkillConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, DamageEffectConfig>(T("Effects/DamageEffectConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, RageEffectConfig>(T("Effects/RageEffectConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, StiffEffectConfig>(T("Effects/StiffEffectConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, HealEffectConfig>(T("Effects/HealEffectConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, ShieldEffectConfig>(T("Effects/ShieldEffectConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleBehaviorConfig>(T("BattleBehaviorConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattlePointsConfig>(T("BattlePointsConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleConstConfig>(T("BattleConstConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleConfig>(T("BattleConfig"));
-        ConfigManager.Instance.ImportStrInfo<BattleRoleConfig>(T("BattleRoleConfig"));
+        System.Func<string, string> T = name => File.Exists(Path.Combine(dir, name + ".txt")) ? File.ReadAllText(Path.Combine(dir, name + ".txt")) : null;
+        ConfigManager m = ConfigManager.Instance;
+        foreach (string name in new[] { "AggroSkill", "BulletSkill", "CircleSkill", "TargetLockSkill" })
+        {
+            string text = T("Skills/" + name + "Config");
+            if (name == "AggroSkill") m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(text);
+            if (name == "BulletSkill") m.ImportStrInfo<BattleSkillConfig, BulletSkillConfig>(text);
+            if (name == "CircleSkill") m.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(text);
+            if (name == "TargetLockSkill") m.ImportStrInfo<BattleSkillConfig, TargetLockSkillConfig>(text);
+        }
+        m.ImportStrInfo<BattleEffectConfig, DamageEffectConfig>(T("Effects/DamageEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, RageEffectConfig>(T("Effects/RageEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, StiffEffectConfig>(T("Effects/StiffEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, HealEffectConfig>(T("Effects/HealEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, ShieldEffectConfig>(T("Effects/ShieldEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, BuffEffectConfig>(T("Effects/BuffEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, DispelEffectConfig>(T("Effects/DispelEffectConfig"));
+        m.ImportStrInfo<BattleEffectConfig, TauntEffectConfig>(T("Effects/TauntEffectConfig"));
+        m.ImportStrInfo<BulletConfig, TrackBulletConfig>(T("Bullets/TrackBulletConfig"));
+        m.ImportStrInfo<BattleBehaviorConfig>(T("BattleBehaviorConfig"));
+        m.ImportStrInfo<BattlePointsConfig>(T("BattlePointsConfig"));
+        m.ImportStrInfo<BattleConstConfig>(T("BattleConstConfig"));
+        m.ImportStrInfo<BattleConfig>(T("BattleConfig"));
+        m.ImportStrInfo<BattleRoleConfig>(T("BattleRoleConfig"));
         BattleLang.InitLanguagePackage(T("BattleLanguagePackage"));
     }
 
@@ -153,5 +165,144 @@ public class BattleTests
         Assert.Equal(1, lost.VictorCamp);
         Assert.Equal(0, lost.BattleIndex);
         Assert.NotEqual(Outcome(Run(Data(1), null, null)), Outcome(Run(Data(2), null, null)));
+    }
+
+    /// <summary>A battle whose roles stand still (no AI), started: its rules act only when a test makes them.</summary>
+    static ThreeKingdomsBattle Still(out BattleScene scene)
+    {
+        LoadTables();
+        scene = new BattleScene();
+        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, Data(7));
+        battle.Start();
+        foreach (BattleRole role in battle.Attackers)
+            role.SetAIEnable(false);
+        foreach (BattleRole role in battle.Defensers[0])
+            role.SetAIEnable(false);
+        return battle;
+    }
+
+    static void Add(BattleRole caster, BattleRole target, long effectId)
+    {
+        Effect e = Effect.CreateEffect<Effect>(ConfigManager.Instance.GetConfigFromDic<BattleEffectConfig>(effectId).GetObject());
+        e.Init(caster, new Dictionary<string, object>());
+        target.AddEffects(e);
+    }
+
+    static void Frames(BattleScene scene, int n)
+    {
+        for (int i = 0; i < n; i++)
+            scene.Update();
+    }
+
+    [Fact]
+    public void DamageMissesWithoutHitCritsWithCritAndAShieldTakesItUpToItsAmountWhileHealRaisesHp()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole hero = battle.Attackers[0], enemy = battle.Defensers[0][0];
+        uint brief;
+        hero.Data[ERoleProperty.Hit] = 0;
+        Assert.Equal(0, BattleUtils.CorrectionDamage(hero, enemy, 100, out brief));
+        Assert.Equal((uint)EBattleBriefErrorKind.Dodge_1, brief);
+        hero.Data[ERoleProperty.Hit] = 1;
+        hero.Data[ERoleProperty.Crit] = 1;
+        Assert.Equal(135, BattleUtils.CorrectionDamage(hero, enemy, 100, out brief), 6);
+
+        hero.Data[ERoleProperty.Hp] = 1000;
+        ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(5).GetObject().OnEvent(hero, new Dictionary<string, object>());
+        Frames(scene, 1);
+        Assert.True(hero.Data[ERoleProperty.Hp] > 1000);
+        Assert.True(hero.StatusCheck((uint)ERoleStatus.Shield));
+        double shield = hero.Shields()[0].RealShield;
+        int part = (int)(shield / 2);
+        Assert.True(part > 0);
+        Assert.Equal(0, BattleUtils.ApplyShield(hero, part));
+        Assert.Equal(shield - part, hero.Shields()[0].RealShield, 6);
+        Assert.Equal(100, BattleUtils.ApplyShield(hero, shield - part + 100), 6);
+    }
+
+    [Fact]
+    public void ABuffLastsItsDurationOrUntilADispelOfItsType()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole hero = battle.Attackers[0], enemy = battle.Defensers[0][0];
+        double strength = hero.Data[ERoleProperty.Strength];
+        Add(hero, hero, 25);
+        Frames(scene, 1);
+        Assert.Equal(strength + 50, hero.Data[ERoleProperty.Strength]);
+        Frames(scene, 30 * 5 + 2);
+        Assert.Equal(strength, hero.Data[ERoleProperty.Strength]);
+
+        Add(hero, hero, 25);
+        Frames(scene, 1);
+        Add(enemy, hero, 26);
+        Frames(scene, 2);
+        Assert.Equal(strength, hero.Data[ERoleProperty.Strength]);
+    }
+
+    [Fact]
+    public void ASkillHitStiffensItsTargetsForTheEffectsDuration()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole hero = battle.Attackers[0], enemy = battle.Defensers[0][0];
+        hero.Position = enemy.Position + new YKVector2d(-2, 0);
+        double hp = enemy.Data[ERoleProperty.Hp];
+        ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(2).GetObject().OnEvent(hero, new Dictionary<string, object>());
+        Frames(scene, 1);
+        Assert.True(enemy.Data[ERoleProperty.Hp] < hp);
+        Assert.IsType<StiffBehavior>(enemy.CurrentBehavior);
+        Frames(scene, 31);
+        Assert.IsNotType<StiffBehavior>(enemy.CurrentBehavior);
+    }
+
+    [Fact]
+    public void TheAIsTargetIsTheHighestAggroInAlertRangeThenTheNearestUnlessATauntLocksIt()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole hero = battle.Attackers[0], near = battle.Defensers[0][0], far = battle.Defensers[0][1];
+        hero.Position = new YKVector2d(0, 0);
+        near.Position = new YKVector2d(5, 0);
+        far.Position = new YKVector2d(10, 0);
+        List<SceneObject> enemies = new List<SceneObject> { far, near };
+        hero.Aggro.Update(enemies);
+        Assert.Same(near, hero.Aggro.Target);
+        far.Data[ERoleProperty.Aggro] = near.Data[ERoleProperty.Aggro] + 1;
+        hero.Aggro.Update(enemies);
+        Assert.Same(far, hero.Aggro.Target);
+        far.Position = new YKVector2d(100, 0);
+        hero.Aggro.Update(enemies);
+        Assert.Same(near, hero.Aggro.Target);
+
+        Add(far, hero, 27);
+        Frames(scene, 1);
+        hero.Aggro.Update(enemies);
+        Assert.Same(far, hero.Aggro.Target);
+        Frames(scene, 30 * 3 + 2);
+        hero.Aggro.Update(enemies);
+        Assert.Same(near, hero.Aggro.Target);
+    }
+
+    [Fact]
+    public void AnArrowFliesToItsTargetAndHitsItOnArrival()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole archer = battle.Attackers[1], enemy = battle.Defensers[0][0];
+        archer.Position = new YKVector2d(0, 0);
+        enemy.Position = new YKVector2d(10, 0);
+        archer.Aggro.Update(new List<SceneObject> { enemy });
+        double hp = enemy.Data[ERoleProperty.Hp];
+        ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(4).GetObject().OnEvent(archer, new Dictionary<string, object>());
+        List<Bullet> bullets = scene.Query<Bullet>(null, null);
+        Assert.Single(bullets);
+        Frames(scene, 5);
+        Assert.Equal(hp, enemy.Data[ERoleProperty.Hp]);
+        Assert.True(bullets[0].Position.x > 0);
+        Frames(scene, 30);
+        Assert.True(enemy.Data[ERoleProperty.Hp] < hp);
+        Assert.Empty(scene.Query<Bullet>(null, null));
     }
 }
