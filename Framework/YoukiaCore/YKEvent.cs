@@ -14,11 +14,11 @@ namespace YoukiaCore
             public bool Once;
         }
 
-        readonly Dictionary<Enum, List<Listener>> _events = new Dictionary<Enum, List<Listener>>();
+        readonly Dictionary<object, List<Listener>> _events = new Dictionary<object, List<Listener>>();
 
         /// <param name="isCalledOnce">派发一次后自动移除</param>
         /// <param name="isUnique">同一回调已登记时不再登记</param>
-        public void AddEvent(Enum type, EventCallBack call, bool isCalledOnce = false, bool isUnique = false)
+        public void AddEvent(object type, EventCallBack call, bool isCalledOnce = false, bool isUnique = false)
         {
             List<Listener> list;
             if (!_events.TryGetValue(type, out list))
@@ -33,7 +33,7 @@ namespace YoukiaCore
             list.Add(new Listener { Call = call, Once = isCalledOnce });
         }
 
-        public void RemoveEvent(Enum type, EventCallBack call)
+        public void RemoveEvent(object type, EventCallBack call)
         {
             List<Listener> list;
             if (_events.TryGetValue(type, out list))
@@ -42,24 +42,24 @@ namespace YoukiaCore
             }
         }
 
-        public void RemoveEvent(Enum type)
+        public void RemoveEvent(object type)
         {
             _events.Remove(type);
         }
 
-        public bool ContainedEvent(Enum type)
+        public bool ContainedEvent(object type)
         {
             List<Listener> list;
             return _events.TryGetValue(type, out list) && list.Count > 0;
         }
 
-        public bool ContainedEvent(Enum type, EventCallBack call)
+        public bool ContainedEvent(object type, EventCallBack call)
         {
             List<Listener> list;
             return _events.TryGetValue(type, out list) && list.Exists(l => l.Call == call);
         }
 
-        public void DispatchEvent(Enum type, params object[] args)
+        public void DispatchEvent(object type, params object[] args)
         {
             List<Listener> list;
             if (!_events.TryGetValue(type, out list))
