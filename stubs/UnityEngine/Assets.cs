@@ -98,6 +98,12 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }
