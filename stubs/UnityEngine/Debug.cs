@@ -15,6 +15,14 @@ namespace UnityEngine
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
 
+        public static void Assert(bool condition, object message)
+        {
+            if (!condition)
+            {
+                Write(LogType.Assert, message);
+            }
+        }
+
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
