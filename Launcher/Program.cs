@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Launcher
+{
+    /// <summary>
+    /// What the Unity player and the first scene do: the scene's root "Main" with the game's Main component,
+    /// then the frame loop at 30 frames a second. Commands typed on standard input run between frames:
+    ///   show              the active UI, one line per active node: path, text/image/toggle/slider/input
+    ///   click PATH        a touch on that node (pointer enter, down, up, click, exit)
+    ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
+    ///   wait N            runs N frames
+    ///   quit              quits the player
+    /// A few frames run at the start and after each command.
+    /// </summary>
+    public static class Program
+    {
+        const int FramesAfterCommand = 5;
+
+        public static int Main(string[] args)
+        {
+            Type mainType = Assembly.Load("Assembly-CSharp").GetType("Main");
+            if (mainType == null)
+            {
+                Console.Error.WriteLine("The game's Main class is not in the build.");
+                return 1;
+            }
+            bool quit = false;
+            Application.quitting += () => quit = true;
+            BlockingCollection<string> commands = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    commands.Add(line);
+                }
+                commands.CompleteAdding();
+            });
+            reader.IsBackground = true;
+            reader.Start();
+
+            new GameObject("Main").AddComponent(mainType);
+            EngineLoop.Run(FramesAfterCommand);
+            Stopwatch clock = Stopwatch.StartNew();
+            long frames = 0;
+            while (!quit)
+            {
+                string command;
+                if (commands.TryTake(out command))
+                {
+                    Execute(command.Trim());
+                    EngineLoop.Run(FramesAfterCommand);
+                    continue;
+                }
+                if (commands.IsCompleted)
+                {
+                    break;
+                }
+                EngineLoop.Step();
+                frames++;
+                int wait = (int)(frames * 1000 / 30 - clock.ElapsedMilliseconds);
+                if (wait > 0)
+                {
+                    Thread.Sleep(wait);
+                }
+                else if (wait < -1000)
+                {
+                    frames = clock.ElapsedMilliseconds * 30 / 1000;
+                }
+            }
+            return 0;
+        }
+
+        static void Execute(string command)
+        {
+            string[] parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return;
+            }
+            switch (parts[0])
+            {
+                case "show":
+                    foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                    {
+                        if (t.parent == null && t is RectTransform)
+                        {
+                            Show(t, t.name);
+                        }
+                    }
+                    break;
+                case "click":
+                    WithNode(parts, 2, Click);
+                    break;
+                case "input":
+                    WithNode(parts, 2, go => TypeInto(go, parts.Length > 2 ? parts[2] : ""));
+                    break;
+                case "wait":
+                    int n;
+                    EngineLoop.Run(parts.Length > 1 && int.TryParse(parts[1], out n) ? n : 1);
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine("? " + command);
+                    break;
+            }
+        }
+
+        static void WithNode(string[] parts, int count, Action<GameObject> action)
+        {
+            GameObject go = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
+            if (go == null)
+            {
+                Console.WriteLine("no active node " + (parts.Length > 1 ? parts[1] : ""));
+                return;
+            }
+            action(go);
+        }
+
+        static void Show(Transform t, string path)
+        {
+            if (!t.gameObject.activeSelf)
+            {
+                return;
+            }
+            StringBuilder line = new StringBuilder(path);
+            foreach (Component c in t.GetComponents<Component>())
+            {
+                Behaviour b = c as Behaviour;
+                if (b != null && !b.enabled)
+                {
+                    continue;
+                }
+                if (c is InputField input)
+                {
+                    line.Append(" input=").Append(Quote(input.text));
+                }
+                else if (c is Text text)
+                {
+                    line.Append(" text=").Append(Quote(text.text));
+                }
+                else if (c is Image image)
+                {
+                    line.Append(" image=").Append(image.sprite != null ? image.sprite.name : "none");
+                }
+                else if (c is RawImage raw)
+                {
+                    line.Append(" image=").Append(raw.texture != null ? raw.texture.name : "none");
+                }
+                else if (c is Toggle toggle)
+                {
+                    line.Append(" toggle=").Append(toggle.isOn ? "on" : "off");
+                }
+                else if (c is Slider slider)
+                {
+                    line.Append(" slider=").Append(slider.value.ToString(CultureInfo.InvariantCulture));
+                }
+                else if (c is Button)
+                {
+                    line.Append(" button");
+                }
+            }
+            Console.WriteLine(line);
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform child = t.GetChild(i);
+                Show(child, path + "/" + child.name);
+            }
+        }
+
+        static string Quote(string s)
+        {
+            return "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\"";
+        }
+
+        /// <summary>What the input module raises for a touch that starts and ends on the node.</summary>
+        static void Click(GameObject go)
+        {
+            Vector3 p = go.transform.position;
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = go };
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+            GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            data.pointerPress = pressed;
+            if (pressed != null)
+            {
+                ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+                if (pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go))
+                {
+                    ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
+                }
+            }
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+        }
+
+        static void TypeInto(GameObject go, string text)
+        {
+            InputField field = go.GetComponent<InputField>();
+            if (field == null)
+            {
+                Console.WriteLine("no InputField on " + go.name);
+                return;
+            }
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+        }
+    }
+}
