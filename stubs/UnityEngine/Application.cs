@@ -23,30 +23,15 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static string version
-        {
-            get { return "1.0"; }
-        }
-
-        public static NetworkReachability internetReachability
-        {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
-
         /// <summary>The folder of the game's data: the repository's root (the folder that holds Resources/).</summary>
         public static string dataPath
         {
             get { return Path.GetDirectoryName(Resources.Root); }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
         public static string persistentDataPath
         {
-            get { return Path.Combine(Path.GetTempPath(), "Lorbebex", "persistent"); }
+            get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Lorbebex", "persistent")).FullName; }
         }
 
         /// <summary>Raised when the player quits (the launcher ends its loop on it).</summary>
@@ -87,12 +72,5 @@ namespace UnityEngine
         LandscapeRight = 4,
         AutoRotation = 5,
         Landscape = 3
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable,
-        ReachableViaCarrierDataNetwork,
-        ReachableViaLocalAreaNetwork
     }
 }
