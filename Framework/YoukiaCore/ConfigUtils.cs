@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Globalization;
+using System.Reflection;
 
 namespace YoukiaCore
 {
@@ -21,11 +23,27 @@ namespace YoukiaCore
         }
 
         /// <summary>
-        /// 配置的副本（配置的字段只整体替换，不就地修改，逐字段复制即可）
+        /// 配置的副本：数组与 List 也复制一份（所引用的配置不复制）
         /// </summary>
         public static T DeepCopy<T>(T config) where T : Config
         {
-            return (T)config.Copy();
+            T copy = (T)config.Copy();
+            for (Type type = copy.GetType(); type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = field.GetValue(copy);
+                    if (value is Array)
+                    {
+                        field.SetValue(copy, ((Array)value).Clone());
+                    }
+                    else if (value is IList)
+                    {
+                        field.SetValue(copy, Activator.CreateInstance(value.GetType(), value));
+                    }
+                }
+            }
+            return copy;
         }
 
         public static object GetConfigValue(Config config, string fieldName)
@@ -35,7 +53,7 @@ namespace YoukiaCore
 
         public static void SetConfigValue(Config config, string fieldName, object value)
         {
-            var field = config.GetType().GetField(fieldName);
+            FieldInfo field = config.GetType().GetField(fieldName);
             if (value is IConvertible && !field.FieldType.IsInstanceOfType(value))
             {
                 value = Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture);
