@@ -82,6 +82,18 @@ namespace UnityEngine
             Time.ResetClock();
         }
 
+        /// <summary>At the end of the frame destroys every scene root that DontDestroyOnLoad does not keep (a single-mode scene load).</summary>
+        internal static void UnloadScene()
+        {
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                if (go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad)
+                {
+                    ScheduleDestroy(go, 0f);
+                }
+            }
+        }
+
         internal static GameObject[] AllGameObjects()
         {
             return s_Objects.ToArray();
@@ -309,33 +321,6 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e, mb);
                 return null;
             }
-        }
-
-        internal static bool CallMessage(MonoBehaviour mb, string method, object value)
-        {
-            MethodInfo m = null;
-            if (value != null)
-            {
-                m = FindMethod(mb.GetType(), method, true);
-            }
-            if (m == null)
-            {
-                m = FindMethod(mb.GetType(), method, false);
-                if (m == null)
-                {
-                    m = FindMethod(mb.GetType(), method, true);
-                }
-            }
-            if (m == null)
-            {
-                return false;
-            }
-            object r = Invoke(mb, m, m.GetParameters().Length == 1 ? new[] { value } : null);
-            if (r is IEnumerator routine && mb.m_GameObject.activeInHierarchy)
-            {
-                StartCoroutine(mb, routine, null);
-            }
-            return true;
         }
 
         // ----- coroutines -----

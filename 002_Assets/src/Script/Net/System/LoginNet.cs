@@ -279,7 +279,7 @@ public class LoginNet : GameNetBase
                     }
                 }
             }
-        }, NetDef.SendType.normal);
+        }, NetDef.SendType.block);
     }
 
     /// <summary>
