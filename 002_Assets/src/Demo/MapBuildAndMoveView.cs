@@ -7,7 +7,6 @@ using YoukiaUnity.App;
 using YoukiaUnity.GUI.AorUI;
 using YoukiaCore;
 using DG.Tweening;
-using YoukiaUnity.Config;
 
 #pragma warning disable 0414
 public class MapBuildAndMoveView : MonoSwitch

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using YoukiaUnity.App;
-using YoukiaUnity.Graphic;
 using YoukiaUnity.Resource;
 using YoukiaUnity.UI;
 using YoukiaUnity.Extensions;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SystemFramework.Utils;
-using ErlType;
 using UnityEngine;
 using SDK;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ErlType;
 using SDK;
 using DG.Tweening;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using YoukiaUnity.Graphics;
 using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI;
 using YoukiaUnity.GUI.AorUI.layout;
-using YoukiaUnity.GUI.Renderer;
 using YoukiaUnity.Resource;
 
 public class HeroWindowController : GuiTreeController

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Demo.Stage;
 using FrameWork;
-using Game.Res;
 using Mail;
 using OrangeGame.GlobalLogic;
 using Res;

@@ -18,7 +18,7 @@ using Common;
 using Message.Chat.Protocol.ChatC;
 using System;
 using BattleSystem;
-using BattleSystem.ThreeKingdomsBattle;
+using static BattleSystem.ThreeKingdomsBattle;
 using Utils;
 using YoukiaUnity.App;
 using YoukiaUnity.Audio;

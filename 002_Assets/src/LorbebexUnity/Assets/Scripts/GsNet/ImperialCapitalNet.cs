@@ -1,5 +1,4 @@
 using YoukiaCore;
-using DataAccess;
 using p4;
 using UnityEngine;
 

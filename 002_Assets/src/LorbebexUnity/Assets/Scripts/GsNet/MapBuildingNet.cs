@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DataAccess;
 using YoukiaCore;
 using p4;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using YoukiaUnity.Config;
 using YoukiaUnity.App;
 using static Def;
 using YoukiaUnity.GUI.AorUI;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using YoukiaCore;
 using YoukiaUnity.App;
-using YoukiaUnity.AssetBundle;
 using YoukiaUnity.GUI.AorUI.Components;
 
 public class MainLeftView : MonoSwitch

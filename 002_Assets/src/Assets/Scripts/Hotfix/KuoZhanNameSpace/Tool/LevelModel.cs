@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System;
 using YoukiaUnity;
 using YoukiaUnity.UGUI;
-using YoukiaUnity.Animation;
 
 public class LevelModel : ModelBase
 {

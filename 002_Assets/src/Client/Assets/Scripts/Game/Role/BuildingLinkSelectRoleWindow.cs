@@ -5,7 +5,6 @@ using YoukiaUnity.Configs.MainData;
 using UnityEngine.UI;
 using System;
 using GameStruct;
-using Config;
 using ProtoObject;
 
 /// <summary>

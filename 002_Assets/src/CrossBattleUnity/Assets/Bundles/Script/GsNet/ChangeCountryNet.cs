@@ -1,4 +1,3 @@
-using DataAccess;
 using YoukiaCore;
 using p4;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DataAccess;
 using YoukiaCore;
 using p4;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using YoukiaUnity.App;
-using YoukiaUnity.Graphic;
 using YoukiaUnity.GUI;
 using static Def;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using YoukiaUnity.Resource;
 using DG.Tweening;
-using YoukiaUnity.Config;
  
 public class BuildingBuildCircle : YoukiaUnity.App.MonoSwitch
 {

@@ -6,7 +6,6 @@ using YoukiaUnity.App;
 using YoukiaCore;
 using YoukiaUnity.Resource;
 using YoukiaUnity.GUI.AorUI.Components;
-using YoukiaUnity.Effect;
 using YoukiaUnity.GUI.AorUI.events;
 using YoukiaUnity.GUI.AorUI.Core;
 

@@ -8,7 +8,6 @@ using YoukiaUnity.Stage;
 using YoukiaUnity.GUI.AorUI.Core;
 using YoukiaUnity.GUI.Binders;
 using UnityEngine.Events;
-using YoukiaUnity.GUI.Text;
 using UnityEngine.UI;
 using YoukiaUnity.GUI.AorUI.layout;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI.Core;
 using YoukiaUnity.GUI.AorUI.layout;
-using YoukiaUnity.Application.JsonClasses;
 using System.Collections.Generic;
 
 public class UserLvUpPanelController : GuiTreeController

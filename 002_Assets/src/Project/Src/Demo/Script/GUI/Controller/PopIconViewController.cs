@@ -11,7 +11,6 @@ using YoukiaCore;
 using YoukiaUnity.App;
 using YoukiaUnity;
 using YoukiaUnity.Gesture;
-using YoukiaUnity.GUI.Effect;
 using YoukiaBridge;
 
 public class PopIconViewController : GuiTreeController

@@ -1,4 +1,3 @@
-using Config;
 using FrameWork.Helper;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,9 +9,7 @@ using YoukiaUnity.GUI;
 using FrameWork.GUI;
 using FrameWork.App;
 using UnityEngine.UI;
-using Sequence;
 using Base;
-using YoukiaUnity.Game.Model;
 
 class FirstWeekActivityController : GuiTreeController
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using YoukiaCore;
 using YoukiaUnity.App;
-using YoukiaUnity.Config;
 using YoukiaUnity.GUI.AorUI.events;
 
 public class SociatyMemberItem : MonoSwitch
