@@ -106,7 +106,7 @@ public class DuelLookController : GuiTreeController
 			YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Resource.ResourcesManager>().PoolMg.CleanPool();
 			YoukiaUnity.App.YKApplication.Instance.GetManager<YoukiaUnity.Stage.StageManager>().CurrentStage.ShowLoading( ()=> {
 				ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage);
-				YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(Demo.eNameUI.SetLoadingCompleteClose);
+				YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompleteClose);
 			});
 
 		});
