@@ -37,7 +37,7 @@ public class CrossBattleNet : GameNetBase
             ErlKVMessage _msg = new ErlKVMessage("/game/cross_battle_port/get_battle_server");
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -70,7 +70,7 @@ public class CrossBattleNet : GameNetBase
                     if (callBack != null)
                         callBack();
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     GameUtils.PrintCmdInfo(msg, "kuafuxinxi", Color.red);
@@ -97,7 +97,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
@@ -113,7 +113,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     GameUtils.PrintCmdInfo(msg, "NetCmd.GET_CROSS_BATTLE_SEASON_INFO", Color.red);
@@ -125,7 +125,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -140,14 +140,14 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     if (callBack != null)
                     {
                         callBack();
                     }
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
@@ -163,14 +163,14 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     if (callBack != null)
                     {
                         callBack();
                     }
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
@@ -185,7 +185,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = obj as ErlKVMessage;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -213,7 +213,7 @@ public class CrossBattleNet : GameNetBase
                     
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     GameUtils.PrintCmdInfo(msg, "GET_CROSS_BATTLE_MY_SOCIATY_RANK_INFO", Color.red);
@@ -239,7 +239,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -274,7 +274,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ public class CrossBattleNet : GameNetBase
             }
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -317,7 +317,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ public class CrossBattleNet : GameNetBase
             _msg.addValue("wheel", new ErlInt(round));
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -356,7 +356,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -395,7 +395,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
         /// <summary>
@@ -409,7 +409,7 @@ public class CrossBattleNet : GameNetBase
 
             Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state == NetDef.ReceiveFunState.OK)
+                if (state == NetDef.ReceiveFunState.ok)
                 {
                     ErlKVMessage msg = (ErlKVMessage)obj;
                     ErlArray erlArr = msg.getValue("msg") as ErlArray;
@@ -420,7 +420,7 @@ public class CrossBattleNet : GameNetBase
                     }
 
                 }
-            }, NetDef.SendType.PROMPTLY);
+            }, NetDef.SendType.block);
         }
 
 
