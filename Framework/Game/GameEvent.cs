@@ -1,24 +1,13 @@
 namespace YoukiaGame
 {
-    // Global event keys.
+    // Global event keys of the UI framework.
     public enum GameEvent
     {
-        GraphicsDrawObstructionChange,
-        UpdateUIHierarchal,
-        UI_CLOSED,
-        UI_OPENED,
-        UI_OPEN,
-        EVENT_UI_OPEN,
-        EVENT_UI_CLOSE,
         UIOpened,
         UIClosed,
+        UpdateUIHierarchal,
         GameTreeNodeChanged,
-        UI_CloseWindow,
-        Opened,
-        Closed,
-        OnUIClosed,
-        OnClosesOw,
-        OnPopUpWindow,
+        GraphicsDrawObstructionChange,
         ui_unity_open_window_from_loading
     }
 }
