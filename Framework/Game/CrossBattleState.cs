@@ -7,6 +7,5 @@ public enum CrossBattleState
     SynData,
     SynData2,
     Opened,
-    preparing,
-    Close
+    preparing
 }

@@ -464,7 +464,7 @@ public class MapTopUIPanel : MonoSwitch
                     }
                 }
             }
-            else if (CrossBattleModel.Inst.CurState == CrossBattleState.Close || CrossBattleModel.Inst.CurState == CrossBattleState.SynData2 || CrossBattleModel.Inst.CurState == CrossBattleState.SynData)
+            else if (CrossBattleModel.Inst.CurState == CrossBattleState.Closed || CrossBattleModel.Inst.CurState == CrossBattleState.SynData2 || CrossBattleModel.Inst.CurState == CrossBattleState.SynData)
             {
                 m_btnCrossBattleTimer.text = Lang.get("CrossBattle_Season_Btn_1");
             }   
