@@ -1,12 +1,12 @@
+// UISortModel keeps one sort state per type 0..5; the near-map ones (0, 1) are saved locally.
 public enum UISortType
 {
-    None,
-    HeroView,
-    NearMapResource,
     NearMapArmy,
-    NearMapArmy_interServer,
+    NearMapResource,
+    HeroView,
     ArtificeSelectHero,
     FormationSelect,
     HeroPiece,
-    End
+    End,
+    NearMapArmy_interServer
 }

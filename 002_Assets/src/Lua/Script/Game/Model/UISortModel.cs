@@ -88,7 +88,7 @@ public class UISortModel:ModelBase
 
         data.m_nSelectIndex.AddRange(selectIndex);
 
-        if (type == UISortType.None || type == UISortType.NearMapResource)
+        if (type == UISortType.NearMapArmy || type == UISortType.NearMapResource)
         {
             //保存数据
             PlayerPrefsManager.Instance.SetThingsAround(type, data);
