@@ -1,9 +1,10 @@
+// The rank window's tabs 0..2 are the person ranks; the group ranks follow.
 public enum CrossBattleRankType
 {
-    GroupScore,
     Score,
     AttackCity,
     Feats,
+    GroupScore,
     GroupAttackCity,
     GroupFeats
 }

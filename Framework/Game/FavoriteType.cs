@@ -1,7 +1,8 @@
+// The favourite window's buttons 1..3.
 public enum FavoriteType
 {
-    Other,
-    Resourse,
+    Resourse = 1,
     Friend,
-    Hostility
+    Hostility,
+    Other
 }

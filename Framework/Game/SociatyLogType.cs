@@ -1,6 +1,7 @@
+// Log tabs 1..5 (SociatyLogType_1..5).
 public enum SociatyLogType
 {
-    Annoucement,
+    Annoucement = 1,
     City,
     Task,
     Donate,

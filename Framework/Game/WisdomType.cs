@@ -1,5 +1,6 @@
+// Wisdom tabs 1, 2.
 public enum WisdomType
 {
-    Military,
+    Military = 1,
     Affair
 }
