@@ -15,10 +15,8 @@ public class AorImage : Image
         set { Color c = color; c.a = value; color = c; }
     }
 
-    public bool CanRaycast
-    {
-        set { raycastTarget = value; }
-    }
+    /// <summary>Whether the pointer's rays stop on this image (the UI stand-in casts no rays: kept as state).</summary>
+    public bool CanRaycast { get; set; } = true;
 
     public bool IsGray
     {

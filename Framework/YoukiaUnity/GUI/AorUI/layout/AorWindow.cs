@@ -1,6 +1,4 @@
-using YoukiaUnity.GUI.AorUI.layout;
-
-namespace YoukiaUnity.GUI.AorUI.Core
+namespace YoukiaUnity.GUI.AorUI.layout
 {
     /// <summary>A window of its own, opened in the current page.</summary>
     public class AorWindow : AorWindowBase
