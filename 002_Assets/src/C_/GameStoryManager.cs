@@ -79,7 +79,7 @@ public class GameStoryManager
     /// </summary>
     public void OnRegisterListener()
     {
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleEvent.RoundReady, BattleRoundReady, false, true);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleEvent.BattleRoundReady, BattleRoundReady, false, true);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleEvent.BattleStart, BattleStart, false, true);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EAvatarEvent.AttackSkill, UseSkill, false, false);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(StoryTriggerCondition.HpPercent, HpPercent, false, false);
@@ -93,7 +93,7 @@ public class GameStoryManager
 
     public void OnCancelListener()
     {
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EBattleEvent.RoundReady, BattleRoundReady);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EBattleEvent.BattleRoundReady, BattleRoundReady);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EBattleEvent.BattleStart, BattleStart);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EAvatarEvent.AttackSkill, UseSkill);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(StoryTriggerCondition.HpPercent, HpPercent);

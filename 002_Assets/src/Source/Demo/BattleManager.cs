@@ -168,14 +168,14 @@ public class BattleManager : MonoBehaviour
         _battleMirror.ThirtySixStratagems.Enable = false;
         _battleMirror.ThirtySixStratagems2.Enable = false;
 
-        scene.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        scene.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         scene.AddEvent(EBattleEvent.BattleEnd, _onBattleEnd);
-        scene.AddEvent(EBattleEvent.RoundStart, _onBattleRoundStart);
+        scene.AddEvent(EBattleEvent.BattleRoundStart, _onBattleRoundStart);
         scene.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
         scene.AddEvent(EBattleEvent.DuelStart, _onDuelStart);
         scene.AddEvent(EBattleEvent.BattleStart, _onBattleStart);
 
-        sceneMirror.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        sceneMirror.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         sceneMirror.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
 
         _battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
@@ -402,7 +402,7 @@ public class BattleManager : MonoBehaviour
                  GameCamera.transform.SetParent(camera.transform);
                  cameraHandle.Finish();
                  camera.SetActive(false);
-                 Battle.Scene.AddEvent(EBattleEvent.RoundStart, (objs) =>
+                 Battle.Scene.AddEvent(EBattleEvent.BattleRoundStart, (objs) =>
                  {
                      YKApplication.Instance.GlobalEvent.DispatchEvent(eName.HideBattleUI);
                      Pause = true;
@@ -666,14 +666,14 @@ public class BattleManager : MonoBehaviour
         _battleMirror.ThirtySixStratagems.Enable = false;
         _battleMirror.ThirtySixStratagems2.Enable = false;
 
-        scene.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        scene.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         scene.AddEvent(EBattleEvent.BattleEnd, _onBattleEnd);
-        scene.AddEvent(EBattleEvent.RoundStart, _onBattleRoundStart);
+        scene.AddEvent(EBattleEvent.BattleRoundStart, _onBattleRoundStart);
         scene.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
         scene.AddEvent(EBattleEvent.DuelStart, _onDuelStart);
         scene.AddEvent(EBattleEvent.BattleStart, _onBattleStart);
 
-        sceneMirror.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        sceneMirror.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         sceneMirror.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
 
         _battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
@@ -882,7 +882,7 @@ public class BattleManager : MonoBehaviour
                     phalanx = roleView.gameObject.AddComponent<Phalanx>();
                 }
                 int troopId = GetTroopId(battleRole.Camp, battleRole.Data.ArmsType);
-                int maxCount = battleRole.Data.ArmsType == EArmsType.Spear ? 8 : 12;
+                int maxCount = battleRole.Data.ArmsType == EArmsType.Lancer ? 8 : 12;
 
                 if (battleRole.Data[ERoleProperty.Hp] > battleRole.Data[ERoleProperty.MaxHp])
                 {
@@ -907,9 +907,9 @@ public class BattleManager : MonoBehaviour
                     switch (battleRole.Data.ArmsType)
                     {
                         case EArmsType.Archer: radius = 100; break;
-                        case EArmsType.Footman: radius = 2; break;
-                        case EArmsType.Cavalry: radius = 2.5; break;
-                        case EArmsType.Spear: radius = 3; break;
+                        case EArmsType.Foot: radius = 2; break;
+                        case EArmsType.Rider: radius = 2.5; break;
+                        case EArmsType.Lancer: radius = 3; break;
                     }
 
                     BattleRole troop = DemoUtils.CreateXiaoBing(_battleMirror.Scene, troopId, battleRole.Name + "_Bing_" + i, battleRole.Camp, behavior, radius, position);
@@ -958,18 +958,18 @@ public class BattleManager : MonoBehaviour
         int troopId = 24001;
         switch (armsType)
         {
-            case EArmsType.Footman:
+            case EArmsType.Foot:
                 {
                     troopId += camp;//24001开始
                 }
                 break;
-            case EArmsType.Cavalry:
+            case EArmsType.Rider:
                 {
                     troopId += 100;
                     troopId += camp;//24101开始
                 }
                 break;
-            case EArmsType.Spear:
+            case EArmsType.Lancer:
                 {
                     troopId += 200;
                     troopId += camp;//24201开始

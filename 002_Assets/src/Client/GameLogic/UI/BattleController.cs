@@ -152,7 +152,7 @@ public class BattleController : GuiTreeController
             InvokeRepeating("CountDown", 0f, 1f);
         });
 
-        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.End, BattleEnd);                                  // 战斗结束
+        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, BattleEnd);                                  // 战斗结束
         Main.Inst.GlobalEvent.AddEvent(eName.RefreshBattleRoleUI, BattleRoundEnd);                          // 武将受伤
         Main.Inst.GlobalEvent.AddEvent(eName.AppearBattleControlBtn, (args) => mRightUpBtnS.gameObject.SetActive((bool)args[0]));
 
@@ -165,9 +165,9 @@ public class BattleController : GuiTreeController
         App.YKApplication.Instance.GlobalEvent.AddEvent(eName.HideBattleUI, OnHideUI);
         App.YKApplication.Instance.GlobalEvent.AddEvent(eName.AppearBattleUI, OnAppearUI);
 
-        _isAuto = m_BattleManager.Battle.IsAuto;
+        _isAuto = m_BattleManager.Battle.AutoFight;
         mAuto_Btn.transform.Find("Text").GetComponent<Text>().text = _isAuto ? Lang.get("BattleController_1") : Lang.get("BattleController_2");
-        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.AutoFightChange, (args) =>
+        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleModeChange, (args) =>
         {
 
             var iAuto = (bool)args[0];
@@ -427,13 +427,13 @@ public class BattleController : GuiTreeController
                         to_game();
                     }
                     App.YKApplication.Instance.GlobalEvent.DispatchEvent(StoryTriggerCondition.GameOver);
-                    m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.End, BattleEnd);
+                    m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.BattleEnd, BattleEnd);
                 });
             }
             else
             {
                 m_BattleManager.ShowVictory();
-                ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GameOverView, (val) => { m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.End, BattleEnd); }, null, null, null, this);
+                ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GameOverView, (val) => { m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.BattleEnd, BattleEnd); }, null, null, null, this);
             }
         }
     }
@@ -511,7 +511,7 @@ public class BattleController : GuiTreeController
 
     private void OnAutoFight()
     {
-        if (!mIsPlay || !m_BattleManager.Battle.isCanManual)
+        if (!mIsPlay || !m_BattleManager.Battle.IsCanManual)
             return;
         _isAuto = !_isAuto;
         m_BattleManager.Battle.DoExternalAction(new AutoFightExternalAction(_isAuto));

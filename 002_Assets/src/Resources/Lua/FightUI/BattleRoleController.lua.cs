@@ -1030,7 +1030,7 @@ namespace Demo
 		{
 			if (!_bm.Pause && !_bm.IsPass && !_bm.Battle.IsEnd && !_bm.Battle.isDebug)
 			{
-				if (_bm.Battle.State == EBattleState.PlayerAttack || _bm.Battle.State == EBattleState.EnemyAttack)
+				if (_bm.Battle.State == EBattleState.Fight || _bm.Battle.State == EBattleState.Skill)
 				{
 					if (_fightSource == null)
 					{
@@ -1086,7 +1086,7 @@ namespace Demo
 			}
 			
 
-			if (!_bm.Pause && !_bm.IsPass && !_bm.Battle.IsEnd && !_bm.Battle.isDebug && _bm.Battle.State == EBattleState.Move)
+			if (!_bm.Pause && !_bm.IsPass && !_bm.Battle.IsEnd && !_bm.Battle.isDebug && _bm.Battle.State == EBattleState.Run)
 			{
 				if (_marchSource == null)
 				{

@@ -3639,7 +3639,7 @@ public class GameUtils
         bool isEnd = false;
 
         //战斗结束时初始化展示数据
-        (scene as YoukiaCore.YKEvent).AddEvent(EBattleEvent.End, (object[] args) =>
+        (scene as YoukiaCore.YKEvent).AddEvent(EBattleEvent.BattleEnd, (object[] args) =>
         {
             isEnd = true;
         });

@@ -103,7 +103,7 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
         m_SkillName = m_Transform.Find("Skill/Mask/SkillName").GetComponent<Text>();
         m_BattleRole.AddEvent(EBattleRoleEvent.RoleSkillCast, OnSkillCast, false, false);
         Main.Inst.GlobalEvent.AddEvent(eName.ShowBattleRoleName, OnShowName, true, false);
-        _bm.Battle.Scene.AddEvent(EBattleEvent.End, OnHideName, true, false);
+        _bm.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, OnHideName, true, false);
         m_BattleRole.AddEvent(EAvatarEvent.EffectStart, OnEffectStart, false, false);
         m_BattleRole.AddEvent(EAvatarEvent.EffectEnd, OnEffectEnd, false, false);
         _hp = (float)m_BattleRole.Data[ERoleProperty.Hp] / (float)m_BattleRole.Data[ERoleProperty.HpMax];
@@ -334,7 +334,7 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
         Main.Inst.GlobalEvent.RemoveEvent(eName.ShowBattleRoleName, OnShowName);
         if (_bm.Battle != null)
         {
-            _bm.Battle.Scene.RemoveEvent(EBattleEvent.End, OnHideName);
+            _bm.Battle.Scene.RemoveEvent(EBattleEvent.BattleEnd, OnHideName);
         }
     }
 }

@@ -62,7 +62,7 @@ public class ThirtySixStrategiesView :YoukiaUnity.GUI.GuiTreeController{
         {
             YoukiaCore.Log.Error("没有sid为 "+strategyId+" 的36计！！！");
         }
-        isLock = !(_bm.Battle.isCanManual);
+        isLock = !(_bm.Battle.IsCanManual);
         _effectDuration = ConfigManager.Instance.GetConfigFromDic<StrategyTextConfig>(_bm.Battle.ThirtySixStratagems.Infos[_index].Id).IconEffectDuration;
         _bm.Battle.Scene.AddEvent(EBattleEvent.EndInit, delegate(object[] args)
         {
@@ -163,7 +163,7 @@ public class ThirtySixStrategiesView :YoukiaUnity.GUI.GuiTreeController{
 
         if (_cd.fillAmount <= 0)
         {
-            if (_bm.Battle.ThirtySixStratagems.Infos[_index].IsCanCast && !isLock && (!_bm.IsBack) && !_bm.Battle.IsAuto)
+            if (_bm.Battle.ThirtySixStratagems.Infos[_index].IsCanCast && !isLock && (!_bm.IsBack) && !_bm.Battle.AutoFight)
             {
                 _isCanCast = true;
             }

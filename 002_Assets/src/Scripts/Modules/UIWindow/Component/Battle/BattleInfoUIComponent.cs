@@ -114,7 +114,7 @@ public class BattleInfoUIComponent : AorUIComponent
 
         _bm = YoukiaUnity.App.YKApplication.Instance.GetManager<BattleManager>();
         _bm.Battle.Scene.AddEvent(EBattleEvent.BattleStart, _onBattleStart);
-        _bm.Battle.Scene.AddEvent(EBattleEvent.ThirtySixCast,_onThirtySixCast);
+        _bm.Battle.Scene.AddEvent(EBattleEvent.ThirtySixSkillCast,_onThirtySixCast);
         _bm.Battle.Scene.AddEvent(EBattleEvent.BattleRoundStart, _onBattleRoundStart);
         _bm.Battle.Scene.AddEvent(EBattleEvent.BattleRoundReady, _onBattleRoundReady);
 
@@ -150,9 +150,9 @@ public class BattleInfoUIComponent : AorUIComponent
                 }
                 if (enemyStc.IsReleaseTroop)
                 {
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Cavalry, 1));
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Pikeman, 1));
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Tank, 1));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Rider, 1));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Lancer, 1));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Foot, 1));
                 }
 
                 _enemyStrategy1 = new FrameWork.FResourceRef[4];
@@ -190,9 +190,9 @@ public class BattleInfoUIComponent : AorUIComponent
                 }
                 if (!enemyStc.IsReleaseTroop && preEnemyStc.IsReleaseTroop)
                 {
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Cavalry, 1));
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Pikeman, 1));
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Tank, 1));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Rider, 1));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Lancer, 1));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Foot, 1));
                 }
 
                 _enemyStrategy2 = new FrameWork.FResourceRef[4];
@@ -255,9 +255,9 @@ public class BattleInfoUIComponent : AorUIComponent
 
             if (stc.ShowMethodType == "LeaseReliefTroopsEffect" || stc.ShowMethodType == "LeaseFenWuYangWeiEffect")
             {
-                resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Cavalry, 0));
-                resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Pikeman, 0));
-                resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Tank, 0));
+                resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Rider, 0));
+                resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Lancer, 0));
+                resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Foot, 0));
                 resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Archer, 0));
             }
 
@@ -308,9 +308,9 @@ public class BattleInfoUIComponent : AorUIComponent
                 }
                 if (preStc.ShowMethodType == "LeaseReliefTroopsEffect" || preStc.ShowMethodType == "LeaseFenWuYangWeiEffect")
                 {
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Cavalry, 0));
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Pikeman, 0));
-                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Tank, 0));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Rider, 0));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Lancer, 0));
+                    resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Foot, 0));
                     resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Archer, 0));
                 }
             }
@@ -876,7 +876,7 @@ public class BattleInfoUIComponent : AorUIComponent
                 }
                 else if (effect.transform.GetChild(i).name.Contains("qiangbing"))
                 {
-                    _createTroop(_GetTroopPath(EArmsType.Pikeman, 0), Lang.get("HeroView_Pikeman"), effect.transform.GetChild(i), new Vector3(0, 0, -20));
+                    _createTroop(_GetTroopPath(EArmsType.Lancer, 0), Lang.get("HeroView_Pikeman"), effect.transform.GetChild(i), new Vector3(0, 0, -20));
                 }
             }
             if (!effect.activeInHierarchy)
@@ -889,9 +889,9 @@ public class BattleInfoUIComponent : AorUIComponent
             });
         });
 
-        _createTroopTeam2(duration, 0, EArmsType.Cavalry, Lang.get("BattleInfoUIComponent_1"), 8, new Vector3(0, 0, 11), new Vector3(0, 0, 20), new Vector3(0, 0, -45));
-        _createTroopTeam2(duration, 0, EArmsType.Pikeman, Lang.get("BattleInfoUIComponent_2"), 12, new Vector3(0, 0, 10), new Vector3(0, 0, 26), new Vector3(0, 0, -40));
-        _createTroopTeam2(duration, 0, EArmsType.Tank, Lang.get("BattleInfoUIComponent_3"), 12, new Vector3(0, 0, 10),new Vector3(0, 0, 33), new Vector3(0, 0, -40), () =>
+        _createTroopTeam2(duration, 0, EArmsType.Rider, Lang.get("BattleInfoUIComponent_1"), 8, new Vector3(0, 0, 11), new Vector3(0, 0, 20), new Vector3(0, 0, -45));
+        _createTroopTeam2(duration, 0, EArmsType.Lancer, Lang.get("BattleInfoUIComponent_2"), 12, new Vector3(0, 0, 10), new Vector3(0, 0, 26), new Vector3(0, 0, -40));
+        _createTroopTeam2(duration, 0, EArmsType.Foot, Lang.get("BattleInfoUIComponent_3"), 12, new Vector3(0, 0, 10),new Vector3(0, 0, 33), new Vector3(0, 0, -40), () =>
         {
             YKSpriteManager.Instance.gameObject.SetActive(true);
             if (YKSpriteManager.Instance.transform.childCount > 0)
@@ -955,15 +955,15 @@ public class BattleInfoUIComponent : AorUIComponent
                 }
                 else if (effect.transform.GetChild(i).name.Contains("qiangbing"))
                 {
-                    _createTroop(_GetTroopPath(EArmsType.Pikeman, 0), Lang.get("HeroView_Pikeman"), effect.transform.GetChild(i), new Vector3(0, 0, -20), callBack);
+                    _createTroop(_GetTroopPath(EArmsType.Lancer, 0), Lang.get("HeroView_Pikeman"), effect.transform.GetChild(i), new Vector3(0, 0, -20), callBack);
                 }
                 else if (effect.transform.GetChild(i).name.Contains("dunbing"))
                 {
-                    _createTroop(_GetTroopPath(EArmsType.Tank, 0), Lang.get("HeroView_Tank"), effect.transform.GetChild(i), new Vector3(0, 0, -20), callBack);
+                    _createTroop(_GetTroopPath(EArmsType.Foot, 0), Lang.get("HeroView_Tank"), effect.transform.GetChild(i), new Vector3(0, 0, -20), callBack);
                 }
                 else if (effect.transform.GetChild(i).name.Contains("qibing"))
                 {
-                    _createTroop(_GetTroopPath(EArmsType.Cavalry, 0), Lang.get("HeroView_Cavalryman"), effect.transform.GetChild(i), new Vector3(0, 0, -20), callBack);
+                    _createTroop(_GetTroopPath(EArmsType.Rider, 0), Lang.get("HeroView_Cavalryman"), effect.transform.GetChild(i), new Vector3(0, 0, -20), callBack);
                 }
             }
             if (!effect.activeInHierarchy)
@@ -992,15 +992,15 @@ public class BattleInfoUIComponent : AorUIComponent
 
         if (camp == 0)
         {
-            _createTroopTeam(duration, _GetTroopPath(EArmsType.Cavalry, camp), Lang.get("BattleInfoUIComponent_1"), camp, 8, aabb.Center.ToVector3U(0), new Vector3(0, 0, 15), new Vector3(0, 0, -20));
-            _createTroopTeam(duration, _GetTroopPath(EArmsType.Pikeman, camp), Lang.get("BattleInfoUIComponent_2"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(-7, 0, 15), new Vector3(0, 0, -20));
-            _createTroopTeam(duration, _GetTroopPath(EArmsType.Tank, camp), Lang.get("BattleInfoUIComponent_3"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(7, 0, 15), new Vector3(0, 0, -20));
+            _createTroopTeam(duration, _GetTroopPath(EArmsType.Rider, camp), Lang.get("BattleInfoUIComponent_1"), camp, 8, aabb.Center.ToVector3U(0), new Vector3(0, 0, 15), new Vector3(0, 0, -20));
+            _createTroopTeam(duration, _GetTroopPath(EArmsType.Lancer, camp), Lang.get("BattleInfoUIComponent_2"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(-7, 0, 15), new Vector3(0, 0, -20));
+            _createTroopTeam(duration, _GetTroopPath(EArmsType.Foot, camp), Lang.get("BattleInfoUIComponent_3"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(7, 0, 15), new Vector3(0, 0, -20));
         }
         else
         {
-            _createTroopTeam(duration, _GetTroopPath(EArmsType.Cavalry, camp), Lang.get("BattleInfoUIComponent_1"), camp, 8, aabb.Center.ToVector3U(0), new Vector3(0, 0, -15), new Vector3(0, 0, 20));
-            _createTroopTeam(duration, _GetTroopPath(EArmsType.Pikeman, camp), Lang.get("BattleInfoUIComponent_2"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(7, 0, -15), new Vector3(0, 0, 20));
-            _createTroopTeam(duration, _GetTroopPath(EArmsType.Tank, camp), Lang.get("BattleInfoUIComponent_3"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(-7, 0, -15), new Vector3(0, 0, 20));
+            _createTroopTeam(duration, _GetTroopPath(EArmsType.Rider, camp), Lang.get("BattleInfoUIComponent_1"), camp, 8, aabb.Center.ToVector3U(0), new Vector3(0, 0, -15), new Vector3(0, 0, 20));
+            _createTroopTeam(duration, _GetTroopPath(EArmsType.Lancer, camp), Lang.get("BattleInfoUIComponent_2"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(7, 0, -15), new Vector3(0, 0, 20));
+            _createTroopTeam(duration, _GetTroopPath(EArmsType.Foot, camp), Lang.get("BattleInfoUIComponent_3"), camp, 12, aabb.Center.ToVector3U(0), new Vector3(-7, 0, -15), new Vector3(0, 0, 20));
         }
         GameAudioManager.Inst.PlaySoundWithConfigID(111);//奇兵天降
     }
@@ -1034,11 +1034,11 @@ public class BattleInfoUIComponent : AorUIComponent
     {
         switch (troopType)
         {
-            case EArmsType.Tank:
+            case EArmsType.Foot:
                 return string.Format("Role/daodunbing_new/daodunbing_{0}_prefab", (camp == 0 ? "blue" : "red"));
-            case EArmsType.Pikeman:
+            case EArmsType.Lancer:
                 return string.Format("Role/qiangbing_new/qiangbing_{0}_prefab", (camp == 0 ? "blue" : "red"));
-            case EArmsType.Cavalry:
+            case EArmsType.Rider:
                 return string.Format("Role/qibing_new/qibing_{0}_prefab", (camp == 0 ? "blue" : "red"));
             case EArmsType.Archer:
                 return string.Format("Role/gongbing_new/gongbing_{0}_prefab", (camp == 0 ? "blue" : "red"));
@@ -1132,7 +1132,7 @@ public class BattleInfoUIComponent : AorUIComponent
                 Vector3 offset_ = new Vector3(
                    (index % 4 - 2) * 2,
                    0,
-                   (index / 4 - 1) * (armsType == EArmsType.Cavalry ? 3 : 2)) + new Vector3(Random.Range(-0.5f, 0.5f), 0, Random.Range(-0.5f, 0.5f));
+                   (index / 4 - 1) * (armsType == EArmsType.Rider ? 3 : 2)) + new Vector3(Random.Range(-0.5f, 0.5f), 0, Random.Range(-0.5f, 0.5f));
                 army.transform.position = pos + offset + offset_;
                 AnimSprite anim = army.transform.Find("Root").GetComponent<AnimSprite>();
                 anim.Color = new Color(anim.Color.r, anim.Color.g, anim.Color.b, 1f);
