@@ -34,7 +34,7 @@ namespace BattleSystem
                 Camp = role.Camp;
                 OriginHp = (int)role.Data[ERoleProperty.Hp];
                 OriginMaxHp = (int)role.Data[ERoleProperty.MaxHp];
-                OriginTroopHp = Math.Max(1, role.Data.Troops == 0 ? OriginMaxHp : OriginMaxHp / Math.Max(1, (int)role.Data[ERoleProperty.MaxTroops]));
+                OriginTroopHp = Math.Max(1, OriginMaxHp / Math.Max(1, (int)role.Data[ERoleProperty.MaxTroops]));
             }
         }
 
@@ -192,6 +192,7 @@ namespace BattleSystem
             }
             Scene.DispatchEvent(EBattleEvent.BattleRoundReady, index);
             Scene.DispatchEvent(EBattleEvent.BattleRoundStart, index);
+            Scene.DispatchEvent(EActionEvent.BattleStart, this, index);
         }
 
         static bool _HasTarget(List<BattleRole> roles)

@@ -85,7 +85,7 @@ public class BattleTests
     }
 
     /// <summary>The ErlArray of a level fight: two heroes against two waves of two.</summary>
-    internal static BattleData Data(int seed, int enemyHp = 6000)
+    internal static BattleData Data(int seed, int enemyHp = 12000)
     {
         ErlArray stratagem = new ErlArray(new ErlType[] { I(3001), I(7), I(1) });
         ErlArray erl = new ErlArray(new ErlType[]
@@ -137,8 +137,10 @@ public class BattleTests
     public void ABattleFromBattleDataRunsToItsWinnerAndItsCommandsReplayIt()
     {
         LoadTables();
+        int duels = 0;
         ThreeKingdomsBattle battle = Run(Data(42), null, b =>
         {
+            b.Scene.AddEvent(EBattleEvent.DuelStart, args => duels++);
             b.DoExternalAction(new CastSkillExternalAction(b.Attackers[0].UUID), 200);
             b.DoExternalAction(new CastThirtySixExternalAction(0), 400);
             b.DoExternalAction(new AutoFightExternalAction(true), 600);
@@ -147,6 +149,7 @@ public class BattleTests
         Assert.Equal(0, battle.VictorCamp);
         Assert.Equal(1, battle.BattleIndex);
         Assert.Equal(1, battle.ThirtySixStratagems.Infos[0].CastCount);
+        Assert.Equal(1, duels);
 
         ByteBuffer cmd = battle.GetCMD();
         List<string> cmds = new List<string>();
