@@ -16,6 +16,8 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
+        public virtual bool raycastTarget { get; set; } = true;
+
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }

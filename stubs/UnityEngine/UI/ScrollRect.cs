@@ -68,15 +68,21 @@ namespace UnityEngine.UI
             return new Rect(p.x + r.x * s.x, p.y + r.y * s.y, r.width * s.x, r.height * s.y);
         }
 
+        // Along one axis: where the view and the content begin, and how much of the content lies outside the view.
+        private void Measure(int axis, out float viewMin, out float contentMin, out float hidden)
+        {
+            Rect view = viewRect.rect;
+            Rect bounds = ContentBounds();
+            viewMin = axis == 0 ? view.xMin : view.yMin;
+            contentMin = axis == 0 ? bounds.xMin : bounds.yMin;
+            hidden = axis == 0 ? bounds.width - view.width : bounds.height - view.height;
+        }
+
         private float GetNormalizedPosition(int axis)
         {
             if (m_Content == null)
                 return 0;
-            Rect view = viewRect.rect;
-            Rect bounds = ContentBounds();
-            float viewMin = axis == 0 ? view.xMin : view.yMin;
-            float contentMin = axis == 0 ? bounds.xMin : bounds.yMin;
-            float hidden = axis == 0 ? bounds.width - view.width : bounds.height - view.height;
+            Measure(axis, out float viewMin, out float contentMin, out float hidden);
             if (hidden <= 0)
                 return viewMin > contentMin ? 1 : 0;
             return (viewMin - contentMin) / hidden;
@@ -86,11 +92,7 @@ namespace UnityEngine.UI
         {
             if (m_Content == null)
                 return;
-            Rect view = viewRect.rect;
-            Rect bounds = ContentBounds();
-            float viewMin = axis == 0 ? view.xMin : view.yMin;
-            float contentMin = axis == 0 ? bounds.xMin : bounds.yMin;
-            float hidden = axis == 0 ? bounds.width - view.width : bounds.height - view.height;
+            Measure(axis, out float viewMin, out float contentMin, out float hidden);
             float offset = viewMin - value * hidden - contentMin;
             if (Mathf.Abs(offset) <= 0.01f)
                 return;
