@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI ScrollRect: holds the settings; drags move the content, and the normalized positions are
-// read and set from the content's place in the view, as Unity does.
+// Stand-in for Unity's UI ScrollRect: holds the settings; drags move the content, which is kept within the view's
+// bounds as the movement type says, and the normalized positions are read and set from the content's place in the view, as Unity does.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -88,12 +88,8 @@ namespace UnityEngine.UI
             return (viewMin - contentMin) / hidden;
         }
 
-        private void SetNormalizedPosition(float value, int axis)
+        private void Move(int axis, float offset)
         {
-            if (m_Content == null)
-                return;
-            Measure(axis, out float viewMin, out float contentMin, out float hidden);
-            float offset = viewMin - value * hidden - contentMin;
             if (Mathf.Abs(offset) <= 0.01f)
                 return;
             Vector2 position = m_Content.anchoredPosition;
@@ -104,6 +100,27 @@ namespace UnityEngine.UI
             m_Content.anchoredPosition = position;
             velocity = Vector2.zero;
             m_OnValueChanged.Invoke(normalizedPosition);
+        }
+
+        private void SetNormalizedPosition(float value, int axis)
+        {
+            if (m_Content == null)
+                return;
+            Measure(axis, out float viewMin, out float contentMin, out float hidden);
+            Move(axis, viewMin - value * hidden - contentMin);
+        }
+
+        // Brings the content back within the view's bounds along the axes that scroll (a smaller content stays inside the view).
+        private void ClampContent()
+        {
+            for (int axis = 0; axis < 2; axis++)
+            {
+                if (m_Content == null || !(axis == 0 ? horizontal : vertical))
+                    continue;
+                Measure(axis, out float viewMin, out float contentMin, out float hidden);
+                float clamped = Mathf.Clamp(contentMin, Mathf.Min(viewMin, viewMin - hidden), Mathf.Max(viewMin, viewMin - hidden));
+                Move(axis, clamped - contentMin);
+            }
         }
 
         public Vector2 normalizedPosition
@@ -123,9 +140,12 @@ namespace UnityEngine.UI
             set { SetNormalizedPosition(value, 1); }
         }
 
+        private bool m_Dragging;
+
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
             velocity = Vector2.zero;
+            m_Dragging = true;
         }
 
         // The content follows the pointer along the axes that scroll.
@@ -136,10 +156,20 @@ namespace UnityEngine.UI
             Vector2 delta = eventData.delta;
             m_Content.anchoredPosition += new Vector2(horizontal ? delta.x : 0, vertical ? delta.y : 0);
             m_OnValueChanged.Invoke(normalizedPosition);
+            if (movementType == MovementType.Clamped)
+                ClampContent();
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
+            m_Dragging = false;
+        }
+
+        // Out of a drag, an elastic or clamped content goes back within bounds (at once: no spring is timed here).
+        protected virtual void LateUpdate()
+        {
+            if (!m_Dragging && movementType != MovementType.Unrestricted)
+                ClampContent();
         }
     }
 }
