@@ -76,14 +76,15 @@ namespace DG.Tweening
                 playedOnce = true;
                 onStart?.Invoke();
             }
+            // A point before the start (to < 0) shows the start, even of a tween that takes no time.
             float full = FullDuration();
             fullPosition = Math.Max(0, Math.Min(to, full));
             bool wasComplete = isComplete;
             this.withCallbacks = withCallbacks;
-            isComplete = fullPosition >= full;
+            isComplete = to >= 0 && fullPosition >= full;
             if (duration <= 0)
             {
-                Apply(isComplete || fullPosition > 0 ? 1 : 0, 0);
+                Apply(isComplete ? 1 : 0, 0);
             }
             else
             {
@@ -121,7 +122,7 @@ namespace DG.Tweening
             if (includeDelay)
                 elapsedDelay = 0;
             if (startupDone)
-                Goto(0, false);
+                Goto(-1, false);
             isComplete = false;
             if (moved)
                 onRewind?.Invoke();
@@ -177,8 +178,10 @@ namespace DG.Tweening
             {
                 Item item = m_Items[forwards ? i : m_Items.Count - 1 - i];
                 bool touched = forwards ? item.start <= to && item.end >= from : item.end >= to && item.start <= from;
+                // Going back to or past its start rewinds a nested tween to its start.
+                float local = to - item.start;
                 if (touched && item.tween.active)
-                    item.tween.Goto(to - item.start, withCallbacks);
+                    item.tween.Goto(!forwards && local <= 0 ? -1 : local, withCallbacks);
             }
         }
 
