@@ -27,7 +27,10 @@ namespace YoukiaCore
 
         public static void Assert(bool condition, string message)
         {
-            UnityEngine.Debug.Assert(condition, message);
+            if (!condition)
+            {
+                UnityEngine.Debug.LogError("Assertion failed: " + message);
+            }
         }
 
         private static string Join(object[] args)
