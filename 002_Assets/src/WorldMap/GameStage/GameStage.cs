@@ -16,6 +16,7 @@ using YoukiaUnity.Audio;
 
 namespace Demo.Stage 
 {
+    using App = YoukiaUnity.App;
     public class GameStage
     {
         /// 当进入这个场景时调用
