@@ -88,5 +88,12 @@ namespace YoukiaUnity.Scene
                 finish(keeper.gameObject);
             });
         }
+
+        /// <summary>
+        /// 让后加入场景的对象使用场景烘焙的光照贴图；这里的场景不带烘焙光照，对象保持自身的光照
+        /// </summary>
+        public void SetSceneObjLightMap(GameObject obj)
+        {
+        }
     }
 }
