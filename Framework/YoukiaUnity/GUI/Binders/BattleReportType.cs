@@ -1,0 +1,13 @@
+namespace YoukiaUnity.GUI.Binders
+{
+    /// <summary>What a battle report's title is about.</summary>
+    public enum BattleReportType
+    {
+        Null,
+        Battle,
+        Collection,
+        Investigation,
+        Garrision,
+        LookFor,
+    }
+}
