@@ -28,12 +28,12 @@ namespace YoukiaUnity.GUI.AorUI
         public CanvasGroup StageCanvasCroup { get; private set; }
         public RectTransform UIBackLayer { get; private set; }
         public RectTransform FloatUIBackLayer { get; private set; }
-        public RectTransform FloatingLayer { get; private set; }
         public RectTransform FloatingLayerB { get; private set; }
         public AorPage CurrentPage { get; private set; }
 
         private ScaleModeType _scaleMode = ScaleModeType.Normal;
         private RectTransform _canvas;
+        private RectTransform _floatingLayer;
         private RawImage _background;
         private float _bgFadeSpeed;
         private float _bgTargetAlpha;
@@ -83,7 +83,7 @@ namespace YoukiaUnity.GUI.AorUI
             StageCanvasCroup = Stage.gameObject.AddComponent<CanvasGroup>();
             GetLayerById(0);
             GetLayerById(1);
-            FloatingLayer = NewRect("FloatingLayer#", Stage);
+            _floatingLayer = NewRect("FloatingLayer#", Stage);
             FloatingLayerB = NewRect("FloatingLayerB#", Stage);
             ApplyScaleMode();
         }
@@ -256,7 +256,7 @@ namespace YoukiaUnity.GUI.AorUI
         /// <summary>A layer of its own in the floating layer, on top of the others or below them.</summary>
         public RectTransform AddSubFloatingLayer(string name, bool onTop)
         {
-            RectTransform layer = NewRect(name, FloatingLayer);
+            RectTransform layer = NewRect(name, _floatingLayer);
             if (!onTop)
             {
                 layer.SetAsFirstSibling();
@@ -278,12 +278,12 @@ namespace YoukiaUnity.GUI.AorUI
         /// <summary>A UI item over the stage that follows target as seen by camera.</summary>
         public FloatingItemHandler AddFloatingUiItem(Transform target, RectTransform item, Camera camera, Vector2 screenOffset, Vector3 worldOffset, bool isFloatingBig = false, float scale = 1f, bool isRestrict = false, ScaleModeType scaleMode = ScaleModeType.Normal)
         {
-            return AddFloatingItem(FloatingLayer, target, item, camera, screenOffset, worldOffset, isFloatingBig, scale, isRestrict, scaleMode);
+            return AddFloatingItem(_floatingLayer, target, item, camera, screenOffset, worldOffset, isFloatingBig, scale, isRestrict, scaleMode);
         }
 
         public FloatingItemHandler AddFloatingUiItem(Transform target, RectTransform item, Camera camera, bool isFloatingBig)
         {
-            return AddFloatingItem(FloatingLayer, target, item, camera, Vector2.zero, Vector3.zero, isFloatingBig, 1f, false, ScaleModeType.Normal);
+            return AddFloatingItem(_floatingLayer, target, item, camera, Vector2.zero, Vector3.zero, isFloatingBig, 1f, false, ScaleModeType.Normal);
         }
 
         /// <summary>A menu item behind the UI that follows target (a building, a tile) as seen by camera.</summary>
