@@ -156,8 +156,8 @@ public class HeroWindowController : GuiTreeController
 
             Main.Inst.GlobalEvent.AddEvent(eName.RoleExpUpdate, OnReceiveRoleExpUpdate);
             Main.Inst.GlobalEvent.AddEvent(eName.RoleStageCellUpdate, OnReceiveRoleStageCellUpdate);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.EVENT_UI_OPEN, OnReceiveUIOpen);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.EVENT_UI_CLOSE, OnReceiveUIClose);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIOpened, OnReceiveUIOpen);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnReceiveUIClose);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.RoleStageRefresh, OnReceiveRoleStageRefresh);
             Main.Inst.GlobalEvent.AddEvent(eName.AddRole, DeleteRole);
             Main.Inst.GlobalEvent.AddEvent(eName.DeleteRole, DeleteRole);
@@ -851,8 +851,8 @@ public class HeroWindowController : GuiTreeController
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.RoleUpdateStageOrStar, RoleUpdateStageOrStar);
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.RoleExpUpdate, OnReceiveRoleExpUpdate);
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.RoleStageCellUpdate, OnReceiveRoleStageCellUpdate);
-        YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.EVENT_UI_OPEN, OnReceiveUIOpen);
-        YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.EVENT_UI_CLOSE, OnReceiveUIClose);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnReceiveUIOpen);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnReceiveUIClose);
         YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.RoleStageRefresh, OnReceiveRoleStageRefresh);
         Main.Inst.GlobalEvent.RemoveEvent(eName.ShowRoleWithBtn, ShowRoleWithBtn);
         HeroInfoModel.Instance.ClosePanel();

@@ -427,7 +427,7 @@ public class CommonModel
                 {
                     if (needCloseUIEvent)
                     {
-                        Main.Inst.GlobalEvent.AddEvent(GameEvent.UI_CloseWindow, OnUIClosed);
+                        Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
                     }
                     FunctionGuide.Instance.GuideShop_Mall();
 
@@ -453,7 +453,7 @@ public class CommonModel
         string name = args[1] as string;
         if (name == "ShopMallWindow")
         {
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UI_CloseWindow, OnUIClosed);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
             int nRetIndex = BagViewModel.Inst.GetResPropBagViewIndex(usePropResType);
             bool isUsePropFlag = nRetIndex == -1 ? false : true;
             if (isUsePropFlag == true)

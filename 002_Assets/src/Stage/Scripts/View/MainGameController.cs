@@ -213,8 +213,8 @@ public class MainGameController : GuiTreeController
         //军团城池被烈火烧毁 1007
         Main.Inst.GlobalEvent.AddEvent(eName.CityExlie, OnCityExlie);
         Main.Inst.GlobalEvent.AddEvent(eNameUI.StartOpenUI, StartOpenUI);
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.Opened, OnUIOpened);
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.Closed, OnUIClosed);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.UIOpened, OnUIOpened);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
         Main.Inst.GlobalEvent.AddEvent(eNameUI.CityWarningViewEffect, OnCityWarningViewEffect);
         Main.Inst.GlobalEvent.AddEvent(eNameUI.FlorishDefenceWallEffect, OnFlorishChangeDefenceEffect);
         Main.Inst.GlobalEvent.AddEvent(eNameUI.HideMainScene, OnHideMainScene);
@@ -1084,8 +1084,8 @@ public class MainGameController : GuiTreeController
         Main.Inst.GlobalEvent.RemoveEvent(eName.CityExlie, OnCityExlie);
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.HideMainScene, OnHideMainScene);
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.StartOpenUI, StartOpenUI);
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.Opened, OnUIOpened);
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.Closed, OnUIClosed);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnUIOpened);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.CityWarningViewEffect, OnCityWarningViewEffect);
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.FlorishDefenceWallEffect, OnFlorishChangeDefenceEffect);
 

@@ -65,7 +65,7 @@ public class LevelSweepWindow : MonoSwitch
         GameUtils.JustAddOneButtonEvent(m_btnSweep, SweepBtn);
         GameUtils.JustAddOneButtonEvent(m_btnClose, CloseView);
 
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.OnUIClosed, OnUIClosed);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
 
     }
 
@@ -125,7 +125,7 @@ public class LevelSweepWindow : MonoSwitch
     private void CloseView()
     {
         ShowWindowManager.Instance.CloseUI(Def.eWindowType.LevelSweepWindow, null);
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.OnUIClosed, OnUIClosed);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
     }
 
     private void OnUIClosed(params object[] args)

@@ -33,8 +33,8 @@ public class LevelItem : MonoSwitch {
 
 	public override void OnAwake() { 
 		base.OnAwake();
-		YKApplication.Instance.GlobalEvent.AddEvent(GameEvent.UI_CLOSED,OnUIClosed);
-		YKApplication.Instance.GlobalEvent.AddEvent(GameEvent.UI_OPENED,OnUIOpened);
+		YKApplication.Instance.GlobalEvent.AddEvent(GameEvent.UIClosed,OnUIClosed);
+		YKApplication.Instance.GlobalEvent.AddEvent(GameEvent.UIOpened,OnUIOpened);
 		YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.LevelDetailHeroUpdate, OnReceiveLevelDetailUpdate);
 	}
 
@@ -391,8 +391,8 @@ public class LevelItem : MonoSwitch {
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UI_CLOSED,OnUIClosed);
-		YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UI_OPENED,OnUIOpened);
+		YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UIClosed,OnUIClosed);
+		YKApplication.Instance.GlobalEvent.RemoveEvent(GameEvent.UIOpened,OnUIOpened);
 		YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.LevelDetailHeroUpdate, OnReceiveLevelDetailUpdate);
 	}
 }

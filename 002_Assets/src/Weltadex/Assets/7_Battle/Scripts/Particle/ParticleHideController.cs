@@ -15,8 +15,8 @@ public class ParticleHideController : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
     {
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.OnClosesOw, OnUIClosed);
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.OnPopUpWindow, OnUIOpened);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.UIOpened, OnUIOpened);
 
 
 		//第一个特效出现的时候 前面会有loading 再来一个menuTop_UI; 那么特效就没有渲染出来 所以特效会错乱
@@ -134,7 +134,7 @@ public class ParticleHideController : MonoBehaviour {
 
     void OnDestroy()
     {
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.OnClosesOw, OnUIClosed);
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.OnPopUpWindow, OnUIOpened);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnUIOpened);
     }
 }
