@@ -42,13 +42,14 @@ public class BattleTests
         m.ImportStrInfo<BattleConstConfig>(T("BattleConstConfig"));
         m.ImportStrInfo<BattleConfig>(T("BattleConfig"));
         m.ImportStrInfo<BattleRoleConfig>(T("BattleRoleConfig"));
+        m.ImportStrInfo<ArmyRestrainConfig>(T("ArmyRestrainConfig"));
         BattleLang.InitLanguagePackage(T("BattleLanguagePackage"));
     }
 
     static ErlType I(long v) => new ErlInt((int)v);
 
     /// <summary>A fighter as the server sends it: {fighter, sid, uid, name, level, ..., skill, position, ..., hp, maxHp, troops, ...}.</summary>
-    static ErlArray Fighter(int sid, int uid, int position, int skill, int hp, int strength)
+    static ErlArray Fighter(int sid, int uid, int position, int arms, int skill, int hp, int strength)
     {
         ErlType[] v = new ErlType[42];
         for (int i = 0; i < v.Length; i++)
@@ -58,6 +59,7 @@ public class BattleTests
         v[2] = I(uid);
         v[3] = new ErlString("hero" + uid);
         v[4] = I(10);
+        v[6] = I(arms);
         v[7] = I(skill);
         v[8] = I(position);
         v[11] = new ErlString((hp * 10000L).ToString());
@@ -92,11 +94,11 @@ public class BattleTests
         {
             new ErlArray(new ErlType[] { new ErlAtom("seed"), I(seed) }),
             new ErlArray(new ErlType[] { new ErlAtom("auto"), I(0) }),
-            new ErlArray(new ErlType[] { new ErlAtom("fight_role"), Side(0, new[] { Fighter(1001, 1, 0, 1021, 30000, 150), Fighter(1002, 2, 3, 0, 20000, 120) }, new[] { stratagem }) }),
+            new ErlArray(new ErlType[] { new ErlAtom("fight_role"), Side(0, new[] { Fighter(1001, 1, 0, 3, 1021, 30000, 150), Fighter(1002, 2, 3, 4, 0, 20000, 120) }, new[] { stratagem }) }),
             new ErlArray(new ErlType[] { new ErlAtom("fight_enemy"), new ErlList(new ErlType[]
             {
-                Side(1, new[] { Fighter(2001, 0, 0, 0, enemyHp, 100), Fighter(2002, 0, 3, 0, enemyHp, 100) }, new[] { stratagem }),
-                Side(1, new[] { Fighter(2001, 0, 0, 1021, enemyHp, 100), Fighter(2002, 0, 3, 0, enemyHp, 100) }, new ErlArray[0]),
+                Side(1, new[] { Fighter(2001, 0, 0, 1, 0, enemyHp, 100), Fighter(2002, 0, 3, 4, 0, enemyHp, 100) }, new[] { stratagem }),
+                Side(1, new[] { Fighter(2001, 0, 0, 1, 1021, enemyHp, 100), Fighter(2002, 0, 3, 4, 0, enemyHp, 100) }, new ErlArray[0]),
             }) }),
             new ErlArray(new ErlType[] { new ErlAtom("fight_type"), I(0) }),
             new ErlArray(new ErlType[] { new ErlAtom("duplicate_sid"), I(1) }),
@@ -198,7 +200,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void DamageMissesWithoutHitCritsWithCritAndAShieldTakesItUpToItsAmountWhileHealRaisesHp()
+    public void DamageMissesWithoutHitCritsWithCritFollowsTheArmsAndAShieldTakesItUpToItsAmountWhileHealRaisesHp()
     {
         BattleScene scene;
         ThreeKingdomsBattle battle = Still(out scene);
@@ -210,6 +212,10 @@ public class BattleTests
         hero.Data[ERoleProperty.Hit] = 1;
         hero.Data[ERoleProperty.Crit] = 1;
         Assert.Equal(135, BattleUtils.CorrectionDamage(hero, enemy, 100, out brief), 6);
+        hero.Data.ArmsType = EArmsType.Lancer;
+        enemy.Data.ArmsType = EArmsType.Rider;
+        Assert.Equal(120, BattleUtils.ArmyRestrainDamage(hero, enemy, 100), 6);
+        Assert.Equal(80, BattleUtils.ArmyRestrainDamage(enemy, hero, 100), 6);
 
         hero.Data[ERoleProperty.Hp] = 1000;
         ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(5).GetObject().OnEvent(hero, new Dictionary<string, object>());
