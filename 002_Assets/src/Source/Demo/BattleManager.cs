@@ -610,7 +610,7 @@ public class BattleManager : MonoBehaviour
                 for (int j = 0; j < _battleMirror.Defensers[i].Count; j++)
                 {
 
-                    if (_battleMirror.Defensers[i][j].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+                    if (_battleMirror.Defensers[i][j].Data.BattleRoleType == EBattleRoleType.Troop)
                     {
 
                         var roleView = GetXiaoBingView(_battleMirror.Defensers[i][j]);
@@ -861,7 +861,7 @@ public class BattleManager : MonoBehaviour
         roleView.gameObject.transform.SetParent(BattleRolesRoot.transform, false);
         roleView.transform.position = battleRole.Position.ToVector3U(0);
         roleView.gameObject.transform.forward = battleRole.Direction.ToVector3U(0);
-        if (battleRole.Data.BattleRoleType == EBattleRoleType.Main)
+        if (battleRole.Data.BattleRoleType == EBattleRoleType.Chief)
         {
             _battleViews.Add(battleRole.UUID, roleView);
 
@@ -1004,7 +1004,7 @@ public class BattleManager : MonoBehaviour
     private void _onBulletAdd(params object[] args)
     {
         Bullet bullet = (Bullet)args[0];
-        if (bullet.RootCaster.Battle != _battleMirror || bullet.RootCaster.Data.BattleRoleType != EBattleRoleType.Main)
+        if (bullet.RootCaster.Battle != _battleMirror || bullet.RootCaster.Data.BattleRoleType != EBattleRoleType.Chief)
         {
             //只显示真战斗的子弹
             BulletView.Create(bullet);
@@ -1035,7 +1035,7 @@ public class BattleManager : MonoBehaviour
                     }
                     for (int i = 0; i < _battleMirror.Defensers[index].Count; i++)
                     {
-                        if (_battleMirror.Defensers[index][i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+                        if (_battleMirror.Defensers[index][i].Data.BattleRoleType == EBattleRoleType.Troop)
                         {
                             RoleView roleView = GetXiaoBingView(_battleMirror.Defensers[index][i]);
                             roleView.SetVisible(true);
@@ -1441,7 +1441,7 @@ public class BattleManager : MonoBehaviour
 
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPause();
@@ -1450,7 +1450,7 @@ public class BattleManager : MonoBehaviour
         list = _battleMirror.Defensers[_battle.BattleIndex];
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPause();
@@ -1481,7 +1481,7 @@ public class BattleManager : MonoBehaviour
 
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPlay();
@@ -1490,7 +1490,7 @@ public class BattleManager : MonoBehaviour
         list = _battleMirror.Defensers[_battle.BattleIndex];
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPlay();

@@ -71,7 +71,7 @@ public class BattleController : GuiTreeController
         var attackCount = 0;
         for (var i = 0; i < m_BattleManager.Battle.Attackers.Count; i++)
         {
-            if (m_BattleManager.Battle.Attackers[i].Data.PosType == ERolePosType.BACK || m_BattleManager.Battle.Attackers[i].Data.PosType == ERolePosType.FRONT)
+            if (m_BattleManager.Battle.Attackers[i].Data.PosType == ERolePosType.Far || m_BattleManager.Battle.Attackers[i].Data.PosType == ERolePosType.Near)
                 attackCount++;
         }
         mMoveDownNode.Find("DownRightFigure2").GetComponent<AorRawImage>().rectTransform.anchoredPosition += new Vector2((6 - attackCount) * 100, 0);

@@ -127,7 +127,7 @@ namespace Demo
 			if (View is FortressView)
 			{
 				var fortress = View as FortressView;
-				var hpRatio = BattleRole.Data[ERoleProperty.Hp] / BattleRole.Data[ERoleProperty.Max_Hp];
+				var hpRatio = BattleRole.Data[ERoleProperty.Hp] / BattleRole.Data[ERoleProperty.MaxHp];
 				if (hpRatio < 1/2.0 && hpRatio > 0)
 				{
 					fortress.SetStatus(1);
@@ -144,7 +144,7 @@ namespace Demo
 					{
 						MirrorRole.Position = _battleRole.Position;
 						MirrorRole.Direction = _battleRole.Direction;
-						MirrorRole.Data[ERoleProperty.Max_Hp] = 999999;
+						MirrorRole.Data[ERoleProperty.MaxHp] = 999999;
 						MirrorRole.Data[ERoleProperty.Hp] = 999999;
 					}
 				}
@@ -228,16 +228,16 @@ namespace Demo
 
 		public void OnDisable()
 		{
-			_battleRole.RemoveEvent(EAvatarEvent.Behavior_Start);
-			_battleRole.RemoveEvent(EAvatarEvent.Behavior_End);
-			_battleRole.RemoveEvent(EAvatarEvent.Effect_Start);
-			_battleRole.RemoveEvent(EAvatarEvent.Effect_End);
-			_battleRole.RemoveEvent(EBattleRoleEvent.Buffed);
-			_battleRole.RemoveEvent(EBattleRoleEvent.Damaged);
-			_battleRole.RemoveEvent(EBattleRoleEvent.Dodge);
-			_battleRole.RemoveEvent(EBattleRoleEvent.TotalAvoidence);
-			_battleRole.RemoveEvent(EBattleRoleEvent.Healed);
-			_battleRole.RemoveEvent(EBattleRoleEvent.SkillHit);
+			_battleRole.RemoveEvent(EAvatarEvent.BehaviorStart);
+			_battleRole.RemoveEvent(EAvatarEvent.BehaviorEnd);
+			_battleRole.RemoveEvent(EAvatarEvent.EffectStart);
+			_battleRole.RemoveEvent(EAvatarEvent.EffectEnd);
+			_battleRole.RemoveEvent(EBattleRoleEvent.RoleBuffed);
+			_battleRole.RemoveEvent(EBattleRoleEvent.RoleDamaged);
+			_battleRole.RemoveEvent(EBattleRoleEvent.RoleDodge);
+			_battleRole.RemoveEvent(EBattleRoleEvent.RoleTotalAvoidence);
+			_battleRole.RemoveEvent(EBattleRoleEvent.RoleHealed);
+			_battleRole.RemoveEvent(EBattleRoleEvent.RoleSkillHit);
 			_battleRole.RemoveEvent(EBattleRoleEvent.ShieldBreak, OnShieldBreak);
 			
 			Main.Inst.GlobalEvent.RemoveEvent(eName.BattleEndByRole, OnBattleEnd);
@@ -250,30 +250,30 @@ namespace Demo
 
 			if (MirrorRole != null)
 			{
-				MirrorRole.RemoveEvent(EAvatarEvent.Effect_Start);
-				MirrorRole.RemoveEvent(EAvatarEvent.Effect_End);
+				MirrorRole.RemoveEvent(EAvatarEvent.EffectStart);
+				MirrorRole.RemoveEvent(EAvatarEvent.EffectEnd);
 			}
 		}
 
 		public void OnEnable()
 		{
-			_battleRole.AddEvent(EAvatarEvent.Behavior_Start, OnBehaviorStart);
-			_battleRole.AddEvent(EAvatarEvent.Behavior_End, OnBehaviorEnd);
-			_battleRole.AddEvent(EAvatarEvent.Effect_Start, OnEffectStart);
-			_battleRole.AddEvent(EAvatarEvent.Effect_End, OnEffectEnd);
-			_battleRole.AddEvent(EBattleRoleEvent.Buffed, OnBuffed);
-			_battleRole.AddEvent(EBattleRoleEvent.Damaged, OnDamaged);
-			_battleRole.AddEvent(EBattleRoleEvent.Dodge, OnDodge);
-			_battleRole.AddEvent(EBattleRoleEvent.TotalAvoidence, OnTotalAvoidence);
-			_battleRole.AddEvent(EBattleRoleEvent.Healed, OnHealed);
-			_battleRole.AddEvent(EBattleRoleEvent.SkillHit, OnSkillHit);
+			_battleRole.AddEvent(EAvatarEvent.BehaviorStart, OnBehaviorStart);
+			_battleRole.AddEvent(EAvatarEvent.BehaviorEnd, OnBehaviorEnd);
+			_battleRole.AddEvent(EAvatarEvent.EffectStart, OnEffectStart);
+			_battleRole.AddEvent(EAvatarEvent.EffectEnd, OnEffectEnd);
+			_battleRole.AddEvent(EBattleRoleEvent.RoleBuffed, OnBuffed);
+			_battleRole.AddEvent(EBattleRoleEvent.RoleDamaged, OnDamaged);
+			_battleRole.AddEvent(EBattleRoleEvent.RoleDodge, OnDodge);
+			_battleRole.AddEvent(EBattleRoleEvent.RoleTotalAvoidence, OnTotalAvoidence);
+			_battleRole.AddEvent(EBattleRoleEvent.RoleHealed, OnHealed);
+			_battleRole.AddEvent(EBattleRoleEvent.RoleSkillHit, OnSkillHit);
 			_battleRole.AddEvent(EBattleRoleEvent.ShieldBreak, OnShieldBreak);
 			Main.Inst.GlobalEvent.AddEvent(eName.BattleEndByRole, OnBattleEnd);
 
 			if (MirrorRole != null)
 			{
-				MirrorRole.AddEvent(EAvatarEvent.Effect_Start, OnEffectStart);
-				MirrorRole.AddEvent(EAvatarEvent.Effect_End, OnEffectEnd);
+				MirrorRole.AddEvent(EAvatarEvent.EffectStart, OnEffectStart);
+				MirrorRole.AddEvent(EAvatarEvent.EffectEnd, OnEffectEnd);
 			}
 			_isDispose = false;
 			_isDeadActionDone = false;
@@ -316,7 +316,7 @@ namespace Demo
 			{
 				var record = BattleRole.Battle.BattleRecord[BattleRole];
 				var roundedCurHp = (int)BattleRole.Data[ERoleProperty.Hp] / record.OriginTroopHp * record.OriginTroopHp; //火炮连续攻击的情况下，血量只剩1左右的时候残血处理会出现溢出，因此要做一次整除
-				var roundedMaxHp = (int)BattleRole.Data[ERoleProperty.Max_Hp] / record.OriginTroopHp * record.OriginTroopHp;
+				var roundedMaxHp = (int)BattleRole.Data[ERoleProperty.MaxHp] / record.OriginTroopHp * record.OriginTroopHp;
 				record.FightInjured = (record.OriginHp - roundedCurHp) / record.OriginTroopHp;
 				record.LossTroopNum = (record.OriginMaxHp - roundedMaxHp) / record.OriginTroopHp;
 				record.InjuredTroopNum = record.FightInjured - record.LossTroopNum;
@@ -440,13 +440,13 @@ namespace Demo
 			{
 				if (caster.Battle.BattleRecord.ContainsKey(caster))
 				{
-					if (effect.AttackType == EAttackType.NormalAttack)
+					if (effect.AttackType == EAttackType.Attack)
 					{
 						caster.Battle.BattleRecord[caster].AttackDamage += damage;
 					}
 					else if (caster.Battle.BattleRecord.ContainsKey(caster))
 					{
-						if (effect.AttackType == EAttackType.DirectSkill || effect.AttackType == EAttackType.IndirectSkill)
+						if (effect.AttackType == EAttackType.StrengthSkill || effect.AttackType == EAttackType.IntellectSkill)
 						{
 							caster.Battle.BattleRecord[caster].SkillDamage += damage;
 						}
@@ -460,11 +460,11 @@ namespace Demo
 
 				if (caster != BattleRole.Battle.ThirtySixStratagems.Caster && caster != BattleRole.Battle.ThirtySixStratagems2.Caster)
 				{
-					if (effect.AttackType == EAttackType.NormalAttack && caster.Data.PosType == ERolePosType.Fortress)
+					if (effect.AttackType == EAttackType.Attack && caster.Data.PosType == ERolePosType.Fortress)
 					{
 						RefreshTroops(ETroopDeath.Ordnance);
 					}
-					else if (effect.AttackType == EAttackType.DirectSkill || effect.AttackType == EAttackType.IndirectSkill)
+					else if (effect.AttackType == EAttackType.StrengthSkill || effect.AttackType == EAttackType.IntellectSkill)
 					{
 						RefreshTroops(ETroopDeath.Skill);
 					}
@@ -498,7 +498,7 @@ namespace Demo
 				}
 
 
-				if (effect.AttackType == EAttackType.NormalAttack && !isCrit && caster != BattleRole.Battle.ThirtySixStratagems.Caster && caster != BattleRole.Battle.ThirtySixStratagems2.Caster)
+				if (effect.AttackType == EAttackType.Attack && !isCrit && caster != BattleRole.Battle.ThirtySixStratagems.Caster && caster != BattleRole.Battle.ThirtySixStratagems2.Caster)
 				{
 					return;
 				}
@@ -512,13 +512,13 @@ namespace Demo
 
 				if (caster != BattleRole.Battle.ThirtySixStratagems.Caster && caster != BattleRole.Battle.ThirtySixStratagems2.Caster)
 				{
-					if (effect.AttackType == EAttackType.NormalAttack)
+					if (effect.AttackType == EAttackType.Attack)
 					{
 						ht.HpTipType = isCrit
 							? EHpTipType.Critical
 							: EHpTipType.Normal;
 					}
-					else if (effect.AttackType == EAttackType.DirectSkill || effect.AttackType == EAttackType.IndirectSkill)
+					else if (effect.AttackType == EAttackType.StrengthSkill || effect.AttackType == EAttackType.IntellectSkill)
 					{
 						if (effect.DamageFactor == 2) //火攻
 						{
@@ -801,7 +801,7 @@ namespace Demo
 			if (b is MoveBehavior)
 			{
 				View.PlayAnimtation("run"
-					, WrapMode.Loop, View is OrdnanceView ? 1f : (float) BattleRole.Data[ERoleProperty.Move_Speed] / 15f, UnityEngine.Random.Range(0f, 1f));
+					, WrapMode.Loop, View is OrdnanceView ? 1f : (float) BattleRole.Data[ERoleProperty.MoveSpeed] / 15f, UnityEngine.Random.Range(0f, 1f));
 			}
 
 			if (b is AttackBehavior)
@@ -1147,7 +1147,7 @@ namespace Demo
 				return;
 			}
 
-			var updateTroopNum = Mathf.CeilToInt((float) (_battleRole.Data[ERoleProperty.Hp] / _battleRole.Data[ERoleProperty.Max_Hp]) * (_battleRole.Data.ArmsType == EArmsType.Ordnance ? 8 : 12));
+			var updateTroopNum = Mathf.CeilToInt((float) (_battleRole.Data[ERoleProperty.Hp] / _battleRole.Data[ERoleProperty.MaxHp]) * (_battleRole.Data.ArmsType == EArmsType.Ordnance ? 8 : 12));
 			if (updateTroopNum > Troops.Count)
 			{
 				var num = updateTroopNum - Troops.Count;

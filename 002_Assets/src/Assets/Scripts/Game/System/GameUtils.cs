@@ -3586,7 +3586,7 @@ public class GameUtils
                 {
                     attacker = (attacker as Bullet).RootCaster;
                 }
-                if (attacker.Battle.BattleRecord.ContainsKey(attacker) && dmgEffect.AttackType == EAttackType.Common)
+                if (attacker.Battle.BattleRecord.ContainsKey(attacker) && dmgEffect.AttackType == EAttackType.Attack)
                 {
                     attacker.Battle.BattleRecord[attacker].AttackDamage += hurt;
                 }
@@ -3617,8 +3617,8 @@ public class GameUtils
         for (int i = 0; i < battleData.Attackers.Count; ++i)
         {
             battleData.BattleRecord.Add(battleData.Attackers[i], new ThreeKingdomsBattle.RoleBattleRecord(battleData.Attackers[i]));
-            battleData.Attackers[i].AddEvent(EBattleRoleEvent.UnderAtk, OnRoleUnderAtk);
-            battleData.Attackers[i].AddEvent(EBattleRoleEvent.OverHeal, OnRoleOverHeal);
+            battleData.Attackers[i].AddEvent(EBattleRoleEvent.RoleDamaged, OnRoleUnderAtk);
+            battleData.Attackers[i].AddEvent(EBattleRoleEvent.RoleHealed, OnRoleOverHeal);
         }
         for (int i = 0; i < battleData.Defensers.Count; ++i)
         {
@@ -3630,8 +3630,8 @@ public class GameUtils
             for (int j = 0; j < battleData.Defensers[i].Count; j++)
             {              
                 battleData.BattleRecord.Add(battleData.Defensers[i][j], new ThreeKingdomsBattle.RoleBattleRecord(battleData.Defensers[i][j]));
-                battleData.Defensers[i][j].AddEvent(EBattleRoleEvent.UnderAtk, OnRoleUnderAtk);
-                battleData.Defensers[i][j].AddEvent(EBattleRoleEvent.OverHeal, OnRoleOverHeal);
+                battleData.Defensers[i][j].AddEvent(EBattleRoleEvent.RoleDamaged, OnRoleUnderAtk);
+                battleData.Defensers[i][j].AddEvent(EBattleRoleEvent.RoleHealed, OnRoleOverHeal);
             }
         }
 

@@ -73,11 +73,11 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
         m_RoleView = roleView;
         RoleConfig config = ConfigManager.Instance.GetConfigFromDic<RoleConfig>(roleView.Config.id);
         m_BattleRole = roleView.GetController<BattleRoleController>().BattleRole;
-        _chiefAttack = m_BattleRole.Data[ERoleProperty.Attack_C];
-        _chiefDefense = m_BattleRole.Data[ERoleProperty.Defense_C];
+        _chiefAttack = m_BattleRole.Data[ERoleProperty.ChiefAttack];
+        _chiefDefense = m_BattleRole.Data[ERoleProperty.ChiefDefense];
         _strength = m_BattleRole.Data[ERoleProperty.Strength];
         _intellect = m_BattleRole.Data[ERoleProperty.Intellect];
-        _leadship = m_BattleRole.Data[ERoleProperty.Leadship];
+        _leadship = m_BattleRole.Data[ERoleProperty.Leadership];
         AorRawImage icon = m_Transform.Find("Icon").GetComponent<AorRawImage>();
         icon.LoadImage(config.icon + "_Small");
         if ((Camp == 0 && config.IconShowReverseType == 0) || config.IconShowReverseType == 1)
@@ -106,8 +106,8 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
         _bm.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, OnHideName, true, false);
         m_BattleRole.AddEvent(EAvatarEvent.EffectStart, OnEffectStart, false, false);
         m_BattleRole.AddEvent(EAvatarEvent.EffectEnd, OnEffectEnd, false, false);
-        _hp = (float)m_BattleRole.Data[ERoleProperty.Hp] / (float)m_BattleRole.Data[ERoleProperty.HpMax];
-        _rage = (float)m_BattleRole.Data[ERoleProperty.Rage] / (float)m_BattleRole.Data[ERoleProperty.RageMax];
+        _hp = (float)m_BattleRole.Data[ERoleProperty.Hp] / (float)m_BattleRole.Data[ERoleProperty.MaxHp];
+        _rage = (float)m_BattleRole.Data[ERoleProperty.Rage] / (float)m_BattleRole.Data[ERoleProperty.MaxRage];
         m_HpSlider.value = _hp;
         m_EnergySlider.value = _rage;
         (m_Transform as RectTransform).anchoredPosition = GetAnchoredPosition();
@@ -243,8 +243,8 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
             return;
         }
         m_Transform.gameObject.SetActive(!GameStoryManager.s_instanc.IsPlayStory);
-        float hp = (float)m_BattleRole.Data[ERoleProperty.Hp] / (float)m_BattleRole.Data[ERoleProperty.HpMax];
-        float rage = (float)m_BattleRole.Data[ERoleProperty.Rage] / (float)m_BattleRole.Data[ERoleProperty.RageMax];
+        float hp = (float)m_BattleRole.Data[ERoleProperty.Hp] / (float)m_BattleRole.Data[ERoleProperty.MaxHp];
+        float rage = (float)m_BattleRole.Data[ERoleProperty.Rage] / (float)m_BattleRole.Data[ERoleProperty.MaxRage];
         if (_hp != hp)
         {
             _hpLerp += Time.deltaTime;
@@ -265,11 +265,11 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
         }
         m_HpSlider.value = _hp;
         m_EnergySlider.value = _rage;
-        _showBuff(m_BattleRole.Data[ERoleProperty.Attack_C], _chiefAttack, m_Attack);
-        _showBuff(m_BattleRole.Data[ERoleProperty.Defense_C], _chiefDefense, m_Defense);
+        _showBuff(m_BattleRole.Data[ERoleProperty.ChiefAttack], _chiefAttack, m_Attack);
+        _showBuff(m_BattleRole.Data[ERoleProperty.ChiefDefense], _chiefDefense, m_Defense);
         _showBuff(m_BattleRole.Data[ERoleProperty.Strength], _strength, m_Strength);
         _showBuff(m_BattleRole.Data[ERoleProperty.Intellect], _intellect, m_Intellect);
-        _showBuff(m_BattleRole.Data[ERoleProperty.Leadship], _leadship, m_Leadship);
+        _showBuff(m_BattleRole.Data[ERoleProperty.Leadership], _leadship, m_Leadship);
         
         if (hp <= 0)
         {

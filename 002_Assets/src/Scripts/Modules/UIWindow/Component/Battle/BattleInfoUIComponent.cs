@@ -362,8 +362,8 @@ public class BattleInfoUIComponent : AorUIComponent
             BattleRole role = MyTeam[i].GetController<BattleRoleController>().BattleRole;
             if (role.Data.PosType != ERolePosType.Soldier)
             {
-                _mybattleProcessMaxValue += (int)MyTeam[i].GetController<BattleRoleController>().BattleRole.Data[ERoleProperty.MaxEnergy];
-                _mybattleProcessValue += (int)MyTeam[i].GetController<BattleRoleController>().BattleRole.Data[ERoleProperty.Energy];
+                _mybattleProcessMaxValue += (int)MyTeam[i].GetController<BattleRoleController>().BattleRole.Data[ERoleProperty.MaxHp];
+                _mybattleProcessValue += (int)MyTeam[i].GetController<BattleRoleController>().BattleRole.Data[ERoleProperty.Hp];
             }
         }
 
@@ -372,8 +372,8 @@ public class BattleInfoUIComponent : AorUIComponent
         {
             if (EmenyTeam[i].Data.PosType != ERolePosType.Soldier)
             {
-                _enemybattleProcessMaxValue += (int)EmenyTeam[i].Data[ERoleProperty.MaxEnergy];
-                _enemybattleProcessValue += (int)EmenyTeam[i].Data[ERoleProperty.Energy];
+                _enemybattleProcessMaxValue += (int)EmenyTeam[i].Data[ERoleProperty.MaxHp];
+                _enemybattleProcessValue += (int)EmenyTeam[i].Data[ERoleProperty.Hp];
             }
         }
 
@@ -1233,8 +1233,8 @@ public class BattleInfoUIComponent : AorUIComponent
         {
             if (EmenyTeam[i].Data.PosType != ERolePosType.Soldier)
             {
-                _enemybattleProcessMaxValue += (int)EmenyTeam[i].Data[ERoleProperty.MaxEnergy];
-                _enemybattleProcessValue += (int)EmenyTeam[i].Data[ERoleProperty.Energy];
+                _enemybattleProcessMaxValue += (int)EmenyTeam[i].Data[ERoleProperty.MaxHp];
+                _enemybattleProcessValue += (int)EmenyTeam[i].Data[ERoleProperty.Hp];
             }
         }
         isEnd = false;
@@ -1261,7 +1261,7 @@ public class BattleInfoUIComponent : AorUIComponent
             var role = MyTeam[i].GetController<BattleRoleController>().BattleRole;
             if (role.Data.PosType != ERolePosType.Soldier)
             {
-                _mybattleProcessValue += (int)role.Data[ERoleProperty.Energy];
+                _mybattleProcessValue += (int)role.Data[ERoleProperty.Hp];
             }
         }
 
@@ -1271,7 +1271,7 @@ public class BattleInfoUIComponent : AorUIComponent
         {
             if (EmenyTeam[i].Data.PosType != ERolePosType.Soldier)
             {
-                _enemybattleProcessValue += (int)EmenyTeam[i].Data[ERoleProperty.Energy];
+                _enemybattleProcessValue += (int)EmenyTeam[i].Data[ERoleProperty.Hp];
             }
         }
 

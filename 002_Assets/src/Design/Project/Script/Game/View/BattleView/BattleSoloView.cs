@@ -104,7 +104,7 @@ public class BattleSoloView : GuiTreeController
         _leftName.text = ColorTools.HandlerTextAddColor(GameUtils.GetColorByQuality(_leftConfig.quality), _leftConfig.name);
 
         _leftLevel.text = Lang.get("BuildingUpgrade_LV1") + roles[0].Data[ERoleProperty.Level];
-        _leftStrenthPower.text = Lang.get("BattleSoloView_1") + roles[0].Data[ERoleProperty.Force].ToString("0");
+        _leftStrenthPower.text = Lang.get("BattleSoloView_1") + roles[0].Data[ERoleProperty.Strength].ToString("0");
         _leftIcon.LoadImage(_leftConfig.icon);
 
         SetBoxBorder(_leftBorder, _leftConfig.quality);
@@ -121,7 +121,7 @@ public class BattleSoloView : GuiTreeController
         _rightName.text = ColorTools.HandlerTextAddColor(GameUtils.GetColorByQuality(_rightConfig.quality), _rightConfig.name);
 
         _rightLevel.text = Lang.get("BuildingUpgrade_LV1") + roles[1].Data[ERoleProperty.Level];
-        _rightStrenthPower.text = Lang.get("BattleSoloView_1") + roles[1].Data[ERoleProperty.Force].ToString("0");
+        _rightStrenthPower.text = Lang.get("BattleSoloView_1") + roles[1].Data[ERoleProperty.Strength].ToString("0");
         _rightIcon.LoadImage(_rightConfig.icon);
 
         SetBoxBorder(_rightBorder, _rightConfig.quality);
