@@ -1,9 +1,10 @@
 using System;
+using UnityEngine;
 
 namespace YoukiaCore
 {
     /// <summary>A 2D vector in double precision (a value): the battle's ground plane (x, y). Set and Add change the vector they are called on.</summary>
-    public partial struct YKVector2d
+    public struct YKVector2d
     {
         public double x;
         public double y;
@@ -81,6 +82,17 @@ namespace YoukiaCore
         public static YKVector2d Lerp(YKVector2d a, YKVector2d b, double t)
         {
             return new YKVector2d(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+        }
+
+        /// <summary>The point in Unity's world: the ground plane is x/z, height is y.</summary>
+        public Vector3 ToVector3U(float height)
+        {
+            return new Vector3((float)x, height, (float)y);
+        }
+
+        public Vector2 ToVector2U()
+        {
+            return new Vector2((float)x, (float)y);
         }
 
         public static YKVector2d operator +(YKVector2d a, YKVector2d b)
