@@ -5,7 +5,7 @@ using YoukiaCore;
 namespace BattleSystem
 {
     /// <summary>
-    /// A battle of one attacking army against one or more defending waves (Defensers[i] stands at Battlefields[i]).
+    /// A battle of one attacking army against one or more defending waves (the army starts at Battlefields[0], Defensers[i] stands at Battlefields[i + 1]).
     /// A round ends when its wave is dead; the next wave then starts; the battle ends when the attackers or the last wave are dead.
     /// </summary>
     public class ThreeKingdomsBattle : Battle
@@ -40,7 +40,7 @@ namespace BattleSystem
 
         public readonly List<BattleRole> Attackers = new List<BattleRole>();
         public readonly List<List<BattleRole>> Defensers = new List<List<BattleRole>>();
-        /// <summary>The centre of each defending wave's position.</summary>
+        /// <summary>The centre of the army's start, then of each defending wave's position (as BattlePointsConfig numbers them).</summary>
         public readonly YKVector2d[] Battlefields;
         public readonly Dictionary<BattleRole, RoleBattleRecord> BattleRecord = new Dictionary<BattleRole, RoleBattleRecord>();
         public readonly FrameTrigger Trigger = new FrameTrigger();
@@ -58,14 +58,14 @@ namespace BattleSystem
         public BattleDuel DuelListener;
         public BattleSynchronousTool BattleRecordListener;
 
-        readonly YKVector2d _attackCenter;
         int _battleIndex;
         int _victorCamp = -1;
 
-        public ThreeKingdomsBattle(BattleScene scene, YKVector2d attackCenter, YKVector2d[] battlefields) : base(scene)
+        public ThreeKingdomsBattle(BattleScene scene, YKVector2d attackCenter, YKVector2d[] defenseCenters) : base(scene)
         {
-            _attackCenter = attackCenter;
-            Battlefields = battlefields;
+            Battlefields = new YKVector2d[defenseCenters.Length + 1];
+            Battlefields[0] = attackCenter;
+            defenseCenters.CopyTo(Battlefields, 1);
         }
 
         public EBattleState State
@@ -182,7 +182,7 @@ namespace BattleSystem
             if (index > 0)
             {
                 // the army keeps its formation and marches as far as the new wave stands from the first
-                YKVector2d offset = Battlefields[index] - Battlefields[index - 1];
+                YKVector2d offset = Battlefields[index + 1] - Battlefields[index];
                 for (int i = 0; i < Attackers.Count; i++)
                 {
                     BattleAI ai = Attackers[i].AI as BattleAI;
