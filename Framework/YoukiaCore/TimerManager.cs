@@ -28,6 +28,7 @@ namespace YoukiaCore
         /// <summary>
         /// 战斗场景更新时设置：期间添加的定时器交给场景，按战斗帧计时（参数：间隔、回调、调用次数）
         /// </summary>
+        [ThreadStatic]
         public static Action<float, Action, int> FrameTimer;
 
         /// <summary>

@@ -37,6 +37,7 @@ public class BattleTests
         m.ImportStrInfo<BattleEffectConfig, DispelEffectConfig>(T("Effects/DispelEffectConfig"));
         m.ImportStrInfo<BattleEffectConfig, TauntEffectConfig>(T("Effects/TauntEffectConfig"));
         m.ImportStrInfo<BulletConfig, TrackBulletConfig>(T("Bullets/TrackBulletConfig"));
+        m.ImportStrInfo<BulletConfig, FrozenOrbBulletConfig>(T("Bullets/FrozenOrbBulletConfig"));
         m.ImportStrInfo<BattleBehaviorConfig>(T("BattleBehaviorConfig"));
         m.ImportStrInfo<BattlePointsConfig>(T("BattlePointsConfig"));
         m.ImportStrInfo<BattleConstConfig>(T("BattleConstConfig"));
@@ -313,5 +314,26 @@ public class BattleTests
         Frames(scene, 30);
         Assert.True(enemy.Data[ERoleProperty.Hp] < hp);
         Assert.Empty(scene.Query<Bullet>(null, null));
+    }
+
+    [Fact]
+    public void AnOrbsExplosionsAreTimedInTheBattlesFrames()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole archer = battle.Attackers[1], enemy = battle.Defensers[0][0];
+        archer.Position = new YKVector2d(0, 0);
+        enemy.Position = new YKVector2d(20, 0);
+        archer.Aggro.Update(new List<SceneObject> { enemy });
+        int bullets = 0;
+        scene.AddEvent(BattleSystem.EBulletEvent.BulletAdd, args => bullets++);
+        ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(8).GetObject().OnEvent(archer, new Dictionary<string, object>());
+        while (scene.Query<FrozenOrbBullet>(null, null).Count != 0)
+            Frames(scene, 1);
+        int atEnd = bullets;
+        Frames(scene, 2);
+        Assert.InRange(bullets, atEnd + 1, atEnd + 9);
+        Frames(scene, 6);
+        Assert.Equal(atEnd + 10, bullets);
     }
 }
