@@ -8,7 +8,7 @@ public class BattleTests
 {
     static bool _loaded;
 
-    /// <summary>The battle tables, imported as Main.setupBattleSystem imports them (a table that is not there is left out, as there).</summary>
+    /// <summary>The battle tables in Resources/BattleSystem, imported as Main.setupBattleSystem imports them.</summary>
     internal static void LoadTables()
     {
         if (_loaded)
@@ -18,16 +18,12 @@ public class BattleTests
         while (!File.Exists(Path.Combine(dir, "Lorbebex.sln")))
             dir = Path.GetDirectoryName(dir);
         dir = Path.Combine(dir, "Resources", "BattleSystem");
-        System.Func<string, string> T = name => File.Exists(Path.Combine(dir, name + ".txt")) ? File.ReadAllText(Path.Combine(dir, name + ".txt")) : null;
+        System.Func<string, string> T = name => File.ReadAllText(Path.Combine(dir, name + ".txt"));
         ConfigManager m = ConfigManager.Instance;
-        foreach (string name in new[] { "AggroSkill", "BulletSkill", "CircleSkill", "TargetLockSkill" })
-        {
-            string text = T("Skills/" + name + "Config");
-            if (name == "AggroSkill") m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(text);
-            if (name == "BulletSkill") m.ImportStrInfo<BattleSkillConfig, BulletSkillConfig>(text);
-            if (name == "CircleSkill") m.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(text);
-            if (name == "TargetLockSkill") m.ImportStrInfo<BattleSkillConfig, TargetLockSkillConfig>(text);
-        }
+        m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(T("Skills/AggroSkillConfig"));
+        m.ImportStrInfo<BattleSkillConfig, BulletSkillConfig>(T("Skills/BulletSkillConfig"));
+        m.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(T("Skills/CircleSkillConfig"));
+        m.ImportStrInfo<BattleSkillConfig, TargetLockSkillConfig>(T("Skills/TargetLockSkillConfig"));
         m.ImportStrInfo<BattleEffectConfig, DamageEffectConfig>(T("Effects/DamageEffectConfig"));
         m.ImportStrInfo<BattleEffectConfig, RageEffectConfig>(T("Effects/RageEffectConfig"));
         m.ImportStrInfo<BattleEffectConfig, StiffEffectConfig>(T("Effects/StiffEffectConfig"));
