@@ -168,14 +168,14 @@ public class BattleManager : MonoBehaviour
         _battleMirror.ThirtySixStratagems.Enable = false;
         _battleMirror.ThirtySixStratagems2.Enable = false;
 
-        scene.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        scene.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         scene.AddEvent(EBattleEvent.BattleEnd, _onBattleEnd);
-        scene.AddEvent(EBattleEvent.RoundStart, _onBattleRoundStart);
+        scene.AddEvent(EBattleEvent.BattleRoundStart, _onBattleRoundStart);
         scene.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
         scene.AddEvent(EBattleEvent.DuelStart, _onDuelStart);
         scene.AddEvent(EBattleEvent.BattleStart, _onBattleStart);
 
-        sceneMirror.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        sceneMirror.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         sceneMirror.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
 
         _battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
@@ -402,7 +402,7 @@ public class BattleManager : MonoBehaviour
                  GameCamera.transform.SetParent(camera.transform);
                  cameraHandle.Finish();
                  camera.SetActive(false);
-                 Battle.Scene.AddEvent(EBattleEvent.RoundStart, (objs) =>
+                 Battle.Scene.AddEvent(EBattleEvent.BattleRoundStart, (objs) =>
                  {
                      YKApplication.Instance.GlobalEvent.DispatchEvent(eName.HideBattleUI);
                      Pause = true;
@@ -610,7 +610,7 @@ public class BattleManager : MonoBehaviour
                 for (int j = 0; j < _battleMirror.Defensers[i].Count; j++)
                 {
 
-                    if (_battleMirror.Defensers[i][j].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+                    if (_battleMirror.Defensers[i][j].Data.BattleRoleType == EBattleRoleType.Troop)
                     {
 
                         var roleView = GetXiaoBingView(_battleMirror.Defensers[i][j]);
@@ -666,14 +666,14 @@ public class BattleManager : MonoBehaviour
         _battleMirror.ThirtySixStratagems.Enable = false;
         _battleMirror.ThirtySixStratagems2.Enable = false;
 
-        scene.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        scene.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         scene.AddEvent(EBattleEvent.BattleEnd, _onBattleEnd);
-        scene.AddEvent(EBattleEvent.RoundStart, _onBattleRoundStart);
+        scene.AddEvent(EBattleEvent.BattleRoundStart, _onBattleRoundStart);
         scene.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
         scene.AddEvent(EBattleEvent.DuelStart, _onDuelStart);
         scene.AddEvent(EBattleEvent.BattleStart, _onBattleStart);
 
-        sceneMirror.AddEvent(EBattleEvent.RoleAdd, _onRoleAdd);
+        sceneMirror.AddEvent(EBattleEvent.AddRole, _onRoleAdd);
         sceneMirror.AddEvent(EBulletEvent.BulletAdd, _onBulletAdd);
 
         _battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
@@ -861,7 +861,7 @@ public class BattleManager : MonoBehaviour
         roleView.gameObject.transform.SetParent(BattleRolesRoot.transform, false);
         roleView.transform.position = battleRole.Position.ToVector3U(0);
         roleView.gameObject.transform.forward = battleRole.Direction.ToVector3U(0);
-        if (battleRole.Data.BattleRoleType == EBattleRoleType.Main)
+        if (battleRole.Data.BattleRoleType == EBattleRoleType.Chief)
         {
             _battleViews.Add(battleRole.UUID, roleView);
 
@@ -882,7 +882,7 @@ public class BattleManager : MonoBehaviour
                     phalanx = roleView.gameObject.AddComponent<Phalanx>();
                 }
                 int troopId = GetTroopId(battleRole.Camp, battleRole.Data.ArmsType);
-                int maxCount = battleRole.Data.ArmsType == EArmsType.Spear ? 8 : 12;
+                int maxCount = battleRole.Data.ArmsType == EArmsType.Lancer ? 8 : 12;
 
                 if (battleRole.Data[ERoleProperty.Hp] > battleRole.Data[ERoleProperty.MaxHp])
                 {
@@ -907,9 +907,9 @@ public class BattleManager : MonoBehaviour
                     switch (battleRole.Data.ArmsType)
                     {
                         case EArmsType.Archer: radius = 100; break;
-                        case EArmsType.Footman: radius = 2; break;
-                        case EArmsType.Cavalry: radius = 2.5; break;
-                        case EArmsType.Spear: radius = 3; break;
+                        case EArmsType.Foot: radius = 2; break;
+                        case EArmsType.Rider: radius = 2.5; break;
+                        case EArmsType.Lancer: radius = 3; break;
                     }
 
                     BattleRole troop = DemoUtils.CreateXiaoBing(_battleMirror.Scene, troopId, battleRole.Name + "_Bing_" + i, battleRole.Camp, behavior, radius, position);
@@ -958,18 +958,18 @@ public class BattleManager : MonoBehaviour
         int troopId = 24001;
         switch (armsType)
         {
-            case EArmsType.Footman:
+            case EArmsType.Foot:
                 {
                     troopId += camp;//24001开始
                 }
                 break;
-            case EArmsType.Cavalry:
+            case EArmsType.Rider:
                 {
                     troopId += 100;
                     troopId += camp;//24101开始
                 }
                 break;
-            case EArmsType.Spear:
+            case EArmsType.Lancer:
                 {
                     troopId += 200;
                     troopId += camp;//24201开始
@@ -1004,7 +1004,7 @@ public class BattleManager : MonoBehaviour
     private void _onBulletAdd(params object[] args)
     {
         Bullet bullet = (Bullet)args[0];
-        if (bullet.RootCaster.Battle != _battleMirror || bullet.RootCaster.Data.BattleRoleType != EBattleRoleType.Main)
+        if (bullet.RootCaster.Battle != _battleMirror || bullet.RootCaster.Data.BattleRoleType != EBattleRoleType.Chief)
         {
             //只显示真战斗的子弹
             BulletView.Create(bullet);
@@ -1035,7 +1035,7 @@ public class BattleManager : MonoBehaviour
                     }
                     for (int i = 0; i < _battleMirror.Defensers[index].Count; i++)
                     {
-                        if (_battleMirror.Defensers[index][i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+                        if (_battleMirror.Defensers[index][i].Data.BattleRoleType == EBattleRoleType.Troop)
                         {
                             RoleView roleView = GetXiaoBingView(_battleMirror.Defensers[index][i]);
                             roleView.SetVisible(true);
@@ -1441,7 +1441,7 @@ public class BattleManager : MonoBehaviour
 
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPause();
@@ -1450,7 +1450,7 @@ public class BattleManager : MonoBehaviour
         list = _battleMirror.Defensers[_battle.BattleIndex];
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPause();
@@ -1481,7 +1481,7 @@ public class BattleManager : MonoBehaviour
 
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPlay();
@@ -1490,7 +1490,7 @@ public class BattleManager : MonoBehaviour
         list = _battleMirror.Defensers[_battle.BattleIndex];
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Data.BattleRoleType == EBattleRoleType.XiaoBing)
+            if (list[i].Data.BattleRoleType == EBattleRoleType.Troop)
             {
 
                 GetXiaoBingView(list[i]).OnPlay();
