@@ -116,12 +116,37 @@ namespace UnityEngine
             return m_Properties.TryGetValue(name, out v) && v is T t ? t : default(T);
         }
 
-        public Color GetColor(string name) { object v; return m_Properties.TryGetValue(name, out v) && v is Color c ? c : Color.white; }
-        public void SetColor(string name, Color value) { m_Properties[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
-        public void SetFloat(string name, float value) { m_Properties[name] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(name); }
-        public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
+        /// <summary>White when never set, as shaders default their colours.</summary>
+        public Color GetColor(string name)
+        {
+            object v;
+            return m_Properties.TryGetValue(name, out v) && v is Color c ? c : Color.white;
+        }
+
+        public void SetColor(string name, Color value)
+        {
+            m_Properties[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return Get<float>(name);
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            m_Properties[name] = value;
+        }
+
+        public Texture GetTexture(string name)
+        {
+            return Get<Texture>(name);
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            m_Properties[name] = value;
+        }
     }
 
     public sealed class Shader : Object

@@ -39,21 +39,80 @@ namespace UnityEngine
             return m_GameObject.tag == tag;
         }
 
-        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t) { return m_GameObject.GetComponentInChildren(t); }
-        public Component GetComponentInChildren(Type t, bool includeInactive) { return m_GameObject.GetComponentInChildren(t, includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type t) { return m_GameObject.GetComponentsInChildren(t); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return m_GameObject.GetComponentsInChildren(t, includeInactive); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public Component GetComponentInParent(Type t) { return m_GameObject.GetComponentInParent(t); }
+        public T GetComponent<T>()
+        {
+            return m_GameObject.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return m_GameObject.GetComponent(type);
+        }
+
+        public Component GetComponent(string type)
+        {
+            return m_GameObject.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return m_GameObject.GetComponents<T>();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return m_GameObject.GetComponents(type);
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return m_GameObject.GetComponentInChildren<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return m_GameObject.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type t)
+        {
+            return m_GameObject.GetComponentInChildren(t);
+        }
+
+        public Component GetComponentInChildren(Type t, bool includeInactive)
+        {
+            return m_GameObject.GetComponentInChildren(t, includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return m_GameObject.GetComponentsInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public Component[] GetComponentsInChildren(Type t)
+        {
+            return m_GameObject.GetComponentsInChildren(t);
+        }
+
+        public Component[] GetComponentsInChildren(Type t, bool includeInactive)
+        {
+            return m_GameObject.GetComponentsInChildren(t, includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return m_GameObject.GetComponentInParent<T>();
+        }
+
+        public Component GetComponentInParent(Type t)
+        {
+            return m_GameObject.GetComponentInParent(t);
+        }
     }
 
     public class Behaviour : Component

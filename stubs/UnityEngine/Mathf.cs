@@ -11,32 +11,130 @@ namespace UnityEngine
         public const float Rad2Deg = 57.29578f;
         public static readonly float Epsilon = float.Epsilon;
 
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
-        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int value) { return Math.Abs(value); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
-        public static float Min(params float[] values) { return values.Length == 0 ? 0f : values.Min(); }
-        public static int Min(params int[] values) { return values.Length == 0 ? 0 : values.Min(); }
-        public static float Max(params float[] values) { return values.Length == 0 ? 0f : values.Max(); }
-        public static int Max(params int[] values) { return values.Length == 0 ? 0 : values.Max(); }
+        public static float Sin(float f)
+        {
+            return (float)Math.Sin(f);
+        }
 
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+        public static float Cos(float f)
+        {
+            return (float)Math.Cos(f);
+        }
+
+        public static float Tan(float f)
+        {
+            return (float)Math.Tan(f);
+        }
+
+        public static float Acos(float f)
+        {
+            return (float)Math.Acos(f);
+        }
+
+        public static float Atan(float f)
+        {
+            return (float)Math.Atan(f);
+        }
+
+        public static float Atan2(float y, float x)
+        {
+            return (float)Math.Atan2(y, x);
+        }
+
+        public static float Sqrt(float f)
+        {
+            return (float)Math.Sqrt(f);
+        }
+
+        public static float Abs(float f)
+        {
+            return Math.Abs(f);
+        }
+
+        public static int Abs(int value)
+        {
+            return Math.Abs(value);
+        }
+
+        public static float Min(float a, float b)
+        {
+            return a < b ? a : b;
+        }
+
+        public static int Min(int a, int b)
+        {
+            return a < b ? a : b;
+        }
+
+        public static float Max(float a, float b)
+        {
+            return a > b ? a : b;
+        }
+
+        public static int Max(int a, int b)
+        {
+            return a > b ? a : b;
+        }
+
+        public static float Min(params float[] values)
+        {
+            return values.Length == 0 ? 0f : values.Min();
+        }
+
+        public static int Min(params int[] values)
+        {
+            return values.Length == 0 ? 0 : values.Min();
+        }
+
+        public static float Max(params float[] values)
+        {
+            return values.Length == 0 ? 0f : values.Max();
+        }
+
+        public static int Max(params int[] values)
+        {
+            return values.Length == 0 ? 0 : values.Max();
+        }
+
+        public static float Pow(float f, float p)
+        {
+            return (float)Math.Pow(f, p);
+        }
+
+        public static float Ceil(float f)
+        {
+            return (float)Math.Ceiling(f);
+        }
+
+        public static float Floor(float f)
+        {
+            return (float)Math.Floor(f);
+        }
+
+        public static float Round(float f)
+        {
+            return (float)Math.Round(f, MidpointRounding.ToEven);
+        }
+
+        public static int CeilToInt(float f)
+        {
+            return (int)Math.Ceiling(f);
+        }
+
+        public static int FloorToInt(float f)
+        {
+            return (int)Math.Floor(f);
+        }
+
+        public static int RoundToInt(float f)
+        {
+            return (int)Math.Round(f, MidpointRounding.ToEven);
+        }
+
+        public static float Sign(float f)
+        {
+            return f >= 0f ? 1f : -1f;
+        }
 
         public static float Clamp(float value, float min, float max)
         {
@@ -69,7 +167,10 @@ namespace UnityEngine
             return value < 0f ? 0f : value > 1f ? 1f : value;
         }
 
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+        public static float Lerp(float a, float b, float t)
+        {
+            return a + (b - a) * Clamp01(t);
+        }
 
     }
 
@@ -121,12 +222,34 @@ namespace UnityEngine
             return Contains((Vector2)point);
         }
 
-        public static bool operator ==(Rect lhs, Rect rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(Rect lhs, Rect rhs) { return !lhs.Equals(rhs); }
+        public static bool operator ==(Rect lhs, Rect rhs)
+        {
+            return lhs.Equals(rhs);
+        }
 
-        public override bool Equals(object other) { return other is Rect r && Equals(r); }
-        public bool Equals(Rect other) { return m_XMin == other.m_XMin && m_YMin == other.m_YMin && m_Width == other.m_Width && m_Height == other.m_Height; }
-        public override int GetHashCode() { return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1); }
-        public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
+        public static bool operator !=(Rect lhs, Rect rhs)
+        {
+            return !lhs.Equals(rhs);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Rect r && Equals(r);
+        }
+
+        public bool Equals(Rect other)
+        {
+            return m_XMin == other.m_XMin && m_YMin == other.m_YMin && m_Width == other.m_Width && m_Height == other.m_Height;
+        }
+
+        public override int GetHashCode()
+        {
+            return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
     }
 }

@@ -85,13 +85,35 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
-        public static void SetString(string key, string value) { Values[key] = value; }
+        public static void SetInt(string key, int value)
+        {
+            Values[key] = value;
+        }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static string GetString(string key) { return GetString(key, ""); }
+        public static void SetFloat(string key, float value)
+        {
+            Values[key] = value;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Values[key] = value;
+        }
+
+        public static int GetInt(string key)
+        {
+            return GetInt(key, 0);
+        }
+
+        public static float GetFloat(string key)
+        {
+            return GetFloat(key, 0f);
+        }
+
+        public static string GetString(string key)
+        {
+            return GetString(key, "");
+        }
 
         public static int GetInt(string key, int defaultValue)
         {
