@@ -23,7 +23,6 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public bool playOnAwake { get; set; } = true;
         public AudioRolloffMode rolloffMode { get; set; }
 
         /// <summary>Playing from Play until the clip's length has passed (for ever when looping), not while paused.</summary>
@@ -61,11 +60,5 @@ namespace UnityEngine
             m_Playing = false;
             m_PausedAt = -1f;
         }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }
