@@ -106,13 +106,11 @@ namespace UnityEngine
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
         public Vector3 TransformPoint(Vector3 position)
@@ -131,25 +129,6 @@ namespace UnityEngine
         static float Div(float a, float b)
         {
             return b == 0f ? 0f : a / b;
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d != Vector3.zero)
-            {
-                rotation = Quaternion.LookRotation(d, worldUp);
-            }
         }
 
         public void SetParent(Transform p)
