@@ -118,6 +118,7 @@ namespace YoukiaCore.Battle { }
 namespace YoukiaCore.Bridge { }
 namespace YoukiaCore.CLGame { }
 namespace YoukiaCore.Cocos { }
+namespace YoukiaCore.Debug { }
 namespace YoukiaCore.Core { }
 namespace YoukiaCore.Entities { }
 namespace YoukiaCore.Equation { }
