@@ -608,7 +608,7 @@ class PlayerModel : ModelBase
     /// 获取所有
     /// </summary>
     /// <param name="_CallBack"></param>
-    public void GetAllGetIllustrateHero(CallBack<List<CollectData>> _CallBack)
+    public void GetAllGetIllustrateHero(CallBack<List<CollectData>> _CallBack = null)
     {
         if (_CallBack != null)
         {

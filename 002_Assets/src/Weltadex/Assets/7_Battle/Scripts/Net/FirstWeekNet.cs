@@ -4,7 +4,7 @@ using YoukiaCore;
 
 public class FirstWeekNet : GameNetBase
 {	
-	public void GetInfo( YoukiaCore.CallBack<ErlArray> callBack )
+	public void GetInfo( YoukiaCore.CallBack<ErlArray> callBack = null )
 	{
 		ErlKVMessage msg = new ErlKVMessage("/game/task/get_tasks");
 		
