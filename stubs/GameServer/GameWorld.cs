@@ -54,6 +54,7 @@ public class GameWorld
             { "/game/shop/get", Shop },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
+            { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
         };
     }
 
