@@ -29,7 +29,7 @@ namespace YoukiaCore
         {
             if (!condition)
             {
-                UnityEngine.Debug.LogError("Assert failed: " + message);
+                UnityEngine.Debug.LogError("Assertion failed: " + message);
             }
         }
 

@@ -1,6 +1,4 @@
 // Stand-in for Unity: Camera, its projection maths only (nothing is rendered).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum CameraClearFlags
@@ -22,7 +20,6 @@ namespace UnityEngine
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -67,19 +64,6 @@ namespace UnityEngine
                     }
                 }
                 return null;
-            }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in FindObjectsOfType<Camera>())
-                {
-                    list.Add(c);
-                }
-                return list.ToArray();
             }
         }
 
@@ -134,11 +118,6 @@ namespace UnityEngine
             Vector3 near = ViewportToWorldPoint(new Vector3(vp.x, vp.y, nearClipPlane));
             Vector3 far = ViewportToWorldPoint(new Vector3(vp.x, vp.y, farClipPlane));
             return new Ray(near, far - near);
-        }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            return ScreenPointToRay(ViewportToScreenPoint(position));
         }
     }
 

@@ -1,16 +1,13 @@
 using System;
+using UnityEngine;
 
 namespace YoukiaCore
 {
-    /// <summary>A mutable 2D vector in double precision: the battle's ground plane (x, y).</summary>
-    public partial class YKVector2d
+    /// <summary>A 2D vector in double precision (a value): the battle's ground plane (x, y). Set and Add change the vector they are called on.</summary>
+    public struct YKVector2d
     {
         public double x;
         public double y;
-
-        public YKVector2d()
-        {
-        }
 
         public YKVector2d(double x, double y)
         {
@@ -18,15 +15,9 @@ namespace YoukiaCore
             this.y = y;
         }
 
-        public static YKVector2d Zero
-        {
-            get { return new YKVector2d(0, 0); }
-        }
+        public static readonly YKVector2d Zero = new YKVector2d(0, 0);
 
-        public static YKVector2d One
-        {
-            get { return new YKVector2d(1, 1); }
-        }
+        public static readonly YKVector2d One = new YKVector2d(1, 1);
 
         public double this[int index]
         {
@@ -93,6 +84,17 @@ namespace YoukiaCore
             return new YKVector2d(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
+        /// <summary>The point in Unity's world: the ground plane is x/z, height is y.</summary>
+        public Vector3 ToVector3U(float height)
+        {
+            return new Vector3((float)x, height, (float)y);
+        }
+
+        public Vector2 ToVector2U()
+        {
+            return new Vector2((float)x, (float)y);
+        }
+
         public static YKVector2d operator +(YKVector2d a, YKVector2d b)
         {
             return new YKVector2d(a.x + b.x, a.y + b.y);
@@ -121,6 +123,26 @@ namespace YoukiaCore
         public static YKVector2d operator /(YKVector2d a, double d)
         {
             return new YKVector2d(a.x / d, a.y / d);
+        }
+
+        public static bool operator ==(YKVector2d a, YKVector2d b)
+        {
+            return a.x == b.x && a.y == b.y;
+        }
+
+        public static bool operator !=(YKVector2d a, YKVector2d b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is YKVector2d && this == (YKVector2d)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (y.GetHashCode() << 1);
         }
 
         public override string ToString()

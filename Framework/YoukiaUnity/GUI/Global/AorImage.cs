@@ -15,10 +15,8 @@ public class AorImage : Image
         set { Color c = color; c.a = value; color = c; }
     }
 
-    public bool CanRaycast
-    {
-        set { raycastTarget = value; }
-    }
+    /// <summary>Whether the pointer's rays stop on this image (the UI stand-in casts no rays: kept as state).</summary>
+    public bool CanRaycast { get; set; } = true;
 
     public bool IsGray
     {
@@ -31,7 +29,7 @@ public class AorImage : Image
     }
 
     /// <summary>
-    /// Shows the sprite spriteName of the atlas atlasPath; then loads materialPath as its material if one is named.
+    /// Shows the sprite spriteName of the atlas atlasPath, with materialPath as its material if one is named.
     /// Without an atlas it shows nothing.
     /// </summary>
     public void LoadImage(string atlasPath = null, string spriteName = null, CallBack<AorImage> callback = null, string materialPath = null)
@@ -41,38 +39,15 @@ public class AorImage : Image
             sprite = null;
             return;
         }
-        AorUIAssetLoader.LoadAllSprites(atlasPath, delegate (Sprite[] sprites, object[] refs)
+        AorUIAssetLoader.LoadSprite(atlasPath + "/" + spriteName, delegate (Sprite loaded, object[] refs)
         {
             if (this == null)
             {
                 return;
             }
-            if (sprites != null)
+            sprite = loaded;
+            AorUIAssetLoader.LoadMaterial(this, materialPath, delegate
             {
-                foreach (Sprite s in sprites)
-                {
-                    if (s.name == spriteName)
-                    {
-                        sprite = s;
-                        break;
-                    }
-                }
-            }
-            if (string.IsNullOrEmpty(materialPath))
-            {
-                if (callback != null)
-                {
-                    callback(this);
-                }
-                return;
-            }
-            AorUIAssetLoader.LoadUIAssetAsync(materialPath, delegate (Object asset, object[] matRefs)
-            {
-                if (this == null)
-                {
-                    return;
-                }
-                material = asset as Material;
                 if (callback != null)
                 {
                     callback(this);
