@@ -6,6 +6,8 @@ using DG.Tweening;
 using YoukiaUnity.App;
 using YoukiaUnity.Language;
 using YoukiaUnity.Resource;
+using YoukiaCore;
+using FrameWork;
 using UnityEngine.UI;
 
 public class GameNetTipsView : GuiTreeController
