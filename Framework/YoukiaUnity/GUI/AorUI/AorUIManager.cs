@@ -15,7 +15,7 @@ namespace YoukiaUnity.GUI.AorUI
     /// __AorUISystem
     ///   AorUICamera#
     ///   AorFloatBackUICanvas# / FloatUIBackLayer#      items that float over scene objects, behind the UI
-    ///   AorUICanvas# / Background, UIBackLayer#, AorUIStage# (Layer0#, Layer1# ..., FloatingLayer#, FloatingLayerB#)
+    ///   AorUICanvas# / Background, UIBackLayer#, AorUIStage# (MainLayer, Layer1 ..., FloatingLayer#, FloatingLayerB#)
     /// The stage has the design size StageSize, scaled to the screen by ScaleMode. UIs are loaded by path (GetUI);
     /// the page that was opened last is the current page, in which windows open.
     /// </summary>
@@ -161,13 +161,13 @@ namespace YoukiaUnity.GUI.AorUI
             return ScaleFor(ScaleModeType.Match_FullScreen, StageSize);
         }
 
-        /// <summary>Layer id of the stage (0: pages, 1: windows on top ...), made when first asked for, above the lower ids.</summary>
+        /// <summary>Layer id of the stage (0: the pages, "MainLayer"; 1: windows on top ...), made when first asked for, above the lower ids.</summary>
         public RectTransform GetLayerById(int id)
         {
             RectTransform layer;
             if (!_layers.TryGetValue(id, out layer))
             {
-                layer = NewRect("Layer" + id + "#", Stage);
+                layer = NewRect(id == 0 ? "MainLayer" : "Layer" + id, Stage);
                 _layers.Add(id, layer);
                 int index = 0;
                 foreach (KeyValuePair<int, RectTransform> pair in _layers)

@@ -38,7 +38,7 @@ public class BuffFloatingView : GuiTreeController
                 return;
             }
 
-            var canvas = YKApplication.Instance.GetManager<AorUI.AorUIManager>().Stage.Find("MainLayer/TS_BattlePage/Content");
+            var canvas = YKApplication.Instance.GetManager<YoukiaUnity.GUI.AorUI.AorUIManager>().Stage.Find("MainLayer/TS_BattlePage/Content");
             if (canvas != null)
                 transform.GetComponent<RectTransform>().SetParent(canvas.transform, true);
             _camera = YKApplication.Instance.GetManager<BattleManager>().GameCamera.GetComponent<Camera>();

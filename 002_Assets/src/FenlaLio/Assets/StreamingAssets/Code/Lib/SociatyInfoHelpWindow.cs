@@ -7,7 +7,7 @@ using YoukiaUnity.GUI.AorUI.layout;
 
 public class SociatyInfoHelpWindow : MonoSwitch
 {
-    private AorUI.layout.AorWindowBase m_AorWindowBase;//弹出框组件
+    private YoukiaUnity.GUI.AorUI.layout.AorWindowBase m_AorWindowBase;//弹出框组件
 
     private List<string> m_infoList;
 
@@ -25,7 +25,7 @@ public class SociatyInfoHelpWindow : MonoSwitch
     {
         base.Initialization();
 
-        m_AorWindowBase = transform.GetComponent<AorUI.layout.AorWindowBase>();
+        m_AorWindowBase = transform.GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
 
         m_infoList = (List<string>)(ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.SociatyInfoHelpWindow)[0]);
 

@@ -10,7 +10,7 @@ using YoukiaUnity.GUI.AorUI.layout;
 public class SociatyLogWindow :  MonoSwitch
 {
 
-    AorUI.layout.AorWindowBase m_AorWindowBase;//弹出框组件
+    YoukiaUnity.GUI.AorUI.layout.AorWindowBase m_AorWindowBase;//弹出框组件
 
     private Dictionary<SociatyLogType, bool> m_bHasGetInfo = new Dictionary<SociatyLogType, bool>();
 
@@ -30,7 +30,7 @@ public class SociatyLogWindow :  MonoSwitch
     {
         base.Initialization();
 
-        m_AorWindowBase = transform.GetComponent<AorUI.layout.AorWindowBase>();
+        m_AorWindowBase = transform.GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
 
         //初始化tag
         m_kPageTagManager = GameUtils.GetChild<PageTagManager>(gameObject, "Window#/Panel/TopPageTagPref", true);//分页组件

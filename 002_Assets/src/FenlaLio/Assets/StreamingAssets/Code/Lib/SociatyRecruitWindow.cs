@@ -6,7 +6,7 @@ using YoukiaUnity.GUI.AorUI.layout;
 
 public class SociatyRecruitWindow : GuiTreeController
 {
-    private AorUI.layout.AorWindowBase m_AorWindowBase;//弹出框组件
+    private YoukiaUnity.GUI.AorUI.layout.AorWindowBase m_AorWindowBase;//弹出框组件
 
     private AorButton m_close; //关闭按钮
 
@@ -30,7 +30,7 @@ public class SociatyRecruitWindow : GuiTreeController
 
         m_Transform = this.transform;
 
-        m_AorWindowBase = GetComponent<AorUI.layout.AorWindowBase>();
+        m_AorWindowBase = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
 
         Transform ui = transform.Find("Window#");
         m_close = ui.Find("closeBtn").GetComponent<AorButton>();//关闭
