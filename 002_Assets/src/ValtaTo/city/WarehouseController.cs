@@ -19,7 +19,7 @@ public class WarehouseController : GuiTreeController
         mWareHouseLimit = GameUtils.GetChild<Text>(pnlWindow, "Limit/Writing");
         mWareHouseProtect = GameUtils.GetChild<Text>(pnlWindow, "Protect/Writing");
         m_txtLevel = GameUtils.GetChild<Text>(pnlWindow, "Lv/Txt_Level");
-        m_imgIcon = GameUtils.GetChild<YoukiaUnity.GUI.AorUI.AorRawImage>(pnlWindow, "Icon");
+        m_imgIcon = GameUtils.GetChild<AorRawImage>(pnlWindow, "Icon");
         m_imgIcon.LoadImage("Textures/bg/Bg_WareHose");
         GameObject objResource = GameUtils.GetChild(pnlWindow, "Forage", true);
         m_kForage = new SpecResourceItem(objResource);

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 using SDK;
 
-public class VIPView : GuiTreeController
+public class VIPView : YoukiaUnity.GUI.GuiTreeController
 {
     //heading
     UnityEngine.UI.Text mCurrentVIPLV;

@@ -30,7 +30,7 @@ using YoukiaUnity.Stage;
 using YoukiaCore;
 using YoukiaUnity;
 
-public class GameOverViewController : GuiTreeController
+public class GameOverViewController : YoukiaUnity.GUI.GuiTreeController
 {
     readonly Vector2 PlayBackBtnRootAnchorPosition = new Vector2(150,80);
     readonly Vector2 BattleBtnRootAnchorPosition = new Vector2(189, -87);

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// 首充界面
 /// </summary>
-public class FirstRechargeView : GuiTreeController
+public class FirstRechargeView : YoukiaUnity.GUI.GuiTreeController
 {
     AorButton m_btnClose = null;
     YoukiaUnity.GUI.AorUI.layout.AorWindowBase m_kAorWindow = null;
