@@ -37,6 +37,7 @@ namespace YoukiaUnity.GUI.AorUI
         private RawImage _background;
         private float _bgFadeSpeed;
         private float _bgTargetAlpha;
+        private bool _hideBG;
         private readonly SortedDictionary<int, RectTransform> _layers = new SortedDictionary<int, RectTransform>();
         private readonly Dictionary<string, AorSwitchableUI> _uis = new Dictionary<string, AorSwitchableUI>();
 
@@ -61,9 +62,14 @@ namespace YoukiaUnity.GUI.AorUI
             set { StageCanvasCroup.blocksRaycasts = value; }
         }
 
+        /// <summary>Keeps the background hidden (a scene of its own covers the screen), however it is faded.</summary>
         public bool isHideBG
         {
-            set { _background.gameObject.SetActive(!value); }
+            set
+            {
+                _hideBG = value;
+                ShowBackground(_background.color.a > 0);
+            }
         }
 
         private void Awake()
@@ -77,7 +83,7 @@ namespace YoukiaUnity.GUI.AorUI
             FloatUIBackLayer = NewRect("FloatUIBackLayer#", NewCanvas("AorFloatBackUICanvas#"));
             _canvas = NewCanvas("AorUICanvas#");
             _background = NewRect("Background", _canvas).gameObject.AddComponent<RawImage>();
-            _background.gameObject.SetActive(false);
+            ShowBackground(false);
             UIBackLayer = NewRect("UIBackLayer#", _canvas);
             Stage = NewRect("AorUIStage#", _canvas);
             StageCanvasCroup = Stage.gameObject.AddComponent<CanvasGroup>();
@@ -99,7 +105,7 @@ namespace YoukiaUnity.GUI.AorUI
                 if (c.a == _bgTargetAlpha)
                 {
                     _bgFadeSpeed = 0;
-                    _background.gameObject.SetActive(c.a > 0);
+                    ShowBackground(c.a > 0);
                 }
             }
         }
@@ -237,20 +243,27 @@ namespace YoukiaUnity.GUI.AorUI
             FadeBackground(0f, time);
         }
 
+        private void ShowBackground(bool show)
+        {
+            _background.gameObject.SetActive(show && !_hideBG);
+        }
+
+        /// <summary>Fades the background to alpha over time seconds (at once for 0); a hidden background fades from nothing.</summary>
         private void FadeBackground(float alpha, float time)
         {
-            _background.gameObject.SetActive(true);
-            _bgTargetAlpha = alpha;
-            if (time <= 0)
+            Color c = _background.color;
+            if (!_background.gameObject.activeSelf)
             {
-                Color c = _background.color;
-                c.a = alpha;
-                _background.color = c;
-                _bgFadeSpeed = 0;
-                _background.gameObject.SetActive(alpha > 0);
-                return;
+                c.a = 0;
             }
-            _bgFadeSpeed = 1f / time;
+            _bgTargetAlpha = alpha;
+            _bgFadeSpeed = time > 0 ? 1f / time : 0;
+            if (_bgFadeSpeed == 0)
+            {
+                c.a = alpha;
+            }
+            _background.color = c;
+            ShowBackground(c.a > 0 || alpha > 0);
         }
 
         /// <summary>A layer of its own in the floating layer, on top of the others or below them.</summary>
