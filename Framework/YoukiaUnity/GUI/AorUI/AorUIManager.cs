@@ -15,7 +15,7 @@ namespace YoukiaUnity.GUI.AorUI
     /// __AorUISystem
     ///   AorUICamera#
     ///   AorFloatBackUICanvas# / FloatUIBackLayer#      items that float over scene objects, behind the UI
-    ///   AorUICanvas# / Background, UIBackLayer#, AorUIStage# (Layer0#, Layer1# ..., FloatingLayer#, FloatingLayerB#)
+    ///   AorUICanvas# / Background, UIBackLayer#, AorUIStage# (MainLayer, Layer1 ..., FloatingLayer#, FloatingLayerB#)
     /// The stage has the design size StageSize, scaled to the screen by ScaleMode. UIs are loaded by path (GetUI);
     /// the page that was opened last is the current page, in which windows open.
     /// </summary>
@@ -37,6 +37,7 @@ namespace YoukiaUnity.GUI.AorUI
         private RawImage _background;
         private float _bgFadeSpeed;
         private float _bgTargetAlpha;
+        private bool _hideBG;
         private readonly SortedDictionary<int, RectTransform> _layers = new SortedDictionary<int, RectTransform>();
         private readonly Dictionary<string, AorSwitchableUI> _uis = new Dictionary<string, AorSwitchableUI>();
 
@@ -61,9 +62,14 @@ namespace YoukiaUnity.GUI.AorUI
             set { StageCanvasCroup.blocksRaycasts = value; }
         }
 
+        /// <summary>Keeps the background hidden (a scene of its own covers the screen), however it is faded.</summary>
         public bool isHideBG
         {
-            set { _background.gameObject.SetActive(!value); }
+            set
+            {
+                _hideBG = value;
+                ShowBackground(_background.color.a > 0);
+            }
         }
 
         private void Awake()
@@ -77,7 +83,7 @@ namespace YoukiaUnity.GUI.AorUI
             FloatUIBackLayer = NewRect("FloatUIBackLayer#", NewCanvas("AorFloatBackUICanvas#"));
             _canvas = NewCanvas("AorUICanvas#");
             _background = NewRect("Background", _canvas).gameObject.AddComponent<RawImage>();
-            _background.gameObject.SetActive(false);
+            ShowBackground(false);
             UIBackLayer = NewRect("UIBackLayer#", _canvas);
             Stage = NewRect("AorUIStage#", _canvas);
             StageCanvasCroup = Stage.gameObject.AddComponent<CanvasGroup>();
@@ -99,7 +105,7 @@ namespace YoukiaUnity.GUI.AorUI
                 if (c.a == _bgTargetAlpha)
                 {
                     _bgFadeSpeed = 0;
-                    _background.gameObject.SetActive(c.a > 0);
+                    ShowBackground(c.a > 0);
                 }
             }
         }
@@ -161,13 +167,13 @@ namespace YoukiaUnity.GUI.AorUI
             return ScaleFor(ScaleModeType.Match_FullScreen, StageSize);
         }
 
-        /// <summary>Layer id of the stage (0: pages, 1: windows on top ...), made when first asked for, above the lower ids.</summary>
+        /// <summary>Layer id of the stage (0: the pages, "MainLayer"; 1: windows on top ...), made when first asked for, above the lower ids.</summary>
         public RectTransform GetLayerById(int id)
         {
             RectTransform layer;
             if (!_layers.TryGetValue(id, out layer))
             {
-                layer = NewRect("Layer" + id + "#", Stage);
+                layer = NewRect(id == 0 ? "MainLayer" : "Layer" + id, Stage);
                 _layers.Add(id, layer);
                 int index = 0;
                 foreach (KeyValuePair<int, RectTransform> pair in _layers)
@@ -237,20 +243,27 @@ namespace YoukiaUnity.GUI.AorUI
             FadeBackground(0f, time);
         }
 
+        private void ShowBackground(bool show)
+        {
+            _background.gameObject.SetActive(show && !_hideBG);
+        }
+
+        /// <summary>Fades the background to alpha over time seconds (at once for 0); a hidden background fades from nothing.</summary>
         private void FadeBackground(float alpha, float time)
         {
-            _background.gameObject.SetActive(true);
-            _bgTargetAlpha = alpha;
-            if (time <= 0)
+            Color c = _background.color;
+            if (!_background.gameObject.activeSelf)
             {
-                Color c = _background.color;
-                c.a = alpha;
-                _background.color = c;
-                _bgFadeSpeed = 0;
-                _background.gameObject.SetActive(alpha > 0);
-                return;
+                c.a = 0;
             }
-            _bgFadeSpeed = 1f / time;
+            _bgTargetAlpha = alpha;
+            _bgFadeSpeed = time > 0 ? 1f / time : 0;
+            if (_bgFadeSpeed == 0)
+            {
+                c.a = alpha;
+            }
+            _background.color = c;
+            ShowBackground(c.a > 0 || alpha > 0);
         }
 
         /// <summary>A layer of its own in the floating layer, on top of the others or below them.</summary>
