@@ -8,7 +8,7 @@ public class BattleTests
 {
     static bool _loaded;
 
-    /// <summary>The battle tables in Resources/BattleSystem, imported as Main.setupBattleSystem imports them.</summary>
+    /// <summary>The battle tables in Resources/Config/BattleSystem, imported as Main.setupBattleSystem imports them.</summary>
     internal static void LoadTables()
     {
         if (_loaded)
@@ -17,7 +17,7 @@ public class BattleTests
         string dir = Directory.GetCurrentDirectory();
         while (!File.Exists(Path.Combine(dir, "Lorbebex.sln")))
             dir = Path.GetDirectoryName(dir);
-        dir = Path.Combine(dir, "Resources", "BattleSystem");
+        dir = Path.Combine(dir, "Resources", "Config", "BattleSystem");
         System.Func<string, string> T = name => File.ReadAllText(Path.Combine(dir, name + ".txt"));
         ConfigManager m = ConfigManager.Instance;
         m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(T("Skills/AggroSkillConfig"));
