@@ -21,7 +21,7 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        public static Ease defaultEaseType = Ease.OutQuad;
+        internal const Ease defaultEaseType = Ease.OutQuad;
 
         private static readonly List<Tween> s_Tweens = new List<Tween>();
         private static GameObject s_Runner;
