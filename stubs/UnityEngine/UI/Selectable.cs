@@ -1,11 +1,11 @@
-// Stand-in for Unity's UI Selectable, Button, Toggle and Slider: state holders that answer the pointer events a touch sends.
+// Stand-in for Unity's UI Selectable, Button, Toggle and Slider: state holders; a press selects, a click presses or toggles.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler
     {
         [SerializeField] private bool m_Interactable = true;
 
@@ -46,18 +46,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
                 Select();
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnPointerExit(PointerEventData eventData)
-        {
         }
     }
 
