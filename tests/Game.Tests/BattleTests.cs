@@ -8,7 +8,7 @@ public class BattleTests
 {
     static bool _loaded;
 
-    /// <summary>The battle tables, imported as Main.setupBattleSystem imports them (a table that is not there is left out, as there).</summary>
+    /// <summary>The battle tables in Resources/Config/BattleSystem, imported as Main.setupBattleSystem imports them.</summary>
     internal static void LoadTables()
     {
         if (_loaded)
@@ -17,17 +17,13 @@ public class BattleTests
         string dir = Directory.GetCurrentDirectory();
         while (!File.Exists(Path.Combine(dir, "Lorbebex.sln")))
             dir = Path.GetDirectoryName(dir);
-        dir = Path.Combine(dir, "Resources", "BattleSystem");
-        System.Func<string, string> T = name => File.Exists(Path.Combine(dir, name + ".txt")) ? File.ReadAllText(Path.Combine(dir, name + ".txt")) : null;
+        dir = Path.Combine(dir, "Resources", "Config", "BattleSystem");
+        System.Func<string, string> T = name => File.ReadAllText(Path.Combine(dir, name + ".txt"));
         ConfigManager m = ConfigManager.Instance;
-        foreach (string name in new[] { "AggroSkill", "BulletSkill", "CircleSkill", "TargetLockSkill" })
-        {
-            string text = T("Skills/" + name + "Config");
-            if (name == "AggroSkill") m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(text);
-            if (name == "BulletSkill") m.ImportStrInfo<BattleSkillConfig, BulletSkillConfig>(text);
-            if (name == "CircleSkill") m.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(text);
-            if (name == "TargetLockSkill") m.ImportStrInfo<BattleSkillConfig, TargetLockSkillConfig>(text);
-        }
+        m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(T("Skills/AggroSkillConfig"));
+        m.ImportStrInfo<BattleSkillConfig, BulletSkillConfig>(T("Skills/BulletSkillConfig"));
+        m.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(T("Skills/CircleSkillConfig"));
+        m.ImportStrInfo<BattleSkillConfig, TargetLockSkillConfig>(T("Skills/TargetLockSkillConfig"));
         m.ImportStrInfo<BattleEffectConfig, DamageEffectConfig>(T("Effects/DamageEffectConfig"));
         m.ImportStrInfo<BattleEffectConfig, RageEffectConfig>(T("Effects/RageEffectConfig"));
         m.ImportStrInfo<BattleEffectConfig, StiffEffectConfig>(T("Effects/StiffEffectConfig"));
@@ -37,18 +33,20 @@ public class BattleTests
         m.ImportStrInfo<BattleEffectConfig, DispelEffectConfig>(T("Effects/DispelEffectConfig"));
         m.ImportStrInfo<BattleEffectConfig, TauntEffectConfig>(T("Effects/TauntEffectConfig"));
         m.ImportStrInfo<BulletConfig, TrackBulletConfig>(T("Bullets/TrackBulletConfig"));
+        m.ImportStrInfo<BulletConfig, FrozenOrbBulletConfig>(T("Bullets/FrozenOrbBulletConfig"));
         m.ImportStrInfo<BattleBehaviorConfig>(T("BattleBehaviorConfig"));
         m.ImportStrInfo<BattlePointsConfig>(T("BattlePointsConfig"));
         m.ImportStrInfo<BattleConstConfig>(T("BattleConstConfig"));
         m.ImportStrInfo<BattleConfig>(T("BattleConfig"));
         m.ImportStrInfo<BattleRoleConfig>(T("BattleRoleConfig"));
+        m.ImportStrInfo<ArmyRestrainConfig>(T("ArmyRestrainConfig"));
         BattleLang.InitLanguagePackage(T("BattleLanguagePackage"));
     }
 
     static ErlType I(long v) => new ErlInt((int)v);
 
     /// <summary>A fighter as the server sends it: {fighter, sid, uid, name, level, ..., skill, position, ..., hp, maxHp, troops, ...}.</summary>
-    static ErlArray Fighter(int sid, int uid, int position, int skill, int hp, int strength)
+    static ErlArray Fighter(int sid, int uid, int position, int arms, int skill, int hp, int strength)
     {
         ErlType[] v = new ErlType[42];
         for (int i = 0; i < v.Length; i++)
@@ -58,6 +56,7 @@ public class BattleTests
         v[2] = I(uid);
         v[3] = new ErlString("hero" + uid);
         v[4] = I(10);
+        v[6] = I(arms);
         v[7] = I(skill);
         v[8] = I(position);
         v[11] = new ErlString((hp * 10000L).ToString());
@@ -92,11 +91,11 @@ public class BattleTests
         {
             new ErlArray(new ErlType[] { new ErlAtom("seed"), I(seed) }),
             new ErlArray(new ErlType[] { new ErlAtom("auto"), I(0) }),
-            new ErlArray(new ErlType[] { new ErlAtom("fight_role"), Side(0, new[] { Fighter(1001, 1, 0, 1021, 30000, 150), Fighter(1002, 2, 3, 0, 20000, 120) }, new[] { stratagem }) }),
+            new ErlArray(new ErlType[] { new ErlAtom("fight_role"), Side(0, new[] { Fighter(1001, 1, 0, 3, 1021, 30000, 150), Fighter(1002, 2, 3, 4, 0, 20000, 120) }, new[] { stratagem }) }),
             new ErlArray(new ErlType[] { new ErlAtom("fight_enemy"), new ErlList(new ErlType[]
             {
-                Side(1, new[] { Fighter(2001, 0, 0, 0, enemyHp, 100), Fighter(2002, 0, 3, 0, enemyHp, 100) }, new[] { stratagem }),
-                Side(1, new[] { Fighter(2001, 0, 0, 1021, enemyHp, 100), Fighter(2002, 0, 3, 0, enemyHp, 100) }, new ErlArray[0]),
+                Side(1, new[] { Fighter(2001, 0, 0, 1, 0, enemyHp, 100), Fighter(2002, 0, 3, 4, 0, enemyHp, 100) }, new[] { stratagem }),
+                Side(1, new[] { Fighter(2001, 0, 0, 1, 1021, enemyHp, 100), Fighter(2002, 0, 3, 4, 0, enemyHp, 100) }, new ErlArray[0]),
             }) }),
             new ErlArray(new ErlType[] { new ErlAtom("fight_type"), I(0) }),
             new ErlArray(new ErlType[] { new ErlAtom("duplicate_sid"), I(1) }),
@@ -198,7 +197,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void DamageMissesWithoutHitCritsWithCritAndAShieldTakesItUpToItsAmountWhileHealRaisesHp()
+    public void DamageMissesWithoutHitCritsWithCritFollowsTheArmsAndAShieldTakesItUpToItsAmountWhileHealRaisesHp()
     {
         BattleScene scene;
         ThreeKingdomsBattle battle = Still(out scene);
@@ -210,6 +209,10 @@ public class BattleTests
         hero.Data[ERoleProperty.Hit] = 1;
         hero.Data[ERoleProperty.Crit] = 1;
         Assert.Equal(135, BattleUtils.CorrectionDamage(hero, enemy, 100, out brief), 6);
+        hero.Data.ArmsType = EArmsType.Lancer;
+        enemy.Data.ArmsType = EArmsType.Rider;
+        Assert.Equal(120, BattleUtils.ArmyRestrainDamage(hero, enemy, 100), 6);
+        Assert.Equal(80, BattleUtils.ArmyRestrainDamage(enemy, hero, 100), 6);
 
         hero.Data[ERoleProperty.Hp] = 1000;
         ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(5).GetObject().OnEvent(hero, new Dictionary<string, object>());
@@ -307,5 +310,26 @@ public class BattleTests
         Frames(scene, 30);
         Assert.True(enemy.Data[ERoleProperty.Hp] < hp);
         Assert.Empty(scene.Query<Bullet>(null, null));
+    }
+
+    [Fact]
+    public void AnOrbsExplosionsAreTimedInTheBattlesFrames()
+    {
+        BattleScene scene;
+        ThreeKingdomsBattle battle = Still(out scene);
+        BattleRole archer = battle.Attackers[1], enemy = battle.Defensers[0][0];
+        archer.Position = new YKVector2d(0, 0);
+        enemy.Position = new YKVector2d(20, 0);
+        archer.Aggro.Update(new List<SceneObject> { enemy });
+        int bullets = 0;
+        scene.AddEvent(BattleSystem.EBulletEvent.BulletAdd, args => bullets++);
+        ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(8).GetObject().OnEvent(archer, new Dictionary<string, object>());
+        while (scene.Query<FrozenOrbBullet>(null, null).Count != 0)
+            Frames(scene, 1);
+        int atEnd = bullets;
+        Frames(scene, 2);
+        Assert.InRange(bullets, atEnd + 1, atEnd + 9);
+        Frames(scene, 6);
+        Assert.Equal(atEnd + 10, bullets);
     }
 }
