@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SystemFramework.Utils;
 using UnityEngine;
 using SDK;
+using YoukiaCore;
 
 public class LotteryData
 {

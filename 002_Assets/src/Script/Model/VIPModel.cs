@@ -2,6 +2,7 @@ using UnityEngine;
 using SDK;
 using DG.Tweening;
 using System.Collections.Generic;
+using YoukiaCore;
 
 public class VIPModel : ModelBase
 {

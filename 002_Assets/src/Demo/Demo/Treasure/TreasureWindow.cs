@@ -5,6 +5,7 @@ using YoukiaUnity.GUI.AorUI.layout;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
+using YoukiaCore;
 
 class TreasureWindow : MonoSwitch
 {

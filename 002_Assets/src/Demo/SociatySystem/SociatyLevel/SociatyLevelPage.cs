@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using YoukiaUnity.GUI.AorUI.Core;
 using YoukiaUnity.GUI;
+using YoukiaCore;
 
 class SociatyLevelPage : GuiTreeController
 {

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using DG.Tweening;
 using YoukiaUnity.App;
 using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaCore;
 /// <summary>
 /// 坐骑锻造界面
 /// </summary>

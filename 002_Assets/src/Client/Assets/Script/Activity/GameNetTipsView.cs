@@ -7,6 +7,7 @@ using YoukiaUnity.App;
 using YoukiaUnity.Language;
 using YoukiaUnity.Resource;
 using UnityEngine.UI;
+using YoukiaCore;
 
 public class GameNetTipsView : GuiTreeController
 {

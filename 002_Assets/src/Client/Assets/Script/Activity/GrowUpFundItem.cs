@@ -8,6 +8,7 @@ using ErlType=init.proto;
 using DG.Tweening;
 using YoukiaUnity.Resource;
 using YoukiaUnity.GWeb.GWInfo;
+using YoukiaCore;
 
 public class GrowUpFundItem : YoukiaUnity.App.MonoSwitch
 {

@@ -263,7 +263,7 @@ public class MapTileRoleData : MapTileData
                             PopViewManager.Instance.ShowFloatView(Lang.get("Map_Func_Tip4"));
                             MapEffectManage.Inst.ShowSpyEffect(u, v);
 
-                            Main.Inst.GlobalEvent.DispatchEvent(YoukiaCore.eName.SpySuccess);
+                            Main.Inst.GlobalEvent.DispatchEvent(eName.SpySuccess);
                         });
                     }, null, resType, cost1);
                 }

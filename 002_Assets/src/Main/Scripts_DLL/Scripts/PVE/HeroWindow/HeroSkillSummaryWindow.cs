@@ -5,6 +5,7 @@ using YoukiaUnity.GUI;
 using UnityEngine.UI;
 using YoukiaUnity.GUI.AorUI.layout;
 using YoukiaUnity.Sound;
+using YoukiaCore;
 
 /// <summary>
 /// 英雄技能界面

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using YoukiaUnity.App;
 using YoukiaUnity.GUI;
 using UnityEngine.Events;
+using YoukiaCore;
 
 /// <summary>
 /// 英雄窗口的珍宝界面

@@ -8,6 +8,7 @@ using YoukiaUnity.Basic2DTools;
 using YoukiaUnity.GUI.AorUI.layout;
 using YoukiaUnity.GUI.AorUI.util;
 using YoukiaUnity.Pref;
+using YoukiaCore;
 
 public class MapRoleBuildingInfoPanel : MonoSwitch {
 	MyScrollList buildingConfigList;

@@ -3,6 +3,7 @@ using BattleSystem;
 using UnityEngine.UI;
 using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI.Core;
+using YoukiaCore;
 
 public class BuffAditionActivityItem : MonoBehaviour
 {

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using YoukiaUnity.App;
 using YoukiaUnity.GUI;
+using YoukiaCore;
 
 /// <summary>
 /// 地图上编队查看窗口通用的编队查看部分

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using YoukiaCore;
 
 /// <summary>
 ///  巡访操作界面

@@ -9,6 +9,7 @@ using Unity.Linq;
 using JalbenoClient.Login;
 using JalbenoClient.Scripts.Game.Activity.Data;
 using JalbenoClient.Scripts.Game.Crash;
+using YoukiaCore;
 
 public class ChatView_SpecMsgItem
 {
