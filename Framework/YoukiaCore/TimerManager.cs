@@ -66,11 +66,11 @@ namespace YoukiaCore
         /// <summary>
         /// 移除以该回调添加的全部定时器
         /// </summary>
-        public static void RemoveTimer(Action actionFunc)
+        public static void RemoveTimer(Action _CallBack)
         {
             for (int i = _timers.Count - 1; i >= 0; i--)
             {
-                if (_timers[i].Func == actionFunc)
+                if (_timers[i].Func == _CallBack)
                 {
                     _timers[i].Removed = true;
                     _timers.RemoveAt(i);

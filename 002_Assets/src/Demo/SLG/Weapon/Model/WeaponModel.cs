@@ -61,7 +61,7 @@ public class WeaponModel
 	WeaponModel()
 	{
         TypeMaxLVDic = new Dictionary<SoldierType, int>();
-        List<WeaponConfig> configList = ConfigManager.Instance.GetConfigDic<WeaponConfig>();
+        WeaponConfig[] configList = ConfigManager.Instance.GetConfigDic<WeaponConfig>();
         foreach (WeaponConfig config in configList)
         {
             SoldierType type = (SoldierType)config.SoldierType;
