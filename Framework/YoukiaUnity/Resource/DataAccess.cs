@@ -83,7 +83,7 @@ namespace YoukiaUnity.Resource
         }
 
         /// <summary>
-        /// 在新连接上重发未回复的请求
+        /// 在新连接上重发未回复的请求，再在网络事件与全局事件上派发 ReConnected
         /// </summary>
         public void reaccess(Connect connect)
         {
@@ -96,6 +96,7 @@ namespace YoukiaUnity.Resource
                 }
             }
             ConnectManager.manager().NetEvent.DispatchEvent(eYKNetEvent.ReConnected);
+            YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eYKNetEvent.ReConnected);
         }
 
         public void clear()
