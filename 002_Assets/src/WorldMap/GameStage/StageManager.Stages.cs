@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Demo;
 using Demo.Stage;
 using YoukiaCore;
 using YoukiaGame;
+using YoukiaUnity.App;
 
 namespace YoukiaUnity.Stage
 {
@@ -24,7 +26,7 @@ namespace YoukiaUnity.Stage
         public GameStage CurrentLastOpenStage { get; private set; }
 
         /// <summary>
-        /// 界面树切换：关闭离开节点的舞台，打开激活节点的舞台，完成后通知游戏
+        /// 界面树切换：关闭离开节点的舞台，打开激活节点的舞台，打开后派发 SwitchStage（背景音乐）并通知游戏
         /// </summary>
         public void OpenStage(List<KeyValuePair<GUITreeComponent, bool>> list)
         {
@@ -57,6 +59,7 @@ namespace YoukiaUnity.Stage
                 stage.init(() => stage.OpenUI(() =>
                 {
                     CurrentLastOpenStage = stage;
+                    YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.SwitchStage);
                     SGGame.Instance.OnRecieveStageSwitch();
                 }));
             }
