@@ -87,6 +87,7 @@ namespace RoleEntity { }
 namespace SDK { }
 namespace SGAPI { }
 namespace SPieces { }
+namespace SystemFramework.Utils { }
 namespace ShowWindowManagerNS { }
 namespace SimpleFramework { }
 namespace SimpleJson { }

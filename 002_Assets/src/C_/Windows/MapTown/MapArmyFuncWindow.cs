@@ -273,7 +273,7 @@ public class MapArmyFuncWindow : MonoSwitch
     public List<long> GetCostDataSids()
     {
         List<long> sidList = new List<long>();
-        ItemChildType type = NowState == State.SpeedUp ? ItemChildType.Speed_Army : ItemChildType.GoBack_Army;
+        ItemChildType type = NowState == State.SpeedUp ? ItemChildType.army_speedup : ItemChildType.army_callback;
         var list = BagManager.GetItemConfigListByChildType<ItemConfig>(type);
         for (int i = 0; i < list.Count; i++)
         {

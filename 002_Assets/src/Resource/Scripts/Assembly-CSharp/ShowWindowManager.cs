@@ -422,7 +422,7 @@ public class ShowWindowManager
 
             Def.eWindowType type = (Def.eWindowType)Enum.Parse(typeof(Def.eWindowType), m_currentWindowInfo.config.ParentComponent);
 
-            if (type == Def.eWindowType.TS_MainPage || type==Def.eWindowType.Init || type==Def.eWindowType.RoleCreatePage )
+            if (type == Def.eWindowType.TS_MainPage || type==Def.eWindowType.TS_LoginPage || type==Def.eWindowType.RoleCreatePage )
             {   
                 Main.Inst.QuitApplication();
             }

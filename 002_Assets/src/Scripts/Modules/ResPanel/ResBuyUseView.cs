@@ -262,7 +262,7 @@ public class ResBuyUseView : GuiTreeController
             ItemConfig spConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(buffCurrentShpoGoodsList[i].Config.goodsId);
 
             //判断是不是buff且是不是保证生产出产量的buff
-            if (ItemChildType.functionBuff == spConfig.childType && spConfig.useResult[0].Length > 0)
+            if (ItemChildType.buff_goods == spConfig.childType && spConfig.useResult[0].Length > 0)
             {
                 //判断是不是当前页签的资源
                 if (spConfig.useResult[0][0] == ((int)m_nNowShowType).ToString())
@@ -292,7 +292,7 @@ public class ResBuyUseView : GuiTreeController
         {
             ItemData data = iDataList[i];
             //战力buff和不属于这个页签的资源的物品就会被过滤掉
-            if (data.baseData.useResult[0][0] != ((int)m_nNowShowType).ToString() || data.baseData.childType == ItemChildType.functionBuff)
+            if (data.baseData.useResult[0][0] != ((int)m_nNowShowType).ToString() || data.baseData.childType == ItemChildType.buff_goods)
             {
                 iDataList.RemoveAt(i);
             }
@@ -372,7 +372,7 @@ public class ResBuyUseView : GuiTreeController
                 ItemConfig spConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(buffCurrentShpoGoodsList[i].Config.goodsId);
 
                 //判断是不是buff且是不是加资源的buff
-                if (ItemChildType.functionBuff == spConfig.childType && spConfig.useResult[0].Length > 0 && spConfig.useResult[0][0] == showType.ToString())
+                if (ItemChildType.buff_goods == spConfig.childType && spConfig.useResult[0].Length > 0 && spConfig.useResult[0][0] == showType.ToString())
                 {
                     tmp_buffShopGoodsList.Add(buffCurrentShpoGoodsList[i]);
                 }

@@ -1713,7 +1713,7 @@ public class ItemPref : YoukiaUnity.App.MonoSwitch
             return;
         }
 
-        if (quality == ItemQuality.None)
+        if (quality == ItemQuality.gray)
         {
             if (nameBg != null)
                 nameBg.gameObject.SetActive(true);

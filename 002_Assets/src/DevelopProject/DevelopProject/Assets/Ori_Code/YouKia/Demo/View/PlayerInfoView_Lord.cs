@@ -226,7 +226,7 @@ public class PlayerInfoView_Lord
 
 		for (int i = 0; i < goodsBuffList.Count; i++) {
 			ItemConfig item = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(goodsBuffList[i].Config.goodsId);
-			if(item.childType == (int)ItemChildType.food_increase && item.useResult[0].Length!=0){
+			if(item.childType == (int)ItemChildType.buff_goods && item.useResult[0].Length!=0){
 				//并且满足加速是金币产量加速
 				if(item.useResult[0][0] == ((int)Def.useResultType.MoneyOut).ToString()){
 
