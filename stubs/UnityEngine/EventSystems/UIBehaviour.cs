@@ -13,5 +13,10 @@ namespace UnityEngine.EventSystems
         }
 
         protected virtual void OnRectTransformDimensionsChange() { }
+
+        internal void RectTransformDimensionsChanged()
+        {
+            OnRectTransformDimensionsChange();
+        }
     }
 }

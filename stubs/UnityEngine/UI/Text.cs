@@ -29,7 +29,7 @@ namespace UnityEngine.UI
         private string[] Lines()
         {
             string shown = supportRichText ? s_RichTags.Replace(m_Text, string.Empty) : m_Text;
-            return shown.Split('\n');
+            return shown.Length == 0 ? new string[0] : shown.Split('\n');
         }
 
         private float Width(string line)
