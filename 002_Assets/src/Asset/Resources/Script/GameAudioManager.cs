@@ -5,7 +5,6 @@ using YoukiaUnity.App;
 using YoukiaUnity.Audio;
 using YoukiaUnity.Resource;
 using YoukiaUnity.Stage;
-using Debug = YoukiaCore.Debug;
 using YoukiaCore;
 using FrameWork;
 using Demo.Stage;

@@ -7,7 +7,6 @@ using YoukiaUnity.Resource;
 using YoukiaUnity.UI;
 using Youkia;
 using UnityEngine;
-using Debug = YoukiaCore.Debug;
 using DG.Tweening;
 using YoukiaCore;
 using FrameWork;

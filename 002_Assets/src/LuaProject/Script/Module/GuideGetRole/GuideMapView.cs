@@ -6,7 +6,6 @@ using YoukiaUnity.UI;
 using Youkia;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = YoukiaCore.Debug;
 using DG.Tweening;
 using YoukiaCore;
 
