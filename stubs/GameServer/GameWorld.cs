@@ -92,7 +92,7 @@ public class GameWorld
             accounts.Add(userId, account);
         }
         s.Account = account;
-        ErlType now = new ErlInt((int)Now()), version = new ErlString(settings["resVersion"]), stamp = req.getValue("timestamp");
+        ErlType now = new ErlInt((int)Now()), version = new ErlString(settings["resVersion"]), stamp = new ErlString(Text(req, "timestamp"));
         if (!account.HasRole)
         {
             return Array(new ErlString("no_role"), now, version, stamp);

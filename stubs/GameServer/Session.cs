@@ -44,6 +44,9 @@ public class Session
         catch (IOException)
         {
         }
+        catch (ObjectDisposedException)
+        {
+        }
         client.Close();
     }
 
