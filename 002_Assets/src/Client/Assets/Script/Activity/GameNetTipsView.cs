@@ -9,6 +9,7 @@ using YoukiaUnity.Resource;
 using YoukiaCore;
 using FrameWork;
 using UnityEngine.UI;
+using YoukiaCore;
 
 public class GameNetTipsView : GuiTreeController
 {
