@@ -1,4 +1,6 @@
 using UnityEngine;
+using YoukiaCore;
+using YoukiaUnity.CinemaSystem;
 using YoukiaUnity.Graphics.FastShadowProjector;
 
 namespace YoukiaUnity.Graphics
@@ -8,7 +10,25 @@ namespace YoukiaUnity.Graphics
     /// </summary>
     public class GraphicsManager
     {
+        public enum eCameraType
+        {
+            Main,
+            Sub,
+        }
+
         bool _stopRender;
+
+        /// <summary>
+        /// 当前的副相机
+        /// </summary>
+        public SubCameraInfo CurrentSubCamera;
+
+        /// <summary>
+        /// 画面压暗后的亮度（1 为不压暗），BrightLayer 层上的物体不压暗，FadeTime 为渐变时长
+        /// </summary>
+        public float Darkness = 1f;
+        public string BrightLayer;
+        public float FadeTime;
 
         /// <summary>
         /// 画面后处理（由游戏设置）
@@ -69,6 +89,32 @@ namespace YoukiaUnity.Graphics
         public void SetExposure(float exposure)
         {
             Exposure = exposure;
+        }
+
+        public Camera GetCameraByType(eCameraType type)
+        {
+            if (type == eCameraType.Sub)
+            {
+                return CurrentSubCamera == null ? null : CurrentSubCamera.GetComponent<Camera>();
+            }
+            return MainCamera;
+        }
+
+        /// <summary>
+        /// 压暗画面 time 秒（layer 层不压暗）
+        /// </summary>
+        public void DarkOcclusion(float lum, float time, string layer, float fade)
+        {
+            Darkness = lum;
+            BrightLayer = layer;
+            FadeTime = fade;
+            TimerManager.RemoveTimer(EndOcclusion);
+            TimerManager.AddTimer(time, EndOcclusion, true);
+        }
+
+        void EndOcclusion()
+        {
+            Darkness = 1f;
         }
     }
 }
