@@ -15,8 +15,10 @@ public class AorImage : Image
         set { Color c = color; c.a = value; color = c; }
     }
 
-    /// <summary>Whether the pointer's rays stop on this image (the UI stand-in casts no rays: kept as state).</summary>
-    public bool CanRaycast { get; set; } = true;
+    public bool CanRaycast
+    {
+        set { raycastTarget = value; }
+    }
 
     public bool IsGray
     {
