@@ -33,7 +33,11 @@ public class GetAwardWindow : GuiTreeController
         {
             GameObject award = GameUtils.addChild(itemPrefab, grid, true);
             award.name = awards[i].sid.ToString();
-            ItemPref itemPref = award.GetComponent<ItemPref>() ?? award.AddComponent<ItemPref>();
+            ItemPref itemPref = award.GetComponent<ItemPref>();
+            if (itemPref == null)
+            {
+                itemPref = award.AddComponent<ItemPref>();
+            }
             itemPref.SetData(awards[i]);
             itemPref.ShowCount(true);
         }
