@@ -51,9 +51,9 @@ public class ObjectModelView : MonoBehaviour
 		image.color = new Color(1, 1, 1, 1);
 
 		go.transform.SetParent(m_ObjectRoot);
-		go.transform.SetTargetPosition<Vector3>(Vector3.zero);
-		go.transform.SetTargetRotation(Vector3.zero);
-		go.transform.SetTargetScale<Vector3>(Vector3.one);
+		GameUtils.SetTargetPosition(go.transform, Vector3.zero);
+		GameUtils.SetTargetRotation(go.transform, Vector3.zero);
+		GameUtils.SetTargetScale(go.transform, Vector3.one);
 	}
 
 	void OnDestroy()
