@@ -4,7 +4,6 @@ namespace Aor.Game.Tools { }
 namespace Aor.U3d.Packages.GuideManager { }
 namespace AorBaseUtility { }
 namespace AorBaseUtility.Data { }
-namespace App { }
 namespace AppDto { }
 namespace Base { }
 namespace BattleContext { }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using App;
+using YoukiaUnity.App;
 using Message;
 using Data;
 using YoukiaUnity.App;

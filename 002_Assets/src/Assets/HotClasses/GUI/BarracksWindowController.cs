@@ -115,10 +115,10 @@ public class BarracksWindowController : GuiTreeController
 
     private void SetEvent()
     {
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.Barracks_Update, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueChange, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
+        YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.Barracks_Update, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueChange, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.AddEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ public class BarracksWindowController : GuiTreeController
 
                     RefreshView();
                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
-                    App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Barracks_Update);
+                    YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Barracks_Update);
                 });
             });
         }
@@ -474,9 +474,9 @@ public class BarracksWindowController : GuiTreeController
     {
         base.OnDestroy();
         TimerManager.RemoveTimer(RefreshPBH);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.Barracks_Update, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.Barracks_Update, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
     }
 }

@@ -60,7 +60,7 @@ public class BattleController : GuiTreeController
     {
         base.Initialization();
 
-        m_BattleManager = App.YKApplication.Instance.GetManager<BattleManager>();
+        m_BattleManager = YKApplication.Instance.GetManager<BattleManager>();
         m_Content = transform.Find("Content");
         m_Root = m_Content.Find("Root");
 
@@ -141,7 +141,7 @@ public class BattleController : GuiTreeController
             _soloRoot.gameObject.SetActive(true);
             _soloRoot.transform.Find("Pass").gameObject.SetActive(GuideView.Inst.currentGuide == null);
             m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.EndSolo, _soloRoot._onSoloFinish, isCalledOnce: true);            // 一挑一结束
-            App.YKApplication.Instance.GlobalEvent.AddEvent(BattleSoloView.EDuelEvent.Effect, _soloRoot._onShowLoseEffect, isCalledOnce: true);
+            YKApplication.Instance.GlobalEvent.AddEvent(BattleSoloView.EDuelEvent.Effect, _soloRoot._onShowLoseEffect, isCalledOnce: true);
         });
 
         m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.EndSolo, (args) =>
@@ -158,12 +158,12 @@ public class BattleController : GuiTreeController
 
         if (LevelModel.Instance.CurrentLevelType == eSceneType.PVE)
         {
-            App.YKApplication.Instance.GlobalEvent.AddEvent(eName.GameStoryStart, OnHideUI);                // 剧情开始
-            App.YKApplication.Instance.GlobalEvent.AddEvent(eName.GameStoryEnd, OnAppearUI);                // 剧情结束
+            YKApplication.Instance.GlobalEvent.AddEvent(eName.GameStoryStart, OnHideUI);                // 剧情开始
+            YKApplication.Instance.GlobalEvent.AddEvent(eName.GameStoryEnd, OnAppearUI);                // 剧情结束
         }
         
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eName.HideBattleUI, OnHideUI);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eName.AppearBattleUI, OnAppearUI);
+        YKApplication.Instance.GlobalEvent.AddEvent(eName.HideBattleUI, OnHideUI);
+        YKApplication.Instance.GlobalEvent.AddEvent(eName.AppearBattleUI, OnAppearUI);
 
         _isAuto = m_BattleManager.Battle.AutoFight;
         mAuto_Btn.transform.Find("Text").GetComponent<Text>().text = _isAuto ? Lang.get("BattleController_1") : Lang.get("BattleController_2");
@@ -230,7 +230,7 @@ public class BattleController : GuiTreeController
             RoleView role = m_BattleManager.GetRoleView(m_BattleManager.Battle.Defensers[0][i]);
             if (role.Config.modelType == 0)
             {
-                App.YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/BattleRolePropUpdateUI", (obj) =>
+                YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/BattleRolePropUpdateUI", (obj) =>
                 {
                     if (obj == null)
                         return;
@@ -254,7 +254,7 @@ public class BattleController : GuiTreeController
             if (role.Config.modelType == 0)
             {
                 int id = i;
-                App.YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/RoleInfoBox", (obj) =>
+                YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/RoleInfoBox", (obj) =>
                 {
                     if (obj == null)
                         return;
@@ -271,7 +271,7 @@ public class BattleController : GuiTreeController
                     itemObj.name += id.ToString();
                 });
 
-                App.YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/BattleRolePropUpdateUI", (obj) =>
+                YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/BattleRolePropUpdateUI", (obj) =>
                 {
                     if (obj == null)
                         return;
@@ -331,7 +331,7 @@ public class BattleController : GuiTreeController
             var role = m_BattleManager.GetRoleView(m_BattleManager.Battle.Defensers[camp][i1]);
             if (role.Config.modelType == 0)
             {
-                App.YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/BattleRolePropUpdateUI", (obj) =>
+                YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/subs/BattleRolePropUpdateUI", (obj) =>
                 {
                     if (obj == null)
                         return;
@@ -356,7 +356,7 @@ public class BattleController : GuiTreeController
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.CloseItemInfoView);
 
         m_Content.gameObject.SetActive(false);
-        App.YKApplication.Instance.GetManager<AorUIManager>().FloatingLayerB.gameObject.SetActive(false);
+        YKApplication.Instance.GetManager<AorUIManager>().FloatingLayerB.gameObject.SetActive(false);
         m_BattleManager.Pause = true;
     }
 
@@ -367,7 +367,7 @@ public class BattleController : GuiTreeController
         InvokeRepeating("CountDown", 0f, 1f);
 
         m_Content.gameObject.SetActive(true);
-        App.YKApplication.Instance.GetManager<AorUIManager>().FloatingLayerB.gameObject.SetActive(true);
+        YKApplication.Instance.GetManager<AorUIManager>().FloatingLayerB.gameObject.SetActive(true);
         m_BattleManager.Pause = false;
     }
 
@@ -377,7 +377,7 @@ public class BattleController : GuiTreeController
         {
             SGGame.IsBattleReport = true;
             LoadingController.LoadingImage = "Textures/loadingbg";
-            var stage = App.YKApplication.Instance.GetManager<StageManager>().CurrentStage;
+            var stage = YKApplication.Instance.GetManager<StageManager>().CurrentStage;
             stage.ShowLoading(() =>
             {
                 LoadingController.LoadingImage = "";
@@ -426,7 +426,7 @@ public class BattleController : GuiTreeController
                     {
                         to_game();
                     }
-                    App.YKApplication.Instance.GlobalEvent.DispatchEvent(StoryTriggerCondition.GameOver);
+                    YKApplication.Instance.GlobalEvent.DispatchEvent(StoryTriggerCondition.GameOver);
                     m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.BattleEnd, BattleEnd);
                 });
             }
@@ -445,11 +445,11 @@ public class BattleController : GuiTreeController
             mPlayOrPauseIcon.Index = 0;
             mIsPlay = false;
             Time.timeScale = 0f;
-            App.YKApplication.Instance.GetManager<AudioManager>().PauseAllSound();
-            App.YKApplication.Instance.GetManager<AudioManager>().ClearAllSound();
+            YKApplication.Instance.GetManager<AudioManager>().PauseAllSound();
+            YKApplication.Instance.GetManager<AudioManager>().ClearAllSound();
             if (_pauseViewRoot == null)
             {
-                App.YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/PauseWindow", (obj) =>
+                YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("TSUprefabs/PauseWindow", (obj) =>
                 {
                     if (obj == null)
                         return;
@@ -480,7 +480,7 @@ public class BattleController : GuiTreeController
             Time.timeScale = mCurrentGameSpeed;
             mPlayOrPauseIcon.Index = 1;
             mIsPlay = true;
-            App.YKApplication.Instance.GetManager<AudioManager>().PlayAllSound();
+            YKApplication.Instance.GetManager<AudioManager>().PlayAllSound();
         }
     }
 
@@ -530,12 +530,12 @@ public class BattleController : GuiTreeController
 
         if (LevelModel.Instance.CurrentLevelType == eSceneType.PVE)
         {
-            App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.GameStoryStart, OnHideUI);
-            App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.GameStoryEnd, OnAppearUI);
+            YKApplication.Instance.GlobalEvent.RemoveEvent(eName.GameStoryStart, OnHideUI);
+            YKApplication.Instance.GlobalEvent.RemoveEvent(eName.GameStoryEnd, OnAppearUI);
         }
 
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.HideBattleUI, OnHideUI);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.AppearBattleUI, OnAppearUI);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eName.HideBattleUI, OnHideUI);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eName.AppearBattleUI, OnAppearUI);
         Main.Inst.GlobalEvent.RemoveEvent(eName.RefreshBattleRoleUI, BattleRoundEnd);
         Main.Inst.GlobalEvent.RemoveEvent(eName.AppearBattleControlBtn);
         Main.Inst.GlobalEvent.RemoveEvent(eName.OnEscClicked, OnEscClicked);

@@ -132,9 +132,9 @@ public class MountDataNodeView : GuiTreeController {
 	void OnRightBtn ()
 	{
 		if (PanelState == ShowType.ShowAll) {
-			App.YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeHide);
+			YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeHide);
 		} else {
-			App.YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeShow);
+			YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeShow);
 		}
 	}
 
