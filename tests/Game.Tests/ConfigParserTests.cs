@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using BattleSystem;
 using Xunit;
 using YoukiaCore;
@@ -37,7 +40,7 @@ namespace Game.Tests
             Assert.False(shield.IsCanRemoval);
             Assert.Null(shield.dropLevels);
             Assert.Equal(new[] { 4 }, shield.dropTypes);
-            Assert.Equal(new long[] { 5001, 5002 }, System.Array.ConvertAll(ConfigManager.Instance.GetConfigDic<ItemConfig>(), c => c.id));
+            Assert.Equal(new long[] { 5001, 5002 }, Array.ConvertAll(ConfigManager.Instance.GetConfigDic<ItemConfig>(), c => c.id));
         }
 
         [Fact]
@@ -72,7 +75,7 @@ namespace Game.Tests
             ConfigManager.Instance.ImportStrInfo<BattlePointsConfig>(Table("id\tStartPoints", "9007\t0+0|1.5+2"));
 
             Assert.Equal(2f, ConfigManager.Instance.GetConfigFromDic<BattleConfig>(9001).BattlePoints.StartPoints[1][1]);
-            System.Exception e = Assert.ThrowsAny<System.Exception>(() => ConfigManager.Instance.GetConfigFromDic<BattleConfig>(9002));
+            Exception e = Assert.ThrowsAny<Exception>(() => ConfigManager.Instance.GetConfigFromDic<BattleConfig>(9002));
             Assert.Contains("BattlePoints", e.Message);
         }
 
@@ -111,6 +114,47 @@ namespace Game.Tests
             Assert.Equal(40, level2.Skills[1].Damage);
             Assert.Equal(30, ConfigManager.Instance.GetConfigFromDic<TestSkillConfig>(11, new LevelVaryingExtension(9)).Damage);
             Assert.Equal(10, level1.Skills[0].Damage);
+        }
+
+        [Fact]
+        public void EveryTableInResourcesImportsWithItsClassAndTheLanguagePackageReads()
+        {
+            string root = Path.Combine(UnityEngine.Resources.Root, "Config");
+            MethodInfo import = typeof(ConfigManager).GetMethod("ImportStrInfo", 1, new[] { typeof(string), typeof(ConfigCellHandler) });
+            TextWriter console = Console.Error;
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
+            int tables = 0;
+            try
+            {
+                foreach (string file in Directory.GetFiles(root, "*.txt", SearchOption.AllDirectories))
+                {
+                    string name = Path.GetFileNameWithoutExtension(file);
+                    Type type = typeof(Config).Assembly.GetType(name) ?? typeof(Config).Assembly.GetType("BattleSystem." + name);
+                    if (type == null || !typeof(Config).IsAssignableFrom(type) || type.IsAbstract)
+                    {
+                        continue;
+                    }
+                    string text = File.ReadAllText(file);
+                    foreach (string column in text.Substring(0, text.IndexOf('\n')).TrimEnd('\r').Split('\t'))
+                    {
+                        Assert.True(type.GetField(column) != null, name + " has no field " + column);
+                    }
+                    import.MakeGenericMethod(type).Invoke(ConfigManager.Instance, new object[] { text, null });
+                    tables++;
+                }
+            }
+            finally
+            {
+                Console.SetError(console);
+            }
+            Assert.Equal("", errors.ToString());
+            Assert.True(tables > 100);
+            Assert.Equal("1.0.0", ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(36).value);
+
+            Lang.InitLanguagePackage(File.ReadAllText(Path.Combine(root, "Game", "LanguagePackage.txt")));
+            Assert.Contains("\n", Lang.get("TecmoDesc"));
+            Assert.Equal("Missing_Key", Lang.get("Missing_Key"));
         }
     }
 }
