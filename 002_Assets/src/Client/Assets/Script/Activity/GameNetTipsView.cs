@@ -6,7 +6,6 @@ using DG.Tweening;
 using YoukiaUnity.App;
 using YoukiaUnity.Language;
 using YoukiaUnity.Resource;
-using YoukiaCore;
 using FrameWork;
 using UnityEngine.UI;
 using YoukiaCore;
