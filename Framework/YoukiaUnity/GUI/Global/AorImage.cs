@@ -1,6 +1,6 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
-using YoukiaCore;
 using YoukiaUnity.GUI.AorUI.Core;
 
 /// <summary>
@@ -34,7 +34,7 @@ public class AorImage : Image
     /// Shows the sprite spriteName of the atlas atlasPath, with materialPath as its material if one is named.
     /// Without an atlas it shows nothing.
     /// </summary>
-    public void LoadImage(string atlasPath = null, string spriteName = null, CallBack<AorImage> callback = null, string materialPath = null)
+    public void LoadImage(string atlasPath = null, string spriteName = null, Action<AorImage> callback = null, string materialPath = null)
     {
         if (atlasPath == null)
         {

@@ -1,6 +1,6 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
-using YoukiaCore;
 using YoukiaUnity.GUI.AorUI.Core;
 
 /// <summary>
@@ -26,14 +26,14 @@ public class AorRawImage : RawImage
     }
 
     /// <summary>Shows the texture at path, with materialPath as its material if one is named; without a path it shows nothing.</summary>
-    public void LoadImage(string path = null, CallBack<AorRawImage> callback = null, string materialPath = null)
+    public void LoadImage(string path = null, Action<AorRawImage> callback = null, string materialPath = null)
     {
         if (path == null)
         {
             texture = null;
             return;
         }
-        AorUIAssetLoader.LoadAsset(path, typeof(Texture), delegate (Object asset, object[] refs)
+        AorUIAssetLoader.LoadAsset(path, typeof(Texture), delegate (UnityEngine.Object asset, object[] refs)
         {
             if (this == null)
             {
