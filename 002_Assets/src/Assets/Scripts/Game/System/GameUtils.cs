@@ -3592,7 +3592,7 @@ public class GameUtils
                 }
                 else if (attacker.Battle.BattleRecord.ContainsKey(attacker))
                 {
-                    if (dmgEffect.AttackType == EAttackType.PASSIVE_SKILL || dmgEffect.AttackType == EAttackType.ACTIVE_SKILL)
+                    if (dmgEffect.AttackType == EAttackType.StrengthSkill || dmgEffect.AttackType == EAttackType.IntellectSkill)
                         attacker.Battle.BattleRecord[attacker].SkillDamage += hurt;
                 }
                 //上面代码一定要写成if-else形式，不然，如果技能是怒气技，在用怒气场景为SceneInRage时会重复计数

@@ -435,8 +435,8 @@ public class ItemData : ICloneable
     {
         get
         {
-            return (int)ItemChildType.equipmentParts == baseData.childType || (int)ItemChildType.treasure_blueprint == baseData.childType
-                || (int)ItemChildType.mount_part_and_mount_equipment_part == baseData.childType;
+            return (int)ItemChildType.equipment_part == baseData.childType || (int)ItemChildType.treasure_blueprint == baseData.childType
+                || (int)ItemChildType.mount_equipment_part == baseData.childType;
         }
     }
     /// <summary>
