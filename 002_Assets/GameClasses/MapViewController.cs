@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using UnityEngine;
+using YoukiaCore;
+
+/// <summary>
+/// 世界地图页（MapViewPage）的控制器
+/// </summary>
+public class MapViewController : MonoBehaviour
+{
+    /// <summary>
+    /// 主界面顶部栏是否拉下
+    /// </summary>
+    public static bool is_pull_top;
+
+    public MapTileView mapView;
+
+    /// <summary>
+    /// 坐标是否在当前地图内（可跳转）
+    /// </summary>
+    public static bool CheckEnableJump(int u, int v)
+    {
+        int mapSize = CrossBattleModel.Inst.IsInServer ? MapModel.uvCB1Length : MapModel.uvLength;
+        return u >= 0 && u < mapSize && v >= 0 && v < mapSize;
+    }
+
+    /// <summary>
+    /// 镜头移到 (u, v)，按 jumpType 选中或打开行军菜单
+    /// </summary>
+    public static void JumpMapPoint(int u, int v, MapJumpType jumpType = MapJumpType.None, CallBack callBack = null)
+    {
+        MapViewController controller = MapModel.Inst.GetMapViewCotroller();
+        if (controller == null || !CheckEnableJump(u, v))
+            return;
+        controller.mapView.LocateToUV(u, v);
+        if (jumpType == MapJumpType.JustShowSelect)
+            MapFuncMenuManage.Inst.ShowFuncMenu(u, v, MapFuncMenuManage.Inst.JustShowSelectBg);
+        else if (jumpType == MapJumpType.OpenMenu)
+            MapFuncMenuManage.Inst.ShowFuncMenu(u, v);
+        if (callBack != null)
+            callBack();
+    }
+
+    /// <summary>
+    /// 镜头移到部队当前所在（按行军时间在起止点间插值）并选中它
+    /// </summary>
+    public static void JumpMapArmy(MapArmyData data)
+    {
+        MapViewController controller = MapModel.Inst.GetMapViewCotroller();
+        if (controller == null)
+            return;
+        float t = data.endTime > data.startTime ? Mathf.Clamp01((float)(TimeKit.GetSecondTime() - data.startTime) / (data.endTime - data.startTime)) : 1f;
+        Vector2 pos = Vector2.Lerp(data.startPos, data.endPos, t);
+        controller.mapView.LocateToUV(Mathf.RoundToInt(pos.x), Mathf.RoundToInt(pos.y));
+        MapEffectManage.Inst.OnClickArmy(data);
+    }
+
+    /// <summary>
+    /// 迁城到 (u, v)；(0, 0) 为随机迁城
+    /// </summary>
+    public static void MoveCity(int u, int v)
+    {
+        FormationManager.Instance.CanMoveCityWithFormation(() =>
+        {
+            GameNetBase.getNet<MapNet>().MoveCity(u, v, (object pos) =>
+            {
+                Vector2 uv = (Vector2)pos;
+                MapModel.Inst.ChangeMyCityMapPos((int)uv.x, (int)uv.y);
+                JumpMapPoint((int)uv.x, (int)uv.y);
+            });
+        });
+    }
+
+    public void UpdateMapArmyDataList(List<MapArmyData> list)
+    {
+        for (int i = 0; i < list.Count; i++)
+            MapEffectManage.Inst.UpdateMapLine(list[i]);
+    }
+}
