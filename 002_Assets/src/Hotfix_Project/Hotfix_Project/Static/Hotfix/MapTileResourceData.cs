@@ -407,7 +407,7 @@ public class MapTileResourceData :MapTileData
                         GameNetBase.getNet<MapNet>().SpyCity(playerUid, point, delegate (object msg)
                         {
                             PlayerModel.Inst.UseCoinResource(costResType, costspyCost);
-                            PopViewManager.Instance.ShowFloatView(Lang.get("Map_Func_Tip4"), null);
+                            PopViewManager.Instance.ShowFloatView(Lang.get("Map_Func_Tip4"));
                             MapEffectManage.Inst.ShowSpyEffect(u, v);
                             Main.Inst.GlobalEvent.DispatchEvent(eName.SpySuccess);
                         }

@@ -133,7 +133,7 @@ public class MapModel  : ModelBase
 		{
 			TileDataMap = new Dictionary<int, MapTileData>();
 		}
-		if( _data.Type == MapInfoType.normal )
+		if( _data.Type == MapInfoType.None )
 		{
 			if( TileDataMap.ContainsKey( _pos ) )
 			{

@@ -194,7 +194,7 @@ public class MapFuncMenuManage
 		floatingFuncUI.transform.Find("MarchInfoPanel").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("ResPointInfoPanel").GetComponent<MapResPointFloatingInfoPanel>().SetPanel(_dataTile);
 		floatingFuncUI.transform.Find("ProgressInfoPanel").GetComponent<MapFloatingFuncProgressPanel>().SetPanel(_data);
-		floatingFuncUI.transform.Find("TestShowItem").GetComponent<MapFloatingItem>().RefreshData(isBuilding|| isMapSpyStation||isNationStation ? _data : null, _dataTile.spriteId);
+		floatingFuncUI.transform.Find("TestShowItem").GetComponent<MapFloatingItem>().RefreshData(isBuilding|| isMapSpyStation||isNationStation ? _data : null, _dataTile.spriteId, null);
         MapTileResourceData _resdata = _data as MapTileResourceData;
         if( _resdata == null && TileMapData.IsRes2Point(_dataTile.spriteId))
         {
@@ -352,7 +352,7 @@ public class MapFuncMenuManage
 		floatingFuncUI.transform.Find("BtnS2").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("CityInfoPanel").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("ProgressInfoPanel").GetComponent<MapFloatingFuncProgressPanel>().SetPanel(null);
-		floatingFuncUI.transform.Find("TestShowItem").GetComponent<MapFloatingItem>().RefreshData( null, 0);
+		floatingFuncUI.transform.Find("TestShowItem").GetComponent<MapFloatingItem>().RefreshData( null, 0, null);
 		floatingFuncUI.transform.Find("FormationInfoPanel").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("RoleStationInfoPanel").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("CrossBattleInfoPanel/Down").gameObject.SetActive(false);
@@ -809,7 +809,7 @@ public class MapFuncMenuManage
 	/// <returns></returns>
 	public bool CheckLocalArmyOutPvpEnough()
 	{
-		if (MapModel.Inst.currMapType == MapInfoType.CrossServerIn)
+		if (MapModel.Inst.currMapType == MapType.CrossServer)
 		{
 			return true;
 		}
@@ -828,7 +828,7 @@ public class MapFuncMenuManage
 	/// <param name="soldierNum"></param>
 	public void UseArmyOutCost(int startPos, int endPos, int soldierNum)
 	{
-		if (MapModel.Inst.currMapType != MapInfoType.CrossServerIn)
+		if (MapModel.Inst.currMapType != MapType.CrossServer)
 		{
 			PlayerModel.Inst.UseCoinResource(ResType.Res_Pvp, 1);
 			return;
@@ -846,7 +846,7 @@ public class MapFuncMenuManage
 	/// <returns></returns>
 	public bool CheckCrossServerArmyOutCost(int startPos, int endPos, int soldierNum)
     {
-		if (MapModel.Inst.currMapType != MapInfoType.CrossServerIn)
+		if (MapModel.Inst.currMapType != MapType.CrossServer)
 		{
 			return true;
 		}
@@ -1043,7 +1043,7 @@ public class MapFuncMenuManage
 			else if (TileMapData.IsNonePoint(sprid))
 			{
 				//空障碍物点
-				if (MapModel.Inst.currMapType == MapInfoType.CrossServerIn)
+				if (MapModel.Inst.currMapType == MapType.CrossServer)
 				{
 					funcList.Add(PlayerMapFunc.KuaFuDiTuZhenCha);
 					if (MapModel.Inst.IsNotFogPoint(_tempPos))
@@ -1300,7 +1300,7 @@ public class MapFuncMenuManage
 		}
 	}
 
-	public void HideFuncMenu(bool needResetLast)
+	public void HideFuncMenu(bool needResetLast = true)
 	{
 		if (lastSelectData == null)
 		{

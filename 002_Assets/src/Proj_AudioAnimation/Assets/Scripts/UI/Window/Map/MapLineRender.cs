@@ -287,7 +287,7 @@ public class MapLineRender : MonoBehaviour
             if ((isOpenFunc != null) && isOpenFunc(Data))
             {
                 if (armyObj.transform.position != Vector3.one * -1)
-                    mapView.SetCameraPosition(armyObj.transform.position);
+                    mapView.SetCameraPosition(armyObj.transform.position, true);
             }
 
             if (!IsStart)

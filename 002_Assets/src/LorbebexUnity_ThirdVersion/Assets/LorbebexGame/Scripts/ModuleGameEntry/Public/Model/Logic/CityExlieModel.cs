@@ -157,7 +157,7 @@ public class CityExlieModel : ModelBase
 
         };
 
-        if (type == CityExlieModel.CityExlieType.Role && MapModel.Inst.currMapType == MapType.NormalServer)
+        if (type == CityExlieModel.CityExlieType.Role && MapModel.Inst.currMapType == MapType.Local)
         {
             // 角色类型，且为普通地图，则只寻找街区
             Main.Inst.GlobalEvent.AddEvent(eNameUI.OnMapInfoUpdate, _CheckAtt);
