@@ -59,7 +59,7 @@ namespace UnityEngine
         {
         }
 
-        public void ReadPixels(Rect source, int destX, int destY)
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
         }
 
