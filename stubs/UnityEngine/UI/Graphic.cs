@@ -7,14 +7,9 @@ namespace UnityEngine.UI
     {
         private static Material s_DefaultMaterial;
 
-        [SerializeField] private Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
 
-        public virtual Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
+        public virtual Color color { get; set; } = Color.white;
 
         public virtual bool raycastTarget { get; set; } = true;
 

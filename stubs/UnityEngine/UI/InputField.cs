@@ -18,20 +18,8 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         [Obsolete("onValueChange has been renamed to onValueChanged")]
         public OnChangeEvent onValueChange
@@ -62,7 +50,7 @@ namespace UnityEngine.UI
                 if (m_Text == newText)
                     return;
                 m_Text = newText;
-                m_OnValueChanged.Invoke(m_Text);
+                onValueChanged.Invoke(m_Text);
             }
         }
     }

@@ -20,27 +20,9 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-
-        public RectTransform content
-        {
-            get { return m_Content; }
-            set { m_Content = value; }
-        }
-
-        public RectTransform viewport
-        {
-            get { return m_Viewport; }
-            set { m_Viewport = value; }
-        }
-
-        public ScrollRectEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
@@ -56,15 +38,15 @@ namespace UnityEngine.UI
 
         private RectTransform viewRect
         {
-            get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
+            get { return viewport != null ? viewport : (RectTransform)transform; }
         }
 
         // The content's rect in the view's space (the content is a child of the view).
         private Rect ContentBounds()
         {
-            Rect r = m_Content.rect;
-            Vector3 p = m_Content.localPosition;
-            Vector3 s = m_Content.localScale;
+            Rect r = content.rect;
+            Vector3 p = content.localPosition;
+            Vector3 s = content.localScale;
             return new Rect(p.x + r.x * s.x, p.y + r.y * s.y, r.width * s.x, r.height * s.y);
         }
 
@@ -80,7 +62,7 @@ namespace UnityEngine.UI
 
         private float GetNormalizedPosition(int axis)
         {
-            if (m_Content == null)
+            if (content == null)
                 return 0;
             Measure(axis, out float viewMin, out float contentMin, out float hidden);
             if (hidden <= 0)
@@ -92,19 +74,19 @@ namespace UnityEngine.UI
         {
             if (Mathf.Abs(offset) <= 0.01f)
                 return;
-            Vector2 position = m_Content.anchoredPosition;
+            Vector2 position = content.anchoredPosition;
             if (axis == 0)
                 position.x += offset;
             else
                 position.y += offset;
-            m_Content.anchoredPosition = position;
+            content.anchoredPosition = position;
             velocity = Vector2.zero;
-            m_OnValueChanged.Invoke(normalizedPosition);
+            onValueChanged.Invoke(normalizedPosition);
         }
 
         private void SetNormalizedPosition(float value, int axis)
         {
-            if (m_Content == null)
+            if (content == null)
                 return;
             Measure(axis, out float viewMin, out float contentMin, out float hidden);
             Move(axis, viewMin - value * hidden - contentMin);
@@ -115,7 +97,7 @@ namespace UnityEngine.UI
         {
             for (int axis = 0; axis < 2; axis++)
             {
-                if (m_Content == null || !(axis == 0 ? horizontal : vertical))
+                if (content == null || !(axis == 0 ? horizontal : vertical))
                     continue;
                 Measure(axis, out float viewMin, out float contentMin, out float hidden);
                 float clamped = Mathf.Clamp(contentMin, Mathf.Min(viewMin, viewMin - hidden), Mathf.Max(viewMin, viewMin - hidden));
@@ -151,11 +133,11 @@ namespace UnityEngine.UI
         // The content follows the pointer along the axes that scroll.
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (m_Content == null || !IsActive())
+            if (content == null || !IsActive())
                 return;
             Vector2 delta = eventData.delta;
-            m_Content.anchoredPosition += new Vector2(horizontal ? delta.x : 0, vertical ? delta.y : 0);
-            m_OnValueChanged.Invoke(normalizedPosition);
+            content.anchoredPosition += new Vector2(horizontal ? delta.x : 0, vertical ? delta.y : 0);
+            onValueChanged.Invoke(normalizedPosition);
             if (movementType == MovementType.Clamped)
                 ClampContent();
         }

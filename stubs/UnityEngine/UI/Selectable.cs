@@ -7,20 +7,13 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour, IPointerDownHandler
     {
-        [SerializeField] private bool m_Interactable = true;
-
         public Graphic targetGraphic { get; set; }
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
+        public bool interactable { get; set; } = true;
 
         // As in Unity, a CanvasGroup above that is not interactable blocks the selectable, up to one that ignores its parents.
         public virtual bool IsInteractable()
         {
-            if (!m_Interactable)
+            if (!interactable)
                 return false;
             for (Transform t = transform; t != null; t = t.parent)
             {
@@ -56,20 +49,14 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get { return m_OnClick; }
-            set { m_OnClick = value; }
-        }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left)
                 return;
             if (IsActive() && IsInteractable())
-                m_OnClick.Invoke();
+                onClick.Invoke();
         }
     }
 
