@@ -156,7 +156,7 @@ namespace YoukiaCore
                 AddRef(config as IConfigRef, target);
                 return target;
             }
-            if (value.StartsWith("$"))
+            if (value.StartsWith("$") && type != typeof(string))
             {
                 ConfigLevelVar levelVar = (ConfigLevelVar)Instance.Take(typeof(ConfigLevelVar), long.Parse(value.Substring(1), CultureInfo.InvariantCulture), null);
                 if (levelVar == null)
@@ -229,7 +229,7 @@ namespace YoukiaCore
             {
                 type = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
             }
-            return typeof(Config).IsAssignableFrom(type) || value.Contains("$");
+            return typeof(Config).IsAssignableFrom(type) || type != typeof(string) && value.Contains("$");
         }
 
         private void Import(Type baseType, Type type, string text, ConfigCellHandler handler)
