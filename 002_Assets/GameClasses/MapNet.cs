@@ -190,7 +190,7 @@ public class MapNet : GameNetBase
 
     public void AttackDummyMonstor(CallBack<bool> callBack)
     {
-        Send("/game/fight/dummy_monster", (object msg) => callBack(msg != null && msg.ToString() == ErlKVMessage.REPLY_OK));
+        Send("/game/fight/dummy_monster", (object msg) => callBack(msg is ErlType && ((ErlType)msg).getValueString() == ErlKVMessage.REPLY_OK));
     }
 
     public void ArmyRecall(int armySid, string pos, int priceTimes, bool isRes, CallBack<object> callBack)

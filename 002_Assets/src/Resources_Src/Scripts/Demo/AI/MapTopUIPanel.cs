@@ -769,7 +769,7 @@ public class MapTopUIPanel : MonoSwitch
                 YKApplication.Instance.GetManager< YoukiaUnity.Stage.StageManager>().CurrentStage.ShowLoading(() =>
                 {
                     SGGame.Instance.SavePassData(Def.eWindowType.CrossBattleLoginView.ToString(), true);
-                    SGGame.Instance.CreateRootView(Def.eWindowType.CrossBattleLoginView.ToString());
+                    SGGame.Instance.CreateRootView(Def.eWindowType.CrossBattleLoginView.ToString(), false);
                 },100);
             });
 
