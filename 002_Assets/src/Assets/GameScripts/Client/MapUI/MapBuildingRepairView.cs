@@ -208,7 +208,7 @@ public class MapBuildingRepairView : YoukiaUnity.App.MonoSwitch
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_12") , 0.5f, 0f);
                 return;
             }
-            if(mapBuildingData.GetBuildingState() != MapBuildingState.NoBuilding){
+            if(mapBuildingData.GetBuildingState() != MapBuildingState.Idle){
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_13") , 0.5f, 0f);
                 return;
             }

@@ -3154,7 +3154,7 @@ public class MapEffectManage
     #region 夜晚反白特效表现
     public void ShowPointFog(int key)
     {
-        if (MapModel.Inst.currMapType == MapDataType.GB)
+        if (MapModel.Inst.currMapType == MapType.Local)
         {
             return;
         }

@@ -95,7 +95,7 @@ public class MapTileRoleData : MapTileData
         List<PlayerMapFunc> result = new List<PlayerMapFunc>();
         if (OtherplayerInfo.IsMe)
         {
-            if (MapModel.Inst.currMapType == MapArea.World)
+            if (MapModel.Inst.currMapType == MapType.Local)
             {
                 if (!MapModel.Inst.DummyMap)
                 {

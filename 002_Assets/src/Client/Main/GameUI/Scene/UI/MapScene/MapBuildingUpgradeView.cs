@@ -221,7 +221,7 @@ public class MapBuildingUpgradeView : MonoSwitch
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_12"), 0.5f, 0, false);
                 return;
             }
-            if (mapBuildingData.GetBuildingState() != MapBuildingState.Normal)
+            if (mapBuildingData.GetBuildingState() != MapBuildingState.Idle)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_13"), 0.5f, 0, false);
                 return;

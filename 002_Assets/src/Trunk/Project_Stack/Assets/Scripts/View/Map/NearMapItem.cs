@@ -96,7 +96,7 @@ public class NearMapItem : MonoSwitch
 
                 if (rdata.OwnerInfo != null)
                 {
-                    if (MapModel.Inst.currMapType == MapType.CountryMap)
+                    if (MapModel.Inst.currMapType == MapType.Local)
                     {
                         resnickT.text = Lang.get("Map_Info_occupant", rdata.OwnerInfo.Nickname);
                     }

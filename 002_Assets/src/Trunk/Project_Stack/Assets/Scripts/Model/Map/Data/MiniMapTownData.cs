@@ -147,7 +147,7 @@ public class MiniMapTownData
         {
             var lvConfig = GetCurrTownLvConfig();
             int result = 0;
-            if (MapModel.Inst.currMapType == MapType.CountryMap)
+            if (MapModel.Inst.currMapType == MapType.Local)
             {
                 if (config.type == 3)
                 {
