@@ -106,7 +106,7 @@ public class MapMonsterInfoWindow : YoukiaUnity.App.MonoSwitch
         object[] obj = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs;
         data = obj[0] as MapTileMonsterData;
 
-		dropList = GameUtils.ParseItemToAwardData( data.Config.DropItemRes , MapModel.Inst.IsKilledMonsterLv(data.Config.type,data.Lv ) ? null : data.Config.FirstDropItemRes );
+		dropList = GameUtils.ParseItemToAwardData( data.Config.DropItemRes , MapModel.Inst.IsKilledMonsterLv(data.Config.type,data.Lv ) ? null : data.Config.FirstDropItemRes, null );
 		// 排序规则
 		dropList.Sort(delegate(AwardData data1,AwardData data2)
 		{
