@@ -81,11 +81,11 @@ public class GameStoryManager
     {
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleEvent.BattleRoundReady, BattleRoundReady, false, true);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleEvent.BattleStart, BattleStart, false, true);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EAvatarEvent.AttackSkill, UseSkill, false, false);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleRoleEvent.RoleSkillCast, UseSkill, false, false);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(StoryTriggerCondition.HpPercent, HpPercent, false, false);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleRoleEvent.BattleIdleComplete, Die, false, false);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(BattleSystem.EBattleEvent.BeforeSolo, BeforeSolo, false, true);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(BattleSystem.EBattleEvent.AfterSolo, AfterSolo, false, false);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(EBattleRoleEvent.RoleDead, Die, false, false);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(BattleSystem.EBattleEvent.DuelStart, BeforeSolo, false, true);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.AddEvent(BattleSystem.EBattleEvent.DuelEnd, AfterSolo, false, false);
         YKApplication.Instance.GlobalEvent.AddEvent(StoryTriggerCondition.GameOver, GameOver, false, false);
         YKApplication.Instance.GlobalEvent.AddEvent(StoryTriggerCondition.AfterGameOver, AfterGameOver, false, false);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.GameStoryEnd, GameStoryTrigger, false, false);
@@ -95,11 +95,11 @@ public class GameStoryManager
     {
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EBattleEvent.BattleRoundReady, BattleRoundReady);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EBattleEvent.BattleStart, BattleStart);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EAvatarEvent.AttackSkill, UseSkill);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(EBattleRoleEvent.RoleSkillCast, UseSkill);
         YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(StoryTriggerCondition.HpPercent, HpPercent);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(BattleSystem.EBattleRoleEvent.BattleIdleComplete, Die);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(BattleSystem.EBattleEvent.BeforeSolo, BeforeSolo);
-        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(BattleSystem.EBattleEvent.AfterSolo, AfterSolo);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(BattleSystem.EBattleRoleEvent.RoleDead, Die);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(BattleSystem.EBattleEvent.DuelStart, BeforeSolo);
+        YKApplication.Instance.GetManager<BattleManager>().Battle.Scene.RemoveEvent(BattleSystem.EBattleEvent.DuelEnd, AfterSolo);
         YKApplication.Instance.GlobalEvent.RemoveEvent(StoryTriggerCondition.GameOver, GameOver);
         YKApplication.Instance.GlobalEvent.RemoveEvent(StoryTriggerCondition.AfterGameOver, AfterGameOver);
         YKApplication.Instance.GlobalEvent.RemoveEvent(eName.GameStoryEnd, GameStoryTrigger);
@@ -510,7 +510,7 @@ public class GameStoryManager
         GameStoryItemConfig config = ConfigManager.Instance.GetConfigFromDic<GameStoryItemConfig>(id);
         if (config != null)
         {
-            bool pauseBattle = config.IsNeedPauseBattle;
+            bool pauseBattle = config.IsNeedPauseBattle == 1;
             switch (((GameStoryItemType)config.StoryItemType))
             {
                 case GameStoryItemType.StoryAudio:

@@ -211,8 +211,8 @@ public class SociatyAlly : GuiTreeController
     public void InitPage()
     {
         m_PageTag.needInitCallBack = true;
-        m_PageTag.InitData(PageStrlist, OnTagChang, null, offset: new Vector2(152, 0), defaultselect: 0,
-            defaultIcon: "Ui/TagIcon/TagIcon2_RGB");
+        m_PageTag.InitData(PageStrlist, OnTagChang, null, _offest: new Vector2(152, 0), selectIndex: 0,
+            _AtlasPath: "Ui/TagIcon/TagIcon2_RGB");
         InitRed();
     }
 

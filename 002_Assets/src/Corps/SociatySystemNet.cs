@@ -424,7 +424,7 @@ public class SociatySystemNet : GameNetBase{
 				string sUid = val.Value[0].getValueString();
 				long sCityId = val.Value[1].getValueString().Str2Long();
                 int countryFlag = val.Value[2].getValueString().Str2Int();
-                MapTownModel.Inst.OnCityChange(sCityId, PlayerCountry.None, 0, "", countryFlag);
+                MapTownModel.Inst.OnCityChange(sCityId, PlayerCountry.None, 0, "", countryFlag, null);
 				if (SociatySystemModel.Inst.MySociatyData.Uid.Equals(sUid) && 
 				    SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList.Exists(v=>v.config.id.Equals(sCityId))) {
 					SociatyCityData data = SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList.Find(v=>v.config.id.Equals(sCityId));

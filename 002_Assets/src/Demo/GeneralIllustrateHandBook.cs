@@ -90,7 +90,7 @@ public class GeneralIllustrateHandBook : GuiTreeController
 
             mTopPageTagManager.OnInitTagCallback = OnTagInitCallBack;
             mTopPageTagManager.needInitCallBack = true;
-            mTopPageTagManager.InitData(typeNames, OnTopTagChange, null, new Vector2(123f, 0f), 0, icon: "Ui/TagIcon/TagIcon2_RGB");
+            mTopPageTagManager.InitData(typeNames, OnTopTagChange, null, new Vector2(123f, 0f), 0, _AtlasPath: "Ui/TagIcon/TagIcon2_RGB");
 
             //进入界面后 将所有的收集请求都置为false
             PlayerModel.Inst.HasGetNewCollectHero = false;

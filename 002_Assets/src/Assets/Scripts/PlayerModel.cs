@@ -521,7 +521,7 @@ class PlayerModel : ModelBase
         ErlArray arr = _EryData.Value[1] as ErlArray;
         for (int i = 0; i < arr.Value.Length; i++)
         {
-            allHeros.Add(new CollectData(GameUtils.Str2Int(arr.Value[i].getValueString())));
+            allHeros.Add(new CollectData(GameUtils.Str2Int(arr.Value[i].getValueString()), false));
         }
 
         mAllGetIllustrateHeros = allHeros;
@@ -1911,7 +1911,7 @@ class PlayerModel : ModelBase
     #region
     //1资源物品 
     //2资源
-    public List<AwardData> ParseAward(ErlArray erlArray, int type)
+    public List<AwardData> ParseAward(ErlArray erlArray, int type = 2)
     {
         List<AwardData> tmpList = new List<AwardData>();
 

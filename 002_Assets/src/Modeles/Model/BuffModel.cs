@@ -32,7 +32,7 @@ public class BuffModel : ModelBase
     public BuffModel()
     {
         m_BaseDataDic = new Dictionary<long, BuffConfig>();
-        App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver,
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver,
             new EventCallBack(OnReceiveBuffOver));
 
         Init();
@@ -102,7 +102,7 @@ public class BuffModel : ModelBase
                 m_ActivityBuffList[activitySid] = attrdata;
             }
 
-            App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.ActivityBuff);
+            YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.ActivityBuff);
         }
     }
 
@@ -228,7 +228,7 @@ public class BuffModel : ModelBase
 
         m_ActivityBuffList[activitySid] = attrdata;
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.ActivityBuff);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.ActivityBuff);
     }
 
     public void ModifyAcitivityBuff(ActivityDataBuff buffData)
@@ -258,7 +258,7 @@ public class BuffModel : ModelBase
         {
             m_ActivityBuffList.Remove(sid);
 
-            App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate,
+            YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate,
                 AddAttrSource.ActivityBuff);
         }
     }
@@ -273,7 +273,7 @@ public class BuffModel : ModelBase
             m_AttrIdDic.Add(new KeyValuePair<long, int>(config.attr, 0));
         }
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.Buff,
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.Buff,
             calcFightValue);
     }
 

@@ -462,7 +462,7 @@ public class MonarchModel : ModelBase
     public void UpdateNationPolicy(int policySid, int _state)
     {
         MonarchQueueState state = (MonarchQueueState)_state;
-        int now = TimeKit.GetNowUnixTime();
+        int now = (int)TimeKit.GetNowUnixTime();
         NationalPolicyConfig policyConfig = GetNationalPolicyConfig(policySid);
         if (policyConfig != null)
         {
@@ -489,7 +489,7 @@ public class MonarchModel : ModelBase
     public void UpdatImperialEdict(string sociatyId, long policySid, int _state)
     {
         MonarchQueueState state = (MonarchQueueState)_state;
-        int now = TimeKit.GetNowUnixTime();
+        int now = (int)TimeKit.GetNowUnixTime();
         ImperialEdictData data = ImperialEdictModel.Inst.GetImperialEdictData(policySid);
         if (data != null)
         {
@@ -723,7 +723,7 @@ public class MonarchModel : ModelBase
                     return;
                 }
 
-                int now = TimeKit.GetNowUnixTime();
+                int now = (int)TimeKit.GetNowUnixTime();
                 if (cfg.type == (int)ChamberlainOffceType.Lord)
                 {
                     ChamberlainConfig kingCfg = GetKingChamberConfig();
@@ -765,7 +765,7 @@ public class MonarchModel : ModelBase
                 m_nOfficeList.Remove(data);
             }
             ChamberlainConfig cfg = GetChamberlainConfig(officeId);
-            int now = TimeKit.GetNowUnixTime();
+            int now = (int)TimeKit.GetNowUnixTime();
             ClearQueueListByTypeAndSid(MonarchQueueType.Office, officeId);
             AddQueueData(MonarchQueueType.Office, officeId, MonarchQueueState.ColdDown, now, now + cfg.cd, cfg.buffId, "", "");
             Main.Inst.GlobalEvent.DispatchEvent(eName.MonarchUpdate);
@@ -783,7 +783,7 @@ public class MonarchModel : ModelBase
         {
             ChamberlainConfig cfg = GetChamberlainConfig(data.Official);
             ClearQueueListByTypeAndSid(MonarchQueueType.Office, cfg.id);
-            int now = TimeKit.GetNowUnixTime();
+            int now = (int)TimeKit.GetNowUnixTime();
             AddQueueData(MonarchQueueType.Office, cfg.id, MonarchQueueState.ColdDown, now, now + cfg.cd, cfg.buffId, "", "");
         }
     }
@@ -1016,7 +1016,7 @@ public class MonarchModel : ModelBase
         GameNetBase.getNet<MonarchNet>().SetPolice(policyId, "0", (ErlArray arr) =>
         {
             NationalPolicyConfig data = GetNationalPolicyConfig(policyId);
-            int now = TimeKit.GetNowUnixTime();
+            int now = (int)TimeKit.GetNowUnixTime();
             AddQueueData(MonarchQueueType.NationPolicy, policyId, MonarchQueueState.Prepare, now, now + data.readyTime, data.buffId, "", PlayerModel.Inst.Uid);
             Main.Inst.GlobalEvent.DispatchEvent(eName.MonarchUpdate);
 
@@ -1081,7 +1081,7 @@ public class MonarchModel : ModelBase
     void SetNextRefresgQueueTime()
     {
         int secondTime = 0;
-        int now = TimeKit.GetNowUnixTime();
+        int now = (int)TimeKit.GetNowUnixTime();
         for (int i = 0; i < m_nQueueList.Count; i++)
         {
             if (m_nQueueList[i].EndTime != 0)
@@ -1120,7 +1120,7 @@ public class MonarchModel : ModelBase
     //检测是否有没有开启的时间队列了，并重刷
     public void RefreshQueueData(bool forceFreshBuff = false)
     {
-        int now = TimeKit.GetNowUnixTime();
+        int now = (int)TimeKit.GetNowUnixTime();
         bool needCaculateFlag = false;
 
         for (int i = m_nQueueList.Count - 1; i >= 0; i--)
@@ -1273,7 +1273,7 @@ public class MonarchModel : ModelBase
         }
 
         string str = "";
-        int now = TimeKit.GetNowUnixTime();
+        int now = (int)TimeKit.GetNowUnixTime();
         if (data.CurState == MonarchQueueState.Prepare)
         {
             str = Lang.get("Monarch_Time_1", GameUtils.ConvertSecondSTo_h_m_s(data.EndTime - now));

@@ -267,7 +267,7 @@ public class SociatyTecWindow : GuiTreeController
                             SociatySystemModel.Inst.MySociatyData.ContributiontTimes++;
                             InitLeftInfoView(nowDataList[m_currentIndex]);
 
-                            YKApplication.Instance.GlobalEvent.DispatchEvent(eName.SociatyContributeSuccessfully);
+                            YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.SociatyContributeSuccessfully);
                             #endregion
                             #region 弹窗奖励经验
                             PopViewManager.Instance.ShowFloatView(Lang.get("SociatyTech_Tip2", new object[] { data.config.name, currentExp }), 0.5f, 0f, false);

@@ -490,7 +490,7 @@ public class TreasureMaterialWindow : GuiTreeController
         Btn2.onClick = new Button.ButtonClickedEvent();
         Btn2.onClick.AddListener(() =>
         {
-            int needRmb = GameUtils.GetTimeAndResChangeRmb(_queData.LeftTime, null);
+            int needRmb = GameUtils.GetTimeAndResChangeRmb(_queData.LeftTime);
             if (PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, needRmb))
             {
                 PopViewManager.Instance.ShowConfirmView(Lang.get("Treasure_Material_Tip2", needRmb), "", "", (object[] arr) =>
@@ -542,7 +542,7 @@ public class TreasureMaterialWindow : GuiTreeController
         //免费时间
         Btn2Writing.text = BuildingManager.Inst.IsVipCanFreeBuildingFunction(BuildingSID.BlackMarket) && queData.LeftTime <= MSGQuequeManager.Inst.VipCanFreeSpeedTime
             ? Lang.get("Common_Free") : Lang.get("Common_RMBSpeed");
-        Btn2Cost.text = BriefTextPicHandler.GetPicString(ResType.Res_Rmb) + GameUtils.GetTimeAndResChangeRmb(queData.LeftTime, null);
+        Btn2Cost.text = BriefTextPicHandler.GetPicString(ResType.Res_Rmb) + GameUtils.GetTimeAndResChangeRmb(queData.LeftTime);
         BriefTextPicHandler.ShowLabel(Btn2Cost, 1f);
     }
 

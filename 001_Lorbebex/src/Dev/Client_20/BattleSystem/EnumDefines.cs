@@ -107,6 +107,11 @@ namespace BattleSystem
         Siege,
         Legion,
         Dummy,
+        TUTORIAL,
+        ArenaCounter,
+        eReview,
+        Trial,
+        MultiTeamMode,
     }
 
     public enum EBattleRoleType

@@ -115,10 +115,10 @@ public class BarracksWindowController : GuiTreeController
 
     private void SetEvent()
     {
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.Barracks_Update, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueChange, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
+        YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.Barracks_Update, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueChange, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.AddEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ public class BarracksWindowController : GuiTreeController
 
                     RefreshView();
                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
-                    App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Barracks_Update);
+                    YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Barracks_Update);
                 });
             });
         }
@@ -448,7 +448,7 @@ public class BarracksWindowController : GuiTreeController
         string picString = BriefTextPicHandler.GetPicString(ItemData.GetNewItemData(90101));
         surplusTimeCostLabel.gameObject.SetActive(!BuildingManager.Inst.IsVipCanFreeBuildingFunction(BuildingSID.Barrack) || info.LeftTime > MSGQuequeManager.Inst.VipCanFreeSpeedTime);
         afterLeftBtnWriting.text = (BuildingManager.Inst.IsVipCanFreeBuildingFunction(BuildingSID.Barrack) && info.LeftTime <= MSGQuequeManager.Inst.VipCanFreeSpeedTime) ? Lang.get("Common_Free") : Lang.get("Common_RMBSpeed");
-        surplusTimeCostLabel.text = picString + GameUtils.GetTimeAndResChangeRmb(info.LeftTime, null);
+        surplusTimeCostLabel.text = picString + GameUtils.GetTimeAndResChangeRmb(info.LeftTime);
         BriefTextPicHandler.ShowLabel(surplusTimeCostLabel);
 
         recruitingTip.text = Lang.get("Barrack_RecruitingTip", info.SID);
@@ -474,9 +474,9 @@ public class BarracksWindowController : GuiTreeController
     {
         base.OnDestroy();
         TimerManager.RemoveTimer(RefreshPBH);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.Barracks_Update, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
-        App.YKApplication.Instance.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eNameUI.Barracks_Update, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(BuildingStateChange.NormalUpgradeTimeOver, OnQueueOver);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
     }
 }

@@ -14,7 +14,10 @@ public enum BuyPopType
 {
     None,
     Artifact,
-    Normal
+    Normal,
+    Mall,
+    CrossBattleMall,
+    ArmyGroup
 }
 
 public class PopViewInfo

@@ -206,7 +206,7 @@ public class SociatySupportModel
     RefreshMainviewOnekey();
   }
 
-  public bool MySelfHasAskedSupport(int _QueueType,int _FunctionSID)
+  public bool MySelfHasAskedSupport(int _QueueType,int _FunctionSID = -1)
   {
     for (int i = 0; i < MySelfHasAskedSupportDatas.Count; i++)
     {

@@ -66,7 +66,7 @@ public class SociatyLevelItem : MonoSwitch
         {
             m_icon.color = Color.white;
         }
-        else if (state == LevelState.LockState)
+        else if (state == LevelState.Closed)
         {
             m_lock.gameObject.SetActive(true);
             SetGray();

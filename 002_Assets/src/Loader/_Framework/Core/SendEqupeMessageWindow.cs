@@ -258,7 +258,7 @@ public class DropSourceData
             LevelDifficultyType _type = LevelModel.Instance.GetLevelDiffcultByLevelId(_config);
             m_Icon = _config.icon;
             string _strTmp = "";
-            if (_type == LevelDifficultyType.normal)
+            if (_type == LevelDifficultyType.Normal)
             {
                 _strTmp = _config.dropName;
             }

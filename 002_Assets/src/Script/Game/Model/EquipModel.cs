@@ -287,7 +287,7 @@ public class EquipmentModel : ModelBase
         if (data == null)
             return list;
 
-        if(data.baseConfig.bagType==(int)Def.BagItemTypeEnum.TREASURE)
+        if(data.baseConfig.bagType==(int)ItemBagType.treasure)
         {
             if(_IsRangeAttr)
             {
@@ -408,7 +408,7 @@ public class EquipmentModel : ModelBase
                 {
                     offset = GameUtils.GetValue(config.Attribute[i][1]);
 
-                    if(data.baseConfig.bagType==(int)Def.BagItemTypeEnum.TREASURE)
+                    if(data.baseConfig.bagType==(int)ItemBagType.treasure)
                     {
                         offset += GameUtils.GetValue(data.TreasureOriginAttrOffset[i]);
                     }
@@ -436,7 +436,7 @@ public class EquipmentModel : ModelBase
     /// <returns></returns>
     public List<KeyValuePair<string, string>> GetIntensifyAttr(EquipData data, int lv)
     {
-        if(data.baseConfig.bagType==(int)Def.BagItemTypeEnum.TREASURE)
+        if(data.baseConfig.bagType==(int)ItemBagType.treasure)
         {
             return GetTreasureIntensifyAttr(data, lv);
         }
@@ -457,7 +457,7 @@ public class EquipmentModel : ModelBase
             {
                 offset = GameUtils.GetValue(config.Attribute[i][1]);
 
-                if(data.baseConfig.bagType==(int)Def.BagItemTypeEnum.TREASURE)
+                if(data.baseConfig.bagType==(int)ItemBagType.treasure)
                 {
                     offset += GameUtils.GetValue(data.TreasureOriginAttrOffset[i]);
                 }
@@ -478,7 +478,7 @@ public class EquipmentModel : ModelBase
         for (int i = 0; i < config.Attribute.Length; i++)
         {
             double baseValue = GameUtils.GetValue(config.Attribute[i][1]);
-            if(data.baseConfig.bagType==(int)Def.BagItemTypeEnum.TREASURE)
+            if(data.baseConfig.bagType==(int)ItemBagType.treasure)
             {
                 baseValue+=GameUtils.GetValue(data.TreasureOriginAttrOffset[i]);
             }

@@ -165,7 +165,7 @@ public class MSGQuequeManager
             queueItemData.SID = GameUtils.Str2Long(data.Value[0].getValueString());
             long itemKeyId = GameUtils.Str2Long(data.Value[1].getValueString());
             int itemCount = GameUtils.Str2Int(data.Value[3].getValueString());
-            queueItemData.Arg = ItemData.GetNewItemData(itemKeyId, itemCount: itemCount);
+            queueItemData.Arg = ItemData.GetNewItemData(itemKeyId, count: itemCount);
             queueItemData.StartTime = GameUtils.Str2Int(data.Value[4].getValueString());
             queueItemData.NeedTime = GameUtils.Str2Int(data.Value[2].getValueString());
             queueItemData.TimeOverDo = () =>
@@ -210,7 +210,7 @@ public class MSGQuequeManager
             {
                 GameNetBase.getNet<BuildingNet>().MakeTreasureOver(0);
                 EquipConfig config = ConfigManager.Instance.GetConfigFromDic<EquipConfig>(queueItemData.SID);
-                PopViewManager.Instance.ShowFloatView(Lang.get("Treasury_MakeTreasure_Tip1", config.name), showIcon: false);
+                PopViewManager.Instance.ShowFloatView(Lang.get("Treasury_MakeTreasure_Tip1", config.name));
             };
             AddToMSGQueue(queueItemData);
         }

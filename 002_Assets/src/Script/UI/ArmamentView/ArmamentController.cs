@@ -529,7 +529,7 @@ class ArmamentController : GuiTreeController
             m_kItem.SetSelect(bSelect);
             m_kItem.SetClick(OnItemClick);
             m_kItem.ShowGaryMask(true);
-            m_kItem.ShowStar(true, GameUtils.GetCurStarBySumStar(0), showStarNumMax:5);
+            m_kItem.ShowStar(true, GameUtils.GetCurStarBySumStar(0), maxStar:5);
 
             m_imgRank.gameObject.SetActive(false);
             int curStar = GameUtils.GetCurStarBySumStar(m_nStar);

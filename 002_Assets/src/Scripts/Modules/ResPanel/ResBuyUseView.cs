@@ -262,7 +262,7 @@ public class ResBuyUseView : GuiTreeController
             ItemConfig spConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(buffCurrentShpoGoodsList[i].Config.goodsId);
 
             //判断是不是buff且是不是保证生产出产量的buff
-            if (ItemChildType.buff_goods == spConfig.childType && spConfig.useResult[0].Length > 0)
+            if ((int)ItemChildType.buff_goods == spConfig.childType && spConfig.useResult[0].Length > 0)
             {
                 //判断是不是当前页签的资源
                 if (spConfig.useResult[0][0] == ((int)m_nNowShowType).ToString())
@@ -292,7 +292,7 @@ public class ResBuyUseView : GuiTreeController
         {
             ItemData data = iDataList[i];
             //战力buff和不属于这个页签的资源的物品就会被过滤掉
-            if (data.baseData.useResult[0][0] != ((int)m_nNowShowType).ToString() || data.baseData.childType == ItemChildType.buff_goods)
+            if (data.baseData.useResult[0][0] != ((int)m_nNowShowType).ToString() || data.baseData.childType == (int)ItemChildType.buff_goods)
             {
                 iDataList.RemoveAt(i);
             }
@@ -372,7 +372,7 @@ public class ResBuyUseView : GuiTreeController
                 ItemConfig spConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(buffCurrentShpoGoodsList[i].Config.goodsId);
 
                 //判断是不是buff且是不是加资源的buff
-                if (ItemChildType.buff_goods == spConfig.childType && spConfig.useResult[0].Length > 0 && spConfig.useResult[0][0] == showType.ToString())
+                if ((int)ItemChildType.buff_goods == spConfig.childType && spConfig.useResult[0].Length > 0 && spConfig.useResult[0][0] == showType.ToString())
                 {
                     tmp_buffShopGoodsList.Add(buffCurrentShpoGoodsList[i]);
                 }
@@ -441,7 +441,7 @@ public class ResBuyUseView : GuiTreeController
         {
             GameAudioManager.Inst.PlaySoundWithConfigID(29);
             ShopData shopDataSM = ShopModel.Instance.ShopDic[Def.ShopType.Mall];
-            shopDataSM.Buy(child.m_Data.id);
+            shopDataSM.Buy(child.m_Data.id, 1);
             child.Refresh();
             OnTimer();
 
@@ -791,7 +791,7 @@ public class ResBuyUseView : GuiTreeController
 
             ResType safeType = GameUtils.GetSafeResType(type);
 
-            m_txtSpeed.text = Lang.get("ResBuyUseView_12", BuildingManager.Inst.GetTotalOutputRate(type));
+            m_txtSpeed.text = Lang.get("ResBuyUseView_12", BuildingManager.Inst.GetTotalOutputRate(type, true));
 
             long sumCount = PlayerModel.Inst.GetCoinCount(type);
             long safeCount = PlayerModel.Inst.GetCoinCount(safeType);

@@ -2646,7 +2646,7 @@ public class GameUtils
         });
     }
 
-    public static void DoTweenAlphaLoop(GameObject obj, float startValue, float endValue, float duration, float delay = 0f, DG.Tweening.Ease easeType = DG.Tweening.Ease.Linear, DG.Tweening.LoopType loopType = DG.Tweening.LoopType.Yoyo)
+    public static void DoTweenAlphaLoop(GameObject obj, float startValue = 1f, float endValue = 0f, float duration = 1f, float delay = 0f, DG.Tweening.Ease easeType = DG.Tweening.Ease.Linear, DG.Tweening.LoopType loopType = DG.Tweening.LoopType.Yoyo)
     {
         CanvasGroup comps = obj.GetComponent<CanvasGroup>();
         if (comps == null)

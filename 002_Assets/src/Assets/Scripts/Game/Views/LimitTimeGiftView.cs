@@ -376,7 +376,7 @@ internal class LimitTimeGiftView : MonoSwitch
     {
         if (m_btnBuy.IsGray)
         {
-            PopViewManager.Instance.ShowPopView(Lang.get("Recharge_Tip_8"), Lang.get("Common_Title"), "", Lang.get("Common_Sure"));
+            PopViewManager.Instance.ShowPopView(Lang.get("Recharge_Tip_8"), Lang.get("Common_Title"), "", Lang.get("Common_Sure"), 0);
             return;
         }
         if (!Main.Inst.IsShowTecentCoin)

@@ -146,7 +146,7 @@ class SociatyRankActivityWindow : GuiTreeController
             m_panel0.gameObject.SetActive(m_currentTabIndex == 0);
             m_panel1.gameObject.SetActive(m_currentTabIndex == 1);
             //军团等级
-            RankModel.Inst.GetRankListData(RankType.ArmyGroup, RankCountryType.Nationwide, RankArmyGroupReferType.LV, 1, MaxCount, list =>
+            RankModel.Inst.GetRankListData(RankType.ArmyGroup, RankCountryType.All, RankArmyGroupReferType.LV, 1, MaxCount, list =>
             {
                 InitRankData(list);
             });

@@ -155,14 +155,14 @@ public class MonarchNet : GameNetBase {
                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshMonarchMapView);
                 if (_uid != PlayerModel.Inst.Uid)
                 {
-                    MonarchModel.Instance.UpdateOfficeData(_epilogueId, _uid);
+                    MonarchModel.Instance.UpdateOfficeData(_epilogueId, _uid, "", "", 0);
                 }
             }
             else if (_country == (int)PlayerModel.Inst.Country) {
                 MonarchModel.Instance.OnReceiveMonarchUpdate((PlayerCountry)_country);
                 if (_uid != PlayerModel.Inst.Uid)
                 { 
-                    MonarchModel.Instance.UpdateOfficeData(_epilogueId, _uid);
+                    MonarchModel.Instance.UpdateOfficeData(_epilogueId, _uid, "", "", 0);
                 }
             }
             else {

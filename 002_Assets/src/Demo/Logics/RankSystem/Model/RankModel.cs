@@ -306,7 +306,7 @@ public class RankModel
     /// <returns></returns>
     public bool IsSociatyLVType(int _Type)
     {
-        return (_Type == (int)RankType.ArmyGroup || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.Malaysia || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.Singapore || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.Both);
+        return (_Type == (int)RankType.ArmyGroup || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.PlayerCountry1 || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.PlayerCountry2 || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.PlayerCountry3);
     }
 
     /// <summary>
@@ -316,7 +316,7 @@ public class RankModel
     /// <returns></returns>
     public bool IsSociatyPowerType(int _Type)
     {
-        return (_Type == (int)RankType.ArmyGroupPower || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.Malaysia || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.Singapore || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.Both);
+        return (_Type == (int)RankType.ArmyGroupPower || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.PlayerCountry1 || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.PlayerCountry2 || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.PlayerCountry3);
     }
 
     /// <summary>
@@ -326,9 +326,9 @@ public class RankModel
     /// <returns></returns>
     public bool IsSociatyType(int _Type)
     {
-        return (_Type == (int)RankType.ArmyGroup || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.Malaysia || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.Singapore || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.Both ||
-        _Type == (int)RankType.ArmyGroupPower || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.Malaysia || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.Singapore || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.Both ||
-        _Type == (int)RankType.MapBoss || _Type == ((int)RankType.MapBoss) * 100 + (int)RankCountryType.Malaysia || _Type == ((int)RankType.MapBoss) * 100 + (int)RankCountryType.Singapore || _Type == ((int)RankType.MapBoss) * 100 + (int)RankCountryType.Both);
+        return (_Type == (int)RankType.ArmyGroup || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.PlayerCountry1 || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.PlayerCountry2 || _Type == ((int)RankType.ArmyGroup) * 100 + (int)RankCountryType.PlayerCountry3 ||
+        _Type == (int)RankType.ArmyGroupPower || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.PlayerCountry1 || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.PlayerCountry2 || _Type == ((int)RankType.ArmyGroupPower) * 100 + (int)RankCountryType.PlayerCountry3 ||
+        _Type == (int)RankType.MapBoss || _Type == ((int)RankType.MapBoss) * 100 + (int)RankCountryType.PlayerCountry1 || _Type == ((int)RankType.MapBoss) * 100 + (int)RankCountryType.PlayerCountry2 || _Type == ((int)RankType.MapBoss) * 100 + (int)RankCountryType.PlayerCountry3);
     }
 
     SelfRankData ParseSelfData(ErlArray _SelfArray)

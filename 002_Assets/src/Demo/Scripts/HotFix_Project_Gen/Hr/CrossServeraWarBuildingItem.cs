@@ -214,7 +214,7 @@ public class CrossServeraWarBuildingItem:MonoSwitch
     {
         string stateName = "";
         MapBuildingState state = data3.GetBuildingState();
-        if (state == MapBuildingState.Peace)
+        if (state == MapBuildingState.Idle)
             stateName = "peace";
         else if (state == MapBuildingState.Atk)
             stateName = "be_attacked";

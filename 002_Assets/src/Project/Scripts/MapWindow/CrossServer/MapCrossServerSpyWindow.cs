@@ -333,7 +333,7 @@ public class MapCrossServerSpyWindow : MonoSwitch
     {
         PopViewManager.Instance.ShowConfirmView(Lang.get("SpyWindow_Tip_11"), "", "", arr =>
         {
-            GameNetBase.getNet<MapCrossServerNet>().RecruitSpyCancel();
+            GameNetBase.getNet<MapCrossServerNet>().RecruitSpyCancel(null);
         });
     }
 

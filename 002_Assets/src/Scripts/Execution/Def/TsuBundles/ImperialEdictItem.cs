@@ -107,7 +107,7 @@ public class ImperialEdictItem : MonoSwitch
 
     private void CanclePolice()
     {
-        GameNetBase.getNet<MonarchNet>().CanclePolice(showData.sid, showData.sociatyUid);
+        GameNetBase.getNet<MonarchNet>().CanclePolice(showData.sid, showData.sociatyUid, null);
     }
 
     private void OnTimer()

@@ -389,7 +389,7 @@ public class SelectFormationWindow : GuiTreeController
                         modelView.OnInitRoleView(role, true);
                     }
                 };
-                AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/Common/Model/RoleModel", loadFinish);
+                AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/Common/Model/RoleModel", loadFinish.Invoke);
             }
 
             void UpdateArmament(bool bSelf)
@@ -458,7 +458,7 @@ public class SelectFormationWindow : GuiTreeController
                                 }
                                 modelView.OnInitArmamentView(armament);
                             };
-                            AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/Common/Model/RoleModel", loadFinish);
+                            AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/Common/Model/RoleModel", loadFinish.Invoke);
                         }
                     }
                     else

@@ -35,7 +35,7 @@ public class FormationManager : ModelBase
             {
                 m_bIfNeedShowFriendArmyCome = value;
 
-                App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Garrison_FriendUpdate);
+                YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Garrison_FriendUpdate);
             }
         }
     }
@@ -79,7 +79,7 @@ public class FormationManager : ModelBase
             AddFormationData(iTeamIndex, info);
         }
 
-        App.YKApplication.Instance.GlobalEvent.AddEvent(eName.OnLvUpdate, PlayerLevelUp);
+        YKApplication.Instance.GlobalEvent.AddEvent(eName.OnLvUpdate, PlayerLevelUp);
         Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
     }
 
@@ -109,7 +109,7 @@ public class FormationManager : ModelBase
     /// <param name="gid"></param>
     public void UpdateFormationDataForServer(int gid)
     {
-        GameNetBase.getNet<FormationNet>().UpdateGarray(gid);
+        GameNetBase.getNet<FormationNet>().UpdateGarray(gid, null);
     }
 
     /// <summary>
@@ -277,7 +277,7 @@ public class FormationManager : ModelBase
 
         Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationUpdate, index, roleData);
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
         return;
     }
 
@@ -307,7 +307,7 @@ public class FormationManager : ModelBase
 
                 Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationUpdate, index, OutRoleData);
 
-                App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+                YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
             }
         }
     }
@@ -348,7 +348,7 @@ public class FormationManager : ModelBase
             }
 
             Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationUpdate, formationIndex);
-            App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+            YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
         }
     }
 
@@ -923,8 +923,8 @@ public class FormationManager : ModelBase
                 }
             }
             
-            App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
-            App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+            YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
+            YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
         }
     }
 
@@ -934,7 +934,7 @@ public class FormationManager : ModelBase
 
         IfNeedShowFriendArmyCome = false;
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.Garrison_RemoveFriend);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.Garrison_RemoveFriend);
     }
 
     // 召回联盟部队
@@ -1008,7 +1008,7 @@ public class FormationManager : ModelBase
         IfNeedShowFriendArmyCome = true;
 
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.Garrison_AddFriend);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.Garrison_AddFriend);
     }
 
     // 移除联盟军
@@ -1028,7 +1028,7 @@ public class FormationManager : ModelBase
             CheckNeedShopFriendTeamComing();
         }
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.Garrison_RemoveFriend);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.Garrison_RemoveFriend);
     }
 
     // 补兵的返回
@@ -1094,9 +1094,9 @@ public class FormationManager : ModelBase
             BarracksModel.Inst.Data.IdleSoldierCount = IdleSoldierCount;
         }
         BarracksModel.Inst.Data.cardUseCount = cardUseCount;
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
 
         // -- 刷新玩家资源
           GameNetBase.getNet<UserInfoNet>().GetUserResInfoWithGM(false);
@@ -1166,8 +1166,8 @@ public class FormationManager : ModelBase
         ErlArray ArrWeapon2 = arr.Value[4] as ErlArray;
         WeaponModel.Inst.InitServerData(ArrWeapon2);
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnFormationUpdate);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
     }
 
     // 进入驻守阵营页面 记录数据
@@ -1689,7 +1689,7 @@ public class FormationManager : ModelBase
                 }
                 else
                 {
-                    BuildingConfig config = ConfigManager.Instance.GetConfigFromDic<BuildingConfig>(BuildingSID.WeaponFactory);
+                    BuildingConfig config = ConfigManager.Instance.GetConfigFromDic<BuildingConfig>((long)BuildingSID.WeaponFactory);
                     PopViewManager.Instance.ShowFloatView(Lang.get("WeaponFactory_Tip20"));
                 }
 

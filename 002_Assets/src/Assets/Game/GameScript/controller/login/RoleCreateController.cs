@@ -117,7 +117,7 @@ public class RoleCreateController : GuiTreeController
 
 
 
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompleteClose);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompleteClose);
 
         Main.Inst.GlobalEvent.AddEvent(eName.OnReconnectGetInfoBack, OnReceiveReconnect);
         SDKHandler.inst.SendBIStep(eBIStep.EnterCountrySelectUI);
@@ -223,7 +223,7 @@ public class RoleCreateController : GuiTreeController
                         SDKHandler.inst.SendBIStep(eBIStep.LoginGetUserDataSuccess);
                         SDKHandler.inst.SendCreateRole();
                         SDKHandler.inst.SendEnterGame();
-                        App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
+                        YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
                         {
                             if (Main.Inst.IsShowTeach)
                             {
@@ -245,7 +245,7 @@ public class RoleCreateController : GuiTreeController
 
                     PlayerModel.Inst.Country = (PlayerCountry)country;
 
-                    App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
+                    YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
                     {
                         if (Main.Inst.IsShowTeach)
                         {
@@ -290,7 +290,7 @@ public class RoleCreateController : GuiTreeController
 
                     SDKHandler.inst.SendCreateRole();
                     SDKHandler.inst.SendEnterGame();
-                    App.YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
+                    YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
                     {
                         ShowWindowManager.Instance.OpenUI("TS_MainPage");
                     });

@@ -80,9 +80,9 @@ public class HelpWindow : GuiTreeController
         mPageTagManager.needInitCallBack = true;
         mPageTagManager.InitData
             (
-             stringlist, stringlist1.ToArray(), stringlist2.ToArray(),
-             OnTagChang, null, new UnityEngine.Vector2(0, -92), 0, isTestAddTag: false,
-             UnityLoad: "Ui/TagIcon/TagIcon2_RGB"
+             stringlist, stringlist1, stringlist2,
+             OnTagChang, null, new UnityEngine.Vector2(0, -92), 0, _justOneShow: false,
+             _AtlasPath: "Ui/TagIcon/TagIcon2_RGB"
             );
 
         Main.Inst.GlobalEvent.AddEvent(eNameUI.RestPointMessageView, ResetPoint);

@@ -186,7 +186,7 @@ public class BuildingUpgradeController : YoukiaUnity.GUI.GuiTreeController {
         PopViewManager.Instance.ShowConfirmView(Lang.get("BuildingUpgrade_Tip1"), "", "", (object[] _Data) => {
             BuildingManager.Inst.CancleUpgradeQueue(1, mBuildingSID, mBuildingAreaSID, RefreshView);
         },
-         _PointOfTime: (mUpgradeData.StartTime + mUpgradeData.NeedTime));
+         endTime: (mUpgradeData.StartTime + mUpgradeData.NeedTime));
     }
 
     private void OnAccelerateBtn() {
@@ -201,7 +201,7 @@ public class BuildingUpgradeController : YoukiaUnity.GUI.GuiTreeController {
             PopViewManager.Instance.ShowConfirmView(Lang.get("Tip_CostRmbUpgrade", ingot, mBuildingModel.GetName(), mBuildingModel.LV + 1), "", "", (object[] _Data) => {
                 BuildingManager.Inst.FinishUpgrade(mBuildingAreaSID, mBuildingSID, BuildingUpgradeType.DirectlyFinish, RefreshView);
             },
-             _PointOfTime: (mUpgradeData.StartTime + mUpgradeData.NeedTime));
+             endTime: (mUpgradeData.StartTime + mUpgradeData.NeedTime));
         } else {
             mUpgradeData.NeedTime = 0;
         }
@@ -647,15 +647,15 @@ public class BuildingUpgradeController : YoukiaUnity.GUI.GuiTreeController {
     }
     //资源建筑
     private void RefreshResourceBuildingS() {
-        long tempStorageLimit = mBuildingModel.GetStorageLimit();
+        long tempStorageLimit = mBuildingModel.GetStorageLimit(false);
         string tempHead = Lang.get(((ResType)mBuildingModel.GetOutputType()).ToString());
-        string tempRight = "+" + (mBuildingModel.GetNextStorageLimit() - tempStorageLimit);
+        string tempRight = "+" + (mBuildingModel.GetNextStorageLimit(false) - tempStorageLimit);
         string tempLeft = tempHead + Lang.get("BuildingUpgrade_ResourceDisplay_1");
         string tempWriting = tempStorageLimit + ColorTools.HandlerTextAddColor(promoteColor, tempRight);
         AddPromoteItem(tempLeft, tempWriting);
 
-        int tempOutputRate = mBuildingModel.GetOutputRate();
-        string tempRight2 = "+" + (mBuildingModel.GetNextOutputRate() - tempOutputRate);
+        int tempOutputRate = mBuildingModel.GetOutputRate(false);
+        string tempRight2 = "+" + (mBuildingModel.GetNextOutputRate(false) - tempOutputRate);
         string tempLeft2 = tempHead + Lang.get("BuildingUpgrade_ResourceDisplay_2");
         string tempWriting2 = tempOutputRate + ColorTools.HandlerTextAddColor(promoteColor, tempRight2);
         AddPromoteItem(tempLeft2, tempWriting2);

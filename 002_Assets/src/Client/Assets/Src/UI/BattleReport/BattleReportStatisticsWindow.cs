@@ -61,7 +61,7 @@ public class BattleReportStatisticsWindow : MonoSwitch
         m_EnemyBattleStatisticsDataList = new List<BattleStatisticsData>();
         for (var i = 0; i < m_BattleStatisticsDataList.Count; i++)
         {
-            if (BattleReportData.EFightType.PVE == m_BattleReportData.FightType)
+            if (BattleReportData.EFightType.Attack == m_BattleReportData.FightType)
             {
                 if ((int)EBattleCamp.BATTLE_CAMP_ATTACKER == m_BattleStatisticsDataList[i].camp)
                 {

@@ -18,7 +18,7 @@ public class BattleStatisticsItem:MonoSwitch {
 		var hurtSoldierCount = m_Transform.Find("Content/hurtSoldierCount").GetComponent<Text>();
 		var deadSoldierCount = m_Transform.Find("Content/deadSoldierCount").GetComponent<Text>();
 
-		if (BattleReportData.EFightType.PVE == m_BattleReportData.FightType)
+		if (BattleReportData.EFightType.Attack == m_BattleReportData.FightType)
 		{
 			if ((int)EBattleCamp.BATTLE_CAMP_ATTACKER == data.camp)
 			{

@@ -132,9 +132,9 @@ public class MountDataNodeView : GuiTreeController {
 	void OnRightBtn ()
 	{
 		if (PanelState == ShowType.ShowAll) {
-			App.YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeHide);
+			YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeHide);
 		} else {
-			App.YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeShow);
+			YKApplication.Instance.GlobalEvent.DispatchEvent (eNameUI.MountDataNodeShow);
 		}
 	}
 
@@ -362,7 +362,7 @@ public class MountDataNodeView : GuiTreeController {
 		}
 		mCountDownSlider.value = _SkillData.SpendTime / (float)_SkillData.NeedTime;
 		mCountDownSliderTxt.text = GameUtils.ConvertSecondSTo_h_m_s (_SkillData.LeftTime);
-		this.m_MoneyAccelerateTxt.text = GameUtils.GetTimeAndResChangeRmb (_SkillData.LeftTime,null).ToString();
+		this.m_MoneyAccelerateTxt.text = GameUtils.GetTimeAndResChangeRmb (_SkillData.LeftTime).ToString();
 	}
 
 	int m_ForgeNum;

@@ -558,6 +558,10 @@ public enum RankType
 {
 	Personal = 0,
 	ArmyGroup = 2,
+	ArmyGroupPower = 3,
+	MapBoss = 4,
+	Personal1 = 5,
+	LimitTimeRecruit = 6,
 }
 
 public enum RankPersonalReferType

@@ -182,7 +182,7 @@ public class ItemInfoPanel : MonoSwitch
             case (int)ItemType.装备:
                 itemPref.gameObject.SetActive(false);
                 equipInfo.gameObject.SetActive(true);
-                equipInfo.RefreshPanel(_data);
+                equipInfo.RefreshPanel(_data, null);
                 break;
 
             //奇兵

@@ -81,7 +81,7 @@ public class HeroWindowTreasure : HeroChildPanel
             //当前没有穿装备
             initViewNull();
 
-            itemPref.SetData();
+            itemPref.SetData(null);
             itemPref.SetClick(delegate(GameObject obj) {
 
                 if (m_RoleData.CanWearTresure)

@@ -101,7 +101,7 @@ class EveryDayRechargeActivityChooseAwardWindow : MonoSwitch
             item = Trns.gameObject.AddComponent<ItemPref>();
         }
         item.SetData(nowDataList[index], true);
-        item.ShowName();
+        item.ShowName(true);
     }
     void CloseView()
     {

@@ -314,7 +314,7 @@ public class EveryDayRechargeActivityWindow : MonoSwitch
         }
         item.transform.localScale = Vector3.one * 0.8f;
         item.SetData(nowDataList[index], true);
-        item.ShowName();
+        item.ShowName(true);
     }
 
     void CloseView()

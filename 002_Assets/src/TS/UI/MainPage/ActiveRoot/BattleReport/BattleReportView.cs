@@ -316,7 +316,7 @@ public class BattleReportView : GuiTreeController
 		//显示Role
 
         // 由于副本的信息是由城墙与箭头组成，故用1号位置做判定
-        if (1 == _RoleList.Count && _RoleList[0].UnitType == BattleSystem.EFightUnitType.UNIT_BRONZE_MAN)
+        if (1 == _RoleList.Count && _RoleList[0].UnitType == BattleSystem.EFightUnitType.Wall)
         {
             if (m_BattleReportData.BattleType != GameBattleType.AttackBuildingValue
                 && m_BattleReportData.BattleType != GameBattleType.Tower)
@@ -334,7 +334,7 @@ public class BattleReportView : GuiTreeController
                 for (int i = 0; i < _RoleList.Count; i++)
                 {                    
                     ItemPref item_CityDefenceData1 = cityWall.Find("root/1").GetComponent<ItemPref>();
-                    item_CityDefenceData1.SetData(new CityDefenceData(_RoleList[i].Sid), false, false);
+                    item_CityDefenceData1.SetData(new CityDefenceData(_RoleList[i].Sid, 0), false, false);
                 }
             }
 
@@ -373,7 +373,7 @@ public class BattleReportView : GuiTreeController
                     ItemPref itemPref = item.GetComponent<ItemPref>();
 
                     itemPref.ShowTroops(false);
-                    itemPref.ShowStar(false, 0, false, StarControl.StarLayout.TwoLine);
+                    itemPref.ShowStar(false, 0, false);
                     itemPref.ShowLevel(false);
                     itemPref.ShowFavor(false);
                     itemPref.ShowSoldierType(false);
@@ -407,20 +407,20 @@ public class BattleReportView : GuiTreeController
 
                         if (_PositionIndex == _RoleList[j].PositionIndex)
                         {
-                            if (_RoleList[j].UnitType == BattleSystem.EFightUnitType.UNIT_ROLE)
+                            if (_RoleList[j].UnitType == BattleSystem.EFightUnitType.Role)
                             {
                                 itemPref.UseSmallIcon = true;
 
                                 RoleData _RoleData = new RoleData(_RoleList[_Index].Sid, _RoleList[_Index].Stage, _RoleList[_Index].StarOrder, "", _RoleList[_Index].Level);
                                 itemPref.SetData(_RoleData, false, false);
-                                itemPref.ShowStar(true, 0, false,StarControl.StarLayout.TwoLine);
+                                itemPref.ShowStar(true, 0, false);
                                 itemPref.ShowName(true,true);
                                 itemPref.ShowSoldierType(true);                                
                                 itemPref.ShowLevel(true);
 
                                 //星级
                                 int _star = _RoleList[_Index].StarOrder;
-                                itemPref.ShowStar(true, _star, true,StarControl.StarLayout.TwoLine);
+                                itemPref.ShowStar(true, _star, true);
 
                                 //颜色
                                 nameLevel.color = GameUtils.GetColorByQuality(_RoleData.Quality);
@@ -1626,7 +1626,7 @@ public class BattleReportView : GuiTreeController
 
             GameUtils.JustAddOneButtonEvent(_weaponBtn, () =>
             {
-                RoleWeaponInfo _weaponInfo = new RoleWeaponInfo((int)_weaponConfig.id, 1);
+                RoleWeaponInfo _weaponInfo = new RoleWeaponInfo((int)_weaponConfig.id, 1, 1);
                 ItemInfoModel.Inst.OpenPanel(_weaponInfo, _weaponBtn.transform.position, false);
             });
         }

@@ -221,6 +221,10 @@ public enum RedPointType
     BuildingBubble_Mintage,     //建筑上方气泡红点，铸币厂
     MapTownTask,                //城镇任务红点
     GrowUpFund_Award,           //成长基金奖励红点
+    FirstJoinSociaty, Union_HeaderOffline, SociatyAlly_Seed, Item_Treasure_Blueprint_Part, Hero_Mount_Tag, WineShop_TreasureIllstrateView,
+    Formation_Strategy, Formation_SpecFormate, Formation_Armament,
+    Chat_World, Chat_Country, Chat_Union, Chat_Private, Chat_Private_Player, Chat_Cross,
+    None = -1,
 }
 
 public class RedPointModel : ModelBase

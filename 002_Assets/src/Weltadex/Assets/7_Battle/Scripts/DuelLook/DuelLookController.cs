@@ -86,7 +86,7 @@ public class DuelLookController : GuiTreeController
 				this.gameObject.SetActive(false);
 
 				YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(
-					BattleSystem.EBattleEvent.OnBattleDestroy,
+					BattleSystem.EBattleEvent.BattleViewEnd,
 					(args) => { this.gameObject.SetActive(true); }, true
 				);
 

@@ -50,7 +50,7 @@ public class DuelLookManager : MonoBehaviour {
 		YKApplication.Instance.GetManager<SceneManager>().EnterScene(SceneViewConfig.ScenePath, sc =>
 		{
 			_currentScene = sc ;
-			YKApplication.Instance.GlobalEvent.AddEvent(EBattleEvent.OnBattleDestroy, (arg) => { GameObject.Destroy(_leftRole.gameObject); GameObject.Destroy(_rightRole.gameObject); _leftRole = null; _rightRole = null;   YKApplication.Instance.GetManager<SceneManager>().RemoveScene(_currentScene);  } , true);
+			YKApplication.Instance.GlobalEvent.AddEvent(EBattleEvent.BattleViewEnd, (arg) => { GameObject.Destroy(_leftRole.gameObject); GameObject.Destroy(_rightRole.gameObject); _leftRole = null; _rightRole = null;   YKApplication.Instance.GetManager<SceneManager>().RemoveScene(_currentScene);  } , true);
 
 			// 敗吊效果  
 

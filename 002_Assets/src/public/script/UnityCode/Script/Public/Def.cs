@@ -3,7 +3,7 @@ using UnityEngine;
 /// 定义文件
 /// </summary>
 
-public class Def
+public partial class Def
 {
     public enum PlatFormType
     {

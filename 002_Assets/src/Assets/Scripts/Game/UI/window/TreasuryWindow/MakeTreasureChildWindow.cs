@@ -51,7 +51,7 @@ public class MakeTreasureChildWindow : GuiTreeController
 
     public void RefreshView(params object[] _Args)
     { 
-        mCurItem.SetData(mData.Treasure, isShowWindow : true);
+        mCurItem.SetData(mData.Treasure, true);
 
         GameUtils.ClearChildren(mContent);
 
@@ -94,7 +94,7 @@ public class MakeTreasureChildWindow : GuiTreeController
             }
             mIsOpenPop = true;
             //确认开始制作
-            PopViewManager.Instance.ShowConfirmView(Lang.get("Treasury_MakeTreasure_Tip23"), Lang.get("Common_Title"), "", false, OnCallBack: (args) => {
+            PopViewManager.Instance.ShowConfirmView(Lang.get("Treasury_MakeTreasure_Tip23"), Lang.get("Common_Title"), "", false, okHandler: (args) => {
                 mIsOpenPop = false;
                 GameNetBase.getNet<BuildingNet>().MakeTreasure(mData.Treasure, (_GetData) => {
                     BagManager.Inst.RemoveItemDataForConfig(mData.ThisCompoundConfig.CostPropArray);

@@ -140,7 +140,7 @@ public class SmeltTreasureChildWindow : GuiTreeController
 
     private void InitPanel(Transform _Panel, int _LV)
     {
-        _Panel.Find("CurItem").GetComponent<ItemPref>().SetData(mData, isShowWindow:true, isNeedItemData: false);
+        _Panel.Find("CurItem").GetComponent<ItemPref>().SetData(mData, true);
         _Panel.Find("CurItem").GetComponent<ItemPref>().SetCount(string.Format("<color=#90D564>+{0}</color>", _LV),TextAnchor.MiddleCenter);
         _Panel.Find("DescRoot/Desc").GetComponent<Text>().text = GameUtils.ParseDesByLevel(mData.baseConfig.describe, mData.baseConfig.lvDescValue, _LV);
 

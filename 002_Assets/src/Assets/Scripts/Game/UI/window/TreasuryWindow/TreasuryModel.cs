@@ -91,7 +91,7 @@ public class TreasuryModel
             _NeedLeftTime -= MSGQuequeManager.Inst.VipCanFreeSpeedTime;
         }
 
-        int _Rmb = GameUtils.GetTimeAndResChangeRmb(_NeedLeftTime,null);
+        int _Rmb = GameUtils.GetTimeAndResChangeRmb(_NeedLeftTime);
         if (PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, _Rmb, false) == false)
         {
             GameUtils.ShowNoEnoughRmb();

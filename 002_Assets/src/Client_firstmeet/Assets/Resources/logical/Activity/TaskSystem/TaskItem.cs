@@ -593,7 +593,7 @@ public class TaskItemData
                 FunctionGuide.Instance.GuideMainRoadMid();
                 break;
             case TaskGoToType.CurrentDuplicate:
-                LevelModel.Instance.CurrentDiffcultyType = taskGoto[1] == 0 ? LevelDifficultyType.PK : LevelDifficultyType.Normal;
+                LevelModel.Instance.CurrentDiffcultyType = taskGoto[1] == 0 ? LevelDifficultyType.Difficulty : LevelDifficultyType.Normal;
                 if (LevelModel.Instance.DestinationItemData == null)
                 {
                     LevelModel.Instance.CurrentDiffcultyType = LevelDifficultyType.Normal;

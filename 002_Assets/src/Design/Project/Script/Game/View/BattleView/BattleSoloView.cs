@@ -144,7 +144,7 @@ public class BattleSoloView : GuiTreeController
             _pass.onClick.AddListener(delegate () {
                 _pass.gameObject.SetActive(false);
 
-                _bm.Battle.Scene.DispatchEvent(EBattleEvent.Skip);
+                _bm.Battle.Scene.DispatchEvent(EBattleEvent.DuelPass);
 
                 YKApplication.Instance.GlobalEvent.RemoveEvent(EDuelEvent.Effect);
             });
@@ -154,7 +154,7 @@ public class BattleSoloView : GuiTreeController
         if (!_bm.IsBack)
         {
             // 显示胜负方解构特效
-            YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("Effect/Ui_effect/dantiaoshibai_effect/dantiaoshibai01_effect", loadedcallback: delegate (object obj)
+            YKApplication.Instance.GetManager<ResourcesManager>().LoadObject("Effect/Ui_effect/dantiaoshibai_effect/dantiaoshibai01_effect", delegate (object obj)
             {
                 if (obj == null)
                 {

@@ -317,21 +317,21 @@ public partial class RedPointPref : MonoSwitch
     /// </summary>
     public void InitLevelAward_Before(long chapterId)
     {
-        Init(RedPointType.Level_Before , chapterId);
+        Init(RedPointType.LevelAward_Before , chapterId);
     }
     /// <summary>
     /// 初始化番位赛章节特定宝箱信息
     /// </summary>
     public void InitLevelAward_SpecBox(long chapterId ,int index)
     {
-        Init(RedPointType.Level_Award, chapterId, index);
+        Init(RedPointType.LevelAward_CellBox, chapterId, index);
     }
     /// <summary>
     /// 初始化番位赛章节之后宝箱领取信息
     /// </summary>
     public void InitLevelAward_After(long chapterId)
     {
-        Init(RedPointType.Level_After, chapterId);
+        Init(RedPointType.LevelAward_After, chapterId);
     }
 
     /// <summary>
@@ -346,7 +346,7 @@ public partial class RedPointPref : MonoSwitch
     /// </summary>
     public void InitFormationData_Enatngle(FormationData data)
     {
-        Init(RedPointType.Formation_Entangle , data);
+        Init(RedPointType.CheckFormationEntangle , data);
     }
 
     /// <summary>
@@ -671,13 +671,13 @@ public partial class RedPointPref : MonoSwitch
             case RedPointType.Level_Difficulty:
                 CheckLevelAward_Difficulty();
                 break;
-            case RedPointType.Level_Before:
+            case RedPointType.LevelAward_Before:
                 CheckLevelAward_Before();
                 break;
-            case RedPointType.Level_After:
+            case RedPointType.LevelAward_After:
                 CheckLevelAward_After();
                 break;
-            case RedPointType.Level_Award:
+            case RedPointType.LevelAward_CellBox:
                 CheckLevelAward_SpecBox();
                 break;
             case RedPointType.Formation_All:
@@ -785,7 +785,7 @@ public partial class RedPointPref : MonoSwitch
             case RedPointType.MainView_Bottom:
                 CheckMainBottom();
                 break;
-            case RedPointType.Formation_Entangle:
+            case RedPointType.CheckFormationEntangle:
                 CheckFormation_Entangle();
                 break;
             case RedPointType.WorshipFree_ByType:

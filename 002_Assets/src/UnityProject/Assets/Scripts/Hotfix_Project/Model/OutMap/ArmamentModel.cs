@@ -98,7 +98,7 @@ public class ArmamentModel : ModelBase
             m_BaseDataDic[tempList[i].id] = tempList[i];
         }
 
-        App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (args) =>
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (args) =>
         {
             MSGQueueType queueType = (MSGQueueType)args[0];
             if (queueType == MSGQueueType.Armoury)
@@ -206,7 +206,7 @@ public class ArmamentModel : ModelBase
         m_nUpgradeNeedTime = needTime;
         long[][] res = GetUpgradeCost(sid, GetLevel(sid));
         BagManager.Inst.RemoveItemDataForConfig(res, 1);
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ArmamentView_Upgrade);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ArmamentView_Upgrade);
 
         MSGQueueItemData queueData = new MSGQueueItemData();
         queueData.QueueType = MSGQueueType.Armoury;
@@ -377,8 +377,8 @@ public class ArmamentModel : ModelBase
         m_nUpgradeStartTime = 0;
         m_nCurUpgradeId = 0;
         m_nUpgradeNeedTime = 0;
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ArmamentView_Upgrade);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ArmamentView_Upgrade);
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ public class ArmamentModel : ModelBase
         m_nUpgradeStartTime = 0;
         m_nUpgradeNeedTime = 0;
         m_nPreSelectId = 0;
-        App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ArmamentView_Upgrade);
+        YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.ArmamentView_Upgrade);
     }
 
     /// <summary>

@@ -180,7 +180,7 @@ public class SociatyTaskWindow : GuiTreeController
 
                 var itempref = _ItemPref.GetComponent<ItemPref>();
                 itempref.SetData(showItemData[tempIndex]);
-                itempref.ShowName();
+                itempref.ShowName(true);
 
             }, mAwardItemContent, ItemPref.ItemPrefType.prop);
         }

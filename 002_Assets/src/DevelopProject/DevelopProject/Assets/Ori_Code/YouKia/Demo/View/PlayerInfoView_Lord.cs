@@ -228,7 +228,7 @@ public class PlayerInfoView_Lord
 			ItemConfig item = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(goodsBuffList[i].Config.goodsId);
 			if(item.childType == (int)ItemChildType.buff_goods && item.useResult[0].Length!=0){
 				//并且满足加速是金币产量加速
-				if(item.useResult[0][0] == ((int)Def.useResultType.MoneyOut).ToString()){
+				if(item.useResult[0][0] == ((int)ResType.Res_Money).ToString()){
 
 					ItemData goodItem = ItemData.GetNewItemData(goodsBuffList[i].Config.goodsId,null,1);
 					long buffId = goodItem.baseData.buffId;
@@ -321,7 +321,7 @@ public class PlayerInfoView_Lord
                             PlayerModel.Inst.Nickname = newName;
                             PopViewManager.Instance.ShowFloatView(Lang.get("ChangeNickName_Tip6"));
                             if (SociatySystemModel.Inst.HasSociaty()
-                            && SociatySystemModel.Inst.MySelf.Position == Def.SocietyPositionType.ZHU_XI)
+                            && SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President)
                             {
                                 SociatySystemModel.Inst.MySociatyData.masterName = newName;
                             }

@@ -408,7 +408,7 @@ public class LimitTimeGiftModelBase : ModelBase
 
     public void TipAfterBuy()
     {
-        PopViewManager.Instance.ShowPopView(Lang.get("Recharge_Tip_8"),Lang.get("Common_Title"),"",Lang.get("Common_Sure"));
+        PopViewManager.Instance.ShowPopView(Lang.get("Recharge_Tip_8"),Lang.get("Common_Title"),"",Lang.get("Common_Sure"), 0);
     }
     /// <summary>
     /// 购买物品成功[ActivetyId, AwardList]

@@ -198,13 +198,13 @@ public class MountWindow : GuiTreeController
 		}
 		
 		m_currentIndex = int.Parse (item.name);
-		showEquipPanel.RefreshPanel (CurrentItem);
+		showEquipPanel.RefreshPanel (CurrentItem, null);
 		UpdateBtn ();
 	}
 
 	public void RefreshView()
 	{
-		showEquipPanel.RefreshPanel (CurrentItem);
+		showEquipPanel.RefreshPanel (CurrentItem, null);
 
 		bool _equiped = m_wearMountData != null;
 		if (_equiped)

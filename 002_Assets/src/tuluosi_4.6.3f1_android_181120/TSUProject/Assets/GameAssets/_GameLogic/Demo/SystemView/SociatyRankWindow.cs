@@ -102,7 +102,7 @@ public class SociatyRankWindow : MonoSwitch
     private void InitPanel(Transform panel)
     {
         MyScrollList _MyScrollList = panel.Find("ScrollList").GetComponent<MyScrollList>();
-        RankModel.Inst.GetRankListData(RankType.ArmyGroup, RankCountryType.Nationwide, RankArmyGroupReferType.Power, 1, 50, delegate(List<RankData> _GetRankData)
+        RankModel.Inst.GetRankListData(RankType.ArmyGroup, RankCountryType.All, RankArmyGroupReferType.Power, 1, 50, delegate(List<RankData> _GetRankData)
         {
             nowDataList = _GetRankData;
             _MyScrollList.StartUpdataDragInfo(nowDataList.Count, RefreshItem, "TSUprefabs/SociatySystemView/Item/SociatyRankItem");

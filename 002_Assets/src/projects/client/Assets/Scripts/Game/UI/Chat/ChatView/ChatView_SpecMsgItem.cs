@@ -172,7 +172,7 @@ public class ChatView_SpecMsgItem
 
         m_objOther = GameUtils.GetChild(m_objItem, "Other");
         m_kOtherIcon = GameUtils.GetChild<ItemPref>(m_objOther, "ItemPref");
-        if (MapModel.Inst.currMapType == MapType.World)
+        if (MapModel.Inst.currMapType == MapType.Local)
         {
             m_kOtherIcon.SetClick(OnItemClick);
         }

@@ -357,7 +357,7 @@ public class UseExperienceBookView : GuiTreeController
                 m_kItemData.count -= GameUtils.Str2Int(mExchangeBuyNum.text);
 
                 m_kItemPref.UpdateCount(m_kItemData);
-                App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.RoleExpUpdate);
+                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.RoleExpUpdate);
                 upExp();
                 if (lvNow != m_roleData.Lv)
                 {
