@@ -78,15 +78,15 @@ public class CountryView : GuiTreeController
         AorButton btnClose = GameUtils.GetChild<AorButton>(gameObject, "closeBtn", true);
         btnClose.onClick.AddListener(OnbtnCloseClick);
 
-        Main.Inst.GlobalEvent.AddEvent((Enum)eName.OnCountryUpdate, OnReceiveCountryUpdate);
-        Main.Inst.GlobalEvent.AddEvent((Enum)eName.OfficialRank_Update, OnReceiveOfficialRankUpdate);
+        Main.Inst.GlobalEvent.AddEvent(eName.OnCountryUpdate, OnReceiveCountryUpdate);
+        Main.Inst.GlobalEvent.AddEvent(eName.OfficialRank_Update, OnReceiveOfficialRankUpdate);
     }
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        Main.Inst.GlobalEvent.RemoveEvent((Enum)eName.OnCountryUpdate, OnReceiveCountryUpdate);
-        Main.Inst.GlobalEvent.RemoveEvent((Enum)eName.OfficialRank_Update, OnReceiveOfficialRankUpdate);
+        Main.Inst.GlobalEvent.RemoveEvent(eName.OnCountryUpdate, OnReceiveCountryUpdate);
+        Main.Inst.GlobalEvent.RemoveEvent(eName.OfficialRank_Update, OnReceiveOfficialRankUpdate);
     }
 
     private void OnTagChange(int index, GameObject obj1, GameObject obj2)

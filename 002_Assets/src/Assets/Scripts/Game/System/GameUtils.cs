@@ -49,7 +49,7 @@ public class GameUtils
         return target;
     }
 
-    public static T GetChild<T>(GameObject parent, string childPath, bool needLog = true) where T : MonoBehaviour
+    public static T GetChild<T>(GameObject parent, string childPath, bool needLog = true) where T : Component
     {
         if (parent == null)
         {
@@ -58,7 +58,7 @@ public class GameUtils
         return GetChild<T>(parent.transform, childPath, needLog);
     }
 
-    public static T GetChild<T>(Transform parentTrans, string childPath, bool needLog = true) where T : MonoBehaviour
+    public static T GetChild<T>(Transform parentTrans, string childPath, bool needLog = true) where T : Component
     {
         if (parentTrans == null)
         {

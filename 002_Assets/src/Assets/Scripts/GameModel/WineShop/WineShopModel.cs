@@ -470,7 +470,7 @@ public class WineShopModel : ModelBase
             (type == LotteryType.Hero_GoldLottery) ||
             (type == LotteryType.Hero_GoldLottery_High))
         {
-            ItemBag bag = BagManager.Inst.GetBag(ItemBagType.card);
+            Bag bag = BagManager.Inst.GetBag(ItemBagType.card);
             int itemSize = bag.GetBagSize();
             int cardMaxSize = BagManager.Inst.getBagMaxCapacity(ItemBagType.card);
             if (itemSize + buyTimes > cardMaxSize)
@@ -744,7 +744,7 @@ public class WineShopModel : ModelBase
     private bool CheckLotteryCostEnough_TimeLimit(int buyTimes, bool isTips = true)
     {
         //检查 卡的背包位置是否充足
-        ItemBag bag = BagManager.Inst.GetBag(ItemBagType.card);
+        Bag bag = BagManager.Inst.GetBag(ItemBagType.card);
         int itemSize = bag.GetBagSize();
         int cardMaxSize = BagManager.Inst.getBagMaxCapacity(ItemBagType.card);
         if (itemSize + buyTimes > cardMaxSize)

@@ -104,7 +104,7 @@ public class BattleReportShareWindow : GuiTreeController
     {
         m_kRecord.Init(OnClickPlayer, false, 6, 60);
         m_kRecord.Hide();
-        if (PlayerModel.Inst.Country == Country.CountryNone)
+        if (PlayerModel.Inst.Country == PlayerCountry.None)
         {
             m_togCountry.interactable = false;
             GameUtils.SetTogGray(m_togCountry, true);

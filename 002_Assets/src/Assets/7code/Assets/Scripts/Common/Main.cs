@@ -1223,6 +1223,6 @@ public class Main : YoukiaUnity.App.YKApplication
         }, null, (obj) =>
         {
             isShowExitAlert = false;
-        });
+        }, null);
     }
 }

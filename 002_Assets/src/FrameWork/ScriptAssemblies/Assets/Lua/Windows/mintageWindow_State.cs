@@ -48,7 +48,7 @@ public class MintageView_State
         m_txtUseGetCoin.text = GameUtils.ResCountToString(coinNum);
 
         MintageConfig config = MintageModel.Instance.GetConfig(level);
-        m_txtUseRes.text = GameUtils.ResCountToString(MintageModel.Instance.GetResNumByCoinNum(coinNum, config));
+        m_txtUseRes.text = GameUtils.ResCountToString((long)MintageModel.Instance.GetResNumByCoinNum(coinNum, config));
 
         OnTimer();
     }

@@ -71,11 +71,11 @@ public class MintageView_Use
     private void OnSliderValueChange(float num)
     {
         m_nCoinNum = UnityEngine.Mathf.CeilToInt(num);
-        m_nUseResNum = MintageModel.Instance.GetResNumByCoinNum(m_nCoinNum, m_nConfig);
+        m_nUseResNum = (int)MintageModel.Instance.GetResNumByCoinNum(m_nCoinNum, m_nConfig);
         m_txtUseGetCoin.text = GameUtils.ResCountToString(m_nCoinNum);
         m_txtUseRes.text = GameUtils.ResCountToString(m_nUseResNum);
 
-        m_nUseTime = MintageModel.Instance.GetNeedTimeByCoinNum(m_nCoinNum, m_nConfig, (BuildingSID)m_parent.m_nCurBuildingSid);
+        m_nUseTime = (int)MintageModel.Instance.GetNeedTimeByCoinNum(m_nCoinNum, m_nConfig, (BuildingSID)m_parent.m_nCurBuildingSid);
         m_txtTime.text = Lang.get("Mintage_Tip_4", GameUtils.GetTimeDesc(m_nUseTime));
     }
 

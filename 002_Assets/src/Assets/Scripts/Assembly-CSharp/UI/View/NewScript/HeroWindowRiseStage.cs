@@ -556,7 +556,7 @@ internal class HeroWindowRiseStage : HeroChildPanel
             PopViewManager.Instance.ShowConfirmView(Lang.get("HeroView_RiseStar_5", rebirthCostGold), "", "", true, delegate (object[] obj)
             {
                 _confirmAction.Invoke();
-            });
+            }, null);
         }
         else
         {
@@ -618,10 +618,10 @@ internal class HeroWindowRiseStage : HeroChildPanel
     {
         string arg = args[1] as string;
 
-        if (arg != Def.eWindowType.ActiveStageCellWindow &&
-        arg != Def.eWindowType.RiseStageWindow &&
-        arg != Def.eWindowType.LookOverAllRisedStageWindow &&
-         arg != Def.eWindowType.ResBuyUseView)
+        if (arg != Def.eWindowType.ActiveStageCellWindow.ToString() &&
+        arg != Def.eWindowType.RiseStageWindow.ToString() &&
+        arg != Def.eWindowType.LookOverAllRisedStageWindow.ToString() &&
+         arg != Def.eWindowType.ResBuyUseView.ToString())
         {
             return;
         }
@@ -637,10 +637,10 @@ internal class HeroWindowRiseStage : HeroChildPanel
     {
         string arg = args[1] as string;
 
-        if (arg != Def.eWindowType.ActiveStageCellWindow&&
-        arg != Def.eWindowType.RiseStageWindow&&
-        arg != Def.eWindowType.LookOverAllRisedStageWindow&&
-         arg != Def.eWindowType.ResBuyUseView)
+        if (arg != Def.eWindowType.ActiveStageCellWindow.ToString()&&
+        arg != Def.eWindowType.RiseStageWindow.ToString()&&
+        arg != Def.eWindowType.LookOverAllRisedStageWindow.ToString()&&
+         arg != Def.eWindowType.ResBuyUseView.ToString())
         {
             return;
         }

@@ -319,7 +319,7 @@ public class HeroWindowRiseStar : HeroChildPanel
                     PopViewManager.Instance.ShowConfirmView(Lang.get("HeroView_RiseStar_5", rebirthCostGold), "", "", true, obj =>
                     {
                         _confirmAction();
-                    });
+                    }, null);
                 }
                 else
                 {
