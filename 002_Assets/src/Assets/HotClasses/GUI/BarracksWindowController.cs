@@ -448,7 +448,7 @@ public class BarracksWindowController : GuiTreeController
         string picString = BriefTextPicHandler.GetPicString(ItemData.GetNewItemData(90101));
         surplusTimeCostLabel.gameObject.SetActive(!BuildingManager.Inst.IsVipCanFreeBuildingFunction(BuildingSID.Barrack) || info.LeftTime > MSGQuequeManager.Inst.VipCanFreeSpeedTime);
         afterLeftBtnWriting.text = (BuildingManager.Inst.IsVipCanFreeBuildingFunction(BuildingSID.Barrack) && info.LeftTime <= MSGQuequeManager.Inst.VipCanFreeSpeedTime) ? Lang.get("Common_Free") : Lang.get("Common_RMBSpeed");
-        surplusTimeCostLabel.text = picString + GameUtils.GetTimeAndResChangeRmb(info.LeftTime, null);
+        surplusTimeCostLabel.text = picString + GameUtils.GetTimeAndResChangeRmb(info.LeftTime);
         BriefTextPicHandler.ShowLabel(surplusTimeCostLabel);
 
         recruitingTip.text = Lang.get("Barrack_RecruitingTip", info.SID);
