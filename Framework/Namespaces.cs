@@ -268,3 +268,7 @@ namespace kernel.sdo.thriftservice.ttypes { }
 namespace net.youkia.game { }
 namespace p4 { }
 namespace workspace.cbexcel.bean { }
+namespace DG.Tweening.Core.Enums { }
+namespace DG.Tweening.Plugins.Core.PathCore { }
+namespace UnityEngine.UI.Extensions { }
+namespace UnityEngine.CrossPlatform { }
