@@ -10,6 +10,7 @@ using YoukiaUnity.Net;
 using YoukiaUnity.GUI;
 using YoukiaUnity.Resource;
 using YoukiaCore;
+using FrameWork;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
