@@ -8,6 +8,7 @@ using YoukiaUnity.GUI.AorUI.layout;
 using YoukiaCore;
 using System;
 using YoukiaUnity;
+using YoukiaUnity.App;
 
 public class SociatyTecWindow : GuiTreeController
 {

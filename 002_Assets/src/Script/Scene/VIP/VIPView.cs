@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using SDK;
+using YoukiaUnity.Resource;
 
 public class VIPView : YoukiaUnity.GUI.GuiTreeController
 {

@@ -9,6 +9,7 @@ using YoukiaUnity.GUI.AorUI.layout;
 using YoukiaUnity.Net;
 using YoukiaUnity.GUI;
 using YoukiaUnity.Resource;
+using FrameWork;
 using YoukiaCore;
 using UnityEngine;
 using UnityEngine.UI;
