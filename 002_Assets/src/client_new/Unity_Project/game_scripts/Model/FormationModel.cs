@@ -109,7 +109,7 @@ public class FormationManager : ModelBase
     /// <param name="gid"></param>
     public void UpdateFormationDataForServer(int gid)
     {
-        GameNetBase.getNet<FormationNet>().UpdateGarray(gid);
+        GameNetBase.getNet<FormationNet>().UpdateGarray(gid, null);
     }
 
     /// <summary>
@@ -1689,7 +1689,7 @@ public class FormationManager : ModelBase
                 }
                 else
                 {
-                    BuildingConfig config = ConfigManager.Instance.GetConfigFromDic<BuildingConfig>(BuildingSID.WeaponFactory);
+                    BuildingConfig config = ConfigManager.Instance.GetConfigFromDic<BuildingConfig>((long)BuildingSID.WeaponFactory);
                     PopViewManager.Instance.ShowFloatView(Lang.get("WeaponFactory_Tip20"));
                 }
 
