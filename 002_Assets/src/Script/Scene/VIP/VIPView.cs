@@ -88,7 +88,7 @@ public class VIPView : YoukiaUnity.GUI.GuiTreeController
         Main.Inst.GlobalEvent.AddEvent(eNameUI.VipView_Recharge, GuideRecharge, false, false);
 
         //加载预制体
-        Main.Inst.GetManager<ResourcesManager>().LoadObject("TSUprefabs/VIP/VipView_Info", (object obj) =>
+        Main.Inst.GetManager<YoukiaUnity.Resource.ResourcesManager>().LoadObject("TSUprefabs/VIP/VipView_Info", (object obj) =>
         {
             if (null == obj)
             {

@@ -144,7 +144,7 @@ public class WineShopController : GuiTreeController
                 {
                     ActivityDataVipLimitLottery data_ = ActivityModel.Inst.GetActivityByScriptName("active_sworn_brothers") as ActivityDataVipLimitLottery;
 
-                    if (data_ != null && data_.State == (int)ActivityState.AS_RUDDING)
+                    if (data_ != null && data_.State == (int)Million.OperActivityState.Normal)
                     {
                         nVipLimit = data_.m_nVipLimit_Watch;
                         bVipLimit = true;
