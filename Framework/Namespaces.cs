@@ -26,10 +26,12 @@ namespace Core { }
 namespace Country { }
 namespace CountryWarSpace { }
 namespace DarkConsole { }
+namespace DebugUtils { }
 namespace Data { }
 namespace Data_pb { }
 namespace Demo.Graphic { }
 namespace Dxx.Util { }
+namespace DG.Tweening.Plugins.Core.PathCore { }
 namespace Engine { }
 namespace ErlLow { }
 namespace EventDefine { }
@@ -96,6 +98,8 @@ namespace StreamFramework { }
 namespace Table { }
 namespace Thrift.Protocol { }
 namespace UI { }
+namespace UnityEngine.CrossPlatform { }
+namespace UnityEngine.UI.Extensions { }
 namespace UIExtensions { }
 namespace UMM { }
 namespace Unity.Linq { }

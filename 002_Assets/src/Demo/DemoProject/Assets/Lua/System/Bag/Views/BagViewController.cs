@@ -204,7 +204,7 @@ public class BagViewController : YoukiaUnity.GUI.GuiTreeController
         }
         else
         {
-            PopViewManager.Instance.ShowUsePopView(nowShowInfoData, nowShowInfoData.count, minPropNum: 1, tipContent: Lang.get("Common_CanUseNum", nowShowInfoData.count), showCount: true, buttonText: Lang.get("Common_Sell"), callback: (int count, object[] args) =>
+            PopViewManager.Instance.ShowUsePopView(nowShowInfoData, nowShowInfoData.count, initNum: 1, itemName: Lang.get("Common_CanUseNum", nowShowInfoData.count), bShowNumAdjust: true, okText: Lang.get("Common_Sell"), buyHandler: (int count, object[] args) =>
                  {
                      GameNetBase.getNet<BagNet>().SellBagPropInfo(nowShowInfoData.sid, count, new CallBack<object>((object obj) =>
                      {
