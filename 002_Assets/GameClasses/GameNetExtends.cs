@@ -1,0 +1,24 @@
+using YoukiaCore;
+
+public static class GameNetExtends
+{
+    /// <summary>
+    /// 发请求，成功时把回复的 msg 交给 callback
+    /// </summary>
+    public static void AccessMsg<T>(this GameNetBase net, ErlKVMessage erlKVMessage, CallBack<T> callback, NetDef.SendType sendType = NetDef.SendType.block) where T : ErlType
+    {
+        net.Access(erlKVMessage, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
+        {
+            if (state != NetDef.ReceiveFunState.ok)
+            {
+                return;
+            }
+            ErlKVMessage msg = obj as ErlKVMessage;
+            GameUtils.PrintCmdInfo(msg);
+            if (callback != null)
+            {
+                callback(msg.getValue("msg") as T);
+            }
+        }, sendType);
+    }
+}
