@@ -5,6 +5,7 @@ namespace YoukiaUnity.Stage
     {
         FullView,
         Window,
-        TopWindow
+        TopWindow,
+        OtherUI
     }
 }

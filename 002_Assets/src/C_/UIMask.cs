@@ -24,7 +24,7 @@ public class UIMaskView : GuiTreeController
         StageConfig stageCfg;
         if (ShowWindowManager.Instance.StageConfigDic.TryGetValue(args[0] as string, out stageCfg))
         {
-            if(Def.eUIViewType.OtherUI != (Def.eUIViewType)stageCfg.UIViewType){
+            if(YoukiaUnity.Stage.UIViewType.OtherUI != (YoukiaUnity.Stage.UIViewType)stageCfg.UIViewType){
                 m_count++;
             }
             
@@ -40,7 +40,7 @@ public class UIMaskView : GuiTreeController
         StageConfig stageCfg;
         if (ShowWindowManager.Instance.StageConfigDic.TryGetValue(args[1] as string, out stageCfg))
         {
-            if (Def.eUIViewType.OtherUI != (Def.eUIViewType)stageCfg.UIViewType)
+            if (YoukiaUnity.Stage.UIViewType.OtherUI != (YoukiaUnity.Stage.UIViewType)stageCfg.UIViewType)
             {
                 m_count--;
             }

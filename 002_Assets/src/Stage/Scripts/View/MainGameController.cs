@@ -516,7 +516,7 @@ public class MainGameController : GuiTreeController
 
     private void SetMajorCityWeather(params object[] _Args)
     {
-        if (EffectPositionModel.Inst.MajorCityWeather == Weather.rain)
+        if (EffectPositionModel.Inst.MajorCityWeather == MajorCityWeatherState.Rain)
         {	
             if (mMajorCityWeather == null)
             {
