@@ -1,0 +1,5 @@
+// ActivityConfig ids that the files name by enum (SLGLocalNotification).
+public enum ShowType
+{
+    FightActivity
+}
