@@ -39,7 +39,7 @@ public class MapTileMonster2Data : MapTileMonsterData
                 }
 
                 string funcName = Lang.get("Map_Func_Name_5");
-                ShowWindowManager.Instance.OpenUI<SelectFormationWindow>(Def.eWindowType.SelectFormationWindow, true, new CallBack<int>((int formationIndex) =>
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SelectFormationWindow, true, new CallBack<int>((int formationIndex) =>
                 {
 					if (MapModel.Inst.DummyMap)
 						return;
@@ -67,7 +67,7 @@ public class MapTileMonster2Data : MapTileMonsterData
                     if (_erlArr == null || _erlArr.Value.Length == 0)
                         return;
                     
-                    ShowWindowManager.Instance.OpenUI<MapMonsterBossInfoWindow>(Def.eWindowType.MapMonsterBossInfoWindow, this, _erlArr);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterBossInfoWindow, this, _erlArr);
                 });
                 break;
         }

@@ -116,7 +116,7 @@ public class MapTileMonsterData : MapTileData
                     }
                 }
                 string funcName = Lang.get("Map_Func_Name_5");
-                ShowWindowManager.Instance.OpenUI<SelectFormationWindow>(Def.eWindowType.SelectFormationWindow, true, new CallBack<int>((int formationIndex) =>
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SelectFormationWindow, true, new CallBack<int>((int formationIndex) =>
                 {
 					if (MapModel.Inst.DummyMap)
 						return;
@@ -152,7 +152,7 @@ public class MapTileMonsterData : MapTileData
                 }), this, mapView, funcName, type);
                 break;
             case PlayerMapFunc.ChaKan:
-                ShowWindowManager.Instance.OpenUI<MapMonsterInfoWindow>(Def.eWindowType.MapMonsterInfoWindow, this);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterInfoWindow, this);
                 break;
         }
         return true;

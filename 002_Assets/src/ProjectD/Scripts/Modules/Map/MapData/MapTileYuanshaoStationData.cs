@@ -91,10 +91,10 @@ public class MapTileYuanshaoStationData : MapTileBuildingData
                     MapFuncMenuManage.Inst.HideFuncMenu(true);
                 });
                 });
-                ShowWindowManager.Instance.OpenUI<SelectFormationWindow>(Def.eWindowType.SelectFormationWindow, true, callBack, _dataTile, mapView, MapFuncMenuManage.Inst.GetFuncNameWithType(type));
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SelectFormationWindow, true, callBack, _dataTile, mapView, MapFuncMenuManage.Inst.GetFuncNameWithType(type));
                 break;
             case PlayerMapFunc.ChaKan:
-                ShowWindowManager.Instance.OpenUI<MapEventStationView>(Def.eWindowType.MapEventStationView, this);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapEventStationView, this);
                 break;
         }
         return false;
