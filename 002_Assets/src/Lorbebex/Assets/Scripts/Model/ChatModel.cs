@@ -1773,7 +1773,7 @@ public class ChatModel : ModelBase
                 view.SetBtnReviewCallBack(() =>
                 {
                     BattleReportData data = new BattleReportData();
-                    data.InitBattleData(battleUid, erlArray.Value[1] as ErlArray);
+                    data.InitBattleData(battleUid, erlArray.Value[1] as ErlArray, null);
                     SGGame.s_BattleData = data.BattleData;
                     SGGame.IsBattleReport = true;
                     SGGame.ReportBattleRet = data.Result;
