@@ -395,7 +395,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
                     Log.Error("未能获取对阵双方信息，对阵失败！");
                     return;
                 }
-                _bm.Battle.Scene.AddEvent(EBattleEvent.OnPass, _onPass);
+                _bm.Battle.Scene.AddEvent(EBattleEvent.DuelPass, _onPass);
                 if (actor.gameObject.name == "Actor_dantiao_b")
                 {
                     actor.ActorID = "MyTeamUid@" + duelPlayers[0].Data.Uid;               

@@ -187,7 +187,7 @@ public class BattleManager : MonoBehaviour
         }
         else
         {
-            _battle.DoExternalAction(new AutoFightExternalAction(_battle.BattleType == EBattleType.LevelMode ? PlayerPrefsManager.Instance.GetLevelModeLastTime() : !isTutorial));
+            _battle.DoExternalAction(new AutoFightExternalAction(_battle.BattleType == EBattleType.Level ? PlayerPrefsManager.Instance.GetLevelModeLastTime() : !isTutorial));
         }
 
         _battle.IsRecordSettlement = BattleDefine.BATTLE_SUMMANY_DEBUG;
@@ -261,7 +261,7 @@ public class BattleManager : MonoBehaviour
         for (int i = 0; i < _battle.Attackers.Count; i++)
         {
             // 缓存普攻动画和技能动画和宝物
-            BattleBehavior battleBehavior = _battle.Attackers[i].BattleBehaviors[EBehaviorType.Normal] as BattleBehavior;
+            BattleBehavior battleBehavior = _battle.Attackers[i].BattleBehaviors[EBehaviorType.Attack] as BattleBehavior;
             if (battleBehavior != default(BattleBehavior))
             {
                 foreach (var path in battleBehavior.Config.Assets)
@@ -291,7 +291,7 @@ public class BattleManager : MonoBehaviour
         {
             for (int j = 0; j < _battle.Defensers[i].Count; j++)
             {
-                BattleBehavior battleBehavior = _battle.Defensers[i][j].BattleBehaviors[EBehaviorType.Normal] as BattleBehavior;
+                BattleBehavior battleBehavior = _battle.Defensers[i][j].BattleBehaviors[EBehaviorType.Attack] as BattleBehavior;
                 if (battleBehavior != default(BattleBehavior))
                 {
                     foreach (var path in battleBehavior.Config.Assets)
@@ -821,7 +821,7 @@ public class BattleManager : MonoBehaviour
     private void _onBattleStart(params object[] args)
     {
         EBattleType type = _battle.BattleType;
-        if (type == EBattleType.PVPMODE)
+        if (type == EBattleType.Player)
         {
             _BattleBGMPath = "Audio/Battle/PVP";
         }
@@ -1155,7 +1155,7 @@ public class BattleManager : MonoBehaviour
                     {
                         _isEnd = true; //进入程表死循环
                         Time.timeScale = 1;
-                        _battle.Scene.DispatchEvent(EBattleEvent.BattleOver);
+                        _battle.Scene.DispatchEvent(EBattleEvent.BattleViewEnd);
                         foreach (var role in _battleViews.Values)
                         {
                             role.OnPause();
@@ -1169,7 +1169,7 @@ public class BattleManager : MonoBehaviour
             YKApplication.Instance.GetManager<AudioManager>().StopMusic();
             _isEnd = true; //进入程表死循环
             Time.timeScale = 1;
-            _battle.Scene.DispatchEvent(EBattleEvent.BattleOver);
+            _battle.Scene.DispatchEvent(EBattleEvent.BattleViewEnd);
 
             _pauseBehavior();
         }

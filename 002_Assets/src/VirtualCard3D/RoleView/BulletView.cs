@@ -83,7 +83,7 @@ namespace Demo.Role.View
 			//处理连锁攻击动作
 			if (bullet is ChainBullet && (bullet as ChainBullet).IsFollow)
 			{
-				bulletView._bm.GetRoleView(bullet.RootCaster).PlayAnimtation("run", WrapMode.Loop, ((float)(bullet.RootCaster.BattleBehaviors[EBehaviorType.E_BehaviorType_Move] as MoveBehavior).Speed / 7f), UnityEngine.Random.Range(0f, 1f));
+				bulletView._bm.GetRoleView(bullet.RootCaster).PlayAnimtation("run", WrapMode.Loop, ((float)(bullet.RootCaster.BattleBehaviors[EBehaviorType.Move] as MoveBehavior).Speed / 7f), UnityEngine.Random.Range(0f, 1f));
 			}
 			return bulletView;
 		}
@@ -112,7 +112,7 @@ namespace Demo.Role.View
 				_bm.GetRoleView(_bullet.RootCaster).PlayAnimtation("skill2", WrapMode.Once, 0.7f);
 				TimerManager.AddTimer((float)(_bullet as BattleSystem.ChainBullet).JumpInterval, () =>
 				{
-					_bm.GetRoleView(_bullet.RootCaster).PlayAnimtation("run", WrapMode.Loop, (float)( _bullet.RootCaster.BattleBehaviors[EBehaviorType.E_BehaviorType_Move] as MoveBehavior).Speed / 7f, UnityEngine.Random.Range(0f, 1f));
+					_bm.GetRoleView(_bullet.RootCaster).PlayAnimtation("run", WrapMode.Loop, (float)( _bullet.RootCaster.BattleBehaviors[EBehaviorType.Move] as MoveBehavior).Speed / 7f, UnityEngine.Random.Range(0f, 1f));
 				});
 			}
 		}
@@ -120,7 +120,7 @@ namespace Demo.Role.View
 		private void _Destroy(object[] args)
 		{
 
-			if (_bullet.RootCaster.Data.PosType == ERolePosType.E_RolePosType_Castle)
+			if (_bullet.RootCaster.Data.PosType == ERolePosType.Wall)
 			{
 				if (_bm.GetRoleView(_bullet.RootCaster).Config.name.Contains(Lang.get("OrdnanceView_1")))
 				{
@@ -153,7 +153,7 @@ namespace Demo.Role.View
 			{
 
 				_bm.GetRoleView(_bullet.RootCaster).PlayAnimtation(
-					(_bullet.RootCaster.Data.BattleRoleType == EBattleRoleType.E_BattleRoleType_HERO && _bullet.RootCaster.Data.PosType != ERolePosType.E_RolePosType_Castle) ? "idle_01" : "idle",
+					(_bullet.RootCaster.Data.BattleRoleType == EBattleRoleType.Chief && _bullet.RootCaster.Data.PosType != ERolePosType.Wall) ? "idle_01" : "idle",
 					WrapMode.Loop, 0.5f, UnityEngine.Random.Range(0f, 1f));
 			}
 

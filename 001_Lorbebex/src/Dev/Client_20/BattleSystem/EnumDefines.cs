@@ -127,6 +127,8 @@ namespace BattleSystem
         Lancer,
         Rider,
         Archer,
+        Ordnance,
+        Strategist,
     }
 
     public enum EBehaviorType
@@ -151,6 +153,14 @@ namespace BattleSystem
         Other = 1 << 2,
         Wall = 1 << 3,
         All = 0xFFFFFFFF,
+        Footman = 1 << 4,
+        Ordnance = 1 << 5,
+        Vanguard = 1 << 6,
+        Middle = 1 << 7,
+        Tower = 1 << 8,
+        Soldier = 1 << 9,
+        Male = 1 << 10,
+        Female = 1 << 11,
     }
 
     public enum ERoleProperty
@@ -186,6 +196,7 @@ namespace BattleSystem
         OrdnanceDamage,
         OrdnanceDamageReduce,
         Count,
+        StarLevel,
     }
 
     public enum EAttackCorrectionMask : uint

@@ -90,7 +90,7 @@ public class BattleController : GuiTreeController
         GameUtils.JustAddOneButtonEvent(mAuto_Btn, OnAutoFight);
         GameUtils.JustAddOneButtonEvent(mAccelerateBtn, OnGameSpeed);
         GameUtils.JustAddOneButtonEvent(mPlayOrPauseBtn, OnGameStartOrPause);
-        if ((m_BattleManager.Battle.BattleType == EBattleType.Normal && !LevelModel.Instance.OnHasPassed(m_BattleManager.CurrentLevelSid))
+        if ((m_BattleManager.Battle.BattleType == EBattleType.Level && !LevelModel.Instance.OnHasPassed(m_BattleManager.CurrentLevelSid))
             || (LevelModel.Instance.CurrentDiffcultyType == LevelDifficultyType.purgatory && !SGGame.IsBattleReport))
             m_PassBtn.gameObject.SetActive(false);
         else
@@ -119,7 +119,7 @@ public class BattleController : GuiTreeController
 
             mAccelerateBtn.gameObject.SetActive(false);
         }
-        else if (m_BattleManager.Battle.BattleType != EBattleType.Normal || m_BattleManager.IsBack)
+        else if (m_BattleManager.Battle.BattleType != EBattleType.Level || m_BattleManager.IsBack)
             mAuto_Btn.gameObject.SetActive(false);
 
         m_StrategyGrid = mMoveDownNode.Find("LeftDown/StrategyGrid");
@@ -175,7 +175,7 @@ public class BattleController : GuiTreeController
             mAuto_Btn.transform.Find("Text").GetComponent<Text>().text = _isAuto ? Lang.get("BattleController_1") : Lang.get("BattleController_2");
         });
 
-        if (m_BattleManager.Battle.BattleType == EBattleType.PlayerDefense)//玩家对战强制设置1倍速
+        if (m_BattleManager.Battle.BattleType == EBattleType.Player)//玩家对战强制设置1倍速
         {
             ChangeGameSpeedState(1f);
         }
@@ -373,7 +373,7 @@ public class BattleController : GuiTreeController
 
     private void BattleEnd(params object[] args)
     {
-        if (m_BattleManager.Battle.BattleType == EBattleType.PlayerDefense)
+        if (m_BattleManager.Battle.BattleType == EBattleType.Player)
         {
             SGGame.IsBattleReport = true;
             LoadingController.LoadingImage = "Textures/loadingbg";
@@ -465,14 +465,14 @@ public class BattleController : GuiTreeController
                     _pauseViewRoot.ResetCallBack = OnRefresh;
                     _pauseViewRoot.gameObject.SetActive(true);
 
-                    _pauseViewRoot.InitView((m_BattleManager.Battle.BattleType == EBattleType.Normal && !m_BattleManager.IsBack));
+                    _pauseViewRoot.InitView((m_BattleManager.Battle.BattleType == EBattleType.Level && !m_BattleManager.IsBack));
                 });
             }
             else
             {
                 _pauseViewRoot.gameObject.SetActive(true);
 
-                _pauseViewRoot.InitView((m_BattleManager.Battle.BattleType == EBattleType.Normal && !m_BattleManager.IsBack));
+                _pauseViewRoot.InitView((m_BattleManager.Battle.BattleType == EBattleType.Level && !m_BattleManager.IsBack));
             }
         }
         else

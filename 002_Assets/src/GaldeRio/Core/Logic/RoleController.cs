@@ -60,7 +60,7 @@ public class RoleController : MonoBehaviour
         //测试技能
         if (Input.GetKeyDown(KeyCode.I))
         {
-            avatar.Data.Set(ERoleProperty.SP, avatar.Data[ERoleProperty.SPMax]);
+            avatar.Data.Set(ERoleProperty.Rage, avatar.Data[ERoleProperty.MaxRage]);
             avatar.CdManager.ClearCd();
             avatar.DoBehavior(new StiffBehavior(), true);
         }
@@ -148,12 +148,12 @@ public class RoleController : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.K))
         {
-            avatar.DoBehavior(avatar.BattleBehaviors[EBehaviorType.Skill1], false);
+            avatar.DoBehavior(avatar.BattleBehaviors[EBehaviorType.Skill], false);
         }
 
         if (Input.GetKeyDown(KeyCode.B))
         {
-            avatar.Data[ERoleProperty.HP] = 0d;
+            avatar.Data[ERoleProperty.Hp] = 0d;
         }
 
         if (Input.GetKeyUp(KeyCode.W))

@@ -291,7 +291,7 @@ namespace Demo
 
 		private void OnBattleEnd(params object[] args)
 		{
-			if (BattleRole.Data.BattleRoleType == EBattleRoleType.Player)
+			if (BattleRole.Data.BattleRoleType == EBattleRoleType.Chief)
 			{
 				if (BattleRole.Data.PosType == ERolePosType.Vanguard || BattleRole.Data.PosType == ERolePosType.Middle) {
 					if (View.transform.Find ("ma").gameObject.layer == LayerMask.NameToLayer ("postEffect")) {
@@ -305,7 +305,7 @@ namespace Demo
 				if (View.CurrentAnimtation == "run")
 				{
 					View.PlayAnimtation(
-						(BattleRole.Data.BattleRoleType == EBattleRoleType.Player && BattleRole.Data.PosType != ERolePosType.Fortress) ? "idle_01" : "idle"
+						(BattleRole.Data.BattleRoleType == EBattleRoleType.Chief && BattleRole.Data.PosType != ERolePosType.Wall) ? "idle_01" : "idle"
 						, WrapMode.Loop, 0.5f, UnityEngine.Random.Range(0f, 1f));
 				}
 			}
@@ -333,7 +333,7 @@ namespace Demo
 
 		private void OnSkillHit(object[] args)
 		{
-			if (BattleRole.Data.BattleRoleType == EBattleRoleType.Monster)
+			if (BattleRole.Data.BattleRoleType == EBattleRoleType.Troop)
 			{
 				return;
 			}
@@ -434,7 +434,7 @@ namespace Demo
 				caster = (caster as Bullet).RootCaster;
 			}
 
-			if (caster.Data.BattleRoleType == EBattleRoleType.Player && role.Data.BattleRoleType != EBattleRoleType.Monster)
+			if (caster.Data.BattleRoleType == EBattleRoleType.Chief && role.Data.BattleRoleType != EBattleRoleType.Troop)
 			{
 				if (caster.Battle.BattleRecord.ContainsKey(caster))
 				{
@@ -458,7 +458,7 @@ namespace Demo
 
 				if (caster != BattleRole.Battle.ThirtySixStratagems.Caster && caster != BattleRole.Battle.ThirtySixStratagems2.Caster)
 				{
-					if (effect.AttackType == EAttackType.Attack && caster.Data.PosType == ERolePosType.Fortress)
+					if (effect.AttackType == EAttackType.Attack && caster.Data.PosType == ERolePosType.Wall)
 					{
 						RefreshTroops(ETroopDeath.Ordnance);
 					}
@@ -562,7 +562,7 @@ namespace Demo
 				caster = (caster as Bullet).RootCaster;
 			}
 
-			if (caster.Data.BattleRoleType == EBattleRoleType.Player && role.Data.BattleRoleType != EBattleRoleType.Monster)
+			if (caster.Data.BattleRoleType == EBattleRoleType.Chief && role.Data.BattleRoleType != EBattleRoleType.Troop)
 			{
 				if (role.Battle.BattleRecord.ContainsKey(role))
 				{
@@ -661,11 +661,11 @@ namespace Demo
 			var role = args[0] as BattleRole;
 
 			if (effect.Caster is Bullet && (effect.Caster as Bullet).RootCaster == MirrorRole &&
-			    (effect.Caster as Bullet).RootCaster.Data.BattleRoleType == EBattleRoleType.Player)
+			    (effect.Caster as Bullet).RootCaster.Data.BattleRoleType == EBattleRoleType.Chief)
 			{
 				return;
 			}
-			if (effect.Caster == MirrorRole && effect.Caster.Data.BattleRoleType == EBattleRoleType.Player)
+			if (effect.Caster == MirrorRole && effect.Caster.Data.BattleRoleType == EBattleRoleType.Chief)
 			{
 				return;
 			}
@@ -751,7 +751,7 @@ namespace Demo
 			}
 
 			//远程
-			if (role.Data.BattleRoleType == EBattleRoleType.Player && role.Data.ArmsType == EArmsType.Archer && role.BattleBehaviors.ContainsKey(EBehaviorType.Behavior5) && b == role.BattleBehaviors[EBehaviorType.Behavior5])
+			if (role.Data.BattleRoleType == EBattleRoleType.Chief && role.Data.ArmsType == EArmsType.Archer && role.BattleBehaviors.ContainsKey(EBehaviorType.Attack) && b == role.BattleBehaviors[EBehaviorType.Attack])
 			{
 				_bm.AddBattleTimer(0.1f, () =>
 				{
@@ -764,14 +764,14 @@ namespace Demo
 							//半连射判定
 							if (index == 0)
 							{
-								var bullet = DemoUtils.CreateTrackBulletSkill(((BattleBehavior)troopRoles[index].BattleBehaviors[EBehaviorType.Behavior5]).ID, troopRoles.Length > 4 ? 1 : 2);
+								var bullet = DemoUtils.CreateTrackBulletSkill(((BattleBehavior)troopRoles[index].BattleBehaviors[EBehaviorType.Attack]).ID, troopRoles.Length > 4 ? 1 : 2);
 								troopRoles[index].DoBehavior(bullet);
 							}
 							else
 							{
-								((BattleBehavior)troopRoles[index].BattleBehaviors[EBehaviorType.Behavior5]).Enable = true;
-								troopRoles[index].DoBehavior(troopRoles[index].BattleBehaviors[EBehaviorType.Behavior5]);
-								((BattleBehavior)troopRoles[index].BattleBehaviors[EBehaviorType.Behavior5]).Enable = false;
+								((BattleBehavior)troopRoles[index].BattleBehaviors[EBehaviorType.Attack]).Enable = true;
+								troopRoles[index].DoBehavior(troopRoles[index].BattleBehaviors[EBehaviorType.Attack]);
+								((BattleBehavior)troopRoles[index].BattleBehaviors[EBehaviorType.Attack]).Enable = false;
 							}
 						});
 					}
@@ -790,7 +790,7 @@ namespace Demo
 			if (b is IdleBehavior)
 			{
 				View.PlayAnimtation(
-					BattleRole.Data.BattleRoleType == EBattleRoleType.Player && BattleRole.Data.PosType != ERolePosType.Fortress && BattleRole.Data.PosType != ERolePosType.Tower
+					BattleRole.Data.BattleRoleType == EBattleRoleType.Chief && BattleRole.Data.PosType != ERolePosType.Wall && BattleRole.Data.PosType != ERolePosType.Tower
 						? "idle_01"
 						: "idle"
 					, WrapMode.Loop, View is OrdnanceView ? 1f: 0.5f, UnityEngine.Random.Range(0f,1f));
@@ -864,7 +864,7 @@ namespace Demo
 			if (b is BattleBehavior)
 			{
 				var battleBehavior = (BattleBehavior) b;
-				if (role.BattleBehaviors.ContainsKey(EBehaviorType.Behavior8) && battleBehavior == role.BattleBehaviors[EBehaviorType.Behavior8])
+				if (role.BattleBehaviors.ContainsKey(EBehaviorType.SuperSkill) && battleBehavior == role.BattleBehaviors[EBehaviorType.SuperSkill])
 				{
 					if (role.Data.PosType == ERolePosType.Vanguard || role.Data.PosType == ERolePosType.Middle)
 					{
@@ -907,7 +907,7 @@ namespace Demo
 					}
 				}
 
-				if (battleBehavior.ArmyEffect != null && battleBehavior.ArmyEffect.Length > 0 && role.Data.BattleRoleType == EBattleRoleType.Player)
+				if (battleBehavior.ArmyEffect != null && battleBehavior.ArmyEffect.Length > 0 && role.Data.BattleRoleType == EBattleRoleType.Chief)
 				{
 					var allTroop = Troops.ToArray();
 					for (int j = 0; j < allTroop.Length; ++j)
@@ -929,7 +929,7 @@ namespace Demo
 								}
 								if (allTroop[index].Data.PosType == ERolePosType.Vanguard)
 								{
-									allTroop[index].DoBehavior(DemoUtils.CreateTrackBulletSkill(((BattleBehavior) allTroop[index].BattleBehaviors[EBehaviorType.Behavior5]).ID, 0));
+									allTroop[index].DoBehavior(DemoUtils.CreateTrackBulletSkill(((BattleBehavior) allTroop[index].BattleBehaviors[EBehaviorType.Attack]).ID, 0));
 								}
 								}
 							});

@@ -36,7 +36,14 @@ namespace BattleSystem
         DuelPass,
         DuelEnd,
         AddRole,
-        BattleModeChange
+        BattleModeChange,
+        ShowCardView,
+        DuelShowAttack,
+        Over,
+        BeginSolo,
+        StartSolo,
+        EndSolo,
+        EndInit,
     }
 
     public enum ESceneEvent
@@ -106,5 +113,6 @@ namespace BattleSystem
         ShieldConsume,
         ShieldBreak,
         RoleTotalAvoidence,
+        ShowRoleOutLine,
     }
 }
