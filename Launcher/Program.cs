@@ -184,23 +184,20 @@ namespace Launcher
             return "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\"";
         }
 
-        /// <summary>What the input module raises for a touch that starts and ends on the node.</summary>
+        /// <summary>What the input module raises for a touch that starts and ends on the node: down, up and click on the nearest node (itself or a parent) that handles clicks.</summary>
         static void Click(GameObject go)
         {
-            Vector3 p = go.transform.position;
-            PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = go };
-            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
-            GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-            data.pointerPress = pressed;
-            if (pressed != null)
+            Transform t = go.transform;
+            while (t != null && t.GetComponent<IPointerClickHandler>() == null)
             {
-                ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
-                if (pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go))
-                {
-                    ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
-                }
+                t = t.parent;
             }
-            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+            GameObject target = t != null ? t.gameObject : go;
+            Vector3 p = target.transform.position;
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = go, pointerPress = target };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
         }
 
         static void TypeInto(GameObject go, string text)
