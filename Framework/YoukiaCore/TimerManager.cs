@@ -39,8 +39,7 @@ namespace YoukiaCore
         /// <param name="isOnce">只调用一次</param>
         /// <param name="isUseUnScaleTime">不受 Time.timeScale 影响</param>
         /// <param name="nLoop">调用次数，0 为不限（isOnce 时为一次）</param>
-        /// <param name="bIgonreTimeScale">同 isUseUnScaleTime</param>
-        public static void AddTimer(float nDuration, Action actionFunc, bool isOnce = false, bool isUseUnScaleTime = false, int nLoop = 0, bool bIgonreTimeScale = false)
+        public static void AddTimer(float nDuration, Action actionFunc, bool isOnce = false, bool isUseUnScaleTime = false, int nLoop = 0)
         {
             if (FrameTimer != null)
             {
@@ -58,7 +57,7 @@ namespace YoukiaCore
                 Duration = nDuration,
                 Func = actionFunc,
                 Once = isOnce,
-                UnscaledTime = isUseUnScaleTime || bIgonreTimeScale,
+                UnscaledTime = isUseUnScaleTime,
                 Loop = isOnce ? 1 : nLoop
             });
         }

@@ -406,7 +406,7 @@ public class UserInfoNet : GameNetBase
         TimerManager.AddTimer(1.0f, () =>
         {
             PlayerModel.Inst.UpdateFlourishPoint();
-        }, mIgnoreTimeScale: true);
+        }, isUseUnScaleTime: true);
 
         if (mCallback1 != null)
         {

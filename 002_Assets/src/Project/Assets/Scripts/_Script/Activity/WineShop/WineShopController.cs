@@ -189,7 +189,7 @@ public class WineShopController : GuiTreeController
                             AorButton.IsDisableAllBtn = false;
                             MainSceneView.IsMainSceneCanClick = true;
 
-                            TimerManager.AddTimer(nDuration: 1, actionFunc: this.UpdateTimer, isUseUnScaleTime: false, bIgonreTimeScale: false);
+                            TimerManager.AddTimer(nDuration: 1, actionFunc: this.UpdateTimer, isUseUnScaleTime: false);
                             this.InitView();
                         }
                         );
@@ -232,7 +232,7 @@ public class WineShopController : GuiTreeController
                             AorButton.IsDisableAllBtn = false;
                             MainSceneView.IsMainSceneCanClick = true;
 
-                            TimerManager.AddTimer(nDuration: 1, actionFunc: this.UpdateTimer, isUseUnScaleTime: false, bIgonreTimeScale: false);
+                            TimerManager.AddTimer(nDuration: 1, actionFunc: this.UpdateTimer, isUseUnScaleTime: false);
                             this.InitView();
                         }
                         );
