@@ -49,7 +49,7 @@ public class GameUtils
         return target;
     }
 
-    public static T GetChild<T>(GameObject parent, string childPath, bool needLog = true) where T : MonoBehaviour
+    public static T GetChild<T>(GameObject parent, string childPath, bool needLog = true) where T : Component
     {
         if (parent == null)
         {
@@ -58,7 +58,7 @@ public class GameUtils
         return GetChild<T>(parent.transform, childPath, needLog);
     }
 
-    public static T GetChild<T>(Transform parentTrans, string childPath, bool needLog = true) where T : MonoBehaviour
+    public static T GetChild<T>(Transform parentTrans, string childPath, bool needLog = true) where T : Component
     {
         if (parentTrans == null)
         {
@@ -2646,7 +2646,7 @@ public class GameUtils
         });
     }
 
-    public static void DoTweenAlphaLoop(GameObject obj, float startValue, float endValue, float duration, float delay = 0f, DG.Tweening.Ease easeType = DG.Tweening.Ease.Linear, DG.Tweening.LoopType loopType = DG.Tweening.LoopType.Yoyo)
+    public static void DoTweenAlphaLoop(GameObject obj, float startValue = 1f, float endValue = 0f, float duration = 1f, float delay = 0f, DG.Tweening.Ease easeType = DG.Tweening.Ease.Linear, DG.Tweening.LoopType loopType = DG.Tweening.LoopType.Yoyo)
     {
         CanvasGroup comps = obj.GetComponent<CanvasGroup>();
         if (comps == null)

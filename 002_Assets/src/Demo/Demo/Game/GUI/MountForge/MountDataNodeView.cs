@@ -362,7 +362,7 @@ public class MountDataNodeView : GuiTreeController {
 		}
 		mCountDownSlider.value = _SkillData.SpendTime / (float)_SkillData.NeedTime;
 		mCountDownSliderTxt.text = GameUtils.ConvertSecondSTo_h_m_s (_SkillData.LeftTime);
-		this.m_MoneyAccelerateTxt.text = GameUtils.GetTimeAndResChangeRmb (_SkillData.LeftTime,null).ToString();
+		this.m_MoneyAccelerateTxt.text = GameUtils.GetTimeAndResChangeRmb (_SkillData.LeftTime).ToString();
 	}
 
 	int m_ForgeNum;
