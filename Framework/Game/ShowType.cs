@@ -1,5 +1,6 @@
-// ActivityConfig ids that the files name by enum (SLGLocalNotification).
+// ActivityConfig ids that a view shows: 3 is the troops-reward activity with its meal-time windows (ActivityModel
+// reads id 3 for it), which SLGLocalNotification's meal-time pushes are about.
 public enum ShowType
 {
-    FightActivity
+    FightActivity = 3
 }
