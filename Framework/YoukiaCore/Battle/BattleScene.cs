@@ -121,5 +121,10 @@ namespace YoukiaCore
             }
             return buffer;
         }
+
+        public List<T> Query<T>(List<T> buffer, Predicate<T> filter, uint mask, bool enabledOnly) where T : SceneObject
+        {
+            return Query<T>(buffer, obj => (obj.Mask & mask) != 0 && (!enabledOnly || obj.Enable) && (filter == null || filter(obj)));
+        }
     }
 }

@@ -85,9 +85,9 @@ namespace YoukiaCore
         }
 
         /// <summary>The point in Unity's world: the ground plane is x/z, height is y.</summary>
-        public Vector3 ToVector3U(float height)
+        public Vector3 ToVector3U(double height)
         {
-            return new Vector3((float)x, height, (float)y);
+            return new Vector3((float)x, (float)height, (float)y);
         }
 
         public Vector2 ToVector2U()

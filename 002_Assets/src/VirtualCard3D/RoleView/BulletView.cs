@@ -44,7 +44,7 @@ namespace Demo.Role.View
 			BulletView bulletView = bulletObj.AddComponent<BulletView>();
 			bulletView._bullet = bullet;
 			bulletView._startHeight = bulletObj.transform.position.y;
-			bullet.AddEvent(Bullet.EBulletEvent.E_BulletEvent_HitTarget, bulletView._onBulletHit);
+			bullet.AddEvent(Bullet.EBulletEvent.Hit, bulletView._onBulletHit);
 			bulletObj.transform.SetParent(_bulletRoot.transform, true);
 
 			//开始特效
@@ -77,7 +77,7 @@ namespace Demo.Role.View
 				}
 			}
 
-			bullet.AddEvent(EBulletEvent.E_BulletEvent_Die, bulletView._Destroy);
+			bullet.AddEvent(EBulletEvent.BulletDispose, bulletView._Destroy);
 			bulletView._bm = YKApplication.Instance.GetManager<BattleManager>();
 
 			//处理连锁攻击动作
