@@ -1,0 +1,15 @@
+using UnityEngine;
+using YoukiaUnity.View;
+
+namespace YoukiaUnity.CinemaSystem
+{
+    /// <summary>The view of a clip character that brings its own prefab.</summary>
+    public class SimpleCineamView : ObjectView
+    {
+        public static SimpleCineamView Create(GameObject prefab)
+        {
+            GameObject viewObject = (GameObject)Instantiate(prefab);
+            return viewObject.AddComponent<SimpleCineamView>();
+        }
+    }
+}
