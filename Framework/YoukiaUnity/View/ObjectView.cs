@@ -137,7 +137,7 @@ namespace YoukiaUnity.View
         }
 
         /// <param name="startTime">开始位置（占动画长度的比例）</param>
-        public virtual void PlayAnimtation(string anim, WrapMode wrap, float speed, float startTime = 0f)
+        public virtual void PlayAnimtation(string anim, WrapMode wrap, float speed = 1f, float startTime = 0f)
         {
             Animation animation = Anim;
             if (animation == null || animation[anim] == null)
@@ -187,7 +187,7 @@ namespace YoukiaUnity.View
         /// <summary>
         /// 在本对象处播放特效：返回立即放在特效根节点下的挂点，特效加载后挂在其下并回调
         /// </summary>
-        public virtual GameObject PlayEffect(string effect, CallBack<object> callBack)
+        public virtual GameObject PlayEffect(string effect, CallBack<object> callBack = null)
         {
             GameObject holder = new GameObject(effect);
             holder.transform.SetParent(_effectRoot.transform, false);
