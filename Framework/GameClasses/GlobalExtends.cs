@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,5 +30,23 @@ public static class GlobalExtends
         {
             target.GetChild(i).SetLayer(layer, exceptLayer);
         }
+    }
+
+    /// <summary>
+    /// 协程：每帧以 speed 的比例把自身的世界位置与朝向移向 target，到达后对齐并回调
+    /// </summary>
+    public static IEnumerator WorldTransformFadeTo(this Transform self, Transform target, float speed, Action onFinish)
+    {
+        while (Vector3.Distance(self.position, target.position) > 0.01f || Quaternion.Angle(self.rotation, target.rotation) > 0.1f)
+        {
+            float t = Mathf.Clamp01(speed * Time.deltaTime);
+            self.position = Vector3.Lerp(self.position, target.position, t);
+            self.rotation = Quaternion.Slerp(self.rotation, target.rotation, t);
+            yield return null;
+        }
+        self.position = target.position;
+        self.rotation = target.rotation;
+        if (onFinish != null)
+            onFinish();
     }
 }

@@ -150,4 +150,13 @@ namespace YoukiaCore
             return "(" + x + ", " + y + ")";
         }
     }
+
+    public static class YKVector2dExtension
+    {
+        /// <summary>The ground point (x/z) of a Unity world position.</summary>
+        public static YKVector2d ToVector2d(this Vector3 v)
+        {
+            return new YKVector2d(v.x, v.z);
+        }
+    }
 }

@@ -32,7 +32,7 @@ namespace Demo
             base.Awake();
         }
 
-        public override GameObject PlayEffect(string effect, CallBack<object> callBack)
+        public override GameObject PlayEffect(string effect, CallBack<object> callBack = null)
         {
             return base.PlayEffect(effect, (obj) =>
             {
