@@ -85,9 +85,9 @@ namespace YoukiaCore
         }
 
         /// <summary>The point in Unity's world: the ground plane is x/z, height is y.</summary>
-        public Vector3 ToVector3U(float height)
+        public Vector3 ToVector3U(double height)
         {
-            return new Vector3((float)x, height, (float)y);
+            return new Vector3((float)x, (float)height, (float)y);
         }
 
         public Vector2 ToVector2U()
@@ -148,6 +148,15 @@ namespace YoukiaCore
         public override string ToString()
         {
             return "(" + x + ", " + y + ")";
+        }
+    }
+
+    public static class YKVector2dExtension
+    {
+        /// <summary>The ground point (x/z) of a Unity world position.</summary>
+        public static YKVector2d ToVector2d(this Vector3 v)
+        {
+            return new YKVector2d(v.x, v.z);
         }
     }
 }
