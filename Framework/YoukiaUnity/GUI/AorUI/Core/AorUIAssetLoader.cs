@@ -26,9 +26,12 @@ namespace YoukiaUnity.GUI.AorUI.Core
             });
         }
 
-        public static void LoadUIAssetAsync(string path, CallBack<Object, object[]> callback)
+        public static void LoadUIAssetAsync(string path, CallBack<object, object[]> callback)
         {
-            LoadAsset(path, typeof(Object), callback);
+            LoadAsset(path, typeof(Object), delegate (Object asset, object[] refs)
+            {
+                callback(asset, refs);
+            });
         }
 
         public static void LoadSprite(string path, CallBack<Sprite, object[]> callback)
