@@ -276,3 +276,4 @@ namespace DG.Tweening.Core.Enums { }
 namespace DG.Tweening.Plugins.Core.PathCore { }
 namespace UnityEngine.UI.Extensions { }
 namespace UnityEngine.CrossPlatform { }
+namespace System.MyExtensions { }

@@ -74,7 +74,7 @@ public class FunctionModel : ModelBase
     }
 
 	// 战斗中使用
-    public bool IsOpenBattle(FUNCTION_ID funcId, bool showUnlockDesc)
+    public bool IsOpenBattle(FUNCTION_ID funcId, bool showUnlockDesc = true)
     {
         if (m_nOpenFunc.Contains(funcId))
 	    {

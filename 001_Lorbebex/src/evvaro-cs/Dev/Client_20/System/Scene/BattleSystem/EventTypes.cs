@@ -44,6 +44,7 @@ namespace BattleSystem
         StartSolo,
         EndSolo,
         EndInit,
+        RunStart,
     }
 
     public enum ESceneEvent
