@@ -48,7 +48,7 @@ public class BattleController : GuiTreeController
     public override void OnAwake()
     {
         base.OnAwake();
-        Main.Inst.GlobalEvent.AddEvent((System.Enum)eName.OnEscClicked, OnEscClicked);
+        Main.Inst.GlobalEvent.AddEvent(eName.OnEscClicked, OnEscClicked);
     }
 
     BattleSoloView _soloRoot;
@@ -289,7 +289,7 @@ public class BattleController : GuiTreeController
         }
 
 
-        m_CountDownTime = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(m_BattleManager.CurrentLevelSid).time;
+        m_CountDownTime = (long)ConfigManager.Instance.GetConfigFromDic<LevelConfig>(m_BattleManager.CurrentLevelSid).time;
         mCountDown.text = GameUtils.GetTimeDesc(m_CountDownTime, 2);
         if (IsInvoking("CountDown"))
         {
