@@ -40,12 +40,12 @@ public class EquipmentNet : GameNetBase
     }
 
     /// <summary>
-    /// 分解装备（uid 以逗号分隔）；回复所得奖励
+    /// 分解装备（uid 以逗号分隔）；回复所得奖励，失败时调 failCallBack
     /// </summary>
-    public void ResolveEquip(string uids, CallBack<ErlArray> callback)
+    public void ResolveEquip(string uids, CallBack<ErlArray> callback, CallBack failCallBack = null)
     {
         ErlKVMessage erlKVMessage = new ErlKVMessage("/game/resolve_port/resolve_equipment");
         erlKVMessage.addValue("uids", new ErlString(uids));
-        this.AccessMsg(erlKVMessage, callback);
+        this.AccessMsg(erlKVMessage, callback, NetDef.SendType.block, failCallBack);
     }
 }

@@ -80,6 +80,12 @@ namespace UnityEngine
             return a < 0f ? a + 360f : a;
         }
 
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
+            return dot > 1f - 0.000001f ? 0f : (float)(Math.Acos(dot) * 2.0 * 180.0 / Math.PI);
+        }
+
         public static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;

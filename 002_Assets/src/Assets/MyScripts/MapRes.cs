@@ -242,7 +242,7 @@ public class PlayerIconController : YoukiaUnity.GUI.GuiTreeController
         m_imgIcon.LoadImage(config.icon);
 
         //需求消耗
-        long[][] resCost = ResourceCostModel.Instance.GetResourceCost(config.cost);
+        long[][] resCost = ResourceCostModel.Instance.GetResourceCost(config.cost, 0);
         if (resCost != null)
         {
             ResType type = (ResType)(int)resCost[0][0];

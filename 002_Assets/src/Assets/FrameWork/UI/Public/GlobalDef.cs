@@ -46,6 +46,8 @@ public enum GlobalDef
 	CrossServerFreeMoveCityCD=78,//免费迁宫CD
 	CrossServerMoveCityCD=79,//付费迁宫CD
 	RedPack=87,//红包
+	ywzdStart = 89,//袁绍组队开始时间（配置号取在用者之后）
+	ywzdEnd = 90,//袁绍组队持续时间
 
 	/// <summary>
 	/// 是否显示元旦活动特效：1，表示开启；否则关闭

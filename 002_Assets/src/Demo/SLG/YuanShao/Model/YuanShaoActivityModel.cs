@@ -38,7 +38,7 @@ public class YuanShaoActivityModel : ModelBase {
     {
         get
         {
-            return (float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>((long)GLOBAL_CONFIG.ywzdStart).value));
+            return (float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>((long)GlobalDef.ywzdStart).value));
         }
     }
 
@@ -49,7 +49,7 @@ public class YuanShaoActivityModel : ModelBase {
     {
         get
         {
-            return (float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>((long)GLOBAL_CONFIG.ywzdEnd).value));
+            return (float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>((long)GlobalDef.ywzdEnd).value));
         }
     }
 

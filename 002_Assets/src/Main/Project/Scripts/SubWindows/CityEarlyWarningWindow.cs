@@ -286,7 +286,7 @@ public class CityEarlyWarningWindow : GuiTreeController
             MapBuildingConfig[] configs = ConfigManager.Instance.GetConfigDic<MapBuildingConfig>();
             for (int i = 0; i < configs.Length; i++)
             {
-                if (configs[i].effect == (int)MapBuidingEffect.STORGE)
+                if (configs[i].effect == (int)MapBuildingEffectType.RoleRes_A)
                 {
                     itemPrefbase.SetData(0, configs[i].iconPath[0]);
                     break;

@@ -256,8 +256,7 @@ public class MapBuildingInfoPanel : MonoSwitch
             OnTagChange,
             null,
              new Vector2(124, 0),
-            currSelectTag,
-            isClearToggleCollection: false);
+            currSelectTag);
     }
 
     private void OnTagInit(int _index, GameObject obj)

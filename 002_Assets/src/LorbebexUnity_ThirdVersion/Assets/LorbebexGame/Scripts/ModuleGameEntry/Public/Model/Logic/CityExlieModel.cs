@@ -140,7 +140,7 @@ public class CityExlieModel : ModelBase
 
                     PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Revenge_Tip2", _name, _itemConfig.name), "", _prompt, (object[] _param) =>
                     {
-                        if (!BagManager.Inst.CheckItemCountEnough(_itemConfig.id))
+                        if (!BagManager.Inst.CheckItemCountEnough(_itemConfig.id, 1))
                         {
                             PopViewManager.Instance.ShowFloatView(Lang.get("Map_Revenge_Tip3"));
                             return;
