@@ -72,6 +72,39 @@ namespace UnityEngine
         }
 
         // Viewport: (0,0) bottom-left to (1,1) top-right; z is the distance in front of the camera.
+        /// <summary>Camera space to world space; camera space looks down -z, as in Unity.</summary>
+        public Matrix4x4 cameraToWorldMatrix
+        {
+            get { return Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1f, 1f, -1f)); }
+        }
+
+        /// <summary>The perspective (or orthographic) projection of the camera's settings, OpenGL style as Unity gives it.</summary>
+        public Matrix4x4 projectionMatrix
+        {
+            get
+            {
+                Matrix4x4 m = new Matrix4x4();
+                if (orthographic)
+                {
+                    m.m00 = 1f / (orthographicSize * aspect);
+                    m.m11 = 1f / orthographicSize;
+                    m.m22 = -2f / (farClipPlane - nearClipPlane);
+                    m.m23 = -(farClipPlane + nearClipPlane) / (farClipPlane - nearClipPlane);
+                    m.m33 = 1f;
+                }
+                else
+                {
+                    float f = 1f / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+                    m.m00 = f / aspect;
+                    m.m11 = f;
+                    m.m22 = (farClipPlane + nearClipPlane) / (nearClipPlane - farClipPlane);
+                    m.m23 = 2f * farClipPlane * nearClipPlane / (nearClipPlane - farClipPlane);
+                    m.m32 = -1f;
+                }
+                return m;
+            }
+        }
+
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);

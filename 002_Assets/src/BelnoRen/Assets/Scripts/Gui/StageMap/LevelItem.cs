@@ -76,11 +76,11 @@ public class LevelItem : MonoSwitch {
 		{
 			name = "dropBackFigure";
 		}
-		else if (roledata.baseConfig.quality == (int) ItemQuality.violet)
+		else if (roledata.baseConfig.quality == (int) ItemQuality.purple)
 		{
 			name = "VioletHeroArrow";
 		}
-		else if (roledata.baseConfig.quality == (int) ItemQuality.orange)
+		else if (roledata.baseConfig.quality == (int) ItemQuality.yellow)
 		{
 			name = "OrangeHeroArrow";
 		}
