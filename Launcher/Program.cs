@@ -92,7 +92,7 @@ namespace Launcher
                 case "show":
                     foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
                     {
-                        if (t.parent == null && t is RectTransform)
+                        if (t.parent == null)
                         {
                             Show(t, t.name);
                         }
@@ -171,7 +171,10 @@ namespace Launcher
                     line.Append(" button");
                 }
             }
-            Console.WriteLine(line);
+            if (t is RectTransform)
+            {
+                Console.WriteLine(line);
+            }
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);

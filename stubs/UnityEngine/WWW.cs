@@ -10,13 +10,16 @@ namespace UnityEngine
 {
     public sealed class WWW : CustomYieldInstruction, IDisposable
     {
-        static readonly HttpClient s_Client = new HttpClient();
+        static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = false });
         readonly Task<byte[]> m_Task;
+
+        /// <summary>The machine that every http(s) request goes to, whatever host the URL names: setting LORBEBEX_WWW_HOST, else this machine.</summary>
+        public static string Host = Environment.GetEnvironmentVariable("LORBEBEX_WWW_HOST") ?? "127.0.0.1";
 
         public WWW(string url)
         {
             this.url = url;
-            m_Task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : s_Client.GetByteArrayAsync(url);
+            m_Task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : s_Client.GetByteArrayAsync(new UriBuilder(url) { Host = Host }.Uri);
         }
 
         public string url { get; private set; }
