@@ -80,7 +80,7 @@ namespace Launcher
             return 0;
         }
 
-        static void Execute(string command)
+        public static void Execute(string command)
         {
             string[] parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)

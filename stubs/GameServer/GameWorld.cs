@@ -1,8 +1,12 @@
 // Stand-in for the game's server: the accounts' state and the answer to each request path, built from that state and the request.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
-public class Account
+/// <summary>
+/// An account's state; each module's file adds its part
+/// </summary>
+public partial class Account
 {
     public string UserId;
     public long Uid;
@@ -26,7 +30,21 @@ public class Account
     }
 }
 
-public class GameWorld
+/// <summary>
+/// A module's answer to a request path: a method of GameWorld (in any of its files) marked with the path
+/// </summary>
+[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+public class RequestAttribute : Attribute
+{
+    public readonly string Path;
+
+    public RequestAttribute(string path)
+    {
+        Path = path;
+    }
+}
+
+public partial class GameWorld
 {
     delegate ErlType Handler(Session s, ErlKVMessage req);
 
@@ -56,6 +74,13 @@ public class GameWorld
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
             { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
         };
+        foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            foreach (RequestAttribute request in method.GetCustomAttributes<RequestAttribute>())
+            {
+                handlers.Add(request.Path, (Handler)(method.IsStatic ? method.CreateDelegate(typeof(Handler)) : method.CreateDelegate(typeof(Handler), this)));
+            }
+        }
     }
 
     public ErlType Handle(Session s, ErlKVMessage req)

@@ -11,20 +11,32 @@ public static class Program
     public static int Main(string[] args)
     {
         string path = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "gameserver.settings");
-        Dictionary<string, string> settings = ReadSettings(path);
+        TcpListener listener = Start(ReadSettings(path));
+        Console.WriteLine("game server stand-in listening on " + listener.LocalEndpoint);
+        Thread.Sleep(Timeout.Infinite);
+        return 0;
+    }
+
+    /// <summary>
+    /// Listens where the settings say and answers every connection on its own thread
+    /// </summary>
+    public static TcpListener Start(Dictionary<string, string> settings)
+    {
         GameWorld world = new GameWorld(settings);
         TcpListener listener = new TcpListener(IPAddress.Parse(settings["ip"]), int.Parse(settings["port"]));
         listener.Start();
-        Console.WriteLine("game server stand-in listening on " + listener.LocalEndpoint);
-        while (true)
+        new Thread(() =>
         {
-            TcpClient client = listener.AcceptTcpClient();
-            Session session = new Session(world, client);
-            new Thread(session.Run) { IsBackground = true }.Start();
-        }
+            while (true)
+            {
+                Session session = new Session(world, listener.AcceptTcpClient());
+                new Thread(session.Run) { IsBackground = true }.Start();
+            }
+        }) { IsBackground = true }.Start();
+        return listener;
     }
 
-    static Dictionary<string, string> ReadSettings(string path)
+    public static Dictionary<string, string> ReadSettings(string path)
     {
         Dictionary<string, string> settings = new Dictionary<string, string>();
         foreach (string line in File.ReadAllLines(path))

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Plays the game as a user of the launcher does: the server stand-in beside it, Main started as the launcher starts it,
+    /// the launcher's commands (click PATH, input PATH TEXT, wait N), and the frames run until what is awaited shows.
+    /// </summary>
+    public static class Play
+    {
+        static bool serverStarted;
+
+        public static void Start()
+        {
+            if (!serverStarted)
+            {
+                global::Program.Start(global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings")));
+                serverStarted = true;
+            }
+            EngineLoop.Reset();
+            new GameObject("Main").AddComponent<Main>();
+            EngineLoop.Run(30);
+        }
+
+        public static void Do(params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                Launcher.Program.Execute(command);
+                EngineLoop.Run(5);
+            }
+        }
+
+        /// <summary>
+        /// Runs frames (with the server's replies arriving between them) until the node at the path is active
+        /// </summary>
+        public static GameObject Until(string path, int seconds = 10)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            GameObject go;
+            while ((go = GameObject.Find(path)) == null || !go.activeInHierarchy)
+            {
+                Assert.True(DateTime.Now < end, "not shown: " + path);
+                EngineLoop.Step();
+                Thread.Sleep(5);
+            }
+            return go;
+        }
+
+        public static string Text(string path)
+        {
+            return Until(path).GetComponent<Text>().text;
+        }
+    }
+}
