@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,18 +15,27 @@ namespace Game.Tests
     /// </summary>
     public static class Play
     {
-        static bool serverStarted;
+        static int serverPort;
 
+        /// <summary>
+        /// Starts Main; the server stand-in listens on a free port (so that test runs side by side don't meet), and the
+        /// local server list that the login page reads points at it
+        /// </summary>
         public static void Start()
         {
-            if (!serverStarted)
+            if (serverPort == 0)
             {
-                global::Program.Start(global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings")));
-                serverStarted = true;
+                Dictionary<string, string> settings = global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings"));
+                settings["port"] = "0";
+                serverPort = ((IPEndPoint)global::Program.Start(settings).LocalEndpoint).Port;
             }
             EngineLoop.Reset();
             new GameObject("Main").AddComponent<Main>();
             EngineLoop.Run(30);
+            foreach (SDK_ServerListInfo server in LoginModel.Inst.ServerList)
+            {
+                server.port = serverPort;
+            }
         }
 
         public static void Do(params string[] commands)
