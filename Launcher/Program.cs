@@ -17,7 +17,7 @@ namespace Launcher
     ///   show              the active UI, one line per active node: path, text/image/toggle/slider/input
     ///   click PATH        a touch on that node (pointer enter, down, up, click, exit)
     ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
-    ///   wait N            runs N frames
+    ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
     /// A few frames run at the start and after each command.
     /// </summary>
@@ -48,7 +48,7 @@ namespace Launcher
             reader.IsBackground = true;
             reader.Start();
 
-            new GameObject("Main").AddComponent(mainType);
+            StartScene(mainType);
             EngineLoop.Run(FramesAfterCommand);
             Stopwatch clock = Stopwatch.StartNew();
             long frames = 0;
@@ -80,6 +80,15 @@ namespace Launcher
             return 0;
         }
 
+        /// <summary>
+        /// The first scene: the platform SDK's object and the root "Main" with the game's Main component
+        /// </summary>
+        public static void StartScene(Type mainType)
+        {
+            new GameObject("AndroidSDKManager").AddComponent<SDKManager>();
+            new GameObject("Main").AddComponent(mainType);
+        }
+
         public static void Execute(string command)
         {
             string[] parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
@@ -106,7 +115,11 @@ namespace Launcher
                     break;
                 case "wait":
                     int n;
-                    EngineLoop.Run(parts.Length > 1 && int.TryParse(parts[1], out n) ? n : 1);
+                    for (int i = parts.Length > 1 && int.TryParse(parts[1], out n) ? n : 1; i > 0; i--)
+                    {
+                        EngineLoop.Step();
+                        Thread.Sleep(1000 / 30);
+                    }
                     break;
                 case "quit":
                     Application.Quit();

@@ -44,6 +44,20 @@ public class RequestAttribute : Attribute
     }
 }
 
+/// <summary>
+/// A section of the role's data in /game/role/get_user ("role", "castle", "storage" ...): a method of GameWorld taking the account
+/// </summary>
+[AttributeUsage(AttributeTargets.Method)]
+public class UserSectionAttribute : Attribute
+{
+    public readonly string Name;
+
+    public UserSectionAttribute(string name)
+    {
+        Name = name;
+    }
+}
+
 public partial class GameWorld
 {
     delegate ErlType Handler(Session s, ErlKVMessage req);
@@ -51,6 +65,7 @@ public partial class GameWorld
     readonly Dictionary<string, string> settings;
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
     readonly Dictionary<string, Handler> handlers;
+    readonly Dictionary<string, MethodInfo> sections = new Dictionary<string, MethodInfo>();
     readonly long startTime = Now();
     long lastUid;
     int lastCastlePoint;
@@ -66,7 +81,7 @@ public partial class GameWorld
             { "/game/create_role", CreateRole },
             { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
             { "/game/role/get_castle_point", SelectCountry },
-            { "/game/role/get_user", (s, req) => Array(Array(new ErlString("role"), RoleInfo(Role(s)))) },
+            { "/game/role/get_user", UserInfo },
             { "/game/role/get_extra_user", (s, req) => Array() },
             { "/game/role/get_data", (s, req) => Array() },
             { "/game/shop/get", Shop },
@@ -76,6 +91,11 @@ public partial class GameWorld
         };
         foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         {
+            UserSectionAttribute section = method.GetCustomAttribute<UserSectionAttribute>();
+            if (section != null)
+            {
+                sections.Add(section.Name, method);
+            }
             foreach (RequestAttribute request in method.GetCustomAttributes<RequestAttribute>())
             {
                 handlers.Add(request.Path, (Handler)(method.IsStatic ? method.CreateDelegate(typeof(Handler)) : method.CreateDelegate(typeof(Handler), this)));
@@ -188,8 +208,22 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 角色数据：[[段名, 段数据], ...]，每段由一个 UserSection 方法从账号状态生成
+    /// </summary>
+    ErlType UserInfo(Session s, ErlKVMessage req)
+    {
+        List<ErlType> list = new List<ErlType>();
+        foreach (KeyValuePair<string, MethodInfo> section in sections)
+        {
+            list.Add(Array(new ErlString(section.Key), (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) })));
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
     /// 角色信息，次序同客户端 PlayerModel.InitUserInfo
     /// </summary>
+    [UserSection("role")]
     static ErlType RoleInfo(Account a)
     {
         int[] numbers =

@@ -30,7 +30,7 @@ namespace Game.Tests
                 serverPort = ((IPEndPoint)global::Program.Start(settings).LocalEndpoint).Port;
             }
             EngineLoop.Reset();
-            new GameObject("Main").AddComponent<Main>();
+            Launcher.Program.StartScene(typeof(Main));
             EngineLoop.Run(30);
             foreach (SDK_ServerListInfo server in LoginModel.Inst.ServerList)
             {

@@ -10,9 +10,7 @@ namespace Game.Tests
         [Fact]
         public void MainReachesTheLoginPageWithItsOverlays()
         {
-            EngineLoop.Reset();
-            new GameObject("Main").AddComponent<Main>();
-            EngineLoop.Run(30);
+            Play.Start();
 
             AorUIManager ui = YKApplication.Instance.GetManager<AorUIManager>();
             Transform page = ui.GetLayerById(0).Find("TS_LoginPage");

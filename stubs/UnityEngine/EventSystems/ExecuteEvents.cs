@@ -29,7 +29,16 @@ namespace UnityEngine.EventSystems
                 }
             }
             foreach (T handler in handlers)
-                functor(handler, eventData);
+            {
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             return handlers.Count > 0;
         }
     }
