@@ -1,5 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
+using YoukiaCore;
 using YoukiaUnity.App;
 using YoukiaUnity.GUI.AorUI;
 
@@ -9,6 +10,27 @@ using YoukiaUnity.GUI.AorUI;
 public class MoneyTitleView : MonoSwitch
 {
     public bool IsNeedAjustVipViewMoneyTitlePos = false;
+
+    protected override void Initialization()
+    {
+        base.Initialization();
+        OnResUpdate();
+        YKApplication.Instance.GlobalEvent.AddEvent(eName.OnResUpdate, OnResUpdate);
+    }
+
+    protected override void OnDestroy()
+    {
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eName.OnResUpdate, OnResUpdate);
+        base.OnDestroy();
+    }
+
+    /// <summary>
+    /// 元宝数（Res1）随资源变化刷新
+    /// </summary>
+    void OnResUpdate(params object[] args)
+    {
+        transform.Find("Res1").GetComponent<UnityEngine.UI.Text>().text = GameUtils.ResCountToString(PlayerModel.Inst.GetCoinCount(ResType.Res_Rmb));
+    }
 
     Transform Icon
     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,22 +17,34 @@ namespace Game.Tests
     public static class Play
     {
         static int serverPort;
+        static readonly StringWriter log = new StringWriter();
 
         /// <summary>
-        /// Starts Main; the server stand-in listens on a free port (so that test runs side by side don't meet), and the
+        /// Starts Main, or logs the last test's player out; the server stand-in listens on a free port (so that test runs side by side don't meet), and the
         /// local server list that the login page reads points at it
         /// </summary>
         public static void Start()
         {
             if (serverPort == 0)
             {
+                Console.SetOut(log);
+                Console.SetError(log);
                 Dictionary<string, string> settings = global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings"));
                 settings["port"] = "0";
                 serverPort = ((IPEndPoint)global::Program.Start(settings).LocalEndpoint).Port;
             }
-            EngineLoop.Reset();
-            Launcher.Program.StartScene(typeof(Main));
-            EngineLoop.Run(30);
+            log.GetStringBuilder().Clear();
+            if (GameObject.Find("Main") != null)
+            {
+                // the last test's player logs out, as switching the account does
+                Main.Inst.ReleaseGame();
+            }
+            else
+            {
+                EngineLoop.Reset();
+                Launcher.Program.StartScene(typeof(Main));
+            }
+            Until("TS_LoginPage/LoginnButton");
             foreach (SDK_ServerListInfo server in LoginModel.Inst.ServerList)
             {
                 server.port = serverPort;
@@ -48,19 +61,56 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs frames (with the server's replies arriving between them) until the node at the path is active
+        /// Runs frames (with the server's replies arriving between them) until the node at the path is active, and a few more for it to start
         /// </summary>
         public static GameObject Until(string path, int seconds = 10)
         {
+            GameObject go = null;
+            Until(() => (go = GameObject.Find(path)) != null && go.activeInHierarchy, "not shown: " + path, seconds);
+            return go;
+        }
+
+        public static void Until(Func<bool> done, string what, int seconds = 10)
+        {
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            GameObject go;
-            while ((go = GameObject.Find(path)) == null || !go.activeInHierarchy)
+            while (!done())
             {
-                Assert.True(DateTime.Now < end, "not shown: " + path);
+                Assert.True(DateTime.Now < end, what + "\n" + Errors());
                 EngineLoop.Step();
                 Thread.Sleep(5);
             }
-            return go;
+            EngineLoop.Run(5);
+        }
+
+        /// <summary>
+        /// A new account: logs in, names a role, picks a country and reaches the main page
+        /// </summary>
+        public static void NewRole(string account, string name, int country = 2)
+        {
+            Start();
+            Do("input TS_LoginPage/InputID " + account, "click TS_LoginPage/LoginnButton");
+            Until("RoleSelectPage/Bottom/InputField");
+            Do("input RoleSelectPage/Bottom/InputField " + name, "click RoleSelectPage/Bottom/Btn_Sure");
+            // the page recommends a country once the server's country awards arrive
+            Until(() => GameObject.Find("RoleCreatePage/Country1/Content") != null || GameObject.Find("RoleCreatePage/Country2/Content") != null || GameObject.Find("RoleCreatePage/Country3/Content") != null, "no country recommended");
+            Do("click RoleCreatePage/Country" + country, "click RoleCreatePage/okBtn");
+            Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+        }
+
+        /// <summary>
+        /// The errors that the game and the server logged since this test's start
+        /// </summary>
+        public static string Errors()
+        {
+            StringBuilder errors = new StringBuilder();
+            foreach (string line in log.ToString().Split('\n'))
+            {
+                if (line.StartsWith("Error") || line.StartsWith("Exception") || line.StartsWith("   at ") && !line.StartsWith("   at System.") || line.Contains("-> error"))
+                {
+                    errors.AppendLine(line);
+                }
+            }
+            return errors.ToString();
         }
 
         public static string Text(string path)
