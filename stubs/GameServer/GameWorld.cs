@@ -44,6 +44,22 @@ public class RequestAttribute : Attribute
     }
 }
 
+/// <summary>
+/// A module's [name, value] pair in a reply made of such pairs (role/get_user ...): a method of GameWorld, taking the account, marked with the path and the name
+/// </summary>
+[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+public class SectionAttribute : Attribute
+{
+    public readonly string Path;
+    public readonly string Name;
+
+    public SectionAttribute(string path, string name)
+    {
+        Path = path;
+        Name = name;
+    }
+}
+
 public partial class GameWorld
 {
     delegate ErlType Handler(Session s, ErlKVMessage req);
@@ -51,6 +67,7 @@ public partial class GameWorld
     readonly Dictionary<string, string> settings;
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
     readonly Dictionary<string, Handler> handlers;
+    readonly Dictionary<SectionAttribute, MethodInfo> sections = new Dictionary<SectionAttribute, MethodInfo>();
     readonly long startTime = Now();
     long lastUid;
     int lastCastlePoint;
@@ -66,7 +83,7 @@ public partial class GameWorld
             { "/game/create_role", CreateRole },
             { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
             { "/game/role/get_castle_point", SelectCountry },
-            { "/game/role/get_user", (s, req) => Array(Array(new ErlString("role"), RoleInfo(Role(s)))) },
+            { "/game/role/get_user", (s, req) => Sections(s, "/game/role/get_user", Array(new ErlString("role"), RoleInfo(Role(s)))) },
             { "/game/role/get_extra_user", (s, req) => Array() },
             { "/game/role/get_data", (s, req) => Array() },
             { "/game/shop/get", Shop },
@@ -79,6 +96,10 @@ public partial class GameWorld
             foreach (RequestAttribute request in method.GetCustomAttributes<RequestAttribute>())
             {
                 handlers.Add(request.Path, (Handler)(method.IsStatic ? method.CreateDelegate(typeof(Handler)) : method.CreateDelegate(typeof(Handler), this)));
+            }
+            foreach (SectionAttribute section in method.GetCustomAttributes<SectionAttribute>())
+            {
+                sections.Add(section, method);
             }
         }
     }
@@ -154,6 +175,7 @@ public partial class GameWorld
         account.Forage = int.Parse(settings["forage"]);
         account.Mineral = int.Parse(settings["mineral"]);
         account.Iron = int.Parse(settings["iron"]);
+        GiveStartingGear(account);
         return new ErlString(account.Uid.ToString());
     }
 
@@ -201,6 +223,22 @@ public partial class GameWorld
         foreach (int n in numbers)
         {
             values.Add(new ErlInt(n));
+        }
+        return new ErlArray(values.ToArray());
+    }
+
+    /// <summary>
+    /// The reply of a path made of [name, value] pairs: the given pairs, then the modules' sections for the path
+    /// </summary>
+    ErlType Sections(Session s, string path, params ErlType[] pairs)
+    {
+        List<ErlType> values = new List<ErlType>(pairs);
+        foreach (KeyValuePair<SectionAttribute, MethodInfo> section in sections)
+        {
+            if (section.Key.Path == path)
+            {
+                values.Add(Array(new ErlString(section.Key.Name), (ErlType)section.Value.Invoke(this, new object[] { Role(s) })));
+            }
         }
         return new ErlArray(values.ToArray());
     }

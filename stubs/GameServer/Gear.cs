@@ -1,0 +1,406 @@
+// Stand-in for the game's server: heroes' gear (equipment, treasures, mounts) and formations (garray): each account's part, its login sections and the answers to their requests.
+using System.Collections.Generic;
+
+/// <summary>
+/// 武将卡：配置 sid、唯一 uid、经验
+/// </summary>
+public class Card
+{
+    public long Sid;
+    public long Uid;
+    public long Exp;
+}
+
+/// <summary>
+/// 装备、宝物或坐骑：配置 sid、唯一 uid、强化等级（坐骑为经验）、穿戴它的武将 uid（0 在背包）
+/// </summary>
+public class GearItem
+{
+    public long Sid;
+    public long Uid;
+    public int Level;
+    public long Wearer;
+}
+
+public partial class Account
+{
+    public List<Card> Cards = new List<Card>();
+    public List<GearItem> Equipment = new List<GearItem>();
+    public List<GearItem> Treasures = new List<GearItem>();
+    public List<GearItem> Mounts = new List<GearItem>();
+
+    /// <summary>
+    /// 编队 gid → 6 个阵位上的 [武将 uid, 带兵数]（0 为空位）
+    /// </summary>
+    public Dictionary<int, long[][]> Garrays = new Dictionary<int, long[][]>();
+}
+
+public partial class GameWorld
+{
+    long lastItemUid;
+
+    /// <summary>
+    /// 新角色带的武将、装备、宝物与坐骑（设置 cards、equipment、treasures、mounts：sid 以 + 分隔）
+    /// </summary>
+    void GiveStartingGear(Account a)
+    {
+        foreach (long sid in Sids("cards"))
+        {
+            a.Cards.Add(new Card { Sid = sid, Uid = ++lastItemUid });
+        }
+        foreach (long sid in Sids("equipment"))
+        {
+            a.Equipment.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+        }
+        foreach (long sid in Sids("treasures"))
+        {
+            a.Treasures.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+        }
+        foreach (long sid in Sids("mounts"))
+        {
+            a.Mounts.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+        }
+    }
+
+    IEnumerable<long> Sids(string setting)
+    {
+        string value;
+        if (settings.TryGetValue(setting, out value))
+        {
+            foreach (string sid in value.Split('+', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                yield return long.Parse(sid);
+            }
+        }
+    }
+
+    /// <summary>
+    /// 仓库：[装备, 道具, 武将, 宝物, 坐骑, 坐骑装备]，穿戴着的装备、宝物、坐骑在武将身上
+    /// </summary>
+    [Section("/game/role/get_user", "storage")]
+    static ErlType Storage(Account a)
+    {
+        List<ErlType> equipment = new List<ErlType>(), cards = new List<ErlType>(), treasures = new List<ErlType>(), mounts = new List<ErlType>();
+        foreach (GearItem e in a.Equipment)
+        {
+            if (e.Wearer == 0)
+            {
+                equipment.Add(EquipInfo(e));
+            }
+        }
+        foreach (GearItem t in a.Treasures)
+        {
+            if (t.Wearer == 0)
+            {
+                treasures.Add(TreasureInfo(t));
+            }
+        }
+        foreach (GearItem m in a.Mounts)
+        {
+            if (m.Wearer == 0)
+            {
+                mounts.Add(MountInfo(m));
+            }
+        }
+        foreach (Card c in a.Cards)
+        {
+            cards.Add(CardInfo(a, c));
+        }
+        return Array(new ErlArray(equipment.ToArray()), Array(), new ErlArray(cards.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(mounts.ToArray()), Array());
+    }
+
+    /// <summary>
+    /// 武将：[sid, uid, 经验, 额外经验, 阶, 星, 品质, 所在编队, [[穿戴的装备], 穿戴的宝物], [升阶格], 坐骑]，次序同客户端 RoleData(ErlArray)
+    /// </summary>
+    static ErlType CardInfo(Account a, Card c)
+    {
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
+        List<ErlType> equipment = new List<ErlType>();
+        ErlType treasure = Array(), mount = Array();
+        foreach (GearItem e in a.Equipment)
+        {
+            if (e.Wearer == c.Uid)
+            {
+                equipment.Add(EquipInfo(e));
+            }
+        }
+        foreach (GearItem t in a.Treasures)
+        {
+            if (t.Wearer == c.Uid)
+            {
+                treasure = TreasureInfo(t);
+            }
+        }
+        foreach (GearItem m in a.Mounts)
+        {
+            if (m.Wearer == c.Uid)
+            {
+                mount = MountInfo(m);
+            }
+        }
+        return Array(Long(c.Sid), Long(c.Uid), Long(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"])), new ErlInt(int.Parse(config["originalStar"])),
+            new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(new ErlArray(equipment.ToArray()), treasure), Array(), mount);
+    }
+
+    /// <summary>
+    /// 装备：[sid, uid, 强化等级]
+    /// </summary>
+    static ErlType EquipInfo(GearItem e)
+    {
+        return Array(Long(e.Sid), Long(e.Uid), new ErlInt(e.Level));
+    }
+
+    /// <summary>
+    /// 宝物：[sid, uid, 强化等级, [各属性的值]]，属性值取 EquipConfig 的 Attribute
+    /// </summary>
+    static ErlType TreasureInfo(GearItem t)
+    {
+        List<ErlType> values = new List<ErlType>();
+        foreach (string attribute in Tables.Row("Game/Equipment/EquipConfig", t.Sid.ToString())["Attribute"].Split('|'))
+        {
+            values.Add(new ErlString(attribute.Split('+')[1].TrimEnd('%')));
+        }
+        return Array(Long(t.Sid), Long(t.Uid), new ErlInt(t.Level), new ErlArray(values.ToArray()));
+    }
+
+    /// <summary>
+    /// 坐骑：[sid, uid, 经验, 额外经验, [坐骑装备], 骑乘的武将 uid]
+    /// </summary>
+    static ErlType MountInfo(GearItem m)
+    {
+        return Array(Long(m.Sid), Long(m.Uid), new ErlInt(m.Level), new ErlInt(0), Array(), Long(m.Wearer));
+    }
+
+    static ErlType Long(long n)
+    {
+        return new ErlString(n.ToString());
+    }
+
+    static T Find<T>(List<T> list, string uid, System.Func<T, long> uidOf) where T : class
+    {
+        long n;
+        long.TryParse(uid, out n);
+        T found = list.Find(x => uidOf(x) == n);
+        if (found == null)
+        {
+            throw new RefusedException("uid_error");
+        }
+        return found;
+    }
+
+    /// <summary>
+    /// 强化装备 num 次：每级花 EquipStrengthConfig 的 Money，不超过 EquipConfig 的 StrengthenMax；回复 [强化后等级]
+    /// </summary>
+    [Request("/game/equipment/strength")]
+    ErlType StrengthEquip(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        GearItem item = Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid);
+        int num = Int(req, "num");
+        string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
+        int max = int.Parse(Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["StrengthenMax"]);
+        if (num <= 0 || item.Level + num > max)
+        {
+            throw new RefusedException("strength_max");
+        }
+        int cost = 0;
+        for (int level = item.Level; level < item.Level + num; level++)
+        {
+            cost += int.Parse(costs[level]);
+        }
+        if (cost > a.Money)
+        {
+            throw new RefusedException("money_not_enough");
+        }
+        a.Money -= cost;
+        item.Level += num;
+        return Array(new ErlInt(item.Level));
+    }
+
+    /// <summary>
+    /// 武将骑上坐骑（原来骑的回背包）；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/put_mount")]
+    ErlType PutMount(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        GearItem mount = Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid);
+        if (mount.Wearer != 0)
+        {
+            throw new RefusedException("mount_used");
+        }
+        a.Mounts.ForEach(m => m.Wearer = m.Wearer == card.Uid ? 0 : m.Wearer);
+        mount.Wearer = card.Uid;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 武将卸下坐骑；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/off_mount")]
+    ErlType OffMount(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        GearItem mount = Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid);
+        if (mount.Wearer != card.Uid)
+        {
+            throw new RefusedException("uid_error");
+        }
+        mount.Wearer = 0;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊], 0, [伤兵]], 状态]
+    /// </summary>
+    [Section("/game/role/get_user", "garray")]
+    static ErlType Garrays(Account a)
+    {
+        List<ErlType> garrays = new List<ErlType>();
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/FormationConfig"))
+        {
+            garrays.Add(GarrayInfo(a, int.Parse(row["id"]) + 1));
+        }
+        return new ErlArray(garrays.ToArray());
+    }
+
+    static ErlType GarrayInfo(Account a, int gid)
+    {
+        List<ErlType> positions = new List<ErlType>();
+        foreach (long[] position in Garray(a, gid))
+        {
+            positions.Add(Array(Long(position[0]), new ErlInt((int)position[1])));
+        }
+        ErlType value = Array(new ErlArray(positions.ToArray()), new ErlInt(0), Array(), new ErlInt(0), Array());
+        return Array(new ErlInt(gid), value, new ErlInt((int)FormationServerState.Idle));
+    }
+
+    static long[][] Garray(Account a, int gid)
+    {
+        if (Tables.Row("Game/FormationConfig", (gid - 1).ToString()) == null)
+        {
+            throw new RefusedException("garray_error");
+        }
+        long[][] garray;
+        if (!a.Garrays.TryGetValue(gid, out garray))
+        {
+            garray = new long[6][];
+            for (int i = 0; i < garray.Length; i++)
+            {
+                garray[i] = new long[2];
+            }
+            a.Garrays.Add(gid, garray);
+        }
+        return garray;
+    }
+
+    /// <summary>
+    /// 武将所在编队的 gid，不在编队为 0
+    /// </summary>
+    static int GarrayOf(Account a, long cardUid)
+    {
+        foreach (KeyValuePair<int, long[][]> garray in a.Garrays)
+        {
+            foreach (long[] position in garray.Value)
+            {
+                if (position[0] == cardUid)
+                {
+                    return garray.Key;
+                }
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// 一队的编队数据：[编队]
+    /// </summary>
+    [Request("/game/garray_port/get_garray_by_gid")]
+    ErlType GetGarray(Session s, ErlKVMessage req)
+    {
+        return Array(GarrayInfo(Role(s), Int(req, "gid")));
+    }
+
+    /// <summary>
+    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），从 already_gid 队来时离开原队；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/change_card")]
+    ErlType ChangeCard(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long[] position = Position(a, Int(req, "gid"), Int(req, "index"));
+        string uid = Text(req, "card_uid");
+        if (uid == "0")
+        {
+            position[0] = position[1] = 0;
+            return new ErlString("ok");
+        }
+        Card card = Find(a.Cards, uid, c => c.Uid);
+        int from = GarrayOf(a, card.Uid);
+        if (from != 0 && (req.getValue("already_gid") == null || from != Int(req, "already_gid")))
+        {
+            throw new RefusedException("card_in_garray");
+        }
+        foreach (long[] other in Garray(a, from == 0 ? Int(req, "gid") : from))
+        {
+            if (other[0] == card.Uid)
+            {
+                other[0] = other[1] = 0;
+            }
+        }
+        position[0] = card.Uid;
+        position[1] = 0;
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 同一队里两个阵位（从 1 起）互换；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/exchange_garray_pos")]
+    ErlType ExchangeGarrayPos(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int gid = Int(req, "gid");
+        long[] one = Position(a, gid, Int(req, "pos1")), other = Position(a, gid, Int(req, "pos2"));
+        long[] kept = (long[])one.Clone();
+        one[0] = other[0];
+        one[1] = other[1];
+        other[0] = kept[0];
+        other[1] = kept[1];
+        return new ErlAtom("ok");
+    }
+
+    static long[] Position(Account a, int gid, int index)
+    {
+        long[][] garray = Garray(a, gid);
+        if (index < 1 || index > garray.Length)
+        {
+            throw new RefusedException("garray_error");
+        }
+        return garray[index - 1];
+    }
+
+    /// <summary>
+    /// 设一队各武将的带兵数（uid_nums：uid,兵数,兵器,兵器数, ...）；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/set_soldiers")]
+    ErlType SetSoldiers(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long[][] garray = Garray(a, Int(req, "gid"));
+        string[] values = Text(req, "uid_nums").Split(',');
+        for (int i = 0; i + 1 < values.Length; i += 4)
+        {
+            foreach (long[] position in garray)
+            {
+                if (position[0].ToString() == values[i])
+                {
+                    position[1] = long.Parse(values[i + 1]);
+                }
+            }
+        }
+        return new ErlString("ok");
+    }
+}
