@@ -8,7 +8,7 @@ namespace YoukiaCore
     /// 配置表的一行。表中的列按列名填入同名的公有字段（ConfigManager.ImportStrInfo）
     /// </summary>
     [Serializable]
-    public class Config
+    public class Config : YoukiaUnity.GUI.AorUI.UtilityComponents.Animation.DataGrid
     {
         [ConfigComment("编号")]
         public readonly long id;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 武将卡：配置 sid、唯一 uid、经验
 /// </summary>
-public class Card
+public partial class Card
 {
     public long Sid;
     public long Uid;
@@ -78,7 +78,7 @@ public partial class GameWorld
     /// 仓库：[装备, 道具, 武将, 宝物, 坐骑, 坐骑装备]，穿戴着的装备、宝物、坐骑在武将身上
     /// </summary>
     [Section("/game/role/get_user", "storage")]
-    static ErlType Storage(Account a)
+    ErlType Storage(Account a)
     {
         List<ErlType> equipment = new List<ErlType>(), cards = new List<ErlType>(), treasures = new List<ErlType>(), mounts = new List<ErlType>();
         foreach (GearItem e in a.Equipment)
@@ -106,7 +106,7 @@ public partial class GameWorld
         {
             cards.Add(CardInfo(a, c));
         }
-        return Array(new ErlArray(equipment.ToArray()), Array(), new ErlArray(cards.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(mounts.ToArray()), Array());
+        return Array(new ErlArray(equipment.ToArray()), Goods(a), new ErlArray(cards.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(mounts.ToArray()), Array());
     }
 
     /// <summary>
@@ -138,8 +138,8 @@ public partial class GameWorld
                 mount = MountInfo(m);
             }
         }
-        return Array(Long(c.Sid), Long(c.Uid), Long(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"])), new ErlInt(int.Parse(config["originalStar"])),
-            new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(new ErlArray(equipment.ToArray()), treasure), Array(), mount);
+        return Array(Long(c.Sid), Long(c.Uid), Long(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"]) + c.Stage), new ErlInt(int.Parse(config["originalStar"]) + c.Star),
+            new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(new ErlArray(equipment.ToArray()), treasure), StageCells(c), mount);
     }
 
     /// <summary>

@@ -96,7 +96,14 @@ namespace UnityEngine
 
     public sealed class MeshFilter : Component
     {
-        public Mesh mesh { get; set; }
+        Mesh m_Mesh;
+
+        /// <summary>As in Unity: the filter's own mesh, made on first use</summary>
+        public Mesh mesh
+        {
+            get { return m_Mesh ?? (m_Mesh = new Mesh()); }
+            set { m_Mesh = value; }
+        }
     }
 
     public sealed class ParticleSystem : Component

@@ -39,10 +39,15 @@ namespace YoukiaUnity.Resource
         }
 
         /// <summary>
-        /// 加载资源，预制体则实例化
+        /// 加载资源，预制体则实例化；异步加载(默认)在下一帧回调
         /// </summary>
         public void LoadObject(string path, CallBack<object> callBack, bool isAsync = true)
         {
+            if (isAsync)
+            {
+                TimerManager.AddTimer(0f, () => LoadObject(path, callBack, false), true);
+                return;
+            }
             UnityEngine.Object asset = Resources.Load(path);
             if (asset == null)
             {

@@ -1,0 +1,361 @@
+// Stand-in for the game's server: heroes' growth (experience goods, stage cells, stage and star), the tavern's lottery, hero summons from pieces and the handbook records.
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// 武将的成长：比初始多的阶、星，本阶已激活的阶格
+/// </summary>
+public partial class Card
+{
+    public int Stage;
+    public int Star;
+    public List<long> StageCells = new List<long>();
+}
+
+/// <summary>
+/// 一个抽奖(LotteryConfig 的一行)的状态：今日次数、剩余免费次数、下次免费的时刻、总次数、十连次数
+/// </summary>
+public class Lottery
+{
+    public int TodayTime;
+    public int FreeTime;
+    public long NextFree;
+    public int SumTime;
+    public int SumTenTimes;
+}
+
+public partial class Account
+{
+    /// <summary>
+    /// 可叠加的道具：sid → 数量；null 时尚未发放新角色的道具
+    /// </summary>
+    public Dictionary<long, int> GoodsCount;
+    public List<long> CardRecord = new List<long>();
+    public List<long> TreasureRecord = new List<long>();
+    public List<long> Fetters = new List<long>();
+    public Dictionary<long, Lottery> Lotteries = new Dictionary<long, Lottery>();
+}
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// 角色的道具；新角色带设置 goods 的道具(sid*数量，以 + 分隔)
+    /// </summary>
+    Dictionary<long, int> GoodsOf(Account a)
+    {
+        if (a.GoodsCount == null)
+        {
+            a.GoodsCount = new Dictionary<long, int>();
+            foreach (string item in settings["goods"].Split('+', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] sidCount = item.Split('*');
+                a.GoodsCount[long.Parse(sidCount[0])] = int.Parse(sidCount[1]);
+            }
+        }
+        return a.GoodsCount;
+    }
+
+    /// <summary>
+    /// 道具包：[[sid, 数量]]
+    /// </summary>
+    ErlType Goods(Account a)
+    {
+        List<ErlType> goods = new List<ErlType>();
+        foreach (KeyValuePair<long, int> item in GoodsOf(a))
+        {
+            if (item.Value > 0)
+            {
+                goods.Add(Array(Long(item.Key), new ErlInt(item.Value)));
+            }
+        }
+        return new ErlArray(goods.ToArray());
+    }
+
+    static ErlType StageCells(Card c)
+    {
+        return new ErlArray(c.StageCells.ConvertAll(Long).ToArray());
+    }
+
+    /// <summary>
+    /// 花掉道具；不够时拒绝
+    /// </summary>
+    void UseGoods(Account a, long sid, int count)
+    {
+        Dictionary<long, int> goods = GoodsOf(a);
+        int have;
+        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
+        {
+            throw new RefusedException("prop_not_enough");
+        }
+        goods[sid] = have - count;
+    }
+
+    Card AddCard(Account a, long sid)
+    {
+        Card card = new Card { Sid = sid, Uid = ++lastItemUid };
+        a.Cards.Add(card);
+        return card;
+    }
+
+    /// <summary>
+    /// 曾拥有过的 sid：记录加上现有的
+    /// </summary>
+    static List<long> Record(List<long> record, IEnumerable<long> owned)
+    {
+        foreach (long sid in owned)
+        {
+            if (!record.Contains(sid))
+            {
+                record.Add(sid);
+            }
+        }
+        return record;
+    }
+
+    /// <summary>
+    /// 图鉴收集的武将：[收集的武将数, [武将sid]]
+    /// </summary>
+    [Section("/game/role/get_extra_user", "card_sid_num")]
+    static ErlType CardRecord(Account a)
+    {
+        List<long> record = Record(a.CardRecord, a.Cards.ConvertAll(c => c.Sid));
+        return Array(new ErlInt(record.Count), new ErlArray(record.ConvertAll(Long).ToArray()));
+    }
+
+    /// <summary>
+    /// 用经验道具升级：props 为 "道具sid,数量,道具sid,数量..."，每个道具加它 propValue 的经验，至多到最高级(RoleExpConfig 倒数第二行)的经验；回复 ok
+    /// </summary>
+    [Request("/game/card_port/up_exp")]
+    ErlType UpExp(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        string[] props = Text(req, "props").Split(',');
+        for (int i = 0; i + 1 < props.Length; i += 2)
+        {
+            long sid = long.Parse(props[i]);
+            int count = int.Parse(props[i + 1]);
+            UseGoods(a, sid, count);
+            card.Exp += count * long.Parse(Tables.Row("Game/ItemConfig", props[i])["propValue"].Split('|')[0].Split('+')[0]);
+        }
+        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
+        card.Exp = Math.Min(card.Exp, long.Parse(levels[levels.Count - 2]["Exp"]));
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 激活阶格：grid_sid 为 "阶格sid,..."，每格花它 RiseStageCellConfig 的铜钱；回复 ok
+    /// </summary>
+    [Request("/game/card_port/star_grid")]
+    ErlType StarGrid(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        foreach (string sid in Text(req, "grid_sid").Split(',', StringSplitOptions.RemoveEmptyEntries))
+        {
+            Dictionary<string, string> cell = Tables.Row("Game/Role/RiseStageCellConfig", sid);
+            if (cell == null || card.StageCells.Contains(long.Parse(sid)))
+            {
+                throw new RefusedException("input_error");
+            }
+            int money = int.Parse(cell["Money"]);
+            if (a.Money < money)
+            {
+                throw new RefusedException("money_not_enough");
+            }
+            a.Money -= money;
+            card.StageCells.Add(long.Parse(sid));
+        }
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 进阶(type 1)或升星(type 2)，吃掉 uids 的武将：[退回的装备, 退回的宝物] 及升星时的 [返还道具]
+    /// </summary>
+    [Request("/game/card_port/up_star")]
+    ErlType UpStar(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        foreach (string uid in Text(req, "uids").Split(',', StringSplitOptions.RemoveEmptyEntries))
+        {
+            Card eaten = Find(a.Cards, uid, c => c.Uid);
+            if (eaten == card)
+            {
+                throw new RefusedException("input_error");
+            }
+            a.Cards.Remove(eaten);
+        }
+        if (Int(req, "type") == 1)
+        {
+            card.Stage++;
+            card.StageCells.Clear();
+            return Array(Array(), Array());
+        }
+        card.Star++;
+        return Array(Array(), Array(), Array());
+    }
+
+    /// <summary>
+    /// 碎片召唤武将：sid 为武将 sid，花它合成表(CompoundConfig，id 同武将)的 CostPropArray；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/exchange_port/exchange")]
+    ErlType Exchange(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> compound = Tables.Row("Game/CompoundConfig", Text(req, "sid"));
+        if (compound == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        string[] costs = compound["CostPropArray"].Split('|');
+        foreach (string cost in costs)
+        {
+            string[] sidCount = cost.Split('+');
+            int have;
+            if (!GoodsOf(a).TryGetValue(long.Parse(sidCount[0]), out have) || have < int.Parse(sidCount[1]))
+            {
+                throw new RefusedException("prop_not_enough");
+            }
+        }
+        foreach (string cost in costs)
+        {
+            string[] sidCount = cost.Split('+');
+            UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+        }
+        List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
+        PushNewFetters(s, a);
+        return Array(CardAward(cards));
+    }
+
+    /// <summary>
+    /// 奖励格式2的武将项 ["card", [[sid, uid], ...]]
+    /// </summary>
+    static ErlType CardAward(List<Card> cards)
+    {
+        return Array(new ErlString("card"), new ErlArray(cards.ConvertAll(c => (ErlType)Array(Long(c.Sid), Long(c.Uid))).ToArray()));
+    }
+
+    /// <summary>
+    /// 凑齐了的新缘分(FetterItemConfig 的 fetterHeroArray 都已拥有)，推送 fetter_list [缘分id]
+    /// </summary>
+    void PushNewFetters(Session s, Account a)
+    {
+        List<ErlType> fresh = new List<ErlType>();
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/Role/FetterItemConfig"))
+        {
+            long id = long.Parse(row["id"]);
+            string[] heroes = row["fetterHeroArray"].Split('+', StringSplitOptions.RemoveEmptyEntries);
+            if (!a.Fetters.Contains(id) && heroes.Length > 0 && System.Array.TrueForAll(heroes, h => a.Cards.Exists(c => c.Sid.ToString() == h)))
+            {
+                a.Fetters.Add(id);
+                fresh.Add(Long(id));
+            }
+        }
+        if (fresh.Count > 0)
+        {
+            s.Push("fetter_list", new ErlArray(fresh.ToArray()));
+        }
+    }
+
+    Lottery LotteryOf(Account a, Dictionary<string, string> config)
+    {
+        long id = long.Parse(config["id"]);
+        Lottery l;
+        if (!a.Lotteries.TryGetValue(id, out l))
+        {
+            l = new Lottery { FreeTime = int.Parse(config["freeTime"]) };
+            a.Lotteries.Add(id, l);
+        }
+        return l;
+    }
+
+    /// <summary>
+    /// 抽奖信息：每个抽奖 [id, 今日次数, 剩余免费次数, 距下次免费秒数, 总次数, 十连次数]
+    /// </summary>
+    [Request("/game/lucky_draw/get_info")]
+    ErlType LotteryInfo(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<ErlType> infos = new List<ErlType>();
+        foreach (Dictionary<string, string> config in Tables.Rows("Game/LotteryConfig"))
+        {
+            Lottery l = LotteryOf(a, config);
+            infos.Add(Array(new ErlString(config["id"]), new ErlInt(l.TodayTime), new ErlInt(l.FreeTime), new ErlInt((int)Math.Max(0, l.NextFree - Now())),
+                new ErlInt(l.SumTime), new ErlInt(l.SumTenTimes)));
+        }
+        return new ErlArray(infos.ToArray());
+    }
+
+    /// <summary>
+    /// 抽奖：id 为 LotteryConfig 的 id，choose 为 1 免费、2 资源一次、3 资源十次、4 道具一次；铜钱抽(类型1、3)花铜钱，
+    /// 其余花元宝；抽到的武将依次取自武将表。回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/lucky_draw/execute")]
+    ErlType LotteryExecute(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id"));
+        if (config == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        Lottery l = LotteryOf(a, config);
+        int choose = Int(req, "choose");
+        int times = choose == 3 ? 10 : 1;
+        bool coin = config["type"] == "1" || config["type"] == "3";
+        if (choose == 1)
+        {
+            if (l.FreeTime <= 0 || l.NextFree > Now())
+            {
+                throw new RefusedException("no_free_time");
+            }
+            l.FreeTime--;
+            l.NextFree = Now() + int.Parse(config["cd"]);
+        }
+        else if (choose == 4)
+        {
+            UseGoods(a, long.Parse(config["itemId"]), 1);
+        }
+        else
+        {
+            int cost = int.Parse(config[times == 10 ? "tenCost" : "onceCost"]);
+            if ((coin ? a.Money : a.Rmb) < cost)
+            {
+                throw new RefusedException(coin ? "money_not_enough" : "rmb_not_enough");
+            }
+            if (coin)
+            {
+                a.Money -= cost;
+            }
+            else
+            {
+                a.Rmb -= cost;
+            }
+        }
+        List<Dictionary<string, string>> pool = Tables.Rows("Game/Role/RoleConfig");
+        List<Card> cards = new List<Card>();
+        for (int i = 0; i < times; i++)
+        {
+            cards.Add(AddCard(a, long.Parse(pool[(l.SumTime + i) % pool.Count]["id"])));
+        }
+        l.TodayTime += times;
+        l.SumTime += times;
+        if (times == 10)
+        {
+            l.SumTenTimes++;
+        }
+        PushNewFetters(s, a);
+        return Array(CardAward(cards));
+    }
+
+    /// <summary>
+    /// 已解锁的宝物图鉴：[宝物sid]
+    /// </summary>
+    [Request("/game/card_port/get_treasure_record")]
+    ErlType TreasureRecord(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return new ErlArray(Record(a.TreasureRecord, a.Treasures.ConvertAll(t => t.Sid)).ConvertAll(Long).ToArray());
+    }
+}
