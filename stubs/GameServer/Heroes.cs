@@ -115,7 +115,7 @@ public partial class GameWorld
     /// <summary>
     /// 图鉴收集的武将：[收集的武将数, [武将sid]]
     /// </summary>
-    [Section("/game/role/get_extra_user", "card_sid_num")]
+    [UserSection("card_sid_num", "/game/role/get_extra_user")]
     static ErlType CardRecord(Account a)
     {
         List<long> record = Record(a.CardRecord, a.Cards.ConvertAll(c => c.Sid));
