@@ -45,17 +45,15 @@ public class RequestAttribute : Attribute
 }
 
 /// <summary>
-/// A module's [name, value] pair in a reply made of such pairs (role/get_user ...): a method of GameWorld, taking the account, marked with the path and the name
+/// A section of the role's data in /game/role/get_user ("role", "castle", "storage" ...): a method of GameWorld taking the account
 /// </summary>
-[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-public class SectionAttribute : Attribute
+[AttributeUsage(AttributeTargets.Method)]
+public class UserSectionAttribute : Attribute
 {
-    public readonly string Path;
     public readonly string Name;
 
-    public SectionAttribute(string path, string name)
+    public UserSectionAttribute(string name)
     {
-        Path = path;
         Name = name;
     }
 }
@@ -67,7 +65,7 @@ public partial class GameWorld
     readonly Dictionary<string, string> settings;
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
     readonly Dictionary<string, Handler> handlers;
-    readonly Dictionary<SectionAttribute, MethodInfo> sections = new Dictionary<SectionAttribute, MethodInfo>();
+    readonly Dictionary<string, MethodInfo> sections = new Dictionary<string, MethodInfo>();
     readonly long startTime = Now();
     long lastUid;
     int lastCastlePoint;
@@ -83,7 +81,7 @@ public partial class GameWorld
             { "/game/create_role", CreateRole },
             { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
             { "/game/role/get_castle_point", SelectCountry },
-            { "/game/role/get_user", (s, req) => Sections(s, "/game/role/get_user", Array(new ErlString("role"), RoleInfo(Role(s)))) },
+            { "/game/role/get_user", UserInfo },
             { "/game/role/get_extra_user", (s, req) => Array() },
             { "/game/role/get_data", (s, req) => Array() },
             { "/game/shop/get", Shop },
@@ -93,13 +91,14 @@ public partial class GameWorld
         };
         foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         {
+            UserSectionAttribute section = method.GetCustomAttribute<UserSectionAttribute>();
+            if (section != null)
+            {
+                sections.Add(section.Name, method);
+            }
             foreach (RequestAttribute request in method.GetCustomAttributes<RequestAttribute>())
             {
                 handlers.Add(request.Path, (Handler)(method.IsStatic ? method.CreateDelegate(typeof(Handler)) : method.CreateDelegate(typeof(Handler), this)));
-            }
-            foreach (SectionAttribute section in method.GetCustomAttributes<SectionAttribute>())
-            {
-                sections.Add(section, method);
             }
         }
     }
@@ -210,8 +209,22 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 角色数据：[[段名, 段数据], ...]，每段由一个 UserSection 方法从账号状态生成
+    /// </summary>
+    ErlType UserInfo(Session s, ErlKVMessage req)
+    {
+        List<ErlType> list = new List<ErlType>();
+        foreach (KeyValuePair<string, MethodInfo> section in sections)
+        {
+            list.Add(Array(new ErlString(section.Key), (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) })));
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
     /// 角色信息，次序同客户端 PlayerModel.InitUserInfo
     /// </summary>
+    [UserSection("role")]
     static ErlType RoleInfo(Account a)
     {
         int[] numbers =
@@ -223,22 +236,6 @@ public partial class GameWorld
         foreach (int n in numbers)
         {
             values.Add(new ErlInt(n));
-        }
-        return new ErlArray(values.ToArray());
-    }
-
-    /// <summary>
-    /// The reply of a path made of [name, value] pairs: the given pairs, then the modules' sections for the path
-    /// </summary>
-    ErlType Sections(Session s, string path, params ErlType[] pairs)
-    {
-        List<ErlType> values = new List<ErlType>(pairs);
-        foreach (KeyValuePair<SectionAttribute, MethodInfo> section in sections)
-        {
-            if (section.Key.Path == path)
-            {
-                values.Add(Array(new ErlString(section.Key.Name), (ErlType)section.Value.Invoke(this, new object[] { Role(s) })));
-            }
         }
         return new ErlArray(values.ToArray());
     }

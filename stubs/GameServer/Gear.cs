@@ -77,7 +77,7 @@ public partial class GameWorld
     /// <summary>
     /// 仓库：[装备, 道具, 武将, 宝物, 坐骑, 坐骑装备]，穿戴着的装备、宝物、坐骑在武将身上
     /// </summary>
-    [Section("/game/role/get_user", "storage")]
+    [UserSection("storage")]
     static ErlType Storage(Account a)
     {
         List<ErlType> equipment = new List<ErlType>(), cards = new List<ErlType>(), treasures = new List<ErlType>(), mounts = new List<ErlType>();
@@ -255,7 +255,7 @@ public partial class GameWorld
     /// <summary>
     /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊], 0, [伤兵]], 状态]
     /// </summary>
-    [Section("/game/role/get_user", "garray")]
+    [UserSection("garray")]
     static ErlType Garrays(Account a)
     {
         List<ErlType> garrays = new List<ErlType>();
