@@ -218,6 +218,51 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 武将穿上装备（同部位原来的回背包）；回复 ok
+    /// </summary>
+    [Request("/game/equipment/put_equipment")]
+    ErlType PutEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        GearItem equipment = Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid);
+        if (equipment.Wearer != 0)
+        {
+            throw new RefusedException("equipment_used");
+        }
+        GearItem old = a.Equipment.Find(e => e.Wearer == card.Uid && Part(e) == Part(equipment));
+        if (old != null)
+        {
+            old.Wearer = 0;
+        }
+        equipment.Wearer = card.Uid;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 武将卸下 index 部位的装备；回复 ok
+    /// </summary>
+    [Request("/game/equipment/off_equipment")]
+    ErlType OffEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        int part = Int(req, "index");
+        GearItem equipment = a.Equipment.Find(e => e.Wearer == card.Uid && Part(e) == part);
+        if (equipment == null)
+        {
+            throw new RefusedException("uid_error");
+        }
+        equipment.Wearer = 0;
+        return new ErlAtom("ok");
+    }
+
+    static int Part(GearItem equipment)
+    {
+        return int.Parse(Tables.Row("Game/Equipment/EquipConfig", equipment.Sid.ToString())["equipPart"]);
+    }
+
+    /// <summary>
     /// 武将骑上坐骑（原来骑的回背包）；回复 ok
     /// </summary>
     [Request("/game/mount_port/put_mount")]
