@@ -144,7 +144,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 激活阶格：grid_sid 为 "阶格sid,..."，每格花它 RiseStageCellConfig 的铜钱；回复 ok
+    /// 激活阶格：grid_sid 为 "阶格sid,..."，每格花它 RiseStageCellConfig 的铜钱与道具；回复 ok
     /// </summary>
     [Request("/game/card_port/star_grid")]
     ErlType StarGrid(Session s, ErlKVMessage req)
@@ -162,6 +162,11 @@ public partial class GameWorld
             if (a.Money < money)
             {
                 throw new RefusedException("money_not_enough");
+            }
+            foreach (string cost in cell["CostPropArray"].Split('|', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] sidCount = cost.Split('+');
+                UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
             }
             a.Money -= money;
             card.StageCells.Add(long.Parse(sid));
@@ -237,9 +242,9 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 凑齐了的新缘分(FetterItemConfig 的 fetterHeroArray 都已拥有)，推送 fetter_list [缘分id]
+    /// 凑齐了的新缘分(FetterItemConfig 的 fetterHeroArray 都已拥有)，记入角色的缘分
     /// </summary>
-    void PushNewFetters(Session s, Account a)
+    static List<ErlType> NewFetters(Account a)
     {
         List<ErlType> fresh = new List<ErlType>();
         foreach (Dictionary<string, string> row in Tables.Rows("Game/Role/FetterItemConfig"))
@@ -252,13 +257,32 @@ public partial class GameWorld
                 fresh.Add(Long(id));
             }
         }
+        return fresh;
+    }
+
+    /// <summary>
+    /// 得到武将后凑齐的新缘分，推送 fetter_list [缘分id]
+    /// </summary>
+    static void PushNewFetters(Session s, Account a)
+    {
+        List<ErlType> fresh = NewFetters(a);
         if (fresh.Count > 0)
         {
             s.Push("fetter_list", new ErlArray(fresh.ToArray()));
         }
     }
 
-    Lottery LotteryOf(Account a, Dictionary<string, string> config)
+    /// <summary>
+    /// 已激活的缘分：[缘分id]
+    /// </summary>
+    [UserSection("card_fetter", "/game/role/get_extra_user")]
+    static ErlType CardFetters(Account a)
+    {
+        NewFetters(a);
+        return new ErlArray(a.Fetters.ConvertAll(Long).ToArray());
+    }
+
+    static Lottery LotteryOf(Account a, Dictionary<string, string> config)
     {
         long id = long.Parse(config["id"]);
         Lottery l;
@@ -276,7 +300,15 @@ public partial class GameWorld
     [Request("/game/lucky_draw/get_info")]
     ErlType LotteryInfo(Session s, ErlKVMessage req)
     {
-        Account a = Role(s);
+        return LotteryInfo(Role(s));
+    }
+
+    /// <summary>
+    /// 登录时的酒馆招募信息，同 get_info
+    /// </summary>
+    [UserSection("ld", "/game/role/get_data")]
+    static ErlType LotteryInfo(Account a)
+    {
         List<ErlType> infos = new List<ErlType>();
         foreach (Dictionary<string, string> config in Tables.Rows("Game/LotteryConfig"))
         {
@@ -288,8 +320,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 抽奖：id 为 LotteryConfig 的 id，choose 为 1 免费、2 资源一次、3 资源十次、4 道具一次；铜钱抽(类型1、3)花铜钱，
-    /// 其余花元宝；抽到的武将依次取自武将表。回复奖励格式2的列表
+    /// 招募武将：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝)，choose 为 1 免费、2 资源一次、
+    /// 3 资源十次、4 道具一次；抽到的武将依次取自武将表。回复奖励格式2的列表
     /// </summary>
     [Request("/game/lucky_draw/execute")]
     ErlType LotteryExecute(Session s, ErlKVMessage req)
@@ -300,10 +332,14 @@ public partial class GameWorld
         {
             throw new RefusedException("input_error");
         }
+        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "6")
+        {
+            throw new RefusedException("input_error");
+        }
         Lottery l = LotteryOf(a, config);
         int choose = Int(req, "choose");
         int times = choose == 3 ? 10 : 1;
-        bool coin = config["type"] == "1" || config["type"] == "3";
+        bool coin = config["type"] == "1";
         if (choose == 1)
         {
             if (l.FreeTime <= 0 || l.NextFree > Now())
