@@ -29,10 +29,23 @@ public partial class Account
     public List<GearItem> Treasures = new List<GearItem>();
     public List<GearItem> Mounts = new List<GearItem>();
 
+    public Dictionary<int, Garray> Garrays = new Dictionary<int, Garray>();
+
     /// <summary>
-    /// 编队 gid → 6 个阵位上的 [武将 uid, 带兵数]（0 为空位）
+    /// 驻守主城的编队 gid，0 为没有
     /// </summary>
-    public Dictionary<int, long[][]> Garrays = new Dictionary<int, long[][]>();
+    public int GarrisonGid;
+}
+
+/// <summary>
+/// 一个编队：6 个阵位上的 [武将 uid, 带兵数]（0 为空位）、器械 sid、两个锦囊 sid、是否自动补兵
+/// </summary>
+public class Garray
+{
+    public long[][] Positions = { new long[2], new long[2], new long[2], new long[2], new long[2], new long[2] };
+    public long Armament;
+    public long[] Skills = new long[2];
+    public bool AutoSupply;
 }
 
 public partial class GameWorld
@@ -314,28 +327,25 @@ public partial class GameWorld
     static ErlType GarrayInfo(Account a, int gid)
     {
         List<ErlType> positions = new List<ErlType>();
-        foreach (long[] position in Garray(a, gid))
+        Garray garray = Garray(a, gid);
+        foreach (long[] position in garray.Positions)
         {
             positions.Add(Array(Long(position[0]), new ErlInt((int)position[1])));
         }
-        ErlType value = Array(new ErlArray(positions.ToArray()), new ErlInt(0), Array(), new ErlInt(0), Array());
+        ErlType value = Array(new ErlArray(positions.ToArray()), Long(garray.Armament), Array(Long(garray.Skills[0]), Long(garray.Skills[1])), new ErlInt(0), Array());
         return Array(new ErlInt(gid), value, new ErlInt((int)FormationServerState.Idle));
     }
 
-    static long[][] Garray(Account a, int gid)
+    static Garray Garray(Account a, int gid)
     {
         if (Tables.Row("Game/FormationConfig", (gid - 1).ToString()) == null)
         {
             throw new RefusedException("garray_error");
         }
-        long[][] garray;
+        Garray garray;
         if (!a.Garrays.TryGetValue(gid, out garray))
         {
-            garray = new long[6][];
-            for (int i = 0; i < garray.Length; i++)
-            {
-                garray[i] = new long[2];
-            }
+            garray = new Garray();
             a.Garrays.Add(gid, garray);
         }
         return garray;
@@ -346,9 +356,9 @@ public partial class GameWorld
     /// </summary>
     static int GarrayOf(Account a, long cardUid)
     {
-        foreach (KeyValuePair<int, long[][]> garray in a.Garrays)
+        foreach (KeyValuePair<int, Garray> garray in a.Garrays)
         {
-            foreach (long[] position in garray.Value)
+            foreach (long[] position in garray.Value.Positions)
             {
                 if (position[0] == cardUid)
                 {
@@ -388,7 +398,7 @@ public partial class GameWorld
         {
             throw new RefusedException("card_in_garray");
         }
-        foreach (long[] other in Garray(a, from == 0 ? Int(req, "gid") : from))
+        foreach (long[] other in Garray(a, from == 0 ? Int(req, "gid") : from).Positions)
         {
             if (other[0] == card.Uid)
             {
@@ -408,23 +418,30 @@ public partial class GameWorld
     {
         Account a = Role(s);
         int gid = Int(req, "gid");
-        long[] one = Position(a, gid, Int(req, "pos1")), other = Position(a, gid, Int(req, "pos2"));
+        Swap(Position(a, gid, Int(req, "pos1")), Position(a, gid, Int(req, "pos2")));
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 两个阵位互换武将与兵数
+    /// </summary>
+    static void Swap(long[] one, long[] other)
+    {
         long[] kept = (long[])one.Clone();
         one[0] = other[0];
         one[1] = other[1];
         other[0] = kept[0];
         other[1] = kept[1];
-        return new ErlAtom("ok");
     }
 
     static long[] Position(Account a, int gid, int index)
     {
-        long[][] garray = Garray(a, gid);
-        if (index < 1 || index > garray.Length)
+        long[][] positions = Garray(a, gid).Positions;
+        if (index < 1 || index > positions.Length)
         {
             throw new RefusedException("garray_error");
         }
-        return garray[index - 1];
+        return positions[index - 1];
     }
 
     /// <summary>
@@ -434,11 +451,11 @@ public partial class GameWorld
     ErlType SetSoldiers(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        long[][] garray = Garray(a, Int(req, "gid"));
+        long[][] positions = Garray(a, Int(req, "gid")).Positions;
         string[] values = Text(req, "uid_nums").Split(',');
         for (int i = 0; i + 1 < values.Length; i += 4)
         {
-            foreach (long[] position in garray)
+            foreach (long[] position in positions)
             {
                 if (position[0].ToString() == values[i])
                 {
@@ -447,5 +464,93 @@ public partial class GameWorld
             }
         }
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 阵位（从 1 起）上的武将换到另一队（或同队）的阵位上，那里的武将换过来；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/change_seat")]
+    ErlType ChangeSeat(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Swap(Position(a, Int(req, "gid"), Int(req, "index")), Position(a, Int(req, "tgid"), Int(req, "to_index")));
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 编队带上器械 sid（0 为卸下）；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/change_ordnance")]
+    ErlType ChangeOrdnance(Session s, ErlKVMessage req)
+    {
+        Garray(Role(s), Int(req, "gid")).Armament = Int(req, "sid");
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 编队第 index 个（从 1 起）锦囊换成 sid（0 为卸下）；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/set_skill36")]
+    ErlType SetSkill36(Session s, ErlKVMessage req)
+    {
+        long[] skills = Garray(Role(s), Int(req, "gid")).Skills;
+        int index = Int(req, "index");
+        if (index < 1 || index > skills.Length)
+        {
+            throw new RefusedException("garray_error");
+        }
+        skills[index - 1] = Int(req, "sid");
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 编队自动补兵开（v 1）关（v 0）；回复 ok
+    /// </summary>
+    [Request("/game/garray_port/set_auto_add_soldier")]
+    ErlType SetAutoAddSoldier(Session s, ErlKVMessage req)
+    {
+        Garray(Role(s), Int(req, "gid")).AutoSupply = Int(req, "v") == 1;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 主城驻守：[驻守的编队 gid, [来驻守的盟友 [uid, 名字, 阵位, 战力]]]；这里没有盟友来驻守
+    /// </summary>
+    [UserSection("garrison")]
+    static ErlType Garrison(Account a)
+    {
+        return Array(new ErlInt(a.GarrisonGid), Array());
+    }
+
+    [Request("/game/garrison_port/get_garrison")]
+    ErlType GetGarrison(Session s, ErlKVMessage req)
+    {
+        return Garrison(Role(s));
+    }
+
+    /// <summary>
+    /// 编队驻守主城（须有武将上阵，否则 garray_error，客户端随即重取该队）；回复 ok
+    /// </summary>
+    [Request("/game/garrison_port/up_garray")]
+    ErlType UpGarray(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int gid = Int(req, "gid");
+        if (System.Array.TrueForAll(Garray(a, gid).Positions, p => p[0] == 0))
+        {
+            throw new RefusedException("garray_error");
+        }
+        a.GarrisonGid = gid;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 撤下驻守的编队；回复 ok
+    /// </summary>
+    [Request("/game/garrison_port/down_garray")]
+    ErlType DownGarray(Session s, ErlKVMessage req)
+    {
+        Role(s).GarrisonGid = 0;
+        return new ErlAtom("ok");
     }
 }
