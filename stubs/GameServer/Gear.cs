@@ -379,13 +379,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），从 already_gid 队来时离开原队；回复 ok
+    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；回复 ok
     /// </summary>
     [Request("/game/garray_port/change_card")]
     ErlType ChangeCard(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        long[] position = Position(a, Int(req, "gid"), Int(req, "index"));
+        int gid = Int(req, "gid");
+        long[] position = Position(a, gid, Int(req, "index"));
         string uid = Text(req, "card_uid");
         if (uid == "0")
         {
@@ -394,11 +395,11 @@ public partial class GameWorld
         }
         Card card = Find(a.Cards, uid, c => c.Uid);
         int from = GarrayOf(a, card.Uid);
-        if (from != 0 && (req.getValue("already_gid") == null || from != Int(req, "already_gid")))
+        if (from != 0 && from != gid && (req.getValue("already_gid") == null || from != Int(req, "already_gid")))
         {
             throw new RefusedException("card_in_garray");
         }
-        foreach (long[] other in Garray(a, from == 0 ? Int(req, "gid") : from).Positions)
+        foreach (long[] other in Garray(a, from == 0 ? gid : from).Positions)
         {
             if (other[0] == card.Uid)
             {
