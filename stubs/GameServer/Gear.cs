@@ -276,20 +276,54 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 武将佩戴宝物（原来佩戴的回背包）；回复 ok
+    /// </summary>
+    [Request("/game/treasure/put_treasure")]
+    ErlType PutTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return PutOn(a.Treasures, Find(a.Cards, Text(req, "card_uid"), c => c.Uid), Text(req, "treasure_uid"), "treasure_used");
+    }
+
+    /// <summary>
+    /// 武将卸下宝物；回复 ok
+    /// </summary>
+    [Request("/game/treasure/off_treasure")]
+    ErlType OffTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        GearItem treasure = a.Treasures.Find(t => t.Wearer == card.Uid);
+        if (treasure == null)
+        {
+            throw new RefusedException("uid_error");
+        }
+        treasure.Wearer = 0;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
     /// 武将骑上坐骑（原来骑的回背包）；回复 ok
     /// </summary>
     [Request("/game/mount_port/put_mount")]
     ErlType PutMount(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
-        GearItem mount = Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid);
-        if (mount.Wearer != 0)
+        return PutOn(a.Mounts, Find(a.Cards, Text(req, "card_uid"), c => c.Uid), Text(req, "mount_uid"), "mount_used");
+    }
+
+    /// <summary>
+    /// 武将佩上宝物或骑上坐骑（一个武将只一件，原来的回背包；别人身上的不能拿）
+    /// </summary>
+    static ErlType PutOn(List<GearItem> items, Card card, string uid, string usedCode)
+    {
+        GearItem item = Find(items, uid, i => i.Uid);
+        if (item.Wearer != 0)
         {
-            throw new RefusedException("mount_used");
+            throw new RefusedException(usedCode);
         }
-        a.Mounts.ForEach(m => m.Wearer = m.Wearer == card.Uid ? 0 : m.Wearer);
-        mount.Wearer = card.Uid;
+        items.ForEach(i => i.Wearer = i.Wearer == card.Uid ? 0 : i.Wearer);
+        item.Wearer = card.Uid;
         return new ErlAtom("ok");
     }
 
@@ -311,7 +345,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊], 0, [伤兵]], 状态]
+    /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊，末尾没带的不发], 0, [伤兵]], 状态]
     /// </summary>
     [UserSection("garray")]
     static ErlType Garrays(Account a)
@@ -332,7 +366,12 @@ public partial class GameWorld
         {
             positions.Add(Array(Long(position[0]), new ErlInt((int)position[1])));
         }
-        ErlType value = Array(new ErlArray(positions.ToArray()), Long(garray.Armament), Array(Long(garray.Skills[0]), Long(garray.Skills[1])), new ErlInt(0), Array());
+        List<ErlType> skills = new List<ErlType>();
+        for (int i = garray.Skills.Length; i > 0 && (skills.Count > 0 || garray.Skills[i - 1] != 0); i--)
+        {
+            skills.Insert(0, Long(garray.Skills[i - 1]));
+        }
+        ErlType value = Array(new ErlArray(positions.ToArray()), Long(garray.Armament), new ErlArray(skills.ToArray()), new ErlInt(0), Array());
         return Array(new ErlInt(gid), value, new ErlInt((int)FormationServerState.Idle));
     }
 
