@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 武将卡：配置 sid、唯一 uid、经验
 /// </summary>
-public class Card
+public partial class Card
 {
     public long Sid;
     public long Uid;
@@ -345,7 +345,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊，末尾没带的不发], 0, [伤兵]], 状态]
+    /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊，末尾没带的不发], 0, [伤兵], 自动补兵], 状态]
     /// </summary>
     [UserSection("garray")]
     static ErlType Garrays(Account a)
@@ -371,7 +371,7 @@ public partial class GameWorld
         {
             skills.Insert(0, Long(garray.Skills[i - 1]));
         }
-        ErlType value = Array(new ErlArray(positions.ToArray()), Long(garray.Armament), new ErlArray(skills.ToArray()), new ErlInt(0), Array());
+        ErlType value = Array(new ErlArray(positions.ToArray()), Long(garray.Armament), new ErlArray(skills.ToArray()), new ErlInt(0), Array(), new ErlInt(garray.AutoSupply ? 1 : 0));
         return Array(new ErlInt(gid), value, new ErlInt((int)FormationServerState.Idle));
     }
 
