@@ -19,7 +19,7 @@ public class BattleReportNet : GameNetBase
     }
 
     /// <summary>
-    /// 取 uid 大于 maxUid 的战报（与邮件同格式），放入 MailModel.BattleReportList
+    /// 取 uid 大于 maxUid 的战报，每封 [战报邮件, 战斗数据]（同 GetReportDetail），战斗数据作附件，放入 MailModel.BattleReportList
     /// </summary>
     public void GetAllReports(string maxUid, CallBack callback)
     {
@@ -29,8 +29,10 @@ public class BattleReportNet : GameNetBase
         {
             for (int i = 0; i < erlArray.Value.Length; i++)
             {
+                ErlArray report = erlArray.Value[i] as ErlArray;
                 MailData mailData = new MailData();
-                mailData.ParseData(erlArray.Value[i] as ErlArray);
+                mailData.ParseData(report.Value[0] as ErlArray);
+                mailData.Attachment = report.Value[1] as ErlArray;
                 MailModel.Instance.AddMail(mailData);
             }
             MailModel.Instance.BattleReportList = MailModel.Instance.BattleReportList.OrderByDescending(v => v.Uid).ToList();

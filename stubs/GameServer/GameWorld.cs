@@ -67,7 +67,7 @@ public partial class GameWorld
             { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
             { "/game/role/get_castle_point", SelectCountry },
             { "/game/role/get_user", (s, req) => Array(Array(new ErlString("role"), RoleInfo(Role(s)))) },
-            { "/game/role/get_extra_user", (s, req) => Array() },
+            { "/game/role/get_extra_user", ExtraUser },
             { "/game/role/get_data", (s, req) => Array() },
             { "/game/shop/get", Shop },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },

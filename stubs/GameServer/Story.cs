@@ -1,0 +1,155 @@
+// Stand-in for the game's server: the tutorial step (drama), the story scenes seen, the battle reports and sharing of a role.
+using System.Collections.Generic;
+
+public partial class Account
+{
+    /// <summary>
+    /// The tutorial step the server keeps; the steps below 10000 run before a role exists and are never sent
+    /// (GuideView.OnGuideComplete), so a role starts at 10000
+    /// </summary>
+    public long GuideStep = 10000;
+    public List<long> StoriesSeen = new List<long>();
+    public List<BattleReport> BattleReports = new List<BattleReport>();
+}
+
+/// <summary>
+/// A battle report: the mail the report list shows and the fight's detail (the battle data that a replay plays)
+/// </summary>
+public class BattleReport
+{
+    public long Uid;
+    public ErlArray Mail;
+    public ErlArray Detail;
+}
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// The role's part "new_guide" of the extra information: [step]
+    /// </summary>
+    [ExtraUser("new_guide")]
+    static ErlType NewGuide(Account a)
+    {
+        return Array(new ErlString(a.GuideStep.ToString()));
+    }
+
+    [Request("/game/drama/get_newbie_guide")]
+    ErlType GetGuideStep(Session s, ErlKVMessage req)
+    {
+        return NewGuide(Role(s));
+    }
+
+    [Request("/game/drama/set_newbie_guide")]
+    ErlType SetGuideStep(Session s, ErlKVMessage req)
+    {
+        Account account = Role(s);
+        long step;
+        if (!long.TryParse(Text(req, "save"), out step))
+        {
+            throw new RefusedException("input_error");
+        }
+        account.GuideStep = step;
+        return Array();
+    }
+
+    /// <summary>
+    /// The story scenes seen: [sid, ...]
+    /// </summary>
+    [Request("/game/story/get_progress")]
+    ErlType GetStoryProgress(Session s, ErlKVMessage req)
+    {
+        List<ErlType> sids = new List<ErlType>();
+        foreach (long sid in Role(s).StoriesSeen)
+        {
+            sids.Add(new ErlString(sid.ToString()));
+        }
+        return new ErlArray(sids.ToArray());
+    }
+
+    /// <summary>
+    /// Records the story scenes seen, "sid,sid,..."
+    /// </summary>
+    [Request("/game/story/set_progress")]
+    ErlType SetStoryProgress(Session s, ErlKVMessage req)
+    {
+        Account account = Role(s);
+        List<long> sids = new List<long>();
+        foreach (string text in Text(req, "sids").Split(','))
+        {
+            long sid;
+            if (!long.TryParse(text, out sid) || Tables.Row("Game/GameStory/GameStoryConfig", text) == null)
+            {
+                throw new RefusedException("input_error");
+            }
+            sids.Add(sid);
+        }
+        foreach (long sid in sids)
+        {
+            if (!account.StoriesSeen.Contains(sid))
+            {
+                account.StoriesSeen.Add(sid);
+            }
+        }
+        return Array();
+    }
+
+    long lastReportUid;
+
+    /// <summary>
+    /// A fight's report for the role (from the module whose fight it was): the mail [uid, sender, source 10 (fight),
+    /// theme, content, state, flag, start time, end time, attachment state] and the detail, with the push battle_report
+    /// </summary>
+    public void AddBattleReport(Session s, Account a, string sender, ErlArray theme, ErlArray detail)
+    {
+        long now = Now();
+        BattleReport report = new BattleReport { Uid = ++lastReportUid, Detail = detail };
+        report.Mail = Array(new ErlString(report.Uid.ToString()), new ErlString(sender), new ErlInt(10), theme, Array(),
+            new ErlInt(0), new ErlInt(0), new ErlInt((int)now), new ErlInt(0), new ErlInt(0));
+        a.BattleReports.Add(report);
+        s.Push("battle_report", Array());
+    }
+
+    /// <summary>
+    /// The reports newer than max: [[mail, detail], ...]
+    /// </summary>
+    [Request("/game/battle_report/get_reports")]
+    ErlType GetBattleReports(Session s, ErlKVMessage req)
+    {
+        long max;
+        if (!long.TryParse(Text(req, "max"), out max))
+        {
+            throw new RefusedException("input_error");
+        }
+        List<ErlType> reports = new List<ErlType>();
+        foreach (BattleReport report in Role(s).BattleReports)
+        {
+            if (report.Uid > max)
+            {
+                reports.Add(Array(report.Mail, report.Detail));
+            }
+        }
+        return new ErlArray(reports.ToArray());
+    }
+
+    /// <summary>
+    /// One report of a role (shared in chat): [mail, detail]
+    /// </summary>
+    [Request("/game/battle_report/get_report")]
+    ErlType GetBattleReport(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        string roleUid = Text(req, "role_uid"), uid = Text(req, "uid");
+        foreach (Account account in accounts.Values)
+        {
+            if (account.HasRole && account.Uid.ToString() == roleUid)
+            {
+                BattleReport report = account.BattleReports.Find(r => r.Uid.ToString() == uid);
+                if (report != null)
+                {
+                    return Array(report.Mail, report.Detail);
+                }
+            }
+        }
+        throw new RefusedException("no_report");
+    }
+}
