@@ -48,6 +48,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
     }
 
     private BattleManager _bm;
+    private bool _isDuel;
     private long _leftShow, _rightShow, _weaponCrash, _clop, _whinny, _leftRoar, _rightRoar;
 
     public void ChangeBackGround()
@@ -88,6 +89,9 @@ public class DemoCinemaBridge : BaseCineamBridge {
                 AudioManager audioMg = YKApplication.Instance.GetManager<AudioManager>();
                 audioMg.RemoveFromSelfCrlAudioSource(transform.Find("FightA").GetComponent<AudioSource>());
                 audioMg.RemoveFromSelfCrlAudioSource(transform.Find("FightB").GetComponent<AudioSource>());
+            }
+            if (_isDuel) {
+                _bm.Battle.Scene.DispatchEvent(EBattleEvent.EndSolo);
             }
             _bm.Battle.Scene.DispatchEvent(EBattleEvent.ShowCardView);
             if (_bm.Battle.BattleType != EBattleType.ArenaCounter)
@@ -265,6 +269,9 @@ public class DemoCinemaBridge : BaseCineamBridge {
                 _bm.Pause = true;
                 UseHightResArmyTexture(true);
             }
+            if (_isDuel) {
+                _bm.Battle.Scene.DispatchEvent(EBattleEvent.StartSolo);
+            }
         }
     }
 
@@ -396,6 +403,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
                     return;
                 }
                 _bm.Battle.Scene.AddEvent(EBattleEvent.DuelPass, _onPass);
+                _isDuel = true;
                 if (actor.gameObject.name == "Actor_dantiao_b")
                 {
                     actor.ActorID = "MyTeamUid@" + duelPlayers[0].Data.Uid;               

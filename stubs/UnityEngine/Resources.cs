@@ -8,7 +8,8 @@ namespace UnityEngine
     /// <summary>
     /// Resources/&lt;path&gt;.prefab is a view (see ViewLoader); .txt/.bytes/.json/.csv/.xml is a TextAsset.
     /// Art that is not here (Sprite, Texture, Material, Font, AudioClip, AnimationClip ...) loads as a blank
-    /// placeholder named after the path; a missing view or text gives null, like Unity.
+    /// placeholder named after the path; a missing view or text gives null, like Unity. Loaded with no type, a blank
+    /// sound file (.ogg) here loads as a placeholder AudioClip.
     /// </summary>
     public static class Resources
     {
@@ -123,6 +124,10 @@ namespace UnityEngine
                     {
                         return new TextAsset(File.ReadAllBytes(file)) { name = name };
                     }
+                }
+                if (any && Locate(path + ".ogg") != null)
+                {
+                    return Placeholder(typeof(AudioClip), name);
                 }
                 return null;
             }
