@@ -269,7 +269,7 @@ public class BattleManager : MonoBehaviour
                     resManager.PoolMg.CacheObjToPool(path);
                 }
             }
-            battleBehavior = _battle.Attackers[i].BattleBehaviors[EBehaviorType.Skill] as BattleBehavior;
+            battleBehavior = _battle.Attackers[i].BattleBehaviors[EBehaviorType.SuperSkill] as BattleBehavior;
             if (battleBehavior != default(BattleBehavior))
             {
                 foreach (var path in battleBehavior.Config.Assets)
@@ -299,7 +299,7 @@ public class BattleManager : MonoBehaviour
                         resManager.PoolMg.CacheObjToPool(path);
                     }
                 }
-                battleBehavior = _battle.Defensers[i][j].BattleBehaviors[EBehaviorType.Skill] as BattleBehavior;
+                battleBehavior = _battle.Defensers[i][j].BattleBehaviors[EBehaviorType.SuperSkill] as BattleBehavior;
                 if (battleBehavior != default(BattleBehavior))
                 {
                     foreach (var path in battleBehavior.Config.Assets)

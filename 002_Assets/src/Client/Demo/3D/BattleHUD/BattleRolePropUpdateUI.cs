@@ -117,11 +117,11 @@ public class BattleRolePropUpdateUI : YoukiaUnity.App.MonoSwitch
 
     private void OnSkillCast(params object[] args)
     {
-        if (m_BattleRole.BattleBehaviors.ContainsKey(EBehaviorType.Skill))
+        if (m_BattleRole.BattleBehaviors.ContainsKey(EBehaviorType.SuperSkill))
         {
             m_skillIcon.fillOrigin = (int)Image.OriginHorizontal.Right;
             m_skillIcon.fillAmount = 0;
-            m_SkillName.text = ((BattleBehavior)m_BattleRole.BattleBehaviors[EBehaviorType.Skill]).Config.describe;
+            m_SkillName.text = ((BattleBehavior)m_BattleRole.BattleBehaviors[EBehaviorType.SuperSkill]).Config.describe;
             m_skillIcon.gameObject.SetActive(true);
             m_skillIcon.DOFillAmount(1, 0.8f).SetDelay(0.1f).OnComplete(() =>
             {

@@ -108,7 +108,7 @@ public class BattleInfoUIComponent : AorUIComponent
             if (!string.IsNullOrEmpty(buff.icon))
             {
                 GameObject item = GameUtils.addChild(m_buffItem, m_leftBuffRoot, true);
-                item.transform.GetComponent<ItemPref>().SetData(buff, isAttack: true);
+                item.transform.GetComponent<ItemPref>().SetData(buff);
             }
         }
 

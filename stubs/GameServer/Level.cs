@@ -1,0 +1,299 @@
+// Stand-in for the game's server: the campaign (duplicate) levels, their fights built from the level's rows, the results checked by replaying the battle.
+using System;
+using System.Collections.Generic;
+using BattleSystem;
+using YoukiaCore;
+
+/// <summary>
+/// A level's record: fights won today, resets bought today, best stars
+/// </summary>
+public class LevelRecord
+{
+    public int Times;
+    public int Resets;
+    public int Stars;
+}
+
+/// <summary>
+/// The fight that waits for its result: the level and the battle data sent
+/// </summary>
+public class PendingFight
+{
+    public long Sid;
+    public int Seed;
+    public ErlArray Data;
+}
+
+public partial class Account
+{
+    public Dictionary<long, LevelRecord> Levels = new Dictionary<long, LevelRecord>();
+    public Dictionary<long, List<int>> StarAwards = new Dictionary<long, List<int>>();
+    public PendingFight Fight;
+}
+
+public partial class GameWorld
+{
+    static readonly Random fightSeeds = new Random();
+
+    /// <summary>
+    /// 关卡信息（登录后 get_data 的 duplicate 段，同 LevelModel.GetInfoFromServer）：[[关卡sid, 0, 次数, 重置次数, 星级]...], [[类型, 值]...]
+    /// </summary>
+    [Request("/game/duplicate_port/get_duplicate_info")]
+    ErlType DuplicateInfo(Session s, ErlKVMessage req)
+    {
+        return Duplicate(Role(s));
+    }
+
+    static ErlType Duplicate(Account a)
+    {
+        List<ErlType> levels = new List<ErlType>();
+        foreach (KeyValuePair<long, LevelRecord> level in a.Levels)
+        {
+            levels.Add(Array(new ErlInt((int)level.Key), new ErlInt(0), new ErlInt(level.Value.Times), new ErlInt(level.Value.Resets), new ErlInt(level.Value.Stars)));
+        }
+        return Array(new ErlArray(levels.ToArray()), Array());
+    }
+
+    /// <summary>
+    /// 章节星级奖励已领取情况（get_data 的 duplicate_star 段，同 LevelModel.PraseStarAwardInfo）：[[章节id, [档位...]]...]
+    /// </summary>
+    [Request("/game/duplicate_port/get_star_award")]
+    ErlType StarAwardInfo(Session s, ErlKVMessage req)
+    {
+        return DuplicateStar(Role(s));
+    }
+
+    static ErlType DuplicateStar(Account a)
+    {
+        List<ErlType> chapters = new List<ErlType>();
+        foreach (KeyValuePair<long, List<int>> chapter in a.StarAwards)
+        {
+            chapters.Add(Array(new ErlInt((int)chapter.Key), new ErlArray(chapter.Value.ConvertAll(i => (ErlType)new ErlInt(i)).ToArray())));
+        }
+        return new ErlArray(chapters.ToArray());
+    }
+
+    /// <summary>
+    /// 名将关卡：今日的名将与换将次数；这里没有名将关
+    /// </summary>
+    [Request("/game/duplicate_port/get_famous_duplicate_info")]
+    ErlType FamousDuplicateInfo(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        return Array();
+    }
+
+    /// <summary>
+    /// 领取章节星级奖励：章节星数够该档位时记下，回奖励列表
+    /// </summary>
+    [Request("/game/duplicate_port/star_award")]
+    ErlType StarAward(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int chapter = Int(req, "chapter"), index = Int(req, "index");
+        Dictionary<string, string> row = Tables.Row("Game/Level/ChapterConfig", chapter.ToString());
+        if (row == null || index < 1 || index > row["StarCountArray"].Split('+').Length)
+        {
+            throw new RefusedException("input_error");
+        }
+        List<int> got;
+        if (!a.StarAwards.TryGetValue(chapter, out got))
+        {
+            a.StarAwards.Add(chapter, got = new List<int>());
+        }
+        if (got.Contains(index))
+        {
+            throw new RefusedException("award_got");
+        }
+        int stars = 0;
+        foreach (KeyValuePair<long, LevelRecord> level in a.Levels)
+        {
+            if (Tables.Row("Game/Level/LevelConfig", level.Key.ToString())["chapterId"] == chapter.ToString())
+            {
+                stars += level.Value.Stars;
+            }
+        }
+        if (stars < int.Parse(row["StarCountArray"].Split('+')[index - 1]))
+        {
+            throw new RefusedException("star_not_enough");
+        }
+        got.Add(index);
+        return Array();
+    }
+
+    /// <summary>
+    /// 重置挑战次数：关卡的次数用完后，按已重置次数扣元宝（LevelConfig.cost），次数清零
+    /// </summary>
+    [Request("/game/duplicate_port/reset_num")]
+    ErlType ResetNum(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> level = Level(Int(req, "sid"));
+        LevelRecord record = Record(a, Int(req, "sid"));
+        string[] costs = level["cost"].Split('+', StringSplitOptions.RemoveEmptyEntries);
+        if (record.Resets >= int.Parse(level["maxResetTimes"]) || record.Resets >= costs.Length)
+        {
+            throw new RefusedException("reset_num_max");
+        }
+        int cost = int.Parse(costs[record.Resets]);
+        if (a.Rmb < cost)
+        {
+            throw new RefusedException("rmb_not_enough");
+        }
+        a.Rmb -= cost;
+        record.Resets++;
+        record.Times = 0;
+        return Array();
+    }
+
+    /// <summary>
+    /// 关卡战斗：关卡开放且今日还有次数时，按关卡表与战斗表生成战斗数据（同 BattleData.Init 读的形状），记下等结果
+    /// </summary>
+    [Request("/game/duplicate_port/fight")]
+    ErlType LevelFight(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int sid = Int(req, "sid");
+        Dictionary<string, string> level = Level(sid);
+        if (level["lastId"] != "0" && !a.Levels.ContainsKey(long.Parse(level["lastId"])))
+        {
+            throw new RefusedException("duplicate_not_open");
+        }
+        if (a.Levels.ContainsKey(sid) && a.Levels[sid].Times >= int.Parse(level["maxTimes"]))
+        {
+            throw new RefusedException("duplicate_num_limit");
+        }
+        int seed;
+        lock (fightSeeds)
+        {
+            seed = fightSeeds.Next(1, int.MaxValue);
+        }
+        ErlArray data = Array(
+            Array(new ErlAtom("seed"), new ErlInt(seed)),
+            Array(new ErlAtom("auto"), new ErlInt(0)),
+            Array(new ErlAtom("fight_role"), Side(0, level["helperSids"], 1, a.Name)),
+            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { Side(1, level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]) })),
+            Array(new ErlAtom("fight_type"), new ErlInt(0)),
+            Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
+        a.Fight = new PendingFight { Sid = sid, Seed = seed, Data = data };
+        return data;
+    }
+
+    /// <summary>
+    /// 战斗结果：按客户端发来的指令重放所等的战斗，胜（0）则记次数与星级（我方阵亡武将越少星越多）：[胜负, 校验, [阵亡数, 奖励, 首通奖励, 次数, 经验]]
+    /// </summary>
+    [Request("/game/match_port/result")]
+    ErlType FightResult(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        ErlByteArray orders = req.getValue("orders") as ErlByteArray;
+        if (a.Fight == null || orders == null)
+        {
+            throw new RefusedException("no_fight");
+        }
+        PendingFight fight = a.Fight;
+        a.Fight = null;
+        ByteBuffer cmd = orders.Value;
+        List<string> cmds = new List<string>();
+        for (int i = 0, n = cmd.readShort(); i < n; i++)
+        {
+            cmds.Add(cmd.readString());
+        }
+        BattleData data = new BattleData();
+        data.Init(fight.Data);
+        BattleScene scene = new BattleScene();
+        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
+        battle.GetExternalAction(cmds);
+        battle.Start();
+        while (!battle.IsEnd)
+        {
+            battle.Update();
+        }
+        if (battle.VictorCamp != 0)
+        {
+            return Array(new ErlInt(1), new ErlString(fight.Seed.ToString()));
+        }
+        int dead = 0;
+        foreach (BattleRole role in battle.Attackers)
+        {
+            if (role.CheckDeath())
+            {
+                dead++;
+            }
+        }
+        LevelRecord record = Record(a, fight.Sid);
+        record.Times++;
+        record.Stars = Math.Max(record.Stars, dead == 0 ? 3 : dead == 1 ? 2 : 1);
+        return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(record.Times), new ErlInt(0)));
+    }
+
+    static Dictionary<string, string> Level(int sid)
+    {
+        Dictionary<string, string> level = Tables.Row("Game/Level/LevelConfig", sid.ToString());
+        if (level == null)
+        {
+            throw new RefusedException("duplicate_not_exist");
+        }
+        return level;
+    }
+
+    static LevelRecord Record(Account a, long sid)
+    {
+        LevelRecord record;
+        if (!a.Levels.TryGetValue(sid, out record))
+        {
+            a.Levels.Add(sid, record = new LevelRecord());
+        }
+        return record;
+    }
+
+    /// <summary>
+    /// 一方的战场：[battlefield, 阵营, [武将...], [锦囊...], 器械, 战力, 0, 名字, 评级, [buff...]]；武将为战斗表 BattleRoleConfig 的角色，依次站 0、3、1、4...号位
+    /// </summary>
+    static ErlArray Side(int camp, string sids, int lv, string name)
+    {
+        int[] positions = { 0, 3, 1, 4, 2, 5 };
+        List<ErlType> fighters = new List<ErlType>();
+        foreach (string sid in sids.Split('+', StringSplitOptions.RemoveEmptyEntries))
+        {
+            fighters.Add(Fighter(Tables.Row("BattleSystem/BattleRoleConfig", sid), camp == 0 ? fighters.Count + 1 : 0, positions[fighters.Count], lv));
+        }
+        return Array(new ErlAtom("battlefield"), new ErlInt(camp), new ErlList(fighters.ToArray()), new ErlList(new ErlType[0]), Array(),
+            new ErlInt(1000 * fighters.Count), new ErlInt(0), new ErlString(name), new ErlInt(lv), Array());
+    }
+
+    /// <summary>
+    /// 武将：[fighter, sid, uid, 名字, 等级, 阶, 兵种, 技能, 站位, ...血量, 最大血量, 带兵数, ...武力, 智力, 统帅, 攻击, 防御, 命中, 闪避, 暴击...]，
+    /// 数值随等级；近战带骑兵，远程带弓兵（BattleRoleConfig.PostitionType）；技能为战斗表里武将的技能 1021
+    /// </summary>
+    static ErlArray Fighter(Dictionary<string, string> role, int uid, int position, int lv)
+    {
+        ErlType[] v = new ErlType[42];
+        for (int i = 0; i < v.Length; i++)
+        {
+            v[i] = new ErlInt(0);
+        }
+        long hp = (20000 + 1000L * lv) * 10000;
+        v[0] = new ErlAtom("fighter");
+        v[1] = new ErlInt(int.Parse(role["id"]));
+        v[2] = new ErlInt(uid);
+        v[3] = new ErlString(role["Name"]);
+        v[4] = new ErlInt(lv);
+        v[6] = new ErlInt((int)(role["PostitionType"] == "Far" ? EArmsType.Archer : EArmsType.Rider));
+        v[7] = new ErlInt(1021);
+        v[8] = new ErlInt(position);
+        v[11] = new ErlString(hp.ToString());
+        v[12] = new ErlString(hp.ToString());
+        v[13] = new ErlInt(1000);
+        v[16] = new ErlString(((100 + 10L * lv) * 10000).ToString());
+        v[17] = new ErlString(((50 + 5L * lv) * 10000).ToString());
+        v[18] = new ErlString(((100 + 10L * lv) * 10000).ToString());
+        v[19] = new ErlString(((100 + 10L * lv) * 10000).ToString());
+        v[20] = new ErlString(((50 + 5L * lv) * 10000).ToString());
+        v[21] = new ErlInt(10000);
+        v[23] = new ErlInt(1000);
+        v[25] = new ErlInt(10 * 10000);
+        v[26] = new ErlInt(10 * 10000);
+        return new ErlArray(v);
+    }
+}
