@@ -35,5 +35,12 @@ public enum ResType
     Res_MysteriousShopCoin = 90503,
     Res_Exp = 90701,
     Res_VipExp = 90702,
-    Res_CardExp = 90703
+    Res_CardExp = 90703,
+    // NearMapWindow's resource filter names the map resources so: food, wood, craftsmen (mineral), copper money; war bonds and red coupons are no item here, so no resource point yields them
+    FOOD3 = Res_Forage,
+    WOOD3 = Res_Wood,
+    STONE3 = Res_Mineral,
+    GOLD3 = Res_Money,
+    BRASS = -1,
+    RED = -2
 }

@@ -84,7 +84,7 @@ public class MapBuildAndMoveView : MonoSwitch
     {
         base.Initialization();
         this.transform.SetAsLastSibling();
-        object[] parm = ShowWindowManager.Instance.GetStartArgs(GUI.Def.eWindowType.MapBuildAndMoveView);
+        object[] parm = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.MapBuildAndMoveView);
         mapView = parm[0] as MapTileView;
         mapzoonscale = MapFuncMenuManage.Inst.UIScale;
         string title = parm[1] as string;
@@ -376,7 +376,7 @@ public class MapBuildAndMoveView : MonoSwitch
     }
     void Close()
     {
-        ShowWindowManager.Instance.CloseUI(GUI.Def.eWindowType.MapBuildAndMoveView);
+        ShowWindowManager.Instance.CloseUI(Def.eWindowType.MapBuildAndMoveView);
     }
 
     void SureClick()

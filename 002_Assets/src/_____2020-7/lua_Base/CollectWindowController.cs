@@ -48,10 +48,10 @@ public class CollectWindowController : GuiTreeController
         nameF = panel.Find("NameInput").GetComponent<AorInputField>();
 
         AorWindowBase win = GetComponent<AorWindowBase>();
-        uF.text = ((int)(win.StartArgs as Array)[0]).ToString();
-        vF.text = ((int)(win.StartArgs as Array)[1]).ToString();
-        info = (win.StartArgs as Array)[2] as TileMapData45R;
-        mapview = (win.StartArgs as Array)[3] as MapTileView;
+        uF.text = ((int)(win.StartArgs as object[])[0]).ToString();
+        vF.text = ((int)(win.StartArgs as object[])[1]).ToString();
+        info = (win.StartArgs as object[])[2] as TileMapData45R;
+        mapview = (win.StartArgs as object[])[3] as MapTileView;
         nameF.text = GetTileDataName(info);
         posType = info.spriteId;
         OnTypeClick(1);

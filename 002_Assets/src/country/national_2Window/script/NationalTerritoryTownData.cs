@@ -1,7 +1,7 @@
 public class NationalTerritoryTownData
 {
     public MapAreaTownConfig ThisMapAreaTownConfig = null;
-    public TownState ThisTownState = null;
+    public TownState ThisTownState;
 
     public NationalTerritoryTownData(MapAreaTownConfig _Config, TownState _TownState)
     {

@@ -15,6 +15,13 @@ public class UISortData
 
 public class UISortModel:ModelBase
 {
+    // 排序序号：0 升序（默认），1 降序
+    public enum eSortIndex
+    {
+        Ascending,
+        Descending
+    }
+
     static UISortModel m_Instance;
 
     public static UISortModel Instance
