@@ -433,9 +433,16 @@ public class MapNet : GameNetBase
         Listen("other_army_state", (ErlArray arr) => MapModel.Inst.UpdataOtherMapArmyDataList(HandleMapArmyListInfo(arr)));
     }
 
+    /// <summary>
+    /// 部队回城 [部队列表, 带回的资源（奖励格式2，ParseAward 即入账）]
+    /// </summary>
     public void MapArmyGoBackListen()
     {
-        Listen("army_goback", (ErlArray arr) => MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr)));
+        Listen("army_goback", (ErlArray arr) =>
+        {
+            MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr.Value[0] as ErlArray));
+            PlayerModel.Inst.ParseAward(arr.Value[1] as ErlArray, 2);
+        });
     }
 
     public void MapStationOverListen()

@@ -12,7 +12,18 @@ public class MapViewController : MonoBehaviour
     /// </summary>
     public static bool is_pull_top;
 
+    /// <summary>
+    /// 地图场景（瓦片）：这里没有地图场景，为空
+    /// </summary>
     public MapTileView mapView;
+
+    public MapTopUIPanel topUIPanel;
+
+    void Start()
+    {
+        MapFuncMenuManage.Inst.Init(mapView);
+        topUIPanel.Initialization(mapView);
+    }
 
     /// <summary>
     /// 坐标是否在当前地图内（可跳转）
@@ -29,7 +40,7 @@ public class MapViewController : MonoBehaviour
     public static void JumpMapPoint(int u, int v, MapJumpType jumpType = MapJumpType.None, CallBack callBack = null)
     {
         MapViewController controller = MapModel.Inst.GetMapViewCotroller();
-        if (controller == null || !CheckEnableJump(u, v))
+        if (controller == null || controller.mapView == null || !CheckEnableJump(u, v))
             return;
         controller.mapView.LocateToUV(u, v);
         if (jumpType == MapJumpType.JustShowSelect)

@@ -1,0 +1,387 @@
+// Stand-in for the game's server: the world map (resource points and the marches to them over time, bookmarks, towns' donations).
+using System;
+using System.Collections.Generic;
+
+public partial class Account
+{
+    public readonly List<Bookmark> Bookmarks = new List<Bookmark>();
+
+    /// <summary>
+    /// The armies out on the map, by formation id (the army's sid)
+    /// </summary>
+    public readonly Dictionary<int, Army> Armies = new Dictionary<int, Army>();
+}
+
+public class Bookmark
+{
+    public int Type;
+    public string Name;
+    public string Point;
+    public int PosType;
+    public int PosLv;
+    public string Info;
+}
+
+public class Army
+{
+    public int Gid;
+    public FormationServerState State;
+    public int From;
+    public int To;
+    public int Start;
+    public int End;
+    public long ResSid;
+    public int Bear;
+}
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// Donations each town has had, by town sid
+    /// </summary>
+    readonly Dictionary<long, int> townDonations = new Dictionary<long, int>();
+
+    /// <summary>
+    /// The map's resource points (setting resourcePoints: point:MapResourseConfig id, comma separated); point = v * 1000 + u
+    /// </summary>
+    Dictionary<int, long> ResourcePoints()
+    {
+        Dictionary<int, long> points = new Dictionary<int, long>();
+        string setting;
+        if (settings.TryGetValue("resourcePoints", out setting))
+        {
+            foreach (string pair in setting.Split(','))
+            {
+                string[] parts = pair.Split(':');
+                points[int.Parse(parts[0])] = long.Parse(parts[1]);
+            }
+        }
+        return points;
+    }
+
+    static int Distance(int from, int to)
+    {
+        return Math.Max(1, Math.Abs(from % 1000 - to % 1000) + Math.Abs(from / 1000 - to / 1000));
+    }
+
+    int MarchSeconds(int from, int to)
+    {
+        return Distance(from, to) * int.Parse(settings["marchSecondsPerTile"]);
+    }
+
+    /// <summary>
+    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear]
+    /// </summary>
+    static ErlArray ArmyInfo(Account a, Army army)
+    {
+        return Array(new ErlString(a.Uid.ToString()), new ErlInt(army.Gid), new ErlInt((int)army.State), new ErlString(army.From.ToString()),
+            new ErlString(army.To.ToString()), new ErlInt(1), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(0),
+            new ErlInt((int)MapInfoType.resource), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
+    }
+
+    static string[] ResourceOf(long resSid, out int amount)
+    {
+        string[] output = Tables.Row("Game/Map/MapResourseConfig", resSid.ToString())["output"].Split('+');
+        amount = int.Parse(output[1]);
+        return output;
+    }
+
+    /// <summary>
+    /// Moves the account's armies on to where the time has brought them: a march ends in gathering, gathering in the way back,
+    /// the way back at home with what was gathered (push army_goback [armies, award])
+    /// </summary>
+    void AdvanceArmies(Session s, Account a)
+    {
+        int now = (int)Now();
+        foreach (Army army in new List<Army>(a.Armies.Values))
+        {
+            while (army.End <= now && a.Armies.ContainsKey(army.Gid))
+            {
+                int amount;
+                if (army.State == FormationServerState.March)
+                {
+                    army.State = FormationServerState.Collect;
+                    army.Start = army.End;
+                    army.End = army.Start + int.Parse(settings["gatherSeconds"]);
+                    s.Push("army_state", Array(ArmyInfo(a, army)));
+                }
+                else if (army.State == FormationServerState.Collect)
+                {
+                    ResourceOf(army.ResSid, out amount);
+                    GoBack(s, a, army, army.End, amount);
+                }
+                else
+                {
+                    a.Armies.Remove(army.Gid);
+                    ResType type = (ResType)int.Parse(ResourceOf(army.ResSid, out amount)[0]);
+                    army.State = FormationServerState.Idle;
+                    s.Push("army_goback", Array(Array(ArmyInfo(a, army)), Array(AddResource(a, type, army.Bear))));
+                }
+            }
+        }
+    }
+
+    void GoBack(Session s, Account a, Army army, int start, int bear)
+    {
+        army.State = FormationServerState.Collect_GoBack;
+        army.Bear = bear;
+        army.Start = start;
+        army.End = start + MarchSeconds(army.From, army.To);
+        s.Push("army_state", Array(ArmyInfo(a, army)));
+    }
+
+    /// <summary>
+    /// Adds a resource to the role; the award item as the client's PlayerModel.ParseAward (format 2) reads it: [type, num, total]
+    /// </summary>
+    static ErlArray AddResource(Account a, ResType type, int num)
+    {
+        int total;
+        string name;
+        switch (type)
+        {
+            case ResType.Res_Wood:
+                total = a.Wood += num;
+                name = "wood";
+                break;
+            case ResType.Res_Mineral:
+                total = a.Mineral += num;
+                name = "mineral";
+                break;
+            case ResType.Res_Iron:
+                total = a.Iron += num;
+                name = "iron";
+                break;
+            case ResType.Res_Money:
+                total = a.Money += num;
+                name = "money";
+                break;
+            default:
+                total = a.Forage += num;
+                name = "forage";
+                break;
+        }
+        return Array(new ErlString(name), new ErlInt(num), new ErlInt(total));
+    }
+
+    /// <summary>
+    /// Takes a resource from the role; refuses when it has too little
+    /// </summary>
+    static void UseResource(Account a, ResType type, int num)
+    {
+        ref int have = ref a.Forage;
+        switch (type)
+        {
+            case ResType.Res_Wood:
+                have = ref a.Wood;
+                break;
+            case ResType.Res_Mineral:
+                have = ref a.Mineral;
+                break;
+            case ResType.Res_Iron:
+                have = ref a.Iron;
+                break;
+            case ResType.Res_Money:
+                have = ref a.Money;
+                break;
+        }
+        if (have < num)
+        {
+            throw new RefusedException("res_not_enough");
+        }
+        have -= num;
+    }
+
+    /// <summary>
+    /// An army (formation gid) marches from the role's city to a resource point to gather it
+    /// </summary>
+    [Request("/game/fight/marching_monster")]
+    ErlType MarchToResource(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        int gid = Int(req, "gid"), point = Int(req, "point");
+        long resSid;
+        if (!ResourcePoints().TryGetValue(point, out resSid))
+        {
+            throw new RefusedException("point_error");
+        }
+        if (a.Armies.ContainsKey(gid))
+        {
+            throw new RefusedException("army_out");
+        }
+        foreach (Army other in a.Armies.Values)
+        {
+            if (other.To == point)
+            {
+                throw new RefusedException("point_occupied");
+            }
+        }
+        int now = (int)Now();
+        Army army = new Army { Gid = gid, State = FormationServerState.March, From = a.CastlePoint, To = point, Start = now, End = now + MarchSeconds(a.CastlePoint, point), ResSid = resSid };
+        a.Armies.Add(gid, army);
+        s.Push("army_state", Array(ArmyInfo(a, army)));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// The client's timer for an army ran out: the army moves on if its time has come
+    /// </summary>
+    [Request("/game/fight/arrive")]
+    ErlType ArmyArrive(Session s, ErlKVMessage req)
+    {
+        Text(req, "point");
+        AdvanceArmies(s, Role(s));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// A gathering army is called back early with what it has gathered so far
+    /// </summary>
+    [Request("/game/fight/occ_recall")]
+    ErlType RecallGathering(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        Army army;
+        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != FormationServerState.Collect)
+        {
+            throw new RefusedException("army_not_collect");
+        }
+        int amount, now = (int)Now();
+        ResourceOf(army.ResSid, out amount);
+        int gathered = amount * (now - army.Start) / Math.Max(1, army.End - army.Start);
+        GoBack(s, a, army, now, gathered);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// A resource point: [[point, {resource, sid, {uid, armySid, start, end, bear}}]] (the army gathering there, or none)
+    /// </summary>
+    [Request("/game/point_port/get_res")]
+    ErlType ResourcePoint(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        int point = Int(req, "point");
+        long resSid;
+        if (!ResourcePoints().TryGetValue(point, out resSid))
+        {
+            throw new RefusedException("point_error");
+        }
+        ErlArray gathering = Array(new ErlString(""), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0));
+        foreach (Account other in accounts.Values)
+        {
+            foreach (Army army in other.Armies.Values)
+            {
+                if (army.To == point && army.State == FormationServerState.Collect)
+                {
+                    gathering = Array(new ErlString(other.Uid.ToString()), new ErlInt(army.Gid), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(army.Bear));
+                }
+            }
+        }
+        return Array(Array(new ErlString(point.ToString()), Array(new ErlInt((int)MapInfoType.resource), new ErlInt((int)resSid), gathering)));
+    }
+
+    /// <summary>
+    /// Saves a bookmark; one a point
+    /// </summary>
+    [Request("/game/favorite/set")]
+    ErlType SetBookmark(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        string point = Text(req, "point");
+        if (a.Bookmarks.Exists(b => b.Point == point))
+        {
+            throw new RefusedException("favorite_exist");
+        }
+        a.Bookmarks.Add(new Bookmark { Type = Int(req, "type"), Name = Text(req, "name"), Point = point, PosType = Int(req, "ptype"), PosLv = Int(req, "plv"), Info = Text(req, "info") });
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// The bookmarks: [{type, name, point, posType, posLv, info}]
+    /// </summary>
+    [Request("/game/favorite/get")]
+    ErlType Bookmarks(Session s, ErlKVMessage req)
+    {
+        List<ErlType> list = new List<ErlType>();
+        foreach (Bookmark b in Role(s).Bookmarks)
+        {
+            list.Add(Array(new ErlInt(b.Type), new ErlString(b.Name), new ErlString(b.Point), new ErlInt(b.PosType), new ErlInt(b.PosLv), new ErlString(b.Info)));
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    [Request("/game/favorite/del")]
+    ErlType DeleteBookmark(Session s, ErlKVMessage req)
+    {
+        Bookmark(Role(s), Text(req, "point"));
+        Role(s).Bookmarks.RemoveAll(b => b.Point == Text(req, "point"));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    [Request("/game/favorite/rename")]
+    ErlType RenameBookmark(Session s, ErlKVMessage req)
+    {
+        Bookmark(Role(s), Text(req, "point")).Name = Text(req, "name");
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    static Bookmark Bookmark(Account a, string point)
+    {
+        Bookmark bookmark = a.Bookmarks.Find(b => b.Point == point);
+        if (bookmark == null)
+        {
+            throw new RefusedException("favorite_not_exist");
+        }
+        return bookmark;
+    }
+
+    /// <summary>
+    /// A donation to a town (dsid: one of its level's DonateSids): takes that donation's resource, counts it, gives its award (AwardConfig); [award, the town's donations]
+    /// </summary>
+    [Request("/game/town_port/donate")]
+    ErlType DonateToTown(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long sid = long.Parse(Text(req, "sid"));
+        Dictionary<string, string> town = Tables.Row("Game/Map/MapAreaTownConfig", sid.ToString());
+        if (town == null)
+        {
+            throw new RefusedException("town_error");
+        }
+        Dictionary<string, string> level = Tables.Row("Game/Map/MapTownLvConfig", town["minlevel"]);
+        int index = System.Array.IndexOf(level["DonateSids"].Split('+'), Text(req, "dsid"));
+        if (index < 0)
+        {
+            throw new RefusedException("input_error");
+        }
+        int done;
+        townDonations.TryGetValue(sid, out done);
+        if (done >= int.Parse(level["maxDonateTime"]))
+        {
+            throw new RefusedException("donate_max");
+        }
+        UseResource(a, (ResType)int.Parse(level["DonateResType"].Split('+')[index]), int.Parse(level["DonateResNum"].Split('+')[index]));
+        townDonations[sid] = ++done;
+        if (done == int.Parse(level["maxDonateTime"]))
+        {
+            s.Push("donate_max", Array(new ErlString(sid.ToString())));
+        }
+        List<ErlType> award = new List<ErlType>();
+        foreach (string item in Tables.Row("Game/AwardConfig", level["DonateAwardIds"].Split('+')[index])["awards"].Split('|'))
+        {
+            string[] parts = item.Split('+');
+            award.Add(AddResource(a, (ResType)int.Parse(parts[0]), int.Parse(parts[1])));
+        }
+        return Array(new ErlArray(award.ToArray()), new ErlInt(done));
+    }
+
+    [Request("/game/town_port/get_donate_num")]
+    ErlType TownDonations(Session s, ErlKVMessage req)
+    {
+        int done;
+        townDonations.TryGetValue(long.Parse(Text(req, "sid")), out done);
+        return new ErlInt(done);
+    }
+}
