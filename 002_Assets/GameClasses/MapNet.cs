@@ -130,7 +130,7 @@ public class MapNet : GameNetBase
         for (int i = 0; i < keyValues.Length; i += 2)
         {
             object value = keyValues[i + 1];
-            _msg.addValue((string)keyValues[i], value is int ? new ErlInt((int)value) : (ErlType)new ErlString(value.ToString()));
+            _msg.addValue((string)keyValues[i], value is int ? new ErlInt((int)value) : (ErlType)new ErlString(System.Convert.ToString(value)));
         }
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
