@@ -10,8 +10,20 @@ namespace Game.Tests
     {
         const string Main = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/";
         const string Map = Main + "MapViewPage/";
+        const string PopContent = "__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Lbl_Content";
+        const string PopSure = "__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Op/Btn_Sure";
 
         static int roles;
+
+        /// <summary>
+        /// The forage the client counts for the role (PlayerModel is internal to the game's assembly)
+        /// </summary>
+        static int Forage()
+        {
+            System.Type model = typeof(Main).Assembly.GetType("PlayerModel");
+            object inst = model.GetProperty("Inst").GetValue(null);
+            return System.Convert.ToInt32(model.GetMethod("GetCoinCount", new[] { typeof(ResType) }).Invoke(inst, new object[] { ResType.Res_Forage }));
+        }
 
         /// <summary>
         /// Runs frames (the server's replies and pushes arriving between them) until the condition holds
@@ -93,6 +105,63 @@ namespace Game.Tests
 
             Play.Do("click " + Main + "MapViewPage/MapTopUIPanel/favoriteBtn");
             Assert.Equal("北田", Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList/Grid/0/InputField").GetComponent<AorInputField>().text);
+        }
+    
+
+        [Fact]
+        public void AnArmyMarchedToAResourcePointGathersAndComesBackWithIt()
+        {
+            OnTheMap();
+            MapTileResourceData point = ResourcePointAboveTheCity();
+            int forage = Forage();
+            FormationData army = FormationManager.Instance.FormationDic[1];
+
+            // what the formation choice of the point's gather function sends
+            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
+            Wait(() => army.CurrentState == FormationState.March);
+            Wait(() => army.CurrentState == FormationState.Collect);
+            Wait(() => army.CurrentState == FormationState.March_GoBack);
+            Wait(() => army.CurrentState == FormationState.Idle);
+            Assert.Equal(forage + (int)point.Config.output[1], Forage());
+        }
+
+        [Fact]
+        public void MarchesTheServerRefusesShowTheirMessage()
+        {
+            OnTheMap();
+            MapTileResourceData point = ResourcePointAboveTheCity();
+
+            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 2), null);
+            Assert.Equal(Lang.get("Receive_error_point_error"), Play.Text(PopContent));
+            Play.Do("click " + PopSure);
+
+            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
+            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
+            Assert.Equal(Lang.get("Receive_error_army_out"), Play.Text(PopContent));
+        }
+
+        [Fact]
+        public void DonationsToATownAreCountedUpToItsLevelsMost()
+        {
+            OnTheMap();
+            MapTownLvConfig level = MapTownModel.Inst.TownDataS[1].GetCurrTownLvConfig();
+            int done = -1, forage = Forage();
+            GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => done = n);
+            Wait(() => done >= 0);
+
+            int counted = -1;
+            GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], (object reply) => counted = int.Parse(((ErlArray)reply).Value[1].getValueString()));
+            Wait(() => counted == done + 1);
+            int after = -1;
+            GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => after = n);
+            Wait(() => after == done + 1);
+
+            for (int i = counted; i < level.maxDonateTime; i++)
+            {
+                GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], null);
+            }
+            GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], null);
+            Assert.Equal(Lang.get("Receive_error_donate_max"), Play.Text(PopContent));
         }
     }
 }
