@@ -42,19 +42,22 @@ public partial class GameWorld
     readonly Dictionary<long, int> townDonations = new Dictionary<long, int>();
 
     /// <summary>
-    /// The map's resource points (setting resourcePoints: point:MapResourseConfig id, comma separated); point = v * 1000 + u
+    /// Seconds an army takes a tile; seconds it gathers at a resource point
     /// </summary>
-    Dictionary<int, long> ResourcePoints()
+    const int MarchSecondsPerTile = 1, GatherSeconds = 2;
+
+    /// <summary>
+    /// The map's resource points, point -> MapResourseConfig id (point = v * 1000 + u): a row just above the cities, which are
+    /// founded at 1, 2, 3 ..., farms (51) and lumber yards (52) by turns
+    /// </summary>
+    static readonly Dictionary<int, long> resourcePoints = ResourcePoints();
+
+    static Dictionary<int, long> ResourcePoints()
     {
         Dictionary<int, long> points = new Dictionary<int, long>();
-        string setting;
-        if (settings.TryGetValue("resourcePoints", out setting))
+        for (int u = 1; u <= 1000; u++)
         {
-            foreach (string pair in setting.Split(','))
-            {
-                string[] parts = pair.Split(':');
-                points[int.Parse(parts[0])] = long.Parse(parts[1]);
-            }
+            points[1000 + u] = u % 2 == 1 ? 51 : 52;
         }
         return points;
     }
@@ -64,9 +67,9 @@ public partial class GameWorld
         return Math.Max(1, Math.Abs(from % 1000 - to % 1000) + Math.Abs(from / 1000 - to / 1000));
     }
 
-    int MarchSeconds(int from, int to)
+    static int MarchSeconds(int from, int to)
     {
-        return Distance(from, to) * int.Parse(settings["marchSecondsPerTile"]);
+        return Distance(from, to) * MarchSecondsPerTile;
     }
 
     /// <summary>
@@ -102,7 +105,7 @@ public partial class GameWorld
                 {
                     army.State = FormationServerState.Collect;
                     army.Start = army.End;
-                    army.End = army.Start + int.Parse(settings["gatherSeconds"]);
+                    army.End = army.Start + GatherSeconds;
                     s.Push("army_state", Array(ArmyInfo(a, army)));
                 }
                 else if (army.State == FormationServerState.Collect)
@@ -201,7 +204,7 @@ public partial class GameWorld
         AdvanceArmies(s, a);
         int gid = Int(req, "gid"), point = Int(req, "point");
         long resSid;
-        if (!ResourcePoints().TryGetValue(point, out resSid))
+        if (!resourcePoints.TryGetValue(point, out resSid))
         {
             throw new RefusedException("point_error");
         }
@@ -255,6 +258,27 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// The other roles' armies out on the map: [army]
+    /// </summary>
+    [Request("/game/point_port/get_other_server")]
+    ErlType OtherArmies(Session s, ErlKVMessage req)
+    {
+        Account me = Role(s);
+        List<ErlType> list = new List<ErlType>();
+        foreach (Account other in accounts.Values)
+        {
+            if (other != me)
+            {
+                foreach (Army army in other.Armies.Values)
+                {
+                    list.Add(ArmyInfo(other, army));
+                }
+            }
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
     /// A resource point: [[point, {resource, sid, {uid, armySid, start, end, bear}}]] (the army gathering there, or none)
     /// </summary>
     [Request("/game/point_port/get_res")]
@@ -264,7 +288,7 @@ public partial class GameWorld
         AdvanceArmies(s, a);
         int point = Int(req, "point");
         long resSid;
-        if (!ResourcePoints().TryGetValue(point, out resSid))
+        if (!resourcePoints.TryGetValue(point, out resSid))
         {
             throw new RefusedException("point_error");
         }
