@@ -440,8 +440,8 @@ public class MapNet : GameNetBase
     {
         Listen("army_goback", (ErlArray arr) =>
         {
-            MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr.Value[0] as ErlArray));
             PlayerModel.Inst.ParseAward(arr.Value[1] as ErlArray, 2);
+            MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr.Value[0] as ErlArray));
         });
     }
 

@@ -5,7 +5,8 @@ public enum ObjectType
     Month_card,
     TownExp,
     Currency,
-    Simple,
     Coin,
-    end
+    end,
+    // GameUtils.GetTypeWithAwardType names the resources Resource, PlayerModel.ParseAward reads them as Simple: one kind
+    Simple = Resource
 }

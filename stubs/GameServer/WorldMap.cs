@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the world map (resource points and the marches to them over time, bookmarks, towns' donations).
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 public partial class Account
 {
@@ -62,6 +63,35 @@ public partial class GameWorld
         return points;
     }
 
+    /// <summary>
+    /// The timers that move armies on when their time comes (held so that they run)
+    /// </summary>
+    readonly List<Timer> armyTimers = new List<Timer>();
+
+    /// <summary>
+    /// Moves the account's armies on when the army's present leg ends, and pushes what changed to the session
+    /// </summary>
+    void WhenLegEnds(Session s, Account a, Army army)
+    {
+        Timer timer = null;
+        timer = new Timer(_ =>
+        {
+            lock (accounts)
+            {
+                armyTimers.Remove(timer);
+                try
+                {
+                    AdvanceArmies(s, a);
+                }
+                catch (Exception)
+                {
+                    // the session has gone: the armies move on at its next request
+                }
+            }
+        }, null, Math.Max(0, army.End - Now()) * 1000 + 100, Timeout.Infinite);
+        armyTimers.Add(timer);
+    }
+
     static int Distance(int from, int to)
     {
         return Math.Max(1, Math.Abs(from % 1000 - to % 1000) + Math.Abs(from / 1000 - to / 1000));
@@ -90,7 +120,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// Moves the account's armies on to where the time has brought them: a march ends in gathering, gathering in the way back,
+    /// Moves the account's armies on to where the time has brought them (at their timers, and at the role's requests): a march ends in gathering, gathering in the way back,
     /// the way back at home with what was gathered (push army_goback [armies, award])
     /// </summary>
     void AdvanceArmies(Session s, Account a)
@@ -107,6 +137,7 @@ public partial class GameWorld
                     army.Start = army.End;
                     army.End = army.Start + GatherSeconds;
                     s.Push("army_state", Array(ArmyInfo(a, army)));
+                    WhenLegEnds(s, a, army);
                 }
                 else if (army.State == FormationServerState.Collect)
                 {
@@ -131,6 +162,7 @@ public partial class GameWorld
         army.Start = start;
         army.End = start + MarchSeconds(army.From, army.To);
         s.Push("army_state", Array(ArmyInfo(a, army)));
+        WhenLegEnds(s, a, army);
     }
 
     /// <summary>
@@ -223,6 +255,7 @@ public partial class GameWorld
         Army army = new Army { Gid = gid, State = FormationServerState.March, From = a.CastlePoint, To = point, Start = now, End = now + MarchSeconds(a.CastlePoint, point), ResSid = resSid };
         a.Armies.Add(gid, army);
         s.Push("army_state", Array(ArmyInfo(a, army)));
+        WhenLegEnds(s, a, army);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 

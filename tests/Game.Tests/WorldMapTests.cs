@@ -121,8 +121,8 @@ namespace Game.Tests
             Wait(() => army.CurrentState == FormationState.March);
             Wait(() => army.CurrentState == FormationState.Collect);
             Wait(() => army.CurrentState == FormationState.March_GoBack);
-            Wait(() => army.CurrentState == FormationState.Idle);
-            Assert.Equal(forage + (int)point.Config.output[1], Forage());
+            Wait(() => Forage() == forage + (int)point.Config.output[1]);
+            Assert.Equal(FormationState.Idle, army.CurrentState);
         }
 
         [Fact]
