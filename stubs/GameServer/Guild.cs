@@ -1,0 +1,477 @@
+// Stand-in for the game's server: guilds (军团, /game/corps/*): create, apply and accept, members, donations, the pushes to the members.
+using System;
+using System.Collections.Generic;
+
+public partial class Account
+{
+    public Guild Guild;
+    /// <summary>
+    /// 职位：0 团长, 1 副团长 ... 6 普通 (SociatyPositionType)
+    /// </summary>
+    public int GuildPosition;
+    public int GuildContribution;
+    public long GuildQuitTime;
+    /// <summary>
+    /// 今日捐献次数，按资源类型
+    /// </summary>
+    public Dictionary<int, int> GuildDonations = new Dictionary<int, int>();
+    /// <summary>
+    /// The connection that the account last spoke on: where its pushes go
+    /// </summary>
+    public Session Session;
+}
+
+public class Guild
+{
+    public string Uid;
+    public string Name;
+    public int Banner;
+    public int Exp;
+    public string PrivateNotice = "";
+    public string PublicNotice = "";
+    public readonly List<Account> Members = new List<Account>();
+    public readonly List<Account> Requests = new List<Account>();
+
+    public Account President
+    {
+        get { return Members.Find(m => m.GuildPosition == 0); }
+    }
+
+    /// <summary>
+    /// 等级：经验达到第 n 行的 exp 即升过第 n 级，同客户端 SociatyData.Level
+    /// </summary>
+    public int Level
+    {
+        get
+        {
+            List<Dictionary<string, string>> rows = Tables.Rows("Game/SociatySystem/SociatySystemConfig");
+            int lv = 1;
+            foreach (Dictionary<string, string> row in rows)
+            {
+                if (Exp < int.Parse(row["exp"]))
+                {
+                    break;
+                }
+                lv++;
+            }
+            return Math.Min(lv, rows.Count);
+        }
+    }
+}
+
+public partial class GameWorld
+{
+    const int GuildCreateCost = 500;
+    const int NormalPosition = 6;
+    const int ResMoney = 90005;
+    const int ResRmb = 90101;
+    readonly List<Guild> guilds = new List<Guild>();
+    long lastGuildUid = 1000;
+
+    /// <summary>
+    /// The role of the request, remembered with the connection that its pushes go to
+    /// </summary>
+    static Account Member(Session s)
+    {
+        Account a = Role(s);
+        a.Session = s;
+        return a;
+    }
+
+    static Guild MyGuild(Session s)
+    {
+        Account a = Member(s);
+        if (a.Guild == null)
+        {
+            throw new RefusedException("corps_not_in_corps");
+        }
+        return a.Guild;
+    }
+
+    static void PushTo(Account a, string cmd, ErlType value)
+    {
+        if (a.Session != null && a.Session.Account == a)
+        {
+            a.Session.Push(cmd, value);
+        }
+    }
+
+    /// <summary>
+    /// A list of the items, each as the function writes it
+    /// </summary>
+    static ErlArray Each<T>(List<T> items, Func<T, ErlType> item)
+    {
+        return new ErlArray(items.ConvertAll(x => item(x)).ToArray());
+    }
+
+    static ErlType Str(object o)
+    {
+        return new ErlString(o.ToString());
+    }
+
+    /// <summary>
+    /// get_data 的 corps：[军团uid, 军团名, 退出时间, [[交战城池], [交战城池]], 今日弃城数, 首次入团奖励状态]
+    /// </summary>
+    static ErlType CorpsData(Account a)
+    {
+        Guild g = a.Guild;
+        return Array(Str("corps"), Array(Str(g == null ? "0" : g.Uid), Str(g == null ? "" : g.Name), Str(a.GuildQuitTime),
+            Array(Array(), Array()), new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// 推荐、搜索的一项：[uid, 名, 等级, 军旗, 人数, [有申请限制, 官邸等级, 主公等级]]
+    /// </summary>
+    static ErlType GuildItem(Guild g)
+    {
+        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner), new ErlInt(g.Members.Count),
+            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// 申请者：[uid, 名, 等级, 坐标, 离线时间(0 在线)]
+    /// </summary>
+    static ErlType ApplyItem(Account a)
+    {
+        return Array(Str(a.Uid), Str(a.Name), new ErlInt(1), Str(a.CastlePoint), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 成员：[uid, 名, 等级, 坐标, 职位, 贡献, 离线时间(0 在线), 头像]
+    /// </summary>
+    static ErlType MemberItem(Account a)
+    {
+        return Array(Str(a.Uid), Str(a.Name), new ErlInt(1), Str(a.CastlePoint), new ErlInt(a.GuildPosition),
+            new ErlInt(a.GuildContribution), new ErlInt(0), new ErlInt(a.Style));
+    }
+
+    Guild FindGuild(string uid)
+    {
+        Guild g = guilds.Find(x => x.Uid == uid);
+        if (g == null)
+        {
+            throw new RefusedException("corps_not_exist");
+        }
+        return g;
+    }
+
+    [Request("/game/corps/get_base")]
+    ErlType GuildBase(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = MyGuild(s);
+        List<ErlType> times = new List<ErlType>();
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/SociatySystem/SociatySystemContributeConfig"))
+        {
+            int type = int.Parse(row["id"]);
+            int n;
+            a.GuildDonations.TryGetValue(type, out n);
+            times.Add(Array(new ErlInt(type), new ErlInt(n)));
+        }
+        return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Exp), new ErlInt(g.Banner),
+            new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PrivateNotice), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
+            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 别的军团：[名, 团长uid, 团长名, 等级, 军旗, 人数, 城池数, 外部公告, 排名, [申请限制]]
+    /// </summary>
+    [Request("/game/corps/get_other")]
+    ErlType GuildOther(Session s, ErlKVMessage req)
+    {
+        Guild g = FindGuild(Text(req, "uid"));
+        return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Level), new ErlInt(g.Banner),
+            new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
+            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// [[推荐的军团], [已申请的军团uid]]
+    /// </summary>
+    [Request("/game/corps/get_recommends")]
+    ErlType GuildRecommends(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        List<ErlType> items = new List<ErlType>(), applied = new List<ErlType>();
+        foreach (Guild g in guilds)
+        {
+            items.Add(GuildItem(g));
+            if (g.Requests.Contains(a))
+            {
+                applied.Add(Str(g.Uid));
+            }
+        }
+        return Array(new ErlArray(items.ToArray()), new ErlArray(applied.ToArray()));
+    }
+
+    [Request("/game/corps/search_by_name")]
+    ErlType GuildSearch(Session s, ErlKVMessage req)
+    {
+        string name = Text(req, "name");
+        return Each(guilds.FindAll(g => g.Name.Contains(name)), GuildItem);
+    }
+
+    /// <summary>
+    /// 邀请过自己的军团：这里没有邀请
+    /// </summary>
+    [Request("/game/corps/get_role_invite_list")]
+    ErlType GuildInvites(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        return Array();
+    }
+
+    /// <summary>
+    /// 建团：花 500 元宝，名字不可重复；回军团 uid
+    /// </summary>
+    [Request("/game/corps/create")]
+    ErlType GuildCreate(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        string name = Text(req, "name");
+        if (a.Guild != null)
+        {
+            throw new RefusedException("corps_have_corps");
+        }
+        if (guilds.Exists(g => g.Name == name))
+        {
+            throw new RefusedException("corps_same_name");
+        }
+        if (a.Rmb < GuildCreateCost)
+        {
+            throw new RefusedException("rmb_not_enough");
+        }
+        a.Rmb -= GuildCreateCost;
+        Guild guild = new Guild { Uid = (++lastGuildUid).ToString(), Name = name, Banner = Int(req, "banner") };
+        Enter(guild, a, 0);
+        guilds.Add(guild);
+        return Str(guild.Uid);
+    }
+
+    void Enter(Guild g, Account a, int position)
+    {
+        foreach (Guild other in guilds)
+        {
+            other.Requests.Remove(a);
+        }
+        a.Guild = g;
+        a.GuildPosition = position;
+        a.GuildContribution = 0;
+        g.Members.Add(a);
+    }
+
+    /// <summary>
+    /// 申请入团：[0] 等待审批（团长、副团长收到 corps_request）
+    /// </summary>
+    [Request("/game/corps/request")]
+    ErlType GuildRequest(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = FindGuild(Text(req, "cuid"));
+        if (a.Guild != null)
+        {
+            throw new RefusedException("corps_have_corps");
+        }
+        if (!g.Requests.Contains(a))
+        {
+            g.Requests.Add(a);
+            foreach (Account m in g.Members)
+            {
+                if (m.GuildPosition <= 1)
+                {
+                    PushTo(m, "corps_request", ApplyItem(a));
+                }
+            }
+        }
+        return Array(new ErlInt(0));
+    }
+
+    [Request("/game/corps/cancel_request")]
+    ErlType GuildCancelRequest(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = FindGuild(Text(req, "cuid"));
+        if (g.Requests.Remove(a))
+        {
+            foreach (Account m in g.Members)
+            {
+                PushTo(m, "corps_cancel_request", Str(a.Uid));
+            }
+        }
+        return Array();
+    }
+
+    [Request("/game/corps/get_corps_requests")]
+    ErlType GuildRequests(Session s, ErlKVMessage req)
+    {
+        return Each(MyGuild(s).Requests, ApplyItem);
+    }
+
+    /// <summary>
+    /// 审批申请（type 1 同意, 0 拒绝）：回处理了的申请者 uid；同意时申请者收到 corps_agree_request，其他成员 corps_agree_request_member
+    /// </summary>
+    [Request("/game/corps/check_request")]
+    ErlType GuildCheckRequest(Session s, ErlKVMessage req)
+    {
+        Account me = Member(s);
+        Guild g = MyGuild(s);
+        if (me.GuildPosition > 1)
+        {
+            throw new RefusedException("corps_position_limit");
+        }
+        bool agree = Int(req, "type") == 1;
+        List<ErlType> done = new List<ErlType>();
+        foreach (string uid in Text(req, "ruids").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            Account a = g.Requests.Find(x => x.Uid.ToString() == uid.Trim());
+            if (a == null)
+            {
+                continue;
+            }
+            g.Requests.Remove(a);
+            if (!agree)
+            {
+                PushTo(a, "corps_refuse_request", Array(Str(g.Uid), Str(a.Uid)));
+            }
+            else
+            {
+                if (a.Guild != null || g.Members.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["maxMember"]))
+                {
+                    continue;
+                }
+                foreach (Account m in g.Members)
+                {
+                    if (m != me)
+                    {
+                        PushTo(m, "corps_agree_request_member", Array(Str(a.Uid)));
+                    }
+                }
+                Enter(g, a, NormalPosition);
+                PushTo(a, "corps_agree_request", Array(Str(g.Uid), Array()));
+            }
+            done.Add(Str(a.Uid));
+        }
+        return new ErlArray(done.ToArray());
+    }
+
+    [Request("/game/corps/get_corps_member")]
+    ErlType GuildMembers(Session s, ErlKVMessage req)
+    {
+        return Each(MyGuild(s).Members, MemberItem);
+    }
+
+    /// <summary>
+    /// 退团：团长在还有成员时不可退；其他成员收到 corps_quit
+    /// </summary>
+    [Request("/game/corps/quit")]
+    ErlType GuildQuit(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = MyGuild(s);
+        if (a.GuildPosition == 0 && g.Members.Count > 1)
+        {
+            throw new RefusedException("corps_owner_cannot_quit");
+        }
+        g.Members.Remove(a);
+        a.Guild = null;
+        a.GuildQuitTime = Now();
+        if (g.Members.Count == 0)
+        {
+            guilds.Remove(g);
+        }
+        foreach (Account m in g.Members)
+        {
+            PushTo(m, "corps_quit", Str(a.Uid));
+        }
+        return Array();
+    }
+
+    /// <summary>
+    /// 捐献 (type 资源类型 ResType, 同 SociatySystemContributeConfig 的 id)：[奖励, 今日已捐次数]；贡献、军团经验按军团等级的一列增加
+    /// </summary>
+    [Request("/game/corps/donate")]
+    ErlType GuildDonate(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = MyGuild(s);
+        int type = Int(req, "type");
+        Dictionary<string, string> row = Tables.Row("Game/SociatySystem/SociatySystemContributeConfig", type.ToString());
+        if (row == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        int level = g.Level;
+        int done;
+        a.GuildDonations.TryGetValue(type, out done);
+        if (done >= Column(row["ContributeTimesMax"], level))
+        {
+            throw new RefusedException("corps_donate_max");
+        }
+        int cost = Column(row["Cost"], level);
+        if (type == ResRmb ? a.Rmb < cost : a.Money < cost)
+        {
+            throw new RefusedException("consume_enough");
+        }
+        if (type == ResRmb)
+        {
+            a.Rmb -= cost;
+        }
+        else
+        {
+            a.Money -= cost;
+        }
+        a.GuildDonations[type] = done + 1;
+        a.GuildContribution += Column(row["getContribution"], level);
+        g.Exp += Column(row["getExp"], level);
+        foreach (Account m in g.Members)
+        {
+            if (m != a)
+            {
+                PushTo(m, "corps_exp", new ErlInt(g.Exp));
+            }
+        }
+        return Array(Array(), new ErlInt(done + 1));
+    }
+
+    /// <summary>
+    /// 今日捐献次数：[铜钱, 元宝]
+    /// </summary>
+    [Request("/game/corps/get_corps_donate_num")]
+    ErlType GuildDonateNum(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int money, rmb;
+        a.GuildDonations.TryGetValue(ResMoney, out money);
+        a.GuildDonations.TryGetValue(ResRmb, out rmb);
+        return Array(new ErlInt(money), new ErlInt(rmb));
+    }
+
+    /// <summary>
+    /// 军团的城池（禁地）：军团还没有城池
+    /// </summary>
+    [Request("/game/corps/get_corps_town")]
+    ErlType GuildTowns(Session s, ErlKVMessage req)
+    {
+        MyGuild(s);
+        return Array();
+    }
+
+    /// <summary>
+    /// 联盟：军团还没有联盟
+    /// </summary>
+    [Request("/game/corps/ally_get_corps_info")]
+    ErlType GuildAlly(Session s, ErlKVMessage req)
+    {
+        MyGuild(s);
+        return Array();
+    }
+
+    /// <summary>
+    /// The cell of an int[] column for a level (items joined by '+', the first for level 1... as the client indexes by level)
+    /// </summary>
+    static int Column(string cell, int level)
+    {
+        string[] items = cell.Split('+');
+        return int.Parse(items[Math.Min(level, items.Length - 1)]);
+    }
+}
