@@ -83,7 +83,7 @@ public partial class GameWorld
             { "/game/role/get_castle_point", SelectCountry },
             { "/game/role/get_user", UserInfo },
             { "/game/role/get_extra_user", (s, req) => Array() },
-            { "/game/role/get_data", (s, req) => Array(CorpsData(Role(s)), ChangeCountryData(Role(s))) },
+            { "/game/role/get_data", (s, req) => Array(CorpsData(Role(s)), ChangeCountryData(Role(s)), MonarchData(Role(s))) },
             { "/game/shop/get", Shop },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },

@@ -1,0 +1,141 @@
+// Stand-in for the game's server: the cross-server war (跨服战, /game/cross_battle_port/*): its season and rounds, the groups of guilds, the rankings.
+using System;
+using System.Collections.Generic;
+
+public partial class Account
+{
+    /// <summary>
+    /// 跨服战积分、攻城数
+    /// </summary>
+    public int CrossScore;
+    public int CrossAttackCity;
+}
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// 赛季 1 从开服算起，共 CrossRounds 轮，每轮 CrossRoundTime 秒，其中前 CrossOpenTime 秒开战
+    /// </summary>
+    const int CrossRounds = 3;
+    const int CrossRoundTime = 24 * 3600;
+    const int CrossOpenTime = 12 * 3600;
+    const string ServerName = "Local";
+
+    /// <summary>
+    /// 当前轮次（1 起），赛季结束后为 CrossRounds + 1
+    /// </summary>
+    int CrossRound
+    {
+        get { return Math.Min(CrossRounds + 1, (int)((Now() - startTime) / CrossRoundTime) + 1); }
+    }
+
+    /// <summary>
+    /// CrossBattleState：轮次开战中 Opened，轮间 Rest，赛季结束 Closed
+    /// </summary>
+    CrossBattleState CrossState
+    {
+        get
+        {
+            if (CrossRound > CrossRounds)
+            {
+                return CrossBattleState.Closed;
+            }
+            return Now() < CrossRoundOpen(CrossRound) + CrossOpenTime ? CrossBattleState.Opened : CrossBattleState.Rest;
+        }
+    }
+
+    int CrossRoundOpen(int round)
+    {
+        return (int)startTime + (round - 1) * CrossRoundTime;
+    }
+
+    /// <summary>
+    /// 各轮：[[开启时间, 开战时长], ...]
+    /// </summary>
+    ErlArray CrossRoundTimes()
+    {
+        List<ErlType> rounds = new List<ErlType>();
+        for (int i = 1; i <= CrossRounds; i++)
+        {
+            rounds.Add(Array(new ErlInt(CrossRoundOpen(i)), new ErlInt(CrossOpenTime)));
+        }
+        return new ErlArray(rounds.ToArray());
+    }
+
+    /// <summary>
+    /// 跨服战状态，同 CrossBattleModel.InitCrossBattleData：关闭时 [状态, 赛季, 各轮]；
+    /// 否则 [状态, 赛季, 轮次, 各轮, 本轮开启时间, 开战时长, 能否参战(byte), 组内序号(byte), 地图事件]
+    /// </summary>
+    [UserSection("cb1")]
+    ErlType CrossBattleInfo(Account a)
+    {
+        CrossBattleState state = CrossState;
+        if (state == CrossBattleState.Closed)
+        {
+            return Array(new ErlInt((int)state), new ErlInt(1), CrossRoundTimes());
+        }
+        int round = CrossRound;
+        return Array(new ErlInt((int)state), new ErlInt(1), new ErlInt(round), CrossRoundTimes(), new ErlInt(CrossRoundOpen(round)),
+            new ErlInt(CrossOpenTime), new ErlByte((byte)(a.Guild != null ? 1 : 0)), new ErlByte(1), Array());
+    }
+
+    [Request("/game/cross_battle_port/get_battle_info")]
+    ErlType CrossBattleSeason(Session s, ErlKVMessage req)
+    {
+        return CrossBattleInfo(Member(s));
+    }
+
+    /// <summary>
+    /// 某轮的分组：[赛季, 轮次, 各轮, 状态, 本轮开启时间, 开战时长, 组序号, [[军团uid, 军团名, 服务器名], ...]]；本服的军团同在一组
+    /// </summary>
+    [Request("/game/cross_battle_port/get_battle_group")]
+    ErlType CrossBattleGroup(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        int round = Math.Min(CrossRound, CrossRounds);
+        Int(req, "wheel");
+        return Array(new ErlInt(1), new ErlInt(round), CrossRoundTimes(), new ErlInt((int)CrossState), new ErlInt(CrossRoundOpen(round)),
+            new ErlInt(CrossOpenTime), new ErlInt(1), Each(guilds, g => Array(Str(g.Uid), Str(g.Name), Str(ServerName))));
+    }
+
+    /// <summary>
+    /// 本服排行（type 偶数为个人 [名次, 名, 军团名, 战场, 值]，奇数为军团 [名次, 军团名, 团长名, 战场, 值]；
+    /// 8/9 积分, 10/11 攻城, 12/13 功勋，组内排行为其百倍加一），名次 start_rank..end_rank
+    /// </summary>
+    [Request("/game/cross_battle_port/get_battle_progress")]
+    ErlType CrossBattleRank(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        int type = Int(req, "type");
+        int kind = type > 100 ? (type - 1) / 100 : type;
+        Func<Account, int> value = kind <= 9 ? a => a.CrossScore : kind <= 11 ? a => a.CrossAttackCity : (Func<Account, int>)(a => a.Feats);
+        List<KeyValuePair<string[], int>> rows = new List<KeyValuePair<string[], int>>();
+        if (kind % 2 == 0)
+        {
+            foreach (Account a in accounts.Values)
+            {
+                if (a.HasRole)
+                {
+                    rows.Add(new KeyValuePair<string[], int>(new[] { a.Name, a.Guild == null ? "" : a.Guild.Name }, value(a)));
+                }
+            }
+        }
+        else
+        {
+            foreach (Guild g in guilds)
+            {
+                int sum = 0;
+                g.Members.ForEach(m => sum += value(m));
+                rows.Add(new KeyValuePair<string[], int>(new[] { g.Name, g.President.Name }, sum));
+            }
+        }
+        rows.Sort((x, y) => y.Value.CompareTo(x.Value));
+        List<ErlType> items = new List<ErlType>();
+        for (int rank = Math.Max(1, Int(req, "start_rank")); rank <= Math.Min(rows.Count, Int(req, "end_rank")); rank++)
+        {
+            KeyValuePair<string[], int> row = rows[rank - 1];
+            items.Add(Array(new ErlInt(rank), Str(row.Key[0]), Str(row.Key[1]), Str(ServerName), new ErlInt(row.Value)));
+        }
+        return new ErlArray(items.ToArray());
+    }
+}

@@ -1,0 +1,230 @@
+// Stand-in for the game's server: the monarch court of each country (/game/monarch_port/*): its lord, the offices the lord gives, the national policies.
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// A country's court: the guild that holds the country's capital (set by whoever settles the capital's owner), the lord it acclaims,
+/// the offices (ChamberlainConfig id -> holder), the removed offices' times, the policies (NationalPolicyConfig id -> [state, time])
+/// </summary>
+public class Court
+{
+    public Guild CapitalGuild;
+    public Account Lord;
+    public readonly Dictionary<int, Account> Offices = new Dictionary<int, Account>();
+    public readonly Dictionary<int, long> Removed = new Dictionary<int, long>();
+    public readonly Dictionary<int, int[]> Policies = new Dictionary<int, int[]>();
+}
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// MonarchQueueState.Prepare
+    /// </summary>
+    const int PolicyPrepare = 1;
+    /// <summary>
+    /// ChamberlainOffceType.Lord
+    /// </summary>
+    const string LordType = "2";
+    readonly Dictionary<int, Court> courts = new Dictionary<int, Court>();
+
+    Court CourtOf(int country)
+    {
+        Court c;
+        if (!courts.TryGetValue(country, out c))
+        {
+            courts.Add(country, c = new Court());
+        }
+        return c;
+    }
+
+    /// <summary>
+    /// The ChamberlainConfig id of the lord of a country
+    /// </summary>
+    static int LordOffice(int country)
+    {
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/Monarch/ChamberlainConfig"))
+        {
+            if (row["type"] == LordType && row["country"] == country.ToString())
+            {
+                return int.Parse(row["id"]);
+            }
+        }
+        throw new RefusedException("monarch_no_lord_office");
+    }
+
+    /// <summary>
+    /// get_data 的 monarch：[[国家, 君主 uid, [生效的国策]], ...]
+    /// </summary>
+    ErlType MonarchData(Account a)
+    {
+        List<ErlType> items = new List<ErlType>();
+        for (int country = 1; country <= 3; country++)
+        {
+            Court c = CourtOf(country);
+            List<ErlType> policies = new List<ErlType>();
+            foreach (int sid in c.Policies.Keys)
+            {
+                policies.Add(new ErlInt(sid));
+            }
+            items.Add(Array(new ErlInt(country), Str(c.Lord == null ? "0" : c.Lord.Uid.ToString()), new ErlArray(policies.ToArray())));
+        }
+        return Array(Str("monarch"), new ErlArray(items.ToArray()));
+    }
+
+    /// <summary>
+    /// [现在, [[uid, 名, 联盟名, 等级, 官职]], [[被罢免的官职, 罢免时间]], [[国策, 状态, 时间]]]
+    /// </summary>
+    [Request("/game/monarch_port/get_monarch")]
+    ErlType MonarchInfo(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        Court c = CourtOf(Int(req, "country"));
+        List<ErlType> offices = new List<ErlType>(), removed = new List<ErlType>();
+        foreach (KeyValuePair<int, Account> o in c.Offices)
+        {
+            offices.Add(Array(Str(o.Value.Uid), Str(o.Value.Name), Str(o.Value.Guild == null ? "" : o.Value.Guild.Name), new ErlInt(1), new ErlInt(o.Key)));
+        }
+        foreach (KeyValuePair<int, long> r in c.Removed)
+        {
+            removed.Add(Array(new ErlInt(r.Key), new ErlInt((int)r.Value)));
+        }
+        return Array(new ErlInt((int)Now()), new ErlArray(offices.ToArray()), new ErlArray(removed.ToArray()), Policies(c));
+    }
+
+    static ErlArray Policies(Court c)
+    {
+        List<ErlType> policies = new List<ErlType>();
+        foreach (KeyValuePair<int, int[]> p in c.Policies)
+        {
+            policies.Add(Array(new ErlInt(p.Key), new ErlInt(p.Value[0]), new ErlInt(p.Value[1])));
+        }
+        return new ErlArray(policies.ToArray());
+    }
+
+    [Request("/game/monarch_port/get_polices")]
+    ErlType MonarchPolicies(Session s, ErlKVMessage req)
+    {
+        return Policies(CourtOf(Member(s).Country));
+    }
+
+    /// <summary>
+    /// 可任命者：持有都城的军团里还没有官职的成员 uid（type 0 选君主，1 任官职）
+    /// </summary>
+    [Request("/game/monarch_port/get_passed_over_members")]
+    ErlType MonarchCandidates(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        Court c = CourtOf(Int(req, "country"));
+        List<ErlType> uids = new List<ErlType>();
+        if (c.CapitalGuild != null)
+        {
+            foreach (Account m in c.CapitalGuild.Members)
+            {
+                if (!c.Offices.ContainsValue(m))
+                {
+                    uids.Add(Str(m.Uid));
+                }
+            }
+        }
+        return new ErlArray(uids.ToArray());
+    }
+
+    /// <summary>
+    /// 拥立君主：持有都城的军团的团长，从本团成员中拥立；本国的人收到 monarch_king
+    /// </summary>
+    [Request("/game/monarch_port/acclaimed_king")]
+    ErlType MonarchAcclaim(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int country = Int(req, "country");
+        Court c = CourtOf(country);
+        if (c.CapitalGuild == null || a.Guild != c.CapitalGuild || a.GuildPosition != 0)
+        {
+            throw new RefusedException("monarch_not_capital_owner");
+        }
+        Account lord = c.CapitalGuild.Members.Find(m => m.Uid.ToString() == Text(req, "ruid"));
+        if (lord == null)
+        {
+            throw new RefusedException("monarch_not_member");
+        }
+        int office = LordOffice(country);
+        c.Lord = lord;
+        c.Offices[office] = lord;
+        foreach (Account other in accounts.Values)
+        {
+            if (other.Country == country)
+            {
+                PushTo(other, "monarch_king", Array(new ErlInt(country), Str(lord.Uid)));
+            }
+        }
+        return Array();
+    }
+
+    /// <summary>
+    /// 任免官职（official 0 为罢免）：君主才可，官员为持有都城的军团成员；受任者收到 monarch_role_official
+    /// </summary>
+    [Request("/game/monarch_port/set_official")]
+    ErlType MonarchSetOfficial(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Court c = CourtOf(a.Country);
+        if (c.Lord != a)
+        {
+            throw new RefusedException("monarch_not_lord");
+        }
+        string uid = Text(req, "ruid");
+        int office = Int(req, "official");
+        Account target = c.CapitalGuild.Members.Find(m => m.Uid.ToString() == uid);
+        if (target == null)
+        {
+            throw new RefusedException("monarch_not_member");
+        }
+        foreach (KeyValuePair<int, Account> o in new List<KeyValuePair<int, Account>>(c.Offices))
+        {
+            if (o.Value == target && o.Key != LordOffice(a.Country))
+            {
+                c.Offices.Remove(o.Key);
+                c.Removed[o.Key] = Now();
+            }
+        }
+        if (office != 0)
+        {
+            if (Tables.Row("Game/Monarch/ChamberlainConfig", office.ToString()) == null)
+            {
+                throw new RefusedException("input_error");
+            }
+            c.Offices[office] = target;
+            c.Removed.Remove(office);
+        }
+        PushTo(target, "monarch_role_official", new ErlInt(office));
+        return Array();
+    }
+
+    /// <summary>
+    /// 颁布国策：君主才可，进入准备；本国的人收到 monarch_country_police [状态, 国策, 国家]
+    /// </summary>
+    [Request("/game/monarch_port/set_police")]
+    ErlType MonarchSetPolicy(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Court c = CourtOf(a.Country);
+        int pid = Int(req, "pid");
+        if (c.Lord != a)
+        {
+            throw new RefusedException("monarch_not_lord");
+        }
+        if (Tables.Row("Game/Monarch/NationalPolicyConfig", pid.ToString()) == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        c.Policies[pid] = new[] { PolicyPrepare, (int)Now() };
+        foreach (Account other in accounts.Values)
+        {
+            if (other.Country == a.Country)
+            {
+                PushTo(other, "monarch_country_police", Array(new ErlInt(PolicyPrepare), new ErlInt(pid), new ErlInt(a.Country)));
+            }
+        }
+        return Array();
+    }
+}
