@@ -64,7 +64,7 @@ public partial class GameWorld
 
     /// <summary>
     /// 跨服战状态，同 CrossBattleModel.InitCrossBattleData：关闭时 [状态, 赛季, 各轮]；
-    /// 否则 [状态, 赛季, 轮次, 各轮, 本轮开启时间, 开战时长, 能否参战(byte), 组内序号(byte), 地图事件]
+    /// 否则 [状态, 赛季, 轮次, 各轮, 本轮开启时间, 开战时长, 能否参战(byte), 组内序号(byte), [地图袁绍事件状态(0 关闭), 时间]]
     /// </summary>
     [UserSection("cb1")]
     ErlType CrossBattleInfo(Account a)
@@ -76,7 +76,7 @@ public partial class GameWorld
         }
         int round = CrossRound;
         return Array(new ErlInt((int)state), new ErlInt(1), new ErlInt(round), CrossRoundTimes(), new ErlInt(CrossRoundOpen(round)),
-            new ErlInt(CrossOpenTime), new ErlByte((byte)(a.Guild != null ? 1 : 0)), new ErlByte(1), Array());
+            new ErlInt(CrossOpenTime), new ErlByte((byte)(a.Guild != null ? 1 : 0)), new ErlByte(1), Array(new ErlInt(0), new ErlInt(0)));
     }
 
     [Request("/game/cross_battle_port/get_battle_info")]

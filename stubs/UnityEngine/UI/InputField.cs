@@ -18,6 +18,7 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private int m_CharacterLimit;
+        [SerializeField] protected Text m_TextComponent;
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
@@ -39,6 +40,18 @@ namespace UnityEngine.UI
             }
         }
 
+        // The Text that shows the field's text, as Unity keeps it up to date.
+        public Text textComponent
+        {
+            get { return m_TextComponent; }
+            set
+            {
+                m_TextComponent = value;
+                if (m_TextComponent != null)
+                    m_TextComponent.text = m_Text;
+            }
+        }
+
         public string text
         {
             get { return m_Text; }
@@ -50,6 +63,8 @@ namespace UnityEngine.UI
                 if (m_Text == newText)
                     return;
                 m_Text = newText;
+                if (m_TextComponent != null)
+                    m_TextComponent.text = m_Text;
                 onValueChanged.Invoke(m_Text);
             }
         }
