@@ -110,7 +110,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// get_data 的 corps：[军团uid, 军团名, 退出时间, [[交战城池], [交战城池]], 今日弃城数, 首次入团奖励状态]
+    /// get_extra_user 的 corps：[军团uid, 军团名, 退出时间, [[交战城池], [交战城池]], 今日弃城数, 首次入团奖励状态]
     /// </summary>
     static ErlType CorpsData(Account a)
     {
@@ -155,11 +155,28 @@ public partial class GameWorld
         return g;
     }
 
+    /// <summary>
+    /// get_data 的 corps（在军团时）：[基本信息 (同 get_base), [成员], [[自己的求助], [他人的求助]], 联盟 (同 ally_get_corps_info)]
+    /// </summary>
+    ErlType GuildData(Account a)
+    {
+        if (a.Guild == null)
+        {
+            return Array();
+        }
+        return Array(Array(Str("corps"), Array(GuildBaseInfo(a), Each(a.Guild.Members, MemberItem), Array(Array(), Array()), NoAlly())));
+    }
+
     [Request("/game/corps/get_base")]
     ErlType GuildBase(Session s, ErlKVMessage req)
     {
-        Account a = Member(s);
-        Guild g = MyGuild(s);
+        MyGuild(s);
+        return GuildBaseInfo(Member(s));
+    }
+
+    ErlType GuildBaseInfo(Account a)
+    {
+        Guild g = a.Guild;
         List<ErlType> times = new List<ErlType>();
         foreach (Dictionary<string, string> row in Tables.Rows("Game/SociatySystem/SociatySystemContributeConfig"))
         {
@@ -463,7 +480,15 @@ public partial class GameWorld
     ErlType GuildAlly(Session s, ErlKVMessage req)
     {
         MyGuild(s);
-        return Array();
+        return NoAlly();
+    }
+
+    /// <summary>
+    /// 没有联盟：[[上次解盟时间 0], [联盟成员], [邀请]]
+    /// </summary>
+    static ErlType NoAlly()
+    {
+        return Array(Array(new ErlInt(0)), Array(), Array());
     }
 
     /// <summary>
