@@ -213,16 +213,17 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 角色数据：[[段名, 段数据], ...]，每段由一个该请求的 UserSection 方法从账号状态生成
+    /// 角色数据：[[段名, 段数据], ...]，每段由一个该请求的 UserSection 方法从账号状态生成（返回 null 的段不发）
     /// </summary>
     ErlType UserInfo(Session s, ErlKVMessage req)
     {
         List<ErlType> list = new List<ErlType>();
         foreach (KeyValuePair<UserSectionAttribute, MethodInfo> section in sections)
         {
-            if (section.Key.Path == req.Cmd)
+            ErlType value = section.Key.Path == req.Cmd ? (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) }) : null;
+            if (value != null)
             {
-                list.Add(Array(new ErlString(section.Key.Name), (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) })));
+                list.Add(Array(new ErlString(section.Key.Name), value));
             }
         }
         return new ErlArray(list.ToArray());
