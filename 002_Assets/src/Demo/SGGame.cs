@@ -32,7 +32,7 @@ public class SGGame : Game
 	
 	public static BattleSystem.BattleData s_BattleData;
 
-	public static List<string> BattleDebugCmd = new List<string> ();
+	public static List<string> BattleDebugCmd;
 
 	public static bool IsBattleReport = false;
 

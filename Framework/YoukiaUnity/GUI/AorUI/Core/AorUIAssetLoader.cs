@@ -45,6 +45,12 @@ namespace YoukiaUnity.GUI.AorUI.Core
         /// <summary>The sprites of the atlas at path (as many as the resource manager holds there).</summary>
         public static void LoadAllSprites(string path, CallBack<Sprite[], object[]> callback)
         {
+            Sprite[] sprites = Resources.LoadAll<Sprite>(path);
+            if (sprites.Length > 0)
+            {
+                callback(sprites, Array.ConvertAll(sprites, sprite => (object)new FResourceRef(path + "/" + sprite.name, sprite)));
+                return;
+            }
             LoadAsset(path, typeof(Sprite), delegate (Object asset, object[] refs)
             {
                 callback(asset != null ? new Sprite[] { (Sprite)asset } : new Sprite[0], refs);
