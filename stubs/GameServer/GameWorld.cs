@@ -45,16 +45,19 @@ public class RequestAttribute : Attribute
 }
 
 /// <summary>
-/// A section of the role's data in /game/role/get_user ("role", "castle", "storage" ...): a method of GameWorld taking the account
+/// A section of the role's data in /game/role/get_user ("role", "castle", "storage" ...) or in another reply made of
+/// [name, value] pairs (/game/role/get_extra_user ...): a method of GameWorld taking the account
 /// </summary>
 [AttributeUsage(AttributeTargets.Method)]
 public class UserSectionAttribute : Attribute
 {
     public readonly string Name;
+    public readonly string Path;
 
-    public UserSectionAttribute(string name)
+    public UserSectionAttribute(string name, string path = "/game/role/get_user")
     {
         Name = name;
+        Path = path;
     }
 }
 
@@ -65,7 +68,7 @@ public partial class GameWorld
     readonly Dictionary<string, string> settings;
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
     readonly Dictionary<string, Handler> handlers;
-    readonly Dictionary<string, MethodInfo> sections = new Dictionary<string, MethodInfo>();
+    readonly Dictionary<UserSectionAttribute, MethodInfo> sections = new Dictionary<UserSectionAttribute, MethodInfo>();
     readonly long startTime = Now();
     long lastUid;
     int lastCastlePoint;
@@ -82,19 +85,20 @@ public partial class GameWorld
             { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
             { "/game/role/get_castle_point", SelectCountry },
             { "/game/role/get_user", UserInfo },
-            { "/game/role/get_extra_user", (s, req) => Array() },
-            { "/game/role/get_data", (s, req) => Array() },
+            { "/game/role/get_extra_user", UserInfo },
+            { "/game/role/get_data", UserInfo },
             { "/game/shop/get", Shop },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
             { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
+            { "/game/point_port/get_other_server", (s, req) => Array() },
         };
         foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         {
             UserSectionAttribute section = method.GetCustomAttribute<UserSectionAttribute>();
             if (section != null)
             {
-                sections.Add(section.Name, method);
+                sections.Add(section, method);
             }
             foreach (RequestAttribute request in method.GetCustomAttributes<RequestAttribute>())
             {
@@ -174,6 +178,7 @@ public partial class GameWorld
         account.Forage = int.Parse(settings["forage"]);
         account.Mineral = int.Parse(settings["mineral"]);
         account.Iron = int.Parse(settings["iron"]);
+        GiveStartingGear(account);
         return new ErlString(account.Uid.ToString());
     }
 
@@ -208,14 +213,17 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 角色数据：[[段名, 段数据], ...]，每段由一个 UserSection 方法从账号状态生成
+    /// 角色数据：[[段名, 段数据], ...]，每段由一个该请求的 UserSection 方法从账号状态生成
     /// </summary>
     ErlType UserInfo(Session s, ErlKVMessage req)
     {
         List<ErlType> list = new List<ErlType>();
-        foreach (KeyValuePair<string, MethodInfo> section in sections)
+        foreach (KeyValuePair<UserSectionAttribute, MethodInfo> section in sections)
         {
-            list.Add(Array(new ErlString(section.Key), (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) })));
+            if (section.Key.Path == req.Cmd)
+            {
+                list.Add(Array(new ErlString(section.Key.Name), (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) })));
+            }
         }
         return new ErlArray(list.ToArray());
     }
