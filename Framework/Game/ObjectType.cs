@@ -4,8 +4,9 @@ public enum ObjectType
     Prop,
     Month_card,
     TownExp,
-    Currency,
-    Simple,
-    Coin,
-    end
+    end,
+    // 资源（货币）奖励的另几种写法
+    Currency = Resource,
+    Simple = Resource,
+    Coin = Resource,
 }

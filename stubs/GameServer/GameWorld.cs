@@ -23,6 +23,10 @@ public partial class Account
     public int Forage;
     public int Mineral;
     public int Iron;
+    /// <summary>
+    /// The account's latest connection, for pushes to it from other accounts' requests
+    /// </summary>
+    public Session Session;
 
     public bool HasRole
     {
@@ -82,9 +86,8 @@ public partial class GameWorld
             { "/game/role/get_award_country", (s, req) => Array(new ErlInt(Role(s).Country), Array()) },
             { "/game/role/get_castle_point", SelectCountry },
             { "/game/role/get_user", UserInfo },
-            { "/game/role/get_extra_user", (s, req) => Array() },
-            { "/game/role/get_data", (s, req) => Array() },
-            { "/game/shop/get", Shop },
+            { "/game/role/get_extra_user", (s, req) => RoleParts(s, req.Cmd) },
+            { "/game/role/get_data", (s, req) => RoleParts(s, req.Cmd) },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
             { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
@@ -137,6 +140,7 @@ public partial class GameWorld
             accounts.Add(userId, account);
         }
         s.Account = account;
+        account.Session = s;
         ErlType now = new ErlInt((int)Now()), version = new ErlString(settings["resVersion"]), stamp = new ErlString(Text(req, "timestamp"));
         if (!account.HasRole)
         {
@@ -196,15 +200,6 @@ public partial class GameWorld
         account.CastlePoint = ++lastCastlePoint;
         s.Push("new_castle_point", new ErlInt(account.CastlePoint));
         return Array(Array(), new ErlInt(account.CastlePoint));
-    }
-
-    /// <summary>
-    /// 商店：[[商品, 热销, 折扣], 已购次数, 全服限购, 免费刷新次数, 上次刷新时间, 刷新次数, 元宝刷新次数]；这里的商店没有上架商品
-    /// </summary>
-    ErlType Shop(Session s, ErlKVMessage req)
-    {
-        Text(req, "sname");
-        return Array(Array(Array(), Array(), Array()), Array(), Array(), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0));
     }
 
     /// <summary>

@@ -366,7 +366,7 @@ public class BagViewModel
     /// <param name="_list"></param>
     /// <param name="needSize">所需size</param>
     /// <returns></returns>
-    public List<ItemData> SetListSize(List<ItemData> _list, int needSize)
+    public List<ItemData> SetListSize(List<ItemData> _list, int needSize = 0)
     {
         return GameUtils.SetListSize<ItemData>(_list, needSize);
     }

@@ -1,0 +1,177 @@
+// Stand-in for the game's server: the bag (stackable goods by item id), using and selling items, and awards in the client's form.
+using System.Collections.Generic;
+using System.Reflection;
+
+public partial class Account
+{
+    /// <summary>
+    /// Stackable goods: item id (ItemConfig) -> count
+    /// </summary>
+    public Dictionary<long, int> Goods = new Dictionary<long, int>();
+}
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// 仓库：[装备, 物品 [[道具id, 数量]], 武将, 宝物, 坐骑, 坐骑装备]；这里只有物品
+    /// </summary>
+    [UserSection("storage")]
+    ErlType Storage(Account a)
+    {
+        return Array(Array(), GoodsList(a), Array(), Array(), Array(), Array());
+    }
+
+    /// <summary>
+    /// 所有仓库：[[仓库类型名, 道具]]
+    /// </summary>
+    [Request("/game/storage/get")]
+    ErlType AllStorage(Session s, ErlKVMessage req)
+    {
+        return Array(Array(new ErlString(ItemBagType.goods.ToString()), GoodsList(Role(s))));
+    }
+
+    [Request("/game/storage/get_storage")]
+    ErlType OneStorage(Session s, ErlKVMessage req)
+    {
+        return Text(req, "storage_type") == ItemBagType.goods.ToString() ? GoodsList(Role(s)) : Array();
+    }
+
+    /// <summary>
+    /// 使用道具：[子类型名, 效果]；宝箱（box_goods）的效果是它的 useResult 各行（资源或道具id, 数量）给出的奖励
+    /// </summary>
+    [Request("/game/storage/use")]
+    ErlType UseItem(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long sid = Int(req, "sid");
+        int num = Int(req, "num");
+        TakeGoods(a, sid, num);
+        Dictionary<string, string> item = Tables.Row("Game/ItemConfig", sid.ToString());
+        ItemChildType childType = (ItemChildType)int.Parse(item["childType"]);
+        List<ErlType> awards = new List<ErlType>();
+        if (childType == ItemChildType.box_goods)
+        {
+            for (int i = 0; i < num; i++)
+            {
+                foreach (string row in item["useResult"].Split('|'))
+                {
+                    string[] cells = row.Split('+');
+                    awards.Add(Award(a, long.Parse(cells[0]), int.Parse(cells[1])));
+                }
+            }
+        }
+        return Array(new ErlString(childType.ToString()), new ErlArray(awards.ToArray()));
+    }
+
+    /// <summary>
+    /// 出售：props 为 "道具id,数量,道具id,数量,..."；得到出售价值（propValue 各行：资源id, 数量）
+    /// </summary>
+    [Request("/game/storage/sell")]
+    ErlType SellItems(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        string[] cells = Text(req, "props").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+        List<ErlType> awards = new List<ErlType>();
+        for (int i = 0; i + 1 < cells.Length; i += 2)
+        {
+            long sid = long.Parse(cells[i]);
+            int num = int.Parse(cells[i + 1]);
+            TakeGoods(a, sid, num);
+            foreach (string row in Tables.Row("Game/ItemConfig", sid.ToString())["propValue"].Split('|'))
+            {
+                string[] value = row.Split('+');
+                awards.Add(Award(a, long.Parse(value[0]), int.Parse(value[1]) * num));
+            }
+        }
+        return new ErlArray(awards.ToArray());
+    }
+
+    static ErlType GoodsList(Account a)
+    {
+        List<ErlType> items = new List<ErlType>();
+        foreach (KeyValuePair<long, int> item in a.Goods)
+        {
+            if (item.Value > 0)
+            {
+                items.Add(Array(new ErlString(item.Key.ToString()), new ErlInt(item.Value)));
+            }
+        }
+        return new ErlArray(items.ToArray());
+    }
+
+    static void TakeGoods(Account a, long sid, int num)
+    {
+        int have;
+        a.Goods.TryGetValue(sid, out have);
+        if (num <= 0 || have < num)
+        {
+            throw new RefusedException("prop_not_enough");
+        }
+        a.Goods[sid] = have - num;
+    }
+
+    /// <summary>
+    /// 给一项奖励（资源 ResType 或道具 id），返回客户端读的奖励格式2：资源 [名, 增量, 总量]（金锭 [rmb, 增量, 代金券增量, 总量, 代金券总量]），道具 [goods, id, 数量]
+    /// </summary>
+    static ErlType Award(Account a, long id, int num)
+    {
+        string name = ResName(id);
+        if (name == "rmb")
+        {
+            a.Rmb += num;
+            return Array(new ErlString(name), new ErlInt(num), new ErlInt(0), new ErlInt(a.Rmb), new ErlInt(0));
+        }
+        if (name != null)
+        {
+            FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
+            field.SetValue(a, (int)field.GetValue(a) + num);
+            return Array(new ErlString(name), new ErlInt(num), new ErlInt((int)field.GetValue(a)));
+        }
+        int have;
+        a.Goods.TryGetValue(id, out have);
+        a.Goods[id] = have + num;
+        return Array(new ErlString("goods"), new ErlString(id.ToString()), new ErlInt(num));
+    }
+
+    /// <summary>
+    /// 资源（ResType）在奖励里的名字（Account 上同名的字段），道具为 null
+    /// </summary>
+    static string ResName(long id)
+    {
+        switch ((ResType)id)
+        {
+            case ResType.Res_Money:
+                return "money";
+            case ResType.Res_Wood:
+                return "wood";
+            case ResType.Res_Forage:
+                return "forage";
+            case ResType.Res_Mineral:
+                return "mineral";
+            case ResType.Res_Iron:
+                return "iron";
+            case ResType.Res_Rmb:
+                return "rmb";
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// 花费资源（ResType），不够时拒绝（名字_not_enough）
+    /// </summary>
+    static void Spend(Account a, ResType type, int num)
+    {
+        string name = ResName((long)type);
+        if (name == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
+        int have = (int)field.GetValue(a);
+        if (have < num)
+        {
+            throw new RefusedException(name + "_not_enough");
+        }
+        field.SetValue(a, have - num);
+    }
+}

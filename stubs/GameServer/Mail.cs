@@ -1,0 +1,192 @@
+// Stand-in for the game's server: each role's mail (list, read, flag, delete, take the attachment) and mail between roles.
+using System.Collections.Generic;
+using ShowWindowManagerNS;
+
+public partial class Account
+{
+    public List<Mail> Mails = new List<Mail>();
+}
+
+public class Mail
+{
+    public long Uid;
+    public string Sender;
+    public MailSourceType Source;
+    public string Title;
+    public string Content;
+    public int State;
+    public int Flag;
+    public long Start;
+    /// <summary>
+    /// Attachment rows: resource (ResType) or item id, count
+    /// </summary>
+    public List<long[]> Attachment = new List<long[]>();
+    public int AttachState;
+}
+
+public partial class GameWorld
+{
+    long lastMailUid;
+
+    /// <summary>
+    /// 新邮件：放进收件人的邮件，推送 mail（来源）
+    /// </summary>
+    void SendMail(Account to, string sender, MailSourceType source, string title, string content, List<long[]> attachment)
+    {
+        Mail mail = new Mail { Uid = ++lastMailUid, Sender = sender, Source = source, Title = title, Content = content, Start = Now(), Attachment = attachment };
+        mail.AttachState = attachment.Count > 0 ? (int)MailAttachState.UnTakenAttachment : (int)MailAttachState.None;
+        to.Mails.Add(mail);
+        if (to.Session != null)
+        {
+            PushTo(to, "mail", new ErlString(((int)source).ToString()));
+        }
+    }
+
+    /// <summary>
+    /// uid 大于 max 的邮件：[[uid, 发件人, 来源, [0, 标题], [0, 内容], 状态, 收藏, 发送时间, 过期时间, 附件状态]]
+    /// </summary>
+    [Request("/game/mail/get_mails")]
+    ErlType GetMails(Session s, ErlKVMessage req)
+    {
+        long max = long.Parse(Text(req, "max"));
+        List<ErlType> mails = new List<ErlType>();
+        foreach (Mail m in Role(s).Mails)
+        {
+            if (m.Uid > max)
+            {
+                mails.Add(Array(new ErlString(m.Uid.ToString()), new ErlString(m.Sender), new ErlInt((int)m.Source), Array(new ErlInt(0), new ErlString(m.Title)),
+                    Array(new ErlInt(0), new ErlString(m.Content)), new ErlInt(m.State), new ErlInt(m.Flag), new ErlString(m.Start.ToString()), new ErlString("0"), new ErlInt(m.AttachState)));
+            }
+        }
+        return new ErlArray(mails.ToArray());
+    }
+
+    /// <summary>
+    /// 读：记为已读，返回附件（奖励格式1）
+    /// </summary>
+    [Request("/game/mail/read")]
+    ErlType ReadMail(Session s, ErlKVMessage req)
+    {
+        Mail mail = FindMail(Role(s), long.Parse(Text(req, "uid")));
+        mail.State = 1;
+        List<ErlType> items = new List<ErlType>();
+        foreach (long[] row in mail.Attachment)
+        {
+            items.Add(MailAward(row[0], (int)row[1]));
+        }
+        return new ErlArray(items.ToArray());
+    }
+
+    /// <summary>
+    /// 领附件（一次）：[[奖励（格式1）]]
+    /// </summary>
+    [Request("/game/mail/take")]
+    ErlType TakeMail(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<ErlType> items = new List<ErlType>();
+        foreach (string uid in Text(req, "uids").Split(','))
+        {
+            Mail mail = FindMail(a, long.Parse(uid));
+            if (mail.AttachState != (int)MailAttachState.UnTakenAttachment)
+            {
+                throw new RefusedException("mail_no_attachment");
+            }
+            foreach (long[] row in mail.Attachment)
+            {
+                Award(a, row[0], (int)row[1]);
+                items.Add(MailAward(row[0], (int)row[1]));
+            }
+            mail.State = 1;
+            mail.AttachState = (int)MailAttachState.TraceableAttachment;
+        }
+        return Array(new ErlArray(items.ToArray()));
+    }
+
+    [Request("/game/mail/set_flag")]
+    ErlType SetMailFlag(Session s, ErlKVMessage req)
+    {
+        FindMail(Role(s), long.Parse(Text(req, "uid"))).Flag = Int(req, "flag");
+        return new ErlString("ok");
+    }
+
+    [Request("/game/mail/reads")]
+    ErlType SetMailsRead(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        foreach (string uid in Text(req, "uids").Split(','))
+        {
+            FindMail(a, long.Parse(uid)).State = 1;
+        }
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 删除；附件未领的不删
+    /// </summary>
+    [Request("/game/mail/del_mails")]
+    ErlType DeleteMails(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        foreach (string uid in Text(req, "uids").Split(','))
+        {
+            Mail mail = FindMail(a, long.Parse(uid));
+            if (mail.AttachState == (int)MailAttachState.UnTakenAttachment)
+            {
+                throw new RefusedException("mail_attachment_untaken");
+            }
+            a.Mails.Remove(mail);
+        }
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 写信：type 1 发给发件人联盟的全体成员（uids 为 "0"；这里不存联盟，拒绝 no_corps），否则发给 uids 里的各角色（逗号分隔）；来源为联盟邮件
+    /// </summary>
+    [Request("/game/mail/send_mail")]
+    ErlType SendRoleMail(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        string content = Text(req, "content");
+        if (content.Length == 0)
+        {
+            throw new RefusedException("input_error");
+        }
+        List<Account> to = new List<Account>();
+        if (Int(req, "type") == 1)
+        {
+            throw new RefusedException("no_corps");
+        }
+        else
+        {
+            foreach (string uid in Text(req, "uids").Split(','))
+            {
+                to.Add(RoleByUid(long.Parse(uid)));
+            }
+        }
+        foreach (Account other in to)
+        {
+            SendMail(other, a.Name, MailSourceType.Sociaty, Text(req, "title"), content, new List<long[]>());
+        }
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 奖励格式1：资源 [名, 数量]，道具 [goods, [id, 数量]]
+    /// </summary>
+    static ErlType MailAward(long id, int num)
+    {
+        string name = ResName(id);
+        return name != null ? Array(new ErlString(name), new ErlInt(num)) : Array(new ErlString("goods"), Array(new ErlString(id.ToString()), new ErlInt(num)));
+    }
+
+    static Mail FindMail(Account a, long uid)
+    {
+        Mail mail = a.Mails.Find(v => v.Uid == uid);
+        if (mail == null)
+        {
+            throw new RefusedException("mail_not_exist");
+        }
+        return mail;
+    }
+}
