@@ -87,7 +87,6 @@ public partial class GameWorld
             { "/game/role/get_user", UserInfo },
             { "/game/role/get_extra_user", UserInfo },
             { "/game/role/get_data", UserInfo },
-            { "/game/shop/get", Shop },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
             { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
@@ -201,15 +200,6 @@ public partial class GameWorld
         account.CastlePoint = ++lastCastlePoint;
         s.Push("new_castle_point", new ErlInt(account.CastlePoint));
         return Array(Array(), new ErlInt(account.CastlePoint));
-    }
-
-    /// <summary>
-    /// 商店：[[商品, 热销, 折扣], 已购次数, 全服限购, 免费刷新次数, 上次刷新时间, 刷新次数, 元宝刷新次数]；这里的商店没有上架商品
-    /// </summary>
-    ErlType Shop(Session s, ErlKVMessage req)
-    {
-        Text(req, "sname");
-        return Array(Array(Array(), Array(), Array()), Array(), Array(), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0));
     }
 
     /// <summary>

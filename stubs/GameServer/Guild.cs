@@ -88,14 +88,6 @@ public partial class GameWorld
         return a.Guild;
     }
 
-    static void PushTo(Account a, string cmd, ErlType value)
-    {
-        if (a.Session != null && a.Session.Account == a)
-        {
-            a.Session.Push(cmd, value);
-        }
-    }
-
     /// <summary>
     /// A list of the items, each as the function writes it
     /// </summary>
