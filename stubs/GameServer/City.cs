@@ -1,0 +1,418 @@
+// Stand-in for the game's server: the home city (buildings, their upgrade queue, soldiers, research), answered from the account's state.
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// A running queue of the city: a building's upgrade, a research or a recruitment
+/// </summary>
+public class CityQueue
+{
+    public int Type;
+    public long Sid;
+    public int Start;
+    public int Need;
+    public long Area;
+    public int Pos;
+
+    /// <summary>
+    /// Over at its end; the client's clock may run a second ahead of the server's, so its request at the end is taken
+    /// </summary>
+    public bool IsOver
+    {
+        get { return GameWorld.NowSeconds() + 1 >= Start + Need; }
+    }
+}
+
+public partial class Account
+{
+    /// <summary>
+    /// Building area -> [building sid, level]; every area of BuildingAreaConfig holds its building at level 1
+    /// </summary>
+    public Dictionary<long, long[]> Buildings;
+    public List<CityQueue> CityQueues = new List<CityQueue>();
+    public int Soldiers;
+    public int Wounded;
+    /// <summary>
+    /// Research building sid (technology, armoury ...) -> researched sid -> level
+    /// </summary>
+    public Dictionary<long, Dictionary<long, int>> Studies = new Dictionary<long, Dictionary<long, int>>();
+}
+
+public partial class GameWorld
+{
+    const int BuildingUpgradeQueue = 1;
+    const int BarrackQueue = 32401;
+    const int DirectlyFinish = 0;
+    const int UseGold = 1;
+
+    /// <summary>
+    /// Research building sid -> its table (the building's queue type is its sid)
+    /// </summary>
+    static readonly Dictionary<long, string> studyTables = new Dictionary<long, string>
+    {
+        { 32201, "Game/TechnologyConfig" },
+        { 32301, "Game/ArmamentConfig" },
+        { 32801, "Game/StrategyConfig" },
+        { 33001, "Game/CityDefenceConfig" },
+    };
+
+    public static int NowSeconds()
+    {
+        return (int)Now();
+    }
+
+    static Dictionary<long, long[]> Buildings(Account a)
+    {
+        if (a.Buildings == null)
+        {
+            a.Buildings = new Dictionary<long, long[]>();
+            foreach (Dictionary<string, string> area in Tables.Rows("Game/BuildingAreaConfig"))
+            {
+                a.Buildings[long.Parse(area["id"])] = new long[] { long.Parse(area["BuildingSID"]), 1 };
+            }
+        }
+        return a.Buildings;
+    }
+
+    /// <summary>
+    /// get_user 的 castle：[[建筑[区域,sid,等级,派驻武将], 主城坐标, [], 保护状态, 同盟sid, 同盟功勋], 队列[[类型,[项]]], 研究[[建筑sid,[[sid,等级]]]], [空闲兵,伤兵,上阵兵,兵器,驻防], 资源建筑, 君主府官职, 编队]
+    /// </summary>
+    [UserSection("castle")]
+    static ErlType Castle(Account a)
+    {
+        List<ErlType> buildings = new List<ErlType>();
+        foreach (KeyValuePair<long, long[]> b in Buildings(a))
+        {
+            buildings.Add(Array(Str(b.Key), Str(b.Value[0]), new ErlInt((int)b.Value[1]), Str(0)));
+        }
+        Dictionary<int, List<ErlType>> queues = new Dictionary<int, List<ErlType>>();
+        foreach (CityQueue q in a.CityQueues)
+        {
+            if (!queues.ContainsKey(q.Type))
+            {
+                queues[q.Type] = new List<ErlType>();
+            }
+            queues[q.Type].Add(q.Type == BuildingUpgradeQueue
+                ? Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need), Str(q.Area), new ErlInt(q.Pos))
+                : Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need)));
+        }
+        List<ErlType> queueList = new List<ErlType>();
+        foreach (KeyValuePair<int, List<ErlType>> q in queues)
+        {
+            queueList.Add(Array(new ErlInt(q.Key), new ErlArray(q.Value.ToArray())));
+        }
+        List<ErlType> studies = new List<ErlType>();
+        foreach (KeyValuePair<long, Dictionary<long, int>> building in a.Studies)
+        {
+            List<ErlType> levels = new List<ErlType>();
+            foreach (KeyValuePair<long, int> s in building.Value)
+            {
+                levels.Add(Array(Str(s.Key), new ErlInt(s.Value)));
+            }
+            studies.Add(Array(Str(building.Key), new ErlArray(levels.ToArray())));
+        }
+        ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), Str(0), Array());
+        ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(0), Array(), Array());
+        return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, Array(), Array(), Array());
+    }
+
+    static ErlString Str(long n)
+    {
+        return new ErlString(n.ToString());
+    }
+
+    static long[] BuildingAt(Account a, long area, long sid)
+    {
+        long[] building;
+        if (!Buildings(a).TryGetValue(area, out building) || building[0] != sid)
+        {
+            throw new RefusedException("building_error");
+        }
+        return building;
+    }
+
+    static CityQueue QueueOf(Account a, int type, long sid)
+    {
+        return a.CityQueues.Find(q => q.Type == type && (sid < 0 || q.Sid == sid));
+    }
+
+    /// <summary>
+    /// ResourceCost 的第 index 行（超出取末行）："物品id:数量" 各项
+    /// </summary>
+    static List<long[]> Cost(string costId, int index)
+    {
+        Dictionary<string, string> row = Tables.Row("Game/ResourceCost", costId);
+        List<long[]> items = new List<long[]>();
+        if (row == null)
+        {
+            return items;
+        }
+        string[] levels = row["ResourceS"].Split('|');
+        foreach (string item in levels[Math.Min(index, levels.Length - 1)].Split('+'))
+        {
+            string[] pair = item.Split(':');
+            items.Add(new long[] { long.Parse(pair[0]), long.Parse(pair[1]) });
+        }
+        return items;
+    }
+
+    static ref int ResourceOf(Account a, long itemId)
+    {
+        switch (itemId)
+        {
+            case 90001: return ref a.Forage;
+            case 90002: return ref a.Wood;
+            case 90003: return ref a.Mineral;
+            case 90004: return ref a.Iron;
+            case 90005: return ref a.Money;
+            case 90101: return ref a.Rmb;
+        }
+        throw new RefusedException("item_error");
+    }
+
+    /// <summary>
+    /// 扣除资源；不足时拒绝（不扣任何一项）
+    /// </summary>
+    static void Pay(Account a, List<long[]> cost)
+    {
+        foreach (long[] item in cost)
+        {
+            if (ResourceOf(a, item[0]) < item[1])
+            {
+                throw new RefusedException("res_not_enough");
+            }
+        }
+        foreach (long[] item in cost)
+        {
+            ResourceOf(a, item[0]) -= (int)item[1];
+        }
+    }
+
+    /// <summary>
+    /// 剩余时间折算元宝：每分钟 1 元宝，不足一分钟按一分钟
+    /// </summary>
+    static int GoldFor(int seconds)
+    {
+        return seconds <= 0 ? 0 : (seconds + 59) / 60;
+    }
+
+    /// <summary>
+    /// 建筑升级：type 1 进队列 [开始时间, 需时, 奖励]；type 0 花元宝直接完成
+    /// </summary>
+    [Request("/game/building_port/up")]
+    ErlType UpgradeBuilding(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long sid = long.Parse(Text(req, "building_sid"));
+        int type = Int(req, "type");
+        long area = Int(req, "pos");
+        long[] building = BuildingAt(a, area, sid);
+        Dictionary<string, string> config = Tables.Row("Game/BuildingConfig", sid.ToString());
+        if (building[1] >= int.Parse(config["MaxLV"]) || QueueOf(a, BuildingUpgradeQueue, sid) != null)
+        {
+            throw new RefusedException("building_lv_max");
+        }
+        string[] times = config["UpgradeTimeCost"].Split('+');
+        int need = int.Parse(times[Math.Min((int)building[1], times.Length - 1)]);
+        if (type == DirectlyFinish)
+        {
+            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
+            building[1]++;
+            return Array(new ErlInt(NowSeconds()), new ErlInt(0), Array());
+        }
+        int queues = int.Parse(Tables.Row("Game/VipConfig", "0")["BuildingQueue"]);
+        if (a.CityQueues.FindAll(q => q.Type == BuildingUpgradeQueue).Count >= queues)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Pay(a, Cost(config["UpgradeResourceCost"], (int)building[1]));
+        CityQueue queue = new CityQueue { Type = BuildingUpgradeQueue, Sid = sid, Start = NowSeconds(), Need = need, Area = area, Pos = Int(req, "qid") };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need), Array());
+    }
+
+    /// <summary>
+    /// 建筑升级完成：[建筑sid, 花费元宝, 奖励]；队列未到时只有 type 0（元宝）可以完成
+    /// </summary>
+    [Request("/game/building_port/up_over")]
+    ErlType FinishBuildingUpgrade(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long sid = long.Parse(Text(req, "building_sid"));
+        long[] building = BuildingAt(a, Int(req, "pos"), sid);
+        CityQueue queue = QueueOf(a, BuildingUpgradeQueue, sid);
+        if (queue == null)
+        {
+            throw new RefusedException("no_queue");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == DirectlyFinish);
+        building[1]++;
+        return Array(Str(sid), new ErlInt(gold), Array());
+    }
+
+    /// <summary>
+    /// 结束队列：到时免费，未到时 useGold 按剩余时间扣元宝，否则拒绝
+    /// </summary>
+    static int FinishQueue(Account a, CityQueue queue, bool useGold)
+    {
+        int gold = 0;
+        if (!queue.IsOver)
+        {
+            if (!useGold)
+            {
+                throw new RefusedException("time_not_over");
+            }
+            gold = GoldFor(queue.Start + queue.Need - NowSeconds());
+            Pay(a, new List<long[]> { new long[] { 90101, gold } });
+        }
+        a.CityQueues.Remove(queue);
+        return gold;
+    }
+
+    /// <summary>
+    /// 取消队列（building_sid 为队列类型，sid 为队列里的 sid）：返还奖励列表，这里不返还
+    /// </summary>
+    [Request("/game/building_port/queue_cancel")]
+    ErlType CancelQueue(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = QueueOf(a, int.Parse(Text(req, "building_sid")), long.Parse(Text(req, "sid")));
+        if (queue == null)
+        {
+            throw new RefusedException("no_queue");
+        }
+        a.CityQueues.Remove(queue);
+        return Array();
+    }
+
+    /// <summary>
+    /// 研究（科技/军械/兵法/城防）：[开始时间, 需时]；type 1 花元宝立即完成
+    /// </summary>
+    [Request("/game/building_port/study")]
+    ErlType Study(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long building = long.Parse(Text(req, "building_sid"));
+        long sid = long.Parse(Text(req, "sid"));
+        string table;
+        Dictionary<string, string> config;
+        if (!studyTables.TryGetValue(building, out table) || (config = Tables.Row(table, sid.ToString())) == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        if (QueueOf(a, (int)building, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        if (!a.Studies.ContainsKey(building))
+        {
+            a.Studies[building] = new Dictionary<long, int>();
+        }
+        int lv;
+        a.Studies[building].TryGetValue(sid, out lv);
+        string[] times = config["time"].Split('+');
+        string[] lvLimit = config["lvLimit"].Split('+');
+        if (lv >= times.Length || BuildingLevel(a, building) < int.Parse(lvLimit[Math.Min(lv, lvLimit.Length - 1)]))
+        {
+            throw new RefusedException("lv_limit");
+        }
+        int need = int.Parse(times[lv]);
+        if (Int(req, "type") == UseGold)
+        {
+            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
+            a.Studies[building][sid] = lv + 1;
+            return Array(new ErlInt(NowSeconds()), new ErlInt(0));
+        }
+        Pay(a, Cost(config["cost"], lv));
+        CityQueue queue = new CityQueue { Type = (int)building, Sid = sid, Start = NowSeconds(), Need = need };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 研究完成：[建筑sid, sid, 花费元宝]
+    /// </summary>
+    [Request("/game/building_port/study_over")]
+    ErlType FinishStudy(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long building = long.Parse(Text(req, "building_sid"));
+        long sid = long.Parse(Text(req, "sid"));
+        CityQueue queue = QueueOf(a, (int)building, sid);
+        if (queue == null)
+        {
+            throw new RefusedException("no_queue");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        int lv;
+        a.Studies[building].TryGetValue(sid, out lv);
+        a.Studies[building][sid] = lv + 1;
+        return Array(Str(building), Str(sid), new ErlInt(gold));
+    }
+
+    static int BuildingLevel(Account a, long sid)
+    {
+        foreach (long[] b in Buildings(a).Values)
+        {
+            if (b[0] == sid)
+            {
+                return (int)b[1];
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// 兵营招募 num 个：type 0 扣粮草进队列 [开始时间, 需时]（队列的 sid 为人数），type 1 花元宝立即招募
+    /// </summary>
+    [Request("/game/building_port/barracks")]
+    ErlType Recruit(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int num = Int(req, "num");
+        Dictionary<string, string> config = Tables.Row("Game/BarracksConfig", BuildingLevel(a, BarrackQueue).ToString());
+        if (num <= 0 || num > int.Parse(config["recruitOnceLimit"]) || a.Soldiers + a.Wounded + num > int.Parse(config["countLimit"]))
+        {
+            throw new RefusedException("barracks_num_error");
+        }
+        if (QueueOf(a, BarrackQueue, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        string[] cost = config["recruitOnceCost"].Split('|');
+        int need = (int)Math.Ceiling(long.Parse(cost[0]) / 10000.0 * num);
+        List<long[]> items = new List<long[]>();
+        for (int i = 1; i < cost.Length; i++)
+        {
+            string[] item = cost[i].Split('+');
+            items.Add(new long[] { long.Parse(item[0]), (long)Math.Ceiling(long.Parse(item[1]) / 10000.0 * num) });
+        }
+        if (Int(req, "type") == 1)
+        {
+            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
+            a.Soldiers += num;
+            return Array(new ErlInt(NowSeconds()));
+        }
+        Pay(a, items);
+        CityQueue queue = new CityQueue { Type = BarrackQueue, Sid = num, Start = NowSeconds(), Need = need };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 招募完成：[人数, 花费元宝]；type 1 花元宝提前完成
+    /// </summary>
+    [Request("/game/building_port/barracks_over")]
+    ErlType FinishRecruit(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = QueueOf(a, BarrackQueue, -1);
+        if (queue == null)
+        {
+            throw new RefusedException("no_queue");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == 1);
+        a.Soldiers += (int)queue.Sid;
+        return Array(new ErlInt((int)queue.Sid), new ErlInt(gold));
+    }
+}
