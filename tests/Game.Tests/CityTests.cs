@@ -88,7 +88,7 @@ namespace Game.Tests
             Console.SetOut(old);
             foreach (string line in w.ToString().Split('\n'))
             {
-                if (line.Contains("CityView") || line.Contains("Building") || line.Contains("Technology") || line.Contains("Barracks") || line.Contains("Armament"))
+                if (line.Contains("FloatTip") || line.Contains("CityView") || line.Contains("Building") || line.Contains("Technology") || line.Contains("Barracks") || line.Contains("Armament"))
                 {
                     output.WriteLine(line);
                 }
@@ -99,18 +99,12 @@ namespace Game.Tests
         public void Dev()
         {
             DevLogin();
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, 10001L);
-            string view = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/TS_LoginPage/BuildingUpgradeView/";
-            Play.Until(view + "BtnS/UpgradeBtn");
-            output.WriteLine("disabled " + AorButton.IsDisableAllBtn + " " + Time.realtimeSinceStartup + " " + AorButton.lastClickTime);
+            string login = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/TS_LoginPage/";
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, 10002L);
+            Play.Until(login + "BuildingUpgradeView/BtnS/UpgradeBtn");
             EngineLoop.Run(2);
-            Play.Do("click " + view + "BtnS/UpgradeBtn");
-            EngineLoop.Run(30);
-            EngineLoop.Run(10);
-            Show();
-            Wait(() => BuildingManager.Inst.GetBuildingLv(BuildingSID.LordMansion) == 2, 8);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, 10001L);
-            Play.Until(view + "BtnS/UpgradeBtn");
+            Play.Do("click " + login + "BuildingUpgradeView/BtnS/UpgradeBtn");
+            Play.Do("wait 10");
             Show();
         }
     }
