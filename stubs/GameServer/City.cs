@@ -42,6 +42,7 @@ public partial class GameWorld
 {
     const int BuildingUpgradeQueue = 1;
     const int BarrackQueue = 32401;
+    const int InvalidesQueue = 32501;
     const int DirectlyFinish = 0;
     const int UseGold = 1;
 
@@ -363,23 +364,26 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 兵营招募 num 个：type 0 扣粮草进队列 [开始时间, 需时]（队列的 sid 为人数），type 1 花元宝立即招募
+    /// 兵营招募（32401）或伤兵营救治伤兵（32501）num 个：type 0 扣粮草进队列 [开始时间, 需时]（队列的 sid 为人数），type 1 花元宝立即完成
     /// </summary>
     [Request("/game/building_port/barracks")]
     ErlType Recruit(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
+        int building = int.Parse(Text(req, "building_sid"));
         int num = Int(req, "num");
-        Dictionary<string, string> config = Tables.Row("Game/BarracksConfig", BuildingLevel(a, BarrackQueue).ToString());
-        if (num <= 0 || num > int.Parse(config["recruitOnceLimit"]) || a.Soldiers + a.Wounded + num > int.Parse(config["countLimit"]))
+        bool heal = building == InvalidesQueue;
+        Dictionary<string, string> config = Tables.Row(heal ? "Game/InvalidesConfig" : "Game/BarracksConfig", BuildingLevel(a, building).ToString());
+        if (config == null || num <= 0 || num > int.Parse(config[heal ? "treatOnceLimit" : "recruitOnceLimit"])
+            || (heal ? num > a.Wounded : a.Soldiers + a.Wounded + num > int.Parse(config["countLimit"])))
         {
             throw new RefusedException("barracks_num_error");
         }
-        if (QueueOf(a, BarrackQueue, -1) != null)
+        if (QueueOf(a, building, -1) != null)
         {
             throw new RefusedException("queue_full");
         }
-        string[] cost = config["recruitOnceCost"].Split('|');
+        string[] cost = config[heal ? "treatOnceCost" : "recruitOnceCost"].Split('|');
         int need = (int)Math.Ceiling(long.Parse(cost[0]) / 10000.0 * num);
         List<long[]> items = new List<long[]>();
         for (int i = 1; i < cost.Length; i++)
@@ -390,29 +394,42 @@ public partial class GameWorld
         if (Int(req, "type") == 1)
         {
             Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
-            a.Soldiers += num;
+            Enlist(a, heal, num);
             return Array(new ErlInt(NowSeconds()));
         }
         Pay(a, items);
-        CityQueue queue = new CityQueue { Type = BarrackQueue, Sid = num, Start = NowSeconds(), Need = need };
+        CityQueue queue = new CityQueue { Type = building, Sid = num, Start = NowSeconds(), Need = need };
         a.CityQueues.Add(queue);
         return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
     }
 
     /// <summary>
-    /// 招募完成：[人数, 花费元宝]；type 1 花元宝提前完成
+    /// 招募或救治完成：[人数, 花费元宝]；type 1 花元宝提前完成
     /// </summary>
     [Request("/game/building_port/barracks_over")]
     ErlType FinishRecruit(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        CityQueue queue = QueueOf(a, BarrackQueue, -1);
+        int building = int.Parse(Text(req, "building_sid"));
+        CityQueue queue = QueueOf(a, building, -1);
         if (queue == null)
         {
             throw new RefusedException("no_queue");
         }
         int gold = FinishQueue(a, queue, Int(req, "type") == 1);
-        a.Soldiers += (int)queue.Sid;
+        Enlist(a, building == InvalidesQueue, (int)queue.Sid);
         return Array(new ErlInt((int)queue.Sid), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 新兵或救好的伤兵成为空闲兵
+    /// </summary>
+    static void Enlist(Account a, bool heal, int num)
+    {
+        if (heal)
+        {
+            a.Wounded -= num;
+        }
+        a.Soldiers += num;
     }
 }

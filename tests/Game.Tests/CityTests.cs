@@ -88,7 +88,7 @@ namespace Game.Tests
             Console.SetOut(old);
             foreach (string line in w.ToString().Split('\n'))
             {
-                if (line.Contains("FloatTip") || line.Contains("CityView") || line.Contains("Building") || line.Contains("Technology") || line.Contains("Barracks") || line.Contains("Armament"))
+                if (line.Contains("Strategy") || line.Contains("Invalides") || line.Contains("FloatTip") || line.Contains("CityView") || line.Contains("Building") || line.Contains("Technology") || line.Contains("Barracks") || line.Contains("Armament"))
                 {
                     output.WriteLine(line);
                 }
@@ -100,11 +100,13 @@ namespace Game.Tests
         {
             DevLogin();
             string login = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/TS_LoginPage/";
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, 10002L);
-            Play.Until(login + "BuildingUpgradeView/BtnS/UpgradeBtn");
-            EngineLoop.Run(2);
-            Play.Do("click " + login + "BuildingUpgradeView/BtnS/UpgradeBtn");
-            Play.Do("wait 10");
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.StrategyView);
+            Play.Until(login + "StrategyView/Window#/closeBtn");
+            EngineLoop.Run(5);
+            Show();
+            InvalidesModel.Inst.OpenPanel();
+            Play.Until(login + "InvalidesWindow/Window#/closeBtn");
+            EngineLoop.Run(5);
             Show();
         }
     }
