@@ -38,7 +38,7 @@ namespace Game.Tests
 
             ItemConfig shield = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(5002);
             Assert.False(shield.IsCanRemoval);
-            Assert.Null(shield.dropLevels);
+            Assert.Empty(shield.dropLevels);
             Assert.Equal(new[] { 4 }, shield.dropTypes);
             Assert.Equal(new long[] { 5001, 5002 }, Array.ConvertAll(ConfigManager.Instance.GetConfigDic<ItemConfig>(), c => c.id));
         }
@@ -60,11 +60,11 @@ namespace Game.Tests
         public void MalformedRowIsSkippedAndTheOthersStay()
         {
             ConfigManager.Instance.ImportStrInfo<LoadingTipConfig>(Table("id\tcontent", "1\tfirst", "two\tbad id", "3\tthird"));
-            ConfigManager.Instance.ImportStrInfo<RoleExpConfig>(Table("id\tExp", "1\t100", "2\t1e", "3\t300"));
+            ConfigManager.Instance.ImportStrInfo<RoleExpConfig>(Table("id\tExp", "9001\t100", "9002\t1e", "9003\t300"));
 
             Assert.Equal(2, ConfigManager.Instance.GetConfigDic<LoadingTipConfig>().Length);
-            Assert.False(ConfigManager.Instance.IsExistConfigFromDic<RoleExpConfig>(2));
-            Assert.Equal("300", ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(3).Get("Exp"));
+            Assert.False(ConfigManager.Instance.IsExistConfigFromDic<RoleExpConfig>(9002));
+            Assert.Equal("300", ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(9003).Get("Exp"));
         }
 
         [Fact]

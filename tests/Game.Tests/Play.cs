@@ -17,6 +17,11 @@ namespace Game.Tests
     public static class Play
     {
         static int serverPort;
+
+        /// <summary>
+        /// The server stand-in's settings (what a new role starts with ...)
+        /// </summary>
+        public static readonly Dictionary<string, string> Settings = global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings"));
         static readonly StringWriter log = new StringWriter();
 
         /// <summary>
@@ -29,9 +34,8 @@ namespace Game.Tests
             {
                 Console.SetOut(log);
                 Console.SetError(log);
-                Dictionary<string, string> settings = global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings"));
-                settings["port"] = "0";
-                serverPort = ((IPEndPoint)global::Program.Start(settings).LocalEndpoint).Port;
+                Settings["port"] = "0";
+                serverPort = ((IPEndPoint)global::Program.Start(Settings).LocalEndpoint).Port;
             }
             log.GetStringBuilder().Clear();
             if (GameObject.Find("Main") != null)
