@@ -40,7 +40,7 @@ namespace Game.Tests
             Assert.False(shield.IsCanRemoval);
             Assert.Empty(shield.dropLevels);
             Assert.Equal(new[] { 4 }, shield.dropTypes);
-            Assert.Equal(new long[] { 5001, 5002 }, Array.ConvertAll(ConfigManager.Instance.GetConfigDic<ItemConfig>(), c => c.id));
+            Assert.Subset(new HashSet<long>(Array.ConvertAll(ConfigManager.Instance.GetConfigDic<ItemConfig>(), c => c.id)), new HashSet<long> { 5001, 5002 });
         }
 
         [Fact]

@@ -76,6 +76,14 @@ public class AwardData
 
 public class GetAwardManager
 {
+    /// <summary>
+    /// 奖励数据的格式：PlayerModel.ParseAward 的 type（2：道具列表）
+    /// </summary>
+    public static class AwardGetType
+    {
+        public const int Borrow = 2;
+    }
+
     private static GetAwardManager mInst;
 
     public static GetAwardManager Instance
