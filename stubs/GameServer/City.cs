@@ -252,22 +252,42 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 结束队列：到时免费，未到时 useGold 按剩余时间扣元宝，否则拒绝
+    /// 结束队列：到时或剩余时间在 VIP 免费加速时间内免费，否则 useGold 按剩余时间扣元宝，不用元宝时拒绝
     /// </summary>
     static int FinishQueue(Account a, CityQueue queue, bool useGold)
     {
         int gold = 0;
-        if (!queue.IsOver)
+        int left = queue.Start + queue.Need - NowSeconds();
+        if (!queue.IsOver && left > FreeSpeedTime(a))
         {
             if (!useGold)
             {
                 throw new RefusedException("time_not_over");
             }
-            gold = GoldFor(queue.Start + queue.Need - NowSeconds());
+            gold = GoldFor(left - FreeSpeedTime(a));
             Pay(a, new List<long[]> { new long[] { 90101, gold } });
         }
         a.CityQueues.Remove(queue);
         return gold;
+    }
+
+    /// <summary>
+    /// 账号 VIP 等级（VipConfig 中 VIP 经验够到的最高一级）的免费加速秒数
+    /// </summary>
+    static int FreeSpeedTime(Account a)
+    {
+        int free = 0;
+        int exp = -1;
+        foreach (Dictionary<string, string> vip in Tables.Rows("Game/VipConfig"))
+        {
+            int need = int.Parse(vip["VipExp"]);
+            if (need <= a.VipExp && need > exp)
+            {
+                exp = need;
+                free = int.Parse(vip["FreeSpeedTime"]);
+            }
+        }
+        return free;
     }
 
     /// <summary>

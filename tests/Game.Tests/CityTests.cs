@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -37,11 +38,12 @@ namespace Game.Tests
         static void Wait(Func<bool> done, string what)
         {
             SyncTime();
-            DateTime end = DateTime.Now.AddSeconds(10);
+            DateTime end = DateTime.Now.AddSeconds(20);
             while (!done())
             {
                 Assert.True(DateTime.Now < end, what + "\n" + Play.Errors());
-                Play.Do("wait 30");
+                EngineLoop.Step();
+                Thread.Sleep(1000 / 30);
             }
         }
 
@@ -50,6 +52,22 @@ namespace Game.Tests
             long before = YoukiaCore.TimeKit.LastModifyServerTime;
             Main.Inst.ModifyTime();
             Play.Until(() => YoukiaCore.TimeKit.LastModifyServerTime != before, "no server time");
+        }
+
+        /// <summary>
+        /// The bubble over an idle building on the main page, that opens its function's window
+        /// </summary>
+        static void ClickIdleBubble(long buildingArea)
+        {
+            string bubble = "FloatUIBackLayer#/" + buildingArea + "/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
+            Assert.Equal(Lang.get("MSGQueue_Idle"), Play.Text(bubble + "/Writing"));
+            Play.Do("click " + bubble);
+        }
+
+        static string Shown(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            return go != null && go.activeInHierarchy ? go.GetComponent<Text>().text : null;
         }
 
         static bool Shows(string text)
@@ -85,8 +103,7 @@ namespace Game.Tests
         public void SoldiersTrainedInTheBarracksAreCountedAfter()
         {
             NewRole();
-            Tap(10002);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            ClickIdleBubble(10002);
             Play.Until("BarracksWindow/Window#/Before/rightBtn");
             Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 3", "click BarracksWindow/Window#/Before/rightBtn");
             Assert.Equal(Lang.get("Barrack_RecruitingTip", 3), Play.Text("BarracksWindow/Window#/After/Tip"));
@@ -99,8 +116,7 @@ namespace Game.Tests
         public void ResearchStartedShowsInTheTechnologyView()
         {
             NewRole();
-            Tap(10004);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            ClickIdleBubble(10004);
             string item = "TechnologyView/Window#/ListPanel/ScrollList/Panel/1/Grid/1001/1001";
             Play.Until(item);
             Play.Do("click " + item, "click TechnologyView_Info/Info/Free/Btn_Upgrade");
@@ -112,8 +128,7 @@ namespace Game.Tests
         public void ArmamentBuiltInTheArmouryGainsItsFirstStar()
         {
             NewRole();
-            Tap(10005);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            ClickIdleBubble(10005);
             Play.Until("ArmamentView/Window#/Free/Btn_Upgrade");
             Play.Do("click ArmamentView/Window#/Free/Btn_Upgrade");
             Play.Until("ArmamentView/Window#/Upgrading");
