@@ -18,7 +18,7 @@ namespace Game.Tests
         {
             Play.Start();
             Play.Do("input " + Stage + "TS_LoginPage/InputID " + account, "click " + Stage + "TS_LoginPage/LoginnButton");
-            Play.Until(Stage + "RoleSelectPage/Bottom/Btn_Sure");
+            try { Play.Until(Stage + "RoleSelectPage/Bottom/Btn_Sure"); } catch { Scratch.Dump("/tmp/heroes/t3.txt"); throw; }
             Play.Do("wait 30", "input " + Stage + "RoleSelectPage/Bottom/InputField " + account, "click " + Stage + "RoleSelectPage/Bottom/Btn_Sure");
             Play.Until(Stage + "RoleCreatePage/okBtn");
             Play.Do("wait 30", "click " + Stage + "RoleCreatePage/Country1", "click " + Stage + "RoleCreatePage/okBtn", "wait 60");
@@ -49,6 +49,28 @@ namespace Game.Tests
             Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
             Click(page + "UseExperienceBookView/Confirm/Btn_Sure");
             Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
+        }
+
+        [Fact]
+        public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
+        {
+            string page = NewRole("recruit");
+            GameNetBase.getNet<UserInfoNet>().GetUserExtraInfo(null);
+            Play.Do("wait 30");
+            int heroes = Roster().Count;
+            WineShopModel.Instance.OpenPanel();
+            Click(page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            Play.Until(page + "WineShopAwardWindow/Info/Once/Btn_Cancel", 20);
+
+            Assert.Equal(heroes + 1, Roster().Count);
+            RoleData recruited = Roster().Find(r => r.baseData.name == "刘备");
+            Assert.NotNull(recruited);
+            Click(page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.IllustrationView);
+            string handbook = page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
+            Play.Until(handbook + "TopPageTag/0");
+            Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
         }
     }
 }

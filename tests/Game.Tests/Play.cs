@@ -29,7 +29,14 @@ namespace Game.Tests
                 settings["port"] = "0";
                 serverPort = ((IPEndPoint)global::Program.Start(settings).LocalEndpoint).Port;
             }
+            if (Main.Inst != null)
+            {
+                // a second start: the window manager is let go (as logging out does) so that the new Main's one
+                // listens to the new application's events
+                ShowWindowManager.Instance.Dispose();
+            }
             EngineLoop.Reset();
+            YoukiaCore.TimerManager.Dispose();
             Launcher.Program.StartScene(typeof(Main));
             EngineLoop.Run(30);
             foreach (SDK_ServerListInfo server in LoginModel.Inst.ServerList)
