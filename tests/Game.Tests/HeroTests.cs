@@ -12,16 +12,28 @@ namespace Game.Tests
         const string Stage = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/";
 
         /// <summary>
-        /// Logs a new account in and creates its role; until the main page is there the windows open on the last page
+        /// Logs a new account in (its bag empty, as in a new client) and creates its role, then waits for the role's
+        /// heroes; until the main page is there the windows open on the last page
         /// </summary>
         static string NewRole(string account)
         {
             Play.Start();
+            BagManager.Inst.Dispose();
             Play.Do("input " + Stage + "TS_LoginPage/InputID " + account, "click " + Stage + "TS_LoginPage/LoginnButton");
             try { Play.Until(Stage + "RoleSelectPage/Bottom/Btn_Sure"); } catch { Scratch.Dump("/tmp/heroes/t3.txt"); throw; }
             Play.Do("wait 30", "input " + Stage + "RoleSelectPage/Bottom/InputField " + account, "click " + Stage + "RoleSelectPage/Bottom/Btn_Sure");
             Play.Until(Stage + "RoleCreatePage/okBtn");
             Play.Do("wait 30", "click " + Stage + "RoleCreatePage/Country1", "click " + Stage + "RoleCreatePage/okBtn", "wait 60");
+            if (Roster().Count == 0)
+            {
+                // the role's data is fetched after role creation once a process (PlayerModel.InitFinish stays set
+                // until logging out, which these tests can't run yet): fetch it as the role creation page does
+                new PlayerNetController().InitData(null);
+            }
+            for (int i = 0; i < 30 && Roster().Count == 0; i++)
+            {
+                Play.Do("wait 5");
+            }
             return Stage + "RoleCreatePage/";
         }
 
@@ -71,6 +83,45 @@ namespace Game.Tests
             string handbook = page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
             Play.Until(handbook + "TopPageTag/0");
             Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
+        }
+
+        [Fact]
+        public void TheHandbooksCollectionCountsTheHeroesOwned()
+        {
+            string page = NewRole("handbook");
+            GameNetBase.getNet<UserInfoNet>().GetUserExtraInfo(null);
+            Play.Do("wait 30");
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.IllustrationView);
+            Click(page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
+            Assert.Equal("已收集武将：2/4", Play.Text(page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
+        }
+
+        [Fact]
+        public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
+        {
+            string page = NewRole("poor");
+            int heroes = Roster().Count;
+            WineShopModel.Instance.OpenPanel();
+            Click(page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
+            Assert.Equal("元宝不足，是否前往充值？", Play.Text("__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Lbl_Content"));
+            Assert.Equal(heroes, Roster().Count);
+        }
+
+        [Fact]
+        public void AHerosNewLevelIsThereAtTheNextLogin()
+        {
+            string page = NewRole("again");
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroView);
+            Click(page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            string info = page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
+            Click(info + "Attr/Level/Btn_LevelUp");
+            Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
+            Click(page + "UseExperienceBookView/Confirm/Btn_Sure");
+            Play.Do("wait 30");
+
+            Play.Start();
+            Play.Do("input " + Stage + "TS_LoginPage/InputID again", "click " + Stage + "TS_LoginPage/LoginnButton", "wait 90");
+            Assert.Contains(Roster(), r => r.Lv == 2);
         }
     }
 }
