@@ -48,18 +48,25 @@ namespace Game.Tests
             return BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None);
         }
 
-        [Fact]
-        public void AHeroLevelledUpWithExperienceBooksShowsItsNewLevel()
+        /// <summary>
+        /// The hero list's first hero uses one experience book from its window's info page; the page's path
+        /// </summary>
+        static string UseABookOnTheFirstHero(string page, string levelBefore)
         {
-            string page = NewRole("levelup");
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroView);
             Click(page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             string info = page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
-            Assert.EndsWith("1", Play.Text(info + "Attr/Level/Lbl_Level"));
-
+            Assert.EndsWith(levelBefore, Play.Text(info + "Attr/Level/Lbl_Level"));
             Click(info + "Attr/Level/Btn_LevelUp");
             Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
             Click(page + "UseExperienceBookView/Confirm/Btn_Sure");
+            return info;
+        }
+
+        [Fact]
+        public void AHeroLevelledUpWithExperienceBooksShowsItsNewLevel()
+        {
+            string info = UseABookOnTheFirstHero(NewRole("levelup"), "1");
             Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
         }
 
@@ -110,13 +117,7 @@ namespace Game.Tests
         [Fact]
         public void AHerosNewLevelIsThereAtTheNextLogin()
         {
-            string page = NewRole("again");
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroView);
-            Click(page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            string info = page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
-            Click(info + "Attr/Level/Btn_LevelUp");
-            Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
-            Click(page + "UseExperienceBookView/Confirm/Btn_Sure");
+            UseABookOnTheFirstHero(NewRole("again"), "1");
             Play.Do("wait 30");
 
             Play.Start();
