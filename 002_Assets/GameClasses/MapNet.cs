@@ -130,7 +130,7 @@ public class MapNet : GameNetBase
         for (int i = 0; i < keyValues.Length; i += 2)
         {
             object value = keyValues[i + 1];
-            _msg.addValue((string)keyValues[i], value is int ? new ErlInt((int)value) : (ErlType)new ErlString(value.ToString()));
+            _msg.addValue((string)keyValues[i], value is int ? new ErlInt((int)value) : (ErlType)new ErlString(System.Convert.ToString(value)));
         }
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
@@ -433,9 +433,16 @@ public class MapNet : GameNetBase
         Listen("other_army_state", (ErlArray arr) => MapModel.Inst.UpdataOtherMapArmyDataList(HandleMapArmyListInfo(arr)));
     }
 
+    /// <summary>
+    /// 部队回城 [部队列表, 带回的资源（奖励格式2，ParseAward 即入账）]
+    /// </summary>
     public void MapArmyGoBackListen()
     {
-        Listen("army_goback", (ErlArray arr) => MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr)));
+        Listen("army_goback", (ErlArray arr) =>
+        {
+            PlayerModel.Inst.ParseAward(arr.Value[1] as ErlArray, 2);
+            MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr.Value[0] as ErlArray));
+        });
     }
 
     public void MapStationOverListen()

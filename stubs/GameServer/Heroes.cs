@@ -76,20 +76,6 @@ public partial class GameWorld
         return new ErlArray(c.StageCells.ConvertAll(Long).ToArray());
     }
 
-    /// <summary>
-    /// 花掉道具；不够时拒绝
-    /// </summary>
-    void UseGoods(Account a, long sid, int count)
-    {
-        Dictionary<long, int> goods = GoodsOf(a);
-        int have;
-        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
-        {
-            throw new RefusedException("prop_not_enough");
-        }
-        goods[sid] = have - count;
-    }
-
     Card AddCard(Account a, long sid)
     {
         Card card = new Card { Sid = sid, Uid = ++lastItemUid };
@@ -135,7 +121,7 @@ public partial class GameWorld
         {
             long sid = long.Parse(props[i]);
             int count = int.Parse(props[i + 1]);
-            UseGoods(a, sid, count);
+            TakeGoods(a, sid, count);
             card.Exp += count * long.Parse(Tables.Row("Game/ItemConfig", props[i])["propValue"].Split('|')[0].Split('+')[0]);
         }
         List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
@@ -166,7 +152,7 @@ public partial class GameWorld
             foreach (string cost in cell["CostPropArray"].Split('|', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] sidCount = cost.Split('+');
-                UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+                TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
             }
             a.Money -= money;
             card.StageCells.Add(long.Parse(sid));
@@ -226,7 +212,7 @@ public partial class GameWorld
         foreach (string cost in costs)
         {
             string[] sidCount = cost.Split('+');
-            UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+            TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
         }
         List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
         PushNewFetters(s, a);
@@ -351,7 +337,7 @@ public partial class GameWorld
         }
         else if (choose == 4)
         {
-            UseGoods(a, long.Parse(config["itemId"]), 1);
+            TakeGoods(a, long.Parse(config["itemId"]), 1);
         }
         else
         {
