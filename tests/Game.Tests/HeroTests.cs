@@ -107,5 +107,21 @@ namespace Game.Tests
             Play.Until(Page + "UpMoveNode/RoleView/head/lv");
             Assert.Contains(Roster(), r => r.Lv == 2);
         }
+
+        [Fact]
+        public void AStageCellActivatedOnTheRiseStagePageShowsActiveWhenTheServerAgrees()
+        {
+            NewRole("stagecell");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/1/UnSelect");
+            string cell = Page + "HeroWindow/HeroWindow_Info/HeroWindow_RiseStage/StageCellRoot/Grid/0/StageCellPrefab(Clone)/";
+            Play.Until(cell + "CanActive");
+            Assert.Null(UnityEngine.GameObject.Find(cell + "Actived"));
+
+            Click(cell);
+            Click(Page + "ActiveStageCellWindow/Window#/Confirm/Op/Btn_Sure");
+            Play.Until(cell + "Actived");
+        }
     }
 }
