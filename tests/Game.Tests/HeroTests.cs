@@ -11,20 +11,27 @@ namespace Game.Tests
     {
         const string Page = "TS_MainPage/";
 
-        /// <summary>
-        /// A new role on the main page, with the data that the login chain's later parts bring (get_extra_user)
-        /// </summary>
-        static void NewRole(string account)
-        {
-            Play.NewRole(account, account);
-            GameNetBase.getNet<UserInfoNet>().GetUserExtraInfo(null);
-            Play.Do("wait 30");
-        }
-
         static void Click(string path)
         {
             Play.Until(path);
             Play.Do("wait 1", "click " + path, "wait 10");
+        }
+
+        /// <summary>
+        /// The path (ending in /) of the list's item whose text at the given place holds the text
+        /// </summary>
+        static string Shown(string list, string place, string text)
+        {
+            Play.Until(list + "0");
+            for (int i = 0; ; i++)
+            {
+                UnityEngine.GameObject label = UnityEngine.GameObject.Find(list + i + "/" + place);
+                if (label != null && label.GetComponent<UnityEngine.UI.Text>().text.Contains(text))
+                {
+                    return list + i + "/";
+                }
+                Assert.True(i < 20, text + " not in " + list);
+            }
         }
 
         static List<RoleData> Roster()
@@ -50,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroLevelledUpWithExperienceBooksShowsItsNewLevel()
         {
-            NewRole("levelup");
+            Play.NewRole("levelup", "levelup");
             string info = UseABookOnTheFirstHero("1");
             Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
         }
@@ -58,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
         {
-            NewRole("recruit");
+            Play.NewRole("recruit", "recruit");
             int heroes = Roster().Count;
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
@@ -78,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void TheHandbooksCollectionCountsTheHeroesOwned()
         {
-            NewRole("handbook");
+            Play.NewRole("handbook", "handbook");
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             Click(Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
             Assert.Equal("已收集武将：2/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
@@ -87,7 +94,7 @@ namespace Game.Tests
         [Fact]
         public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
         {
-            NewRole("poor");
+            Play.NewRole("poor", "poor");
             int heroes = Roster().Count;
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
@@ -98,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void AHerosNewLevelIsThereAtTheNextLogin()
         {
-            NewRole("again");
+            Play.NewRole("again", "again");
             UseABookOnTheFirstHero("1");
             Play.Do("wait 30");
 
@@ -111,7 +118,7 @@ namespace Game.Tests
         [Fact]
         public void AStageCellActivatedOnTheRiseStagePageShowsActiveWhenTheServerAgrees()
         {
-            NewRole("stagecell");
+            Play.NewRole("stagecell", "stagecell");
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/1/UnSelect");
@@ -122,6 +129,21 @@ namespace Game.Tests
             Click(cell);
             Click(Page + "ActiveStageCellWindow/Window#/Confirm/Op/Btn_Sure");
             Play.Until(cell + "Actived");
+        }
+
+        [Fact]
+        public void AFetterCompletedByARecruitShowsActiveOnItsHerosFetterPage()
+        {
+            Play.NewRole("fetter", "fetter");
+            WineShopModel.Instance.OpenPanel();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+            Click(Page + "WineShopWindow/ViewTop/closeBtn");
+
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
+            Click(Shown(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/", "UnSelect/Text", "缘分") + "UnSelect");
+            Play.Until(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Entangle/EntangleItem/VisibleView/Grid/Item(Clone)/state");
         }
     }
 }
