@@ -145,5 +145,20 @@ namespace Game.Tests
             Click(Shown(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/", "UnSelect/Text", "缘分") + "UnSelect");
             Play.Until(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Entangle/EntangleItem/VisibleView/Grid/Item(Clone)/state");
         }
+
+        [Fact]
+        public void TheHerosStoryAndSkillsOpenFromItsInfoPage()
+        {
+            Play.NewRole("story", "story");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
+            string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
+            Click(info + "BtnStory");
+            Assert.Equal("关羽", Play.Text(Page + "BiographyWindow/LeftPanel/Name/Writing"));
+            Click(Page + "BiographyWindow/FreeBtn");
+
+            Click(info + "Attr/Skill/Title/Text/Lbl_Level/Btn_Summary");
+            Assert.Equal("武圣", Play.Text(Page + "HeroSkillSummaryWindow/ScrollRect/Grid/0/SkillName/Text"));
+        }
     }
 }
