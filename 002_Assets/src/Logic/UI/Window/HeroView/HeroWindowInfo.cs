@@ -440,7 +440,7 @@ internal class HeroWindowInfo : HeroChildPanel
                 var equ = ConfigManager.Instance.GetConfigFromDic<EquipConfig>(equipList[j][0]);
                 if (equ.equipPart.Equals(i + 1))
                 {
-                    _data = new EquipData(equipList[j][0], equipList[j][1].ToString(), (int) equipList[j][2]);
+                    _data = new EquipData(equipList[j][0], equipList[j][1].ToString(), (int) equipList[j][2], 1);
                     _ItemPref.SetData(_data, false, false);
                     _ItemPref.transform.Find("TypeBack").gameObject.SetActive(false);
 

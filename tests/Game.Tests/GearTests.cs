@@ -1,0 +1,120 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Equipment, mounts and formations (J12-J14): a new role's heroes 关羽 and 黄忠, a 青龙刀, a 玉玺 and a 赤兔马 are
+    /// the server's settings (cards, equipment, treasures, mounts); a strengthening level costs 2000, 3000, 4000 ... money
+    /// </summary>
+    public class GearTests
+    {
+        const string FormationButton = "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn";
+        const string Slot = "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/";
+        const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
+        const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
+
+        static void Click(string path)
+        {
+            Play.Until(path);
+            Play.Do("click " + path, "wait 10");
+        }
+
+        /// <summary>
+        /// From the main page: the first hero of the roster takes the 青龙刀 in its weapon slot and opens its strengthening
+        /// </summary>
+        static void StrengthenTheFirstHerosWeapon()
+        {
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click(EquipList + "0");
+            Click("HeroEquipWindow/Panel/ReplaceEquip/Btn_replace");
+            Click(EquipList + "0");
+            Click(EquipList + "btnRoot/btnStrength");
+        }
+
+        [Fact]
+        public void AHeroPutInAFormationIsThereWhenItsWindowOpensAgain()
+        {
+            Play.NewRole("formation", "排阵者");
+            Click(FormationButton);
+            Click(Slot + "0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
+
+            Click("FormationView/closeBtn");
+            Click(FormationButton);
+            Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
+        }
+
+        [Fact]
+        public void AStrengthenedEquipmentShowsItsNewLevel()
+        {
+            Play.NewRole("strength", "强化者");
+            StrengthenTheFirstHerosWeapon();
+            Assert.Contains(">0<", Play.Text(Level));
+
+            Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthOnce");
+            Assert.Contains(">1<", Play.Text(Level));
+        }
+
+        [Fact]
+        public void AMountPutOnAHeroRidesWithTheHero()
+        {
+            Play.NewRole("mount", "骑马者");
+            RoleData hero = BagManager.Inst.GetRoleDataByUid(BagManager.Inst.GetItemListWithBagType(ItemBagType.card)[0].uid);
+            ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.MountWindow, null, new object[] { BagManager.Inst.GetItemListWithBagType(ItemBagType.mount), hero, null });
+            Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
+
+            Assert.Equal("赤兔马", hero.CurrentMountData.baseData.name);
+            Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount));
+        }
+
+        /// <summary>
+        /// What a player changed is the server's: logging in again brings the formation and the strengthened weapon back
+        /// </summary>
+        [Fact]
+        public void AFormationAndAStrengthenedWeaponAreThereAfterLoggingInAgain()
+        {
+            Play.NewRole("again", "再来者");
+            Click(FormationButton);
+            Click(Slot + "0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Click("FormationView/closeBtn");
+            StrengthenTheFirstHerosWeapon();
+            Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthOnce");
+            Assert.Contains(">1<", Play.Text(Level));
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID again", "click TS_LoginPage/LoginnButton");
+            Click(FormationButton);
+            Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
+            Click("FormationView/closeBtn");
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click(EquipList + "0");
+            Click(EquipList + "btnRoot/btnStrength");
+            Assert.Contains(">1<", Play.Text(Level));
+        }
+
+        /// <summary>
+        /// A new role's 10000 money pays the first three levels (2000, 3000, 4000); the fourth (5000) is refused with the
+        /// window's own message and no request goes out
+        /// </summary>
+        [Fact]
+        public void StrengtheningWithoutTheMoneyIsRefusedWithTheWindowsMessage()
+        {
+            Play.NewRole("poor", "穷困者");
+            StrengthenTheFirstHerosWeapon();
+            for (int level = 1; level <= 3; level++)
+            {
+                Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthOnce");
+                Assert.Contains(">" + level + "<", Play.Text(Level));
+            }
+
+            Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthOnce");
+            Assert.Contains(">3<", Play.Text(Level));
+            string refused = Lang.get("Tips_NotReachReq");
+            Play.Until(() => System.Array.Exists(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.gameObject.activeInHierarchy && t.text == refused), "not shown: " + refused);
+        }
+    }
+}
