@@ -58,14 +58,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMountPutOnAHeroRidesWithTheHero()
+        public void AMountPutOnAHeroShowsOnTheHero()
         {
             Play.NewRole("mount", "骑马者");
-            RoleData hero = BagManager.Inst.GetRoleDataByUid(BagManager.Inst.GetItemListWithBagType(ItemBagType.card)[0].uid);
-            ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.MountWindow, null, new object[] { BagManager.Inst.GetItemListWithBagType(ItemBagType.mount), hero, null });
-            Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            Assert.Equal(Lang.get("HeroWindowMount_1"), Play.Text("HeroWindow_Mount/Equip/center/Text"));
 
-            Assert.Equal("赤兔马", hero.CurrentMountData.baseData.name);
+            Click("HeroWindow_Mount/Equip/center/btnAdd");
+            Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
+            Assert.Contains("赤兔马", Play.Text("HeroWindow_Mount/Equip/center/Text"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount));
         }
 
