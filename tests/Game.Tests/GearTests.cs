@@ -100,6 +100,18 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Strengthening all at once goes as far as the money pays: three levels (9000 of 10000), in one request
+        /// </summary>
+        [Fact]
+        public void StrengtheningAllAtOnceGoesAsFarAsTheMoneyPays()
+        {
+            Play.NewRole("onekey", "一键者");
+            StrengthenTheFirstHerosWeapon();
+            Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthAll");
+            Assert.Contains(">3<", Play.Text(Level));
+        }
+
+        /// <summary>
         /// A new role's 10000 money pays the first three levels (2000, 3000, 4000); the fourth (5000) is refused with the
         /// window's own message and no request goes out
         /// </summary>
