@@ -72,6 +72,19 @@ namespace Game.Tests
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount));
         }
 
+        [Fact]
+        public void ATreasureWornShowsOnTheHero()
+        {
+            Play.NewRole("treasure", "佩宝者");
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/3/UnSelect");
+            Click("HeroWindow_Treasure/TreasureIconRoot/EquipItem");
+            Click("TreasureWindow/Window#/Btn_Wear");
+            Assert.Equal(Lang.get("Force", ""), Play.Text("HeroWindow_Treasure/DescRoot/Grid_Attr/propPrefab(Clone)/name"));
+            Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
+        }
+
         /// <summary>
         /// What a player changed is the server's: logging in again brings the formation and the strengthened weapon back
         /// </summary>
