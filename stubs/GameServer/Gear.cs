@@ -93,33 +93,12 @@ public partial class GameWorld
     [UserSection("storage")]
     ErlType Storage(Account a)
     {
-        List<ErlType> equipment = new List<ErlType>(), cards = new List<ErlType>(), treasures = new List<ErlType>(), mounts = new List<ErlType>();
-        foreach (GearItem e in a.Equipment)
-        {
-            if (e.Wearer == 0)
-            {
-                equipment.Add(EquipInfo(e));
-            }
-        }
-        foreach (GearItem t in a.Treasures)
-        {
-            if (t.Wearer == 0)
-            {
-                treasures.Add(TreasureInfo(t));
-            }
-        }
-        foreach (GearItem m in a.Mounts)
-        {
-            if (m.Wearer == 0)
-            {
-                mounts.Add(MountInfo(m));
-            }
-        }
+        List<ErlType> cards = new List<ErlType>();
         foreach (Card c in a.Cards)
         {
             cards.Add(CardInfo(a, c));
         }
-        return Array(new ErlArray(equipment.ToArray()), Goods(a), new ErlArray(cards.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(mounts.ToArray()), Array());
+        return Array(Worn(a.Equipment, 0, EquipInfo), Goods(a), new ErlArray(cards.ToArray()), Worn(a.Treasures, 0, TreasureInfo), Worn(a.Mounts, 0, MountInfo), Array());
     }
 
     /// <summary>
@@ -128,31 +107,25 @@ public partial class GameWorld
     static ErlType CardInfo(Account a, Card c)
     {
         Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
-        List<ErlType> equipment = new List<ErlType>();
-        ErlType treasure = Array(), mount = Array();
-        foreach (GearItem e in a.Equipment)
-        {
-            if (e.Wearer == c.Uid)
-            {
-                equipment.Add(EquipInfo(e));
-            }
-        }
-        foreach (GearItem t in a.Treasures)
-        {
-            if (t.Wearer == c.Uid)
-            {
-                treasure = TreasureInfo(t);
-            }
-        }
-        foreach (GearItem m in a.Mounts)
-        {
-            if (m.Wearer == c.Uid)
-            {
-                mount = MountInfo(m);
-            }
-        }
         return Array(Long(c.Sid), Long(c.Uid), Long(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"]) + c.Stage), new ErlInt(int.Parse(config["originalStar"]) + c.Star),
-            new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(new ErlArray(equipment.ToArray()), treasure), StageCells(c), mount);
+            new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(Worn(a.Equipment, c.Uid, EquipInfo), One(Worn(a.Treasures, c.Uid, TreasureInfo))), StageCells(c),
+            One(Worn(a.Mounts, c.Uid, MountInfo)));
+    }
+
+    /// <summary>
+    /// 穿在 wearer 身上（0 为在背包）的那些件
+    /// </summary>
+    static ErlArray Worn(List<GearItem> items, long wearer, System.Func<GearItem, ErlType> info)
+    {
+        return new ErlArray(items.FindAll(i => i.Wearer == wearer).ConvertAll(i => info(i)).ToArray());
+    }
+
+    /// <summary>
+    /// 一个武将只带一件的（宝物、坐骑）：那一件，没有时 []
+    /// </summary>
+    static ErlType One(ErlArray worn)
+    {
+        return worn.Value.Length == 0 ? worn : worn.Value[0];
     }
 
     /// <summary>
