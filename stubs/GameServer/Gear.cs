@@ -318,6 +318,18 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 坐骑吃经验道具（card_uid 为坐骑 uid，props 为 "道具sid,数量,..."），经验至多到 MountExpConfig 最高级的；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/up_exp")]
+    ErlType UpMountExp(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        GearItem mount = Find(a.Mounts, Text(req, "card_uid"), m => m.Uid);
+        mount.Level = (int)UpToTop(mount.Level + UseExpGoods(a, Text(req, "props")), "Game/Mount/MountExpConfig");
+        return new ErlString("ok");
+    }
+
+    /// <summary>
     /// 编队：FormationConfig 的每行一队（gid 为行 id + 1），[gid, [[6 个阵位的 [武将 uid, 兵数]], 器械, [锦囊，末尾没带的不发], 0, [伤兵], 自动补兵], 状态]
     /// </summary>
     [UserSection("garray")]

@@ -130,17 +130,33 @@ public partial class GameWorld
     {
         Account a = Role(s);
         Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
-        string[] props = Text(req, "props").Split(',');
-        for (int i = 0; i + 1 < props.Length; i += 2)
-        {
-            long sid = long.Parse(props[i]);
-            int count = int.Parse(props[i + 1]);
-            UseGoods(a, sid, count);
-            card.Exp += count * long.Parse(Tables.Row("Game/ItemConfig", props[i])["propValue"].Split('|')[0].Split('+')[0]);
-        }
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
-        card.Exp = Math.Min(card.Exp, long.Parse(levels[levels.Count - 2]["Exp"]));
+        card.Exp = UpToTop(card.Exp + UseExpGoods(a, Text(req, "props")), "Game/Role/RoleExpConfig");
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 用掉 props（"道具sid,数量,..."）里的经验道具，得它们 propValue 的经验之和
+    /// </summary>
+    long UseExpGoods(Account a, string props)
+    {
+        string[] sidCounts = props.Split(',');
+        long exp = 0;
+        for (int i = 0; i + 1 < sidCounts.Length; i += 2)
+        {
+            int count = int.Parse(sidCounts[i + 1]);
+            UseGoods(a, long.Parse(sidCounts[i]), count);
+            exp += count * long.Parse(Tables.Row("Game/ItemConfig", sidCounts[i])["propValue"].Split('|')[0].Split('+')[0]);
+        }
+        return exp;
+    }
+
+    /// <summary>
+    /// 经验至多到等级表最高级(倒数第二行)的经验
+    /// </summary>
+    static long UpToTop(long exp, string levelTable)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows(levelTable);
+        return Math.Min(exp, long.Parse(levels[levels.Count - 2]["Exp"]));
     }
 
     /// <summary>
