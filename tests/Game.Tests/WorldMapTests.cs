@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -37,6 +38,16 @@ namespace Game.Tests
                 EngineLoop.Step();
                 System.Threading.Thread.Sleep(5);
             }
+        }
+
+        /// <summary>
+        /// The message of the pop-up window, once it shows one
+        /// </summary>
+        static string PopMessage()
+        {
+            Text content = Play.Until(PopContent).GetComponent<Text>();
+            Wait(() => content.text != "");
+            return content.text;
         }
 
         /// <summary>
@@ -132,12 +143,12 @@ namespace Game.Tests
             MapTileResourceData point = ResourcePointAboveTheCity();
 
             GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 2), null);
-            Assert.Equal(Lang.get("Receive_error_point_error"), Play.Text(PopContent));
+            Assert.Equal(Lang.get("Receive_error_point_error"), PopMessage());
             Play.Do("click " + PopSure);
 
             GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
             GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
-            Assert.Equal(Lang.get("Receive_error_army_out"), Play.Text(PopContent));
+            Assert.Equal(Lang.get("Receive_error_army_out"), PopMessage());
         }
 
         [Fact]
@@ -161,7 +172,7 @@ namespace Game.Tests
                 GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], null);
             }
             GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], null);
-            Assert.Equal(Lang.get("Receive_error_donate_max"), Play.Text(PopContent));
+            Assert.Equal(Lang.get("Receive_error_donate_max"), PopMessage());
         }
     }
 }
