@@ -23,6 +23,7 @@ public class MapViewController : MonoBehaviour
     {
         MapFuncMenuManage.Inst.Init(mapView);
         topUIPanel.Initialization(mapView);
+        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingMapClose);
     }
 
     /// <summary>

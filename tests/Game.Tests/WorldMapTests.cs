@@ -9,10 +9,9 @@ namespace Game.Tests
     /// </summary>
     public class WorldMapTests
     {
-        const string Main = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/";
-        const string Map = Main + "MapViewPage/";
-        const string PopContent = "__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Lbl_Content";
-        const string PopSure = "__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Op/Btn_Sure";
+                const string Map = "MapViewPage/";
+        const string PopContent = "PopWindow/Confirm/Lbl_Content";
+        const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
 
         static int roles;
 
@@ -27,56 +26,28 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs frames (the server's replies and pushes arriving between them) until the condition holds
-        /// </summary>
-        static void Wait(System.Func<bool> done, int seconds = 10)
-        {
-            System.DateTime end = System.DateTime.Now.AddSeconds(seconds);
-            while (!done())
-            {
-                Assert.True(System.DateTime.Now < end, "timed out");
-                EngineLoop.Step();
-                System.Threading.Thread.Sleep(5);
-            }
-        }
-
-        /// <summary>
         /// The message of the pop-up window, once it shows one
         /// </summary>
         static string PopMessage()
         {
             Text content = Play.Until(PopContent).GetComponent<Text>();
-            Wait(() => content.text != "");
+            Play.Until(() => content.text != "", "no message");
             return content.text;
         }
 
         /// <summary>
-        /// Logs in a new account, names its role and picks a country, as a user clicks
+        /// A new role on the world map, reached from the main page's map button
         /// </summary>
-        static void NewRole()
+        static void OnTheMap()
         {
-            Play.Start();
             string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
             foreach (char c in id)
             {
                 name += "零一二三四五六七八九"[c - '0'];
             }
-            Play.Do("input " + Main + "TS_LoginPage/InputID map" + id, "click " + Main + "TS_LoginPage/LoginnButton");
-            Play.Until(Main + "RoleSelectPage/Bottom/Btn_Sure");
-            Play.Do("wait 30", "input " + Main + "RoleSelectPage/Bottom/InputField " + name, "click " + Main + "RoleSelectPage/Bottom/Btn_Sure");
-            Play.Until(Main + "RoleCreatePage/okBtn");
-            Play.Do("wait 30", "click " + Main + "RoleCreatePage/Country1", "click " + Main + "RoleCreatePage/okBtn");
-            Wait(() => MapModel.Inst.myCityMapPos != Vector2.zero);
-        }
-
-        /// <summary>
-        /// A new role on the world map
-        /// </summary>
-        static void OnTheMap()
-        {
-            NewRole();
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapViewPage);
-            Play.Until(Main + "MapViewPage/MapTopUIPanel");
+            Play.NewRole("map" + id, name);
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Play.Until(Map + "MapTopUIPanel");
         }
 
         /// <summary>
@@ -86,7 +57,7 @@ namespace Game.Tests
         {
             MapTileResourceData point = null;
             GameNetBase.getNet<MapNet>().GetMapResInfo(MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1), (object data) => point = (MapTileResourceData)data);
-            Wait(() => point != null);
+            Play.Until(() => point != null, "no resource point");
             return point;
         }
 
@@ -97,8 +68,8 @@ namespace Game.Tests
 
             Vector2 city = MapModel.Inst.myCityMapPos;
             Assert.NotEqual(Vector2.zero, city);
-            Assert.Equal(city.x.ToString(), Play.Until(Main + "MapViewPage/MapTopUIPanel/InputX").GetComponent<AorInputField>().text);
-            Assert.Equal(city.y.ToString(), Play.Until(Main + "MapViewPage/MapTopUIPanel/InputY").GetComponent<AorInputField>().text);
+            Assert.Equal(city.x.ToString(), Play.Until(Map + "MapTopUIPanel/InputX").GetComponent<AorInputField>().text);
+            Assert.Equal(city.y.ToString(), Play.Until(Map + "MapTopUIPanel/InputY").GetComponent<AorInputField>().text);
         }
     
 
@@ -110,11 +81,11 @@ namespace Game.Tests
             FavoriteWindowModel.Inst.OpenCollectePanel(point.u, point.v, new TileMapData45R { u = point.u, v = point.v, spriteId = point.spriteId }, null);
             Play.Until(Map + "CollectWindow/Confirm/Btn_Sure");
             AorInputField name = Play.Until(Map + "CollectWindow/Confirm/NameInput").GetComponent<AorInputField>();
-            Wait(() => name.text != "");
+            Play.Until(() => name.text != "", "no name");
             Assert.Equal(point.Config.name, name.text);
             Play.Do("input " + Map + "CollectWindow/Confirm/NameInput 北田", "click " + Map + "CollectWindow/Confirm/Btn_Sure");
 
-            Play.Do("click " + Main + "MapViewPage/MapTopUIPanel/favoriteBtn");
+            Play.Do("click " + Map + "MapTopUIPanel/favoriteBtn");
             Assert.Equal("北田", Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList/Grid/0/InputField").GetComponent<AorInputField>().text);
         }
     
@@ -129,10 +100,10 @@ namespace Game.Tests
 
             // what the formation choice of the point's gather function sends
             GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
-            Wait(() => army.CurrentState == FormationState.March);
-            Wait(() => army.CurrentState == FormationState.Collect);
-            Wait(() => army.CurrentState == FormationState.March_GoBack);
-            Wait(() => Forage() == forage + (int)point.Config.output[1]);
+            Play.Until(() => army.CurrentState == FormationState.March, "the army does not march");
+            Play.Until(() => army.CurrentState == FormationState.Collect, "the army does not gather");
+            Play.Until(() => army.CurrentState == FormationState.March_GoBack, "the army does not come back");
+            Play.Until(() => Forage() == forage + (int)point.Config.output[1], "the forage is not brought home");
             Assert.Equal(FormationState.Idle, army.CurrentState);
         }
 
@@ -158,14 +129,14 @@ namespace Game.Tests
             MapTownLvConfig level = MapTownModel.Inst.TownDataS[1].GetCurrTownLvConfig();
             int done = -1, forage = Forage();
             GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => done = n);
-            Wait(() => done >= 0);
+            Play.Until(() => done >= 0, "no donation count");
 
             int counted = -1;
             GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], (object reply) => counted = int.Parse(((ErlArray)reply).Value[1].getValueString()));
-            Wait(() => counted == done + 1);
+            Play.Until(() => counted == done + 1, "the donation is not counted");
             int after = -1;
             GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => after = n);
-            Wait(() => after == done + 1);
+            Play.Until(() => after == done + 1, "the count does not show the donation");
 
             for (int i = counted; i < level.maxDonateTime; i++)
             {
