@@ -4,9 +4,9 @@ public enum ObjectType
     Prop,
     Month_card,
     TownExp,
-    Currency,
-    Coin,
     end,
-    // GameUtils.GetTypeWithAwardType names the resources Resource, PlayerModel.ParseAward reads them as Simple: one kind
-    Simple = Resource
+    // 资源（货币）奖励的另几种写法
+    Currency = Resource,
+    Simple = Resource,
+    Coin = Resource,
 }

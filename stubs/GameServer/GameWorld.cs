@@ -87,7 +87,6 @@ public partial class GameWorld
             { "/game/role/get_user", UserInfo },
             { "/game/role/get_extra_user", UserInfo },
             { "/game/role/get_data", UserInfo },
-            { "/game/shop/get", Shop },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
             { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
@@ -203,25 +202,17 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 商店：[[商品, 热销, 折扣], 已购次数, 全服限购, 免费刷新次数, 上次刷新时间, 刷新次数, 元宝刷新次数]；这里的商店没有上架商品
-    /// </summary>
-    ErlType Shop(Session s, ErlKVMessage req)
-    {
-        Text(req, "sname");
-        return Array(Array(Array(), Array(), Array()), Array(), Array(), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0));
-    }
-
-    /// <summary>
-    /// 角色数据：[[段名, 段数据], ...]，每段由一个该请求的 UserSection 方法从账号状态生成
+    /// 角色数据：[[段名, 段数据], ...]，每段由一个该请求的 UserSection 方法从账号状态生成（返回 null 的段不发）
     /// </summary>
     ErlType UserInfo(Session s, ErlKVMessage req)
     {
         List<ErlType> list = new List<ErlType>();
         foreach (KeyValuePair<UserSectionAttribute, MethodInfo> section in sections)
         {
-            if (section.Key.Path == req.Cmd)
+            ErlType value = section.Key.Path == req.Cmd ? (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) }) : null;
+            if (value != null)
             {
-                list.Add(Array(new ErlString(section.Key.Name), (ErlType)section.Value.Invoke(section.Value.IsStatic ? null : this, new object[] { Role(s) })));
+                list.Add(Array(new ErlString(section.Key.Name), value));
             }
         }
         return new ErlArray(list.ToArray());
