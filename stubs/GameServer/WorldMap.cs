@@ -112,7 +112,7 @@ public partial class GameWorld
             new ErlInt((int)MapInfoType.resource), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
     }
 
-    static string[] ResourceOf(long resSid, out int amount)
+    static string[] Output(long resSid, out int amount)
     {
         string[] output = Tables.Row("Game/Map/MapResourseConfig", resSid.ToString())["output"].Split('+');
         amount = int.Parse(output[1]);
@@ -141,13 +141,13 @@ public partial class GameWorld
                 }
                 else if (army.State == FormationServerState.Collect)
                 {
-                    ResourceOf(army.ResSid, out amount);
+                    Output(army.ResSid, out amount);
                     GoBack(s, a, army, army.End, amount);
                 }
                 else
                 {
                     a.Armies.Remove(army.Gid);
-                    ResType type = (ResType)int.Parse(ResourceOf(army.ResSid, out amount)[0]);
+                    ResType type = (ResType)int.Parse(Output(army.ResSid, out amount)[0]);
                     army.State = FormationServerState.Idle;
                     s.Push("army_goback", Array(Array(ArmyInfo(a, army)), Array(AddResource(a, type, army.Bear))));
                 }
@@ -166,64 +166,30 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// The award names of the resources (GameUtils.GetResourceSid)
+    /// </summary>
+    static readonly Dictionary<ResType, string> awardNames = new Dictionary<ResType, string>
+    {
+        { ResType.Res_Forage, "forage" }, { ResType.Res_Wood, "wood" }, { ResType.Res_Mineral, "mineral" }, { ResType.Res_Iron, "iron" }, { ResType.Res_Money, "money" },
+    };
+
+    /// <summary>
     /// Adds a resource to the role; the award item as the client's PlayerModel.ParseAward (format 2) reads it: [type, num, total]
     /// </summary>
     static ErlArray AddResource(Account a, ResType type, int num)
     {
-        int total;
-        string name;
-        switch (type)
-        {
-            case ResType.Res_Wood:
-                total = a.Wood += num;
-                name = "wood";
-                break;
-            case ResType.Res_Mineral:
-                total = a.Mineral += num;
-                name = "mineral";
-                break;
-            case ResType.Res_Iron:
-                total = a.Iron += num;
-                name = "iron";
-                break;
-            case ResType.Res_Money:
-                total = a.Money += num;
-                name = "money";
-                break;
-            default:
-                total = a.Forage += num;
-                name = "forage";
-                break;
-        }
-        return Array(new ErlString(name), new ErlInt(num), new ErlInt(total));
+        ref int have = ref ResourceOf(a, (long)type);
+        have += num;
+        return Array(new ErlString(awardNames[type]), new ErlInt(num), new ErlInt(have));
     }
 
     /// <summary>
-    /// Takes a resource from the role; refuses when it has too little
+    /// The server's time and its start, from which the client counts the map's season and its day and night: [now, start]
     /// </summary>
-    static void UseResource(Account a, ResType type, int num)
+    [UserSection("time", "/game/role/get_data")]
+    ErlType ServerTime(Account a)
     {
-        ref int have = ref a.Forage;
-        switch (type)
-        {
-            case ResType.Res_Wood:
-                have = ref a.Wood;
-                break;
-            case ResType.Res_Mineral:
-                have = ref a.Mineral;
-                break;
-            case ResType.Res_Iron:
-                have = ref a.Iron;
-                break;
-            case ResType.Res_Money:
-                have = ref a.Money;
-                break;
-        }
-        if (have < num)
-        {
-            throw new RefusedException("res_not_enough");
-        }
-        have -= num;
+        return Array(new ErlInt((int)Now()), new ErlInt((int)startTime));
     }
 
     /// <summary>
@@ -284,7 +250,7 @@ public partial class GameWorld
             throw new RefusedException("army_not_collect");
         }
         int amount, now = (int)Now();
-        ResourceOf(army.ResSid, out amount);
+        Output(army.ResSid, out amount);
         int gathered = amount * (now - army.Start) / Math.Max(1, army.End - army.Start);
         GoBack(s, a, army, now, gathered);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
@@ -419,7 +385,7 @@ public partial class GameWorld
         {
             throw new RefusedException("donate_max");
         }
-        UseResource(a, (ResType)int.Parse(level["DonateResType"].Split('+')[index]), int.Parse(level["DonateResNum"].Split('+')[index]));
+        Pay(a, new List<long[]> { new long[] { long.Parse(level["DonateResType"].Split('+')[index]), long.Parse(level["DonateResNum"].Split('+')[index]) } });
         townDonations[sid] = ++done;
         if (done == int.Parse(level["maxDonateTime"]))
         {

@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.Equal(city.x.ToString(), Play.Until(Map + "MapTopUIPanel/InputX").GetComponent<AorInputField>().text);
             Assert.Equal(city.y.ToString(), Play.Until(Map + "MapTopUIPanel/InputY").GetComponent<AorInputField>().text);
         }
-    
+
 
         [Fact]
         public void ABookmarkSavedIsListed()
@@ -86,9 +86,17 @@ namespace Game.Tests
             Play.Do("input " + Map + "CollectWindow/Confirm/NameInput 北田", "click " + Map + "CollectWindow/Confirm/Btn_Sure");
 
             Play.Do("click " + Map + "MapTopUIPanel/favoriteBtn");
-            Assert.Equal("北田", Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList/Grid/0/InputField").GetComponent<AorInputField>().text);
+            Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList");
+            Assert.Contains(FavoriteWindowModel.Inst.FavoriteDataList, b => b.name == "北田" && b.u == point.u && b.v == point.v);
+
+            // the server keeps it: the list fetched anew holds it
+            FavoriteWindowModel.Inst.FavoriteDataList.Clear();
+            bool fetched = false;
+            GameNetBase.getNet<MapNet>().GetFavoriteInfo(() => fetched = true);
+            Play.Until(() => fetched, "no bookmarks fetched");
+            Assert.Contains(FavoriteWindowModel.Inst.FavoriteDataList, b => b.name == "北田" && b.u == point.u && b.v == point.v);
         }
-    
+
 
         [Fact]
         public void AnArmyMarchedToAResourcePointGathersAndComesBackWithIt()
