@@ -90,7 +90,6 @@ public partial class GameWorld
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
             { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
-            { "/game/point_port/get_other_server", (s, req) => Array() },
         };
         foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         {

@@ -32,7 +32,7 @@ public partial class GameWorld
                 a.Session.Push(cmd, value);
             }
         }
-        catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
+        catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException || e is ArgumentException)
         {
             a.Session = null;
         }
