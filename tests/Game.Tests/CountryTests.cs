@@ -70,10 +70,14 @@ namespace Game.Tests
         {
             Screen.Login("cross_ranked", "Ranked");
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.CrossBattleRankWindow);
-            Transform rank = Screen.Until("CrossBattleRankWindow/Window#/Panel/PersonalRank", "PersonalRank");
+            Screen.Until("CrossBattleRankWindow/Window#/Panel/PersonalRank", "PersonalRank");
+            Assert.Equal("1", Screen.Texts("PersonalRank/ScrollList/Grid", "Rank")[0]);
 
-            List<string> names = Screen.Texts("PersonalRank/ScrollList/Grid", "Name");
-            Assert.Contains("Ranked", names);
+            CrossBattleRankData read = null;
+            CrossBattleRankModel.Instance.GetCrossBattleRankListData(CrossBattleRankSourceType.Person, CrossBattleRankType.Score,
+                CrossBattleModel.Inst.CurSeasonOrder, CrossBattleModel.Inst.CurGroundOrder, data => read = data);
+            Screen.Wait(() => read != null);
+            Assert.Contains(read.PersonalRankList, row => row.Name == "Ranked" && row.UnionName == "");
         }
     }
 

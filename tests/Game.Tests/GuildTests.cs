@@ -104,9 +104,13 @@ namespace Game.Tests
             int serial;
             public readonly List<ErlKVMessage> Pushes = new List<ErlKVMessage>();
 
+            /// <summary>
+            /// Connects where the game (logged in) is connected
+            /// </summary>
             Wire()
             {
-                client = new TcpClient("127.0.0.1", LoginModel.Inst.ServerList[0].port);
+                ErlConnect game = (ErlConnect)ConnectManager.manager().factory.current;
+                client = new TcpClient(game.ip, game.port);
                 stream = client.GetStream();
             }
 
