@@ -9,21 +9,7 @@ namespace Game.Tests
     /// </summary>
     public class HeroTests
     {
-        const string Stage = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/";
-
-        /// <summary>
-        /// Logs a new account in and creates its role; until the main page is there the windows open on the last page
-        /// </summary>
-        static string NewRole(string account)
-        {
-            Play.Start();
-            Play.Do("input " + Stage + "TS_LoginPage/InputID " + account, "click " + Stage + "TS_LoginPage/LoginnButton");
-            Play.Until(Stage + "RoleSelectPage/Bottom/Btn_Sure");
-            Play.Do("wait 30", "input " + Stage + "RoleSelectPage/Bottom/InputField " + account, "click " + Stage + "RoleSelectPage/Bottom/Btn_Sure");
-            Play.Until(Stage + "RoleCreatePage/okBtn");
-            Play.Do("wait 30", "click " + Stage + "RoleCreatePage/Country1", "click " + Stage + "RoleCreatePage/okBtn", "wait 60");
-            return Stage + "RoleCreatePage/";
-        }
+        const string Page = "TS_MainPage/";
 
         static void Click(string path)
         {
@@ -31,24 +17,148 @@ namespace Game.Tests
             Play.Do("wait 1", "click " + path, "wait 10");
         }
 
+        /// <summary>
+        /// The path (ending in /) of the list's item whose text at the given place holds the text
+        /// </summary>
+        static string Shown(string list, string place, string text)
+        {
+            Play.Until(list + "0");
+            for (int i = 0; ; i++)
+            {
+                UnityEngine.GameObject label = UnityEngine.GameObject.Find(list + i + "/" + place);
+                if (label != null && label.GetComponent<UnityEngine.UI.Text>().text.Contains(text))
+                {
+                    return list + i + "/";
+                }
+                Assert.True(i < 20, text + " not in " + list);
+            }
+        }
+
         static List<RoleData> Roster()
         {
             return BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None);
         }
 
+        /// <summary>
+        /// The hero list's first hero uses one experience book from its window's info page; the page's path
+        /// </summary>
+        static string UseABookOnTheFirstHero(string levelBefore)
+        {
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
+            Assert.EndsWith(levelBefore, Play.Text(info + "Attr/Level/Lbl_Level"));
+            Click(info + "Attr/Level/Btn_LevelUp");
+            Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
+            Click(Page + "UseExperienceBookView/Confirm/Btn_Sure");
+            return info;
+        }
+
         [Fact]
         public void AHeroLevelledUpWithExperienceBooksShowsItsNewLevel()
         {
-            string page = NewRole("levelup");
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroView);
-            Click(page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            string info = page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
-            Assert.EndsWith("1", Play.Text(info + "Attr/Level/Lbl_Level"));
-
-            Click(info + "Attr/Level/Btn_LevelUp");
-            Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
-            Click(page + "UseExperienceBookView/Confirm/Btn_Sure");
+            Play.NewRole("levelup", "levelup");
+            string info = UseABookOnTheFirstHero("1");
             Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
+        }
+
+        [Fact]
+        public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
+        {
+            Play.NewRole("recruit", "recruit");
+            int heroes = Roster().Count;
+            WineShopModel.Instance.OpenPanel();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            Play.Until(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel", 20);
+
+            Assert.Equal(heroes + 1, Roster().Count);
+            RoleData recruited = Roster().Find(r => r.baseData.name == "刘备");
+            Assert.NotNull(recruited);
+            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+
+            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
+            string handbook = Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
+            Play.Until(handbook + "TopPageTag/0");
+            Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
+        }
+
+        [Fact]
+        public void TheHandbooksCollectionCountsTheHeroesOwned()
+        {
+            Play.NewRole("handbook", "handbook");
+            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
+            Click(Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
+            Assert.Equal("已收集武将：2/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
+        }
+
+        [Fact]
+        public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
+        {
+            Play.NewRole("poor", "poor");
+            int heroes = Roster().Count;
+            WineShopModel.Instance.OpenPanel();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
+            Assert.Equal("元宝不足，是否前往充值？", Play.Text("Layer1/PopWindow/Confirm/Lbl_Content"));
+            Assert.Equal(heroes, Roster().Count);
+        }
+
+        [Fact]
+        public void AHerosNewLevelIsThereAtTheNextLogin()
+        {
+            Play.NewRole("again", "again");
+            UseABookOnTheFirstHero("1");
+            Play.Do("wait 30");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID again", "click TS_LoginPage/LoginnButton");
+            Play.Until(Page + "UpMoveNode/RoleView/head/lv");
+            Assert.Contains(Roster(), r => r.Lv == 2);
+        }
+
+        [Fact]
+        public void AStageCellActivatedOnTheRiseStagePageShowsActiveWhenTheServerAgrees()
+        {
+            Play.NewRole("stagecell", "stagecell");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/1/UnSelect");
+            string cell = Page + "HeroWindow/HeroWindow_Info/HeroWindow_RiseStage/StageCellRoot/Grid/0/StageCellPrefab(Clone)/";
+            Play.Until(cell + "CanActive");
+            Assert.Null(UnityEngine.GameObject.Find(cell + "Actived"));
+
+            Click(cell);
+            Click(Page + "ActiveStageCellWindow/Window#/Confirm/Op/Btn_Sure");
+            Play.Until(cell + "Actived");
+        }
+
+        [Fact]
+        public void AFetterCompletedByARecruitShowsActiveOnItsHerosFetterPage()
+        {
+            Play.NewRole("fetter", "fetter");
+            WineShopModel.Instance.OpenPanel();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+            Click(Page + "WineShopWindow/ViewTop/closeBtn");
+
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
+            Click(Shown(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/", "UnSelect/Text", "缘分") + "UnSelect");
+            Play.Until(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Entangle/EntangleItem/VisibleView/Grid/Item(Clone)/state");
+        }
+
+        [Fact]
+        public void TheHerosStoryAndSkillsOpenFromItsInfoPage()
+        {
+            Play.NewRole("story", "story");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
+            string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
+            Click(info + "BtnStory");
+            Assert.Equal("关羽", Play.Text(Page + "BiographyWindow/LeftPanel/Name/Writing"));
+            Click(Page + "BiographyWindow/FreeBtn");
+
+            Click(info + "Attr/Skill/Title/Text/Lbl_Level/Btn_Summary");
+            Assert.Equal("武圣", Play.Text(Page + "HeroSkillSummaryWindow/ScrollRect/Grid/0/SkillName/Text"));
         }
     }
 }
