@@ -44,6 +44,7 @@ public partial class GameWorld
         return Duplicate(Role(s));
     }
 
+    [UserSection("duplicate", "/game/role/get_data")]
     static ErlType Duplicate(Account a)
     {
         List<ErlType> levels = new List<ErlType>();
@@ -63,6 +64,7 @@ public partial class GameWorld
         return DuplicateStar(Role(s));
     }
 
+    [UserSection("duplicate_star", "/game/role/get_data")]
     static ErlType DuplicateStar(Account a)
     {
         List<ErlType> chapters = new List<ErlType>();
