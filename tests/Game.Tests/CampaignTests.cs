@@ -14,14 +14,25 @@ namespace Game.Tests
     {
         const string Stage = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/";
 
+        const string Level = Stage + "LevelView/";
+
         /// <summary>
-        /// A new role on its last page (until the main page is reached, windows open there), the level's detail window open on it
+        /// A new role's main page, its campaign button, the level clicked on the level page: the level's detail window
         /// </summary>
         static string LevelDetail(string account, long level)
         {
-            string page = HeroTests.NewRole(account);
-            LevelModel.Instance.OnShowLevelDetailWindow(level);
-            return page + "LevelDetailWindow/Window#/";
+            Play.NewRole(account, account);
+            Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
+            Play.Do("click TS_MainButtomView/RightView/FbButton");
+            return ClickLevel(level);
+        }
+
+        static string ClickLevel(long level)
+        {
+            string item = Level + "fbdi/lastRoot/levelRoot/" + level + "/icon";
+            Play.Until(item);
+            Play.Do("click " + item);
+            return Level + "LevelDetailWindow/Window#/";
         }
 
         /// <summary>
@@ -47,20 +58,26 @@ namespace Game.Tests
             Assert.Equal("1/1", Play.Text(detail + "UpNode/FightNumBack/FightNum"));
             Fight();
             string over = Stage + "TS_BattlePage/GameOverView/Window#/";
-            Play.Until(over + "BtnRoot/closeBtn", 120);
+            Play.Until(over + "BtnRoot/closeBtn", 60);
             ThreeKingdomsBattle battle = YKApplication.Instance.GetManager<BattleManager>().Battle;
             Assert.True(battle.IsEnd);
             Assert.Equal(0, battle.VictorCamp);
             Assert.True(GameObject.Find(over + "WinRoot").activeInHierarchy);
             Assert.Null(GameObject.Find(over + "LoseRoot"));
             LevelItemData level = LevelModel.Instance.GetLevelItemData(2);
-            Assert.Equal(LevelState.Passed, level.state);
             Assert.Equal(1, level.AllFightTimes);
+
+            // back on the level page the level shows its stars
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Play.Until(Level + "fbdi/lastRoot/levelRoot/2/starRoot/StarGrid", 20);
+            Assert.Equal(LevelState.Passed, level.state);
+            Assert.Equal(level.GotStarCount, GameObject.Find(Level + "fbdi/lastRoot/levelRoot/2/starRoot/StarGrid").transform.childCount);
 
             // the client's day turns before the server's: the level page counts its attempts afresh, the server refuses
             LevelModel.Instance.ResetLevelFightTime();
             Play.Do("wait 10");
             Assert.Equal(0, level.AllFightTimes);
+            Assert.Equal("1/1", Play.Text(ClickLevel(2) + "UpNode/FightNumBack/FightNum"));
             Fight();
             Assert.Equal(Lang.get("Receive_error_duplicate_num_limit"), Play.Text("__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Lbl_Content"));
         }
