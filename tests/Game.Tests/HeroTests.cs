@@ -14,7 +14,7 @@ namespace Game.Tests
         /// <summary>
         /// Logs a new account in and creates its role; until the main page is there the windows open on the last page
         /// </summary>
-        internal static string NewRole(string account)
+        static string NewRole(string account)
         {
             Play.Start();
             Play.Do("input " + Stage + "TS_LoginPage/InputID " + account, "click " + Stage + "TS_LoginPage/LoginnButton");
