@@ -74,8 +74,8 @@ public partial class GameWorld
         List<ErlType> awards = new List<ErlType>();
         for (int i = 0; i + 1 < cells.Length; i += 2)
         {
-            long sid = long.Parse(cells[i]);
-            int num = int.Parse(cells[i + 1]);
+            long sid = Long(cells[i]);
+            int num = (int)Long(cells[i + 1]);
             TakeGoods(a, sid, num);
             foreach (string row in Tables.Row("Game/ItemConfig", sid.ToString())["propValue"].Split('|'))
             {

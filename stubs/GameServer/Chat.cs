@@ -98,7 +98,7 @@ public partial class GameWorld
         ErlType push = Array(ChatMsg(line));
         if (line.Channel == ChannelPrivate)
         {
-            Account target = RoleByUid(long.Parse(Text(req, "uid")));
+            Account target = RoleByUid(Long(req, "uid"));
             AddPrivateLine(a, target.Uid, line);
             AddPrivateLine(target, a.Uid, line);
             if (target.Session != null && !target.BlackList.Contains(a.Uid))
@@ -141,7 +141,7 @@ public partial class GameWorld
     ErlType AddBlackList(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Account other = RoleByUid(long.Parse(Text(req, "uid")));
+        Account other = RoleByUid(Long(req, "uid"));
         if (!a.BlackList.Contains(other.Uid))
         {
             a.BlackList.Add(other.Uid);
@@ -152,7 +152,7 @@ public partial class GameWorld
     [Request("/game/chat/delete_chat_blanck")]
     ErlType DeleteBlackList(Session s, ErlKVMessage req)
     {
-        Role(s).BlackList.Remove(long.Parse(Text(req, "uid")));
+        Role(s).BlackList.Remove(Long(req, "uid"));
         return new ErlString("ok");
     }
 

@@ -48,7 +48,7 @@ public partial class GameWorld
     [Request("/game/mail/get_mails")]
     ErlType GetMails(Session s, ErlKVMessage req)
     {
-        long max = long.Parse(Text(req, "max"));
+        long max = Long(req, "max");
         List<ErlType> mails = new List<ErlType>();
         foreach (Mail m in Role(s).Mails)
         {
@@ -67,7 +67,7 @@ public partial class GameWorld
     [Request("/game/mail/read")]
     ErlType ReadMail(Session s, ErlKVMessage req)
     {
-        Mail mail = FindMail(Role(s), long.Parse(Text(req, "uid")));
+        Mail mail = FindMail(Role(s), Long(req, "uid"));
         mail.State = 1;
         List<ErlType> items = new List<ErlType>();
         foreach (long[] row in mail.Attachment)
@@ -87,7 +87,7 @@ public partial class GameWorld
         List<ErlType> items = new List<ErlType>();
         foreach (string uid in Text(req, "uids").Split(','))
         {
-            Mail mail = FindMail(a, long.Parse(uid));
+            Mail mail = FindMail(a, Long(uid));
             if (mail.AttachState != (int)MailAttachState.UnTakenAttachment)
             {
                 throw new RefusedException("mail_no_attachment");
@@ -106,7 +106,7 @@ public partial class GameWorld
     [Request("/game/mail/set_flag")]
     ErlType SetMailFlag(Session s, ErlKVMessage req)
     {
-        FindMail(Role(s), long.Parse(Text(req, "uid"))).Flag = Int(req, "flag");
+        FindMail(Role(s), Long(req, "uid")).Flag = Int(req, "flag");
         return new ErlString("ok");
     }
 
@@ -116,7 +116,7 @@ public partial class GameWorld
         Account a = Role(s);
         foreach (string uid in Text(req, "uids").Split(','))
         {
-            FindMail(a, long.Parse(uid)).State = 1;
+            FindMail(a, Long(uid)).State = 1;
         }
         return new ErlString("ok");
     }
@@ -130,7 +130,7 @@ public partial class GameWorld
         Account a = Role(s);
         foreach (string uid in Text(req, "uids").Split(','))
         {
-            Mail mail = FindMail(a, long.Parse(uid));
+            Mail mail = FindMail(a, Long(uid));
             if (mail.AttachState == (int)MailAttachState.UnTakenAttachment)
             {
                 throw new RefusedException("mail_attachment_untaken");
@@ -161,7 +161,7 @@ public partial class GameWorld
         {
             foreach (string uid in Text(req, "uids").Split(','))
             {
-                to.Add(RoleByUid(long.Parse(uid)));
+                to.Add(RoleByUid(Long(uid)));
             }
         }
         foreach (Account other in to)

@@ -42,6 +42,24 @@ public partial class GameWorld
         return new ErlArray(parts.ToArray());
     }
 
+    static long Long(ErlKVMessage req, string key)
+    {
+        return Long(Text(req, key));
+    }
+
+    /// <summary>
+    /// A number the client sent (e.g. one of a comma-separated list of uids)
+    /// </summary>
+    static long Long(string text)
+    {
+        long n;
+        if (!long.TryParse(text, out n))
+        {
+            throw new RefusedException("input_error");
+        }
+        return n;
+    }
+
     /// <summary>
     /// The other accounts with a role whose connection is open
     /// </summary>

@@ -24,9 +24,8 @@ namespace Game.Tests
             Thread reader = new Thread(Read) { IsBackground = true };
             reader.Start();
             Send("/game/user_login", "userid", user, "timestamp", "0", "login_type", 0);
-            Send("/game/create_role", "style", 1, "sex", 1, "name", name);
+            Uid = Send("/game/create_role", "style", 1, "sex", 1, "name", name).getValue("msg").getValueString();
             Send("/game/role/get_castle_point", "country", country);
-            Uid = Send("/game/role/get_user").getValue("msg").getValueString();
         }
 
         public string Uid;

@@ -1,0 +1,93 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Chat (J32) and mail (J33): what a player sends reaches another role
+    /// </summary>
+    public class SocialTests
+    {
+        [Fact]
+        public void ChatLinesGoBothWaysInTheWorldChannel()
+        {
+            OtherPlayer other = OpenChat("Chatter1", "Otto1");
+            string chat = SocialPlay.Window("ChatView");
+
+            other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "hello from Otto", "uid", "");
+            SocialPlay.Wait(() => Lines(chat, "Other").Contains("hello from Otto"));
+            Play.Do("input " + chat + "Op/Common/Text/InputField hi Otto", "click " + chat + "Op/Common/Text/Btn_Send");
+
+            SocialPlay.Wait(() => Lines(chat, "Self").Contains("hi Otto"));
+            SocialPlay.Wait(() => other.Pushes().Contains("hi Otto"));
+        }
+
+        [Fact]
+        public void BlackListedRolesLinesAreHidden()
+        {
+            OtherPlayer other = OpenChat("Chatter2", "Otto2");
+            string chat = SocialPlay.Window("ChatView");
+            bool added = false;
+
+            ChatModel.Instance.SendBlackListAdd(other.Uid, () => added = true);
+            SocialPlay.Wait(() => added);
+            other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "spam from Otto", "uid", "");
+            other.Send("/game/chat", "channel", (int)ChatChannel.Country, "str", "more spam", "uid", "");
+            Play.Do("wait 30");
+
+            Assert.DoesNotContain("spam", Lines(chat, "Other"));
+        }
+
+        [Fact]
+        public void MailFromAnotherRoleIsListedAndRead()
+        {
+            OtherPlayer other = OpenChat("Reader1", "Otto3");
+            string chat = SocialPlay.Window("ChatView");
+            Play.Do("input " + chat + "Op/Common/Text/InputField hello", "click " + chat + "Op/Common/Text/Btn_Send");
+            SocialPlay.Wait(() => other.Pushes().Contains("hello"));
+            string uid = other.Pushes().Split("chat msg=[[1,")[1].Split(',')[0];
+            ChatModel.Instance.ClosePanel();
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.ChatView);
+
+            other.Send("/game/mail/send_mail", "type", 0, "title", "null", "content", "a letter from Otto", "uids", uid);
+            Play.Do("wait 10");
+
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView);
+            string mail = SocialPlay.Window("MailView") + "Window#/";
+            Play.Do("click " + mail + "Tab/RightPageTagPref/2/UnSelect");
+            Assert.Equal("Otto3", Play.Text(mail + "Scroll/Grid/0/SenderName"));
+            Play.Do("click " + mail + "Scroll/Grid/0");
+
+            string read = SocialPlay.Window("ReadMailWindow") + "Window#/";
+            Assert.Equal("Otto3", Play.Text(read + "SenderName"));
+            Assert.Equal("a letter from Otto", Play.Text(read + "Rect/view/Content"));
+        }
+
+        /// <summary>
+        /// The role opens the world chat; another role of the same country comes online
+        /// </summary>
+        static OtherPlayer OpenChat(string role, string other)
+        {
+            SocialPlay.Enter(role);
+            ChatModel.Instance.OpenPanel(ChatChannel.World);
+            return new OtherPlayer(other.ToLower() + System.DateTime.Now.Ticks, other, 1);
+        }
+
+        /// <summary>
+        /// The texts of the chat lines shown, of one side ("Self" or "Other")
+        /// </summary>
+        static string Lines(string chat, string side)
+        {
+            string lines = "";
+            foreach (Text text in GameObject.Find(chat + "Msg/ScrollView/Panel").GetComponentsInChildren<Text>())
+            {
+                if (text.name == "Txt_Content" && text.transform.parent.parent.name == side)
+                {
+                    lines += text.text + "\n";
+                }
+            }
+            return lines;
+        }
+    }
+}
