@@ -2,38 +2,21 @@
 using System.Collections.Generic;
 using System.Reflection;
 
-public partial class Account
-{
-    /// <summary>
-    /// Stackable goods: item id (ItemConfig) -> count
-    /// </summary>
-    public Dictionary<long, int> Goods = new Dictionary<long, int>();
-}
-
 public partial class GameWorld
 {
-    /// <summary>
-    /// 仓库：[装备, 物品 [[道具id, 数量]], 武将, 宝物, 坐骑, 坐骑装备]；这里只有物品
-    /// </summary>
-    [UserSection("storage")]
-    ErlType Storage(Account a)
-    {
-        return Array(Array(), GoodsList(a), Array(), Array(), Array(), Array());
-    }
-
     /// <summary>
     /// 所有仓库：[[仓库类型名, 道具]]
     /// </summary>
     [Request("/game/storage/get")]
     ErlType AllStorage(Session s, ErlKVMessage req)
     {
-        return Array(Array(new ErlString(ItemBagType.goods.ToString()), GoodsList(Role(s))));
+        return Array(Array(new ErlString(ItemBagType.goods.ToString()), Goods(Role(s))));
     }
 
     [Request("/game/storage/get_storage")]
     ErlType OneStorage(Session s, ErlKVMessage req)
     {
-        return Text(req, "storage_type") == ItemBagType.goods.ToString() ? GoodsList(Role(s)) : Array();
+        return Text(req, "storage_type") == ItemBagType.goods.ToString() ? Goods(Role(s)) : Array();
     }
 
     /// <summary>
@@ -45,7 +28,7 @@ public partial class GameWorld
         Account a = Role(s);
         long sid = Int(req, "sid");
         int num = Int(req, "num");
-        TakeGoods(a, sid, num);
+        UseGoods(a, sid, num);
         Dictionary<string, string> item = Tables.Row("Game/ItemConfig", sid.ToString());
         ItemChildType childType = (ItemChildType)int.Parse(item["childType"]);
         List<ErlType> awards = new List<ErlType>();
@@ -74,9 +57,9 @@ public partial class GameWorld
         List<ErlType> awards = new List<ErlType>();
         for (int i = 0; i + 1 < cells.Length; i += 2)
         {
-            long sid = Long(cells[i]);
-            int num = (int)Long(cells[i + 1]);
-            TakeGoods(a, sid, num);
+            long sid = Number(cells[i]);
+            int num = (int)Number(cells[i + 1]);
+            UseGoods(a, sid, num);
             foreach (string row in Tables.Row("Game/ItemConfig", sid.ToString())["propValue"].Split('|'))
             {
                 string[] value = row.Split('+');
@@ -86,34 +69,10 @@ public partial class GameWorld
         return new ErlArray(awards.ToArray());
     }
 
-    static ErlType GoodsList(Account a)
-    {
-        List<ErlType> items = new List<ErlType>();
-        foreach (KeyValuePair<long, int> item in a.Goods)
-        {
-            if (item.Value > 0)
-            {
-                items.Add(Array(new ErlString(item.Key.ToString()), new ErlInt(item.Value)));
-            }
-        }
-        return new ErlArray(items.ToArray());
-    }
-
-    static void TakeGoods(Account a, long sid, int num)
-    {
-        int have;
-        a.Goods.TryGetValue(sid, out have);
-        if (num <= 0 || have < num)
-        {
-            throw new RefusedException("prop_not_enough");
-        }
-        a.Goods[sid] = have - num;
-    }
-
     /// <summary>
     /// 给一项奖励（资源 ResType 或道具 id），返回客户端读的奖励格式2：资源 [名, 增量, 总量]（金锭 [rmb, 增量, 代金券增量, 总量, 代金券总量]），道具 [goods, id, 数量]
     /// </summary>
-    static ErlType Award(Account a, long id, int num)
+    ErlType Award(Account a, long id, int num)
     {
         string name = ResName(id);
         if (name == "rmb")
@@ -128,8 +87,8 @@ public partial class GameWorld
             return Array(new ErlString(name), new ErlInt(num), new ErlInt((int)field.GetValue(a)));
         }
         int have;
-        a.Goods.TryGetValue(id, out have);
-        a.Goods[id] = have + num;
+        GoodsOf(a).TryGetValue(id, out have);
+        GoodsOf(a)[id] = have + num;
         return Array(new ErlString("goods"), new ErlString(id.ToString()), new ErlInt(num));
     }
 

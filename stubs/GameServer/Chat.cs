@@ -31,7 +31,7 @@ public partial class GameWorld
     /// <summary>
     /// [频率 [[频道, 次数]], 世界, 跨服, 国家, 私聊 [[uid, 头像, 名字, 国家, 国名, 官职, 等级, vip, [[发送者uid, 头像, 内容, 时间] 新的在前]]], 黑名单uid, 聊天皮肤, 是否禁言]
     /// </summary>
-    [RolePart("/game/role/get_data", "chat")]
+    [UserSection("chat", "/game/role/get_data")]
     ErlType ChatInfo(Account a)
     {
         List<ErlType> times = new List<ErlType>();
@@ -72,15 +72,6 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 军团：[uid, 名字, 退出时间, 城, 放弃城次数, 入团奖励]；这里不存军团，为空（没有军团）
-    /// </summary>
-    [RolePart("/game/role/get_extra_user", "corps")]
-    ErlType Corps(Account a)
-    {
-        return Array();
-    }
-
-    /// <summary>
     /// 发言：世界频道推给在线的人，国家频道推给同国的人，私聊推给对方（uid）；推送 chat [[频道, uid, 头像, 名字, 国家, 国名, 官职, 等级, vip, 皮肤, 内容, 时间]]
     /// </summary>
     [Request("/game/chat")]
@@ -98,7 +89,7 @@ public partial class GameWorld
         ErlType push = Array(ChatMsg(line));
         if (line.Channel == ChannelPrivate)
         {
-            Account target = RoleByUid(Long(req, "uid"));
+            Account target = RoleByUid(Number(req, "uid"));
             AddPrivateLine(a, target.Uid, line);
             AddPrivateLine(target, a.Uid, line);
             if (target.Session != null && !target.BlackList.Contains(a.Uid))
@@ -141,7 +132,7 @@ public partial class GameWorld
     ErlType AddBlackList(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Account other = RoleByUid(Long(req, "uid"));
+        Account other = RoleByUid(Number(req, "uid"));
         if (!a.BlackList.Contains(other.Uid))
         {
             a.BlackList.Add(other.Uid);
@@ -152,7 +143,7 @@ public partial class GameWorld
     [Request("/game/chat/delete_chat_blanck")]
     ErlType DeleteBlackList(Session s, ErlKVMessage req)
     {
-        Role(s).BlackList.Remove(Long(req, "uid"));
+        Role(s).BlackList.Remove(Number(req, "uid"));
         return new ErlString("ok");
     }
 
@@ -165,7 +156,7 @@ public partial class GameWorld
         Account a = Role(s);
         string content = Text(req, "str");
         long horn = 0;
-        foreach (KeyValuePair<long, int> item in a.Goods)
+        foreach (KeyValuePair<long, int> item in GoodsOf(a))
         {
             if (item.Value > 0 && Tables.Row("Game/ItemConfig", item.Key.ToString())["childType"] == ((int)ItemChildType.trumpet).ToString())
             {
@@ -176,7 +167,7 @@ public partial class GameWorld
         {
             throw new RefusedException("prop_not_enough");
         }
-        a.Goods[horn]--;
+        GoodsOf(a)[horn]--;
         foreach (Account other in new List<Account>(Others(a)))
         {
             PushTo(other, "horn", Array(Array(new ErlString(Tables.Rows("Game/TempServerConfig")[0]["ServerName"]), new ErlString(a.Name), new ErlString(content))));

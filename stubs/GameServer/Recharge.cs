@@ -14,7 +14,7 @@ public partial class GameWorld
     /// <summary>
     /// 充值：[首充, 已领的充值奖励id, 累计充值, 买过的商品id]
     /// </summary>
-    [RolePart("/game/role/get_extra_user", "cash")]
+    [UserSection("cash", "/game/role/get_extra_user")]
     ErlType Cash(Account a)
     {
         return Array(new ErlInt(a.CashBought.Count > 0 ? 1 : 0), new ErlInt(0), new ErlInt(0), CashList(a));

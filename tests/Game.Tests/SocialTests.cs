@@ -47,14 +47,12 @@ namespace Game.Tests
             Play.Do("input " + chat + "Op/Common/Text/InputField hello", "click " + chat + "Op/Common/Text/Btn_Send");
             SocialPlay.Wait(() => other.Pushes().Contains("hello"));
             string uid = other.Pushes().Split("chat msg=[[1,")[1].Split(',')[0];
-            ChatModel.Instance.ClosePanel();
-            ShowWindowManager.Instance.CloseUI(Def.eWindowType.ChatView);
+            Play.Do("click " + chat + "CloseBtn");
 
             other.Send("/game/mail/send_mail", "type", 0, "title", "null", "content", "a letter from Otto", "uids", uid);
             Play.Do("wait 10");
 
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView);
-            string mail = SocialPlay.Window("MailView") + "Window#/";
+            string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
             Play.Do("click " + mail + "Tab/RightPageTagPref/2/UnSelect");
             Assert.Equal("Otto3", Play.Text(mail + "Scroll/Grid/0/SenderName"));
             Play.Do("click " + mail + "Scroll/Grid/0");
@@ -65,12 +63,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The role opens the world chat; another role of the same country comes online
+        /// The role opens the chat from the main page's chat bar; another role of the same country comes online
         /// </summary>
         static OtherPlayer OpenChat(string role, string other)
         {
             SocialPlay.Enter(role);
-            ChatModel.Instance.OpenPanel(ChatChannel.World);
+            SocialPlay.Open("MainGameChat/spr", "ChatView");
             return new OtherPlayer(other.ToLower() + System.DateTime.Now.Ticks, other, 1);
         }
 
