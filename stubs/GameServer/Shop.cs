@@ -52,7 +52,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 付费刷新：扣 ShopConfig.spend（资源id, 数量）后返回新的商店信息，推送 shop_hot_dis_change
+    /// 付费刷新：扣 ShopConfig.spend（资源id+数量，没有时不扣）后返回新的商店信息，推送 shop_hot_dis_change
     /// </summary>
     [Request("/game/shop/refresh")]
     ErlType ShopRefresh(Session s, ErlKVMessage req)
@@ -60,7 +60,10 @@ public partial class GameWorld
         Account a = Role(s);
         string sname = Text(req, "sname");
         string[] spend = ShopConfigRow(sname)["spend"].Split('+');
-        Spend(a, (ResType)int.Parse(spend[0]), int.Parse(spend[1]));
+        if (spend.Length > 1)
+        {
+            Spend(a, (ResType)int.Parse(spend[0]), int.Parse(spend[1]));
+        }
         int times;
         a.ShopRefreshed.TryGetValue(sname, out times);
         a.ShopRefreshed[sname] = times + 1;
