@@ -60,7 +60,7 @@ namespace Game.Tests
         static void ClickIdleBubble(long buildingArea)
         {
             string bubble = "FloatUIBackLayer#/" + buildingArea + "/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
-            Assert.Equal(Lang.get("MSGQueue_Idle"), Play.Text(bubble + "/Writing"));
+            Play.Until(() => Shown(bubble + "/Writing") == Lang.get("MSGQueue_Idle"), "no idle bubble over " + buildingArea);
             Play.Do("click " + bubble);
         }
 
