@@ -7,7 +7,7 @@ namespace Game.Tests
     /// </summary>
     public class ShopTests
     {
-        const string BagButton = "TS_MainButtomView/DownMoveNode/Mask/node/bagBtn";
+        public const string BagButton = "TS_MainButtomView/DownMoveNode/Mask/node/bagBtn";
 
         [Fact]
         public void MarketPurchaseLowersTheMoneyAndTheItemArrivesInTheBag()
@@ -51,6 +51,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PurchaseBeyondThePersonalLimitIsNotOffered()
+        {
+            string shop = OpenMarket("Buyer3");
+            for (int i = 0; i < 2; i++)
+            {
+                Buy(shop, 2);
+                Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            }
+
+            Play.Do("click " + shop + "Scroll/Grid/Goods2");
+
+            Play.Do("wait 30");
+            Assert.Null(UnityEngine.GameObject.Find(SocialPlay.Stage + "Layer1/PopIconWindow"));
+            Assert.DoesNotContain("/game/shop/buy", Play.Errors());
+        }
+
+        [Fact]
         public void MonthCardPurchaseAnswersUnpaidAndChangesNothing()
         {
             Play.Start();
@@ -78,7 +95,7 @@ namespace Game.Tests
         /// <summary>
         /// Clicks the market's goods at the place (1 the first; the goods as the server lists them: 木箱, 喇叭, 金锦盒, 锦盒) and buys one
         /// </summary>
-        static void Buy(string shop, int place)
+        public static void Buy(string shop, int place)
         {
             UnityEngine.Transform goods = Play.Until(shop + "Scroll/Grid").transform.GetChild(place);
             goods.name = "Goods" + place;
@@ -89,7 +106,7 @@ namespace Game.Tests
         /// <summary>
         /// The bag's entry of the item so named, or null
         /// </summary>
-        static UnityEngine.Transform Item(string bag, string name)
+        public static UnityEngine.Transform Item(string bag, string name)
         {
             UnityEngine.Transform grid = Play.Until(bag + "ListPanel/ScrollList/Grid").transform;
             for (int i = 0; i < grid.childCount; i++)

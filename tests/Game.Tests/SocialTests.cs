@@ -40,6 +40,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptyLineIsRefusedWithItsMessageAndNotSent()
+        {
+            OtherPlayer other = OpenChat("Chatter3", "Otto4");
+            string chat = SocialPlay.Window("ChatView");
+
+            Play.Do("input " + chat + "Op/Common/Text/InputField", "click " + chat + "Op/Common/Text/Btn_Send", "wait 30");
+
+            SocialPlay.WaitFloat(Lang.get("Chat_Tip_ContentNull"));
+            Assert.DoesNotContain("chat msg", other.Pushes());
+        }
+
+        [Fact]
+        public void HornUsedFromTheBagReachesTheOthersAndLeavesTheBag()
+        {
+            SocialPlay.Enter("Crier1");
+            OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto5", 2);
+            string shop = SocialPlay.Open("TS_MainButtomView/RightView/ShopBtn", "ShopView");
+            ShopTests.Buy(shop, 2);
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + shop + "closeBtn");
+            string bag = SocialPlay.Open(ShopTests.BagButton, "BagWindow");
+            ShopTests.Item(bag, "喇叭").name = "Horn";
+
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/Horn", "click " + bag + "BagItemInfoPanel/Btn");
+            string horn = SocialPlay.Window("HornWindow") + "Window#/";
+            Play.Do("input " + horn + "Content/InputField hear ye", "click " + horn + "BtnSend");
+
+            SocialPlay.Wait(() => other.Pushes().Contains("hear ye"));
+            Assert.Null(ShopTests.Item(SocialPlay.Open(ShopTests.BagButton, "BagWindow"), "喇叭"));
+        }
+
+        [Fact]
         public void MailFromAnotherRoleIsListedAndRead()
         {
             OtherPlayer other = OpenChat("Reader1", "Otto3");
