@@ -76,20 +76,6 @@ public partial class GameWorld
         return new ErlArray(c.StageCells.ConvertAll(Long).ToArray());
     }
 
-    /// <summary>
-    /// 花掉道具；不够时拒绝
-    /// </summary>
-    void UseGoods(Account a, long sid, int count)
-    {
-        Dictionary<long, int> goods = GoodsOf(a);
-        int have;
-        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
-        {
-            throw new RefusedException("prop_not_enough");
-        }
-        goods[sid] = have - count;
-    }
-
     Card AddCard(Account a, long sid)
     {
         Card card = new Card { Sid = sid, Uid = ++lastItemUid };
@@ -130,17 +116,33 @@ public partial class GameWorld
     {
         Account a = Role(s);
         Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
-        string[] props = Text(req, "props").Split(',');
-        for (int i = 0; i + 1 < props.Length; i += 2)
-        {
-            long sid = long.Parse(props[i]);
-            int count = int.Parse(props[i + 1]);
-            UseGoods(a, sid, count);
-            card.Exp += count * long.Parse(Tables.Row("Game/ItemConfig", props[i])["propValue"].Split('|')[0].Split('+')[0]);
-        }
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
-        card.Exp = Math.Min(card.Exp, long.Parse(levels[levels.Count - 2]["Exp"]));
+        card.Exp = UpToTop(card.Exp + UseExpGoods(a, Text(req, "props")), "Game/Role/RoleExpConfig");
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 用掉 props（"道具sid,数量,..."）里的经验道具，得它们 propValue 的经验之和
+    /// </summary>
+    long UseExpGoods(Account a, string props)
+    {
+        string[] sidCounts = props.Split(',');
+        long exp = 0;
+        for (int i = 0; i + 1 < sidCounts.Length; i += 2)
+        {
+            int count = int.Parse(sidCounts[i + 1]);
+            TakeGoods(a, long.Parse(sidCounts[i]), count);
+            exp += count * long.Parse(Tables.Row("Game/ItemConfig", sidCounts[i])["propValue"].Split('|')[0].Split('+')[0]);
+        }
+        return exp;
+    }
+
+    /// <summary>
+    /// 经验至多到等级表最高级(倒数第二行)的经验
+    /// </summary>
+    static long UpToTop(long exp, string levelTable)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows(levelTable);
+        return Math.Min(exp, long.Parse(levels[levels.Count - 2]["Exp"]));
     }
 
     /// <summary>
@@ -166,7 +168,7 @@ public partial class GameWorld
             foreach (string cost in cell["CostPropArray"].Split('|', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] sidCount = cost.Split('+');
-                UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+                TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
             }
             a.Money -= money;
             card.StageCells.Add(long.Parse(sid));
@@ -226,7 +228,7 @@ public partial class GameWorld
         foreach (string cost in costs)
         {
             string[] sidCount = cost.Split('+');
-            UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+            TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
         }
         List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
         PushNewFetters(s, a);
@@ -351,7 +353,7 @@ public partial class GameWorld
         }
         else if (choose == 4)
         {
-            UseGoods(a, long.Parse(config["itemId"]), 1);
+            TakeGoods(a, long.Parse(config["itemId"]), 1);
         }
         else
         {
