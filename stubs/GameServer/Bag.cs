@@ -28,7 +28,7 @@ public partial class GameWorld
         Account a = Role(s);
         long sid = Int(req, "sid");
         int num = Int(req, "num");
-        UseGoods(a, sid, num);
+        TakeGoods(a, sid, num);
         Dictionary<string, string> item = Tables.Row("Game/ItemConfig", sid.ToString());
         ItemChildType childType = (ItemChildType)int.Parse(item["childType"]);
         List<ErlType> awards = new List<ErlType>();
@@ -59,7 +59,7 @@ public partial class GameWorld
         {
             long sid = Number(cells[i]);
             int num = (int)Number(cells[i + 1]);
-            UseGoods(a, sid, num);
+            TakeGoods(a, sid, num);
             foreach (string row in Tables.Row("Game/ItemConfig", sid.ToString())["propValue"].Split('|'))
             {
                 string[] value = row.Split('+');
@@ -67,6 +67,20 @@ public partial class GameWorld
             }
         }
         return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
+    /// 花掉道具；不够时拒绝
+    /// </summary>
+    void TakeGoods(Account a, long sid, int count)
+    {
+        Dictionary<long, int> goods = GoodsOf(a);
+        int have;
+        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
+        {
+            throw new RefusedException("prop_not_enough");
+        }
+        goods[sid] = have - count;
     }
 
     /// <summary>

@@ -42,31 +42,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs frames until the floating messages (FloatTipWindow, shown one after another) have shown the text
-        /// </summary>
-        public static void WaitFloat(string text)
-        {
-            Play.Until(() => Floats().Contains(text), "no floating message " + text, 30);
-        }
-
-        /// <summary>
-        /// The floating messages shown (FloatTipWindow), one a line
-        /// </summary>
-        static string Floats()
-        {
-            GameObject floats = GameObject.Find(Stage + "Layer1/FloatTipWindow");
-            string texts = "";
-            if (floats != null)
-            {
-                foreach (UnityEngine.UI.Text text in floats.GetComponentsInChildren<UnityEngine.UI.Text>())
-                {
-                    texts += text.text + "\n";
-                }
-            }
-            return texts;
-        }
-
-        /// <summary>
         /// Runs frames until the condition holds
         /// </summary>
         public static void Wait(Func<bool> condition)

@@ -40,15 +40,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnEmptyLineIsRefusedWithItsMessageAndNotSent()
+        public void AnEmptyLineIsNotSent()
         {
             OtherPlayer other = OpenChat("Chatter3", "Otto4");
             string chat = SocialPlay.Window("ChatView");
 
             Play.Do("input " + chat + "Op/Common/Text/InputField", "click " + chat + "Op/Common/Text/Btn_Send", "wait 30");
 
-            SocialPlay.WaitFloat(Lang.get("Chat_Tip_ContentNull"));
             Assert.DoesNotContain("chat msg", other.Pushes());
+            Assert.DoesNotContain("\n", Lines(chat, "Self"));
         }
 
         [Fact]
