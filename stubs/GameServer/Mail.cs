@@ -141,7 +141,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 写信：type 1 发给发件人联盟的全体成员（uids 为 "0"；这里不存联盟，拒绝 no_corps），否则发给 uids 里的各角色（逗号分隔）；来源为联盟邮件
+    /// 写信：type 1 发给发件人联盟的全体成员（uids 为 "0"；不在军团时拒绝），否则发给 uids 里的各角色（逗号分隔）；来源为联盟邮件
     /// </summary>
     [Request("/game/mail/send_mail")]
     ErlType SendRoleMail(Session s, ErlKVMessage req)
@@ -155,7 +155,11 @@ public partial class GameWorld
         List<Account> to = new List<Account>();
         if (Int(req, "type") == 1)
         {
-            throw new RefusedException("no_corps");
+            if (a.Guild == null)
+            {
+                throw new RefusedException("corps_not_in_corps");
+            }
+            to.AddRange(a.Guild.Members.FindAll(m => m != a));
         }
         else
         {
