@@ -35,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroPutInAFormationIsThereWhenItsWindowOpensAgain()
         {
-            Play.NewRole("formation", "排阵者");
+            Play.NewRole("gear-formation", "排阵者");
             Click(FormationButton);
             Click(Slot + "0");
             Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
@@ -49,7 +49,7 @@ namespace Game.Tests
         [Fact]
         public void AStrengthenedEquipmentShowsItsNewLevel()
         {
-            Play.NewRole("strength", "强化者");
+            Play.NewRole("gear-strength", "强化者");
             StrengthenTheFirstHerosWeapon();
             Assert.Contains(">0<", Play.Text(Level));
 
@@ -60,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void AMountPutOnAHeroShowsOnTheHero()
         {
-            Play.NewRole("mount", "骑马者");
+            Play.NewRole("gear-mount", "骑马者");
             Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
@@ -75,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void ATreasureWornShowsOnTheHero()
         {
-            Play.NewRole("treasure", "佩宝者");
+            Play.NewRole("gear-treasure", "佩宝者");
             Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             Click("HeroWindow/HeroWindow_Info/RightPageTagPref/3/UnSelect");
@@ -91,7 +91,7 @@ namespace Game.Tests
         [Fact]
         public void AFormationAndAStrengthenedWeaponAreThereAfterLoggingInAgain()
         {
-            Play.NewRole("again", "再来者");
+            Play.NewRole("gear-again", "再来者");
             Click(FormationButton);
             Click(Slot + "0");
             Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.Contains(">1<", Play.Text(Level));
 
             Play.Start();
-            Play.Do("input TS_LoginPage/InputID again", "click TS_LoginPage/LoginnButton");
+            Play.Do("input TS_LoginPage/InputID gear-again", "click TS_LoginPage/LoginnButton");
             Click(FormationButton);
             Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
             Click("FormationView/closeBtn");
@@ -118,7 +118,7 @@ namespace Game.Tests
         [Fact]
         public void StrengtheningAllAtOnceGoesAsFarAsTheMoneyPays()
         {
-            Play.NewRole("onekey", "一键者");
+            Play.NewRole("gear-onekey", "一键者");
             StrengthenTheFirstHerosWeapon();
             Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthAll");
             Assert.Contains(">3<", Play.Text(Level));
@@ -131,7 +131,7 @@ namespace Game.Tests
         [Fact]
         public void StrengtheningWithoutTheMoneyIsRefusedWithTheWindowsMessage()
         {
-            Play.NewRole("poor", "穷困者");
+            Play.NewRole("gear-poor", "穷困者");
             StrengthenTheFirstHerosWeapon();
             for (int level = 1; level <= 3; level++)
             {
