@@ -161,13 +161,28 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 进阶(type 1)或升星(type 2)，吃掉 uids 的武将：[退回的装备, 退回的宝物] 及升星时的 [返还道具]
+    /// 进阶(type 1，本阶的阶格都已激活，花下一阶 RiseStageConfig 的铜钱)或升星(type 2，花下一星 RiseStarConfig 的铜钱)，
+    /// 吃掉 uids 的武将：[退回的装备, 退回的宝物, 返还的道具]
     /// </summary>
     [Request("/game/card_port/up_star")]
     ErlType UpStar(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
         Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        Dictionary<string, string> hero = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+        bool stage = Int(req, "type") == 1;
+        int next = stage ? int.Parse(hero["originalStage"]) + card.Stage + 1 : int.Parse(hero["originalStar"]) + card.Star + 1;
+        Dictionary<string, string> config = Tables.Rows(stage ? "Game/Role/RiseStageConfig" : "Game/Role/RiseStarConfig").Find(r =>
+            r[stage ? "stage" : "star"] == next.ToString() && (stage ? r["mainType"] == hero["mainType"] : r["quality"] == hero["quality"]));
+        if (config == null || stage && !System.Array.TrueForAll(config["Condition"].Split('+'), cell => card.StageCells.Contains(long.Parse(cell))))
+        {
+            throw new RefusedException("condition_not_enough");
+        }
+        int money = int.Parse(config["Money"]);
+        if (a.Money < money)
+        {
+            throw new RefusedException("money_not_enough");
+        }
         foreach (string uid in Text(req, "uids").Split(',', StringSplitOptions.RemoveEmptyEntries))
         {
             Card eaten = Find(a.Cards, uid, c => c.Uid);
@@ -177,13 +192,16 @@ public partial class GameWorld
             }
             a.Cards.Remove(eaten);
         }
-        if (Int(req, "type") == 1)
+        a.Money -= money;
+        if (stage)
         {
             card.Stage++;
             card.StageCells.Clear();
-            return Array(Array(), Array());
         }
-        card.Star++;
+        else
+        {
+            card.Star++;
+        }
         return Array(Array(), Array(), Array());
     }
 

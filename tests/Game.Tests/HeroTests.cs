@@ -115,20 +115,48 @@ namespace Game.Tests
             Assert.Contains(Roster(), r => r.Lv == 2);
         }
 
-        [Fact]
-        public void AStageCellActivatedOnTheRiseStagePageShowsActiveWhenTheServerAgrees()
+        /// <summary>
+        /// A new role's first hero's rise stage page (its window's second tab); the page's path
+        /// </summary>
+        static string RiseStagePage(string account)
         {
-            Play.NewRole("stagecell", "stagecell");
+            Play.NewRole(account, account);
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/1/UnSelect");
-            string cell = Page + "HeroWindow/HeroWindow_Info/HeroWindow_RiseStage/StageCellRoot/Grid/0/StageCellPrefab(Clone)/";
-            Play.Until(cell + "CanActive");
-            Assert.Null(UnityEngine.GameObject.Find(cell + "Actived"));
+            return Page + "HeroWindow/HeroWindow_Info/HeroWindow_RiseStage/";
+        }
 
+        /// <summary>
+        /// Activates the page's stage cell through its window; the cell's path
+        /// </summary>
+        static string ActivateStageCell(string page, int index)
+        {
+            string cell = page + "StageCellRoot/Grid/" + index + "/StageCellPrefab(Clone)/";
             Click(cell);
             Click(Page + "ActiveStageCellWindow/Window#/Confirm/Op/Btn_Sure");
-            Play.Until(cell + "Actived");
+            return cell;
+        }
+
+        [Fact]
+        public void AStageCellActivatedOnTheRiseStagePageShowsActiveWhenTheServerAgrees()
+        {
+            string page = RiseStagePage("stagecell");
+            Play.Until(page + "StageCellRoot/Grid/0/StageCellPrefab(Clone)/CanActive");
+            Assert.Null(UnityEngine.GameObject.Find(page + "StageCellRoot/Grid/0/StageCellPrefab(Clone)/Actived"));
+            Play.Until(ActivateStageCell(page, 0) + "Actived");
+        }
+
+        [Fact]
+        public void AHeroWithAllItsStageCellsRisesAStage()
+        {
+            string page = RiseStagePage("risestage");
+            Play.Until(ActivateStageCell(page, 0) + "Actived");
+            Play.Until(ActivateStageCell(page, 1) + "Actived");
+            Click(page + "buttom/RiseStageRoot/StageCellPrefab(Clone)");
+            Click(Page + "RiseStageWindow/Window#/Confirm/Op/Btn_Sure");
+            Play.Do("wait 30");
+            Assert.Contains("+1", Play.Text(Page + "HeroWindow/HeroWindow_Card/Root/Info/Lbl_Name/stage"));
         }
 
         [Fact]
