@@ -28,7 +28,7 @@ public partial class GameWorld
         Account a = Role(s);
         long sid = Int(req, "sid");
         int num = Int(req, "num");
-        TakeGoods(a, sid, num);
+        UseGoods(a, sid, num);
         Dictionary<string, string> item = Tables.Row("Game/ItemConfig", sid.ToString());
         ItemChildType childType = (ItemChildType)int.Parse(item["childType"]);
         List<ErlType> awards = new List<ErlType>();
@@ -57,9 +57,9 @@ public partial class GameWorld
         List<ErlType> awards = new List<ErlType>();
         for (int i = 0; i + 1 < cells.Length; i += 2)
         {
-            long sid = long.Parse(cells[i]);
-            int num = int.Parse(cells[i + 1]);
-            TakeGoods(a, sid, num);
+            long sid = Number(cells[i]);
+            int num = (int)Number(cells[i + 1]);
+            UseGoods(a, sid, num);
             foreach (string row in Tables.Row("Game/ItemConfig", sid.ToString())["propValue"].Split('|'))
             {
                 string[] value = row.Split('+');
@@ -67,17 +67,6 @@ public partial class GameWorld
             }
         }
         return new ErlArray(awards.ToArray());
-    }
-
-    void TakeGoods(Account a, long sid, int num)
-    {
-        int have;
-        GoodsOf(a).TryGetValue(sid, out have);
-        if (num <= 0 || have < num)
-        {
-            throw new RefusedException("prop_not_enough");
-        }
-        GoodsOf(a)[sid] = have - num;
     }
 
     /// <summary>
