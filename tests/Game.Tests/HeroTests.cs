@@ -57,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroLevelledUpWithExperienceBooksShowsItsNewLevel()
         {
-            Play.NewRole("levelup", "levelup");
+            Play.NewRole("hero_levelup", "hero_levelup");
             string info = UseABookOnTheFirstHero("1");
             Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
         }
@@ -65,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
         {
-            Play.NewRole("recruit", "recruit");
+            Play.NewRole("hero_recruit", "hero_recruit");
             int heroes = Roster().Count;
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
@@ -85,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void TheHandbooksCollectionCountsTheHeroesOwned()
         {
-            Play.NewRole("handbook", "handbook");
+            Play.NewRole("hero_handbook", "hero_handbook");
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             Click(Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
             Assert.Equal("已收集武将：2/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
@@ -94,7 +94,7 @@ namespace Game.Tests
         [Fact]
         public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
         {
-            Play.NewRole("poor", "poor");
+            Play.NewRole("hero_poor", "hero_poor");
             int heroes = Roster().Count;
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
@@ -105,12 +105,12 @@ namespace Game.Tests
         [Fact]
         public void AHerosNewLevelIsThereAtTheNextLogin()
         {
-            Play.NewRole("again", "again");
+            Play.NewRole("hero_again", "hero_again");
             UseABookOnTheFirstHero("1");
             Play.Do("wait 30");
 
             Play.Start();
-            Play.Do("input TS_LoginPage/InputID again", "click TS_LoginPage/LoginnButton");
+            Play.Do("input TS_LoginPage/InputID hero_again", "click TS_LoginPage/LoginnButton");
             Play.Until(Page + "UpMoveNode/RoleView/head/lv");
             Assert.Contains(Roster(), r => r.Lv == 2);
         }
@@ -141,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void AStageCellActivatedOnTheRiseStagePageShowsActiveWhenTheServerAgrees()
         {
-            string page = RiseStagePage("stagecell");
+            string page = RiseStagePage("hero_stagecell");
             Play.Until(page + "StageCellRoot/Grid/0/StageCellPrefab(Clone)/CanActive");
             Assert.Null(UnityEngine.GameObject.Find(page + "StageCellRoot/Grid/0/StageCellPrefab(Clone)/Actived"));
             Play.Until(ActivateStageCell(page, 0) + "Actived");
@@ -150,7 +150,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroWithAllItsStageCellsRisesAStage()
         {
-            string page = RiseStagePage("risestage");
+            string page = RiseStagePage("hero_risestage");
             Play.Until(ActivateStageCell(page, 0) + "Actived");
             Play.Until(ActivateStageCell(page, 1) + "Actived");
             Click(page + "buttom/RiseStageRoot/StageCellPrefab(Clone)");
@@ -162,7 +162,7 @@ namespace Game.Tests
         [Fact]
         public void AFetterCompletedByARecruitShowsActiveOnItsHerosFetterPage()
         {
-            Play.NewRole("fetter", "fetter");
+            Play.NewRole("hero_fetter", "hero_fetter");
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
             Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
@@ -177,7 +177,7 @@ namespace Game.Tests
         [Fact]
         public void TheHerosStoryAndSkillsOpenFromItsInfoPage()
         {
-            Play.NewRole("story", "story");
+            Play.NewRole("hero_story", "hero_story");
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
             string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
