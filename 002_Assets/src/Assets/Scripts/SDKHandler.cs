@@ -548,7 +548,10 @@ public class SDKHandler
     /// </summary>
     public void SendCompleteXinshou()
     {
-        SendSDKMsg(SEND_XINSHOUOVER, PlayerModel.Inst.Nickname, PlayerModel.Inst.Uid, ServerInfo.sid.ToString(), WWW.UnEscapeURL(ServerInfo.name));
+        if (ServerInfo != null)
+        {
+            SendSDKMsg(SEND_XINSHOUOVER, PlayerModel.Inst.Nickname, PlayerModel.Inst.Uid, ServerInfo.sid.ToString(), WWW.UnEscapeURL(ServerInfo.name));
+        }
     }
 
     /// <summary>

@@ -91,6 +91,7 @@ namespace YoukiaUnity.GUI.AorUI
             GetLayerById(1);
             _floatingLayer = NewRect("FloatingLayer#", Stage);
             FloatingLayerB = NewRect("FloatingLayerB#", Stage);
+            FloatingLayerB.gameObject.AddComponent<CanvasGroup>();
             ApplyScaleMode();
         }
 
