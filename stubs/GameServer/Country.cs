@@ -129,6 +129,17 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// get_user 的 official：[官职 (0 无), 领过俸禄的官职, 今天是否领过俸禄]
+    /// </summary>
+    [UserSection("official")]
+    ErlType OfficialInfo(Account a)
+    {
+        CountryOfficials(a.Country);
+        bool paid = a.SalaryDay == Now() / (24 * 3600);
+        return Array(Str(a.OfficialPost ?? "0"), Str(paid ? a.OfficialPost : "0"), new ErlInt(paid ? 1 : 0));
+    }
+
+    /// <summary>
     /// 俸禄：每天一次，官职的 award；回奖励
     /// </summary>
     [Request("/game/official/get_award")]

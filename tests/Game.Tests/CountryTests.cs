@@ -33,6 +33,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheOfficialPostsAreListedWithTheirHolders()
+        {
+            Screen.Login("country_official", "Official");
+
+            // as the role's profile opens them (PlayerInfoController)
+            OfficialModel.Instance.SendGetOfficialInfo(() => ShowWindowManager.Instance.OpenUI(Def.eWindowType.Official2rdWindow));
+            Screen.Until("Official2rdWindow/ScrollView", "ScrollView");
+
+            List<string> posts = Screen.Texts("ScrollView/Grid", "Title/Writing");
+            Assert.True(posts.Count >= 2, string.Join(",", posts) + Play.Errors());
+            Assert.Contains("校尉", posts[0]);
+            Assert.Contains("将军", posts[1]);
+            string holders = Screen.Texts("ScrollView/Grid", "Top/Condition2/Value")[0];
+            Assert.EndsWith("/100", holders);
+            Assert.NotEqual("0/100", holders);
+        }
+
+        [Fact]
         public void ChangingCountryInAGuildIsRefused()
         {
             Screen.Login("country_member", "Member");
