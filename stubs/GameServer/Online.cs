@@ -1,4 +1,4 @@
-// Stand-in for the game's server: pushes to the other accounts online.
+// Stand-in for the game's server: pushes to the other accounts online; numbers the client sends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,6 +6,24 @@ using System.Reflection;
 
 public partial class GameWorld
 {
+    static long Number(ErlKVMessage req, string key)
+    {
+        return Number(Text(req, key));
+    }
+
+    /// <summary>
+    /// A number the client sent (e.g. one of a comma-separated list of uids)
+    /// </summary>
+    static long Number(string text)
+    {
+        long n;
+        if (!long.TryParse(text, out n))
+        {
+            throw new RefusedException("input_error");
+        }
+        return n;
+    }
+
     /// <summary>
     /// The other accounts with a role whose connection is open
     /// </summary>
