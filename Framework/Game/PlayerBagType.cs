@@ -1,5 +1,5 @@
 // Award formats of PlayerModel.ParseAward.
 public static class PlayerBagType
 {
-    public const int Object = 2;
+    public const int Object = 1;
 }
