@@ -24,7 +24,7 @@ namespace Game.Tests
             Play.Do("click " + award + "Window#/sureBtn");
             Play.Until(day1 + "Signed");
 
-            // the same day again: the day is signed, a click shows the item only
+            // the same day again: the day is signed, a click asks for the item's info only (ItemInfoModel), no second sign-in
             Play.Do("click " + day1 + "BagItem", "wait 30");
             Assert.Null(GameObject.Find(SocialPlay.Stage + "Layer1/GetAwardWindow"));
         }
@@ -33,29 +33,65 @@ namespace Game.Tests
         [Fact]
         public void ExchangeActivityListsItsStagesAndAnExchangeIsMade()
         {
-            SocialPlay.Enter("Trader1");
+            string window = OpenExchange("Trader1");
+            string stages = window + "Window#/Panel/panel/ScrollList/Panel";
+            Assert.Equal(2, Shown(Play.Until(stages).transform));
+            string first = Stage(window, 0);
+            Assert.Equal("0/3", Play.Text(first + "stateBack/Text"));
+            Assert.Equal("5", Play.Text(window + "Window#/Panel/panel/Top/Back/Text"));
+
+            Assert.Equal("1000", Exchange(window, first, "90005"));
+
+            Assert.Equal("1/3", Play.Text(first + "stateBack/Text"));
+            Assert.Equal("4", Play.Text(window + "Window#/Panel/panel/Top/Back/Text"));
+        }
+
+        [Fact]
+        public void StageExchangedUpToItsLimitIsGreyedAndGivesNothingMore()
+        {
+            string window = OpenExchange("Trader2");
+            string second = Stage(window, 1);
+            Assert.Equal("50", Exchange(window, second, "90101"));
+            Assert.Equal("1/1", Play.Text(second + "stateBack/Text"));
+
+            Play.Do("click " + second + "btn", "wait 30");
+
+            Assert.False(GameObject.Find(window + "Window#/Panel/BuyWindow") != null);
+            Assert.Null(GameObject.Find(SocialPlay.Stage + "Layer1/GetAwardWindow"));
+            Assert.Equal("3", Play.Text(window + "Window#/Panel/panel/Top/Back/Text"));
+        }
+
+        /// <summary>
+        /// A new role opens the activities from the main page, and the exchange activity's window from its entry
+        /// </summary>
+        static string OpenExchange(string name)
+        {
+            SocialPlay.Enter(name);
             string hub = SocialPlay.Open("TS_MainButtomView/RightView/ActionBtn", "ActivityView");
             string list = hub + "Window#/Panel/ScrollList/Panel";
             Play.Until(() => GameObject.Find(list) != null && GameObject.Find(list).transform.childCount > 0 && GameObject.Find(list).transform.GetChild(0).Find("switch").childCount > 0, "no activity listed");
             Transform entry = GameObject.Find(list).transform.GetChild(0).Find("switch").GetChild(0);
             entry.name = "Exchange";
             Play.Do("click " + list + "/" + entry.parent.parent.name + "/switch/Exchange/Btn");
+            return SocialPlay.Window("ExchangeActivityWindow");
+        }
 
-            string window = SocialPlay.Window("ExchangeActivityWindow");
+        static string Stage(string window, int index)
+        {
             string stages = window + "Window#/Panel/panel/ScrollList/Panel";
-            Assert.Equal(2, Shown(Play.Until(stages).transform));
-            string first = stages + "/" + GameObject.Find(stages).transform.GetChild(0).name + "/";
-            Assert.Equal("0/3", Play.Text(first + "stateBack/Text"));
-            Assert.Equal("5", Play.Text(window + "Window#/Panel/panel/Top/Back/Text"));
+            return stages + "/" + Play.Until(stages).transform.GetChild(index).name + "/";
+        }
 
-            Play.Do("click " + first + "btn");
-            Play.Do("click " + window + "Window#/Panel/BuyWindow/Buy/BuyBtn");
-            string award = SocialPlay.Window("GetAwardWindow");
-            Assert.Equal("1000", Play.Text(award + "Window#/Sv/grid/90005/bottonRightTextBG/Text"));
-            Play.Do("click " + award + "Window#/sureBtn");
-
-            Assert.Equal("1/3", Play.Text(first + "stateBack/Text"));
-            Assert.Equal("4", Play.Text(window + "Window#/Panel/panel/Top/Back/Text"));
+        /// <summary>
+        /// Exchanges a stage once, confirming in the window's confirm box; returns the number of the award (an item or resource id) shown
+        /// </summary>
+        static string Exchange(string window, string stage, string award)
+        {
+            Play.Do("click " + stage + "btn", "click " + window + "Window#/Panel/BuyWindow/Buy/BuyBtn");
+            string awards = SocialPlay.Window("GetAwardWindow");
+            string number = Play.Text(awards + "Window#/Sv/grid/" + award + "/bottonRightTextBG/Text");
+            Play.Do("click " + awards + "Window#/sureBtn");
+            return number;
         }
 
         static int Shown(Transform list)
