@@ -57,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroLevelledUpWithExperienceBooksShowsItsNewLevel()
         {
-            Play.NewRole("hero_levelup", "hero_levelup");
+            Play.NewRole("hero_levelup", "herolevelup");
             string info = UseABookOnTheFirstHero("1");
             Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
         }
@@ -65,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
         {
-            Play.NewRole("hero_recruit", "hero_recruit");
+            Play.NewRole("hero_recruit", "herorecruit");
             int heroes = Roster().Count;
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
@@ -85,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void TheHandbooksCollectionCountsTheHeroesOwned()
         {
-            Play.NewRole("hero_handbook", "hero_handbook");
+            Play.NewRole("hero_handbook", "herohandbook");
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             Click(Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
             Assert.Equal("已收集武将：2/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
@@ -94,7 +94,7 @@ namespace Game.Tests
         [Fact]
         public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
         {
-            Play.NewRole("hero_poor", "hero_poor");
+            Play.NewRole("hero_poor", "heropoor");
             int heroes = Roster().Count;
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
@@ -105,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void AHerosNewLevelIsThereAtTheNextLogin()
         {
-            Play.NewRole("hero_again", "hero_again");
+            Play.NewRole("hero_again", "heroagain");
             UseABookOnTheFirstHero("1");
             Play.Do("wait 30");
 
@@ -120,7 +120,7 @@ namespace Game.Tests
         /// </summary>
         static string RiseStagePage(string account)
         {
-            Play.NewRole(account, account);
+            Play.NewRole(account, account.Replace("_", ""));
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/1/UnSelect");
@@ -162,7 +162,7 @@ namespace Game.Tests
         [Fact]
         public void AFetterCompletedByARecruitShowsActiveOnItsHerosFetterPage()
         {
-            Play.NewRole("hero_fetter", "hero_fetter");
+            Play.NewRole("hero_fetter", "herofetter");
             WineShopModel.Instance.OpenPanel();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
             Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
@@ -177,7 +177,7 @@ namespace Game.Tests
         [Fact]
         public void TheHerosStoryAndSkillsOpenFromItsInfoPage()
         {
-            Play.NewRole("hero_story", "hero_story");
+            Play.NewRole("hero_story", "herostory");
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
             string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
