@@ -1,0 +1,39 @@
+// Stand-in for the game's server: the player's profile (renaming the role).
+using System.Collections.Generic;
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// 改名：用掉一张改名卡（子类型 change_player_nick_name），没有时花元宝（GlobalConfig 28）；名字已被使用时拒绝（same_name）
+    /// </summary>
+    [Request("/game/role/update_name")]
+    ErlType UpdateName(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        string name = Text(req, "name");
+        if (string.IsNullOrEmpty(name))
+        {
+            throw new RefusedException("input_error");
+        }
+        foreach (Account other in accounts.Values)
+        {
+            if (other.Name == name)
+            {
+                throw new RefusedException("same_name");
+            }
+        }
+        string cardType = ((int)ItemChildType.change_player_nick_name).ToString();
+        long card = long.Parse(Tables.Rows("Game/ItemConfig").Find(row => row["childType"] == cardType)["id"]);
+        int cards;
+        if (GoodsOf(a).TryGetValue(card, out cards) && cards > 0)
+        {
+            GoodsOf(a)[card] = cards - 1;
+        }
+        else
+        {
+            Spend(a, ResType.Res_Rmb, int.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.ChangeNickNameCost).ToString())["value"]));
+        }
+        a.Name = name;
+        return new ErlString("ok");
+    }
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The player's profile, tasks and rankings, from the main page (J39-J41)
+    /// </summary>
+    public class ProfileTests
+    {
+        /// <summary>
+        /// Opens the profile from the main page's head button, and the rename window from it; returns the rename window's path
+        /// </summary>
+        static string OpenRename(string name)
+        {
+            SocialPlay.Enter(name);
+            string info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
+            Assert.Equal(name, Play.Text(info + "Txt_Name"));
+            Play.Do("click " + info + "Btn_ChangeName");
+            return SocialPlay.Window("ChangeNickNameWindow") + "Confirm/";
+        }
+
+        static void Rename(string window, string newName)
+        {
+            Play.Do("input " + window + "InputField " + newName, "click " + window + "EnsureBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+        }
+
+        [Fact]
+        public void TheRoleIsRenamedForItsIngots()
+        {
+            string window = OpenRename("Renamer");
+            Rename(window, "Renamed");
+
+            Play.Until(() => GameObject.Find(SocialPlay.Stage + "Layer1/ChangeNickNameWindow") == null, "rename window stays");
+            Assert.Equal("Renamed", Play.Text(SocialPlay.MainPage + "PlayerInfoView/Window#/Lord/Info/Txt_Name"));
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - 100).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        [Fact]
+        public void ANameTheCodeRefusesIsRefusedWithItsMessage()
+        {
+            SocialPlay.Enter("Taken");
+            string window = OpenRename("Samename");
+
+            Play.Do("input " + window + "InputField Samename");
+            Assert.Equal(Lang.get("ChangeNickName_Tip3"), Play.Text(window + "HintTip"));
+
+            Rename(window, "Taken");
+            Assert.Equal(Lang.get("Receive_error_same_name"), Play.Text("PopWindow/Confirm/Lbl_Content"));
+        }
+    }
+}
