@@ -50,5 +50,21 @@ namespace Game.Tests
             Rename(window, "Taken");
             Assert.Equal(Lang.get("Receive_error_same_name"), Play.Text("PopWindow/Confirm/Lbl_Content"));
         }
+
+        [Fact]
+        public void AFinishedTaskGivesItsRewardOnce()
+        {
+            SocialPlay.Enter("Tasker");
+            string task = SocialPlay.Open("TS_MainButtomView/RightView/QuestBtn", "TaskWindow");
+            Assert.Equal("初登主位", Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing"));
+            Assert.Equal(Lang.get("Task_Get"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+
+            Play.Do("click " + task + "AwardPanel/GoToBtn");
+            string rmb = (int.Parse(Play.Settings["rmb"]) + 100).ToString();
+            Play.Until(() => Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1") == rmb, "no reward");
+            // the claimed task leaves the main line; the next one is still to be done
+            Play.Until(() => Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing") == "小有所成", "claimed task stays");
+            Assert.Equal(Lang.get("Task_GoTo"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+        }
     }
 }
