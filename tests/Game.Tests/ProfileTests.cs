@@ -66,5 +66,31 @@ namespace Game.Tests
             Play.Until(() => Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing") == "小有所成", "claimed task stays");
             Assert.Equal(Lang.get("Task_GoTo"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
         }
+
+        [Fact]
+        public void TheRankingListsTheRoles()
+        {
+            SocialPlay.Enter("Ranked1");
+            SocialPlay.Enter("Ranked2");
+            string rank = SocialPlay.Open("UpMoveNode/RightTopView/setting/RankListBtn", "RankListWindow");
+            Play.Until(() => GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform.childCount > 1, "no roles listed");
+
+            Transform rows = GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform;
+            int mine = 0, first = 0;
+            for (int i = 0; i < rows.childCount; i++)
+            {
+                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == "Ranked1")
+                {
+                    first = i + 1;
+                }
+                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == "Ranked2")
+                {
+                    mine = i + 1;
+                }
+            }
+            // equal feats: the role made first stands first
+            Assert.True(first > 0 && mine == first + 1);
+            Assert.Equal(Lang.get("RankList_My") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + mine + "</color>", Play.Text(rank + "SelfRankInfo"));
+        }
     }
 }
