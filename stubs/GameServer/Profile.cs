@@ -1,8 +1,26 @@
 // Stand-in for the game's server: the player's profile (renaming the role).
 using System.Collections.Generic;
 
+public partial class Account
+{
+    /// <summary>
+    /// 上次改名的时间（秒）与改名次数
+    /// </summary>
+    public long NameChangedAt;
+    public int NameChanges;
+}
+
 public partial class GameWorld
 {
+    /// <summary>
+    /// 登录时的一次性数据 [[键, 值]]：update_name 为 [上次改名时间, 改名次数]（没改过名时不发）
+    /// </summary>
+    [UserSection("times_set")]
+    static ErlType OnceData(Account a)
+    {
+        return a.NameChanges == 0 ? Array() : Array(Array(Str("update_name"), Array(new ErlInt((int)a.NameChangedAt), new ErlInt(a.NameChanges))));
+    }
+
     /// <summary>
     /// 改名：用掉一张改名卡（子类型 change_player_nick_name），没有时花元宝（GlobalConfig 28）；名字已被使用时拒绝（same_name）
     /// </summary>
@@ -34,6 +52,8 @@ public partial class GameWorld
             Spend(a, ResType.Res_Rmb, int.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.ChangeNickNameCost).ToString())["value"]));
         }
         a.Name = name;
+        a.NameChangedAt = Now();
+        a.NameChanges++;
         return new ErlString("ok");
     }
 }

@@ -39,6 +39,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARenamedRoleWaitsForItsNextRenameAfterLoggingInAgain()
+        {
+            string account = "renamer" + System.DateTime.Now.Ticks;
+            Play.NewRole(account, "Waiter");
+            string info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
+            Play.Do("click " + info + "Btn_ChangeName");
+            Rename(SocialPlay.Window("ChangeNickNameWindow") + "Confirm/", "Waited");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + account, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
+            Assert.Equal("Waited", Play.Text(info + "Txt_Name"));
+            Play.Do("click " + info + "Btn_ChangeName");
+            string window = SocialPlay.Window("ChangeNickNameWindow") + "Confirm/";
+            Assert.StartsWith("23:59:", Play.Text(window + "InputField/Placeholder").Replace(Lang.get("ChangeNickName_Tip8", ""), ""));
+            Assert.False(GameObject.Find(window + "InputField").GetComponent<AorInputField>().interactable);
+        }
+
+        [Fact]
         public void ANameTheCodeRefusesIsRefusedWithItsMessage()
         {
             SocialPlay.Enter("Taken");
