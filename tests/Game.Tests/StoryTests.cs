@@ -47,6 +47,8 @@ namespace Game.Tests
         public void TheTutorialsFirstStepsAdvanceAndTheServerKeepsTheStep()
         {
             Play.NewRole("guide21", "学徒");
+            try
+            {
             ComeBackTaught("guide21");
             Assert.Equal("主公，欢迎来到城中！", Play.Text(Talk + "/context/Text"));
             Assert.Equal("军师", Play.Text(Talk + "/context/npc_left/name"));
@@ -59,9 +61,61 @@ namespace Game.Tests
             Play.Do("wait 5", "click " + Talk, "wait 5");
             Assert.Null(GameObject.Find(Talk));
             ComeBackTaught("guide21");
-            Play.Do("wait 30");
+            Play.Until(() => !AorButton.IsDisableAllBtn, "the main page's opening");
+            Play.Do("wait 10");
             Assert.Null(GameObject.Find(Talk));
             Assert.DoesNotContain("GuideView", Play.Errors());
+            }
+            finally
+            {
+                Main.Inst.IsShowTeach = false;
+            }
+        }
+
+        /// <summary>
+        /// A new role fighting a level as soon as its country is chosen (the battle page is not yet reached from the main page)
+        /// </summary>
+        static void NewRoleFights(string account, long levelId)
+        {
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + account, "click TS_LoginPage/LoginnButton");
+            Play.Until("RoleSelectPage/Bottom/Btn_Sure");
+            Play.Do("wait 30", "input RoleSelectPage/Bottom/InputField " + account, "click RoleSelectPage/Bottom/Btn_Sure");
+            Play.Until("RoleCreatePage/okBtn");
+            Play.Do("wait 30", "click RoleCreatePage/Country1", "click RoleCreatePage/okBtn", "wait 60");
+            Fight(levelId);
+        }
+
+        [Fact]
+        public void AStoryDialogueShowsBeforeTheCampaignBattleThatTriggersIt()
+        {
+            NewRoleFights("story20", 1);
+            Assert.Equal("黄巾贼众来势汹汹，诸位随我迎敌！", Play.Until(Chat + "/TextBack/Text/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
+            Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
+            Assert.Equal("末将领命！", Play.Text(Chat + "/TextBack/Text/Text"));
+            Play.Do("click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
+            Assert.False(GameStoryManager.s_instanc.IsPlayStory);
+            Assert.Null(GameObject.Find(Chat));
+        }
+
+        [Fact]
+        public void ADuelInsideABattleIsDecidedByTheSimulation()
+        {
+            NewRoleFights("story18", 4);
+            BattleManager bm = null;
+            Play.Until(() => (bm = YKApplication.Instance.GetManager<BattleManager>()) != null && bm.Battle != null, "no battle");
+            bool? simulated = null;
+            bm.Battle.Scene.AddEvent(EBattleEvent.DuelStart, args => simulated = (bool)args[3]);
+            // the duel's show: the solo panel over the clip; passing it ends the clip and shows who won
+            Play.Until(Solo + "/Top", 60);
+            Assert.NotNull(simulated);
+            Assert.Contains("关羽", Play.Text(Solo + "/Top/LeftRoleInfo/RoleInfoBox/Name"));
+            Assert.Contains("黄巾力士", Play.Text(Solo + "/Top/RightRoleInfo/RoleInfoBox/Name"));
+            Play.Do("click " + Solo + "/Pass");
+            Play.Until(Solo + "/Result");
+            Assert.Equal(simulated.Value, GameObject.Find(Solo + "/Result/Top/win") != null);
+            Assert.Equal(!simulated.Value, GameObject.Find(Solo + "/Result/Top/lose") != null);
+            Assert.False(bm.Pause);
         }
     }
 }
