@@ -117,5 +117,14 @@ namespace Game.Tests
             Assert.Equal(!simulated.Value, GameObject.Find(Solo + "/Result/Top/lose") != null);
             Assert.False(bm.Pause);
         }
+
+        [Fact]
+        public void AReportSharedInChatThatTheServerDoesNotHaveIsRefusedWithItsMessage()
+        {
+            Play.NewRole("story19", "战报员");
+            ChatModel.Instance.ShowBattleReport("1", 99);
+            Assert.Equal(Lang.get("Receive_error_no_report"), Play.Text("Layer1/PopWindow/Confirm/Lbl_Content"));
+            Assert.Null(GameObject.Find("BattleReportView"));
+        }
     }
 }
