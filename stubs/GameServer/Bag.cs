@@ -57,8 +57,8 @@ public partial class GameWorld
         List<ErlType> awards = new List<ErlType>();
         for (int i = 0; i + 1 < cells.Length; i += 2)
         {
-            long sid = long.Parse(cells[i]);
-            int num = int.Parse(cells[i + 1]);
+            long sid = Number(cells[i]);
+            int num = (int)Number(cells[i + 1]);
             TakeGoods(a, sid, num);
             foreach (string row in Tables.Row("Game/ItemConfig", sid.ToString())["propValue"].Split('|'))
             {
@@ -69,15 +69,18 @@ public partial class GameWorld
         return new ErlArray(awards.ToArray());
     }
 
-    void TakeGoods(Account a, long sid, int num)
+    /// <summary>
+    /// 花掉道具；不够时拒绝
+    /// </summary>
+    void TakeGoods(Account a, long sid, int count)
     {
+        Dictionary<long, int> goods = GoodsOf(a);
         int have;
-        GoodsOf(a).TryGetValue(sid, out have);
-        if (num <= 0 || have < num)
+        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
         {
             throw new RefusedException("prop_not_enough");
         }
-        GoodsOf(a)[sid] = have - num;
+        goods[sid] = have - count;
     }
 
     /// <summary>

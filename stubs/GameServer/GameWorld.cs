@@ -139,6 +139,7 @@ public partial class GameWorld
             accounts.Add(userId, account);
         }
         s.Account = account;
+        account.Session = s;
         ErlType now = new ErlInt((int)Now()), version = new ErlString(settings["resVersion"]), stamp = new ErlString(Text(req, "timestamp"));
         if (!account.HasRole)
         {

@@ -76,6 +76,20 @@ public partial class GameWorld
         return new ErlArray(c.StageCells.ConvertAll(Long).ToArray());
     }
 
+    /// <summary>
+    /// 花掉道具；不够时拒绝
+    /// </summary>
+    void UseGoods(Account a, long sid, int count)
+    {
+        Dictionary<long, int> goods = GoodsOf(a);
+        int have;
+        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
+        {
+            throw new RefusedException("prop_not_enough");
+        }
+        goods[sid] = have - count;
+    }
+
     Card AddCard(Account a, long sid)
     {
         Card card = new Card { Sid = sid, Uid = ++lastItemUid };
@@ -116,17 +130,33 @@ public partial class GameWorld
     {
         Account a = Role(s);
         Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
-        string[] props = Text(req, "props").Split(',');
-        for (int i = 0; i + 1 < props.Length; i += 2)
-        {
-            long sid = long.Parse(props[i]);
-            int count = int.Parse(props[i + 1]);
-            TakeGoods(a, sid, count);
-            card.Exp += count * long.Parse(Tables.Row("Game/ItemConfig", props[i])["propValue"].Split('|')[0].Split('+')[0]);
-        }
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
-        card.Exp = Math.Min(card.Exp, long.Parse(levels[levels.Count - 2]["Exp"]));
+        card.Exp = UpToTop(card.Exp + UseExpGoods(a, Text(req, "props")), "Game/Role/RoleExpConfig");
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 用掉 props（"道具sid,数量,..."）里的经验道具，得它们 propValue 的经验之和
+    /// </summary>
+    long UseExpGoods(Account a, string props)
+    {
+        string[] sidCounts = props.Split(',');
+        long exp = 0;
+        for (int i = 0; i + 1 < sidCounts.Length; i += 2)
+        {
+            int count = int.Parse(sidCounts[i + 1]);
+            UseGoods(a, long.Parse(sidCounts[i]), count);
+            exp += count * long.Parse(Tables.Row("Game/ItemConfig", sidCounts[i])["propValue"].Split('|')[0].Split('+')[0]);
+        }
+        return exp;
+    }
+
+    /// <summary>
+    /// 经验至多到等级表最高级(倒数第二行)的经验
+    /// </summary>
+    static long UpToTop(long exp, string levelTable)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows(levelTable);
+        return Math.Min(exp, long.Parse(levels[levels.Count - 2]["Exp"]));
     }
 
     /// <summary>
@@ -152,7 +182,7 @@ public partial class GameWorld
             foreach (string cost in cell["CostPropArray"].Split('|', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] sidCount = cost.Split('+');
-                TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+                UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
             }
             a.Money -= money;
             card.StageCells.Add(long.Parse(sid));
@@ -161,13 +191,28 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 进阶(type 1)或升星(type 2)，吃掉 uids 的武将：[退回的装备, 退回的宝物] 及升星时的 [返还道具]
+    /// 进阶(type 1，本阶的阶格都已激活，花下一阶 RiseStageConfig 的铜钱)或升星(type 2，花下一星 RiseStarConfig 的铜钱)，
+    /// 吃掉 uids 的武将：[退回的装备, 退回的宝物, 返还的道具]
     /// </summary>
     [Request("/game/card_port/up_star")]
     ErlType UpStar(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
         Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
+        Dictionary<string, string> hero = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+        bool stage = Int(req, "type") == 1;
+        int next = stage ? int.Parse(hero["originalStage"]) + card.Stage + 1 : int.Parse(hero["originalStar"]) + card.Star + 1;
+        Dictionary<string, string> config = Tables.Rows(stage ? "Game/Role/RiseStageConfig" : "Game/Role/RiseStarConfig").Find(r =>
+            r[stage ? "stage" : "star"] == next.ToString() && (stage ? r["mainType"] == hero["mainType"] : r["quality"] == hero["quality"]));
+        if (config == null || stage && !System.Array.TrueForAll(config["Condition"].Split('+'), cell => card.StageCells.Contains(long.Parse(cell))))
+        {
+            throw new RefusedException("condition_not_enough");
+        }
+        int money = int.Parse(config["Money"]);
+        if (a.Money < money)
+        {
+            throw new RefusedException("money_not_enough");
+        }
         foreach (string uid in Text(req, "uids").Split(',', StringSplitOptions.RemoveEmptyEntries))
         {
             Card eaten = Find(a.Cards, uid, c => c.Uid);
@@ -177,13 +222,16 @@ public partial class GameWorld
             }
             a.Cards.Remove(eaten);
         }
-        if (Int(req, "type") == 1)
+        a.Money -= money;
+        if (stage)
         {
             card.Stage++;
             card.StageCells.Clear();
-            return Array(Array(), Array());
         }
-        card.Star++;
+        else
+        {
+            card.Star++;
+        }
         return Array(Array(), Array(), Array());
     }
 
@@ -212,7 +260,7 @@ public partial class GameWorld
         foreach (string cost in costs)
         {
             string[] sidCount = cost.Split('+');
-            TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+            UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
         }
         List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
         PushNewFetters(s, a);
@@ -337,7 +385,7 @@ public partial class GameWorld
         }
         else if (choose == 4)
         {
-            TakeGoods(a, long.Parse(config["itemId"]), 1);
+            UseGoods(a, long.Parse(config["itemId"]), 1);
         }
         else
         {

@@ -48,7 +48,7 @@ public partial class GameWorld
     [Request("/game/mail/get_mails")]
     ErlType GetMails(Session s, ErlKVMessage req)
     {
-        long max = long.Parse(Text(req, "max"));
+        long max = Number(req, "max");
         List<ErlType> mails = new List<ErlType>();
         foreach (Mail m in Role(s).Mails)
         {
@@ -67,7 +67,7 @@ public partial class GameWorld
     [Request("/game/mail/read")]
     ErlType ReadMail(Session s, ErlKVMessage req)
     {
-        Mail mail = FindMail(Role(s), long.Parse(Text(req, "uid")));
+        Mail mail = FindMail(Role(s), Number(req, "uid"));
         mail.State = 1;
         List<ErlType> items = new List<ErlType>();
         foreach (long[] row in mail.Attachment)
@@ -87,7 +87,7 @@ public partial class GameWorld
         List<ErlType> items = new List<ErlType>();
         foreach (string uid in Text(req, "uids").Split(','))
         {
-            Mail mail = FindMail(a, long.Parse(uid));
+            Mail mail = FindMail(a, Number(uid));
             if (mail.AttachState != (int)MailAttachState.UnTakenAttachment)
             {
                 throw new RefusedException("mail_no_attachment");
@@ -106,7 +106,7 @@ public partial class GameWorld
     [Request("/game/mail/set_flag")]
     ErlType SetMailFlag(Session s, ErlKVMessage req)
     {
-        FindMail(Role(s), long.Parse(Text(req, "uid"))).Flag = Int(req, "flag");
+        FindMail(Role(s), Number(req, "uid")).Flag = Int(req, "flag");
         return new ErlString("ok");
     }
 
@@ -116,7 +116,7 @@ public partial class GameWorld
         Account a = Role(s);
         foreach (string uid in Text(req, "uids").Split(','))
         {
-            FindMail(a, long.Parse(uid)).State = 1;
+            FindMail(a, Number(uid)).State = 1;
         }
         return new ErlString("ok");
     }
@@ -130,7 +130,7 @@ public partial class GameWorld
         Account a = Role(s);
         foreach (string uid in Text(req, "uids").Split(','))
         {
-            Mail mail = FindMail(a, long.Parse(uid));
+            Mail mail = FindMail(a, Number(uid));
             if (mail.AttachState == (int)MailAttachState.UnTakenAttachment)
             {
                 throw new RefusedException("mail_attachment_untaken");
@@ -141,7 +141,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 写信：type 1 发给发件人联盟的全体成员（uids 为 "0"；这里不存联盟，拒绝 no_corps），否则发给 uids 里的各角色（逗号分隔）；来源为联盟邮件
+    /// 写信：type 1 发给发件人联盟的全体成员（uids 为 "0"；不在军团时拒绝），否则发给 uids 里的各角色（逗号分隔）；来源为联盟邮件
     /// </summary>
     [Request("/game/mail/send_mail")]
     ErlType SendRoleMail(Session s, ErlKVMessage req)
@@ -155,13 +155,17 @@ public partial class GameWorld
         List<Account> to = new List<Account>();
         if (Int(req, "type") == 1)
         {
-            throw new RefusedException("no_corps");
+            if (a.Guild == null)
+            {
+                throw new RefusedException("corps_not_in_corps");
+            }
+            to.AddRange(a.Guild.Members.FindAll(m => m != a));
         }
         else
         {
             foreach (string uid in Text(req, "uids").Split(','))
             {
-                to.Add(RoleByUid(long.Parse(uid)));
+                to.Add(RoleByUid(Number(uid)));
             }
         }
         foreach (Account other in to)
