@@ -72,10 +72,7 @@ namespace Game.Tests
         public void TheCrossServerWarInfoListsTheGuildsOfTheGroup()
         {
             Screen.Login("cross_viewer", "Viewer");
-            using (GuildTests.Wire other = GuildTests.Wire.Player("cross_guild_head", "Lion"))
-            {
-                other.Ask("/game/corps/create", "name", "Lions", "banner", "111");
-            }
+            new OtherPlayer("cross_guild_head", "Lion", 1).Send("/game/corps/create", "name", "Lions", "banner", 111);
 
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.CrossBattleInfoWindow);
             Screen.Until("CrossBattleInfoWindow/InfoPanel", "InfoPanel");
