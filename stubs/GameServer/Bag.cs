@@ -72,15 +72,15 @@ public partial class GameWorld
     /// <summary>
     /// 花掉道具；不够时拒绝
     /// </summary>
-    void TakeGoods(Account a, long sid, int num)
+    void TakeGoods(Account a, long sid, int count)
     {
+        Dictionary<long, int> goods = GoodsOf(a);
         int have;
-        GoodsOf(a).TryGetValue(sid, out have);
-        if (num <= 0 || have < num)
+        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
         {
             throw new RefusedException("prop_not_enough");
         }
-        GoodsOf(a)[sid] = have - num;
+        goods[sid] = have - count;
     }
 
     /// <summary>
