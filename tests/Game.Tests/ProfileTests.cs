@@ -1,0 +1,116 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The player's profile, tasks and rankings, from the main page (J39-J41)
+    /// </summary>
+    public class ProfileTests
+    {
+        /// <summary>
+        /// Opens the profile from the main page's head button, and the rename window from it; returns the rename window's path
+        /// </summary>
+        static string OpenRename(string name)
+        {
+            SocialPlay.Enter(name);
+            string info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
+            Assert.Equal(name, Play.Text(info + "Txt_Name"));
+            Play.Do("click " + info + "Btn_ChangeName");
+            return SocialPlay.Window("ChangeNickNameWindow") + "Confirm/";
+        }
+
+        static void Rename(string window, string newName)
+        {
+            Play.Do("input " + window + "InputField " + newName, "click " + window + "EnsureBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+        }
+
+        [Fact]
+        public void TheRoleIsRenamedForItsIngots()
+        {
+            string window = OpenRename("Renamer");
+            Rename(window, "Renamed");
+
+            Play.Until(() => GameObject.Find(SocialPlay.Stage + "Layer1/ChangeNickNameWindow") == null, "rename window stays");
+            Assert.Equal("Renamed", Play.Text(SocialPlay.MainPage + "PlayerInfoView/Window#/Lord/Info/Txt_Name"));
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - 100).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        [Fact]
+        public void ARenamedRoleWaitsForItsNextRenameAfterLoggingInAgain()
+        {
+            string account = "renamer" + System.DateTime.Now.Ticks;
+            Play.NewRole(account, "Waiter");
+            string info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
+            Play.Do("click " + info + "Btn_ChangeName");
+            Rename(SocialPlay.Window("ChangeNickNameWindow") + "Confirm/", "Waited");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + account, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
+            Assert.Equal("Waited", Play.Text(info + "Txt_Name"));
+            Play.Do("click " + info + "Btn_ChangeName");
+            string window = SocialPlay.Window("ChangeNickNameWindow") + "Confirm/";
+            Assert.StartsWith("23:59:", Play.Text(window + "InputField/Placeholder").Replace(Lang.get("ChangeNickName_Tip8", ""), ""));
+            Assert.False(GameObject.Find(window + "InputField").GetComponent<AorInputField>().interactable);
+        }
+
+        [Fact]
+        public void ANameTheCodeRefusesIsRefusedWithItsMessage()
+        {
+            SocialPlay.Enter("Taken");
+            string window = OpenRename("Samename");
+
+            Play.Do("input " + window + "InputField Samename");
+            Assert.Equal(Lang.get("ChangeNickName_Tip3"), Play.Text(window + "HintTip"));
+
+            Rename(window, "Taken");
+            Assert.Equal(Lang.get("Receive_error_same_name"), Play.Text("PopWindow/Confirm/Lbl_Content"));
+        }
+
+        [Fact]
+        public void AFinishedTaskGivesItsRewardOnce()
+        {
+            SocialPlay.Enter("Tasker");
+            string task = SocialPlay.Open("TS_MainButtomView/RightView/QuestBtn", "TaskWindow");
+            Assert.Equal("初登主位", Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing"));
+            Assert.Equal(Lang.get("Task_Get"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+
+            Play.Do("click " + task + "AwardPanel/GoToBtn");
+            string rmb = (int.Parse(Play.Settings["rmb"]) + 100).ToString();
+            Play.Until(() => Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1") == rmb, "no reward");
+            // the claimed task leaves the main line; the next one is still to be done
+            Play.Until(() => Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing") == "小有所成", "claimed task stays");
+            Assert.Equal(Lang.get("Task_GoTo"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+        }
+
+        [Fact]
+        public void TheRankingListsTheRoles()
+        {
+            SocialPlay.Enter("Ranked1");
+            SocialPlay.Enter("Ranked2");
+            string rank = SocialPlay.Open("UpMoveNode/RightTopView/setting/RankListBtn", "RankListWindow");
+            Play.Until(() => GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform.childCount > 1, "no roles listed");
+
+            Transform rows = GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform;
+            int mine = 0, first = 0;
+            for (int i = 0; i < rows.childCount; i++)
+            {
+                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == "Ranked1")
+                {
+                    first = i + 1;
+                }
+                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == "Ranked2")
+                {
+                    mine = i + 1;
+                }
+            }
+            // equal feats: the role made first stands first
+            Assert.True(first > 0 && mine == first + 1);
+            Assert.Equal(Lang.get("RankList_My") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + mine + "</color>", Play.Text(rank + "SelfRankInfo"));
+        }
+    }
+}
