@@ -268,7 +268,7 @@ namespace YoukiaCore
                         {
                             handler(id, names[column], ref cell);
                         }
-                        if (cell.Length == 0)
+                        if (cell.Length == 0 && !fields[column].FieldType.IsArray)
                         {
                             continue;
                         }

@@ -38,7 +38,7 @@ namespace Game.Tests
 
             ItemConfig shield = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(5002);
             Assert.False(shield.IsCanRemoval);
-            Assert.Null(shield.dropLevels);
+            Assert.Empty(shield.dropLevels);
             Assert.Equal(new[] { 4 }, shield.dropTypes);
             Assert.Subset(new HashSet<long>(Array.ConvertAll(ConfigManager.Instance.GetConfigDic<ItemConfig>(), c => c.id)), new HashSet<long> { 5001, 5002 });
         }
