@@ -23,6 +23,7 @@ namespace Game.Tests
         /// </summary>
         public static readonly Dictionary<string, string> Settings = global::Program.ReadSettings(Path.Combine(AppContext.BaseDirectory, "gameserver.settings"));
         static readonly StringWriter log = new StringWriter();
+        static readonly TextWriter output = TextWriter.Synchronized(log);
 
         /// <summary>
         /// Starts Main, or logs the last test's player out; the server stand-in listens on a free port (so that test runs side by side don't meet), and the
@@ -32,12 +33,15 @@ namespace Game.Tests
         {
             if (serverPort == 0)
             {
-                Console.SetOut(log);
-                Console.SetError(log);
+                Console.SetOut(output);
+                Console.SetError(output);
                 Settings["port"] = "0";
                 serverPort = ((IPEndPoint)global::Program.Start(Settings).LocalEndpoint).Port;
             }
-            log.GetStringBuilder().Clear();
+            lock (output)
+            {
+                log.GetStringBuilder().Clear();
+            }
             if (GameObject.Find("Main") != null)
             {
                 // the last test's player logs out, as switching the account does
@@ -107,7 +111,12 @@ namespace Game.Tests
         public static string Errors()
         {
             StringBuilder errors = new StringBuilder();
-            foreach (string line in log.ToString().Split('\n'))
+            string text;
+            lock (output)
+            {
+                text = log.ToString();
+            }
+            foreach (string line in text.Split('\n'))
             {
                 if (line.StartsWith("Error") || line.StartsWith("Exception") || line.StartsWith("   at ") && !line.StartsWith("   at System.") || line.Contains("-> error"))
                 {
