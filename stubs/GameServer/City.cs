@@ -117,11 +117,6 @@ public partial class GameWorld
         return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, Array(), Array(), Array());
     }
 
-    static ErlString Str(long n)
-    {
-        return new ErlString(n.ToString());
-    }
-
     static long[] BuildingAt(Account a, long area, long sid)
     {
         long[] building;

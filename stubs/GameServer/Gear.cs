@@ -107,7 +107,7 @@ public partial class GameWorld
     static ErlType CardInfo(Account a, Card c)
     {
         Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
-        return Array(Long(c.Sid), Long(c.Uid), Long(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"]) + c.Stage), new ErlInt(int.Parse(config["originalStar"]) + c.Star),
+        return Array(Str(c.Sid), Str(c.Uid), Str(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"]) + c.Stage), new ErlInt(int.Parse(config["originalStar"]) + c.Star),
             new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(Worn(a.Equipment, c.Uid, EquipInfo), One(Worn(a.Treasures, c.Uid, TreasureInfo))), StageCells(c),
             One(Worn(a.Mounts, c.Uid, MountInfo)));
     }
@@ -133,7 +133,7 @@ public partial class GameWorld
     /// </summary>
     static ErlType EquipInfo(GearItem e)
     {
-        return Array(Long(e.Sid), Long(e.Uid), new ErlInt(e.Level));
+        return Array(Str(e.Sid), Str(e.Uid), new ErlInt(e.Level));
     }
 
     /// <summary>
@@ -146,7 +146,7 @@ public partial class GameWorld
         {
             values.Add(new ErlString(attribute.Split('+')[1].TrimEnd('%')));
         }
-        return Array(Long(t.Sid), Long(t.Uid), new ErlInt(t.Level), new ErlArray(values.ToArray()));
+        return Array(Str(t.Sid), Str(t.Uid), new ErlInt(t.Level), new ErlArray(values.ToArray()));
     }
 
     /// <summary>
@@ -154,12 +154,7 @@ public partial class GameWorld
     /// </summary>
     static ErlType MountInfo(GearItem m)
     {
-        return Array(Long(m.Sid), Long(m.Uid), new ErlInt(m.Level), new ErlInt(0), Array(), Long(m.Wearer));
-    }
-
-    static ErlType Long(long n)
-    {
-        return new ErlString(n.ToString());
+        return Array(Str(m.Sid), Str(m.Uid), new ErlInt(m.Level), new ErlInt(0), Array(), Str(m.Wearer));
     }
 
     static T Find<T>(List<T> list, string uid, System.Func<T, long> uidOf) where T : class
@@ -349,14 +344,14 @@ public partial class GameWorld
         Garray garray = Garray(a, gid);
         foreach (long[] position in garray.Positions)
         {
-            positions.Add(Array(Long(position[0]), new ErlInt((int)position[1])));
+            positions.Add(Array(Str(position[0]), new ErlInt((int)position[1])));
         }
         List<ErlType> skills = new List<ErlType>();
         for (int i = garray.Skills.Length; i > 0 && (skills.Count > 0 || garray.Skills[i - 1] != 0); i--)
         {
-            skills.Insert(0, Long(garray.Skills[i - 1]));
+            skills.Insert(0, Str(garray.Skills[i - 1]));
         }
-        ErlType value = Array(new ErlArray(positions.ToArray()), Long(garray.Armament), new ErlArray(skills.ToArray()), new ErlInt(0), Array(), new ErlInt(garray.AutoSupply ? 1 : 0));
+        ErlType value = Array(new ErlArray(positions.ToArray()), Str(garray.Armament), new ErlArray(skills.ToArray()), new ErlInt(0), Array(), new ErlInt(garray.AutoSupply ? 1 : 0));
         return Array(new ErlInt(gid), value, new ErlInt((int)FormationServerState.Idle));
     }
 

@@ -65,7 +65,7 @@ public partial class GameWorld
         {
             if (item.Value > 0)
             {
-                goods.Add(Array(Long(item.Key), new ErlInt(item.Value)));
+                goods.Add(Array(Str(item.Key), new ErlInt(item.Value)));
             }
         }
         return new ErlArray(goods.ToArray());
@@ -73,7 +73,7 @@ public partial class GameWorld
 
     static ErlType StageCells(Card c)
     {
-        return new ErlArray(c.StageCells.ConvertAll(Long).ToArray());
+        return new ErlArray(c.StageCells.ConvertAll(n => Str(n)).ToArray());
     }
 
     /// <summary>
@@ -119,7 +119,7 @@ public partial class GameWorld
     static ErlType CardRecord(Account a)
     {
         List<long> record = Record(a.CardRecord, a.Cards.ConvertAll(c => c.Sid));
-        return Array(new ErlInt(record.Count), new ErlArray(record.ConvertAll(Long).ToArray()));
+        return Array(new ErlInt(record.Count), new ErlArray(record.ConvertAll(n => Str(n)).ToArray()));
     }
 
     /// <summary>
@@ -272,7 +272,7 @@ public partial class GameWorld
     /// </summary>
     static ErlType CardAward(List<Card> cards)
     {
-        return Array(new ErlString("card"), new ErlArray(cards.ConvertAll(c => (ErlType)Array(Long(c.Sid), Long(c.Uid))).ToArray()));
+        return Array(new ErlString("card"), new ErlArray(cards.ConvertAll(c => (ErlType)Array(Str(c.Sid), Str(c.Uid))).ToArray()));
     }
 
     /// <summary>
@@ -288,7 +288,7 @@ public partial class GameWorld
             if (!a.Fetters.Contains(id) && heroes.Length > 0 && System.Array.TrueForAll(heroes, h => a.Cards.Exists(c => c.Sid.ToString() == h)))
             {
                 a.Fetters.Add(id);
-                fresh.Add(Long(id));
+                fresh.Add(Str(id));
             }
         }
         return fresh;
@@ -313,7 +313,7 @@ public partial class GameWorld
     static ErlType CardFetters(Account a)
     {
         NewFetters(a);
-        return new ErlArray(a.Fetters.ConvertAll(Long).ToArray());
+        return new ErlArray(a.Fetters.ConvertAll(n => Str(n)).ToArray());
     }
 
     static Lottery LotteryOf(Account a, Dictionary<string, string> config)
@@ -426,6 +426,6 @@ public partial class GameWorld
     ErlType TreasureRecord(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        return new ErlArray(Record(a.TreasureRecord, a.Treasures.ConvertAll(t => t.Sid)).ConvertAll(Long).ToArray());
+        return new ErlArray(Record(a.TreasureRecord, a.Treasures.ConvertAll(t => t.Sid)).ConvertAll(n => Str(n)).ToArray());
     }
 }
