@@ -4,7 +4,7 @@ using ShowWindowManagerNS;
 
 public partial class Account
 {
-    public List<Mail> Mails = new List<Mail>();
+    public List<Mail> Mails;
 }
 
 public class Mail
@@ -29,17 +29,41 @@ public partial class GameWorld
     long lastMailUid;
 
     /// <summary>
+    /// 角色的邮件；新角色先收到设置 mail 的 GM 邮件（标题|内容|附件：道具id*数量，以 + 分隔）
+    /// </summary>
+    List<Mail> MailsOf(Account a)
+    {
+        if (a.Mails == null)
+        {
+            string[] mail = settings["mail"].Split('|');
+            List<long[]> attachment = new List<long[]>();
+            foreach (string item in mail[2].Split('+', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] sidCount = item.Split('*');
+                attachment.Add(new[] { long.Parse(sidCount[0]), long.Parse(sidCount[1]) });
+            }
+            a.Mails = new List<Mail> { NewMail("GM", MailSourceType.GM, mail[0], mail[1], attachment) };
+        }
+        return a.Mails;
+    }
+
+    /// <summary>
     /// 新邮件：放进收件人的邮件，推送 mail（来源）
     /// </summary>
     void SendMail(Account to, string sender, MailSourceType source, string title, string content, List<long[]> attachment)
     {
-        Mail mail = new Mail { Uid = ++lastMailUid, Sender = sender, Source = source, Title = title, Content = content, Start = Now(), Attachment = attachment };
-        mail.AttachState = attachment.Count > 0 ? (int)MailAttachState.UnTakenAttachment : (int)MailAttachState.None;
-        to.Mails.Add(mail);
+        MailsOf(to).Add(NewMail(sender, source, title, content, attachment));
         if (to.Session != null)
         {
             PushTo(to, "mail", new ErlString(((int)source).ToString()));
         }
+    }
+
+    Mail NewMail(string sender, MailSourceType source, string title, string content, List<long[]> attachment)
+    {
+        Mail mail = new Mail { Uid = ++lastMailUid, Sender = sender, Source = source, Title = title, Content = content, Start = Now(), Attachment = attachment };
+        mail.AttachState = attachment.Count > 0 ? (int)MailAttachState.UnTakenAttachment : (int)MailAttachState.None;
+        return mail;
     }
 
     /// <summary>
@@ -50,7 +74,7 @@ public partial class GameWorld
     {
         long max = Number(req, "max");
         List<ErlType> mails = new List<ErlType>();
-        foreach (Mail m in Role(s).Mails)
+        foreach (Mail m in MailsOf(Role(s)))
         {
             if (m.Uid > max)
             {
@@ -78,7 +102,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领附件（一次）：[[奖励（格式1）]]
+    /// 领附件（一次）：[[奖励（格式2）]]
     /// </summary>
     [Request("/game/mail/take")]
     ErlType TakeMail(Session s, ErlKVMessage req)
@@ -94,8 +118,7 @@ public partial class GameWorld
             }
             foreach (long[] row in mail.Attachment)
             {
-                Award(a, row[0], (int)row[1]);
-                items.Add(MailAward(row[0], (int)row[1]));
+                items.Add(Award(a, row[0], (int)row[1]));
             }
             mail.State = 1;
             mail.AttachState = (int)MailAttachState.TraceableAttachment;
@@ -135,7 +158,7 @@ public partial class GameWorld
             {
                 throw new RefusedException("mail_attachment_untaken");
             }
-            a.Mails.Remove(mail);
+            MailsOf(a).Remove(mail);
         }
         return new ErlString("ok");
     }
@@ -184,9 +207,9 @@ public partial class GameWorld
         return name != null ? Array(new ErlString(name), new ErlInt(num)) : Array(new ErlString("goods"), Array(new ErlString(id.ToString()), new ErlInt(num)));
     }
 
-    static Mail FindMail(Account a, long uid)
+    Mail FindMail(Account a, long uid)
     {
-        Mail mail = a.Mails.Find(v => v.Uid == uid);
+        Mail mail = MailsOf(a).Find(v => v.Uid == uid);
         if (mail == null)
         {
             throw new RefusedException("mail_not_exist");

@@ -77,7 +77,7 @@ namespace Game.Tests
         /// <summary>
         /// From the main page's guild button (the role has no guild): the join window, its create tab, a name, create
         /// </summary>
-        static void CreateGuild(string name)
+        internal static void CreateGuild(string name)
         {
             Screen.OpenGuild();
             Transform join = Screen.Until("JoinSociatyWindow", "JoinSociatyWindow");

@@ -93,6 +93,59 @@ namespace Game.Tests
             Assert.Equal("a letter from Otto", Play.Text(read + "Rect/view/Content"));
         }
 
+        [Fact]
+        public void AGuildMailReachesTheMembersAndAnEmptyOneIsRefused()
+        {
+            SocialPlay.Enter("Head1");
+            GuildTests.CreateGuild("Ravens");
+            UnityEngine.Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto6", 1);
+            ErlArray found = (ErlArray)other.Send("/game/corps/search_by_name", "name", "Ravens").getValue("msg");
+            other.Send("/game/corps/request", "cuid", ((ErlArray)found.Value[0]).Value[0].getValueString());
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 3);
+            Screen.Click(Screen.Until("SociatyInfoWindow/Panel3", "Panel3").Find("back/BtnAgree"));
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 0);
+
+            Screen.Click(Screen.Until("SociatyInfoWindow/Panel0", "Panel0").Find("BtnRoot/BtnWriteMail"));
+            string write = SocialPlay.Window("WriteMailWindow") + "Window#/";
+            Play.Do("click " + write + "BtnSend");
+            SocialPlay.Float(Lang.Get("WriteMailWindow_3"));
+            Assert.DoesNotContain("mail", other.Pushes());
+
+            Play.Do("input " + write + "Content/InputField to arms", "click " + write + "BtnSend");
+            SocialPlay.Wait(() => other.Pushes().Contains("mail"));
+            ErlArray mails = (ErlArray)other.Send("/game/mail/get_mails", "max", "0").getValue("msg");
+            Assert.Contains(System.Array.ConvertAll(mails.Value, m => ((ErlArray)m).Value[1].getValueString() + ": " + ((ErlArray)((ErlArray)m).Value[4]).Value[1].getValueString()), m => m == "Head1: to arms");
+        }
+
+        [Fact]
+        public void AGmMailsAttachmentIsTakenOnce()
+        {
+            SocialPlay.Enter("Taker1");
+            string read = OpenSystemMail();
+            Assert.Equal("主公初临，略备薄礼", Play.Text(read + "Rect/view/Content"));
+            Assert.Equal("木箱", Play.Until(read + "Rect/view/Panel/Scroll/Grid").transform.GetChild(0).Find("nameBG/Text").GetComponent<Text>().text);
+
+            Play.Do("click " + read + "Rect/view/Panel/BtnGet");
+            Assert.Equal("木箱", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/5001/nameBG/Text"));
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + SocialPlay.Window("MailView") + "Window#/closeBtn");
+
+            read = OpenSystemMail();
+            Play.Do("click " + read + "Rect/view/Panel/BtnGet");
+            SocialPlay.Float(Lang.get("ReadMailWindow_5"));
+            Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5001));
+        }
+
+        /// <summary>
+        /// The first mail of the mail window's system tab, opened from the main page; returns the path of the read window
+        /// </summary>
+        static string OpenSystemMail()
+        {
+            string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
+            Play.Do("click " + mail + "Tab/RightPageTagPref/1/UnSelect", "click " + mail + "Scroll/Grid/0");
+            return SocialPlay.Window("ReadMailWindow") + "Window#/";
+        }
+
         /// <summary>
         /// The role opens the chat from the main page's chat bar; another role of the same country comes online
         /// </summary>
