@@ -2,6 +2,5 @@ public enum SearchUserOp
 {
     None,
     CallBackUserData,
-    OpenUserInfoWindow,
     ShowUserData
 }

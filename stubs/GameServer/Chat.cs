@@ -175,6 +175,19 @@ public partial class GameWorld
         return new ErlString("ok");
     }
 
+    /// <summary>
+    /// 查找角色（名字或 uid）：[uid, 名字, 头像, 国家, 军团uid, 军团名, 军团旗帜, 官职, 战力, vip, 等级]；这里的角色没有官职，等级记为 1
+    /// </summary>
+    [Request("/game/role/get_role_by_name")]
+    [Request("/game/role/get_role_by_id")]
+    ErlType FindRole(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        Account a = req.Cmd.EndsWith("by_id") ? RoleByUid(Number(req, "uid")) : RoleWhere(o => o.Name == Text(req, "name"));
+        return Array(new ErlString(a.Uid.ToString()), new ErlString(a.Name), new ErlInt(a.Style), new ErlInt(a.Country), new ErlString(a.Guild == null ? "0" : a.Guild.Uid),
+            new ErlString(a.Guild == null ? "" : a.Guild.Name), new ErlInt(a.Guild == null ? 0 : a.Guild.Banner), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(1));
+    }
+
     static void AddPrivateLine(Account a, long with, ChatLine line)
     {
         List<ChatLine> lines;
@@ -204,9 +217,14 @@ public partial class GameWorld
 
     Account RoleByUid(long uid)
     {
+        return RoleWhere(a => a.Uid == uid);
+    }
+
+    Account RoleWhere(System.Predicate<Account> match)
+    {
         foreach (Account a in accounts.Values)
         {
-            if (a.HasRole && a.Uid == uid)
+            if (a.HasRole && match(a))
             {
                 return a;
             }

@@ -28,10 +28,16 @@ namespace Game.Tests
         {
             OtherPlayer other = OpenChat("Chatter2", "Otto2");
             string chat = SocialPlay.Window("ChatView");
-            bool added = false;
+            // the private channel's player button, with no player chosen yet, opens the search
+            Play.Do("click " + chat + "Tabs/3", "click " + chat + "Op/Private/Player/Item");
+            string search = SocialPlay.Window("SearchUserWindow");
+            Play.Do("input " + search + "InputField Otto2", "click " + search + "Btn_Find");
+            string info = SocialPlay.Window("OtherUserInfoView") + "Info/";
+            Assert.Equal("Otto2", Play.Text(info + "root/Txt_Name_Other"));
+            Play.Do("click " + info + "Op/Btn_Shield");
+            SocialPlay.Float(Lang.get("Chat_ShieldSucceed"));
+            Play.Do("click " + info + "btn_close", "click " + chat + "Tabs/0");
 
-            ChatModel.Instance.SendBlackListAdd(other.Uid, () => added = true);
-            SocialPlay.Wait(() => added);
             other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "spam from Otto", "uid", "");
             other.Send("/game/chat", "channel", (int)ChatChannel.Country, "str", "more spam", "uid", "");
             Play.Do("wait 30");

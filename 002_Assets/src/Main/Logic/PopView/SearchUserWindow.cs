@@ -66,7 +66,7 @@ public class SearchUserWindow : GuiTreeController {
         }
         CommonModel.Inst.SendFindUserData(m_inputName.text, (data) =>
         {
-            if (m_kOp == SearchUserOp.OpenUserInfoWindow)
+            if (m_kOp == SearchUserOp.ShowUserData)
             {
                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, data, m_kArg != null && m_kArg.bShowShieldBtn);
             }
