@@ -32,9 +32,11 @@ namespace Game.Tests
 
             string bag = SocialPlay.Open(BagButton, "BagWindow");
             Item(bag, "锦盒").name = "Box";
+            int gold = int.Parse(Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
             Play.Do("click " + bag + "ListPanel/ScrollList/Grid/Box", "click " + bag + "BagItemInfoPanel/Btn");
 
             Assert.Equal("90101", Play.Until(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid").transform.GetChild(0).name);
+            Assert.Equal((gold + 50).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
             Assert.Null(Item(bag, "锦盒"));
         }
 
@@ -46,6 +48,8 @@ namespace Game.Tests
             Buy(shop, 3);
             Play.Do("wait 30");
 
+            // the code's answer: the buy box's sure button is greyed and takes no click
+            Assert.False(Play.Until(SocialPlay.Window("PopIconWindow") + "Confirm/Op/Btn_Sure").GetComponent<AorButton>().interactable);
             Assert.Equal(money, Play.Text(shop + "ResShow/Text"));
             Assert.Null(UnityEngine.GameObject.Find(SocialPlay.Stage + "Layer1/GetAwardWindow"));
         }
@@ -68,19 +72,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MonthCardPurchaseAnswersUnpaidAndChangesNothing()
+        public void RechargeFromTheVipButtonAnswersUnpaidAndChangesNothing()
         {
-            Play.Start();
-            // the platform's SDK opens recharge to the game; the SDK stand-in does not
-            Main.Inst.SetIsOpenRecharge(true);
-            SocialPlay.Enter("Payer1");
-            string cards = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MonthCard", "MonthCardView");
+            SocialPlay.Enter("Payer2");
+            string rmb = Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1");
+            string vip = SocialPlay.Open("UpMoveNode/RoleView/vipBtn", "VIPView");
+            string progress = Play.Text(vip + "TopBounding/UpgradeProgressBar/CountDown");
+            Play.Do("click " + vip + "Info/VipView_Info/Vip/RechargeBtn");
 
-            Play.Do("click " + cards + "1/Btn_Buy", "wait 30");
+            Play.Do("click " + vip + "Info/VipView_Info/Recharge/ScrollList/Grid/Item/Item(Clone)");
 
-            UnityEngine.Transform card = Play.Until(cards + "1").transform;
-            Assert.True(card.Find("Btn_Buy").gameObject.activeSelf);
-            Assert.False(card.Find("Btn_Get").gameObject.activeSelf);
+            Assert.Equal(Lang.get("Receive_error_not_paid"), Screen.PopText());
+            Assert.Equal(progress, Play.Text(vip + "TopBounding/UpgradeProgressBar/CountDown"));
+            Assert.Equal(rmb, Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+            Assert.Equal("VIP0", Play.Text(SocialPlay.MainPage + "UpMoveNode/RoleView/vipBtn/Text"));
         }
 
         /// <summary>

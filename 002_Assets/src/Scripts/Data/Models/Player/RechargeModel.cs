@@ -302,7 +302,7 @@ public class RechargeModel :  ModelBase
             }
             else
             {
-                m_nGoodList[i].SetType((int)RechargeItemType.Cash);
+                m_nGoodList[i].SetType((int)RechargeItemType.Normal);
             }
         }
 
