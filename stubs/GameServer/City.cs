@@ -30,6 +30,9 @@ public partial class Account
     /// </summary>
     public Dictionary<long, long[]> Buildings;
     public List<CityQueue> CityQueues = new List<CityQueue>();
+    /// <summary>
+    /// 兵营的空闲兵与伤兵；武将带的兵在编队的阵位上（Gear.cs）
+    /// </summary>
     public int Soldiers;
     public int Wounded;
     /// <summary>
@@ -113,7 +116,7 @@ public partial class GameWorld
             studies.Add(Array(Str(building.Key), new ErlArray(levels.ToArray())));
         }
         ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), Str(0), Array());
-        ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(0), Array(), Array());
+        ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(SoldiersInGarrays(a)), Array(), Array());
         return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, Array(), Array(), Array());
     }
 
@@ -390,7 +393,7 @@ public partial class GameWorld
         bool heal = building == InvalidesQueue;
         Dictionary<string, string> config = Tables.Row(heal ? "Game/InvalidesConfig" : "Game/BarracksConfig", BuildingLevel(a, building).ToString());
         if (config == null || num <= 0 || num > int.Parse(config[heal ? "treatOnceLimit" : "recruitOnceLimit"])
-            || (heal ? num > a.Wounded : a.Soldiers + a.Wounded + num > int.Parse(config["countLimit"])))
+            || (heal ? num > a.Wounded : a.Soldiers + a.Wounded + SoldiersInGarrays(a) + num > int.Parse(config["countLimit"])))
         {
             throw new RefusedException("barracks_num_error");
         }

@@ -409,7 +409,7 @@ public partial class GameWorld
         string uid = Text(req, "card_uid");
         if (uid == "0")
         {
-            position[0] = position[1] = 0;
+            Leave(a, position);
             return new ErlString("ok");
         }
         Card card = Find(a.Cards, uid, c => c.Uid);
@@ -422,11 +422,11 @@ public partial class GameWorld
         {
             if (other[0] == card.Uid)
             {
-                other[0] = other[1] = 0;
+                Leave(a, other);
             }
         }
+        Leave(a, position);
         position[0] = card.Uid;
-        position[1] = 0;
         return new ErlString("ok");
     }
 
@@ -465,7 +465,32 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 设一队各武将的带兵数（uid_nums：uid,兵数,兵器,兵器数, ...）；回复 ok
+    /// 武将下阵：带的兵回兵营成为空闲兵
+    /// </summary>
+    static void Leave(Account a, long[] position)
+    {
+        a.Soldiers += (int)position[1];
+        position[0] = position[1] = 0;
+    }
+
+    /// <summary>
+    /// 各编队武将带的兵数之和（兵营的上阵兵）
+    /// </summary>
+    static int SoldiersInGarrays(Account a)
+    {
+        int count = 0;
+        foreach (Garray garray in a.Garrays.Values)
+        {
+            foreach (long[] position in garray.Positions)
+            {
+                count += (int)position[1];
+            }
+        }
+        return count;
+    }
+
+    /// <summary>
+    /// 设一队各武将的带兵数（uid_nums：uid,兵数,兵器,兵器数, ...），多带的兵取自兵营的空闲兵，少带的回兵营；空闲兵不够时拒绝；回复 ok
     /// </summary>
     [Request("/game/garray_port/set_soldiers")]
     ErlType SetSoldiers(Session s, ErlKVMessage req)
@@ -473,15 +498,27 @@ public partial class GameWorld
         Account a = Role(s);
         long[][] positions = Garray(a, Int(req, "gid")).Positions;
         string[] values = Text(req, "uid_nums").Split(',');
+        Dictionary<long[], long> counts = new Dictionary<long[], long>();
+        long more = 0;
         for (int i = 0; i + 1 < values.Length; i += 4)
         {
             foreach (long[] position in positions)
             {
                 if (position[0].ToString() == values[i])
                 {
-                    position[1] = long.Parse(values[i + 1]);
+                    counts[position] = long.Parse(values[i + 1]);
+                    more += counts[position] - position[1];
                 }
             }
+        }
+        if (more > a.Soldiers)
+        {
+            throw new RefusedException("soldier_not_enough");
+        }
+        a.Soldiers -= (int)more;
+        foreach (KeyValuePair<long[], long> count in counts)
+        {
+            count.Key[1] = count.Value;
         }
         return new ErlString("ok");
     }
