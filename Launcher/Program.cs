@@ -17,6 +17,7 @@ namespace Launcher
     ///   show              the active UI, one line per active node: path, text/image/toggle/slider/input
     ///   click PATH        a touch on that node (pointer enter, down, up, click, exit)
     ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
+    ///   tap PATH          a touch on the screen where the camera shows that scene object (a building of the city ...)
     ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
     /// A few frames run at the start and after each command.
@@ -109,6 +110,9 @@ namespace Launcher
                     break;
                 case "click":
                     WithNode(parts, 2, Click);
+                    break;
+                case "tap":
+                    WithNode(parts, 2, Tap);
                     break;
                 case "input":
                     WithNode(parts, 2, go => TypeInto(go, parts.Length > 2 ? parts[2] : ""));
@@ -214,6 +218,37 @@ namespace Launcher
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// A touch at the screen point where the camera of the object's scene shows it. The stand-in lays out no UI to hit-test,
+        /// so the input module raises down and up on the topmost active UI node that takes pointer events and stretches over
+        /// its whole parent (the scene's touch surface, or a window that covers it), as Unity does for a touch there.
+        /// </summary>
+        static void Tap(GameObject go)
+        {
+            Camera cam = go.transform.root.GetComponentInChildren<Camera>() ?? Camera.main;
+            Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+            GameObject target = null;
+            int order = int.MinValue;
+            foreach (RectTransform rect in UnityEngine.Object.FindObjectsOfType<RectTransform>())
+            {
+                Canvas canvas = rect.GetComponentInParent<Canvas>();
+                int sorting = canvas != null ? canvas.sortingOrder : 0;
+                if (rect.gameObject.activeInHierarchy && rect.anchorMin == Vector2.zero && rect.anchorMax == Vector2.one && rect.GetComponent<IPointerUpHandler>() != null && sorting >= order)
+                {
+                    target = rect.gameObject;
+                    order = sorting;
+                }
+            }
+            if (target == null)
+            {
+                Console.WriteLine("nothing takes a touch at " + p);
+                return;
+            }
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = target, pointerPress = target };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         }
 
         static void TypeInto(GameObject go, string text)
