@@ -34,6 +34,11 @@ namespace Game.Tests
             }
         }
 
+        static void OpenTheTavern()
+        {
+            WineShopModel.Instance.OpenPanel();
+        }
+
         static List<RoleData> Roster()
         {
             return BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None);
@@ -66,20 +71,23 @@ namespace Game.Tests
         public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
         {
             Play.NewRole("hero_recruit", "herorecruit");
-            int heroes = Roster().Count;
-            WineShopModel.Instance.OpenPanel();
-            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
-            Play.Until(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel", 20);
-
-            Assert.Equal(heroes + 1, Roster().Count);
-            RoleData recruited = Roster().Find(r => r.baseData.name == "刘备");
-            Assert.NotNull(recruited);
-            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
-
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             string handbook = Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
-            Play.Until(handbook + "TopPageTag/0");
+            Assert.Equal("武将收集：2/4", Play.Text(handbook + "CollectDesc"));
+            Click(Page + "IllustrationView/HandBookBG/GeneralIllustrateHandebookBG/CloseBtn");
+
+            OpenTheTavern();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+            Click(Page + "WineShopWindow/ViewTop/closeBtn");
+
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "刘备");
+            Click(Page + "HeroView/closeBtn");
+
+            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
+            Play.Until(Shown(handbook + "HeroPanel/ScrollList/Grid/", "nameBG/Text", "刘备") + "IsNewHint");
         }
 
         [Fact]
