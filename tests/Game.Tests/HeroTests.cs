@@ -34,9 +34,12 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// The tavern's building in the city, tapped: before the treasure lottery opens, the tap opens its hero recruiting
+        /// </summary>
         static void OpenTheTavern()
         {
-            WineShopModel.Instance.OpenPanel();
+            Play.Do("tap devel/10009");
         }
 
         static List<RoleData> Roster()
@@ -88,15 +91,8 @@ namespace Game.Tests
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
             Play.Until(Shown(handbook + "HeroPanel/ScrollList/Grid/", "nameBG/Text", "刘备") + "IsNewHint");
-        }
-
-        [Fact]
-        public void TheHandbooksCollectionCountsTheHeroesOwned()
-        {
-            Play.NewRole("hero_handbook", "herohandbook");
-            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
-            Click(Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
-            Assert.Equal("已收集武将：2/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
+            Click(handbook + "CollectArrsBtn");
+            Assert.Equal("已收集武将：3/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
         }
 
         [Fact]
@@ -104,7 +100,7 @@ namespace Game.Tests
         {
             Play.NewRole("hero_poor", "heropoor");
             int heroes = Roster().Count;
-            WineShopModel.Instance.OpenPanel();
+            OpenTheTavern();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
             Assert.Equal("元宝不足，是否前往充值？", Play.Text("Layer1/PopWindow/Confirm/Lbl_Content"));
             Assert.Equal(heroes, Roster().Count);
@@ -171,7 +167,7 @@ namespace Game.Tests
         public void AFetterCompletedByARecruitShowsActiveOnItsHerosFetterPage()
         {
             Play.NewRole("hero_fetter", "herofetter");
-            WineShopModel.Instance.OpenPanel();
+            OpenTheTavern();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
             Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
             Click(Page + "WineShopWindow/ViewTop/closeBtn");
