@@ -55,7 +55,7 @@ namespace Game.Tests
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
-            Assert.EndsWith(levelBefore, Play.Text(info + "Attr/Level/Lbl_Level"));
+            Assert.Equal("Lv." + levelBefore, Play.Text(info + "Attr/Level/Lbl_Level"));
             Click(info + "Attr/Level/Btn_LevelUp");
             Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
             Click(Page + "UseExperienceBookView/Confirm/Btn_Sure");
@@ -67,7 +67,7 @@ namespace Game.Tests
         {
             Play.NewRole("hero_levelup", "herolevelup");
             string info = UseABookOnTheFirstHero("1");
-            Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
+            Assert.Equal("Lv.2", Play.Text(info + "Attr/Level/Lbl_Level"));
         }
 
         [Fact]
@@ -115,8 +115,9 @@ namespace Game.Tests
 
             Play.Start();
             Play.Do("input TS_LoginPage/InputID hero_again", "click TS_LoginPage/LoginnButton");
-            Play.Until(Page + "UpMoveNode/RoleView/head/lv");
-            Assert.Contains(Roster(), r => r.Lv == 2);
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Assert.Equal("Lv.2", Play.Text(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/Attr/Level/Lbl_Level"));
         }
 
         /// <summary>
