@@ -79,6 +79,57 @@ public partial class GameWorld
             new ErlInt(CrossOpenTime), new ErlByte((byte)(a.Guild != null ? 1 : 0)), new ErlByte(1), Array(new ErlInt(0), new ErlInt(0)));
     }
 
+    /// <summary>
+    /// The port of the cross-server war's server (Program.Start), on the settings' ip
+    /// </summary>
+    public int CrossPort;
+
+    public string Ip
+    {
+        get { return settings["ip"]; }
+    }
+
+    /// <summary>
+    /// 跨服战服务器：[ip, 端口, [[键, 值], ...]]（其上登录用的 userid 等，同 LoginNet.DoLogin）
+    /// </summary>
+    [Request("/game/cross_battle_port/get_battle_server")]
+    ErlType CrossBattleServer(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        return Array(Str(Ip), new ErlInt(CrossPort), Array(Array(Str("userid"), Str(a.UserId)), Array(Str("url"), Str("")),
+            Array(Str("deviceId"), Str("")), Array(Str("timestamp"), Str(Now()))));
+    }
+
+    /// <summary>
+    /// 跨服地图上自己的建筑（type 1 个人、2 军团、3 城池，MapNet.HandleMapInfo 的格式）：跨服战里还没有建筑
+    /// </summary>
+    [Request("/game/map_build_port/cross_battle_view")]
+    ErlType CrossBuildings(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        return Array();
+    }
+
+    /// <summary>
+    /// 跨服地图上的视野：侦查站还没有，没有视野
+    /// </summary>
+    [Request("/game/cross_battle_area_port/get_horizon")]
+    ErlType CrossHorizon(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        return Array();
+    }
+
+    /// <summary>
+    /// 间谍：[总数, 招募队列, [[侦查点, 结束时间]], [间谍的军队]]：还没有招募
+    /// </summary>
+    [Request("/game/map_spy_port/get_recruit_info")]
+    ErlType CrossSpies(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        return Array(new ErlInt(0), Array(), Array(), Array());
+    }
+
     [Request("/game/cross_battle_port/get_battle_info")]
     ErlType CrossBattleSeason(Session s, ErlKVMessage req)
     {

@@ -23,7 +23,15 @@ public static class Program
     public static TcpListener Start(Dictionary<string, string> settings)
     {
         GameWorld world = new GameWorld(settings);
-        TcpListener listener = new TcpListener(IPAddress.Parse(settings["ip"]), int.Parse(settings["port"]));
+        TcpListener listener = Serve(world, settings["port"]);
+        // the cross-server war's server: the same world at a second address (get_battle_server points the client there)
+        world.CrossPort = ((IPEndPoint)Serve(world, settings["crossPort"]).LocalEndpoint).Port;
+        return listener;
+    }
+
+    static TcpListener Serve(GameWorld world, string port)
+    {
+        TcpListener listener = new TcpListener(IPAddress.Parse(world.Ip), int.Parse(port));
         listener.Start();
         new Thread(() =>
         {

@@ -74,25 +74,30 @@ namespace Game.Tests
             Screen.Login("cross_viewer", "Viewer");
             new OtherPlayer("cross_guild_head", "Lion", 1).Send("/game/corps/create", "name", "Lions", "banner", 111);
 
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CrossBattleInfoWindow);
+            // a role with no guild cannot join: the war's button opens its information
+            Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
             Screen.Until("CrossBattleInfoWindow/InfoPanel", "InfoPanel");
             Assert.Contains("Lions", Screen.Texts("InfoPanel/Grid", "Sociaty"));
             Assert.Equal(3, Screen.Texts("TagPanel/Grid", "Ground").Count);
         }
 
         [Fact]
-        public void TheCrossServerWarRankingIsRead()
+        public void TheCrossServerWarIsEnteredAndItsRankingRead()
         {
             Screen.Login("cross_ranked", "Ranked");
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CrossBattleRankWindow);
-            Screen.Until("CrossBattleRankWindow/Window#/Panel/PersonalRank", "PersonalRank");
-            Assert.Equal("1", Screen.Texts("PersonalRank/ScrollList/Grid", "Rank")[0]);
+            Screen.CreateGuild("Foxes");
+            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            // who may join is settled with the season's state, which the login brings
+            Screen.LoginAgain("cross_ranked");
 
-            CrossBattleRankData read = null;
-            CrossBattleRankModel.Instance.GetCrossBattleRankListData(CrossBattleRankSourceType.Person, CrossBattleRankType.Score,
-                CrossBattleModel.Inst.CurSeasonOrder, CrossBattleModel.Inst.CurGroundOrder, data => read = data);
-            Screen.Wait(() => read != null);
-            Assert.Contains(read.PersonalRankList, row => row.Name == "Ranked" && row.UnionName == "");
+            Screen.ClickOnMap("activeBtns/Btn_CrossBattleRank");
+            Screen.Until("CrossBattleRankWindow/Window#/Panel/PersonalRank", "PersonalRank");
+            Assert.Contains("Ranked", Screen.Texts("PersonalRank/ScrollList/Grid", "Name"));
+
+            // with a guild the role joins: the connection moves to the war's server, and the map shows there
+            Screen.Click(Screen.Until("CrossBattleRankWindow/Window#/closeBtn", "closeBtn"));
+            Screen.Click(Screen.Until("MapTopUIPanel/activeBtns/Btn_CrossBattle", "Btn_CrossBattle"));
+            Screen.Wait(() => CrossBattleModel.Inst.IsInServer && GameObject.Find("MapViewPage/MapTopUIPanel/activeBtns/Btn_ExitCrossBattle") != null, 20, "not in the cross-server war");
         }
     }
 
@@ -107,6 +112,37 @@ namespace Game.Tests
         public static void Login(string user, string name)
         {
             Play.NewRole(user, name, 1);
+        }
+
+        /// <summary>
+        /// The account logs in again (its role exists): logout, the login page, the main page
+        /// </summary>
+        public static void LoginAgain(string user)
+        {
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + user, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+        }
+
+        /// <summary>
+        /// The main page's map button, then a button of the map's top panel
+        /// </summary>
+        public static void ClickOnMap(string button)
+        {
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Click(Until("MapTopUIPanel/" + button, button.Substring(button.LastIndexOf('/') + 1)));
+        }
+
+        /// <summary>
+        /// From the main page's guild button (the role has no guild): the join window, its create tab, a name, create
+        /// </summary>
+        public static void CreateGuild(string name)
+        {
+            OpenGuild();
+            Transform join = Until("JoinSociatyWindow", "JoinSociatyWindow");
+            Click(join.Find("Grid/CreateBtn"));
+            Input(join.Find("Panel2/inputName/InputField"), name);
+            Click(join.Find("Panel2/built/Btn"));
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Game.Tests
         public void AGuildIsCreatedAndItsInfoShowsItsName()
         {
             Screen.Login("guild_maker", "Maker");
-            CreateGuild("Wolves");
+            Screen.CreateGuild("Wolves");
 
             Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
             Assert.Equal("Wolves", info.Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>().text);
@@ -25,7 +25,7 @@ namespace Game.Tests
         public void AnApplicantIsAcceptedAndBothSeeTheMemberList()
         {
             Screen.Login("guild_head", "Head");
-            CreateGuild("Tigers");
+            Screen.CreateGuild("Tigers");
             Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
 
             // the second player applies from its own client; the head sees the application pushed to its list
@@ -51,7 +51,7 @@ namespace Game.Tests
         public void ADonationRaisesTheContribution()
         {
             Screen.Login("guild_donor", "Donor");
-            CreateGuild("Herons");
+            Screen.CreateGuild("Herons");
             Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
 
             Screen.Click(info.Find("BtnLeftRoot/BtnContribution"));
@@ -68,22 +68,10 @@ namespace Game.Tests
         {
             Screen.Login("guild_second", "Second");
             new OtherPlayer("guild_first", "First", 1).Send("/game/corps/create", "name", "Eagles", "banner", 111);
-            CreateGuild("Eagles");
+            Screen.CreateGuild("Eagles");
 
             Assert.Equal(Lang.get("Receive_error_corps_same_name"), Screen.PopText());
             Assert.False(SociatySystemModel.Inst.HasSociaty());
-        }
-
-        /// <summary>
-        /// From the main page's guild button (the role has no guild): the join window, its create tab, a name, create
-        /// </summary>
-        static void CreateGuild(string name)
-        {
-            Screen.OpenGuild();
-            Transform join = Screen.Until("JoinSociatyWindow", "JoinSociatyWindow");
-            Screen.Click(join.Find("Grid/CreateBtn"));
-            Screen.Input(join.Find("Panel2/inputName/InputField"), name);
-            Screen.Click(join.Find("Panel2/built/Btn"));
         }
     }
 }

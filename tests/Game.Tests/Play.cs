@@ -36,6 +36,7 @@ namespace Game.Tests
                 Console.SetOut(output);
                 Console.SetError(output);
                 Settings["port"] = "0";
+                Settings["crossPort"] = "0";
                 serverPort = ((IPEndPoint)global::Program.Start(Settings).LocalEndpoint).Port;
             }
             lock (output)
