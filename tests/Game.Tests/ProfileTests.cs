@@ -96,21 +96,58 @@ namespace Game.Tests
             Play.Until(() => GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform.childCount > 1, "no roles listed");
 
             Transform rows = GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform;
-            int mine = 0, first = 0;
-            for (int i = 0; i < rows.childCount; i++)
-            {
-                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == "Ranked1")
-                {
-                    first = i + 1;
-                }
-                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == "Ranked2")
-                {
-                    mine = i + 1;
-                }
-            }
+            int mine = Row(rows, "Ranked2"), first = Row(rows, "Ranked1");
             // equal feats: the role made first stands first
             Assert.True(first > 0 && mine == first + 1);
             Assert.Equal(Lang.get("RankList_My") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + mine + "</color>", Play.Text(rank + "SelfRankInfo"));
+        }
+
+        [Fact]
+        public void ThePowerRankingListsTheRolesByThePowerTheirMainPageShows()
+        {
+            SocialPlay.Enter("Weak");
+            SocialPlay.Enter("Strong");
+            // the first hero into the first formation
+            string slot = SocialPlay.Open("TS_MainButtomView/DownMoveNode/Mask/node/formatBtn", "FormationView") + "Panel/ShowFormationPanel/root/0/item(Clone)/0";
+            foreach (string path in new[] { slot, "FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "FormationView/closeBtn" })
+            {
+                Play.Until(path);
+                Play.Do("click " + path, "wait 10");
+            }
+
+            string rank = SocialPlay.Open("UpMoveNode/RightTopView/setting/RankListBtn", "RankListWindow");
+            Transform tab = Play.Until(rank + "LeftTabS").transform.GetChild(1);
+            Assert.Equal(Lang.get("RankPersonalReferType_MaxFightCapacity"), tab.Find("Label").GetComponent<UnityEngine.UI.Text>().text);
+            tab.name = "Power";
+            Play.Do("click " + rank + "LeftTabS/Power");
+            Assert.Equal(Lang.get("RankPersonalReferType_MaxFightCapacity"), Play.Text(rank + "GridViewNode/PersonalHeader/Title5"));
+
+            Transform rows = GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform;
+            Play.Until(() => rows.childCount > 1 && Row(rows, "Weak") > 0 && Row(rows, "Strong") > 0, "the roles are not listed");
+            string power = rows.GetChild(Row(rows, "Strong") - 1).Find("FifthWriting").GetComponent<UnityEngine.UI.Text>().text;
+            Play.Until(() => Play.Text(SocialPlay.MainPage + "UpMoveNode/RoleView/fightingValue/Text") == power, "the main page shows another power than " + power);
+            Assert.Equal("0", rows.GetChild(Row(rows, "Weak") - 1).Find("FifthWriting").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.True(int.Parse(power) > 0 && Row(rows, "Strong") < Row(rows, "Weak"));
+            for (int i = 1; i < rows.childCount; i++)
+            {
+                Assert.True(int.Parse(rows.GetChild(i - 1).Find("FifthWriting").GetComponent<UnityEngine.UI.Text>().text) >= int.Parse(rows.GetChild(i).Find("FifthWriting").GetComponent<UnityEngine.UI.Text>().text));
+            }
+            Assert.Equal(Lang.get("RankList_My") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + Row(rows, "Strong") + "</color>", Play.Text(rank + "SelfRankInfo"));
+        }
+
+        /// <summary>
+        /// The place (from 1) of a role's row in the ranking, 0 if it is not listed
+        /// </summary>
+        static int Row(Transform rows, string name)
+        {
+            for (int i = 0; i < rows.childCount; i++)
+            {
+                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == name)
+                {
+                    return i + 1;
+                }
+            }
+            return 0;
         }
     }
 }
