@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the rankings (the roles' feats and fight power rankings, all countries).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public partial class GameWorld
 {
@@ -43,7 +44,7 @@ public partial class GameWorld
         {
             foreach (long[] position in garray.Positions)
             {
-                power += position[0] == 0 ? 0 : Fighting(a.Cards.Find(c => c.Uid == position[0]));
+                power += position[0] == 0 ? 0 : Fighting(a, a.Cards.Find(c => c.Uid == position[0]));
             }
         }
         return power;
@@ -51,9 +52,9 @@ public partial class GameWorld
 
     /// <summary>
     /// 上阵武将的战力，同客户端 RoleData 的阵容战力：(统帅+武力+智力+主属性+攻击+防御+技能等级*100+带兵上限*0.1)^1.8*0.002；
-    /// 属性为武将表的初始值、随等级的成长与星级、阶级（及阶格）表的加成；装备、宝物、坐骑、缘分、科技、封地的加成这里不计，阵中不带兵器
+    /// 属性为武将表的初始值、随等级的成长与星级、阶级（及阶格）表、穿戴的装备与宝物（及其强化）的加成；坐骑、缘分、科技、封地的加成这里不计，阵中不带兵器
     /// </summary>
-    static int Fighting(Card c)
+    static int Fighting(Account a, Card c)
     {
         Dictionary<string, string> role = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
         int star = int.Parse(role["originalStar"]) + c.Star, stage = int.Parse(role["originalStage"]) + c.Stage, mainType = int.Parse(role["mainType"]);
@@ -67,6 +68,15 @@ public partial class GameWorld
         {
             attributes.Add(stageRow == null ? "" : stageRow["Attribute"]);
             attributes.AddRange(c.StageCells.ConvertAll(cell => Tables.Row("Game/Role/RiseStageCellConfig", cell.ToString())["Attribute"]));
+        }
+        foreach (GearItem gear in a.Equipment.FindAll(e => e.Wearer == c.Uid).Concat(a.Treasures.FindAll(t => t.Wearer == c.Uid)))
+        {
+            attributes.Add(Tables.Row("Game/Equipment/EquipConfig", gear.Sid.ToString())["Attribute"]);
+            // 装备只有强化表的第一项随强化等级增加，宝物的各项都随
+            foreach (string strength in Tables.Row("Game/Equipment/EquipStrengthConfig", gear.Sid.ToString())["Attribute"].Split('|').Take(a.Equipment.Contains(gear) ? 1 : int.MaxValue))
+            {
+                attributes.Add(strength.Split('+')[0] + "+" + double.Parse(strength.Split('+')[1]) * gear.Level);
+            }
         }
         Func<string, double> added = name =>
         {
