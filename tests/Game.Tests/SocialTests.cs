@@ -103,7 +103,7 @@ namespace Game.Tests
         public void AGuildMailReachesTheMembersAndAnEmptyOneIsRefused()
         {
             SocialPlay.Enter("Head1");
-            GuildTests.CreateGuild("Ravens");
+            Screen.CreateGuild("Ravens");
             UnityEngine.Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
             OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto6", 1);
             ErlArray found = (ErlArray)other.Send("/game/corps/search_by_name", "name", "Ravens").getValue("msg");
