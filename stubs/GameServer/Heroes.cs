@@ -76,20 +76,6 @@ public partial class GameWorld
         return new ErlArray(c.StageCells.ConvertAll(n => Str(n)).ToArray());
     }
 
-    /// <summary>
-    /// 花掉道具；不够时拒绝
-    /// </summary>
-    void UseGoods(Account a, long sid, int count)
-    {
-        Dictionary<long, int> goods = GoodsOf(a);
-        int have;
-        if (count <= 0 || !goods.TryGetValue(sid, out have) || have < count)
-        {
-            throw new RefusedException("prop_not_enough");
-        }
-        goods[sid] = have - count;
-    }
-
     Card AddCard(Account a, long sid)
     {
         Card card = new Card { Sid = sid, Uid = ++lastItemUid };
@@ -144,7 +130,7 @@ public partial class GameWorld
         for (int i = 0; i + 1 < sidCounts.Length; i += 2)
         {
             int count = int.Parse(sidCounts[i + 1]);
-            UseGoods(a, long.Parse(sidCounts[i]), count);
+            TakeGoods(a, long.Parse(sidCounts[i]), count);
             exp += count * long.Parse(Tables.Row("Game/ItemConfig", sidCounts[i])["propValue"].Split('|')[0].Split('+')[0]);
         }
         return exp;
@@ -182,7 +168,7 @@ public partial class GameWorld
             foreach (string cost in cell["CostPropArray"].Split('|', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] sidCount = cost.Split('+');
-                UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+                TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
             }
             a.Money -= money;
             card.StageCells.Add(long.Parse(sid));
@@ -260,7 +246,7 @@ public partial class GameWorld
         foreach (string cost in costs)
         {
             string[] sidCount = cost.Split('+');
-            UseGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
+            TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
         }
         List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
         PushNewFetters(s, a);
@@ -385,7 +371,7 @@ public partial class GameWorld
         }
         else if (choose == 4)
         {
-            UseGoods(a, long.Parse(config["itemId"]), 1);
+            TakeGoods(a, long.Parse(config["itemId"]), 1);
         }
         else
         {
