@@ -22,12 +22,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A tap on a building of the city: the stand-in's physics has no colliders to hit, so the tap goes on from
-        /// where MainSceneView's ray would take it, the guide to the building area that opens its ring menu
+        /// A tap on a building of the city, where the scene's camera shows it, once the camera has stopped (the city takes no
+        /// touch while it moves): its ring menu opens
         /// </summary>
         static void Tap(long buildingArea)
         {
-            FunctionGuide.Instance.GuideBuildingAreaAndOpenCircleFunction(buildingArea);
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/" + buildingArea);
             Play.Until("BuildingFunctionCircle/BtnS/Btn1");
         }
 
@@ -64,6 +65,14 @@ namespace Game.Tests
             Play.Do("click " + bubble);
         }
 
+        /// <summary>
+        /// The level over a building of the city
+        /// </summary>
+        static string Level(long buildingArea)
+        {
+            return "FloatUIBackLayer#/" + buildingArea + "/ActiveNode/Name/LV/Writing";
+        }
+
         static string Shown(string path)
         {
             GameObject go = GameObject.Find(path);
@@ -86,13 +95,14 @@ namespace Game.Tests
         public void BuildingUpgradedFromItsRingShowsItsNewLevelWhenItsQueueEnds()
         {
             NewRole();
+            Play.Until(() => Shown(Level(10001)) == "1", "no level over the lord's mansion");
             Tap(10001);
             Play.Do("click BuildingFunctionCircle/BtnS/Btn3");
             Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
             Assert.Equal(Lang.get("BuildingUpgrade_LV") + 1, Play.Text("BuildingUpgradeView/TopPanel/Description/LV/Writing"));
             Play.Do("click BuildingUpgradeView/BtnS/UpgradeBtn");
             Play.Until(() => MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade) != null, "the upgrade did not start");
-            Wait(() => BuildingManager.Inst.GetBuildingLv(BuildingSID.LordMansion) == 2, "the upgrade did not end");
+            Wait(() => Shown(Level(10001)) == "2", "the upgrade did not end");
             Tap(10001);
             Play.Do("click BuildingFunctionCircle/BtnS/Btn3");
             Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
