@@ -398,7 +398,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；回复 ok
+    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；
+    /// 下阵的武将带的兵回空闲兵，上阵的武将带上空闲兵，至多到它的带兵上限（同客户端 FormationData.RemoveRole、AddRole）；回复 ok
     /// </summary>
     [Request("/game/garray_port/change_card")]
     ErlType ChangeCard(Session s, ErlKVMessage req)
@@ -409,7 +410,7 @@ public partial class GameWorld
         string uid = Text(req, "card_uid");
         if (uid == "0")
         {
-            position[0] = position[1] = 0;
+            Leave(a, position);
             return new ErlString("ok");
         }
         Card card = Find(a.Cards, uid, c => c.Uid);
@@ -418,16 +419,39 @@ public partial class GameWorld
         {
             throw new RefusedException("card_in_garray");
         }
+        Leave(a, position);
         foreach (long[] other in Garray(a, from == 0 ? gid : from).Positions)
         {
             if (other[0] == card.Uid)
             {
-                other[0] = other[1] = 0;
+                Leave(a, other);
             }
         }
         position[0] = card.Uid;
-        position[1] = 0;
+        position[1] = System.Math.Min(a.Soldiers, MaxSoldiers(card));
+        a.Soldiers -= (int)position[1];
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 阵位上的武将下阵，带的兵回空闲兵
+    /// </summary>
+    static void Leave(Account a, long[] position)
+    {
+        a.Soldiers += (int)position[1];
+        position[0] = position[1] = 0;
+    }
+
+    /// <summary>
+    /// 武将的带兵上限：RoleConfig 的初始带兵数加每级成长（万分数），等级按 RoleExpConfig 的经验
+    /// </summary>
+    static long MaxSoldiers(Card c)
+    {
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
+        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
+        int lv = levels.FindIndex(l => c.Exp < long.Parse(l["Exp"])) + 1;
+        lv = lv == 0 ? levels.Count - 1 : lv;
+        return (long.Parse(config["originalMaxSoldierCount"]) + (lv - 1) * long.Parse(config["MaxSoldierCountGrowUpValue"])) / 10000;
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the campaign (duplicate) levels, their fights built from the level's rows, the results checked by replaying the battle.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using BattleSystem;
 using YoukiaCore;
 
@@ -201,6 +202,7 @@ public partial class GameWorld
         {
             cmds.Add(cmd.readString());
         }
+        ImportBattleTables();
         BattleData data = new BattleData();
         data.Init(fight.Data);
         BattleScene scene = new BattleScene();
@@ -227,6 +229,44 @@ public partial class GameWorld
         record.Times++;
         record.Stars = Math.Max(record.Stars, dead == 0 ? 3 : dead == 1 ? 2 : 1);
         return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(record.Times), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// 战斗模拟读的表，次序同客户端 Main.setupBattleSystem（表引用的表须先在）：技能、效果、子弹三个目录，再是各表
+    /// </summary>
+    static readonly string[] battleTables = { "Skills", "Effects", "Bullets", "BattleBehaviorConfig", "TreasureConfig", "BattlePointsConfig", "BattleConstConfig",
+        "BattleConfig", "BattleRoleConfig", "ArmyRestrainConfig", "BattleComparerConfig" };
+
+    /// <summary>
+    /// 导入战斗模拟读的表：每个表导入同名的配置类（BattleSystem 的或无命名空间的），子类的表导入到它最上层的配置类中；与客户端同一进程时客户端已导入
+    /// </summary>
+    static void ImportBattleTables()
+    {
+        if (ConfigManager.Instance.IsExistDic<BattleConfig>())
+        {
+            return;
+        }
+        string root = Path.Combine(UnityEngine.Resources.Root, "Config", "BattleSystem");
+        foreach (string entry in battleTables)
+        {
+            string[] files = Directory.Exists(Path.Combine(root, entry)) ? Directory.GetFiles(Path.Combine(root, entry), "*.txt") : new[] { Path.Combine(root, entry + ".txt") };
+            foreach (string file in files)
+            {
+                if (!File.Exists(file))
+                {
+                    continue;
+                }
+                string name = Path.GetFileNameWithoutExtension(file);
+                Type type = typeof(BattleConfig).Assembly.GetType("BattleSystem." + name) ?? typeof(BattleConfig).Assembly.GetType(name);
+                Type table = type;
+                while (table.BaseType != typeof(Config))
+                {
+                    table = table.BaseType;
+                }
+                typeof(ConfigManager).GetMethod("ImportStrInfo", 2, new[] { typeof(string), typeof(ConfigCellHandler) }).MakeGenericMethod(table, type)
+                    .Invoke(ConfigManager.Instance, new object[] { File.ReadAllText(file), null });
+            }
+        }
     }
 
     static Dictionary<string, string> Level(int sid)

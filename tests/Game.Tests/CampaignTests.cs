@@ -1,85 +1,134 @@
+using System.Net.Sockets;
 using BattleSystem;
 using UnityEngine;
 using Xunit;
+using YoukiaCore;
 using YoukiaUnity.App;
-using YoukiaUnity.Stage;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Campaign levels (J15) and the battle's flow (J17): the server stand-in builds the level's battle from the level's rows,
-    /// the battle page runs it, the server replays the orders for the result. Level 2 has one attempt a day and one enemy.
+    /// Campaign levels (J15) and the battle's flow (J17): soldiers recruited in the barracks, a hero put in the formation from the
+    /// formation choice takes them (a formation marches only with soldiers); the server stand-in builds the level's battle from the
+    /// level's rows, the battle page runs it, the server replays the orders for the result. Level 2 has one attempt a day.
     /// </summary>
     public class CampaignTests
     {
-        const string Stage = "__AorUISystem/AorUICanvas#/AorUIStage#/MainLayer/";
+        const string Stage = "__AorUISystem/AorUICanvas#/AorUIStage#/";
+        const string Level = Stage + "MainLayer/LevelView/";
+        const string Detail = Level + "LevelDetailWindow/Window#/";
+        const string Choice = "SelectFormationWindow_Info/Op/Self/";
+        const string Pop = Stage + "Layer1/PopWindow/Confirm/";
 
-        const string Level = Stage + "LevelView/";
+        static void Click(string path)
+        {
+            Play.Until(path);
+            Play.Do("click " + path);
+        }
 
         /// <summary>
-        /// A new role's main page, its campaign button, the level clicked on the level page: the level's detail window
+        /// A new role recruits soldiers at once in the barracks (the bubble over the idle barracks), opens the campaign from the main
+        /// page and the level's detail on the level page
         /// </summary>
-        static string LevelDetail(string account, long level)
+        static void LevelDetail(string account, int soldiers, long level)
         {
             Play.NewRole(account, account);
             Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
-            Play.Do("click TS_MainButtomView/RightView/FbButton");
-            return ClickLevel(level);
-        }
-
-        static string ClickLevel(long level)
-        {
-            string item = Level + "fbdi/lastRoot/levelRoot/" + level + "/icon";
-            Play.Until(item);
-            Play.Do("click " + item);
-            return Level + "LevelDetailWindow/Window#/";
+            Click("FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField " + soldiers, "click BarracksWindow/Window#/Before/leftBtn");
+            Click(Pop + "Op/Btn_Sure");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == soldiers, "no soldiers recruited");
+            Click("BarracksWindow/Window#/closeBtn");
+            Click("TS_MainButtomView/RightView/FbButton");
+            Click(Level + "fbdi/lastRoot/levelRoot/" + level + "/icon");
         }
 
         /// <summary>
-        /// What the formation choice of LevelDetailWindow.FightBtn does with formation 1: the fight request, then the battle page behind the loading window
+        /// On the formation choice, the first hero goes into formation 1 through its edit page
         /// </summary>
-        static void Fight()
+        static void HeroIntoTheFormation()
         {
-            GameNetBase.getNet<FightNet>().PveFight(1, (int)LevelModel.Instance.CurrentLevelItemData.config.id, array =>
-            {
-                YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
-                {
-                    SGGame.BattleDataErlArray = array;
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage);
-                }, 0, eSceneType.PVE);
-            });
+            Click(Choice + "Btn_Edit");
+            Click("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Click("FormationView/closeBtn");
         }
 
         [Fact]
-        public void ALevelFoughtEndsInTheResultOfTheSimulationAndIsPassedThenAFightWithoutAttemptsLeftIsRefused()
+        public void ALevelFoughtFromTheLevelPageEndsInTheResultOfTheSimulationAndShowsPassed()
         {
-            string detail = LevelDetail("campaign", 2);
-            Assert.Equal("2.广宗之战", Play.Text(detail + "UpNode/Title/Text"));
-            Assert.Equal("1/1", Play.Text(detail + "UpNode/FightNumBack/FightNum"));
-            Fight();
-            string over = Stage + "TS_BattlePage/GameOverView/Window#/";
+            LevelDetail("campaign", 10, 2);
+            Assert.Equal("2.广宗之战", Play.Text(Detail + "UpNode/Title/Text"));
+            Assert.Equal("1/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+            Click(Detail + "FightBtn");
+            Click(Choice + "Btn_Go");
+            Assert.Equal(Lang.get("Formation_Tip1"), Play.Text(Pop + "Lbl_Content"));
+            Play.Do("click " + Pop + "Op/Btn_Sure");
+
+            HeroIntoTheFormation();
+            Assert.Contains("关羽", Play.Text("SelectFormationWindow_Info/Army/0/Army/down/name"));
+            Assert.Equal("10", Play.Text("SelectFormationWindow_Info/Army/FightValue/InfoRoot/soldierCountBg/soldierCount"));
+            Assert.Equal(0, BarracksModel.Inst.Data.IdleSoldierCount);
+            Click(Choice + "Btn_Go");
+            string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/";
             Play.Until(over + "BtnRoot/closeBtn", 60);
             ThreeKingdomsBattle battle = YKApplication.Instance.GetManager<BattleManager>().Battle;
             Assert.True(battle.IsEnd);
             Assert.Equal(0, battle.VictorCamp);
             Assert.True(GameObject.Find(over + "WinRoot").activeInHierarchy);
             Assert.Null(GameObject.Find(over + "LoseRoot"));
-            LevelItemData level = LevelModel.Instance.GetLevelItemData(2);
-            Assert.Equal(1, level.AllFightTimes);
 
-            // back on the level page the level shows its stars
+            // back on the level page the level shows its stars, its detail no attempt left
             Play.Do("click " + over + "BtnRoot/closeBtn");
-            Play.Until(Level + "fbdi/lastRoot/levelRoot/2/starRoot/StarGrid", 20);
+            string stars = Level + "fbdi/lastRoot/levelRoot/2/starRoot/StarGrid";
+            Play.Until(stars, 20);
+            LevelItemData level = LevelModel.Instance.GetLevelItemData(2);
             Assert.Equal(LevelState.Passed, level.state);
-            Assert.Equal(level.GotStarCount, GameObject.Find(Level + "fbdi/lastRoot/levelRoot/2/starRoot/StarGrid").transform.childCount);
+            Assert.Equal(level.GotStarCount, GameObject.Find(stars).transform.childCount);
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+        }
 
-            // the client's day turns before the server's: the level page counts its attempts afresh, the server refuses
-            LevelModel.Instance.ResetLevelFightTime();
-            Play.Do("wait 10");
-            Assert.Equal(0, level.AllFightTimes);
-            Assert.Equal("1/1", Play.Text(ClickLevel(2) + "UpNode/FightNumBack/FightNum"));
-            Fight();
-            Assert.Equal(Lang.get("Receive_error_duplicate_num_limit"), Play.Text("__AorUISystem/AorUICanvas#/AorUIStage#/Layer1/PopWindow/Confirm/Lbl_Content"));
+        [Fact]
+        public void AFightAfterTheDaysAttemptWasUsedOnAnotherDeviceIsRefusedWithItsMessage()
+        {
+            LevelDetail("campaign2", 10, 2);
+            Assert.Equal("1/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+            Click(Detail + "FightBtn");
+            HeroIntoTheFormation();
+
+            // the same account wins level 2 on another device meanwhile
+            using (TcpClient device = new TcpClient("127.0.0.1", LoginModel.Inst.ServerList[0].port))
+            {
+                NetworkStream stream = device.GetStream();
+                Send(stream, new ErlKVMessage("/game/user_login"), "userid", new ErlString("campaign2"), "timestamp", new ErlString("0"), "login_type", new ErlInt(0));
+                Send(stream, new ErlKVMessage("/game/duplicate_port/fight"), "sid", new ErlInt(2), "gid", new ErlInt(1));
+                ByteBuffer orders = new ByteBuffer();
+                orders.writeShort(0);
+                ErlArray result = (ErlArray)Send(stream, new ErlKVMessage("/game/match_port/result"), "orders", new ErlByteArray(orders), "version", new ErlString("1.1"));
+                Assert.Equal("0", result.Value[0].getValueString());
+            }
+
+            Click(Choice + "Btn_Go");
+            Assert.Equal(Lang.get("Receive_error_duplicate_num_limit"), Play.Text(Pop + "Lbl_Content"));
+            Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage"));
+        }
+
+        static ErlType Send(NetworkStream stream, ErlKVMessage msg, params object[] pairs)
+        {
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                msg.addValue((string)pairs[i], (ErlType)pairs[i + 1]);
+            }
+            msg.Serial = 1;
+            ErlKVMessage.WriteFrame(stream, msg);
+            ErlKVMessage reply;
+            while ((reply = ErlKVMessage.ReadFrame(stream)).Cmd != ErlKVMessage.REPLY_OK)
+            {
+                Assert.NotEqual(ErlKVMessage.REPLY_ERROR, reply.Cmd);
+            }
+            return reply.getValue("msg");
         }
     }
 }

@@ -39,7 +39,7 @@ namespace YoukiaUnity.Resource
         }
 
         /// <summary>
-        /// 加载资源，预制体则实例化；异步加载(默认)在下一帧回调
+        /// 加载资源，预制体则实例化；异步加载(默认)在下一帧回调；没有路径（表里空着的模型）即没有资源
         /// </summary>
         public void LoadObject(string path, CallBack<object> callBack, bool isAsync = true)
         {
@@ -48,7 +48,7 @@ namespace YoukiaUnity.Resource
                 TimerManager.AddTimer(0f, () => LoadObject(path, callBack, false), true);
                 return;
             }
-            UnityEngine.Object asset = Resources.Load(path);
+            UnityEngine.Object asset = path == null ? null : Resources.Load(path);
             if (asset == null)
             {
                 Log.Warning("ResourcesManager: no resource " + path);
