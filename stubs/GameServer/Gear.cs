@@ -398,7 +398,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；回复 ok
+    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；
+    /// 上阵的武将带上兵营的空闲兵，至多到它的带兵上限（同客户端 FormationData.AddRole）；回复 ok
     /// </summary>
     [Request("/game/garray_port/change_card")]
     ErlType ChangeCard(Session s, ErlKVMessage req)
@@ -427,7 +428,28 @@ public partial class GameWorld
         }
         Leave(a, position);
         position[0] = card.Uid;
+        position[1] = System.Math.Min(a.Soldiers, MaxSoldiers(card));
+        a.Soldiers -= (int)position[1];
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 武将的带兵上限：RoleConfig 的初始带兵数加每级成长（万分数）；装备等的加成这里不计
+    /// </summary>
+    static long MaxSoldiers(Card c)
+    {
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
+        return (long.Parse(config["originalMaxSoldierCount"]) + (HeroLv(c) - 1) * long.Parse(config["MaxSoldierCountGrowUpValue"])) / 10000;
+    }
+
+    /// <summary>
+    /// 武将的等级：经验未到的第一个 RoleExpConfig 等级（同客户端 GameUtils.ExpToLv）
+    /// </summary>
+    static int HeroLv(Card c)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
+        Dictionary<string, string> level = levels.Find(l => c.Exp < long.Parse(l["Exp"]));
+        return level == null ? levels.Count - 1 : int.Parse(level["id"]);
     }
 
     /// <summary>
