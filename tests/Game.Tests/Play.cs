@@ -103,6 +103,8 @@ namespace Game.Tests
             Until(() => GameObject.Find("RoleCreatePage/Country1/Content") != null || GameObject.Find("RoleCreatePage/Country2/Content") != null || GameObject.Find("RoleCreatePage/Country3/Content") != null, "no country recommended");
             Do("click RoleCreatePage/Country" + country, "click RoleCreatePage/okBtn");
             Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            // the main page shows under the loading screen until it closes; the game shows no award window while it is up
+            Until(() => GameObject.Find("LoadingWindow") == null, "the loading screen stays");
         }
 
         /// <summary>

@@ -28,7 +28,24 @@ namespace Game.Tests
             Play.Do("click " + day1 + "BagItem", "wait 30");
             Assert.Null(GameObject.Find(SocialPlay.Stage + "Layer1/GetAwardWindow"));
         }
-    
+
+
+        /// <summary>
+        /// The first online gift can be taken from the start: its button says so once the client's message queue has let its
+        /// countdown of 0 seconds go (a click before that shows the gift's info only); the next one counts down 10 minutes
+        /// </summary>
+        [Fact]
+        public void TheOnlineGiftIsTakenWhenItsButtonSaysSo()
+        {
+            SocialPlay.Enter("Online1");
+            string gift = SocialPlay.MainPage + "UpMoveNode/RightTopView/Mask/activeBtns/Button2";
+            Play.Until(() => GameObject.Find(gift + "/Text") != null && Play.Text(gift + "/Text") == Lang.get("OnlineGift_CanGet"), "the gift cannot be taken");
+            Play.Do("click " + gift);
+            string award = SocialPlay.Window("GetAwardWindow");
+            Assert.Equal("500", Play.Text(award + "Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            Play.Do("click " + award + "Window#/sureBtn");
+            Play.Until(() => Play.Text(gift + "/Text").StartsWith("00:09:") || Play.Text(gift + "/Text").StartsWith("00:10:"), "the next gift does not count down");
+        }
 
         [Fact]
         public void ExchangeActivityListsItsStagesAndAnExchangeIsMade()
