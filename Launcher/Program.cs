@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
@@ -136,13 +137,42 @@ namespace Launcher
 
         static void WithNode(string[] parts, int count, Action<GameObject> action)
         {
-            GameObject go = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
+            GameObject go = parts.Length > 1 ? Node(parts[1]) : null;
             if (go == null)
             {
                 Console.WriteLine("no active node " + (parts.Length > 1 ? parts[1] : ""));
                 return;
             }
             action(go);
+        }
+
+        /// <summary>
+        /// The active node at the path; a name written name[N] is the N-th (from 0) active child of that name, as `show` lists
+        /// children of the same name (a list's items, tabs made from one template)
+        /// </summary>
+        public static GameObject Node(string path)
+        {
+            int open = path.IndexOf('['), close = path.IndexOf(']', open + 1), slash = path.LastIndexOf('/', Math.Max(open, 0));
+            if (open < 0 || close < 0 || slash < 0)
+            {
+                return GameObject.Find(path);
+            }
+            GameObject parent = GameObject.Find(path.Substring(0, slash));
+            string name = path.Substring(slash + 1, open - slash - 1), rest = path.Substring(close + 1).TrimStart('/');
+            int index;
+            if (parent == null || !int.TryParse(path.Substring(open + 1, close - open - 1), out index))
+            {
+                return null;
+            }
+            foreach (Transform child in parent.transform)
+            {
+                if (child.gameObject.activeSelf && child.name == name && index-- == 0)
+                {
+                    Transform node = rest.Length == 0 ? child : child.Find(rest);
+                    return node != null && node.gameObject.activeInHierarchy ? node.gameObject : null;
+                }
+            }
+            return null;
         }
 
         static void Show(Transform t, string path)
@@ -192,10 +222,14 @@ namespace Launcher
             {
                 Console.WriteLine(line);
             }
+            Dictionary<string, int> named = new Dictionary<string, int>();
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);
-                Show(child, path + "/" + child.name);
+                int before;
+                named.TryGetValue(child.name, out before);
+                named[child.name] = before + (child.gameObject.activeSelf ? 1 : 0);
+                Show(child, path + "/" + child.name + (before > 0 ? "[" + before + "]" : ""));
             }
         }
 

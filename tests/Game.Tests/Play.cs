@@ -74,7 +74,7 @@ namespace Game.Tests
         public static GameObject Until(string path, int seconds = 10)
         {
             GameObject go = null;
-            Until(() => (go = GameObject.Find(path)) != null && go.activeInHierarchy, "not shown: " + path, seconds);
+            Until(() => (go = Launcher.Program.Node(path)) != null && go.activeInHierarchy, "not shown: " + path, seconds);
             return go;
         }
 

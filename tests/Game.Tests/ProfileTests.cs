@@ -116,10 +116,10 @@ namespace Game.Tests
             }
 
             string rank = SocialPlay.Open("UpMoveNode/RightTopView/setting/RankListBtn", "RankListWindow");
-            Transform tab = Play.Until(rank + "LeftTabS").transform.GetChild(1);
-            Assert.Equal(Lang.get("RankPersonalReferType_MaxFightCapacity"), tab.Find("Label").GetComponent<UnityEngine.UI.Text>().text);
-            tab.name = "Power";
-            Play.Do("click " + rank + "LeftTabS/Power");
+            // the second tab of the personal rankings, as `show` lists it
+            string tab = rank + "LeftTabS/LeftTabItemPref(Clone)[1]";
+            Assert.Equal(Lang.get("RankPersonalReferType_MaxFightCapacity"), Play.Text(tab + "/Label"));
+            Play.Do("click " + tab);
             Assert.Equal(Lang.get("RankPersonalReferType_MaxFightCapacity"), Play.Text(rank + "GridViewNode/PersonalHeader/Title5"));
 
             Transform rows = GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform;
