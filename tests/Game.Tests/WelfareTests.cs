@@ -88,8 +88,7 @@ namespace Game.Tests
             string list = hub + "Window#/Panel/ScrollList/Panel";
             Play.Until(() => GameObject.Find(list) != null && GameObject.Find(list).transform.childCount > 0 && GameObject.Find(list).transform.GetChild(0).Find("switch").childCount > 0, "no activity listed");
             Transform entry = GameObject.Find(list).transform.GetChild(0).Find("switch").GetChild(0);
-            entry.name = "Exchange";
-            Play.Do("click " + list + "/" + entry.parent.parent.name + "/switch/Exchange/Btn");
+            Play.Do("click " + list + "/" + entry.parent.parent.name + "/switch/" + entry.name + "[0]/Btn");
             return SocialPlay.Window("ExchangeActivityWindow");
         }
 
