@@ -34,6 +34,14 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// The tavern's building in the city, tapped: before the treasure lottery opens, the tap opens its hero recruiting
+        /// </summary>
+        static void OpenTheTavern()
+        {
+            Play.Do("tap devel/10009");
+        }
+
         static List<RoleData> Roster()
         {
             return BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None);
@@ -47,7 +55,7 @@ namespace Game.Tests
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
             string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
-            Assert.EndsWith(levelBefore, Play.Text(info + "Attr/Level/Lbl_Level"));
+            Assert.Equal("Lv." + levelBefore, Play.Text(info + "Attr/Level/Lbl_Level"));
             Click(info + "Attr/Level/Btn_LevelUp");
             Click(info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
             Click(Page + "UseExperienceBookView/Confirm/Btn_Sure");
@@ -59,36 +67,32 @@ namespace Game.Tests
         {
             Play.NewRole("hero_levelup", "herolevelup");
             string info = UseABookOnTheFirstHero("1");
-            Assert.EndsWith("2", Play.Text(info + "Attr/Level/Lbl_Level"));
+            Assert.Equal("Lv.2", Play.Text(info + "Attr/Level/Lbl_Level"));
         }
 
         [Fact]
         public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
         {
             Play.NewRole("hero_recruit", "herorecruit");
-            int heroes = Roster().Count;
-            WineShopModel.Instance.OpenPanel();
-            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
-            Play.Until(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel", 20);
-
-            Assert.Equal(heroes + 1, Roster().Count);
-            RoleData recruited = Roster().Find(r => r.baseData.name == "刘备");
-            Assert.NotNull(recruited);
-            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
-
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
             string handbook = Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
-            Play.Until(handbook + "TopPageTag/0");
-            Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
-        }
+            Assert.Equal("武将收集：2/4", Play.Text(handbook + "CollectDesc"));
+            Click(Page + "IllustrationView/HandBookBG/GeneralIllustrateHandebookBG/CloseBtn");
 
-        [Fact]
-        public void TheHandbooksCollectionCountsTheHeroesOwned()
-        {
-            Play.NewRole("hero_handbook", "herohandbook");
+            OpenTheTavern();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+            Click(Page + "WineShopWindow/ViewTop/closeBtn");
+
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "刘备");
+            Click(Page + "HeroView/closeBtn");
+
             Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
-            Click(Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/CollectArrsBtn");
-            Assert.Equal("已收集武将：2/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
+            Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
+            Play.Until(Shown(handbook + "HeroPanel/ScrollList/Grid/", "nameBG/Text", "刘备") + "IsNewHint");
+            Click(handbook + "CollectArrsBtn");
+            Assert.Equal("已收集武将：3/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
         }
 
         [Fact]
@@ -96,7 +100,7 @@ namespace Game.Tests
         {
             Play.NewRole("hero_poor", "heropoor");
             int heroes = Roster().Count;
-            WineShopModel.Instance.OpenPanel();
+            OpenTheTavern();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/2/Ten/Button");
             Assert.Equal("元宝不足，是否前往充值？", Play.Text("Layer1/PopWindow/Confirm/Lbl_Content"));
             Assert.Equal(heroes, Roster().Count);
@@ -111,8 +115,9 @@ namespace Game.Tests
 
             Play.Start();
             Play.Do("input TS_LoginPage/InputID hero_again", "click TS_LoginPage/LoginnButton");
-            Play.Until(Page + "UpMoveNode/RoleView/head/lv");
-            Assert.Contains(Roster(), r => r.Lv == 2);
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Assert.Equal("Lv.2", Play.Text(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/Attr/Level/Lbl_Level"));
         }
 
         /// <summary>
@@ -163,7 +168,7 @@ namespace Game.Tests
         public void AFetterCompletedByARecruitShowsActiveOnItsHerosFetterPage()
         {
             Play.NewRole("hero_fetter", "herofetter");
-            WineShopModel.Instance.OpenPanel();
+            OpenTheTavern();
             Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
             Click(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
             Click(Page + "WineShopWindow/ViewTop/closeBtn");
