@@ -75,7 +75,7 @@ namespace Game.Tests
         public static GameObject Until(string path, int seconds = 10)
         {
             GameObject go = null;
-            Until(() => (go = GameObject.Find(path)) != null && go.activeInHierarchy, "not shown: " + path, seconds);
+            Until(() => (go = Launcher.Program.Node(path)) != null && go.activeInHierarchy, "not shown: " + path, seconds);
             return go;
         }
 
@@ -104,6 +104,8 @@ namespace Game.Tests
             Until(() => GameObject.Find("RoleCreatePage/Country1/Content") != null || GameObject.Find("RoleCreatePage/Country2/Content") != null || GameObject.Find("RoleCreatePage/Country3/Content") != null, "no country recommended");
             Do("click RoleCreatePage/Country" + country, "click RoleCreatePage/okBtn");
             Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            // the main page shows under the loading screen until it closes; the game shows no award window while it is up
+            Until(() => GameObject.Find("LoadingWindow") == null, "the loading screen stays");
         }
 
         /// <summary>
