@@ -109,7 +109,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 可任命者：持有都城的军团里还没有官职的成员 uid（type 0 选君主，1 任官职）
+    /// 不可再任命者：持有都城的军团里已有官职的成员 uid（type 0 选君主，1 任官职；MonarchSelectRoleView 只让不在其中的成员可选）
     /// </summary>
     [Request("/game/monarch_port/get_passed_over_members")]
     ErlType MonarchCandidates(Session s, ErlKVMessage req)
@@ -121,7 +121,7 @@ public partial class GameWorld
         {
             foreach (Account m in c.CapitalGuild.Members)
             {
-                if (!c.Offices.ContainsValue(m))
+                if (c.Offices.ContainsValue(m))
                 {
                     uids.Add(Str(m.Uid));
                 }

@@ -24,21 +24,27 @@ namespace Game.Tests
             Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
             Screen.Wait(() => !ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.ChangeCountry));
 
-            // the window of the new country hides the country the role is in: Wu now, no longer Wei
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChangeCountry);
-            change = Screen.Until("ChangeCountry", "ChangeCountry");
-            Assert.True(change.Find("Gird/0").gameObject.activeSelf);
-            Assert.False(change.Find("Gird/2").gameObject.activeSelf);
-            Assert.False(ChangeCountryModel.Instance.CheckChangeCountryEnableShow());
+            // the one free change is spent: its button goes; the court is Wu's, its capital 建业 waiting for a king
+            Screen.Wait(() => !Screen.Shown("Btn_ChangeCountry"));
+            Screen.OpenCourt();
+            Assert.Equal(Lang.get("Monarch_Tip_2", "建业", GameUtils.GetCountryName(PlayerCountry.Wu)), Screen.Until("Back/1/Txt_Tip_2", "Txt_Tip_2").GetComponent<Text>().text);
+
+            // the server keeps it: logged in again, the role is of Wu
+            Screen.LoginAgain("country_mover");
+            Screen.OpenCourt();
+            Assert.Equal(Lang.get("Monarch_Tip_2", "建业", GameUtils.GetCountryName(PlayerCountry.Wu)), Screen.Until("Back/1/Txt_Tip_2", "Txt_Tip_2").GetComponent<Text>().text);
         }
 
         [Fact]
-        public void TheOfficialPostsAreListedWithTheirHolders()
+        public void TheOfficialPostsAreListedAndOneIsGiven()
         {
             Screen.Login("country_official", "Official");
 
-            // as the role's profile opens them (PlayerInfoController)
-            OfficialModel.Instance.SendGetOfficialInfo(() => ShowWindowManager.Instance.OpenUI(Def.eWindowType.Official2rdWindow));
+            // the profile shows the post the role is given, its help lists the posts with their holders
+            Play.Do("click TS_MainPage/UpMoveNode/RoleView/head");
+            Transform left = Screen.Until("PlayerInfoView/Window#/Left", "Left");
+            Assert.Equal("校尉", left.Find("Txt_Official").GetComponent<Text>().text);
+            Screen.Click(left.Find("Btn_SalaryHelp"));
             Screen.Until("Official2rdWindow/ScrollView", "ScrollView");
 
             List<string> posts = Screen.Texts("ScrollView/Grid", "Title/Writing");
@@ -54,18 +60,19 @@ namespace Game.Tests
         public void ChangingCountryInAGuildIsRefused()
         {
             Screen.Login("country_member", "Member");
-            GameNetBase.getNet<SociatySystemNet>().Create("Oxen", 111, uid => SociatySystemModel.Inst.MySociatyData.CreatSuccessfully("Oxen", uid, 111));
-            Screen.Wait(() => SociatySystemModel.Inst.HasSociaty());
+            Screen.CreateGuild("Oxen");
+            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
 
             Play.Do("click RightTopView/Mask/activeBtns/Btn_ChangeCountry");
             Transform change = Screen.Until("ChangeCountry", "ChangeCountry");
+            Screen.Click(change.Find("Gird/2"));
             Screen.Click(change.Find("Btn_Confirm"));
 
-            // the code's check (ChangeCountryModel.CheckChangeCountryEnable: ChangeCountry_Tip_5) keeps the role in Wei
-            Assert.False(ChangeCountryModel.Instance.CheckChangeCountryEnable(PlayerCountry.Wu));
+            // the code's check (ChangeCountryModel.CheckChangeCountryEnable) keeps the role in Wei
+            Screen.UntilFloat(Lang.get("ChangeCountry_Tip_5"));
             Assert.True(ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.ChangeCountry));
             Assert.False(change.Find("Gird/0").gameObject.activeSelf);
-            Assert.True(ChangeCountryModel.Instance.CheckChangeCountryEnableShow());
+            Assert.True(Screen.Shown("Btn_ChangeCountry"));
         }
 
         [Fact]
@@ -112,6 +119,31 @@ namespace Game.Tests
         public static void Login(string user, string name)
         {
             Play.NewRole(user, name, 1);
+        }
+
+        /// <summary>
+        /// The main page's country button: the monarch court
+        /// </summary>
+        public static void OpenCourt()
+        {
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/Mask/node/countryBtn");
+            Until("MonarchView/Info", "Info");
+        }
+
+        /// <summary>
+        /// Whether an active node of the name shows
+        /// </summary>
+        public static bool Shown(string name)
+        {
+            return Find("", name) != null;
+        }
+
+        /// <summary>
+        /// Runs frames until a floating tip (PopViewManager.ShowFloatView) shows the text
+        /// </summary>
+        public static void UntilFloat(string text)
+        {
+            Wait(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == text && t.gameObject.activeInHierarchy && Path(t.transform).Contains("FloatTipWindow")), 10, "no floating tip: " + text);
         }
 
         /// <summary>

@@ -28,23 +28,25 @@ namespace Game.Tests
             Screen.CreateGuild("Tigers");
             Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
 
-            // the second player applies from its own client; the head sees the application pushed to its list
+            // the second account applies from a client of its own (a second launcher); the head sees the application pushed to its list
             OtherPlayer other = new OtherPlayer("guild_applicant", "Applicant", 1);
             ErlArray found = (ErlArray)other.Send("/game/corps/search_by_name", "name", "Tigers").getValue("msg");
             other.Send("/game/corps/request", "cuid", ((ErlArray)found.Value[0]).Value[0].getValueString());
 
             Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 3);
-            Transform applications = Screen.Until("SociatyInfoWindow/Panel3", "Panel3");
             Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Exists(a => a.name == "Applicant"));
-            Screen.Click(applications.Find("back/BtnAgree"));
+            Screen.Click(Screen.Until("SociatyInfoWindow/Panel3/back/BtnAgree", "BtnAgree"));
             Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Count == 0);
+            Assert.Contains("corps_agree_request", other.Pushes());
 
             Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
             Assert.Equal(new[] { "Head", "Applicant" }, Screen.Texts("Panel1/ScrollList/Panel", "name"));
 
-            ErlArray members = (ErlArray)other.Send("/game/corps/get_corps_member").getValue("msg");
-            Assert.Equal(2, members.Value.Length);
-            Assert.Contains("corps_agree_request", other.Pushes());
+            // the applicant, in the launcher now, sees the same members from its guild button
+            Screen.LoginAgain("guild_applicant");
+            Screen.OpenGuild();
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
+            Assert.Equal(new[] { "Head", "Applicant" }, Screen.Texts("Panel1/ScrollList/Panel", "name"));
         }
 
         [Fact]
