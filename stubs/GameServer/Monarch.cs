@@ -1,14 +1,14 @@
-// Stand-in for the game's server: the monarch court of each country (/game/monarch_port/*): its lord, the offices the lord gives, the national policies.
+// Stand-in for the game's server: the monarch court of each country (/game/monarch_port/*): its lord, the offices the lord gives, the national policies; the towns the guilds take (a country's capital makes its court).
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 /// <summary>
-/// A country's court: the guild that holds the country's capital (set by whoever settles the capital's owner), the lord it acclaims,
+/// A country's court: the lord that the guild holding the country's capital (GameWorld.CapitalGuild) acclaims,
 /// the offices (ChamberlainConfig id -> holder), the removed offices' times, the policies (NationalPolicyConfig id -> [state, time])
 /// </summary>
 public class Court
 {
-    public Guild CapitalGuild;
     public Account Lord;
     public readonly Dictionary<int, Account> Offices = new Dictionary<int, Account>();
     public readonly Dictionary<int, long> Removed = new Dictionary<int, long>();
@@ -26,6 +26,89 @@ public partial class GameWorld
     /// </summary>
     const string LordType = "2";
     readonly Dictionary<int, Court> courts = new Dictionary<int, Court>();
+
+    /// <summary>
+    /// The towns' holding guilds, by town sid (MapAreaTownConfig id)
+    /// </summary>
+    readonly Dictionary<long, Guild> townHolders = new Dictionary<long, Guild>();
+
+    /// <summary>
+    /// The guild that holds the country's capital (MonarchConfig city), or null
+    /// </summary>
+    Guild CapitalGuild(int country)
+    {
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/Monarch/MonarchConfig"))
+        {
+            Guild g;
+            if (row["country"] == country.ToString() && townHolders.TryGetValue(long.Parse(row["city"]), out g))
+            {
+                return g;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// An army of a guild's member marches on a town (point as MapUtils.UVToInt): when it arrives the town passes to the guild (the towns'
+    /// rows name no garrison) and every role gets town_change [sid, country, guild uid, guild name, exp, {state, start, end}]
+    /// </summary>
+    [Request("/game/fight/marching_town")]
+    ErlType MarchToTown(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int point = Int(req, "point");
+        Dictionary<string, string> town = Tables.Rows("Game/Map/MapAreaTownConfig").Find(row =>
+        {
+            string[] uv = row["UVCoord"].Split('+');
+            return int.Parse(uv[1]) * 1000 + int.Parse(uv[0]) == point;
+        });
+        if (town == null)
+        {
+            throw new RefusedException("point_error");
+        }
+        Guild g = MyGuild(s);
+        long sid = long.Parse(town["id"]);
+        Timer timer = null;
+        timer = new Timer(_ =>
+        {
+            lock (accounts)
+            {
+                armyTimers.Remove(timer);
+                townHolders[sid] = g;
+                foreach (Account other in accounts.Values)
+                {
+                    PushTo(other, "town_change", Array(Str(sid), new ErlInt(a.Country), Str(g.Uid), Str(g.Name), new ErlInt(0), Array(new ErlInt(0), new ErlInt(0), new ErlInt(0))));
+                }
+            }
+        }, null, MarchSeconds(a.CastlePoint, point) * 1000, Timeout.Infinite);
+        armyTimers.Add(timer);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// get_extra_user 的 map_info：持有城池的军团 [[军团 uid, 军团名, 国家, [[城池, 经验]], [[州的首城, 经验]]], ...]
+    /// </summary>
+    [UserSection("map_info", "/game/role/get_extra_user")]
+    ErlType TownHolders(Account a)
+    {
+        List<ErlType> items = new List<ErlType>();
+        foreach (Guild g in guilds)
+        {
+            List<ErlType> towns = new List<ErlType>();
+            foreach (KeyValuePair<long, Guild> t in townHolders)
+            {
+                if (t.Value == g)
+                {
+                    towns.Add(Array(Str(t.Key), new ErlInt(0)));
+                }
+            }
+            if (towns.Count > 0)
+            {
+                items.Add(Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President.Country), new ErlArray(towns.ToArray()), Array()));
+            }
+        }
+        return new ErlArray(items.ToArray());
+    }
 
     Court CourtOf(int country)
     {
@@ -115,11 +198,12 @@ public partial class GameWorld
     ErlType MonarchCandidates(Session s, ErlKVMessage req)
     {
         Member(s);
-        Court c = CourtOf(Int(req, "country"));
+        int country = Int(req, "country");
+        Court c = CourtOf(country);
         List<ErlType> uids = new List<ErlType>();
-        if (c.CapitalGuild != null)
+        if (CapitalGuild(country) != null)
         {
-            foreach (Account m in c.CapitalGuild.Members)
+            foreach (Account m in CapitalGuild(country).Members)
             {
                 if (c.Offices.ContainsValue(m))
                 {
@@ -139,11 +223,12 @@ public partial class GameWorld
         Account a = Member(s);
         int country = Int(req, "country");
         Court c = CourtOf(country);
-        if (c.CapitalGuild == null || a.Guild != c.CapitalGuild || a.GuildPosition != 0)
+        Guild capital = CapitalGuild(country);
+        if (capital == null || a.Guild != capital || a.GuildPosition != 0)
         {
             throw new RefusedException("monarch_not_capital_owner");
         }
-        Account lord = c.CapitalGuild.Members.Find(m => m.Uid.ToString() == Text(req, "ruid"));
+        Account lord = capital.Members.Find(m => m.Uid.ToString() == Text(req, "ruid"));
         if (lord == null)
         {
             throw new RefusedException("monarch_not_member");
@@ -175,7 +260,7 @@ public partial class GameWorld
         }
         string uid = Text(req, "ruid");
         int office = Int(req, "official");
-        Account target = c.CapitalGuild.Members.Find(m => m.Uid.ToString() == uid);
+        Account target = CapitalGuild(a.Country).Members.Find(m => m.Uid.ToString() == uid);
         if (target == null)
         {
             throw new RefusedException("monarch_not_member");

@@ -60,8 +60,7 @@ namespace Game.Tests
         public void ChangingCountryInAGuildIsRefused()
         {
             Screen.Login("country_member", "Member");
-            Screen.CreateGuild("Oxen");
-            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Screen.GuildCreated("Oxen");
 
             Play.Do("click RightTopView/Mask/activeBtns/Btn_ChangeCountry");
             Transform change = Screen.Until("ChangeCountry", "ChangeCountry");
@@ -73,6 +72,35 @@ namespace Game.Tests
             Assert.True(ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.ChangeCountry));
             Assert.False(change.Find("Gird/0").gameObject.activeSelf);
             Assert.True(Screen.Shown("Btn_ChangeCountry"));
+        }
+
+        [Fact]
+        public void TheGuildHoldingTheCapitalAcclaimsTheKingOfTheCourt()
+        {
+            Screen.Login("court_head", "Head");
+            Screen.GuildCreated("Dragons");
+
+            // a member, from a client of its own, marches on Wei's capital 洛阳 (6,2) and takes it for the guild
+            OtherPlayer member = new OtherPlayer("court_member", "Marcher", 1);
+            member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            Screen.AgreeToTheApplication("Marcher");
+            member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
+            Screen.Wait(() => MonarchModel.Instance.CheckEnableAssignMonarch(), 20, "the capital is not taken");
+
+            // the court waits for its king; the head of the guild holding the capital acclaims one of its members
+            Screen.OpenCourt();
+            Text waiting = Screen.Until("Back/1/Txt_Tip_2", "Txt_Tip_2").GetComponent<Text>();
+            Assert.Equal(Lang.get("Monarch_Tip_2", "洛阳", GameUtils.GetCountryName(PlayerCountry.Wei)), waiting.text);
+            Screen.Click(Screen.Until("MonarchView/Info", "Info").GetChild(0).Find("Back"));
+            Screen.Click(Screen.Until("Empty/Btn_Assign", "Btn_Assign"));
+            Assert.Equal(new[] { "Head", "Marcher" }, Screen.Texts("MonarchSelectRoleView/ScrollList/Grid", "root/Txt_2"));
+            Screen.Click(Screen.Until("MonarchSelectRoleView/ScrollList/Grid", "Grid").GetChild(0).Find("root/Btn"));
+
+            Text king = Screen.Until("NotEmpty/Txt_Name", "Txt_Name").GetComponent<Text>();
+            Screen.Wait(() => king.text != "");
+            Assert.Equal("Head", king.text);
+            Assert.Equal("", waiting.text);
+            Assert.Contains("monarch_king", member.Pushes());
         }
 
         [Fact]
@@ -92,8 +120,7 @@ namespace Game.Tests
         public void TheCrossServerWarIsEnteredAndItsRankingRead()
         {
             Screen.Login("cross_ranked", "Ranked");
-            Screen.CreateGuild("Foxes");
-            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Screen.GuildCreated("Foxes");
             // who may join is settled with the season's state, which the login brings
             Screen.LoginAgain("cross_ranked");
 
@@ -119,6 +146,17 @@ namespace Game.Tests
         public static void Login(string user, string name)
         {
             Play.NewRole(user, name, 1);
+        }
+
+        /// <summary>
+        /// On the head's guild window: the applications' tab, once the application of the role shows, agree to all
+        /// </summary>
+        public static void AgreeToTheApplication(string role)
+        {
+            ClickTag("SociatyInfoWindow/RightPageTagPref", 3);
+            Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Exists(a => a.name == role));
+            Click(Until("SociatyInfoWindow/Panel3/back/BtnAgree", "BtnAgree"));
+            Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Count == 0);
         }
 
         /// <summary>
@@ -175,6 +213,15 @@ namespace Game.Tests
             Click(join.Find("Grid/CreateBtn"));
             Input(join.Find("Panel2/inputName/InputField"), name);
             Click(join.Find("Panel2/built/Btn"));
+        }
+
+        /// <summary>
+        /// A guild of the name created from the main page: its info page that shows then
+        /// </summary>
+        public static Transform GuildCreated(string name)
+        {
+            CreateGuild(name);
+            return Until("SociatyInfoWindow/Panel0", "Panel0");
         }
 
         /// <summary>

@@ -14,9 +14,7 @@ namespace Game.Tests
         public void AGuildIsCreatedAndItsInfoShowsItsName()
         {
             Screen.Login("guild_maker", "Maker");
-            Screen.CreateGuild("Wolves");
-
-            Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Transform info = Screen.GuildCreated("Wolves");
             Assert.Equal("Wolves", info.Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>().text);
             Assert.Equal("Maker", info.Find("infoRoot/PresidentName/Text").GetComponent<Text>().text);
         }
@@ -25,18 +23,14 @@ namespace Game.Tests
         public void AnApplicantIsAcceptedAndBothSeeTheMemberList()
         {
             Screen.Login("guild_head", "Head");
-            Screen.CreateGuild("Tigers");
-            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Screen.GuildCreated("Tigers");
 
             // the second account applies from a client of its own (a second launcher); the head sees the application pushed to its list
             OtherPlayer other = new OtherPlayer("guild_applicant", "Applicant", 1);
             ErlArray found = (ErlArray)other.Send("/game/corps/search_by_name", "name", "Tigers").getValue("msg");
             other.Send("/game/corps/request", "cuid", ((ErlArray)found.Value[0]).Value[0].getValueString());
 
-            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 3);
-            Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Exists(a => a.name == "Applicant"));
-            Screen.Click(Screen.Until("SociatyInfoWindow/Panel3/back/BtnAgree", "BtnAgree"));
-            Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Count == 0);
+            Screen.AgreeToTheApplication("Applicant");
             Assert.Contains("corps_agree_request", other.Pushes());
 
             Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
@@ -53,8 +47,7 @@ namespace Game.Tests
         public void ADonationRaisesTheContribution()
         {
             Screen.Login("guild_donor", "Donor");
-            Screen.CreateGuild("Herons");
-            Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Transform info = Screen.GuildCreated("Herons");
 
             Screen.Click(info.Find("BtnLeftRoot/BtnContribution"));
             Transform up = Screen.Until("SociatyContributeWindow/Window#/Panel/RightInfo/UpInfo", "UpInfo");
