@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using YoukiaCore;
 
 /// <summary>
@@ -13,14 +14,24 @@ public class MapViewController : MonoBehaviour
     public static bool is_pull_top;
 
     /// <summary>
-    /// 地图场景（瓦片）：这里没有地图场景，为空
+    /// 地图场景（瓦片）
     /// </summary>
     public MapTileView mapView;
+
+    /// <summary>
+    /// 接收地图上点击、拖动的全屏触摸层
+    /// </summary>
+    public EventTrigger mapTouch;
 
     public MapTopUIPanel topUIPanel;
 
     void Start()
     {
+        mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(Resources.Load<TextAsset>("tilesViewRes/TileData").bytes, Resources.Load<TextAsset>("tilesViewRes/TileInfo").text);
+        mapView.Initialization(mapTouch);
+        mapView.isShieldDrag = () => false;
+        mapView.OnInitOkCallBack = () => mapView.LocateToUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+        mapView.OnClickTileCallBack = (int u, int v) => MapFuncMenuManage.Inst.ShowFuncMenu(u, v);
         MapFuncMenuManage.Inst.Init(mapView);
         topUIPanel.Initialization(mapView);
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingMapClose);
@@ -80,6 +91,14 @@ public class MapViewController : MonoBehaviour
                 JumpMapPoint((int)uv.x, (int)uv.y);
             });
         });
+    }
+
+    void OnDestroy()
+    {
+        if (mapView != null)
+        {
+            Destroy(mapView.gameObject);
+        }
     }
 
     public void UpdateMapArmyDataList(List<MapArmyData> list)

@@ -11,6 +11,11 @@ public partial class Account
     /// The armies out on the map, by formation id (the army's sid)
     /// </summary>
     public readonly Dictionary<int, Army> Armies = new Dictionary<int, Army>();
+
+    /// <summary>
+    /// Marching orders (Res_Pvp) spent by marches, and when the last was
+    /// </summary>
+    public int PvpSpent, PvpSpentAt;
 }
 
 public class Bookmark
@@ -193,7 +198,18 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army (formation gid) marches from the role's city to a resource point to gather it
+    /// The role's marching orders as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change]]; a role has its VIP
+    /// level's TokenLimit, less one a march
+    /// </summary>
+    [UserSection("restore")]
+    static ErlType Restore(Account a)
+    {
+        int most = int.Parse(Tables.Row("Game/VipConfig", "0")["TokenLimit"]);
+        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)));
+    }
+
+    /// <summary>
+    /// An army (formation gid) marches from the role's city to a resource point to gather it, for a marching order
     /// </summary>
     [Request("/game/fight/marching_monster")]
     ErlType MarchToResource(Session s, ErlKVMessage req)
@@ -220,6 +236,8 @@ public partial class GameWorld
         int now = (int)Now();
         Army army = new Army { Gid = gid, State = FormationServerState.March, From = a.CastlePoint, To = point, Start = now, End = now + MarchSeconds(a.CastlePoint, point), ResSid = resSid };
         a.Armies.Add(gid, army);
+        a.PvpSpent++;
+        a.PvpSpentAt = now;
         s.Push("army_state", Array(ArmyInfo(a, army)));
         WhenLegEnds(s, a, army);
         return new ErlAtom(ErlKVMessage.REPLY_OK);

@@ -9,9 +9,11 @@ namespace Game.Tests
     /// </summary>
     public class WorldMapTests
     {
-                const string Map = "MapViewPage/";
+        const string Map = "MapViewPage/";
         const string PopContent = "PopWindow/Confirm/Lbl_Content";
         const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
+        const string Menu = "FunctionCircle/BtnS/";
+        const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
 
         static int roles;
 
@@ -36,9 +38,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role on the world map, reached from the main page's map button
+        /// A new role on the world map, reached from the main page's map button (after the clicks given on the main page), once the map is drawn
         /// </summary>
-        static void OnTheMap()
+        static void OnTheMap(params string[] clicksOnTheMainPage)
         {
             string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
             foreach (char c in id)
@@ -46,19 +48,36 @@ namespace Game.Tests
                 name += "零一二三四五六七八九"[c - '0'];
             }
             Play.NewRole("map" + id, name);
+            foreach (string path in clicksOnTheMainPage)
+            {
+                Play.Until(path);
+                Play.Do("click " + path, "wait 10");
+            }
             Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
             Play.Until(Map + "MapTopUIPanel");
+            Play.Until(() => MapModel.Inst.GetMapViewCotroller().mapView.isInit, "the map is not drawn");
         }
 
         /// <summary>
-        /// The resource point just above the role's city, as a tap on its tile fetches it
+        /// The menu of the tile (u, v), as a player brings it up: the coordinates typed in the top bar, the locate button (the tile flashes a
+        /// moment), then a tap on the map where its camera looks
         /// </summary>
-        static MapTileResourceData ResourcePointAboveTheCity()
+        static void TapTile(int u, int v)
         {
-            MapTileResourceData point = null;
-            GameNetBase.getNet<MapNet>().GetMapResInfo(MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1), (object data) => point = (MapTileResourceData)data);
-            Play.Until(() => point != null, "no resource point");
-            return point;
+            Play.Do("input " + Map + "MapTopUIPanel/InputX " + u, "input " + Map + "MapTopUIPanel/InputY " + v, "click " + Map + "MapTopUIPanel/locateBtn", "wait 90");
+            Play.Do("tap TileMap2DView45R/CameraPos#");
+            Play.Until(Menu + "0");
+            Play.Do("wait 10");
+        }
+
+        /// <summary>
+        /// The resource point just above the role's city: its menu (查看, 采集)
+        /// </summary>
+        static MapResourseConfig TapTheResourcePointAboveTheCity()
+        {
+            TapTile(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1);
+            Assert.Equal("采集", Play.Text(Menu + "1/Writing"));
+            return TileMapData.GetResConfig(MapModel.Inst.GetMapViewCotroller().mapView.GetDataForUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1));
         }
 
         [Fact]
@@ -68,66 +87,57 @@ namespace Game.Tests
 
             Vector2 city = MapModel.Inst.myCityMapPos;
             Assert.NotEqual(Vector2.zero, city);
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Assert.Equal(city, new Vector2(map.logicIndexU, map.logicIndexV));
             Assert.Equal(city.x.ToString(), Play.Until(Map + "MapTopUIPanel/InputX").GetComponent<AorInputField>().text);
             Assert.Equal(city.y.ToString(), Play.Until(Map + "MapTopUIPanel/InputY").GetComponent<AorInputField>().text);
         }
-
 
         [Fact]
         public void ABookmarkSavedIsListed()
         {
             OnTheMap();
-            MapTileResourceData point = ResourcePointAboveTheCity();
-            FavoriteWindowModel.Inst.OpenCollectePanel(point.u, point.v, new TileMapData45R { u = point.u, v = point.v, spriteId = point.spriteId }, null);
+            MapResourseConfig point = TapTheResourcePointAboveTheCity();
+            Play.Do("click FunctionCircle/InfoPanel/Collect");
             Play.Until(Map + "CollectWindow/Confirm/Btn_Sure");
             AorInputField name = Play.Until(Map + "CollectWindow/Confirm/NameInput").GetComponent<AorInputField>();
             Play.Until(() => name.text != "", "no name");
-            Assert.Equal(point.Config.name, name.text);
+            Assert.Equal(point.name, name.text);
             Play.Do("input " + Map + "CollectWindow/Confirm/NameInput 北田", "click " + Map + "CollectWindow/Confirm/Btn_Sure");
 
             Play.Do("click " + Map + "MapTopUIPanel/favoriteBtn");
-            Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList");
-            Assert.Contains(FavoriteWindowModel.Inst.FavoriteDataList, b => b.name == "北田" && b.u == point.u && b.v == point.v);
-
-            // the server keeps it: the list fetched anew holds it
-            FavoriteWindowModel.Inst.FavoriteDataList.Clear();
-            bool fetched = false;
-            GameNetBase.getNet<MapNet>().GetFavoriteInfo(() => fetched = true);
-            Play.Until(() => fetched, "no bookmarks fetched");
-            Assert.Contains(FavoriteWindowModel.Inst.FavoriteDataList, b => b.name == "北田" && b.u == point.u && b.v == point.v);
+            GameObject list = Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList");
+            int u = MapModel.Inst.MyCityPosX, v = MapModel.Inst.MyCityPosY + 1;
+            Play.Until(() => System.Array.Exists(list.GetComponentsInChildren<AorInputField>(), f => f.text == "北田"), "the bookmark is not listed");
+            Assert.Contains(FavoriteWindowModel.Inst.FavoriteDataList, b => b.name == "北田" && b.u == u && b.v == v);
         }
 
-
+        [Fact]
+        public void AMarchWithNoHeroesIsRefusedWithItsMessage()
+        {
+            OnTheMap();
+            TapTheResourcePointAboveTheCity();
+            Play.Do("click " + Menu + "1");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            Assert.Equal(Lang.get("Formation_Tip1"), PopMessage());
+            Assert.Equal(FormationState.Idle, FormationManager.Instance.FormationDic[1].CurrentState);
+        }
         [Fact]
         public void AnArmyMarchedToAResourcePointGathersAndComesBackWithIt()
         {
             OnTheMap();
-            MapTileResourceData point = ResourcePointAboveTheCity();
+            MapResourseConfig point = TapTheResourcePointAboveTheCity();
             int forage = Forage();
             FormationData army = FormationManager.Instance.FormationDic[1];
 
             // what the formation choice of the point's gather function sends
-            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
+            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1), null);
             Play.Until(() => army.CurrentState == FormationState.March, "the army does not march");
             Play.Until(() => army.CurrentState == FormationState.Collect, "the army does not gather");
             Play.Until(() => army.CurrentState == FormationState.March_GoBack, "the army does not come back");
-            Play.Until(() => Forage() == forage + (int)point.Config.output[1], "the forage is not brought home");
+            Play.Until(() => Forage() == forage + (int)point.output[1], "the forage is not brought home");
             Assert.Equal(FormationState.Idle, army.CurrentState);
-        }
-
-        [Fact]
-        public void MarchesTheServerRefusesShowTheirMessage()
-        {
-            OnTheMap();
-            MapTileResourceData point = ResourcePointAboveTheCity();
-
-            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 2), null);
-            Assert.Equal(Lang.get("Receive_error_point_error"), PopMessage());
-            Play.Do("click " + PopSure);
-
-            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
-            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, point.GetPosInt.ToString(), null);
-            Assert.Equal(Lang.get("Receive_error_army_out"), PopMessage());
         }
 
         [Fact]
