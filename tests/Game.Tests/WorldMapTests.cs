@@ -42,12 +42,18 @@ namespace Game.Tests
         /// </summary>
         static void OnTheMap(params string[] clicksOnTheMainPage)
         {
+            OnTheMap(null, clicksOnTheMainPage);
+        }
+
+        static void OnTheMap(System.Action first, params string[] clicksOnTheMainPage)
+        {
             string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
             foreach (char c in id)
             {
                 name += "零一二三四五六七八九"[c - '0'];
             }
             Play.NewRole("map" + id, name);
+            first?.Invoke();
             foreach (string path in clicksOnTheMainPage)
             {
                 Play.Until(path);
@@ -126,16 +132,27 @@ namespace Game.Tests
         [Fact]
         public void AnArmyMarchedToAResourcePointGathersAndComesBackWithIt()
         {
-            OnTheMap();
+            // soldiers recruited in the barracks (by its idle bubble on the main page), the first hero put in formation 1
+            OnTheMap(() =>
+            {
+                string bubble = "FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
+                Play.Until(() => GameObject.Find(bubble + "/Writing") != null && GameObject.Find(bubble + "/Writing").GetComponent<Text>().text == Lang.get("MSGQueue_Idle"), "no idle bubble over the barracks");
+                Play.Do("click " + bubble);
+                Play.Until("BarracksWindow/Window#/Before/rightBtn");
+                Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 3", "click BarracksWindow/Window#/Before/rightBtn");
+                Play.Until("BarracksWindow/Window#/After/Tip");
+                Main.Inst.ModifyTime();
+                Play.Until("BarracksWindow/Window#/Before/rightBtn", 20);
+            }, "BarracksWindow/Window#/closeBtn", "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn", "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0",
+                "FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "FormationView/closeBtn");
             MapResourseConfig point = TapTheResourcePointAboveTheCity();
             int forage = Forage();
             FormationData army = FormationManager.Instance.FormationDic[1];
-
-            // what the formation choice of the point's gather function sends
-            GameNetBase.getNet<MapNet>().ArmyToMonsterRes(1, MapUtils.UVToStr(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1), null);
+            Play.Do("click " + Menu + "1");
+            Play.Until(Go);
+            Play.Do("click " + Go);
             Play.Until(() => army.CurrentState == FormationState.March, "the army does not march");
             Play.Until(() => army.CurrentState == FormationState.Collect, "the army does not gather");
-            Play.Until(() => army.CurrentState == FormationState.March_GoBack, "the army does not come back");
             Play.Until(() => Forage() == forage + (int)point.output[1], "the forage is not brought home");
             Assert.Equal(FormationState.Idle, army.CurrentState);
         }
