@@ -29,7 +29,6 @@ public class MapViewController : MonoBehaviour
     {
         mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(Resources.Load<TextAsset>("tilesViewRes/TileData").bytes, Resources.Load<TextAsset>("tilesViewRes/TileInfo").text);
         mapView.Initialization(mapTouch);
-        mapView.isShieldDrag = () => false;
         mapView.OnInitOkCallBack = () => mapView.LocateToUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
         mapView.OnClickTileCallBack = (int u, int v) => MapFuncMenuManage.Inst.ShowFuncMenu(u, v);
         MapFuncMenuManage.Inst.Init(mapView);
