@@ -11,7 +11,6 @@ namespace Game.Tests
     {
         const string Map = "MapViewPage/";
         const string PopContent = "PopWindow/Confirm/Lbl_Content";
-        const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
         const string Menu = "FunctionCircle/BtnS/";
         const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
 
@@ -129,6 +128,7 @@ namespace Game.Tests
             Assert.Equal(Lang.get("Formation_Tip1"), PopMessage());
             Assert.Equal(FormationState.Idle, FormationManager.Instance.FormationDic[1].CurrentState);
         }
+
         [Fact]
         public void AnArmyMarchedToAResourcePointGathersAndComesBackWithIt()
         {
@@ -157,12 +157,16 @@ namespace Game.Tests
             Assert.Equal(FormationState.Idle, army.CurrentState);
         }
 
+        /// <summary>
+        /// What a town's donate item (MapTownDonateItem) sends: the town's page (MapTownView) opens only for a town that the role's guild holds
+        /// (MapTownModel.IsMineTown), which no new role has, so the test sends it as the item does
+        /// </summary>
         [Fact]
         public void DonationsToATownAreCountedUpToItsLevelsMost()
         {
             OnTheMap();
             MapTownLvConfig level = MapTownModel.Inst.TownDataS[1].GetCurrTownLvConfig();
-            int done = -1, forage = Forage();
+            int done = -1;
             GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => done = n);
             Play.Until(() => done >= 0, "no donation count");
 
