@@ -99,6 +99,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AResourcePointsInfoShowsWhatItGives()
+        {
+            OnTheMap();
+            MapResourseConfig point = TapTheResourcePointAboveTheCity();
+            Play.Do("click " + Menu + "0");
+            Assert.Contains(point.name, Play.Text(Map + "MapResouresInfoWindow/Confirm/Title/Text"));
+            Assert.Equal(point.desc, Play.Text(Map + "MapResouresInfoWindow/Confirm/Panel/IconInfo/ScrollRecet/Info"));
+            Assert.Contains(point.output[1].ToString(), Play.Text(Map + "MapResouresInfoWindow/Confirm/Panel/Output"));
+        }
+
+        [Fact]
         public void ABookmarkSavedIsListed()
         {
             OnTheMap();
