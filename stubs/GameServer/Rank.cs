@@ -58,9 +58,7 @@ public partial class GameWorld
     {
         Dictionary<string, string> role = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
         int star = int.Parse(role["originalStar"]) + c.Star, stage = int.Parse(role["originalStage"]) + c.Stage, mainType = int.Parse(role["mainType"]);
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
-        Dictionary<string, string> level = levels.Find(l => c.Exp < long.Parse(l["Exp"]));
-        int lv = level == null ? levels.Count - 1 : int.Parse(level["id"]);
+        int lv = HeroLv(c);
         List<string> attributes = new List<string>();
         attributes.AddRange(Tables.Rows("Game/Role/RiseStarConfig").FindAll(r => r["star"] == star.ToString() && r["quality"] == role["quality"]).ConvertAll(r => r["Attribute"]));
         Dictionary<string, string> stageRow = Tables.Rows("Game/Role/RiseStageConfig").Find(r => r["stage"] == stage.ToString() && r["mainType"] == mainType.ToString());
