@@ -120,10 +120,12 @@ namespace Game.Tests
             Play.Until(() => name.text != "", "no name");
             Assert.Equal(point.name, name.text);
             Play.Do("input " + Map + "CollectWindow/Confirm/NameInput 北田", "click " + Map + "CollectWindow/Confirm/Btn_Sure");
+            int u = MapModel.Inst.MyCityPosX, v = MapModel.Inst.MyCityPosY + 1;
+            // the list shows what the server's answers added, as a user opens it once the save is answered
+            Play.Until(() => FavoriteWindowModel.Inst.PosInFavorite(u, v), "not saved");
 
             Play.Do("click " + Map + "MapTopUIPanel/favoriteBtn");
             GameObject list = Play.Until(Map + "FavoriteWindow/ListPanel/ScrollList");
-            int u = MapModel.Inst.MyCityPosX, v = MapModel.Inst.MyCityPosY + 1;
             Play.Until(() => System.Array.Exists(list.GetComponentsInChildren<AorInputField>(), f => f.text == "北田"), "the bookmark is not listed");
             Assert.Contains(FavoriteWindowModel.Inst.FavoriteDataList, b => b.name == "北田" && b.u == u && b.v == v);
         }
