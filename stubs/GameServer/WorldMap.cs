@@ -53,6 +53,11 @@ public partial class GameWorld
     const int MarchSecondsPerTile = 1, GatherSeconds = 2;
 
     /// <summary>
+    /// How far around a point the map's near list (/game/point_port/get_extra) reaches, in tiles
+    /// </summary>
+    const int NearTiles = 20;
+
+    /// <summary>
     /// The map's resource points, point -> MapResourseConfig id (point = v * 1000 + u): a row just above the cities, which are
     /// founded at 1, 2, 3 ..., farms (51) and lumber yards (52) by turns
     /// </summary>
@@ -321,6 +326,28 @@ public partial class GameWorld
             }
         }
         return Array(Array(new ErlString(point.ToString()), Array(new ErlInt((int)MapInfoType.resource), new ErlInt((int)resSid), gathering)));
+    }
+
+    /// <summary>
+    /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
+    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]]
+    /// </summary>
+    [Request("/game/point_port/get_extra")]
+    ErlType CitiesNear(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        int point = Int(req, "point");
+        List<ErlType> list = new List<ErlType>();
+        foreach (Account a in accounts.Values)
+        {
+            if (a.HasRole && a.CastlePoint != 0 && Distance(a.CastlePoint, point) <= NearTiles)
+            {
+                list.Add(Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
+                    Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
+                    Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(0))));
+            }
+        }
+        return new ErlArray(list.ToArray());
     }
 
     /// <summary>

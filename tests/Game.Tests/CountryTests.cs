@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -28,6 +29,13 @@ namespace Game.Tests
             Screen.Wait(() => !Screen.Shown("Btn_ChangeCountry"));
             Screen.OpenCourt();
             Assert.Equal(Lang.get("Monarch_Tip_2", "建业", GameUtils.GetCountryName(PlayerCountry.Wu)), Screen.Until("Back/1/Txt_Tip_2", "Txt_Tip_2").GetComponent<Text>().text);
+
+            // on the map, the near list's tab of cities shows the role's city under Wu's flag
+            Screen.ClickOnMap("nearBtn");
+            Screen.ClickTag("NearMapWindow/RightPageTagPref", 2);
+            Screen.Wait(() => Screen.Texts("NearMapWindow/SrollLsit/Grid", "CityInfo/Name").Contains("Mover"), 10, "the role's city is not listed");
+            Transform city = Screen.Until("NearMapWindow/SrollLsit/Grid", "Grid").Cast<Transform>().First(row => row.gameObject.activeSelf && row.Find("CityInfo/Name").GetComponent<Text>().text == "Mover");
+            Assert.Equal(GameUtils.GetCountryFlagSpriteName(PlayerCountry.Wu), city.Find("CityInfo/Flag").GetComponent<AorImage>().sprite.name);
 
             // the server keeps it: logged in again, the role is of Wu
             Screen.LoginAgain("country_mover");
