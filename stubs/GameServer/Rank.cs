@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the rankings (the roles' feats and fight power rankings, all countries).
+// Stand-in for the game's server: the rankings of the roles (feats, fight power, soldiers) and of the guilds (level, members, power).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,32 +6,53 @@ using System.Linq;
 public partial class GameWorld
 {
     /// <summary>
-    /// 排行：[[自己的名次, 昨日名次, 自己的值], [[uid, 名字, 国家, 军团名, 值, 军团旗], ...]]，名次 start_rank 到 end_rank（从 1 起）；
-    /// 武功榜（type 0）按武功、战力榜（type 1，个人·全国·最高战力）按战力从高到低，同值先建角色的在前
+    /// 排行：[[自己(的军团)的名次, 昨日名次, 自己的值], [行, ...]]，名次 start_rank 到 end_rank（从 1 起），值从高到低，同值先建的在前。
+    /// type 是排行窗口三个页签之和（GameUtils.RankTypeSConvertToServerType：个人 0/军团 2 + 全国 0/魏 1/蜀 2/吴 3 + 依据 0/1/2），
+    /// 数值重叠，这里每个数取一种读法，行的形状按客户端的解析（RankModel.IsSociatyType：2、3、4 为军团行，其余为个人行）：
+    /// 0 武功、1 最高战力、5 吴国角色的总兵力；2 军团等级、3 军团势力（军团没有城池，按人数）、4 军团总战力（成员战力之和）；
+    /// 6 吴国军团的势力、7 吴国军团的总战力，按个人行列出各军团的团长
     /// </summary>
     [Request("/game/rank/get_rank")]
     ErlType GetRank(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
         int type = Int(req, "type");
-        if (type != (int)RankPersonalReferType.Feats && type != (int)RankPersonalReferType.MaxFightCapacity)
+        if (type < 0 || type > 7)
         {
             throw new RefusedException("input_error");
         }
-        Func<Account, int> value = type == (int)RankPersonalReferType.Feats ? r => r.Feats : Power;
-        List<Account> roles = new List<Account>();
-        foreach (Account other in accounts.Values)
+        int country = type < 5 ? 0 : 3;
+        if (type == 0 || type == 1 || type == 5)
         {
-            if (other.HasRole)
-            {
-                roles.Add(other);
-            }
+            Func<Account, int> value = type == 0 ? r => r.Feats : type == 1 ? Power : r => r.Soldiers + SoldiersInGarrays(r);
+            List<Account> roles = accounts.Values.Where(r => r.HasRole && (country == 0 || r.Country == country)).OrderBy(r => r.Uid).ToList();
+            return Ranking(roles, value, a, req, r => RoleRow(r, value(r)));
         }
-        roles.Sort((x, y) => value(x) != value(y) ? value(y).CompareTo(value(x)) : x.Uid.CompareTo(y.Uid));
-        int start = Math.Max(Int(req, "start_rank"), 1), end = Math.Min(Int(req, "end_rank"), roles.Count);
-        List<Account> shown = start <= end ? roles.GetRange(start - 1, end - start + 1) : new List<Account>();
-        return Array(Array(new ErlInt(roles.IndexOf(a) + 1), new ErlInt(0), new ErlInt(value(a))),
-            Each(shown, r => Array(Str(r.Uid), Str(r.Name), new ErlInt(r.Country), Str(r.Guild == null ? "" : r.Guild.Name), new ErlInt(value(r)), new ErlInt(r.Guild == null ? 0 : r.Guild.Banner))));
+        Func<Guild, int> guildValue = type == 2 ? g => g.Level : type == 3 || type == 6 ? g => g.Members.Count : g => g.Members.Sum(Power);
+        List<Guild> ranked = guilds.FindAll(g => country == 0 || g.President.Country == country);
+        return Ranking(ranked, guildValue, a.Guild, req, type > 4 ? g => RoleRow(g.President, guildValue(g)) : g => Array(Str(g.Uid), Str(g.Name),
+            new ErlInt(g.President.Country), new ErlInt(g.Banner), new ErlInt(g.Members.Count), new ErlInt(g.Level), new ErlInt(0), Str(g.President.Name), new ErlInt(g.Members.Sum(Power))));
+    }
+
+    /// <summary>
+    /// The items ranked by their value (stable: equal values keep the items' order) as get_rank answers: the place and
+    /// value of the asker's own (0 if not listed), the rows from start_rank to end_rank
+    /// </summary>
+    ErlType Ranking<T>(List<T> items, Func<T, int> value, T mine, ErlKVMessage req, Func<T, ErlType> row)
+    {
+        List<T> ranked = items.OrderByDescending(value).ToList();
+        int start = Math.Max(Int(req, "start_rank"), 1), end = Math.Min(Int(req, "end_rank"), ranked.Count);
+        List<T> shown = start <= end ? ranked.GetRange(start - 1, end - start + 1) : new List<T>();
+        int place = mine == null ? 0 : ranked.IndexOf(mine) + 1;
+        return Array(Array(new ErlInt(place), new ErlInt(0), new ErlInt(place == 0 ? 0 : value(mine))), Each(shown, row));
+    }
+
+    /// <summary>
+    /// 个人行：[uid, 名字, 国家, 军团名, 值, 军团旗]
+    /// </summary>
+    static ErlType RoleRow(Account r, int value)
+    {
+        return Array(Str(r.Uid), Str(r.Name), new ErlInt(r.Country), Str(r.Guild == null ? "" : r.Guild.Name), new ErlInt(value), new ErlInt(r.Guild == null ? 0 : r.Guild.Banner));
     }
 
     /// <summary>

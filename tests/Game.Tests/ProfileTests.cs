@@ -135,14 +135,32 @@ namespace Game.Tests
             Assert.Equal(Lang.get("RankList_My") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + Row(rows, "Strong") + "</color>", Play.Text(rank + "SelfRankInfo"));
         }
 
+        [Fact]
+        public void TheGuildRankingListsAGuildByItsLevel()
+        {
+            Screen.Login("rank_guild" + System.DateTime.Now.Ticks, "Banner");
+            Screen.CreateGuild("Lions");
+            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+
+            string rank = SocialPlay.Open("UpMoveNode/RightTopView/setting/RankListBtn", "RankListWindow");
+            Play.Do("click " + rank + "RightPageTagPref/1/UnSelect");
+            Assert.Equal(Lang.get("RankArmyGroupReferType_LV"), Play.Text(rank + "GridViewNode/SociatyHeader/Title5"));
+            Transform rows = GameObject.Find(rank + "GridViewNode/RankView/RankContent").transform;
+            Play.Until(() => rows.childCount > 0 && Row(rows, "Lions", "FourthWriting") > 0 && Play.Text(rank + "SelfRankInfo").Contains("<color"), "the guild is not listed");
+            int place = Row(rows, "Lions", "FourthWriting");
+            Assert.Equal("Banner", rows.GetChild(place - 1).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("1", rows.GetChild(place - 1).Find("FifthWriting").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal(Lang.get("RankType_ArmyGroup") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + place + "</color>", Play.Text(rank + "SelfRankInfo"));
+        }
+
         /// <summary>
-        /// The place (from 1) of a role's row in the ranking, 0 if it is not listed
+        /// The place (from 1) of a role's row in the ranking (a guild's: by its name's column), 0 if it is not listed
         /// </summary>
-        static int Row(Transform rows, string name)
+        static int Row(Transform rows, string name, string column = "SecondWriting")
         {
             for (int i = 0; i < rows.childCount; i++)
             {
-                if (rows.GetChild(i).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text == name)
+                if (rows.GetChild(i).Find(column).GetComponent<UnityEngine.UI.Text>().text == name)
                 {
                     return i + 1;
                 }
