@@ -153,6 +153,25 @@ namespace Game.Tests
             Assert.Equal(Lang.get("RankType_ArmyGroup") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + place + "</color>", Play.Text(rank + "SelfRankInfo"));
         }
 
+        [Fact]
+        public void TheSettingsAndTheSeasonOpenFromTheirButtons()
+        {
+            SocialPlay.Enter("Settler");
+            string setting = SocialPlay.Open("UpMoveNode/RightTopView/setting/Btn_Setting", "SettingView");
+            Play.Do("click " + setting + "Btn_Music_off");
+            Play.Until(setting + "Btn_Music_on");
+            Play.Do("click " + setting + "Btn_Close");
+            Play.Until(() => GameObject.Find(setting + "Btn_Close") == null, "the settings stay open");
+
+            Play.Do("click " + SocialPlay.Bottom + "DownMoveNode/mapViewBtn");
+            Transform season = Screen.Until("MapTopUIPanel/season", "season");
+            Screen.Click(season);
+            Transform window = Screen.Until("MapViewPage/SeasonWindow", "SeasonWindow");
+            Assert.Equal(season.Find("Text").GetComponent<UnityEngine.UI.Text>().text, SeasonModel.Instance.GetCurSeasonConfig().name);
+            Assert.Equal("<color=#7fb05e>" + SeasonModel.Instance.GetCurSeasonConfig().name + "</color>", window.Find("Info/Season_1/Txt_Name").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("夏", window.Find("Info/Season_2/Txt_Name").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
         /// <summary>
         /// The place (from 1) of a role's row in the ranking (a guild's: by its name's column), 0 if it is not listed
         /// </summary>
