@@ -151,6 +151,12 @@ namespace Game.Tests
             Assert.Equal("Banner", rows.GetChild(place - 1).Find("SecondWriting").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("1", rows.GetChild(place - 1).Find("FifthWriting").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal(Lang.get("RankType_ArmyGroup") + Lang.get("RankList_Rank") + "<color=#7fb05e>" + place + "</color>", Play.Text(rank + "SelfRankInfo"));
+
+            // the guild's row opens its info
+            Screen.Click(rows.GetChild(place - 1));
+            Transform info = Screen.Until("ArmyGroupInfoWindow/InfoRoot", "InfoRoot");
+            Assert.Equal("Lions", info.Find("SociatyName/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("Banner", info.Find("PresidentName/Text").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]
