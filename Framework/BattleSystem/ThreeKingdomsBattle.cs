@@ -120,6 +120,9 @@ namespace BattleSystem
         protected override void OnBattleUpdate()
         {
             Scene.CountTimers(_Update);
+            // the end is told outside the battle's frames, which stop with it: what its listeners start (the result window's loading) runs on the game's time
+            if (_victorCamp >= 0)
+                End();
         }
 
         void _Update()
@@ -148,7 +151,6 @@ namespace BattleSystem
             if (_IsAllDead(Attackers))
             {
                 _victorCamp = 1;
-                End();
             }
             else if (_IsAllDead(wave))
             {
@@ -159,7 +161,6 @@ namespace BattleSystem
                 else
                 {
                     _victorCamp = 0;
-                    End();
                 }
             }
         }

@@ -211,6 +211,7 @@ public partial class GameWorld
         {
             battle.Update();
         }
+        ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
         if (battle.VictorCamp != 0)
         {
             return Array(new ErlInt(1), new ErlString(fight.Seed.ToString()));

@@ -110,6 +110,21 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// A campaign fight's report, recorded when its result is answered (Level.cs): the role attacks the level's army, the
+    /// report type whose detail is the fight alone (GameBattleType.AttackPlayer, BattleReportData.UnilInitData); result 0 won, 1 lost.
+    /// Theme [type, result, [[name, guild, level], [enemy, guild, level]], flourish lost, flourish now]; detail [type, battle data,
+    /// [attacker, [defender], result, [], point, time, []]], a side [uid, name, group, level, country, guild uid, guild, guild icon, point]
+    /// </summary>
+    void ReportFight(Session s, Account a, ErlArray data, string enemy, int victorCamp)
+    {
+        ErlType type = new ErlInt((int)GameBattleType.AttackPlayer), result = new ErlInt(victorCamp == 0 ? 0 : 1);
+        ErlArray theme = Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1)), Array(Str(enemy), Str(""), new ErlInt(0))), Str(0), Str(0));
+        ErlArray attacker = Array(Str(a.Uid), Str(a.Name), Str(0), Str(1), Str(a.Country), Str(0), Str(""), Str(0), Str(a.CastlePoint));
+        ErlArray defender = Array(Str(0), Str(enemy), Str(0), Str(0), Str(0), Str(0), Str(""), Str(0), Str(0));
+        AddBattleReport(s, a, a.Name, theme, Array(type, data, Array(attacker, Array(defender), result, Array(), Str(a.CastlePoint), Str(Now()), Array())));
+    }
+
+    /// <summary>
     /// The reports newer than max: [[mail, detail], ...]
     /// </summary>
     [Request("/game/battle_report/get_reports")]

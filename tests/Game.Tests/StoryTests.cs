@@ -15,11 +15,11 @@ namespace Game.Tests
         const string Solo = "TS_BattlePage/Content/BattleSoloView";
 
         /// <summary>
-        /// What the formation choice of LevelDetailWindow.FightBtn does with formation 1: the fight request, then the battle page behind the loading window
+        /// What the formation choice (SelectFormationWindow, opened by LevelDetailWindow.FightBtn) does with formation 1: the fight
+        /// request, then the battle page behind the loading window; a new role's formation has no soldiers to be chosen yet
         /// </summary>
         static void Fight(long levelId)
         {
-            LevelModel.Instance.CurrentLevelItemData = LevelModel.Instance.GetLevelItemData(levelId);
             GameNetBase.getNet<FightNet>().PveFight(1, (int)levelId, array =>
             {
                 YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
@@ -73,23 +73,23 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role fighting a level as soon as its country is chosen (the battle page is not yet reached from the main page)
+        /// A new role on the main page opens the campaign (FbButton), clicks the level on the level page, then fights it with formation 1
         /// </summary>
-        static void NewRoleFights(string account, long levelId)
+        static void FightFromTheMainPage(string account, long levelId)
         {
-            Play.Start();
-            Play.Do("input TS_LoginPage/InputID " + account, "click TS_LoginPage/LoginnButton");
-            Play.Until("RoleSelectPage/Bottom/Btn_Sure");
-            Play.Do("wait 30", "input RoleSelectPage/Bottom/InputField " + account, "click RoleSelectPage/Bottom/Btn_Sure");
-            Play.Until("RoleCreatePage/okBtn");
-            Play.Do("wait 30", "click RoleCreatePage/Country1", "click RoleCreatePage/okBtn", "wait 60");
+            Play.NewRole(account, account, 1);
+            Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
+            Play.Do("click TS_MainButtomView/RightView/FbButton");
+            Play.Until("LevelView/fbdi/lastRoot/levelRoot/" + levelId + "/icon");
+            Play.Do("click LevelView/fbdi/lastRoot/levelRoot/" + levelId + "/icon");
+            Play.Until("LevelDetailWindow/Window#/FightBtn");
             Fight(levelId);
         }
 
         [Fact]
         public void AStoryDialogueShowsBeforeTheCampaignBattleThatTriggersIt()
         {
-            NewRoleFights("story20", 1);
+            FightFromTheMainPage("story20", 1);
             Assert.Equal("黄巾贼众来势汹汹，诸位随我迎敌！", Play.Until(Chat + "/TextBack/Text/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
             Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
             Assert.Equal("末将领命！", Play.Text(Chat + "/TextBack/Text/Text"));
@@ -101,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void ADuelInsideABattleIsDecidedByTheSimulation()
         {
-            NewRoleFights("story18", 4);
+            FightFromTheMainPage("story18", 4);
             BattleManager bm = null;
             Play.Until(() => (bm = YKApplication.Instance.GetManager<BattleManager>()) != null && bm.Battle != null, "no battle");
             bool? simulated = null;
@@ -116,6 +116,36 @@ namespace Game.Tests
             Assert.Equal(simulated.Value, GameObject.Find(Solo + "/Result/Top/win") != null);
             Assert.Equal(!simulated.Value, GameObject.Find(Solo + "/Result/Top/lose") != null);
             Assert.False(bm.Pause);
+        }
+
+        const string Over = "TS_BattlePage/GameOverView/Window#/";
+
+        [Fact]
+        public void ABattleReportOpenedAfterAFightReplaysToTheSameWinner()
+        {
+            FightFromTheMainPage("story19r", 2);
+            Play.Until(Over + "BtnRoot/closeBtn", 60);
+            int winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
+            Play.Do("click " + Over + "BtnRoot/closeBtn");
+            Play.Until("LevelView/TopRight/closeBtn", 20);
+            Play.Do("click LevelView/TopRight/closeBtn");
+
+            // the server's report of the fight, in the mail's report list
+            string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
+            Play.Do("click " + mail + "Tab/RightPageTagPref/0/UnSelect");
+            Play.Until(mail + "Scroll/Grid/0");
+            Play.Do("click " + mail + "Scroll/Grid/0");
+            string report = SocialPlay.Window("BattleReportView") + "Window#/Panel/BattleReport/";
+            Assert.Equal("广宗之战", Play.Text(report + "root/Right/Role/name"));
+
+            // its replay: the battle page plays the report's battle again, to the same end
+            Play.Do("click " + report + "BtnGrid/BtnReview");
+            BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
+            ThreeKingdomsBattle replay = null;
+            Play.Until(() => (replay = SGGame.IsBattleReport ? bm.Battle : replay) != null && replay.IsEnd, "the replay did not end", 60);
+            Assert.Equal(winner, replay.VictorCamp);
+            // a level's replay has no result window (GameOverView closes at once for a level battle without a result): back to the levels
+            Play.Until("LevelView/TopRight/closeBtn", 20);
         }
 
         [Fact]
