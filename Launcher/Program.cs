@@ -19,7 +19,8 @@ namespace Launcher
     ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
     ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
-    /// A few frames run at the start and after each command.
+    /// A few frames run at the start and after each command. The argument "teach" turns on the scene's teaching switch
+    /// (Main.IsShowTeach, a value that the scene sets; off without it): a role logging in goes through the tutorial.
     /// </summary>
     public static class Program
     {
@@ -48,7 +49,7 @@ namespace Launcher
             reader.IsBackground = true;
             reader.Start();
 
-            StartScene(mainType);
+            StartScene(mainType, Array.IndexOf(args, "teach") >= 0);
             EngineLoop.Run(FramesAfterCommand);
             Stopwatch clock = Stopwatch.StartNew();
             long frames = 0;
@@ -83,10 +84,11 @@ namespace Launcher
         /// <summary>
         /// The first scene: the platform SDK's object and the root "Main" with the game's Main component
         /// </summary>
-        public static void StartScene(Type mainType)
+        public static void StartScene(Type mainType, bool teach = false)
         {
             new GameObject("AndroidSDKManager").AddComponent<SDKManager>();
-            new GameObject("Main").AddComponent(mainType);
+            Component main = new GameObject("Main").AddComponent(mainType);
+            mainType.GetField("IsShowTeach").SetValue(main, teach);
         }
 
         public static void Execute(string command)

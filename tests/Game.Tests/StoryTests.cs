@@ -33,7 +33,7 @@ namespace Game.Tests
         const string Talk = "Layer1/GuideTalkView";
 
         /// <summary>
-        /// The player comes back with the scene's teaching switch (Main.IsShowTeach) on: logs out, then in again to the main page
+        /// The player comes back with the scene's teaching switch (Main.IsShowTeach) on, as the launcher started with "teach" sets it: logs out, then in again
         /// </summary>
         static void ComeBackTaught(string account)
         {
