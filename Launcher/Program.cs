@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
@@ -17,6 +18,7 @@ namespace Launcher
     ///   show              the active UI, one line per active node: path, text/image/toggle/slider/input
     ///   click PATH        a touch on that node (pointer enter, down, up, click, exit)
     ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
+    ///   tap PATH          a touch on the screen where the camera shows that scene object (a building of the city ...)
     ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
     /// A few frames run at the start and after each command. The argument "teach" turns on the scene's teaching switch
@@ -112,6 +114,9 @@ namespace Launcher
                 case "click":
                     WithNode(parts, 2, Click);
                     break;
+                case "tap":
+                    WithNode(parts, 2, Tap);
+                    break;
                 case "input":
                     WithNode(parts, 2, go => TypeInto(go, parts.Length > 2 ? parts[2] : ""));
                     break;
@@ -134,13 +139,42 @@ namespace Launcher
 
         static void WithNode(string[] parts, int count, Action<GameObject> action)
         {
-            GameObject go = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
+            GameObject go = parts.Length > 1 ? Node(parts[1]) : null;
             if (go == null)
             {
                 Console.WriteLine("no active node " + (parts.Length > 1 ? parts[1] : ""));
                 return;
             }
             action(go);
+        }
+
+        /// <summary>
+        /// The active node at the path; a name written name[N] is the N-th (from 0) active child of that name, as `show` lists
+        /// children of the same name (a list's items, tabs made from one template)
+        /// </summary>
+        public static GameObject Node(string path)
+        {
+            int open = path.IndexOf('['), close = path.IndexOf(']', open + 1), slash = path.LastIndexOf('/', Math.Max(open, 0));
+            if (open < 0 || close < 0 || slash < 0)
+            {
+                return GameObject.Find(path);
+            }
+            GameObject parent = GameObject.Find(path.Substring(0, slash));
+            string name = path.Substring(slash + 1, open - slash - 1), rest = path.Substring(close + 1).TrimStart('/');
+            int index;
+            if (parent == null || !int.TryParse(path.Substring(open + 1, close - open - 1), out index))
+            {
+                return null;
+            }
+            foreach (Transform child in parent.transform)
+            {
+                if (child.gameObject.activeSelf && child.name == name && index-- == 0)
+                {
+                    Transform node = rest.Length == 0 ? child : child.Find(rest);
+                    return node != null && node.gameObject.activeInHierarchy ? node.gameObject : null;
+                }
+            }
+            return null;
         }
 
         static void Show(Transform t, string path)
@@ -190,10 +224,14 @@ namespace Launcher
             {
                 Console.WriteLine(line);
             }
+            Dictionary<string, int> named = new Dictionary<string, int>();
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);
-                Show(child, path + "/" + child.name);
+                int before;
+                named.TryGetValue(child.name, out before);
+                named[child.name] = before + (child.gameObject.activeSelf ? 1 : 0);
+                Show(child, path + "/" + child.name + (before > 0 ? "[" + before + "]" : ""));
             }
         }
 
@@ -216,6 +254,37 @@ namespace Launcher
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// A touch at the screen point where the camera of the object's scene shows it. The stand-in lays out no UI to hit-test,
+        /// so the input module raises down and up on the topmost active UI node that takes pointer events and stretches over
+        /// its whole parent (the scene's touch surface, or a window that covers it), as Unity does for a touch there.
+        /// </summary>
+        static void Tap(GameObject go)
+        {
+            Camera cam = go.transform.root.GetComponentInChildren<Camera>() ?? Camera.main;
+            Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+            GameObject target = null;
+            int order = int.MinValue;
+            foreach (RectTransform rect in UnityEngine.Object.FindObjectsOfType<RectTransform>())
+            {
+                Canvas canvas = rect.GetComponentInParent<Canvas>();
+                int sorting = canvas != null ? canvas.sortingOrder : 0;
+                if (rect.gameObject.activeInHierarchy && rect.anchorMin == Vector2.zero && rect.anchorMax == Vector2.one && rect.GetComponent<IPointerUpHandler>() != null && sorting >= order)
+                {
+                    target = rect.gameObject;
+                    order = sorting;
+                }
+            }
+            if (target == null)
+            {
+                Console.WriteLine("nothing takes a touch at " + p);
+                return;
+            }
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = target, pointerPress = target };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         }
 
         static void TypeInto(GameObject go, string text)

@@ -398,7 +398,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；回复 ok
+    /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；
+    /// 上阵的武将带上兵营的空闲兵，至多到它的带兵上限（同客户端 FormationData.AddRole）；回复 ok
     /// </summary>
     [Request("/game/garray_port/change_card")]
     ErlType ChangeCard(Session s, ErlKVMessage req)
@@ -409,7 +410,7 @@ public partial class GameWorld
         string uid = Text(req, "card_uid");
         if (uid == "0")
         {
-            position[0] = position[1] = 0;
+            Leave(a, position);
             return new ErlString("ok");
         }
         Card card = Find(a.Cards, uid, c => c.Uid);
@@ -422,12 +423,33 @@ public partial class GameWorld
         {
             if (other[0] == card.Uid)
             {
-                other[0] = other[1] = 0;
+                Leave(a, other);
             }
         }
+        Leave(a, position);
         position[0] = card.Uid;
-        position[1] = 0;
+        position[1] = System.Math.Min(a.Soldiers, MaxSoldiers(card));
+        a.Soldiers -= (int)position[1];
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 武将的带兵上限：RoleConfig 的初始带兵数加每级成长（万分数）；装备等的加成这里不计
+    /// </summary>
+    static long MaxSoldiers(Card c)
+    {
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
+        return (long.Parse(config["originalMaxSoldierCount"]) + (HeroLv(c) - 1) * long.Parse(config["MaxSoldierCountGrowUpValue"])) / 10000;
+    }
+
+    /// <summary>
+    /// 武将的等级：经验未到的第一个 RoleExpConfig 等级（同客户端 GameUtils.ExpToLv）
+    /// </summary>
+    static int HeroLv(Card c)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows("Game/Role/RoleExpConfig");
+        Dictionary<string, string> level = levels.Find(l => c.Exp < long.Parse(l["Exp"]));
+        return level == null ? levels.Count - 1 : int.Parse(level["id"]);
     }
 
     /// <summary>
@@ -465,7 +487,32 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 设一队各武将的带兵数（uid_nums：uid,兵数,兵器,兵器数, ...）；回复 ok
+    /// 武将下阵：带的兵回兵营成为空闲兵
+    /// </summary>
+    static void Leave(Account a, long[] position)
+    {
+        a.Soldiers += (int)position[1];
+        position[0] = position[1] = 0;
+    }
+
+    /// <summary>
+    /// 各编队武将带的兵数之和（兵营的上阵兵）
+    /// </summary>
+    static int SoldiersInGarrays(Account a)
+    {
+        int count = 0;
+        foreach (Garray garray in a.Garrays.Values)
+        {
+            foreach (long[] position in garray.Positions)
+            {
+                count += (int)position[1];
+            }
+        }
+        return count;
+    }
+
+    /// <summary>
+    /// 设一队各武将的带兵数（uid_nums：uid,兵数,兵器,兵器数, ...），多带的兵取自兵营的空闲兵，少带的回兵营；空闲兵不够时拒绝；回复 ok
     /// </summary>
     [Request("/game/garray_port/set_soldiers")]
     ErlType SetSoldiers(Session s, ErlKVMessage req)
@@ -473,15 +520,27 @@ public partial class GameWorld
         Account a = Role(s);
         long[][] positions = Garray(a, Int(req, "gid")).Positions;
         string[] values = Text(req, "uid_nums").Split(',');
+        Dictionary<long[], long> counts = new Dictionary<long[], long>();
+        long more = 0;
         for (int i = 0; i + 1 < values.Length; i += 4)
         {
             foreach (long[] position in positions)
             {
                 if (position[0].ToString() == values[i])
                 {
-                    position[1] = long.Parse(values[i + 1]);
+                    counts[position] = long.Parse(values[i + 1]);
+                    more += counts[position] - position[1];
                 }
             }
+        }
+        if (more > a.Soldiers)
+        {
+            throw new RefusedException("soldier_not_enough");
+        }
+        a.Soldiers -= (int)more;
+        foreach (KeyValuePair<long[], long> count in counts)
+        {
+            count.Key[1] = count.Value;
         }
         return new ErlString("ok");
     }
