@@ -16,11 +16,11 @@ namespace Game.Tests
     {
         const string Stage = "__AorUISystem/AorUICanvas#/AorUIStage#/";
         const string Level = Stage + "MainLayer/LevelView/";
-        const string Detail = Level + "LevelDetailWindow/Window#/";
-        const string Choice = "SelectFormationWindow_Info/Op/Self/";
+        internal const string Detail = Level + "LevelDetailWindow/Window#/";
+        internal const string Choice = "SelectFormationWindow_Info/Op/Self/";
         const string Pop = Stage + "Layer1/PopWindow/Confirm/";
 
-        static void Click(string path)
+        internal static void Click(string path)
         {
             Play.Until(path);
             Play.Do("click " + path);
@@ -30,7 +30,7 @@ namespace Game.Tests
         /// A new role recruits soldiers at once in the barracks (the bubble over the idle barracks), opens the campaign from the main
         /// page and the level's detail on the level page
         /// </summary>
-        static void LevelDetail(string account, int soldiers, long level)
+        internal static void LevelDetail(string account, int soldiers, long level)
         {
             Play.NewRole(account, account);
             Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
@@ -47,7 +47,7 @@ namespace Game.Tests
         /// <summary>
         /// On the formation choice, the first hero goes into formation 1 through its edit page
         /// </summary>
-        static void HeroIntoTheFormation()
+        internal static void HeroIntoTheFormation()
         {
             Click(Choice + "Btn_Edit");
             Click("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");

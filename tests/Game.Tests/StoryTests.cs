@@ -2,7 +2,6 @@ using BattleSystem;
 using UnityEngine;
 using Xunit;
 using YoukiaUnity.App;
-using YoukiaUnity.Stage;
 
 namespace Game.Tests
 {
@@ -13,22 +12,6 @@ namespace Game.Tests
     {
         const string Chat = "Layer1/GameStoryChatWindow/Window#";
         const string Solo = "TS_BattlePage/Content/BattleSoloView";
-
-        /// <summary>
-        /// What the formation choice (SelectFormationWindow, opened by LevelDetailWindow.FightBtn) does with formation 1: the fight
-        /// request, then the battle page behind the loading window; a new role's formation has no soldiers to be chosen yet
-        /// </summary>
-        static void Fight(long levelId)
-        {
-            GameNetBase.getNet<FightNet>().PveFight(1, (int)levelId, array =>
-            {
-                YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
-                {
-                    SGGame.BattleDataErlArray = array;
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage);
-                }, 0, eSceneType.PVE);
-            });
-        }
 
         const string Talk = "Layer1/GuideTalkView";
 
@@ -73,17 +56,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role on the main page opens the campaign (FbButton), clicks the level on the level page, then fights it with formation 1
+        /// A new role recruits soldiers, opens the level from the main page and fights it with its first hero in formation 1
         /// </summary>
         static void FightFromTheMainPage(string account, long levelId)
         {
-            Play.NewRole(account, account, 1);
-            Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
-            Play.Do("click TS_MainButtomView/RightView/FbButton");
-            Play.Until("LevelView/fbdi/lastRoot/levelRoot/" + levelId + "/icon");
-            Play.Do("click LevelView/fbdi/lastRoot/levelRoot/" + levelId + "/icon");
-            Play.Until("LevelDetailWindow/Window#/FightBtn");
-            Fight(levelId);
+            CampaignTests.LevelDetail(account, 10, levelId);
+            CampaignTests.Click(CampaignTests.Detail + "FightBtn");
+            CampaignTests.HeroIntoTheFormation();
+            CampaignTests.Click(CampaignTests.Choice + "Btn_Go");
         }
 
         [Fact]
