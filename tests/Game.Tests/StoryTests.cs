@@ -100,22 +100,30 @@ namespace Game.Tests
 
         const string Over = "TS_BattlePage/GameOverView/Window#/";
 
-        [Fact]
-        public void ABattleReportOpenedAfterAFightReplaysToTheSameWinner()
+        /// <summary>
+        /// A role fights level 2 from the main page, goes back to the main page and opens the fight's report from the mail's report list;
+        /// the winner of the fight and the path of the report window
+        /// </summary>
+        static string FightAndOpenItsReport(string account, out int winner)
         {
-            FightFromTheMainPage("story19r", 2);
+            FightFromTheMainPage(account, 2);
             Play.Until(Over + "BtnRoot/closeBtn", 60);
-            int winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
+            winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
             Play.Do("click " + Over + "BtnRoot/closeBtn");
             Play.Until("LevelView/TopRight/closeBtn", 20);
             Play.Do("click LevelView/TopRight/closeBtn");
-
-            // the server's report of the fight, in the mail's report list
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
             Play.Do("click " + mail + "Tab/RightPageTagPref/0/UnSelect");
             Play.Until(mail + "Scroll/Grid/0");
             Play.Do("click " + mail + "Scroll/Grid/0");
-            string report = SocialPlay.Window("BattleReportView") + "Window#/Panel/BattleReport/";
+            return SocialPlay.Window("BattleReportView") + "Window#/";
+        }
+
+        [Fact]
+        public void ABattleReportOpenedAfterAFightReplaysToTheSameWinner()
+        {
+            int winner;
+            string report = FightAndOpenItsReport("story19r", out winner) + "Panel/BattleReport/";
             Assert.Equal("广宗之战", Play.Text(report + "root/Right/Role/name"));
 
             // its replay: the battle page plays the report's battle again, to the same end
@@ -129,12 +137,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AReportSharedInChatThatTheServerDoesNotHaveIsRefusedWithItsMessage()
+        public void AReportSharedInChatOpensFromItsLine()
         {
-            Play.NewRole("story19", "战报员");
-            ChatModel.Instance.ShowBattleReport("1", 99);
-            Assert.Equal(Lang.get("Receive_error_no_report"), Play.Text("Layer1/PopWindow/Confirm/Lbl_Content"));
-            Assert.Null(GameObject.Find("BattleReportView"));
+            string report = FightAndOpenItsReport("story19s", out _);
+            Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnShare");
+            Play.Do("click " + SocialPlay.Window("BattleReportShareWindow") + "Btn_Share");
+            Play.Do("click " + report + "UIFrameRoot/BattleReportBackRoot/closeBtn", "click MailView/Window#/closeBtn");
+
+            // the world channel's line of the report opens it
+            string chat = SocialPlay.Open("MainGameChat/spr", "ChatView");
+            GameObject line = null;
+            Play.Until(() => (line = System.Array.Find(GameObject.Find(chat + "Msg/ScrollView/Panel").GetComponentsInChildren<Transform>(), t => t.name == "Img_Report")?.gameObject) != null, "no report line");
+            Play.Do("click " + chat + "Msg/ScrollView/Panel/" + line.transform.parent.parent.parent.parent.name + "/Self/Content/Txt_Content/Img_Report");
+            Assert.Equal("广宗之战", Play.Text(SocialPlay.Window("BattleReportView") + "Window#/Panel/BattleReport/root/Right/Role/name"));
         }
     }
 }
