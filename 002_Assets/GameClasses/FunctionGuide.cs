@@ -437,7 +437,8 @@ public class FunctionGuide
         }
         ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.SociatySystemView, (AorSwitchableUI window) =>
         {
-            YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.OpenSociatyTechView);
+            // 势力界面在启动（Initialization）时才监听打开科技的事件：下一帧再发
+            TimerManager.AddTimer(0, () => YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.OpenSociatyTechView), true);
         });
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: guilds (军团, /game/corps/*): create, apply and accept, members, donations, the pushes to the members.
+// Stand-in for the game's server: guilds (军团, /game/corps/*): create, apply and accept, members, donations, tech, the pushes to the members.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +16,10 @@ public partial class Account
     /// </summary>
     public Dictionary<int, int> GuildDonations = new Dictionary<int, int>();
     /// <summary>
+    /// 今日科技捐献次数
+    /// </summary>
+    public int GuildTechTimes;
+    /// <summary>
     /// The connection that the account last spoke on: where its pushes go
     /// </summary>
     public Session Session;
@@ -31,6 +35,10 @@ public class Guild
     public string PublicNotice = "";
     public readonly List<Account> Members = new List<Account>();
     public readonly List<Account> Requests = new List<Account>();
+    /// <summary>
+    /// 科技的经验，按 SociatySystemTecConfig 的 id
+    /// </summary>
+    public readonly Dictionary<long, int> TechExp = new Dictionary<long, int>();
 
     public Account President
     {
@@ -455,6 +463,79 @@ public partial class GameWorld
         a.GuildDonations.TryGetValue(ResMoney, out money);
         a.GuildDonations.TryGetValue(ResRmb, out rmb);
         return Array(new ErlInt(money), new ErlInt(rmb));
+    }
+
+    /// <summary>
+    /// 军团科技：[[[sid, 经验]...], 今日科技捐献次数]
+    /// </summary>
+    [Request("/game/corps/get_skill")]
+    ErlType GuildSkills(Session s, ErlKVMessage req)
+    {
+        Guild g = MyGuild(s);
+        return Array(Each(new List<KeyValuePair<long, int>>(g.TechExp), t => Array(Str(t.Key), new ErlInt(t.Value))),
+            new ErlInt(Member(s).GuildTechTimes));
+    }
+
+    /// <summary>
+    /// 科技捐献 (type 0-3 粮草、木材、矿石、精铁, 4 元宝)：花本级的 CostResource/CostRMB，科技得经验，自己得贡献；
+    /// 科技升级时军团得经验，其他成员收到 corps_skill_up [sid, 经验]、corps_exp。回 [sid, 经验]
+    /// </summary>
+    [Request("/game/corps/skill_up")]
+    ErlType GuildSkillUp(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = MyGuild(s);
+        Dictionary<string, string> row = Tables.Row("Game/SociatySystem/SociatySystemTecConfig", Text(req, "sid"));
+        int type = Int(req, "type");
+        if (row == null || type < 0 || type > 4)
+        {
+            throw new RefusedException("input_error");
+        }
+        long sid = long.Parse(row["id"]);
+        int exp;
+        g.TechExp.TryGetValue(sid, out exp);
+        int level = TechLevel(row, exp);
+        if (level >= int.Parse(row["MaxLevel"]) || g.Level < Column(row["LevelLimit"], level))
+        {
+            throw new RefusedException("corps_level_limit");
+        }
+        bool rmb = type == 4;
+        Spend(a, rmb ? ResType.Res_Rmb : ResType.Res_Forage + type, Column(row[rmb ? "CostRMB" : "CostResource"], level));
+        exp += Column(row[rmb ? "getExpByRMB" : "getExpByResource"], level);
+        g.TechExp[sid] = exp;
+        a.GuildContribution += Column(row[rmb ? "getContributionByRMB" : "getContributionByResource"], level);
+        a.GuildTechTimes++;
+        int newLevel = TechLevel(row, exp);
+        if (newLevel != level)
+        {
+            g.Exp += Column(row["sociatyExp"], newLevel - 1);
+            foreach (Account m in g.Members)
+            {
+                if (m != a)
+                {
+                    PushTo(m, "corps_skill_up", Array(Str(sid), new ErlInt(exp)));
+                    PushTo(m, "corps_exp", new ErlInt(g.Exp));
+                }
+            }
+        }
+        return Array(Str(sid), new ErlInt(exp));
+    }
+
+    /// <summary>
+    /// 科技等级：经验达到的 exp 列项数，同客户端 SociatyTecData.CurrentLevel
+    /// </summary>
+    static int TechLevel(Dictionary<string, string> row, int exp)
+    {
+        int level = 0;
+        foreach (string need in row["exp"].Split('+'))
+        {
+            if (exp < int.Parse(need))
+            {
+                break;
+            }
+            level++;
+        }
+        return level;
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Guilds (issue 13): from the main page's guild button, a guild is made, a second player applies and is accepted,
-    /// members are listed, donations raise the contribution; refused requests show their message
+    /// members are listed, donations raise the contribution, a tech is researched; refused requests show their message
     /// </summary>
     public class GuildTests
     {
@@ -56,6 +56,47 @@ namespace Game.Tests
 
             Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
             Assert.Equal(new[] { "10" }, Screen.Texts("Panel1/ScrollList/Panel", "contribution"));
+        }
+
+        [Fact]
+        public void AGuildTechIsResearchedFromItsTask()
+        {
+            Screen.Login("guild_scholar", "Scholar");
+            Screen.GuildCreated("Owls");
+            Screen.Click(Screen.Until("SociatySystemView/closeBtn", "closeBtn"));
+
+            // forage ticked and given twice: the first tech (level 0 of 2, 20 exp to level 1) reaches level 1
+            Transform info = OpenTech();
+            Assert.Equal("0/20", info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text);
+            Screen.Click(info.Find("panelResource/Grid/0/hookBack"));
+            Screen.Click(info.Find("BtnResource"));
+            Screen.Wait(() => info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text == "10/20");
+            Screen.Click(info.Find("BtnResource"));
+            Screen.Wait(() => info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text == "0/40");
+
+            // the guild keeps it: logged in again, the tech shows its level and exp
+            Screen.LoginAgain("guild_scholar");
+            info = OpenTech();
+            Assert.Equal("0/40", info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text);
+            Assert.Equal(new[] { "1/2", "0/2" }, Screen.Texts("SociatyTecWindow/Window#/Panel/ScrollRect/Grid", "btn/num"));
+        }
+
+        /// <summary>
+        /// The main page's tasks: the guild tech task's go button opens the guild with its tech window
+        /// </summary>
+        static Transform OpenTech()
+        {
+            Play.Do("click TS_MainButtomView/RightView/QuestBtn");
+            Transform tasks = Screen.Until("TaskWindow/TaskPanel/TaskShowNode/ScrollList/Content", "Content");
+            foreach (Transform task in tasks)
+            {
+                if (task.gameObject.activeSelf && task.Find("Title/Writing").GetComponent<Text>().text == "势力科技")
+                {
+                    Screen.Click(task);
+                }
+            }
+            Screen.Click(Screen.Until("TaskWindow/AwardPanel/GoToBtn", "GoToBtn"));
+            return Screen.Until("SociatyTecWindow/Window#/Panel/ShowInfoBg", "ShowInfoBg");
         }
 
         [Fact]

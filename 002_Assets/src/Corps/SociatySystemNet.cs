@@ -1112,6 +1112,20 @@ public class SociatySystemNet : GameNetBase{
     [Obsolete]
     public void TecGetSkill(CallBack<ErlArray> callback)
     {
+        ErlKVMessage message = new ErlKVMessage("/game/corps/get_skill");
+        Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
+		{
+			if(state != ReceiveFunState.ok)
+			{
+				return;
+			}
+			ErlKVMessage msg = obj as ErlKVMessage;
+			GameUtils.PrintCmdInfo(msg);
+			if(callback != null)
+			{
+                callback(msg.getValue("msg") as ErlArray);
+			}
+		}, SendType.block);
     }
 
     /// <summary>
@@ -1123,6 +1137,22 @@ public class SociatySystemNet : GameNetBase{
     [Obsolete]
     public void TecUpSkill(int sid, int type, CallBack callback)
     {
+        ErlKVMessage message = new ErlKVMessage("/game/corps/skill_up");
+        message.addValue("sid", new ErlInt(sid));
+        message.addValue("type", new ErlInt(type));
+        Access(message, delegate(Connect conn, object obj, ReceiveFunState state)
+		{
+			if(state != ReceiveFunState.ok)
+			{
+				return;
+			}
+			ErlKVMessage msg = obj as ErlKVMessage;
+			GameUtils.PrintCmdInfo(msg);
+			if(callback != null)
+			{
+				callback();
+			}
+		}, SendType.block);
     }
 
     [Obsolete]
