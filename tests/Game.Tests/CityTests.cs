@@ -190,5 +190,47 @@ namespace Game.Tests
             Play.Until(() => Shows(Lang.get("Technology_NeedLvTip", 2)), "no message");
             Assert.Equal(0L, TechnologyModel.Instance.CurUpgradeTechId);
         }
+
+        /// <summary>
+        /// Soldiers taken from a hero in the formation's soldier window go back to the barracks' idle soldiers (kept by the server:
+        /// they are there after logging in again); a hero given more than the idle soldiers gets only these
+        /// </summary>
+        [Fact]
+        public void SoldiersTakenFromAHeroGoBackToTheIdleOnesAndNoMoreThanTheseGoToHim()
+        {
+            const string Allocate = "AllocateSoldierCountWindow/Window#/";
+            const string Hero = Allocate + "Panel/grid/AllocateSoldierItem/soldierCount";
+            string name = "soldiers" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Play.Do("click BarracksWindow/Window#/closeBtn", "click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Play.Do("click FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "wait 10", "click FormationView/BtnAllocate");
+            Play.Until(Hero);
+            Assert.Equal("10", Play.Until(Hero).GetComponent<InputField>().text);
+            Play.Do("input " + Hero + " 4");
+            Assert.Equal("6", Play.Text(Allocate + "soldierCount/Text"));
+            Play.Do("click " + Allocate + "BtnOK");
+            Play.Until(() => GameObject.Find("AllocateSoldierCountWindow") == null, "the soldier window stays");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            Play.Until("FormationView/BtnAllocate");
+            Play.Do("click FormationView/BtnAllocate");
+            Assert.Equal("4", Play.Until(Hero).GetComponent<InputField>().text);
+            Assert.Equal("6", Play.Text(Allocate + "soldierCount/Text"));
+            Play.Do("input " + Hero + " 999");
+            Assert.Equal("10", Play.Until(Hero).GetComponent<InputField>().text);
+            Assert.Equal("0", Play.Text(Allocate + "soldierCount/Text"));
+        }
     }
 }

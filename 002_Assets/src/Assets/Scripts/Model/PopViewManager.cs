@@ -528,8 +528,8 @@ public class PopViewManager : ModelBase
                         {
                             m_bIsFloating = false;
                             ShowFloatView();
-                        });
-                });
+                        }, true);
+                }, true);
         }
     }
     
