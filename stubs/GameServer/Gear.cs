@@ -583,6 +583,49 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 一键补兵（is_add_soldiers 1）：一队武将带的兵与兵营的空闲兵合起来，按阵位先每人一个，再依次补到带兵上限（同客户端
+    /// FormationData.AutoAllocateSoldier）；这里没有兵器（is_add_weapon 不计）。回复 [gid, 各阵位 [uid, 兵数], 空闲兵, 上阵兵,
+    /// 各阵位兵器 [sid, 数], 兵器库]
+    /// </summary>
+    [Request("/game/garray_port/set_soldiers_one_key")]
+    ErlType SetSoldiersOneKey(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int gid = Int(req, "gid");
+        long[][] positions = Garray(a, gid).Positions;
+        if (Int(req, "is_add_soldiers") == 1)
+        {
+            foreach (long[] position in positions)
+            {
+                a.Soldiers += (int)position[1];
+                position[1] = 0;
+            }
+            foreach (long[] position in positions)
+            {
+                position[1] = position[0] != 0 && a.Soldiers > 0 ? 1 : 0;
+                a.Soldiers -= (int)position[1];
+            }
+            foreach (long[] position in positions)
+            {
+                if (position[0] != 0)
+                {
+                    long more = System.Math.Min(a.Soldiers, MaxSoldiers(Find(a.Cards, position[0].ToString(), c => c.Uid)) - position[1]);
+                    position[1] += more;
+                    a.Soldiers -= (int)more;
+                }
+            }
+        }
+        List<ErlType> soldiers = new List<ErlType>();
+        List<ErlType> weapons = new List<ErlType>();
+        foreach (long[] position in positions)
+        {
+            soldiers.Add(Array(Str(position[0]), new ErlInt((int)position[1])));
+            weapons.Add(Array(new ErlInt(0), new ErlInt(0)));
+        }
+        return Array(new ErlInt(gid), new ErlArray(soldiers.ToArray()), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), new ErlArray(weapons.ToArray()), Array());
+    }
+
+    /// <summary>
     /// 编队自动补兵开（v 1）关（v 0）；回复 ok
     /// </summary>
     [Request("/game/garray_port/set_auto_add_soldier")]

@@ -193,7 +193,8 @@ namespace Game.Tests
 
         /// <summary>
         /// Soldiers taken from a hero in the formation's soldier window go back to the barracks' idle soldiers (kept by the server:
-        /// they are there after logging in again); a hero given more than the idle soldiers gets only these
+        /// they are there after logging in again); a hero given more than the idle soldiers gets only these, and as many by the one-click
+        /// supplement
         /// </summary>
         [Fact]
         public void SoldiersTakenFromAHeroGoBackToTheIdleOnesAndNoMoreThanTheseGoToHim()
@@ -231,6 +232,11 @@ namespace Game.Tests
             Play.Do("input " + Hero + " 999");
             Assert.Equal("10", Play.Until(Hero).GetComponent<InputField>().text);
             Assert.Equal("0", Play.Text(Allocate + "soldierCount/Text"));
+
+            // the one-click supplement, kept by the server: the hero takes the idle soldiers up to what he leads
+            Play.Do("click " + Allocate + "closeBtn", "click FormationView/BtnOneKeyAllocate");
+            Play.Until(() => Shown("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/info/soldierCount/back/Text") == "<color=#ffb56c>10</color>", "no soldiers supplemented");
+            Assert.Equal(0, BarracksModel.Inst.Data.IdleSoldierCount);
         }
     }
 }
