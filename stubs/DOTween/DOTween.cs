@@ -32,8 +32,8 @@ namespace DG.Tweening
             {
                 foreach (Tween t in s_Tweens.ToArray())
                 {
-                    // Safe mode: a tween whose target was destroyed is killed.
-                    if (t.target is UnityEngine.Object o && o == null)
+                    // Safe mode: a tween whose target was destroyed is killed, and a sequence with such a tween in it.
+                    if (t.target is UnityEngine.Object o && o == null || t is Sequence s && s.HasDestroyedTarget())
                         DoKill(t);
                     else if (t.active && t.isPlaying)
                         t.Update(t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);

@@ -162,6 +162,11 @@ namespace DG.Tweening
             duration = Math.Max(duration, end);
         }
 
+        internal bool HasDestroyedTarget()
+        {
+            return m_Items.Exists(i => i.tween.target is UnityEngine.Object o && o == null || i.tween is Sequence s && s.HasDestroyedTarget());
+        }
+
         internal void AppendInterval(float interval)
         {
             duration += interval;

@@ -55,6 +55,38 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ANewAccountWithTheSwitchGoesThroughTheFirstStepsAndTheServerKeepsTheStep()
+        {
+            Play.Start();
+            Main.Inst.IsShowTeach = true;
+            try
+            {
+            // before a role: the opening talk over the world map, then the role's creation that the guide opens
+            Play.Do("input TS_LoginPage/InputID guide21n", "click TS_LoginPage/LoginnButton");
+            Assert.Equal("主公，天下大乱，先定下名号吧。", Play.Text(Talk + "/context/Text"));
+            Play.Do("wait 5", "click " + Talk);
+            Play.Until("RoleSelectPage/Bottom/InputField");
+            Play.Do("input RoleSelectPage/Bottom/InputField 新徒", "click RoleSelectPage/Bottom/Btn_Sure");
+            Play.Until(() => GameObject.Find("RoleCreatePage/Country1/Content") != null || GameObject.Find("RoleCreatePage/Country2/Content") != null || GameObject.Find("RoleCreatePage/Country3/Content") != null, "no country recommended");
+            Play.Do("click RoleCreatePage/Country2", "click RoleCreatePage/okBtn");
+
+            // the new role comes to the world map; its city goes on with the server's step
+            Play.Until("MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn", 20);
+            Play.Do("click MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Assert.Equal("主公，欢迎来到城中！", Play.Until(Talk + "/context/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
+            Play.Do("wait 5", "click " + Talk);
+            Assert.Equal("先去关卡里立些战功吧。", Play.Text(Talk + "/context/Text"));
+            ComeBackTaught("guide21n");
+            Assert.Equal("先去关卡里立些战功吧。", Play.Text(Talk + "/context/Text"));
+            Assert.DoesNotContain("GuideView", Play.Errors());
+            }
+            finally
+            {
+                Main.Inst.IsShowTeach = false;
+            }
+        }
+
         /// <summary>
         /// A new role recruits soldiers, opens the level from the main page and fights it with its first hero in formation 1
         /// </summary>
