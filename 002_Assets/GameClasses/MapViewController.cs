@@ -30,10 +30,30 @@ public class MapViewController : MonoBehaviour
         mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(Resources.Load<TextAsset>("tilesViewRes/TileData").bytes, Resources.Load<TextAsset>("tilesViewRes/TileInfo").text);
         mapView.Initialization(mapTouch);
         mapView.OnInitOkCallBack = () => mapView.LocateToUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
-        mapView.OnClickTileCallBack = (int u, int v) => MapFuncMenuManage.Inst.ShowFuncMenu(u, v);
+        mapView.OnClickTileCallBack = (int u, int v) => ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v));
         MapFuncMenuManage.Inst.Init(mapView);
         topUIPanel.Initialization(mapView);
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingMapClose);
+    }
+
+    /// <summary>
+    /// 地块 (u, v) 的菜单由 show 弹出；城池先向服务器取其状态（占领军团、城门），菜单按它给出
+    /// </summary>
+    void ShowTileMenu(int u, int v, CallBack show)
+    {
+        TileMapData45R tile = MapModel.Inst.FindTileMapData(mapView, u, v);
+        if (!TileMapData.IsMapTown(tile.spriteId))
+        {
+            show();
+            return;
+        }
+        MiniMapTownData town = new List<MiniMapTownData>(MapTownModel.Inst.TownDataS.Values).Find(t => t.config.UVCoord[0] == tile.u && t.config.UVCoord[1] == tile.v);
+        string pos = tile.GetPosInt.ToString();
+        GameNetBase.getNet<MapNet>().GetMapCityInfo(town.SID, pos, (object arr) =>
+        {
+            MapNet.HandleMapCityInfo(town.config, pos, arr as ErlArray);
+            show();
+        });
     }
 
     /// <summary>
@@ -55,9 +75,9 @@ public class MapViewController : MonoBehaviour
             return;
         controller.mapView.LocateToUV(u, v);
         if (jumpType == MapJumpType.JustShowSelect)
-            MapFuncMenuManage.Inst.ShowFuncMenu(u, v, MapFuncMenuManage.Inst.JustShowSelectBg);
+            controller.ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v, MapFuncMenuManage.Inst.JustShowSelectBg));
         else if (jumpType == MapJumpType.OpenMenu)
-            MapFuncMenuManage.Inst.ShowFuncMenu(u, v);
+            controller.ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v));
         if (callBack != null)
             callBack();
     }

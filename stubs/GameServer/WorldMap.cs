@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the world map (resource points and the marches to them over time, bookmarks, towns' donations).
+// Stand-in for the game's server: the world map (resource points and the marches to them over time, bookmarks, towns: their holders, explorers and donations).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -416,6 +416,31 @@ public partial class GameWorld
             award.Add(AddResource(a, (ResType)int.Parse(parts[0]), int.Parse(parts[1])));
         }
         return Array(new ErlArray(award.ToArray()), new ErlInt(done));
+    }
+
+    /// <summary>
+    /// A town as MapTileTownData.HandleServceData reads it: [sid, {type, country, guild uid, banner, {state, start, end}, gates' holders, guild name, wall hp,
+    /// first taking, exp, gates' armies, most wall hp, abandon time}] (its guild from the towns the guilds took; the towns' rows name no garrison)
+    /// </summary>
+    [Request("/game/town_port/get_town")]
+    ErlType Town(Session s, ErlKVMessage req)
+    {
+        Text(req, "point");
+        long sid = long.Parse(Text(req, "sid"));
+        Guild g;
+        townHolders.TryGetValue(sid, out g);
+        return Array(Str(sid), Array(new ErlInt((int)MapInfoType.mapcity), new ErlInt(g == null ? 0 : g.President.Country), Str(g == null ? "" : g.Uid), new ErlInt(g == null ? 0 : g.Banner),
+            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// The armies exploring a town: [army] (the marches here go to resource points only, so none)
+    /// </summary>
+    [Request("/game/town_port/get_explore_roles")]
+    ErlType TownExplorers(Session s, ErlKVMessage req)
+    {
+        Text(req, "sid");
+        return Array();
     }
 
     [Request("/game/town_port/get_donate_num")]

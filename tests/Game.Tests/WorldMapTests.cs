@@ -17,13 +17,13 @@ namespace Game.Tests
         static int roles;
 
         /// <summary>
-        /// The forage the client counts for the role (PlayerModel is internal to the game's assembly)
+        /// The resource the client counts for the role (PlayerModel is internal to the game's assembly)
         /// </summary>
-        static int Forage()
+        static int Have(ResType type)
         {
             System.Type model = typeof(Main).Assembly.GetType("PlayerModel");
             object inst = model.GetProperty("Inst").GetValue(null);
-            return System.Convert.ToInt32(model.GetMethod("GetCoinCount", new[] { typeof(ResType) }).Invoke(inst, new object[] { ResType.Res_Forage }));
+            return System.Convert.ToInt32(model.GetMethod("GetCoinCount", new[] { typeof(ResType) }).Invoke(inst, new object[] { type }));
         }
 
         /// <summary>
@@ -65,13 +65,13 @@ namespace Game.Tests
 
         /// <summary>
         /// The menu of the tile (u, v), as a player brings it up: the coordinates typed in the top bar, the locate button (the tile flashes a
-        /// moment), then a tap on the map where its camera looks
+        /// moment), then a tap on the map where its camera looks; its buttons show under BtnS, a town's, a building's ... under BtnS2
         /// </summary>
-        static void TapTile(int u, int v)
+        static void TapTile(int u, int v, string buttons = "BtnS/")
         {
             Play.Do("input " + Map + "MapTopUIPanel/InputX " + u, "input " + Map + "MapTopUIPanel/InputY " + v, "click " + Map + "MapTopUIPanel/locateBtn", "wait 90");
             Play.Do("tap TileMap2DView45R/CameraPos#");
-            Play.Until(Menu + "0");
+            Play.Until("FunctionCircle/" + buttons + "0");
             Play.Do("wait 10");
         }
 
@@ -159,43 +159,47 @@ namespace Game.Tests
             }, "BarracksWindow/Window#/closeBtn", "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn", "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0",
                 "FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "FormationView/closeBtn");
             MapResourseConfig point = TapTheResourcePointAboveTheCity();
-            int forage = Forage();
+            // the point's resource: farms (odd u) give forage, lumber yards wood
+            ResType gathered = (ResType)(int)point.output[0];
+            int had = Have(gathered);
             FormationData army = FormationManager.Instance.FormationDic[1];
             Play.Do("click " + Menu + "1");
             Play.Until(Go);
             Play.Do("click " + Go);
             Play.Until(() => army.CurrentState == FormationState.March, "the army does not march");
             Play.Until(() => army.CurrentState == FormationState.Collect, "the army does not gather");
-            Play.Until(() => Forage() == forage + (int)point.output[1], "the forage is not brought home");
+            Play.Until(() => Have(gathered) == had + (int)point.output[1], "the resource is not brought home");
             Assert.Equal(FormationState.Idle, army.CurrentState);
         }
 
         /// <summary>
-        /// What a town's donate item (MapTownDonateItem) sends: the town's page (MapTownView) opens only for a town that the role's guild holds
-        /// (MapTownModel.IsMineTown), which no new role has, so the test sends it as the item does
+        /// A guild's town and a donation to it: the role makes a guild, a member (from a client of its own) marches on 洛阳 (6,2) and takes it;
+        /// the town's menu then lets the role in, its page opens the donations, one is given, and the page counts it
         /// </summary>
         [Fact]
-        public void DonationsToATownAreCountedUpToItsLevelsMost()
+        public void ADonationToTheGuildsTownIsCounted()
         {
-            OnTheMap();
-            MapTownLvConfig level = MapTownModel.Inst.TownDataS[1].GetCurrTownLvConfig();
-            int done = -1;
-            GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => done = n);
-            Play.Until(() => done >= 0, "no donation count");
-
-            int counted = -1;
-            GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], (object reply) => counted = int.Parse(((ErlArray)reply).Value[1].getValueString()));
-            Play.Until(() => counted == done + 1, "the donation is not counted");
-            int after = -1;
-            GameNetBase.getNet<MapNet>().GetTownAllDonateNum(1, (int n) => after = n);
-            Play.Until(() => after == done + 1, "the count does not show the donation");
-
-            for (int i = counted; i < level.maxDonateTime; i++)
+            const long town = 4;
+            OnTheMap(() =>
             {
-                GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], null);
-            }
-            GameNetBase.getNet<MapTownNet>().MaprTownDonate(1, level.DonateSids[0], null);
-            Assert.Equal(Lang.get("Receive_error_donate_max"), PopMessage());
+                Screen.GuildCreated("Towners");
+                OtherPlayer member = new OtherPlayer("map_town_member", "Marcher", 2);
+                member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+                Screen.AgreeToTheApplication("Marcher");
+                member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
+                Screen.Wait(() => MapTownModel.Inst.IsMineTown(town), 20, "the town is not taken");
+            });
+            TapTile(6, 2, "BtnS2/");
+            string enter = Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.JingRuChengChi);
+            Screen.Click(System.Array.Find(Screen.Until("FunctionCircle/BtnS2", "BtnS2").GetComponentsInChildren<Text>(), t => t.text == enter).transform.parent);
+            Screen.Click(Screen.Until("MapTownView/RightPanel/BtnPanel/Button2", "Button2"));
+            int most = MapTownModel.Inst.TownDataS[town].GetCurrTownLvConfig().maxDonateTime;
+
+            Screen.Click(Screen.Until("DonationList/Grid/0/Btn1", "Btn1"));
+            Screen.Wait(() => ((MapTileTownData)MapModel.Inst.GetMapTileData(2 * 1000 + 6)).CurrDonateNum == 1, 10, "the donation is not counted");
+            Screen.Click(Screen.Until("MapTownTaskWindow/Confirm/btn_close", "btn_close"));
+            Text left = Screen.Until("MapTownView/RightPanel/BtnPanel/Button2/Info", "Info").GetComponent<Text>();
+            Screen.Wait(() => left.text == Lang.get("Map_TownDonate_Tip7", most - 1), 10, "the town's page does not count the donation: " + left.text);
         }
     }
 }
