@@ -64,6 +64,27 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A new role on the world map with an army: (after what first does on the main page) soldiers recruited in the barracks (by its idle
+        /// bubble on the main page), the first hero put in formation 1
+        /// </summary>
+        static void OnTheMapWithAnArmy(System.Action first)
+        {
+            OnTheMap(() =>
+            {
+                first?.Invoke();
+                string bubble = "FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
+                Play.Until(() => GameObject.Find(bubble + "/Writing") != null && GameObject.Find(bubble + "/Writing").GetComponent<Text>().text == Lang.get("MSGQueue_Idle"), "no idle bubble over the barracks");
+                Play.Do("click " + bubble);
+                Play.Until("BarracksWindow/Window#/Before/rightBtn");
+                Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 3", "click BarracksWindow/Window#/Before/rightBtn");
+                Play.Until("BarracksWindow/Window#/After/Tip");
+                Main.Inst.ModifyTime();
+                Play.Until("BarracksWindow/Window#/Before/rightBtn", 20);
+            }, "BarracksWindow/Window#/closeBtn", "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn", "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0",
+                "FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "FormationView/closeBtn");
+        }
+
+        /// <summary>
         /// The menu of the tile (u, v), as a player brings it up: the coordinates typed in the top bar, the locate button (the tile flashes a
         /// moment), then a tap on the map where its camera looks; its buttons show under BtnS, a town's, a building's ... under BtnS2
         /// </summary>
@@ -145,19 +166,7 @@ namespace Game.Tests
         [Fact]
         public void AnArmyMarchedToAResourcePointGathersAndComesBackWithIt()
         {
-            // soldiers recruited in the barracks (by its idle bubble on the main page), the first hero put in formation 1
-            OnTheMap(() =>
-            {
-                string bubble = "FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
-                Play.Until(() => GameObject.Find(bubble + "/Writing") != null && GameObject.Find(bubble + "/Writing").GetComponent<Text>().text == Lang.get("MSGQueue_Idle"), "no idle bubble over the barracks");
-                Play.Do("click " + bubble);
-                Play.Until("BarracksWindow/Window#/Before/rightBtn");
-                Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 3", "click BarracksWindow/Window#/Before/rightBtn");
-                Play.Until("BarracksWindow/Window#/After/Tip");
-                Main.Inst.ModifyTime();
-                Play.Until("BarracksWindow/Window#/Before/rightBtn", 20);
-            }, "BarracksWindow/Window#/closeBtn", "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn", "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0",
-                "FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "FormationView/closeBtn");
+            OnTheMapWithAnArmy(null);
             MapResourseConfig point = TapTheResourcePointAboveTheCity();
             // the point's resource: farms (odd u) give forage, lumber yards wood
             ResType gathered = (ResType)(int)point.output[0];
@@ -173,22 +182,20 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A guild's town and a donation to it: the role makes a guild, a member (from a client of its own) marches on 洛阳 (6,2) and takes it;
-        /// the town's menu then lets the role in, its page opens the donations, one is given, and the page counts it
+        /// A guild's town and a donation to it: the role makes a guild, its army marches on 洛阳 (6,2) and takes it; the town's menu then lets
+        /// the role in, its page opens the donations, one is given, and the page counts it
         /// </summary>
         [Fact]
         public void ADonationToTheGuildsTownIsCounted()
         {
             const long town = 4;
-            OnTheMap(() =>
-            {
-                Screen.GuildCreated("Towners");
-                OtherPlayer member = new OtherPlayer("map_town_member", "Marcher", 2);
-                member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
-                Screen.AgreeToTheApplication("Marcher");
-                member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
-                Screen.Wait(() => MapTownModel.Inst.IsMineTown(town), 20, "the town is not taken");
-            });
+            OnTheMapWithAnArmy(() => Screen.GuildCreated("Towners"));
+            // the role's army marches on 洛阳 (6,2) from the town's menu (its attack item) and takes it for the guild
+            TapTile(6, 2, "BtnS2/");
+            Play.Do("click FunctionCircle/BtnS2/1");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            Screen.Wait(() => MapTownModel.Inst.IsMineTown(town), 20, "the town is not taken");
             TapTile(6, 2, "BtnS2/");
             string enter = Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.JingRuChengChi);
             Screen.Click(System.Array.Find(Screen.Until("FunctionCircle/BtnS2", "BtnS2").GetComponentsInChildren<Text>(), t => t.text == enter).transform.parent);
