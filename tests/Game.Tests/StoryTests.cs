@@ -2,7 +2,6 @@ using BattleSystem;
 using UnityEngine;
 using Xunit;
 using YoukiaUnity.App;
-using YoukiaUnity.Stage;
 
 namespace Game.Tests
 {
@@ -14,26 +13,10 @@ namespace Game.Tests
         const string Chat = "Layer1/GameStoryChatWindow/Window#";
         const string Solo = "TS_BattlePage/Content/BattleSoloView";
 
-        /// <summary>
-        /// What the formation choice of LevelDetailWindow.FightBtn does with formation 1: the fight request, then the battle page behind the loading window
-        /// </summary>
-        static void Fight(long levelId)
-        {
-            LevelModel.Instance.CurrentLevelItemData = LevelModel.Instance.GetLevelItemData(levelId);
-            GameNetBase.getNet<FightNet>().PveFight(1, (int)levelId, array =>
-            {
-                YKApplication.Instance.GetManager<StageManager>().CurrentStage.ShowLoading(() =>
-                {
-                    SGGame.BattleDataErlArray = array;
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage);
-                }, 0, eSceneType.PVE);
-            });
-        }
-
         const string Talk = "Layer1/GuideTalkView";
 
         /// <summary>
-        /// The player comes back with the scene's teaching switch (Main.IsShowTeach) on: logs out, then in again to the main page
+        /// The player comes back with the scene's teaching switch (Main.IsShowTeach) on, as the launcher started with "teach" sets it: logs out, then in again
         /// </summary>
         static void ComeBackTaught(string account)
         {
@@ -73,23 +56,20 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role fighting a level as soon as its country is chosen (the battle page is not yet reached from the main page)
+        /// A new role recruits soldiers, opens the level from the main page and fights it with its first hero in formation 1
         /// </summary>
-        static void NewRoleFights(string account, long levelId)
+        static void FightFromTheMainPage(string account, long levelId)
         {
-            Play.Start();
-            Play.Do("input TS_LoginPage/InputID " + account, "click TS_LoginPage/LoginnButton");
-            Play.Until("RoleSelectPage/Bottom/Btn_Sure");
-            Play.Do("wait 30", "input RoleSelectPage/Bottom/InputField " + account, "click RoleSelectPage/Bottom/Btn_Sure");
-            Play.Until("RoleCreatePage/okBtn");
-            Play.Do("wait 30", "click RoleCreatePage/Country1", "click RoleCreatePage/okBtn", "wait 60");
-            Fight(levelId);
+            CampaignTests.LevelDetail(account, 10, levelId);
+            CampaignTests.Click(CampaignTests.Detail + "FightBtn");
+            CampaignTests.HeroIntoTheFormation();
+            CampaignTests.Click(CampaignTests.Choice + "Btn_Go");
         }
 
         [Fact]
         public void AStoryDialogueShowsBeforeTheCampaignBattleThatTriggersIt()
         {
-            NewRoleFights("story20", 1);
+            FightFromTheMainPage("story20", 1);
             Assert.Equal("黄巾贼众来势汹汹，诸位随我迎敌！", Play.Until(Chat + "/TextBack/Text/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
             Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
             Assert.Equal("末将领命！", Play.Text(Chat + "/TextBack/Text/Text"));
@@ -101,7 +81,7 @@ namespace Game.Tests
         [Fact]
         public void ADuelInsideABattleIsDecidedByTheSimulation()
         {
-            NewRoleFights("story18", 4);
+            FightFromTheMainPage("story18", 4);
             BattleManager bm = null;
             Play.Until(() => (bm = YKApplication.Instance.GetManager<BattleManager>()) != null && bm.Battle != null, "no battle");
             bool? simulated = null;
@@ -118,13 +98,58 @@ namespace Game.Tests
             Assert.False(bm.Pause);
         }
 
-        [Fact]
-        public void AReportSharedInChatThatTheServerDoesNotHaveIsRefusedWithItsMessage()
+        const string Over = "TS_BattlePage/GameOverView/Window#/";
+
+        /// <summary>
+        /// A role fights level 2 from the main page, goes back to the main page and opens the fight's report from the mail's report list;
+        /// the winner of the fight and the path of the report window
+        /// </summary>
+        static string FightAndOpenItsReport(string account, out int winner)
         {
-            Play.NewRole("story19", "战报员");
-            ChatModel.Instance.ShowBattleReport("1", 99);
-            Assert.Equal(Lang.get("Receive_error_no_report"), Play.Text("Layer1/PopWindow/Confirm/Lbl_Content"));
-            Assert.Null(GameObject.Find("BattleReportView"));
+            FightFromTheMainPage(account, 2);
+            Play.Until(Over + "BtnRoot/closeBtn", 60);
+            winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
+            Play.Do("click " + Over + "BtnRoot/closeBtn");
+            Play.Until("LevelView/TopRight/closeBtn", 20);
+            Play.Do("click LevelView/TopRight/closeBtn");
+            string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
+            Play.Do("click " + mail + "Tab/RightPageTagPref/0/UnSelect");
+            Play.Until(mail + "Scroll/Grid/0");
+            Play.Do("click " + mail + "Scroll/Grid/0");
+            return SocialPlay.Window("BattleReportView") + "Window#/";
+        }
+
+        [Fact]
+        public void ABattleReportOpenedAfterAFightReplaysToTheSameWinner()
+        {
+            int winner;
+            string report = FightAndOpenItsReport("story19r", out winner) + "Panel/BattleReport/";
+            Assert.Equal("广宗之战", Play.Text(report + "root/Right/Role/name"));
+
+            // its replay: the battle page plays the report's battle again, to the same end
+            Play.Do("click " + report + "BtnGrid/BtnReview");
+            BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
+            ThreeKingdomsBattle replay = null;
+            Play.Until(() => (replay = SGGame.IsBattleReport ? bm.Battle : replay) != null && replay.IsEnd, "the replay did not end", 60);
+            Assert.Equal(winner, replay.VictorCamp);
+            // a level's replay has no result window (GameOverView closes at once for a level battle without a result): back to the levels
+            Play.Until("LevelView/TopRight/closeBtn", 20);
+        }
+
+        [Fact]
+        public void AReportSharedInChatOpensFromItsLine()
+        {
+            string report = FightAndOpenItsReport("story19s", out _);
+            Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnShare");
+            Play.Do("click " + SocialPlay.Window("BattleReportShareWindow") + "Btn_Share");
+            Play.Do("click " + report + "UIFrameRoot/BattleReportBackRoot/closeBtn", "click MailView/Window#/closeBtn");
+
+            // the world channel's line of the report opens it
+            string chat = SocialPlay.Open("MainGameChat/spr", "ChatView");
+            GameObject line = null;
+            Play.Until(() => (line = System.Array.Find(GameObject.Find(chat + "Msg/ScrollView/Panel").GetComponentsInChildren<Transform>(), t => t.name == "Img_Report")?.gameObject) != null, "no report line");
+            Play.Do("click " + chat + "Msg/ScrollView/Panel/" + line.transform.parent.parent.parent.parent.name + "/Self/Content/Txt_Content/Img_Report");
+            Assert.Equal("广宗之战", Play.Text(SocialPlay.Window("BattleReportView") + "Window#/Panel/BattleReport/root/Right/Role/name"));
         }
     }
 }
