@@ -53,6 +53,8 @@ namespace Game.Tests
             Click("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
             Click("FormationView/closeBtn");
+            // the formation choice shows the hero's soldiers once the formation's change is answered, as a user sees before marching
+            Play.Until(() => Play.Text("SelectFormationWindow_Info/Army/FightValue/InfoRoot/soldierCountBg/soldierCount") != "0", "no soldiers shown in the formation");
         }
 
         [Fact]
