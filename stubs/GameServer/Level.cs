@@ -241,7 +241,7 @@ public partial class GameWorld
     /// <summary>
     /// 导入战斗模拟读的表：每个表导入同名的配置类（BattleSystem 的或无命名空间的），子类的表导入到它最上层的配置类中；与客户端同一进程时客户端已导入
     /// </summary>
-    static void ImportBattleTables()
+    public static void ImportBattleTables()
     {
         if (ConfigManager.Instance.IsExistDic<BattleConfig>())
         {

@@ -8,39 +8,14 @@ public class BattleTests
 {
     static bool _loaded;
 
-    /// <summary>The battle tables in Resources/Config/BattleSystem, imported as Main.setupBattleSystem imports them.</summary>
+    /// <summary>The battle tables in Resources/Config/BattleSystem, imported as the server stand-in imports them (as Main.setupBattleSystem does), and the battle's texts.</summary>
     internal static void LoadTables()
     {
         if (_loaded)
             return;
         _loaded = true;
-        string dir = Directory.GetCurrentDirectory();
-        while (!File.Exists(Path.Combine(dir, "Lorbebex.sln")))
-            dir = Path.GetDirectoryName(dir);
-        dir = Path.Combine(dir, "Resources", "Config", "BattleSystem");
-        System.Func<string, string> T = name => File.ReadAllText(Path.Combine(dir, name + ".txt"));
-        ConfigManager m = ConfigManager.Instance;
-        m.ImportStrInfo<BattleSkillConfig, AggroSkillConfig>(T("Skills/AggroSkillConfig"));
-        m.ImportStrInfo<BattleSkillConfig, BulletSkillConfig>(T("Skills/BulletSkillConfig"));
-        m.ImportStrInfo<BattleSkillConfig, CircleSkillConfig>(T("Skills/CircleSkillConfig"));
-        m.ImportStrInfo<BattleSkillConfig, TargetLockSkillConfig>(T("Skills/TargetLockSkillConfig"));
-        m.ImportStrInfo<BattleEffectConfig, DamageEffectConfig>(T("Effects/DamageEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, RageEffectConfig>(T("Effects/RageEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, StiffEffectConfig>(T("Effects/StiffEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, HealEffectConfig>(T("Effects/HealEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, ShieldEffectConfig>(T("Effects/ShieldEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, BuffEffectConfig>(T("Effects/BuffEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, DispelEffectConfig>(T("Effects/DispelEffectConfig"));
-        m.ImportStrInfo<BattleEffectConfig, TauntEffectConfig>(T("Effects/TauntEffectConfig"));
-        m.ImportStrInfo<BulletConfig, TrackBulletConfig>(T("Bullets/TrackBulletConfig"));
-        m.ImportStrInfo<BulletConfig, FrozenOrbBulletConfig>(T("Bullets/FrozenOrbBulletConfig"));
-        m.ImportStrInfo<BattleBehaviorConfig>(T("BattleBehaviorConfig"));
-        m.ImportStrInfo<BattlePointsConfig>(T("BattlePointsConfig"));
-        m.ImportStrInfo<BattleConstConfig>(T("BattleConstConfig"));
-        m.ImportStrInfo<BattleConfig>(T("BattleConfig"));
-        m.ImportStrInfo<BattleRoleConfig>(T("BattleRoleConfig"));
-        m.ImportStrInfo<ArmyRestrainConfig>(T("ArmyRestrainConfig"));
-        BattleLang.InitLanguagePackage(T("BattleLanguagePackage"));
+        GameWorld.ImportBattleTables();
+        BattleLang.InitLanguagePackage(File.ReadAllText(Path.Combine(UnityEngine.Resources.Root, "Config", "BattleSystem", "BattleLanguagePackage.txt")));
     }
 
     static ErlType I(long v) => new ErlInt((int)v);
