@@ -156,17 +156,7 @@ public partial class GameWorld
         {
             throw new RefusedException("exist");
         }
-        if (string.IsNullOrEmpty(name))
-        {
-            throw new RefusedException("input_error");
-        }
-        foreach (Account other in accounts.Values)
-        {
-            if (other.Name == name)
-            {
-                throw new RefusedException("same_name");
-            }
-        }
+        RefuseUnusableName(name);
         account.Uid = ++lastUid;
         account.Name = name;
         account.Style = Int(req, "style");
@@ -179,6 +169,24 @@ public partial class GameWorld
         account.Iron = int.Parse(settings["iron"]);
         GiveStartingGear(account);
         return new ErlString(account.Uid.ToString());
+    }
+
+    /// <summary>
+    /// A role's new name: refused when empty (input_error) or held by another role (same_name, the client shows Receive_error_same_name)
+    /// </summary>
+    void RefuseUnusableName(string name)
+    {
+        if (string.IsNullOrEmpty(name))
+        {
+            throw new RefusedException("input_error");
+        }
+        foreach (Account other in accounts.Values)
+        {
+            if (other.Name == name)
+            {
+                throw new RefusedException("same_name");
+            }
+        }
     }
 
     /// <summary>

@@ -29,17 +29,7 @@ public partial class GameWorld
     {
         Account a = Role(s);
         string name = Text(req, "name");
-        if (string.IsNullOrEmpty(name))
-        {
-            throw new RefusedException("input_error");
-        }
-        foreach (Account other in accounts.Values)
-        {
-            if (other.Name == name)
-            {
-                throw new RefusedException("same_name");
-            }
-        }
+        RefuseUnusableName(name);
         string cardType = ((int)ItemChildType.change_player_nick_name).ToString();
         long card = long.Parse(Tables.Rows("Game/ItemConfig").Find(row => row["childType"] == cardType)["id"]);
         int cards;
