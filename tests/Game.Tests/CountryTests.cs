@@ -76,7 +76,7 @@ namespace Game.Tests
             Screen.Click(change.Find("Btn_Confirm"));
 
             // the code's check (ChangeCountryModel.CheckChangeCountryEnable) keeps the role in Wei
-            Screen.UntilFloat(Lang.get("ChangeCountry_Tip_5"));
+            Play.UntilFloat(Lang.get("ChangeCountry_Tip_5"));
             Assert.True(ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.ChangeCountry));
             Assert.False(change.Find("Gird/0").gameObject.activeSelf);
             Assert.True(Screen.Shown("Btn_ChangeCountry"));
@@ -182,14 +182,6 @@ namespace Game.Tests
         public static bool Shown(string name)
         {
             return Find("", name) != null;
-        }
-
-        /// <summary>
-        /// Runs frames until a floating tip (PopViewManager.ShowFloatView) shows the text
-        /// </summary>
-        public static void UntilFloat(string text)
-        {
-            Wait(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == text && t.gameObject.activeInHierarchy && Path(t.transform).Contains("FloatTipWindow")), 10, "no floating tip: " + text);
         }
 
         /// <summary>

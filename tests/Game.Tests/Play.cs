@@ -129,6 +129,19 @@ namespace Game.Tests
             return errors.ToString();
         }
 
+        /// <summary>
+        /// Runs frames until a floating tip (PopViewManager.ShowFloatView, under FloatTipWindow) shows the text
+        /// </summary>
+        public static void UntilFloat(string text)
+        {
+            Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == text && t.gameObject.activeInHierarchy && Under(t.transform, "FloatTipWindow")), "no floating tip: " + text);
+        }
+
+        static bool Under(Transform t, string name)
+        {
+            return t != null && (t.name == name || Under(t.parent, name));
+        }
+
         public static string Text(string path)
         {
             return Until(path).GetComponent<Text>().text;

@@ -42,19 +42,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs frames until the floating tip (PopViewManager.ShowFloatView) shows the text
-        /// </summary>
-        public static void Float(string text)
-        {
-            Wait(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == text && t.gameObject.activeInHierarchy && Under(t.transform, "FloatTipWindow")));
-        }
-
-        static bool Under(Transform t, string name)
-        {
-            return t != null && (t.name == name || Under(t.parent, name));
-        }
-
-        /// <summary>
         /// Runs frames until the condition holds
         /// </summary>
         public static void Wait(Func<bool> condition)

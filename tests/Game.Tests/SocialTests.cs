@@ -35,7 +35,7 @@ namespace Game.Tests
             string info = SocialPlay.Window("OtherUserInfoView") + "Info/";
             Assert.Equal("Otto2", Play.Text(info + "root/Txt_Name_Other"));
             Play.Do("click " + info + "Op/Btn_Shield");
-            SocialPlay.Float(Lang.get("Chat_ShieldSucceed"));
+            Play.UntilFloat(Lang.get("Chat_ShieldSucceed"));
             Play.Do("click " + info + "btn_close", "click " + chat + "Tabs/0");
 
             other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "spam from Otto", "uid", "");
@@ -115,7 +115,7 @@ namespace Game.Tests
             Screen.Click(Screen.Until("SociatyInfoWindow/Panel0", "Panel0").Find("BtnRoot/BtnWriteMail"));
             string write = SocialPlay.Window("WriteMailWindow") + "Window#/";
             Play.Do("click " + write + "BtnSend");
-            SocialPlay.Float(Lang.Get("WriteMailWindow_3"));
+            Play.UntilFloat(Lang.Get("WriteMailWindow_3"));
             Assert.DoesNotContain("mail", other.Pushes());
 
             Play.Do("input " + write + "Content/InputField to arms", "click " + write + "BtnSend");
@@ -138,7 +138,7 @@ namespace Game.Tests
 
             read = OpenSystemMail();
             Play.Do("click " + read + "Rect/view/Panel/BtnGet");
-            SocialPlay.Float(Lang.get("ReadMailWindow_5"));
+            Play.UntilFloat(Lang.get("ReadMailWindow_5"));
             Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5001));
         }
 
