@@ -60,7 +60,7 @@ public partial class GameWorld
         Dictionary<string, string> town = Tables.Rows("Game/Map/MapAreaTownConfig").Find(row =>
         {
             string[] uv = row["UVCoord"].Split('+');
-            return int.Parse(uv[1]) * 1000 + int.Parse(uv[0]) == point;
+            return MapUtils.UVToInt(int.Parse(uv[0]), int.Parse(uv[1])) == point;
         });
         if (town == null)
         {
