@@ -13,6 +13,22 @@ public partial class GameWorld
         return Array(Array(new ErlString(ItemBagType.goods.ToString()), Goods(Role(s))));
     }
 
+    /// <summary>
+    /// 道具之外的仓库，次序同客户端读的 get_extra_user 的 storage：装备碎片、武将碎片、材料、宝物材料、宝物图纸、坐骑碎片、坐骑装备图纸、坐骑装备材料、宝物图纸碎片
+    /// </summary>
+    static readonly ItemBagType[] OtherStorages = { ItemBagType.equipment_part, ItemBagType.card_part, ItemBagType.material, ItemBagType.treasure_material,
+        ItemBagType.treasure_blueprint, ItemBagType.mount_part_and_mount_equipment_part, ItemBagType.mount_equipment_blueprint, ItemBagType.mount_equipment_material,
+        ItemBagType.treasure_blueprint_part };
+
+    /// <summary>
+    /// 其他仓库的道具：每个仓库 [[sid, 数量]]
+    /// </summary>
+    [UserSection("storage", "/game/role/get_extra_user")]
+    ErlType OtherStorage(Account a)
+    {
+        return new ErlArray(System.Array.ConvertAll(OtherStorages, bag => GoodsIn(a, b => b == bag)));
+    }
+
     [Request("/game/storage/get_storage")]
     ErlType OneStorage(Session s, ErlKVMessage req)
     {
@@ -84,7 +100,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 给一项奖励（资源 ResType 或道具 id），返回客户端读的奖励格式2：资源 [名, 增量, 总量]（金锭 [rmb, 增量, 代金券增量, 总量, 代金券总量]），道具 [goods, id, 数量]
+    /// 给一项奖励（资源 ResType、武将或道具 id），返回客户端读的奖励格式2：资源 [名, 增量, 总量]（金锭 [rmb, 增量, 代金券增量, 总量, 代金券总量]），武将 [card, [[sid, uid]]]，道具 [goods, id, 数量]
     /// </summary>
     ErlType Award(Account a, long id, int num)
     {
@@ -99,6 +115,15 @@ public partial class GameWorld
             FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
             field.SetValue(a, (int)field.GetValue(a) + num);
             return Array(new ErlString(name), new ErlInt(num), new ErlInt((int)field.GetValue(a)));
+        }
+        if (Tables.Row("Game/Role/RoleConfig", id.ToString()) != null)
+        {
+            List<Card> cards = new List<Card>();
+            for (int i = 0; i < num; i++)
+            {
+                cards.Add(AddCard(a, id));
+            }
+            return CardAward(cards);
         }
         int have;
         GoodsOf(a).TryGetValue(id, out have);

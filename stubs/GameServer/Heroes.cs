@@ -56,14 +56,24 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 道具包：[[sid, 数量]]
+    /// 道具包：[[sid, 数量]]，不含放在其他仓库(OtherStorages)的道具
     /// </summary>
     ErlType Goods(Account a)
+    {
+        return GoodsIn(a, bag => System.Array.IndexOf(OtherStorages, bag) < 0);
+    }
+
+    /// <summary>
+    /// 背包类型(ItemConfig 的 bagType，没有时为道具)合 inBag 的道具：[[sid, 数量]]
+    /// </summary>
+    ErlType GoodsIn(Account a, Predicate<ItemBagType> inBag)
     {
         List<ErlType> goods = new List<ErlType>();
         foreach (KeyValuePair<long, int> item in GoodsOf(a))
         {
-            if (item.Value > 0)
+            Dictionary<string, string> row = Tables.Row("Game/ItemConfig", item.Key.ToString());
+            int bag;
+            if (item.Value > 0 && inBag(row != null && int.TryParse(row["bagType"], out bag) ? (ItemBagType)bag : ItemBagType.goods))
             {
                 goods.Add(Array(Str(item.Key), new ErlInt(item.Value)));
             }

@@ -199,12 +199,13 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 奖励格式1：资源 [名, 数量]，道具 [goods, [id, 数量]]
+    /// 奖励格式1：资源 [名, 数量]，武将 [card, [id, 数量]]，道具 [goods, [id, 数量]]
     /// </summary>
     static ErlType MailAward(long id, int num)
     {
         string name = ResName(id);
-        return name != null ? Array(new ErlString(name), new ErlInt(num)) : Array(new ErlString("goods"), Array(new ErlString(id.ToString()), new ErlInt(num)));
+        string type = Tables.Row("Game/Role/RoleConfig", id.ToString()) != null ? "card" : "goods";
+        return name != null ? Array(new ErlString(name), new ErlInt(num)) : Array(new ErlString(type), Array(new ErlString(id.ToString()), new ErlInt(num)));
     }
 
     Mail FindMail(Account a, long uid)

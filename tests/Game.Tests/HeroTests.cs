@@ -107,6 +107,52 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheLastExperienceBooksUsedCloseTheBookWindowAndLeaveTheBookEmpty()
+        {
+            Play.NewRole("hero_lastbook", "herolastbook");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            string info = Page + "HeroWindow/HeroWindow_Info/HeroWindow_Info/";
+            Click(info + "Attr/Level/Btn_LevelUp");
+            string book = info + "AddEXPPanel/Panel/root/ListPanel/Grid/BagItem";
+            Click(book);
+            int books = BagManager.Inst.GetItemDataCountBySid(20101);
+            Play.Do("input " + Page + "UseExperienceBookView/Confirm/Buy_Sld/ChooseCount " + books);
+            Click(Page + "UseExperienceBookView/Confirm/Btn_Sure");
+            Play.Until(() => UnityEngine.GameObject.Find("UseExperienceBookView") == null, "the book window stays");
+            Assert.Equal("Lv.3", Play.Text(info + "Attr/Level/Lbl_Level"));
+            Click(book);
+            Play.UntilFloat("经验书不足");
+        }
+
+        [Fact]
+        public void HeroPiecesSummonTheirHero()
+        {
+            Play.NewRole("hero_pieces", "heropieces");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/RightPageTagPref/1/UnSelect");
+            string piece = Shown(Page + "HeroView/ListPanelForHero/ScrollList1/Grid/", "nameBack/Text", "张飞碎片");
+            Assert.EndsWith("10</color>/10", Play.Text(piece + "level"));
+            Click(piece + "BtnGet");
+            Assert.Equal("张飞", Play.Text("ChiefAwardWindow/CardRoot/Card/Info/Txt_Name"));
+            Click("ChiefAwardWindow/Btn_Sure");
+            Click(Page + "HeroView/RightPageTagPref/0/UnSelect");
+            Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "张飞");
+            Assert.Equal(0, BagManager.Inst.GetItemDataCountBySid(110103));
+        }
+
+        [Fact]
+        public void ABoxHoldingAHeroShowsTheHeroWhenOpenedFromTheBag()
+        {
+            Play.NewRole("hero_box", "herobox");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/bagBtn");
+            Click(Shown(Page + "BagWindow/ListPanel/ScrollList/Grid/", "nameBG/Text", "将令匣").TrimEnd('/'));
+            Click(Page + "BagWindow/BagItemInfoPanel/Btn");
+            Assert.Equal("刘备", Play.Text("ChiefAwardWindow/CardRoot/Card/Info/Txt_Name"));
+            Assert.Contains(Roster(), r => r.name == "刘备");
+        }
+
+        [Fact]
         public void AHerosNewLevelIsThereAtTheNextLogin()
         {
             Play.NewRole("hero_again", "heroagain");
@@ -162,6 +208,27 @@ namespace Game.Tests
             Click(Page + "RiseStageWindow/Window#/Confirm/Op/Btn_Sure");
             Play.Do("wait 30");
             Assert.Contains("+1", Play.Text(Page + "HeroWindow/HeroWindow_Card/Root/Info/Lbl_Name/stage"));
+
+            // all the stages' bonuses: the first one reached, the second not yet
+            Click(page + "buttom/LookOverGiftBtn");
+            string stages = Page + "LookOverAllRisedStageWindow/Window#/ScrollPanel/Grid/";
+            Assert.Equal("关羽+2", Play.Text(stages + "1/StarRoot/rankLevel"));
+            Assert.Equal("starCellActivied", Play.Until(stages + "0/State").GetComponent<AorImage>().sprite.name);
+            Assert.Equal("starCellUnActivied", Play.Until(stages + "1/State").GetComponent<AorImage>().sprite.name);
+        }
+
+        [Fact]
+        public void AHeroRisesAStarOnItsRiseStarPage()
+        {
+            Play.NewRole("hero_risestar", "herorisestar");
+            Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/2/UnSelect");
+            string page = Page + "HeroWindow/HeroWindow_Info/HeroWindow_RiseStar/";
+            Assert.Equal("Lv.2", Play.Text(page + "RiseStarIconRoot/nameRoot/now/Title/Text/lv"));
+            Click(page + "BtnRiseStar");
+            Play.Until(Page + "HeroWindow/HeroWindow_Card/Root/Info/Rank/Star/1");
+            Assert.Equal("Lv.3", Play.Text(page + "RiseStarIconRoot/nameRoot/now/Title/Text/lv"));
         }
 
         [Fact]
