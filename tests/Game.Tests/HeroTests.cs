@@ -20,15 +20,16 @@ namespace Game.Tests
         /// <summary>
         /// The path (ending in /) of the list's item whose text at the given place holds the text
         /// </summary>
-        static string Shown(string list, string place, string text)
+        static string Shown(string list, string place, string text, string item = null)
         {
-            Play.Until(list + "0");
+            Play.Until(list + (item ?? "0"));
             for (int i = 0; ; i++)
             {
-                UnityEngine.GameObject label = UnityEngine.GameObject.Find(list + i + "/" + place);
+                string name = item == null ? i.ToString() : i == 0 ? item : item + "[" + i + "]";
+                UnityEngine.GameObject label = Launcher.Program.Node(list + name + "/" + place);
                 if (label != null && label.GetComponent<UnityEngine.UI.Text>().text.Contains(text))
                 {
-                    return list + i + "/";
+                    return list + name + "/";
                 }
                 Assert.True(i < 20, text + " not in " + list);
             }
@@ -40,6 +41,15 @@ namespace Game.Tests
         static void OpenTheTavern()
         {
             Play.Do("tap devel/10009");
+        }
+
+        /// <summary>
+        /// The hero handbook from the main page; its page's path
+        /// </summary>
+        static string OpenTheHandbook()
+        {
+            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
+            return Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
         }
 
         static List<RoleData> Roster()
@@ -74,8 +84,7 @@ namespace Game.Tests
         public void AHeroRecruitedInTheTavernJoinsTheRosterAndTheHandbook()
         {
             Play.NewRole("hero_recruit", "herorecruit");
-            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
-            string handbook = Page + "IllustrationView/GeneralIllustrateBG/GeneralIllustrateHandebook/";
+            string handbook = OpenTheHandbook();
             Assert.Equal("武将收集：2/4", Play.Text(handbook + "CollectDesc"));
             Click(Page + "IllustrationView/HandBookBG/GeneralIllustrateHandebookBG/CloseBtn");
 
@@ -88,11 +97,44 @@ namespace Game.Tests
             Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "刘备");
             Click(Page + "HeroView/closeBtn");
 
-            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_HeroGuide");
+            OpenTheHandbook();
             Assert.Equal("武将收集：3/4", Play.Text(handbook + "CollectDesc"));
             Play.Until(Shown(handbook + "HeroPanel/ScrollList/Grid/", "nameBG/Text", "刘备") + "IsNewHint");
             Click(handbook + "CollectArrsBtn");
             Assert.Equal("已收集武将：3/4", Play.Text(Page + "HeroCollectWindow/TopPanel/HasCollectDesc"));
+        }
+
+        /// <summary>
+        /// Waits until the button takes clicks (the recruit result's buttons do at the end of their fade-in)
+        /// </summary>
+        static void Ready(string path)
+        {
+            Play.Until(() => Play.Until(path).GetComponent<UnityEngine.UI.Button>().IsInteractable(), "not interactable: " + path);
+        }
+
+        [Fact]
+        public void TheRecruitResultRecruitsAgainAndCloses()
+        {
+            Play.NewRole("hero_again_result", "heroagainresult");
+            int heroes = Roster().Count;
+            OpenTheTavern();
+            Click(Page + "WineShopWindow/Bottom/WineShopWindow_Info/Hero/Hero/Info/Sv/1/Once/Button");
+            string result = Page + "WineShopAwardWindow/Info/";
+            Assert.Equal("刘备", Play.Text(result + "CardRoot/Card(Clone)/Info/Txt_Name"));
+            Ready(result + "Once/Btn_Sure");
+            for (int i = 0; i < 10; i++)
+            {
+                // once shown, the result stays (its buttons take clicks while the user reads it)
+                Play.Do("wait 1");
+                Assert.True(Play.Until(result + "Once/Btn_Sure").GetComponent<UnityEngine.UI.Button>().IsInteractable(), "the result shows again");
+            }
+            Play.Do("click " + result + "Once/Btn_Sure", "wait 10");
+            Play.Until(() => UnityEngine.GameObject.Find(result + "CardRoot/Card(Clone)/Info/Txt_Name")?.GetComponent<UnityEngine.UI.Text>().text == "张飞", "no second recruit");
+            Ready(result + "Once/Btn_Cancel");
+            Play.Do("click " + result + "Once/Btn_Cancel", "wait 10");
+            Play.Until(() => UnityEngine.GameObject.Find("WineShopAwardWindow") == null, "the recruit result stays");
+            Play.Until(Page + "WineShopWindow/ViewTop/closeBtn");
+            Assert.Equal(heroes + 2, Roster().Count);
         }
 
         [Fact]
@@ -244,6 +286,22 @@ namespace Game.Tests
             Click(Shown(Page + "HeroView/ListPanelForHero/ScrollList/Grid/", "nameBack/Text", "关羽") + "Btn");
             Click(Shown(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/", "UnSelect/Text", "缘分") + "UnSelect");
             Play.Until(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Entangle/EntangleItem/VisibleView/Grid/Item(Clone)/state");
+
+            // a hero of the fetter opens his handbook entry
+            Click(Shown(Page + "HeroWindow/HeroWindow_Info/HeroWindow_Entangle/GridItem/", "nameBG/Text", "刘备", "RoleItemNew").TrimEnd('/'));
+            Assert.Equal("刘备", Play.Text(Page + "HeroIllustrateInfoWindow/HeroInfo/Info/Title/Text"));
+        }
+
+        [Fact]
+        public void AHandbookHeroOpensItsEntryWithItsSkillAndFetters()
+        {
+            Play.NewRole("hero_entry", "heroentry");
+            string handbook = OpenTheHandbook();
+            Click(Shown(handbook + "HeroPanel/ScrollList/Grid/", "nameBG/Text", "关羽").TrimEnd('/'));
+            string info = Page + "HeroIllustrateInfoWindow/HeroInfo/Info/";
+            Assert.Equal("关羽", Play.Text(info + "Title/Text"));
+            Assert.Equal("武圣", Play.Text(info + "Attribute/Skill/Title/Text"));
+            Assert.Equal("桃园结义:", Play.Text(info + "Attribute/Entangle/ScrollRect/Content/DescriptionItem(Clone)/Title"));
         }
 
         [Fact]
@@ -259,6 +317,8 @@ namespace Game.Tests
 
             Click(info + "Attr/Skill/Title/Text/Lbl_Level/Btn_Summary");
             Assert.Equal("武圣", Play.Text(Page + "HeroSkillSummaryWindow/ScrollRect/Grid/0/SkillName/Text"));
+            // a row for each star the hero can reach, from none to its most
+            Assert.Equal("Lv.6", Play.Text(Page + "HeroSkillSummaryWindow/ScrollRect/Grid/5/SkillLV"));
         }
     }
 }

@@ -406,6 +406,7 @@ public class WineShopAwardWindow : GuiTreeController
    
     private void ShowRaffleResult()
     {
+        TimerManager.RemoveTimer(ShowRaffleResult);
         m_objEffectWgt.SetActive(false);
         m_objWgt.SetActive(true);
 
