@@ -350,8 +350,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 招募武将：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝)，choose 为 1 免费、2 资源一次、
-    /// 3 资源十次、4 道具一次；抽到的武将依次取自武将表。回复奖励格式2的列表
+    /// 招募武将或寻宝：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝；寻宝：3 铜钱、4 元宝)，choose 为 1 免费、
+    /// 2 资源一次、3 资源十次、4 道具一次；抽到的武将依次取自武将表，宝物依次取自装备表的宝物(背包类型 treasure)。回复奖励格式2的列表
     /// </summary>
     [Request("/game/lucky_draw/execute")]
     ErlType LotteryExecute(Session s, ErlKVMessage req)
@@ -362,14 +362,14 @@ public partial class GameWorld
         {
             throw new RefusedException("input_error");
         }
-        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "6")
+        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "3" && config["type"] != "4" && config["type"] != "6")
         {
             throw new RefusedException("input_error");
         }
         Lottery l = LotteryOf(a, config);
         int choose = Int(req, "choose");
         int times = choose == 3 ? 10 : 1;
-        bool coin = config["type"] == "1";
+        bool coin = config["type"] == "1" || config["type"] == "3";
         if (choose == 1)
         {
             if (l.FreeTime <= 0 || l.NextFree > Now())
@@ -399,12 +399,24 @@ public partial class GameWorld
                 a.Rmb -= cost;
             }
         }
-        List<Dictionary<string, string>> pool = Tables.Rows("Game/Role/RoleConfig");
+        bool treasure = config["type"] == "3" || config["type"] == "4";
+        List<Dictionary<string, string>> pool = treasure ? Tables.Rows("Game/Equipment/EquipConfig").FindAll(r => r["bagType"] == ((int)ItemBagType.treasure).ToString())
+            : Tables.Rows("Game/Role/RoleConfig");
         List<Card> cards = new List<Card>();
+        List<GearItem> treasures = new List<GearItem>();
         for (int i = 0; i < times; i++)
         {
-            cards.Add(AddCard(a, long.Parse(pool[(l.SumTime + i) % pool.Count]["id"])));
+            long sid = long.Parse(pool[(l.SumTime + i) % pool.Count]["id"]);
+            if (treasure)
+            {
+                treasures.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+            }
+            else
+            {
+                cards.Add(AddCard(a, sid));
+            }
         }
+        a.Treasures.AddRange(treasures);
         l.TodayTime += times;
         l.SumTime += times;
         if (times == 10)
@@ -412,7 +424,7 @@ public partial class GameWorld
             l.SumTenTimes++;
         }
         PushNewFetters(s, a);
-        return Array(CardAward(cards));
+        return treasure ? Array(Array(new ErlString("treasure"), new ErlArray(treasures.ConvertAll(TreasureInfo).ToArray()))) : Array(CardAward(cards));
     }
 
     /// <summary>

@@ -36,11 +36,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The tavern's building in the city, tapped: before the treasure lottery opens, the tap opens its hero recruiting
+        /// The tavern's building in the city, tapped: with the treasure lottery open, its ring menu offers recruiting (taken here) and treasure hunting
         /// </summary>
         static void OpenTheTavern()
         {
             Play.Do("tap devel/10009");
+            Click("BuildingFunctionCircle/BtnS/Btn2");
         }
 
         /// <summary>
@@ -135,6 +136,19 @@ namespace Game.Tests
             Play.Until(() => UnityEngine.GameObject.Find("WineShopAwardWindow") == null, "the recruit result stays");
             Play.Until(Page + "WineShopWindow/ViewTop/closeBtn");
             Assert.Equal(heroes + 2, Roster().Count);
+        }
+
+        [Fact]
+        public void ATreasureHuntInTheTavernGivesATreasure()
+        {
+            Play.NewRole("hero_treasure", "herotreasure");
+            int treasures = BagManager.Inst.GetBag(ItemBagType.treasure).GetAllList.Count;
+            OpenTheTavern();
+            string tavern = Page + "WineShopWindow/Bottom/WineShopWindow_Info/";
+            Click(tavern + "Tags/Btn_Right");
+            Click(tavern + "Treasure/Left/Once/Button");
+            Assert.Equal("玉玺", Play.Text(Page + "WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
+            Assert.Equal(treasures + 1, BagManager.Inst.GetBag(ItemBagType.treasure).GetAllList.Count);
         }
 
         [Fact]
