@@ -39,6 +39,10 @@ public partial class Account
     /// Research building sid (technology, armoury ...) -> researched sid -> level
     /// </summary>
     public Dictionary<long, Dictionary<long, int>> Studies = new Dictionary<long, Dictionary<long, int>>();
+    /// <summary>
+    /// 产出资源的建筑 sid -> 本次产出的开始时间（建成或上次收获时）
+    /// </summary>
+    public Dictionary<long, int> Outputs;
 }
 
 public partial class GameWorld
@@ -70,12 +74,68 @@ public partial class GameWorld
         if (a.Buildings == null)
         {
             a.Buildings = new Dictionary<long, long[]>();
+            a.Outputs = new Dictionary<long, int>();
             foreach (Dictionary<string, string> area in Tables.Rows("Game/BuildingAreaConfig"))
             {
-                a.Buildings[long.Parse(area["id"])] = new long[] { long.Parse(area["BuildingSID"]), 1 };
+                long sid = long.Parse(area["BuildingSID"]);
+                a.Buildings[long.Parse(area["id"])] = new long[] { sid, 1 };
+                if (Tables.Row("Game/BuildingConfig", sid.ToString())["OutputType"] != "0")
+                {
+                    a.Outputs[sid] = NowSeconds();
+                }
             }
         }
         return a.Buildings;
+    }
+
+    /// <summary>
+    /// 资源建筑：[[建筑sid, 产出开始时间]]
+    /// </summary>
+    static ErlArray OutputBuildings(Account a)
+    {
+        Buildings(a);
+        List<ErlType> outputs = new List<ErlType>();
+        foreach (KeyValuePair<long, int> o in a.Outputs)
+        {
+            outputs.Add(Array(Str(o.Key), new ErlInt(o.Value)));
+        }
+        return new ErlArray(outputs.ToArray());
+    }
+
+    /// <summary>
+    /// 收获资源建筑（building_sid 为 "sid,sid,..."）：各建筑按等级的每小时产量（OutputRate）产出到此刻，不超过存储上限（StorageLimit），
+    /// 从此刻重新产出；[开始时间, 奖励]
+    /// </summary>
+    [Request("/game/building_port/gain")]
+    ErlType Harvest(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<long, int> gained = new Dictionary<long, int>();
+        int now = NowSeconds();
+        foreach (string cell in Text(req, "building_sid").Split(','))
+        {
+            long sid = long.Parse(cell);
+            int start;
+            int lv = BuildingLevel(a, sid);
+            if (lv == 0 || !a.Outputs.TryGetValue(sid, out start))
+            {
+                throw new RefusedException("building_error");
+            }
+            Dictionary<string, string> config = Tables.Row("Game/BuildingConfig", sid.ToString());
+            long rate = long.Parse(config["OutputRate"].Split('+')[lv - 1]);
+            long most = long.Parse(config["StorageLimit"].Split('+')[lv - 1]);
+            long type = long.Parse(config["OutputType"]);
+            int had;
+            gained.TryGetValue(type, out had);
+            gained[type] = had + (int)Math.Min(most, rate * (now - start) / 3600);
+            a.Outputs[sid] = now;
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (KeyValuePair<long, int> g in gained)
+        {
+            awards.Add(Award(a, g.Key, g.Value));
+        }
+        return Array(new ErlInt(now), new ErlArray(awards.ToArray()));
     }
 
     /// <summary>
@@ -117,7 +177,7 @@ public partial class GameWorld
         }
         ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), Str(0), Array());
         ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(SoldiersInGarrays(a)), Array(), Array());
-        return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, Array(), Array(), Array());
+        return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, OutputBuildings(a), Array(), Array());
     }
 
     static long[] BuildingAt(Account a, long area, long sid)

@@ -145,6 +145,27 @@ namespace Game.Tests
             Wait(() => Play.Text("ArmamentView/Window#/ItemInfoPanel/Txt_Name") == "冲车+1", "the armament did not end");
         }
 
+        /// <summary>
+        /// A resource building (the farm, area 20002) gives from its ring what it made since the role began, at its level's rate
+        /// (3600 forage an hour), and the main page's forage shows it
+        /// </summary>
+        [Fact]
+        public void ResourceBuildingHarvestedFromItsRingAddsWhatItMade()
+        {
+            NewRole();
+            string forage = "UpMoveNode/RightTopView/ResTitle/Res4";
+            string before = "<color=#ffb56c>" + Play.Settings["forage"] + "</color>";
+            Assert.Equal(before, Play.Text(forage));
+            Tap(20002);
+            Play.Until(() => Play.Until("BuildingFunctionCircle/BtnS/Btn5").GetComponent<Button>().interactable, "no harvest in the ring", 15);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(() => Play.Text(forage) != before, "nothing harvested");
+            int gained = int.Parse(Play.Text(forage).Split('>', '<')[2]) - int.Parse(Play.Settings["forage"]);
+            Assert.InRange(gained, 1, 30);
+            // the harvest's icons fly to the forage on the page
+            Play.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<HarvestAninationUnit>(), u => !u.gameObject.activeInHierarchy), "the harvest still flies");
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
