@@ -500,6 +500,29 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 战斗中损失的兵：从编队 gid 的各武将（卡 uid -> 损失数）带的兵里扣掉，其中伤兵营还容得下的（按伤兵营等级的 InvalidesConfig.countLimit，
+    /// 减去已有的伤兵）成为伤兵，其余阵亡；返回成为伤兵的数目
+    /// </summary>
+    public static int LoseSoldiers(Account a, int gid, Dictionary<long, int> lost)
+    {
+        int count = 0;
+        foreach (long[] position in Garray(a, gid).Positions)
+        {
+            int n;
+            if (position[0] != 0 && lost.TryGetValue(position[0], out n))
+            {
+                n = (int)Math.Min(n, position[1]);
+                position[1] -= n;
+                count += n;
+            }
+        }
+        int room = int.Parse(Tables.Row("Game/InvalidesConfig", BuildingLevel(a, InvalidesQueue).ToString())["countLimit"]) - a.Wounded;
+        int wounded = Math.Max(0, Math.Min(count, room));
+        a.Wounded += wounded;
+        return wounded;
+    }
+
+    /// <summary>
     /// 新兵或救好的伤兵成为空闲兵
     /// </summary>
     static void Enlist(Account a, bool heal, int num)
