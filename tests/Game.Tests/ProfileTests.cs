@@ -85,6 +85,11 @@ namespace Game.Tests
             // the claimed task leaves the main line; the next one is still to be done
             Play.Until(() => Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing") == "小有所成", "claimed task stays");
             Assert.Equal(Lang.get("Task_GoTo"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+
+            // 前往 on the task to be done goes where its TaskGoTo points (the campaign's level page) and closes the tasks
+            Play.Do("click " + task + "AwardPanel/GoToBtn");
+            Play.Until(SocialPlay.Stage + "MainLayer/LevelView/fbdi");
+            Assert.Null(GameObject.Find(task + "AwardPanel"));
         }
 
         [Fact]
@@ -176,6 +181,43 @@ namespace Game.Tests
             Assert.Equal(season.Find("Text").GetComponent<UnityEngine.UI.Text>().text, SeasonModel.Instance.GetCurSeasonConfig().name);
             Assert.Equal("<color=#7fb05e>" + SeasonModel.Instance.GetCurSeasonConfig().name + "</color>", window.Find("Info/Season_1/Txt_Name").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("夏", window.Find("Info/Season_2/Txt_Name").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>
+        /// Each push kind is a bit of the setting's mask: switching the first two off leaves the third as it was; the
+        /// troops' return is the server's (/game/drama/setting) and comes back on from it for a new role
+        /// </summary>
+        [Fact]
+        public void PushesSwitchedOffStaySoAndNoOtherChanges()
+        {
+            SocialPlay.Enter("Pusher");
+            bool[] before = Pushes(), after;
+            Assert.True(before[6]);
+            Play.Do("click " + SocialPlay.MainPage + "SettingView/PushSetting/ScrollList/Panel/ItemPref(Clone)[0]/Toggle",
+                "click " + SocialPlay.MainPage + "SettingView/PushSetting/ScrollList/Panel/ItemPref(Clone)[1]/Toggle",
+                "click " + SocialPlay.MainPage + "SettingView/PushSetting/ScrollList/Panel/ItemPref(Clone)[6]/Toggle",
+                "click " + SocialPlay.MainPage + "SettingView/Btn_Close");
+            Play.Until(() => GameObject.Find(SocialPlay.MainPage + "SettingView") == null, "the settings stay open");
+
+            after = Pushes();
+            Assert.Equal(new[] { !before[0], !before[1], before[2], before[3], before[4], before[5], false }, after);
+        }
+
+        /// <summary>
+        /// Opens the settings' push list and reads its switches
+        /// </summary>
+        static bool[] Pushes()
+        {
+            string setting = SocialPlay.Open("UpMoveNode/RightTopView/setting/Btn_Setting", "SettingView");
+            Play.Do("click " + setting + "Btn_Push");
+            Transform list = Play.Until(setting + "PushSetting/ScrollList/Panel").transform;
+            Assert.Equal(Lang.get("Setting_push_" + (int)PushType.PUSH_KEJI_COMPLETE), list.GetChild(2).Find("nameTxt").GetComponent<UnityEngine.UI.Text>().text);
+            bool[] on = new bool[list.childCount];
+            for (int i = 0; i < on.Length; i++)
+            {
+                on[i] = list.GetChild(i).Find("Toggle").GetComponent<UnityEngine.UI.Toggle>().isOn;
+            }
+            return on;
         }
 
         /// <summary>
