@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the player's profile (renaming the role).
+// Stand-in for the game's server: the player's profile (renaming the role, the push setting that the server keeps).
 using System.Collections.Generic;
 
 public partial class Account
@@ -8,6 +8,11 @@ public partial class Account
     /// </summary>
     public long NameChangedAt;
     public int NameChanges;
+
+    /// <summary>
+    /// 服务器管的推送开关：PushType 第 20-30 位右移 20 位（客户端 LocalPushModel），默认全开
+    /// </summary>
+    public int PushSetting = 0x7ff;
 }
 
 public partial class GameWorld
@@ -44,6 +49,29 @@ public partial class GameWorld
         a.Name = name;
         a.NameChangedAt = Now();
         a.NameChanges++;
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 设置 [[键, 值]]：键 1 为推送开关
+    /// </summary>
+    [UserSection("setting", "/game/role/get_extra_user")]
+    static ErlType Settings(Account a)
+    {
+        return Array(Array(new ErlInt(1), new ErlInt(a.PushSetting)));
+    }
+
+    /// <summary>
+    /// 改一项设置：只有键 1（推送开关）
+    /// </summary>
+    [Request("/game/drama/setting")]
+    ErlType ChangeSetting(Session s, ErlKVMessage req)
+    {
+        if (Int(req, "set_key") != 1)
+        {
+            throw new RefusedException("input_error");
+        }
+        Role(s).PushSetting = Int(req, "set_value");
         return new ErlString("ok");
     }
 }
