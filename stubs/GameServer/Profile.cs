@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the player's profile (renaming the role, the push setting that the server keeps).
+// Stand-in for the game's server: the player's profile (renaming the role, prosperity, the push setting that the server keeps).
 using System.Collections.Generic;
 
 public partial class Account
@@ -73,5 +73,22 @@ public partial class GameWorld
         }
         Role(s).PushSetting = Int(req, "set_value");
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 繁荣度：FlourishConfig 的初始值加各建筑已升到的各级的 Awardcasfactor；没有什么使它损失，所以总在上限
+    /// </summary>
+    static int Flourish(Account a)
+    {
+        int points = int.Parse(Tables.Row("Game/FlourishConfig", "1")["initValue"]);
+        foreach (long[] building in Buildings(a).Values)
+        {
+            string[] factors = Tables.Row("Game/BuildingConfig", building[0].ToString())["Awardcasfactor"].Split('+');
+            for (int level = 1; level <= building[1] && level <= factors.Length; level++)
+            {
+                points += int.Parse(factors[level - 1]);
+            }
+        }
+        return points;
     }
 }

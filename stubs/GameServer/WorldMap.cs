@@ -203,14 +203,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The role's marching orders as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change]]; a role has its VIP
-    /// level's TokenLimit, less one a march
+    /// The role's marching orders and prosperity as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change],
+    /// ["flourish", points, time of the last recovery]]; a role has its VIP level's TokenLimit, less one a march
     /// </summary>
     [UserSection("restore")]
     static ErlType Restore(Account a)
     {
         int most = int.Parse(Tables.Row("Game/VipConfig", "0")["TokenLimit"]);
-        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)));
+        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)), Array(new ErlString("flourish"), new ErlInt(Flourish(a)), new ErlInt(0)));
     }
 
     /// <summary>

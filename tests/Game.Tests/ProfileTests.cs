@@ -184,6 +184,23 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A new role's prosperity is its table's initial value (no building adds to it yet), full: the main page shows it, and its
+        /// window the same with the bonus of the first level it reaches
+        /// </summary>
+        [Fact]
+        public void TheProsperityShowsOnTheMainPageAndItsWindow()
+        {
+            SocialPlay.Enter("Prosper");
+            int initial = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<FlourishConfig>(1).initValue;
+            string full = initial + "/" + initial;
+            Play.Until(() => Play.Text(SocialPlay.MainPage + "UpMoveNode/RightTopView/Flourish/Txt_Value") == full, "the main page shows no prosperity");
+            string window = SocialPlay.Open("UpMoveNode/RightTopView/Flourish", "FlourishWindow") + "Window#/";
+            Assert.Equal(full, Play.Text(window + "Value"));
+            Assert.StartsWith(Lang.get("Flourish_ReachMaxValue", 100) + "，" + Lang.get("CityAttr_Hp"), Play.Text(window + "MaxAttr"));
+            Assert.Equal("00:00:00", Play.Text(window + "RecoverTime"));
+        }
+
+        /// <summary>
         /// Each push kind is a bit of the setting's mask: switching the first two off leaves the third as it was; the
         /// troops' return is the server's (/game/drama/setting) and comes back on from it for a new role
         /// </summary>
