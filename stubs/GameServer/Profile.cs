@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the player's profile (renaming the role).
+// Stand-in for the game's server: the player's profile (renaming the role, prosperity, the push setting that the server keeps).
 using System.Collections.Generic;
 
 public partial class Account
@@ -8,6 +8,11 @@ public partial class Account
     /// </summary>
     public long NameChangedAt;
     public int NameChanges;
+
+    /// <summary>
+    /// 服务器管的推送开关：PushType 第 20-30 位右移 20 位（客户端 LocalPushModel），默认全开
+    /// </summary>
+    public int PushSetting = 0x7ff;
 }
 
 public partial class GameWorld
@@ -45,5 +50,45 @@ public partial class GameWorld
         a.NameChangedAt = Now();
         a.NameChanges++;
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 设置 [[键, 值]]：键 1 为推送开关
+    /// </summary>
+    [UserSection("setting", "/game/role/get_extra_user")]
+    static ErlType Settings(Account a)
+    {
+        return Array(Array(new ErlInt(1), new ErlInt(a.PushSetting)));
+    }
+
+    /// <summary>
+    /// 改一项设置：只有键 1（推送开关）
+    /// </summary>
+    [Request("/game/drama/setting")]
+    ErlType ChangeSetting(Session s, ErlKVMessage req)
+    {
+        if (Int(req, "set_key") != 1)
+        {
+            throw new RefusedException("input_error");
+        }
+        Role(s).PushSetting = Int(req, "set_value");
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 繁荣度：FlourishConfig 的初始值加各建筑已升到的各级的 Awardcasfactor；没有什么使它损失，所以总在上限
+    /// </summary>
+    static int Flourish(Account a)
+    {
+        int points = int.Parse(Tables.Row("Game/FlourishConfig", "1")["initValue"]);
+        foreach (long[] building in Buildings(a).Values)
+        {
+            string[] factors = Tables.Row("Game/BuildingConfig", building[0].ToString())["Awardcasfactor"].Split('+');
+            for (int level = 1; level <= building[1] && level <= factors.Length; level++)
+            {
+                points += int.Parse(factors[level - 1]);
+            }
+        }
+        return points;
     }
 }
