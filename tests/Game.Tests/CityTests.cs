@@ -166,6 +166,26 @@ namespace Game.Tests
             Play.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<HarvestAninationUnit>(), u => !u.gameObject.activeInHierarchy), "the harvest still flies");
         }
 
+        /// <summary>
+        /// The main page's quick queue: 城建 opens CityQuickQueue, whose upgrade button starts the selected building's upgrade; the
+        /// quick queue then counts the busy building queue
+        /// </summary>
+        [Fact]
+        public void BuildingUpgradedFromTheQuickQueueFillsItsQueue()
+        {
+            NewRole();
+            string city = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/0";
+            Assert.Equal("<color=#ffb56c>0/1</color>", Play.Text(city + "/Desc"));
+            Play.Do("click " + city);
+            Play.Until("CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
+            Assert.Equal("君主府 <color=#90d564>Lv.1</color>", Play.Text("CityQuickQueueLeftPanel/Content/0/Name"));
+            Play.Do("click CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
+            Play.Until("CityQuickQueue/CityQuickQueueBtnS/CancleBtn");
+            Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade));
+            Play.Do("click CityQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
