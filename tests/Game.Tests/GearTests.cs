@@ -10,6 +10,7 @@ namespace Game.Tests
     {
         const string FormationButton = "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn";
         const string Slot = "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/";
+        const string BackSlot = "FormationView/Panel/ShowFormationPanel/root/3/item(Clone)/";
         const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
         const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
 
@@ -46,6 +47,33 @@ namespace Game.Tests
             Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
         }
 
+        /// <summary>
+        /// 黄忠, an archer, stands in the back row (slot 3) beside 关羽; his fetter (五虎上将) is there, so the choice closes
+        /// </summary>
+        [Fact]
+        public void ASecondHeroJoinsTheFormation()
+        {
+            Play.NewRole("gear-second", "双将者");
+            PutBothHeroesInTheFirstFormation();
+            Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
+            Assert.Contains("黄忠", Play.Text(BackSlot + "info/down/name"));
+            Assert.Null(UnityEngine.GameObject.Find("FormationSelectRoleView"));
+        }
+
+        /// <summary>
+        /// From the main page: 关羽 in formation 1's first slot, 黄忠 in its first back slot
+        /// </summary>
+        static void PutBothHeroesInTheFirstFormation()
+        {
+            Click(FormationButton);
+            Click(Slot + "0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Play.Until(() => UnityEngine.GameObject.Find("FormationSelectRoleView") == null, "the choice stays open");
+            Click(BackSlot + "3");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Play.Until(() => UnityEngine.GameObject.Find("FormationSelectRoleView") == null, "the choice stays open");
+        }
+
         [Fact]
         public void AStrengthenedEquipmentShowsItsNewLevel()
         {
@@ -70,6 +98,33 @@ namespace Game.Tests
             Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
             Assert.Contains("赤兔马", Play.Text("HeroWindow_Mount/Equip/center/Text"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount));
+        }
+
+        /// <summary>
+        /// Three 武将经验书 (100 exp each) fed to the 赤兔马 reach level 2 (MountExpConfig: 100, 400 ...) and its skill's second
+        /// step when the page shows again
+        /// </summary>
+        [Fact]
+        public void AMountFedExpBooksRisesALevel()
+        {
+            Play.NewRole("gear-mountexp", "喂马者");
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            Click("HeroWindow_Mount/Equip/center/btnAdd");
+            Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
+            Play.Until(() => UnityEngine.GameObject.Find("MountWindow") == null, "MountWindow stays open");
+            Assert.Equal("Lv.1", Play.Text("HeroWindow_Mount/Attr/Level/Lbl_Level"));
+
+            Click("HeroWindow_Mount/Attr/Level/Btn_LevelUp");
+            for (int i = 0; i < 3; i++)
+            {
+                Click("HeroWindow_Mount/AddEXPPanel/Panel/root/ListPanel/Grid/BagItem");
+            }
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/3/UnSelect");
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            Assert.Equal("Lv.2", Play.Text("HeroWindow_Mount/Attr/Level/Lbl_Level"));
+            Assert.Equal("奔袭：坐骑行军速度提高10%", Play.Text("HeroWindow_Mount/Attr/Skill/desc"));
         }
 
         [Fact]
