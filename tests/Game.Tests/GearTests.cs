@@ -10,6 +10,7 @@ namespace Game.Tests
     {
         const string FormationButton = "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn";
         const string Slot = "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/";
+        const string Entangle = "FormationFetterWindow/Window#/Entangle/FormationFetterWindow_Entangle/";
         const string BackSlot = "FormationView/Panel/ShowFormationPanel/root/3/item(Clone)/";
         const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
         const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
@@ -48,7 +49,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// 黄忠, an archer, stands in the back row (slot 3) beside 关羽; his fetter (五虎上将) is there, so the choice closes
+        /// 黄忠, an archer, stands in the back row (slot 3) beside 关羽; his fetter (五虎上将) is there, so the choice closes,
+        /// and the formation's fetter window shows it active
         /// </summary>
         [Fact]
         public void ASecondHeroJoinsTheFormation()
@@ -58,6 +60,44 @@ namespace Game.Tests
             Assert.Contains("关羽", Play.Text(Slot + "info/down/name"));
             Assert.Contains("黄忠", Play.Text(BackSlot + "info/down/name"));
             Assert.Null(UnityEngine.GameObject.Find("FormationSelectRoleView"));
+
+            Click("FormationView/BtnFetter");
+            Click("FormationFetterWindow/Window#/ListPanel/Grid/1");
+            Assert.Equal("黄忠", Play.Text(Entangle + "Self/nameBG/Text"));
+            Assert.Equal("五虎上将", Play.Text(Entangle + "EntangleItem/VisibleView/Grid/Item(Clone)/Text"));
+            Play.Until(Entangle + "ActivedLine/2/1");
+        }
+
+        /// <summary>
+        /// 冲车 built and 伏兵 researched at once with gold (the armoury's and the strategy house's idle bubbles), then worn by
+        /// formation 1 from its armament slot and its first strategy slot
+        /// </summary>
+        [Fact]
+        public void AnArmamentAndAStrategyGoIntoAFormation()
+        {
+            Play.NewRole("gear-armament", "器械者");
+            Click("FloatUIBackLayer#/10005/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
+            Click("ArmamentView/Window#/Free/Btn_UpgradeImmediate");
+            Click("PopWindow/Confirm/Op/Btn_Sure");
+            Click("ArmamentView/Window#/closeBtn");
+            Click("FloatUIBackLayer#/10006/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
+            Click("StrategyView/Window#/ItemInfoPanel/Free/Btn_UpgradeImmediate");
+            Click("PopWindow/Confirm/Op/Btn_Sure");
+            Click("StrategyView/Window#/closeBtn");
+            Click(FormationButton);
+            Click(Slot + "0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+
+            Click("FormationView/Panel/ShowFormationPanel/root/6/item(Clone)/btn");
+            Click("FormationSelectArmamentWindow/ScrollRect/Content/FormationSelectArmamentWindow_Item(Clone)/Btn_Wear");
+            Play.Until(() => Play.Text("FormationView/Panel/ShowFormationPanel/root/6/item(Clone)/info/down/name") == "冲车+1", "the armament is not worn");
+
+            Click("FormationView/PanelSkill36/0/icon");
+            Click("FormationSkill36Window/listPanel/Btn2");
+            Play.Until(() => UnityEngine.GameObject.Find("FormationSkill36Window") == null, "the strategy window stays");
+            Click("FormationView/PanelSkill36/0/icon");
+            Assert.Equal("伤害提升<color=#7fb05e>5%</color>", Play.Text("FormationSkill36Window/ShowNowInfoBg/info/goodsInfo"));
+            Assert.Equal("编队一", Play.Text("FormationSkill36Window/ShowNowInfoBg/itemPos/StrategyItem/Tip/Text"));
         }
 
         /// <summary>
