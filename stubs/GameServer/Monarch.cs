@@ -1,7 +1,6 @@
 // Stand-in for the game's server: the monarch court of each country (/game/monarch_port/*): its lord, the offices the lord gives, the national policies; the towns the guilds take (a country's capital makes its court).
 using System;
 using System.Collections.Generic;
-using System.Threading;
 
 /// <summary>
 /// A country's court: the lord that the guild holding the country's capital (GameWorld.CapitalGuild) acclaims,
@@ -49,39 +48,21 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army of a guild's member marches on a town (point as MapUtils.UVToInt): when it arrives the town passes to the guild (the towns'
-    /// rows name no garrison) and every role gets town_change [sid, country, guild uid, guild name, exp, {state, start, end}]
+    /// An army (formation gid) of a guild's member marches on a town (point: one of its tiles, as MapUtils.UVToInt): when it arrives, the town
+    /// passes to the guild (the towns' rows name no garrison; TakeTown) and the army stays at the town's gate to defend it (WorldMap.cs, Arrive)
     /// </summary>
     [Request("/game/fight/marching_town")]
     ErlType MarchToTown(Session s, ErlKVMessage req)
     {
         Account a = Member(s);
         int point = Int(req, "point");
-        Dictionary<string, string> town = Tables.Rows("Game/Map/MapAreaTownConfig").Find(row =>
-        {
-            string[] uv = row["UVCoord"].Split('+');
-            return MapUtils.UVToInt(int.Parse(uv[0]), int.Parse(uv[1])) == point;
-        });
+        Dictionary<string, string> town = TownAt(point);
         if (town == null)
         {
             throw new RefusedException("point_error");
         }
-        Guild g = MyGuild(s);
-        long sid = long.Parse(town["id"]);
-        Timer timer = null;
-        timer = new Timer(_ =>
-        {
-            lock (accounts)
-            {
-                armyTimers.Remove(timer);
-                townHolders[sid] = g;
-                foreach (Account other in accounts.Values)
-                {
-                    PushTo(other, "town_change", Array(Str(sid), new ErlInt(a.Country), Str(g.Uid), Str(g.Name), new ErlInt(0), Array(new ErlInt(0), new ErlInt(0), new ErlInt(0))));
-                }
-            }
-        }, null, MarchSeconds(a.CastlePoint, point) * 1000, Timeout.Infinite);
-        armyTimers.Add(timer);
+        MyGuild(s);
+        March(s, a, Int(req, "gid"), point, FormationServerState.Map_City_March, MapInfoType.mapcity, long.Parse(town["id"]));
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 

@@ -55,7 +55,7 @@ public static class Tables
         return null;
     }
 
-    static string Root()
+    internal static string Root()
     {
         for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
         {

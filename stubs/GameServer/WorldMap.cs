@@ -35,9 +35,17 @@ public class Army
     public int From;
     public int To;
     public int Start;
+    /// <summary>
+    /// When the present leg ends; -1 while the army stays (a town's defence, a garrison)
+    /// </summary>
     public int End;
+    /// <summary>
+    /// What stands at the march's end, and its sid there: a resource point's MapResourseConfig id, a town's sid, a role's uid
+    /// </summary>
+    public MapInfoType EndType = MapInfoType.resource;
     public long ResSid;
     public int Bear;
+    public int SpeedUps;
 }
 
 public partial class GameWorld
@@ -118,8 +126,8 @@ public partial class GameWorld
     static ErlArray ArmyInfo(Account a, Army army)
     {
         return Array(new ErlString(a.Uid.ToString()), new ErlInt(army.Gid), new ErlInt((int)army.State), new ErlString(army.From.ToString()),
-            new ErlString(army.To.ToString()), new ErlInt(1), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(0),
-            new ErlInt((int)MapInfoType.resource), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
+            new ErlString(army.To.ToString()), new ErlInt(1), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(army.SpeedUps),
+            new ErlInt((int)army.EndType), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
     }
 
     static string[] Output(long resSid, out int amount)
@@ -130,49 +138,96 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// Moves the account's armies on to where the time has brought them (at their timers, and at the role's requests): a march ends in gathering, gathering in the way back,
-    /// the way back at home with what was gathered (push army_goback [armies, award])
+    /// Moves the account's armies on to where the time has brought them (at their timers, and at the role's requests)
     /// </summary>
     void AdvanceArmies(Session s, Account a)
     {
         int now = (int)Now();
         foreach (Army army in new List<Army>(a.Armies.Values))
         {
-            while (army.End <= now && a.Armies.ContainsKey(army.Gid))
+            while (army.End >= 0 && army.End <= now && a.Armies.ContainsKey(army.Gid))
             {
-                int amount;
-                if (army.State == FormationServerState.March)
-                {
-                    army.State = FormationServerState.Collect;
-                    army.Start = army.End;
-                    army.End = army.Start + GatherSeconds;
-                    s.Push("army_state", Array(ArmyInfo(a, army)));
-                    WhenLegEnds(s, a, army);
-                }
-                else if (army.State == FormationServerState.Collect)
-                {
-                    Output(army.ResSid, out amount);
-                    GoBack(s, a, army, army.End, amount);
-                }
-                else
-                {
-                    a.Armies.Remove(army.Gid);
-                    ResType type = (ResType)int.Parse(Output(army.ResSid, out amount)[0]);
-                    army.State = FormationServerState.Idle;
-                    s.Push("army_goback", Array(Array(ArmyInfo(a, army)), Array(AddResource(a, type, army.Bear))));
-                }
+                Arrive(s, a, army);
             }
         }
+    }
+
+    /// <summary>
+    /// An army's leg has ended: a march on a resource point ends in gathering, gathering in the way back; a march on a town takes it for the guild if
+    /// another holds it, and the army stays at its gate (Mapcity_Defense); a way back ends at home with what it brings (push army_goback [armies, award])
+    /// </summary>
+    void Arrive(Session s, Account a, Army army)
+    {
+        int amount;
+        switch (army.State)
+        {
+            case FormationServerState.March:
+                army.State = FormationServerState.Collect;
+                Leg(s, a, army, army.End, GatherSeconds);
+                break;
+            case FormationServerState.Collect:
+                Output(army.ResSid, out amount);
+                GoBack(s, a, army, army.End, amount);
+                break;
+            case FormationServerState.Map_City_March:
+                Guild holder;
+                if (a.Guild != null && (!townHolders.TryGetValue(army.ResSid, out holder) || holder != a.Guild))
+                {
+                    TakeTown(army.ResSid, a.Guild);
+                }
+                army.State = FormationServerState.Mapcity_Defense;
+                Leg(s, a, army, army.End, -1);
+                break;
+            default:
+                a.Armies.Remove(army.Gid);
+                ErlArray award = Array();
+                if (army.State == FormationServerState.Collect_GoBack)
+                {
+                    award = Array(AddResource(a, (ResType)int.Parse(Output(army.ResSid, out amount)[0]), army.Bear));
+                }
+                army.State = FormationServerState.Idle;
+                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), award));
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The army's next leg from start, seconds long (-1: it stays until called back), pushed to the role (army_state)
+    /// </summary>
+    void Leg(Session s, Account a, Army army, int start, int seconds)
+    {
+        army.Start = start;
+        army.End = seconds < 0 ? -1 : start + seconds;
+        s.Push("army_state", Array(ArmyInfo(a, army)));
+        if (seconds >= 0)
+        {
+            WhenLegEnds(s, a, army);
+        }
+    }
+
+    /// <summary>
+    /// An army (formation gid) leaves the role's city for the point in the state given, for a marching order
+    /// </summary>
+    void March(Session s, Account a, int gid, int point, FormationServerState state, MapInfoType endType, long endSid)
+    {
+        AdvanceArmies(s, a);
+        if (a.Armies.ContainsKey(gid))
+        {
+            throw new RefusedException("army_out");
+        }
+        int now = (int)Now();
+        Army army = new Army { Gid = gid, State = state, From = a.CastlePoint, To = point, EndType = endType, ResSid = endSid };
+        a.Armies.Add(gid, army);
+        a.PvpSpent++;
+        a.PvpSpentAt = now;
+        Leg(s, a, army, now, MarchSeconds(a.CastlePoint, point));
     }
 
     void GoBack(Session s, Account a, Army army, int start, int bear)
     {
         army.State = FormationServerState.Collect_GoBack;
         army.Bear = bear;
-        army.Start = start;
-        army.End = start + MarchSeconds(army.From, army.To);
-        s.Push("army_state", Array(ArmyInfo(a, army)));
-        WhenLegEnds(s, a, army);
+        Leg(s, a, army, start, MarchSeconds(army.From, army.To));
     }
 
     /// <summary>
@@ -227,10 +282,6 @@ public partial class GameWorld
         {
             throw new RefusedException("point_error");
         }
-        if (a.Armies.ContainsKey(gid))
-        {
-            throw new RefusedException("army_out");
-        }
         foreach (Army other in a.Armies.Values)
         {
             if (other.To == point)
@@ -238,13 +289,7 @@ public partial class GameWorld
                 throw new RefusedException("point_occupied");
             }
         }
-        int now = (int)Now();
-        Army army = new Army { Gid = gid, State = FormationServerState.March, From = a.CastlePoint, To = point, Start = now, End = now + MarchSeconds(a.CastlePoint, point), ResSid = resSid };
-        a.Armies.Add(gid, army);
-        a.PvpSpent++;
-        a.PvpSpentAt = now;
-        s.Push("army_state", Array(ArmyInfo(a, army)));
-        WhenLegEnds(s, a, army);
+        March(s, a, gid, point, FormationServerState.March, MapInfoType.resource, resSid);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 
@@ -457,7 +502,7 @@ public partial class GameWorld
         Guild g;
         townHolders.TryGetValue(sid, out g);
         return Array(Str(sid), Array(new ErlInt((int)MapInfoType.mapcity), new ErlInt(g == null ? 0 : g.President.Country), Str(g == null ? "" : g.Uid), new ErlInt(g == null ? 0 : g.Banner),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
+            TownState(sid), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
     }
 
     /// <summary>

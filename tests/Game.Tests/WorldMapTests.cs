@@ -46,12 +46,7 @@ namespace Game.Tests
 
         static void OnTheMap(System.Action first, params string[] clicksOnTheMainPage)
         {
-            string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
-            foreach (char c in id)
-            {
-                name += "零一二三四五六七八九"[c - '0'];
-            }
-            Play.NewRole("map" + id, name);
+            NewRole();
             first?.Invoke();
             foreach (string path in clicksOnTheMainPage)
             {
@@ -61,6 +56,20 @@ namespace Game.Tests
             Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
             Play.Until(Map + "MapTopUIPanel");
             Play.Until(() => MapModel.Inst.GetMapViewCotroller().mapView.isInit, "the map is not drawn");
+        }
+
+        /// <summary>
+        /// A new account's role (in the country given) on the main page: its account's name
+        /// </summary>
+        static string NewRole(int country = 2)
+        {
+            string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
+            foreach (char c in id)
+            {
+                name += "零一二三四五六七八九"[c - '0'];
+            }
+            Play.NewRole("map" + id, name, country);
+            return "map" + id;
         }
 
         /// <summary>
@@ -207,6 +216,20 @@ namespace Game.Tests
             Screen.Click(Screen.Until("MapTownTaskWindow/Confirm/btn_close", "btn_close"));
             Text left = Screen.Until("MapTownView/RightPanel/BtnPanel/Button2/Info", "Info").GetComponent<Text>();
             Screen.Wait(() => left.text == Lang.get("Map_TownDonate_Tip7", most - 1), 10, "the town's page does not count the donation: " + left.text);
+        }
+
+        /// <summary>
+        /// A guild member's login asks the states of the guild's towns (SociatyData.InitMySociatyTown): it is answered, with no error shown
+        /// </summary>
+        [Fact]
+        public void AGuildMembersLoginIsAnsweredTheTownsStates()
+        {
+            string user = NewRole();
+            Screen.GuildCreated("Logins");
+            Screen.LoginAgain(user);
+            Play.Do("wait 60");
+            Assert.DoesNotContain("get_towns_state", Play.Errors());
+            Assert.False(Screen.Shown("Lbl_Content"));
         }
     }
 }

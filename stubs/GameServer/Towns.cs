@@ -1,0 +1,132 @@
+// Stand-in for the game's server: the towns' states, their fights and their events (/game/town_port/*), from the towns the guilds take.
+using System;
+using System.Collections.Generic;
+
+public partial class GameWorld
+{
+    /// <summary>
+    /// A town's event as TownEventMSG reads it: [time, type (TownEventType), country, guild name, town sid, town level]
+    /// </summary>
+    readonly List<ErlArray> townEvents = new List<ErlArray>();
+
+    /// <summary>
+    /// The town (MapAreaTownConfig row) that covers the point (its UVCoord and the type × type tiles below it to the right, as
+    /// MapTileTownData.GetCityAllPos), or null
+    /// </summary>
+    static Dictionary<string, string> TownAt(int point)
+    {
+        return Tables.Rows("Game/Map/MapAreaTownConfig").Find(row =>
+        {
+            string[] uv = row["UVCoord"].Split('+');
+            int du = point % 1000 - int.Parse(uv[0]), dv = int.Parse(uv[1]) - point / 1000, size = int.Parse(row["type"]);
+            return du >= 0 && dv >= 0 && du < size && dv < size;
+        });
+    }
+
+    /// <summary>
+    /// The guild takes the town: every role gets town_change [sid, country, guild uid, guild name, exp, {state, start, end}], and the towns' events keep it
+    /// </summary>
+    void TakeTown(long sid, Guild g)
+    {
+        townHolders[sid] = g;
+        int country = g.President.Country;
+        townEvents.Add(Array(new ErlInt((int)Now()), new ErlInt((int)TownEventType.BelongChange), new ErlInt(country), Str(g.Name), new ErlInt((int)sid),
+            new ErlInt(int.Parse(Tables.Row("Game/Map/MapAreaTownConfig", sid.ToString())["minlevel"]))));
+        foreach (Account other in accounts.Values)
+        {
+            PushTo(other, "town_change", Array(Str(sid), new ErlInt(country), Str(g.Uid), Str(g.Name), new ErlInt(0), TownState(sid)));
+        }
+    }
+
+    /// <summary>
+    /// The towns that armies march on (MapCityState.Fighting from the first march's start to the last one's end), by sid
+    /// </summary>
+    Dictionary<long, int[]> FightingTowns()
+    {
+        Dictionary<long, int[]> fighting = new Dictionary<long, int[]>();
+        foreach (Account a in accounts.Values)
+        {
+            foreach (Army army in a.Armies.Values)
+            {
+                int[] time;
+                if (army.State == FormationServerState.Map_City_March)
+                {
+                    fighting[army.ResSid] = fighting.TryGetValue(army.ResSid, out time) ? new[] { Math.Min(time[0], army.Start), Math.Max(time[1], army.End) } : new[] { army.Start, army.End };
+                }
+            }
+        }
+        return fighting;
+    }
+
+    /// <summary>
+    /// A town's state: {state, start, end}
+    /// </summary>
+    ErlArray TownState(long sid)
+    {
+        int[] time;
+        return FightingTowns().TryGetValue(sid, out time) ? Array(new ErlInt((int)MapCityState.Fighting), new ErlInt(time[0]), new ErlInt(time[1]))
+            : Array(new ErlInt((int)MapCityState.Normalcy), new ErlInt(0), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// The states of the towns asked for: [{sid, {state, start, end}}]
+    /// </summary>
+    [Request("/game/town_port/get_towns_state")]
+    ErlType TownsState(Session s, ErlKVMessage req)
+    {
+        ErlArray sids = req.getValue("sids") as ErlArray;
+        if (sids == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        List<ErlType> list = new List<ErlType>();
+        foreach (ErlType sid in sids.Value)
+        {
+            list.Add(Array(Str(sid.getValueString()), TownState(Number(sid.getValueString()))));
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
+    /// The towns being fought over: [sid]
+    /// </summary>
+    [Request("/game/town_port/get_fighting_towns")]
+    ErlType TownsFighting(Session s, ErlKVMessage req)
+    {
+        List<ErlType> list = new List<ErlType>();
+        foreach (long sid in FightingTowns().Keys)
+        {
+            list.Add(Str(sid));
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
+    /// The events of a state's towns (state -1: all), the latest first: [state, [event]]; a town's state is its area's StateBelong (the client's map
+    /// areas, tilesViewRes/TileDataArea, by the town's point)
+    /// </summary>
+    [Request("/game/town_port/get_state_events")]
+    ErlType StateEvents(Session s, ErlKVMessage req)
+    {
+        int state = Int(req, "state");
+        Int(req, "type");
+        List<ErlType> list = new List<ErlType>();
+        for (int i = townEvents.Count - 1; i >= 0; i--)
+        {
+            if (state < 0 || StateOf(townEvents[i].Value[4].getValueString()) == state.ToString())
+            {
+                list.Add(townEvents[i]);
+            }
+        }
+        return Array(new ErlInt(state), new ErlArray(list.ToArray()));
+    }
+
+    static string StateOf(string townSid)
+    {
+        string[] uv = Tables.Row("Game/Map/MapAreaTownConfig", townSid)["UVCoord"].Split('+');
+        byte[] areas = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Tables.Root(), "tilesViewRes", "TileDataArea.bytes"));
+        int index = Math.Min(int.Parse(uv[1]) * 1000 + int.Parse(uv[0]), areas.Length - 1);
+        Dictionary<string, string> area = Tables.Row("Game/Map/MapAreaConfig", areas[index].ToString());
+        return area == null ? "" : area["StateBelong"];
+    }
+}
