@@ -189,4 +189,20 @@ public partial class GameWorld
         }
         return new ErlArray(items.ToArray());
     }
+
+    /// <summary>
+    /// 本轮本军团在赛区的积分与名次（跨服小地图 MapMiniWindow2）：[成员积分之和, 名次]
+    /// </summary>
+    [Request("/game/cross_battle_area_port/get_corps_rank_info")]
+    ErlType CrossGuildRank(Session s, ErlKVMessage req)
+    {
+        Guild mine = MyGuild(s);
+        Func<Guild, int> score = g =>
+        {
+            int sum = 0;
+            g.Members.ForEach(m => sum += m.CrossScore);
+            return sum;
+        };
+        return Array(new ErlInt(score(mine)), new ErlInt(guilds.FindAll(g => score(g) > score(mine)).Count + 1));
+    }
 }

@@ -231,5 +231,26 @@ namespace Game.Tests
             Assert.DoesNotContain("get_towns_state", Play.Errors());
             Assert.False(Screen.Shown("Lbl_Content"));
         }
+
+        /// <summary>
+        /// The top bar's windows: the minimap names the capital of the area where the map looks and takes the map to the coordinates typed in it;
+        /// day and night shows the time of day that the server's time gives; the town equipment lists a row for each of its table's
+        /// </summary>
+        [Fact]
+        public void TheTopBarsMinimapDayAndNightAndTownEquipment()
+        {
+            OnTheMap();
+            Play.Do("click " + Map + "MapTopUIPanel/miniMapBtn");
+            MapAreaConfig area = MapModel.Inst.GetAreaForUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+            Assert.Equal(MapTownModel.Inst.TownDataS[area.CapitalID].config.name, Play.Text(Map + "MapMiniWindow/TopPanel/WritingSizeFitter/AreaName"));
+            Play.Do("input " + Map + "MapMiniWindow/TopPanel/InputX 6", "input " + Map + "MapMiniWindow/TopPanel/InputY 2", "click " + Map + "MapMiniWindow/TopPanel/GoToBtn");
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Play.Until(() => map.logicIndexU == 6 && map.logicIndexV == 2, "the map does not go to 6, 2");
+
+            Play.Do("click " + Map + "MapTopUIPanel/activeBtns/DayAndNightBtn");
+            Assert.Equal(DayAndNightModel.Inst.GetCurrConfig().name, Play.Text(Map + "MapDayAndNightWindow/Panel/Info/Bg_Value/Txt_Value"));
+            Play.Do("click " + Map + "MapDayAndNightWindow/Mask", "click " + Map + "MapTopUIPanel/activeBtns/Btn_MapTownEquip");
+            Assert.Equal(YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownEquipConfig>().Length, Play.Until(Map + "MapTownEquipShowWindow/AllCitys").transform.childCount);
+        }
     }
 }
