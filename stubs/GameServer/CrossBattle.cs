@@ -14,11 +14,32 @@ public partial class Account
 public partial class GameWorld
 {
     /// <summary>
-    /// 赛季 1 从开服算起，共 CrossRounds 轮，每轮 CrossRoundTime 秒，其中前 CrossOpenTime 秒开战
+    /// 赛程，设置 crossWar（轮数*每轮小时*每轮开战小时，如 3*24*12）：赛季 1 从开服算起，共 CrossRounds 轮，每轮 CrossRoundTime 秒，
+    /// 其中前 CrossOpenTime 秒开战；设置为空时没有赛季，跨服战关闭
     /// </summary>
-    const int CrossRounds = 3;
-    const int CrossRoundTime = 24 * 3600;
-    const int CrossOpenTime = 12 * 3600;
+    int[] CrossSchedule
+    {
+        get
+        {
+            string value;
+            return settings.TryGetValue("crossWar", out value) && value != "" ? System.Array.ConvertAll(value.Split('*'), int.Parse) : new[] { 0, 24, 0 };
+        }
+    }
+
+    int CrossRounds
+    {
+        get { return CrossSchedule[0]; }
+    }
+
+    int CrossRoundTime
+    {
+        get { return CrossSchedule[1] * 3600; }
+    }
+
+    int CrossOpenTime
+    {
+        get { return CrossSchedule[2] * 3600; }
+    }
     const string ServerName = "Local";
 
     /// <summary>
@@ -63,7 +84,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 跨服战状态，同 CrossBattleModel.InitCrossBattleData：关闭时 [状态, 赛季, 各轮]；
+    /// 跨服战状态，同 CrossBattleModel.InitCrossBattleData：关闭时 [状态, 赛季 (没有赛程时 0), 各轮]；
     /// 否则 [状态, 赛季, 轮次, 各轮, 本轮开启时间, 开战时长, 能否参战(byte), 组内序号(byte), [地图袁绍事件状态(0 关闭), 时间]]
     /// </summary>
     [UserSection("cb1")]
@@ -72,7 +93,7 @@ public partial class GameWorld
         CrossBattleState state = CrossState;
         if (state == CrossBattleState.Closed)
         {
-            return Array(new ErlInt((int)state), new ErlInt(1), CrossRoundTimes());
+            return Array(new ErlInt((int)state), new ErlInt(CrossRounds > 0 ? 1 : 0), CrossRoundTimes());
         }
         int round = CrossRound;
         return Array(new ErlInt((int)state), new ErlInt(1), new ErlInt(round), CrossRoundTimes(), new ErlInt(CrossRoundOpen(round)),

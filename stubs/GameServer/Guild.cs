@@ -39,6 +39,10 @@ public class Guild
     /// 科技的经验，按 SociatySystemTecConfig 的 id
     /// </summary>
     public readonly Dictionary<long, int> TechExp = new Dictionary<long, int>();
+    /// <summary>
+    /// 成员的求助（建筑升级队列），协助到 GlobalConfig 50 次或队列结束为止
+    /// </summary>
+    public readonly List<GuildHelp> Helps = new List<GuildHelp>();
 
     public Account President
     {
@@ -64,6 +68,27 @@ public class Guild
             }
             return Math.Min(lv, rows.Count);
         }
+    }
+}
+
+/// <summary>
+/// 一次求助：求助者的一条建筑升级队列，协助过的成员
+/// </summary>
+public class GuildHelp
+{
+    public int Id;
+    public Account Asker;
+    public CityQueue Queue;
+    public int Level;
+    public readonly List<Account> Helpers = new List<Account>();
+
+    /// <summary>
+    /// 客户端 SociatySupportModel 读的一项：[id, 求助者uid, 求助者名, 队列类型 (1 建筑升级), 建筑sid, 当前等级, 已协助次数]
+    /// </summary>
+    public ErlType Item()
+    {
+        return new ErlArray(new ErlType[] { new ErlInt(Id), new ErlString(Asker.Uid.ToString()), new ErlString(Asker.Name), new ErlInt(Queue.Type),
+            new ErlString(Queue.Sid.ToString()), new ErlInt(Level), new ErlInt(Helpers.Count) });
     }
 }
 
@@ -332,12 +357,8 @@ public partial class GameWorld
     [Request("/game/corps/check_request")]
     ErlType GuildCheckRequest(Session s, ErlKVMessage req)
     {
-        Account me = Member(s);
-        Guild g = MyGuild(s);
-        if (me.GuildPosition > 1)
-        {
-            throw new RefusedException("corps_position_limit");
-        }
+        Account me = Officer(s, 1);
+        Guild g = me.Guild;
         bool agree = Int(req, "type") == 1;
         List<ErlType> done = new List<ErlType>();
         foreach (string uid in Text(req, "ruids").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
@@ -402,6 +423,147 @@ public partial class GameWorld
         {
             PushTo(m, "corps_quit", Str(a.Uid));
         }
+        return Array();
+    }
+
+    /// <summary>
+    /// The role of the request, in a guild at the position or a higher one (a lower number); others are refused
+    /// </summary>
+    static Account Officer(Session s, int maxPosition)
+    {
+        Account me = Member(s);
+        MyGuild(s);
+        if (me.GuildPosition > maxPosition)
+        {
+            throw new RefusedException("corps_position_limit");
+        }
+        return me;
+    }
+
+    /// <summary>
+    /// 军团里职位低于自己的成员 ruid（团长、副团长才可管）
+    /// </summary>
+    static Account Subordinate(Session s, ErlKVMessage req, int maxPosition)
+    {
+        Account me = Officer(s, maxPosition);
+        Account a = me.Guild.Members.Find(m => m.Uid.ToString() == Text(req, "ruid"));
+        if (a == null)
+        {
+            throw new RefusedException("corps_not_member");
+        }
+        if (a.GuildPosition <= me.GuildPosition)
+        {
+            throw new RefusedException("corps_position_limit");
+        }
+        return a;
+    }
+
+    /// <summary>
+    /// A push to the guild's members but the one who acted
+    /// </summary>
+    static void PushToGuild(Guild g, Account actor, string cmd, ErlType value)
+    {
+        foreach (Account m in g.Members)
+        {
+            if (m != actor)
+            {
+                PushTo(m, cmd, value);
+            }
+        }
+    }
+
+    /// <summary>
+    /// 踢出：团长、副团长踢职位低的成员；其他成员（被踢者在内）收到 corps_kickout
+    /// </summary>
+    [Request("/game/corps/kickout")]
+    ErlType GuildKickOut(Session s, ErlKVMessage req)
+    {
+        Account a = Subordinate(s, req, 1);
+        Guild g = a.Guild;
+        PushToGuild(g, Member(s), "corps_kickout", Str(a.Uid));
+        g.Members.Remove(a);
+        a.Guild = null;
+        a.GuildQuitTime = Now();
+        return Array();
+    }
+
+    /// <summary>
+    /// 任命 (pos 副团长 1 或成员 6)：团长才可；副团长不超过本级 maxFuHuiZhang；其他成员收到 corps_set_position [uid, 职位]
+    /// </summary>
+    [Request("/game/corps/set_position")]
+    ErlType GuildSetPosition(Session s, ErlKVMessage req)
+    {
+        Account a = Subordinate(s, req, 0);
+        Guild g = a.Guild;
+        int pos = Int(req, "pos");
+        if (pos < 1 || pos > NormalPosition)
+        {
+            throw new RefusedException("input_error");
+        }
+        if (pos == 1 && g.Members.FindAll(m => m.GuildPosition == 1).Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["maxFuHuiZhang"]))
+        {
+            throw new RefusedException("corps_position_limit");
+        }
+        a.GuildPosition = pos;
+        PushToGuild(g, Member(s), "corps_set_position", Array(Str(a.Uid), new ErlInt(pos)));
+        return Array();
+    }
+
+    /// <summary>
+    /// 转让：团长把团长之位给成员 ruid，自己成为成员；其他成员收到 corps_trans_position [uid, 0]
+    /// </summary>
+    [Request("/game/corps/trans_position")]
+    ErlType GuildTransPosition(Session s, ErlKVMessage req)
+    {
+        Account a = Subordinate(s, req, 0);
+        Member(s).GuildPosition = NormalPosition;
+        a.GuildPosition = 0;
+        PushToGuild(a.Guild, Member(s), "corps_trans_position", Array(Str(a.Uid), new ErlInt(0)));
+        return Array();
+    }
+
+    /// <summary>
+    /// 改名：团长花一张军团改名卡 (ItemConfig 子分类 change_sociaty_name)，名字不可重复；成员收到 corps_change_name [军团uid, 新名]
+    /// </summary>
+    [Request("/game/corps/change_name")]
+    ErlType GuildChangeName(Session s, ErlKVMessage req)
+    {
+        Account me = Officer(s, 0);
+        Guild g = me.Guild;
+        string name = Text(req, "name");
+        if (guilds.Exists(x => x.Name == name))
+        {
+            throw new RefusedException("corps_same_name");
+        }
+        Dictionary<string, string> card = Tables.Rows("Game/ItemConfig").Find(r => r["childType"] == ((int)ItemChildType.change_sociaty_name).ToString());
+        TakeGoods(me, long.Parse(card["id"]), 1);
+        g.Name = name;
+        foreach (Account m in g.Members)
+        {
+            PushTo(m, "corps_change_name", Array(Str(g.Uid), Str(name)));
+        }
+        return Array();
+    }
+
+    /// <summary>
+    /// 公告 (type 0 内部通讯, 1 军团简介; context)：成员以上的职位写；其他成员收到 corps_private_notice_time / corps_public_notice_time [时间, 公告]
+    /// </summary>
+    [Request("/game/corps/set_notice")]
+    ErlType GuildSetNotice(Session s, ErlKVMessage req)
+    {
+        Account a = Officer(s, NormalPosition - 1);
+        Guild g = a.Guild;
+        string notice = Text(req, "context");
+        bool inner = Int(req, "type") == 0;
+        if (inner)
+        {
+            g.PrivateNotice = notice;
+        }
+        else
+        {
+            g.PublicNotice = notice;
+        }
+        PushToGuild(g, a, inner ? "corps_private_notice_time" : "corps_public_notice_time", Array(Str(Now()), Str(notice)));
         return Array();
     }
 
@@ -536,6 +698,88 @@ public partial class GameWorld
             level++;
         }
         return level;
+    }
+
+    int lastHelpId;
+
+    /// <summary>
+    /// 军团里还开着的求助：求助者仍在团里、队列还在、协助未满
+    /// </summary>
+    static List<GuildHelp> OpenHelps(Guild g)
+    {
+        int max = int.Parse(Tables.Row("Game/GlobalConfig", "50")["value"]);
+        g.Helps.RemoveAll(h => h.Asker.Guild != g || !h.Asker.CityQueues.Contains(h.Queue) || h.Helpers.Count >= max);
+        return g.Helps;
+    }
+
+    /// <summary>
+    /// 求助信息：[[自己求助的 [id, 队列类型, 建筑sid]], [可协助的与自己的求助 (GuildHelp.Item)]]（自己协助过的不在其中）
+    /// </summary>
+    [Request("/game/corps/get_help")]
+    ErlType GuildHelps(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        List<GuildHelp> helps = OpenHelps(MyGuild(s));
+        return Array(Each(helps.FindAll(h => h.Asker == a), h => Array(new ErlInt(h.Id), new ErlInt(h.Queue.Type), Str(h.Queue.Sid))),
+            Each(helps.FindAll(h => !h.Helpers.Contains(a)), h => h.Item()));
+    }
+
+    /// <summary>
+    /// 求助 (bsid 建筑sid)：为该建筑的升级队列求助一次；成员（自己在内）收到 request_help [GuildHelp.Item]
+    /// </summary>
+    [Request("/game/corps/request_help")]
+    ErlType GuildRequestHelp(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = MyGuild(s);
+        long sid = Int(req, "bsid");
+        CityQueue queue = QueueOf(a, BuildingUpgradeQueue, sid);
+        if (queue == null || OpenHelps(g).Exists(h => h.Queue == queue))
+        {
+            throw new RefusedException("no_queue");
+        }
+        int level = 0;
+        foreach (long[] b in Buildings(a).Values)
+        {
+            if (b[0] == sid)
+            {
+                level = (int)b[1];
+            }
+        }
+        GuildHelp help = new GuildHelp { Id = ++lastHelpId, Asker = a, Queue = queue, Level = level };
+        g.Helps.Add(help);
+        foreach (Account m in g.Members)
+        {
+            PushTo(m, "request_help", Array(help.Item()));
+        }
+        return Array();
+    }
+
+    /// <summary>
+    /// 协助 (id 求助的 id，逗号分隔)：每次让求助者的队列少 GlobalConfig 51 秒；成员收到 complete_help [1, [id], 协助者uid, 协助者名]
+    /// </summary>
+    [Request("/game/corps/help_other")]
+    ErlType GuildHelpOther(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = MyGuild(s);
+        int speed = int.Parse(Tables.Row("Game/GlobalConfig", "51")["value"]);
+        List<ErlType> done = new List<ErlType>();
+        foreach (string id in Text(req, "id").Split(','))
+        {
+            GuildHelp help = OpenHelps(g).Find(h => h.Id.ToString() == id.Trim());
+            if (help != null && help.Asker != a && !help.Helpers.Contains(a))
+            {
+                help.Helpers.Add(a);
+                help.Queue.Need -= speed;
+                done.Add(new ErlInt(help.Id));
+            }
+        }
+        foreach (Account m in g.Members)
+        {
+            PushTo(m, "complete_help", Array(new ErlInt(1), new ErlArray(done.ToArray()), Str(a.Uid), Str(a.Name)));
+        }
+        return Array();
     }
 
     /// <summary>

@@ -114,6 +114,8 @@ namespace Game.Tests
         [Fact]
         public void TheCrossServerWarInfoListsTheGuildsOfTheGroup()
         {
+            // the war in its first round, as the setting crossWar opens it
+            Play.Settings["crossWar"] = "3*24*12";
             Screen.Login("cross_viewer", "Viewer");
             new OtherPlayer("cross_guild_head", "Lion", 1).Send("/game/corps/create", "name", "Lions", "banner", 111);
 
@@ -127,6 +129,8 @@ namespace Game.Tests
         [Fact]
         public void TheCrossServerWarIsEnteredAndItsRankingRead()
         {
+            // the war in its first round, as the setting crossWar opens it
+            Play.Settings["crossWar"] = "3*24*12";
             Screen.Login("cross_ranked", "Ranked");
             Screen.GuildCreated("Foxes");
             // who may join is settled with the season's state, which the login brings

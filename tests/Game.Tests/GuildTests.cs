@@ -100,6 +100,118 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHeadLoggedInAgainAcceptsWhileTheWarIsClosedOnly()
+        {
+            // the war's schedule opens it at the server's start: in its hours a head who logs in may not accept (CrossBattleModel.IsCanSociaty)
+            Play.Settings["crossWar"] = "3*24*12";
+            Screen.Login("guild_war_head", "WarHead");
+            Screen.GuildCreated("Hawks");
+            OtherPlayer other = new OtherPlayer("guild_war_applicant", "Waiting", 1);
+            other.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            Screen.LoginAgain("guild_war_head");
+            Screen.OpenGuild();
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 3);
+            Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Count == 1);
+            Screen.Click(Screen.Until("SociatyInfoWindow/Panel3/back/BtnAgree", "BtnAgree"));
+            Play.UntilFloat(Lang.get("Tips_CrossBattleSociaty"));
+
+            // with no schedule (the setting's default) the war is closed: logged in again, the head accepts
+            Play.Settings["crossWar"] = "";
+            Screen.LoginAgain("guild_war_head");
+            Screen.OpenGuild();
+            Screen.AgreeToTheApplication("Waiting");
+            Assert.Contains("corps_agree_request", other.Pushes());
+        }
+
+        [Fact]
+        public void TheHeadPromotesKicksAndHandsOverTheGuild()
+        {
+            Screen.Login("guild_boss", "Boss");
+            Screen.GuildCreated("Bears");
+            OtherPlayer deputy = new OtherPlayer("guild_deputy", "Deputy", 1), idler = new OtherPlayer("guild_idler", "Idler", 1);
+            deputy.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            idler.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            Screen.AgreeToTheApplication("Idler");
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
+
+            // a member row's tools: promote (副团长), kick out
+            MemberTool("Deputy", 1);
+            Screen.Wait(() => Row("Deputy").Find("position").GetComponent<Text>().text == "副团长");
+            MemberTool("Idler", 2);
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => Row("Idler") == null);
+            Assert.Contains("corps_kickout", idler.Pushes());
+            Assert.Contains("corps_set_position", deputy.Pushes());
+
+            // the headship handed over: the info page names the new head, the old one is a member (three tabs, no rename)
+            MemberTool("Deputy", 0);
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Transform info = Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Screen.Wait(() => info.Find("infoRoot/PresidentName/Text").GetComponent<Text>().text == "Deputy");
+            Assert.False(info.Find("infoRoot/Btn_ChangeName").gameObject.activeSelf);
+            Assert.Equal(SociatyPositionType.Normal, SociatySystemModel.Inst.MySelf.Position);
+            Assert.Contains("corps_trans_position", deputy.Pushes());
+        }
+
+        /// <summary>
+        /// The members' tab: the row of the role (null when it is gone)
+        /// </summary>
+        static Transform Row(string role)
+        {
+            foreach (Transform row in Screen.Until("Panel1/ScrollList/Panel", "Panel"))
+            {
+                if (row.gameObject.activeSelf && row.Find("name").GetComponent<Text>().text == role)
+                {
+                    return row;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A member row's BtnSetPosition opens its tools (0 transfer, 1 promote, 2 kick out), unless they are open: one is clicked (the rows share a name:
+        /// the row's path is name[N], as the launcher takes it)
+        /// </summary>
+        static void MemberTool(string role, int tool)
+        {
+            Screen.Wait(() => Row(role) != null);
+            Transform row = Row(role);
+            int index = 0;
+            foreach (Transform other in row.parent)
+            {
+                if (other == row)
+                {
+                    break;
+                }
+                index += other.gameObject.activeSelf && other.name == row.name ? 1 : 0;
+            }
+            string path = Screen.Path(row.parent) + "/" + row.name + "[" + index + "]/";
+            if (!row.Find("BtnRoot").gameObject.activeSelf)
+            {
+                Play.Do("click " + path + "BtnSetPosition");
+            }
+            Play.Do("click " + path + "BtnRoot/" + tool);
+        }
+
+        [Fact]
+        public void TheNoticeWrittenReachesTheMembers()
+        {
+            Screen.Login("guild_writer", "Writer");
+            Transform info = Screen.GuildCreated("Storks");
+            OtherPlayer reader = new OtherPlayer("guild_reader", "Reader", 1);
+            reader.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            Screen.AgreeToTheApplication("Reader");
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 0);
+
+            Screen.Click(info.Find("BtnWriteNotice"));
+            Screen.Input(info.Find("InputField"), "今晚攻城");
+            Screen.Click(info.Find("BtnSendNotice"));
+            Play.UntilFloat(Lang.get("SociatyInfoWindow_7"));
+            Assert.Equal("今晚攻城", info.Find("InputField/TextShow").GetComponent<AorTextIncSprites>().text);
+            Assert.Contains("今晚攻城", reader.Pushes());
+        }
+
+        [Fact]
         public void ATakenGuildNameIsRefusedWithTheCodesMessage()
         {
             Screen.Login("guild_second", "Second");
