@@ -96,7 +96,7 @@ public partial class GameWorld
         }
         if (name != null)
         {
-            FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
+            FieldInfo field = ResField(name);
             field.SetValue(a, (int)field.GetValue(a) + num);
             return Array(new ErlString(name), new ErlInt(num), new ErlInt((int)field.GetValue(a)));
         }
@@ -125,8 +125,18 @@ public partial class GameWorld
                 return "iron";
             case ResType.Res_Rmb:
                 return "rmb";
+            case ResType.Res_SociatyCoin:
+                return "corps_money";
         }
         return null;
+    }
+
+    /// <summary>
+    /// The Account field of a resource's name: its parts capitalized (corps_money: CorpsMoney)
+    /// </summary>
+    static FieldInfo ResField(string name)
+    {
+        return typeof(Account).GetField(string.Concat(System.Array.ConvertAll(name.Split('_'), part => char.ToUpper(part[0]) + part.Substring(1))));
     }
 
     /// <summary>
@@ -139,7 +149,7 @@ public partial class GameWorld
         {
             throw new RefusedException("input_error");
         }
-        FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
+        FieldInfo field = ResField(name);
         int have = (int)field.GetValue(a);
         if (have < num)
         {

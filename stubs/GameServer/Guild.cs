@@ -10,6 +10,10 @@ public partial class Account
     /// </summary>
     public int GuildPosition;
     public int GuildContribution;
+    /// <summary>
+    /// 军团币 (ResType.Res_SociatyCoin)：捐献、科技捐献所得，军团商店的货币
+    /// </summary>
+    public int CorpsMoney;
     public long GuildQuitTime;
     /// <summary>
     /// 今日捐献次数，按资源类型
@@ -568,7 +572,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 捐献 (type 资源类型 ResType, 同 SociatySystemContributeConfig 的 id)：[奖励, 今日已捐次数]；贡献、军团经验按军团等级的一列增加
+    /// 捐献 (type 资源类型 ResType, 同 SociatySystemContributeConfig 的 id)：[奖励, 今日已捐次数]；贡献、军团币、军团经验按军团等级的一列增加
     /// </summary>
     [Request("/game/corps/donate")]
     ErlType GuildDonate(Session s, ErlKVMessage req)
@@ -603,6 +607,7 @@ public partial class GameWorld
         }
         a.GuildDonations[type] = done + 1;
         a.GuildContribution += Column(row["getContribution"], level);
+        a.CorpsMoney += Column(row["getCoin"], level);
         g.Exp += Column(row["getExp"], level);
         foreach (Account m in g.Members)
         {
@@ -639,7 +644,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 科技捐献 (type 0-3 粮草、木材、矿石、精铁, 4 元宝)：花本级的 CostResource/CostRMB，科技得经验，自己得贡献；
+    /// 科技捐献 (type 0-3 粮草、木材、矿石、精铁, 4 元宝)：花本级的 CostResource/CostRMB，科技得经验，自己得贡献、军团币；
     /// 科技升级时军团得经验，其他成员收到 corps_skill_up [sid, 经验]、corps_exp。回 [sid, 经验]
     /// </summary>
     [Request("/game/corps/skill_up")]
@@ -666,6 +671,7 @@ public partial class GameWorld
         exp += Column(row[rmb ? "getExpByRMB" : "getExpByResource"], level);
         g.TechExp[sid] = exp;
         a.GuildContribution += Column(row[rmb ? "getContributionByRMB" : "getContributionByResource"], level);
+        a.CorpsMoney += Column(row[rmb ? "getCoinByRMB" : "getCoinByResource"], level);
         a.GuildTechTimes++;
         int newLevel = TechLevel(row, exp);
         if (newLevel != level)

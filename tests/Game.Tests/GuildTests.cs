@@ -71,14 +71,18 @@ namespace Game.Tests
             Screen.Click(info.Find("panelResource/Grid/0/hookBack"));
             Screen.Click(info.Find("BtnResource"));
             Screen.Wait(() => info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text == "10/20");
+            Play.UntilFloat(Lang.get("SociatyTech_Tip2", "攻击强化", 10));
             Screen.Click(info.Find("BtnResource"));
             Screen.Wait(() => info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text == "0/40");
+            // the level reached gives the guild the tech's experience (sociatyExp 50)
+            Play.UntilFloat(Lang.get("SociatyTecWindow_9") + 50);
+            Assert.Equal(50, SociatySystemModel.Inst.MySociatyData.Exp);
 
             // the guild keeps it: logged in again, the tech shows its level and exp
             Screen.LoginAgain("guild_scholar");
             info = OpenTech();
             Assert.Equal("0/40", info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text);
-            Assert.Equal(new[] { "1/2", "0/2" }, Screen.Texts("SociatyTecWindow/Window#/Panel/ScrollRect/Grid", "btn/num"));
+            Assert.Equal(new[] { "1/2", "0/2", "0/2", "0/2", "0/2" }, Screen.Texts("SociatyTecWindow/Window#/Panel/ScrollRect/Grid", "btn/num"));
         }
 
         /// <summary>
