@@ -20,6 +20,10 @@ public class ChatLine
     public Account Sender;
     public string Content;
     public long Time;
+    /// <summary>
+    /// The sender's chat bubble (ResSkinConfig id) when sent
+    /// </summary>
+    public int Skin;
 }
 
 public partial class GameWorld
@@ -29,7 +33,8 @@ public partial class GameWorld
     readonly List<ChatLine> publicChats = new List<ChatLine>();
 
     /// <summary>
-    /// [频率 [[频道, 次数]], 世界, 跨服, 国家, 私聊 [[uid, 头像, 名字, 国家, 国名, 官职, 等级, vip, [[发送者uid, 头像, 内容, 时间] 新的在前]]], 黑名单uid, 聊天皮肤, 是否禁言]
+    /// [频率 [[频道, 次数]], 世界, 跨服, 国家, 私聊 [[uid, 头像, 名字, 国家, 军团uid, 军团名, 等级, vip, [[发送者uid, 时间, 内容, 皮肤] 新的在前]]], 黑名单uid, 聊天皮肤, 是否禁言]
+    /// (ChatModel.InitPrivateChatRecord hands the second field of a line to ChatBaseData as its time, the fourth as its skin)
     /// </summary>
     [UserSection("chat", "/game/role/get_data")]
     ErlType ChatInfo(Account a)
@@ -58,7 +63,7 @@ public partial class GameWorld
             for (int i = chat.Value.Count - 1; i >= 0; i--)
             {
                 ChatLine line = chat.Value[i];
-                records.Add(Array(new ErlString(line.Sender.Uid.ToString()), new ErlInt(line.Sender.Style), new ErlString(line.Content), new ErlString(line.Time.ToString())));
+                records.Add(Array(new ErlString(line.Sender.Uid.ToString()), new ErlString(line.Time.ToString()), new ErlString(line.Content), new ErlInt(line.Skin)));
             }
             List<ErlType> user = new List<ErlType>(ChatUser(other, false).Value);
             user.Add(new ErlArray(records.ToArray()));
@@ -72,7 +77,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 发言：世界频道推给在线的人，国家频道推给同国的人，私聊推给对方（uid）；推送 chat [[频道, uid, 头像, 名字, 国家, 国名, 官职, 等级, vip, 皮肤, 内容, 时间]]
+    /// 发言：世界频道推给在线的人，国家频道推给同国的人，私聊推给对方（uid）；推送 chat [[频道, uid, 头像, 名字, 国家, 军团uid, 军团名, 等级, vip, 时间, 内容, 皮肤]]
+    /// (ChatModel.ParseOthersChatMsg hands the tenth field to ChatBaseData as its time, the twelfth as its skin)
     /// </summary>
     [Request("/game/chat")]
     ErlType Chat(Session s, ErlKVMessage req)
@@ -200,19 +206,29 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// [uid, 头像, 名字, 国家, 国名, 官职, 等级, vip]，黑名单的次序为 [uid, 名字, 头像 ...]；这里的角色没有官职，等级记为 1
+    /// [uid, 头像, 名字, 国家, 军团uid（没有时 "0"）, 军团名, 等级, vip]，黑名单的次序为 [uid, 名字, 头像 ...]；等级记为 1
     /// </summary>
     static ErlArray ChatUser(Account a, bool nameFirst)
     {
         ErlType uid = new ErlString(a.Uid.ToString()), head = new ErlInt(a.Style), name = new ErlString(a.Name);
-        return Array(uid, nameFirst ? name : head, nameFirst ? head : name, new ErlInt(a.Country), new ErlString(""), new ErlString(""), new ErlInt(1), new ErlInt(0));
+        return Array(uid, nameFirst ? name : head, nameFirst ? head : name, new ErlInt(a.Country), GuildUid(a), GuildName(a), new ErlInt(1), new ErlInt(0));
     }
 
     static ErlType ChatMsg(ChatLine line)
     {
         Account a = line.Sender;
         return Array(new ErlInt(line.Channel), new ErlString(a.Uid.ToString()), new ErlInt(a.Style), new ErlString(a.Name), new ErlInt(a.Country),
-            new ErlString(""), new ErlString(""), new ErlInt(1), new ErlInt(0), new ErlInt(0), new ErlString(line.Content), new ErlString(line.Time.ToString()));
+            GuildUid(a), GuildName(a), new ErlInt(1), new ErlInt(0), new ErlString(line.Time.ToString()), new ErlString(line.Content), new ErlInt(line.Skin));
+    }
+
+    static ErlType GuildUid(Account a)
+    {
+        return new ErlString(a.Guild == null ? "0" : a.Guild.Uid);
+    }
+
+    static ErlType GuildName(Account a)
+    {
+        return new ErlString(a.Guild == null ? "" : a.Guild.Name);
     }
 
     Account RoleByUid(long uid)

@@ -28,11 +28,7 @@ namespace Game.Tests
         {
             OtherPlayer other = OpenChat("Chatter2", "Otto2");
             string chat = SocialPlay.Window("ChatView");
-            // the private channel's player button, with no player chosen yet, opens the search
-            Play.Do("click " + chat + "Tabs/3", "click " + chat + "Op/Private/Player/Item");
-            string search = SocialPlay.Window("SearchUserWindow");
-            Play.Do("input " + search + "InputField Otto2", "click " + search + "Btn_Find");
-            string info = SocialPlay.Window("OtherUserInfoView") + "Info/";
+            string info = FindFromThePrivateTab(chat, "Otto2");
             Assert.Equal("Otto2", Play.Text(info + "root/Txt_Name_Other"));
             Play.Do("click " + info + "Op/Btn_Shield");
             Play.UntilFloat(Lang.get("Chat_ShieldSucceed"));
@@ -43,6 +39,23 @@ namespace Game.Tests
             Play.Do("wait 30");
 
             Assert.DoesNotContain("spam", Lines(chat, "Other"));
+        }
+
+        [Fact]
+        public void PrivateLinesGoBothWaysWithTheContactedRole()
+        {
+            OtherPlayer other = OpenChat("Whisper1", "Otto8");
+            string chat = SocialPlay.Window("ChatView");
+            Play.Do("click " + FindFromThePrivateTab(chat, "Otto8") + "Op/Btn_Contact");
+            Assert.Equal("Otto8", Play.Text(chat + "Op/Private/Player/Item/Name"));
+
+            Play.Do("input " + chat + "Op/Private/Text/InputField psst", "click " + chat + "Op/Private/Text/Btn_Send");
+            SocialPlay.Wait(() => other.Pushes().Contains("psst"));
+            string uid = other.Pushes().Split("chat msg=[[4,")[1].Split(',')[0];
+            other.Send("/game/chat", "channel", (int)ChatChannel.Private, "str", "psst back", "uid", uid);
+
+            SocialPlay.Wait(() => Lines(chat, "Other") == "psst back\n");
+            Assert.Equal("psst\n", Lines(chat, "Self"));
         }
 
         [Fact]
@@ -150,6 +163,17 @@ namespace Game.Tests
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
             Play.Do("click " + mail + "Tab/RightPageTagPref/1/UnSelect", "click " + mail + "Scroll/Grid/0");
             return SocialPlay.Window("ReadMailWindow") + "Window#/";
+        }
+
+        /// <summary>
+        /// The private channel's player button, with no player chosen yet, opens the search; the role so named is found. Returns the path of its info
+        /// </summary>
+        static string FindFromThePrivateTab(string chat, string name)
+        {
+            Play.Do("click " + chat + "Tabs/3", "click " + chat + "Op/Private/Player/Item");
+            string search = SocialPlay.Window("SearchUserWindow");
+            Play.Do("input " + search + "InputField " + name, "click " + search + "Btn_Find");
+            return SocialPlay.Window("OtherUserInfoView") + "Info/";
         }
 
         /// <summary>
