@@ -99,7 +99,7 @@ public class ChatView : GuiTreeController
         m_kMsg.Hide();
         m_kOp.Hide();
         m_kJoinSociaty.Hide();
-        m_kBlackList.UpdateView();
+        ChatModel.Instance.SendGetBlackList(m_kBlackList.UpdateView);
     }
 
     /// <summary>

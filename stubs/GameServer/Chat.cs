@@ -121,7 +121,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 黑名单：[[uid, 名字, 头像, 国家, 国名, 官职, 等级, vip]]
+    /// 黑名单：[[uid, 名字, 头像, 国家, 军团uid, 军团名, 官职, vip]]
     /// </summary>
     [Request("/game/chat/get_chat_blanck")]
     ErlType BlackList(Session s, ErlKVMessage req)
@@ -129,7 +129,9 @@ public partial class GameWorld
         List<ErlType> roles = new List<ErlType>();
         foreach (long uid in Role(s).BlackList)
         {
-            roles.Add(ChatUser(RoleByUid(uid), true));
+            Account other = RoleByUid(uid);
+            CountryOfficials(other.Country);
+            roles.Add(ChatUser(other, true));
         }
         return new ErlArray(roles.ToArray());
     }
@@ -206,12 +208,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// [uid, 头像, 名字, 国家, 军团uid（没有时 "0"）, 军团名, 等级, vip]，黑名单的次序为 [uid, 名字, 头像 ...]；等级记为 1
+    /// [uid, 头像, 名字, 国家, 军团uid（没有时 "0"）, 军团名, 等级, vip]，等级记为 1；黑名单的为 [uid, 名字, 头像, 国家, 军团uid, 军团名, 官职, vip]
+    /// (ChatModel.OnReceiveBlackList hands its seventh field to UserData as the post, OfficialConfig id, 0 none)
     /// </summary>
-    static ErlArray ChatUser(Account a, bool nameFirst)
+    static ErlArray ChatUser(Account a, bool blackList)
     {
         ErlType uid = new ErlString(a.Uid.ToString()), head = new ErlInt(a.Style), name = new ErlString(a.Name);
-        return Array(uid, nameFirst ? name : head, nameFirst ? head : name, new ErlInt(a.Country), GuildUid(a), GuildName(a), new ErlInt(1), new ErlInt(0));
+        return Array(uid, blackList ? name : head, blackList ? head : name, new ErlInt(a.Country), GuildUid(a), GuildName(a),
+            blackList ? new ErlString(a.OfficialPost ?? "0") : new ErlInt(1), new ErlInt(0));
     }
 
     static ErlType ChatMsg(ChatLine line)

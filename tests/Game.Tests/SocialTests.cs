@@ -39,6 +39,17 @@ namespace Game.Tests
             Play.Do("wait 30");
 
             Assert.DoesNotContain("spam", Lines(chat, "Other"));
+
+            // the black list names the role; taken off it, its lines show again
+            Play.Do("click " + chat + "Btn_BlackList");
+            string row = chat + "BlackList/Panel/Grid/ChatView_BlackListItem(Clone)/root/";
+            Assert.Equal("Otto2", Play.Text(row + "Txt_Name"));
+            Play.Do("click " + row + "Btn_Remove");
+            Play.UntilFloat("已移出黑名单");
+            Assert.Null(GameObject.Find(row + "Txt_Name"));
+            Play.Do("click " + chat + "Tabs/0");
+            other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "friends again", "uid", "");
+            SocialPlay.Wait(() => Lines(chat, "Other").Contains("friends again"));
         }
 
         [Fact]
