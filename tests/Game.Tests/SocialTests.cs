@@ -101,6 +101,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnotherRolesHornRunsOnTheMainPage()
+        {
+            SocialPlay.Enter("Listener1");
+            OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto9", 2);
+            other.Send("/game/shop/buy", "sname", "common", "sid", 202, "number", 1);
+
+            other.Send("/game/horn_port/send_horn", "str", "hear ye all");
+
+            Play.Until(SocialPlay.MainPage + "MainGameHornInfo/Info/Mask/Text");
+            Assert.EndsWith("<color=#7fb05e>Otto9</color>:hear ye all", Play.Text(SocialPlay.MainPage + "MainGameHornInfo/Info/Mask/Text"));
+        }
+
+        [Fact]
         public void MailFromAnotherRoleIsListedAndRead()
         {
             OtherPlayer other = OpenChat("Reader1", "Otto3");
