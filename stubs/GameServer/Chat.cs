@@ -73,7 +73,7 @@ public partial class GameWorld
         {
             black.Add(new ErlString(uid.ToString()));
         }
-        return Array(new ErlArray(times.ToArray()), new ErlArray(world.ToArray()), Array(), new ErlArray(country.ToArray()), new ErlArray(privates.ToArray()), new ErlArray(black.ToArray()), new ErlInt(0), new ErlInt(0));
+        return Array(new ErlArray(times.ToArray()), new ErlArray(world.ToArray()), Array(), new ErlArray(country.ToArray()), new ErlArray(privates.ToArray()), new ErlArray(black.ToArray()), new ErlInt(a.ChatSkin), new ErlInt(0));
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ public partial class GameWorld
     ErlType Chat(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        ChatLine line = new ChatLine { Channel = Int(req, "channel"), Sender = a, Content = Text(req, "str"), Time = Now() };
+        ChatLine line = new ChatLine { Channel = Int(req, "channel"), Sender = a, Content = Text(req, "str"), Time = Now(), Skin = a.ChatSkin };
         if (line.Channel != ChannelWorld && line.Channel != ChannelCountry && line.Channel != ChannelPrivate)
         {
             throw new RefusedException("input_error");

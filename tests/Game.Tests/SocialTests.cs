@@ -70,6 +70,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChatBubbleUnlockedAndWornGoesWithTheLinesToOthers()
+        {
+            OtherPlayer other = OpenChat("Dandy1", "Otto10");
+            string chat = SocialPlay.Window("ChatView");
+            Play.Do("click " + chat + "Op/Common/Text/SkinBtn");
+            string skins = SocialPlay.Window("ChatSkinView");
+
+            Play.Do("click " + skins + "Scrolllist/Grid/1", "click " + skins + "Button");
+            Play.UntilFloat("已解锁金边");
+            Assert.Equal("900", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+            Play.Do("click " + skins + "Button", "wait 10", "click " + skins + "closeBtn");
+            Play.Do("input " + chat + "Op/Common/Text/InputField in gold", "click " + chat + "Op/Common/Text/Btn_Send");
+
+            SocialPlay.Wait(() => other.Pushes().Contains("in gold"));
+            Assert.EndsWith(",in gold,2002]]", other.Pushes());
+        }
+
+        [Fact]
         public void AnEmptyLineIsNotSent()
         {
             OtherPlayer other = OpenChat("Chatter3", "Otto4");
