@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the player's profile (renaming the role, prosperity, the push setting that the server keeps).
+// Stand-in for the game's server: the player's profile (renaming the role, prosperity, city buffs, the push setting that the server keeps).
 using System.Collections.Generic;
 
 public partial class Account
@@ -13,6 +13,11 @@ public partial class Account
     /// 服务器管的推送开关：PushType 第 20-30 位右移 20 位（客户端 LocalPushModel），默认全开
     /// </summary>
     public int PushSetting = 0x7ff;
+
+    /// <summary>
+    /// 生效中的增益：BuffConfig id -> [开始, 结束]（秒）
+    /// </summary>
+    public readonly Dictionary<long, int[]> Buffs = new Dictionary<long, int[]>();
 }
 
 public partial class GameWorld
@@ -90,5 +95,37 @@ public partial class GameWorld
             }
         }
         return points;
+    }
+
+    /// <summary>
+    /// 增益道具开始（或接着延长）它的增益，num 个各加一次 BuffConfig 的时长：[增益id, 开始, 结束]
+    /// </summary>
+    static ErlType StartBuff(Account a, long buff, int num)
+    {
+        int now = NowSeconds();
+        int[] time;
+        if (!a.Buffs.TryGetValue(buff, out time) || time[1] <= now)
+        {
+            time = a.Buffs[buff] = new[] { now, now };
+        }
+        time[1] += num * int.Parse(Tables.Row("Game/BuffConfig", buff.ToString())["time"]);
+        return Array(Str(buff.ToString()), new ErlInt(time[0]), new ErlInt(time[1]));
+    }
+
+    /// <summary>
+    /// 生效中的增益：[[[增益id, 开始, 结束]...], 活动给的增益[]]
+    /// </summary>
+    [UserSection("buff_active")]
+    static ErlType ActiveBuffs(Account a)
+    {
+        List<ErlType> buffs = new List<ErlType>();
+        foreach (KeyValuePair<long, int[]> buff in a.Buffs)
+        {
+            if (buff.Value[1] > NowSeconds())
+            {
+                buffs.Add(Array(Str(buff.Key.ToString()), new ErlInt(buff.Value[0]), new ErlInt(buff.Value[1])));
+            }
+        }
+        return Array(new ErlArray(buffs.ToArray()), Array());
     }
 }

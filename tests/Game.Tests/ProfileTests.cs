@@ -201,6 +201,27 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The buff button counts the fight buffs in force over their kinds; a buff item used from the bag puts its buff in force,
+        /// and the buffs' window shows its time left
+        /// </summary>
+        [Fact]
+        public void ABuffItemUsedShowsItsBuffInForce()
+        {
+            SocialPlay.Enter("Buffed");
+            string button = SocialPlay.MainPage + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_MainBuff";
+            Assert.Equal(Lang.get("Buff_BtnName", 0, 2), Play.Text(button + "/Text"));
+            string bag = SocialPlay.Open(ShopTests.BagButton, "BagWindow");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + ShopTests.Item(bag, "攻击令").name, "click " + bag + "BagItemInfoPanel/Btn");
+            Play.Until(() => Play.Text(button + "/Text") == Lang.get("Buff_BtnName", 1, 2), "the buff is not in force");
+
+            Play.Do("click " + bag + "closeBtn");
+            string rows = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MainBuff", "MainBuffView") + "Window#/List/";
+            Assert.Equal("攻击增益", Play.Text(rows + "Item(Clone)/Name"));
+            Assert.Matches("^(01:00:00|00:59:)", Play.Text(rows + "Item(Clone)/Time"));
+            Assert.Equal(Lang.get("Buff_NotActive"), Play.Text(rows + "Item(Clone)[1]/Time"));
+        }
+
+        /// <summary>
         /// Each push kind is a bit of the setting's mask: switching the first two off leaves the third as it was; the
         /// troops' return is the server's (/game/drama/setting) and comes back on from it for a new role
         /// </summary>
