@@ -92,6 +92,25 @@ namespace Game.Tests
             Assert.Null(GameObject.Find(task + "AwardPanel"));
         }
 
+        /// <summary>
+        /// The main page's task bar shows the main line's task to claim, claims it, then shows the next one to be done
+        /// </summary>
+        [Fact]
+        public void TheTaskBarClaimsTheFinishedTaskAndShowsTheNext()
+        {
+            SocialPlay.Enter("Hinted");
+            string bar = SocialPlay.Bottom + "TaskHintBar/";
+            Assert.Equal("主公等级达到1级", Play.Text(bar + "Description"));
+            Play.Until(bar + "GotoBtn/GetAwardIcon");
+            Play.Do("wait 30", "click " + bar + "GotoBtn");
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+
+            Play.Until(() => Play.Text(bar + "Description") == "主公等级达到5级", "the next task is not shown");
+            Play.Until(bar + "GotoBtn/GoToIcon");
+            Assert.False(GameObject.Find(bar + "GotoBtn").transform.Find("GetAwardIcon").gameObject.activeSelf);
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) + 100).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+        }
+
         [Fact]
         public void TheRankingListsTheRoles()
         {
