@@ -92,6 +92,25 @@ namespace Game.Tests
             Assert.Null(GameObject.Find(task + "AwardPanel"));
         }
 
+        /// <summary>
+        /// The main page's task bar shows the main line's task to claim, claims it, then shows the next one to be done
+        /// </summary>
+        [Fact]
+        public void TheTaskBarClaimsTheFinishedTaskAndShowsTheNext()
+        {
+            SocialPlay.Enter("Hinted");
+            string bar = SocialPlay.Bottom + "TaskHintBar/";
+            Assert.Equal("主公等级达到1级", Play.Text(bar + "Description"));
+            Play.Until(bar + "GotoBtn/GetAwardIcon");
+            Play.Do("wait 30", "click " + bar + "GotoBtn");
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+
+            Play.Until(() => Play.Text(bar + "Description") == "主公等级达到5级", "the next task is not shown");
+            Play.Until(bar + "GotoBtn/GoToIcon");
+            Assert.False(GameObject.Find(bar + "GotoBtn").transform.Find("GetAwardIcon").gameObject.activeSelf);
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) + 100).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+        }
+
         [Fact]
         public void TheRankingListsTheRoles()
         {
@@ -198,6 +217,27 @@ namespace Game.Tests
             Assert.Equal(full, Play.Text(window + "Value"));
             Assert.StartsWith(Lang.get("Flourish_ReachMaxValue", 100) + "，" + Lang.get("CityAttr_Hp"), Play.Text(window + "MaxAttr"));
             Assert.Equal("00:00:00", Play.Text(window + "RecoverTime"));
+        }
+
+        /// <summary>
+        /// The buff button counts the fight buffs in force over their kinds; a buff item used from the bag puts its buff in force,
+        /// and the buffs' window shows its time left
+        /// </summary>
+        [Fact]
+        public void ABuffItemUsedShowsItsBuffInForce()
+        {
+            SocialPlay.Enter("Buffed");
+            string button = SocialPlay.MainPage + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_MainBuff";
+            Assert.Equal(Lang.get("Buff_BtnName", 0, 2), Play.Text(button + "/Text"));
+            string bag = SocialPlay.Open(ShopTests.BagButton, "BagWindow");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + ShopTests.Item(bag, "攻击令").name, "click " + bag + "BagItemInfoPanel/Btn");
+            Play.Until(() => Play.Text(button + "/Text") == Lang.get("Buff_BtnName", 1, 2), "the buff is not in force");
+
+            Play.Do("click " + bag + "closeBtn");
+            string rows = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MainBuff", "MainBuffView") + "Window#/List/";
+            Assert.Equal("攻击增益", Play.Text(rows + "Item(Clone)/Name"));
+            Assert.Matches("^(01:00:00|00:59:)", Play.Text(rows + "Item(Clone)/Time"));
+            Assert.Equal(Lang.get("Buff_NotActive"), Play.Text(rows + "Item(Clone)[1]/Time"));
         }
 
         /// <summary>
