@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the campaign (duplicate) levels, their fights built from the level's rows, the results checked by replaying the battle.
+// Stand-in for the game's server: the campaign (duplicate) levels, their fights between the role's formation and the level's rows, the results checked by replaying the battle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,7 @@ public class LevelRecord
 public class PendingFight
 {
     public long Sid;
+    public int Gid;
     public int Seed;
     public ErlArray Data;
 }
@@ -150,14 +151,15 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 关卡战斗：关卡开放且今日还有次数时，按关卡表与战斗表生成战斗数据（同 BattleData.Init 读的形状），记下等结果
+    /// 关卡战斗：关卡开放且今日还有次数时，gid 队（角色的编队）对关卡表的敌军，生成战斗数据（同 BattleData.Init 读的形状），记下等结果
     /// </summary>
     [Request("/game/duplicate_port/fight")]
     ErlType LevelFight(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        int sid = Int(req, "sid");
+        int sid = Int(req, "sid"), gid = Int(req, "gid");
         Dictionary<string, string> level = Level(sid);
+        Garray garray = Garray(a, gid);
         if (level["lastId"] != "0" && !a.Levels.ContainsKey(long.Parse(level["lastId"])))
         {
             throw new RefusedException("duplicate_not_open");
@@ -174,11 +176,11 @@ public partial class GameWorld
         ErlArray data = Array(
             Array(new ErlAtom("seed"), new ErlInt(seed)),
             Array(new ErlAtom("auto"), new ErlInt(0)),
-            Array(new ErlAtom("fight_role"), Side(0, level["helperSids"], 1, a.Name)),
+            Array(new ErlAtom("fight_role"), FormationSide(a, garray)),
             Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { Side(1, level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]) })),
             Array(new ErlAtom("fight_type"), new ErlInt(0)),
             Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
-        a.Fight = new PendingFight { Sid = sid, Seed = seed, Data = data };
+        a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
         return data;
     }
 
@@ -213,6 +215,7 @@ public partial class GameWorld
         {
             battle.Update();
         }
+        TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
         ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
         if (battle.VictorCamp != 0)
         {
@@ -230,6 +233,25 @@ public partial class GameWorld
         record.Times++;
         record.Stars = Math.Max(record.Stars, dead == 0 ? 3 : dead == 1 ? 2 : 1);
         return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(record.Times), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// 战后各武将带的兵只剩血量还够的（剩下的血量除以兵种的每兵血量），推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]
+    /// </summary>
+    void TakeSoldiersLost(Session s, Account a, int gid, List<BattleRole> attackers)
+    {
+        Garray garray = Garray(a, gid);
+        foreach (BattleRole role in attackers)
+        {
+            long[] position = System.Array.Find(garray.Positions, p => p[0] == role.Data.Uid && p[0] != 0);
+            if (position != null)
+            {
+                position[1] = Math.Min(position[1], (long)Math.Floor(Math.Max(0, role.Data[ERoleProperty.Hp]) / SoldierHp(role.Data.ArmsType)));
+            }
+        }
+        ErlArray soldiers = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(Str(p[0]), new ErlInt((int)p[1]))));
+        ErlArray weapons = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(new ErlInt(0), new ErlInt(0))));
+        s.Push("garray_change", Array(Array(Array(new ErlInt(gid), Array(soldiers, weapons))), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), Array(), Array()));
     }
 
     /// <summary>
@@ -291,7 +313,16 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 一方的战场：[battlefield, 阵营, [武将...], [锦囊...], 器械, 战力, 0, 名字, 评级, [buff...]]；武将为战斗表 BattleRoleConfig 的角色，依次站 0、3、1、4...号位
+    /// 一方的战场：[battlefield, 阵营, [武将...], [锦囊...], 器械, 战力, 0, 名字, 评级, [buff...]]
+    /// </summary>
+    static ErlArray Side(int camp, List<ErlType> fighters, int power, string name, int lv)
+    {
+        return Array(new ErlAtom("battlefield"), new ErlInt(camp), new ErlList(fighters.ToArray()), new ErlList(new ErlType[0]), Array(),
+            new ErlInt(power), new ErlInt(0), new ErlString(name), new ErlInt(lv), Array());
+    }
+
+    /// <summary>
+    /// 关卡的敌军：战斗表 BattleRoleConfig 的角色，依次站 0、3、1、4...号位，等级为关卡的怪物等级，每级带 10 个兵
     /// </summary>
     static ErlArray Side(int camp, string sids, int lv, string name)
     {
@@ -299,44 +330,76 @@ public partial class GameWorld
         List<ErlType> fighters = new List<ErlType>();
         foreach (string sid in sids.Split('+', StringSplitOptions.RemoveEmptyEntries))
         {
-            fighters.Add(Fighter(Tables.Row("BattleSystem/BattleRoleConfig", sid), camp == 0 ? fighters.Count + 1 : 0, positions[fighters.Count], lv));
+            Dictionary<string, string> role = Tables.Row("BattleSystem/BattleRoleConfig", sid);
+            HeroStats stats = new HeroStats { Lv = lv, MaxSoldiers = 10 * lv, Force = 100 + 10 * lv, Intelligence = 50 + 5 * lv, Commander = 100 + 10 * lv, Attack = 100 + 10 * lv, Defence = 50 + 5 * lv };
+            fighters.Add(Fighter(sid, 0, role["Name"], stats, role["PostitionType"] == "Far" ? EArmsType.Archer : EArmsType.Rider, positions[fighters.Count], stats.MaxSoldiers));
         }
-        return Array(new ErlAtom("battlefield"), new ErlInt(camp), new ErlList(fighters.ToArray()), new ErlList(new ErlType[0]), Array(),
-            new ErlInt(1000 * fighters.Count), new ErlInt(0), new ErlString(name), new ErlInt(lv), Array());
+        return Side(camp, fighters, 1000 * fighters.Count, name, lv);
     }
 
     /// <summary>
-    /// 武将：[fighter, sid, uid, 名字, 等级, 阶, 兵种, 技能, 站位, ...血量, 最大血量, 带兵数, ...武力, 智力, 统帅, 攻击, 防御, 命中, 闪避, 暴击...]，
-    /// 数值随等级；近战带骑兵，远程带弓兵（BattleRoleConfig.PostitionType）；技能为战斗表里武将的技能 1021
+    /// 角色的编队：各阵位（0 到 5 号位）上的武将，带着他的兵，兵种为武将表的 commanderType，属性同客户端（Stats）
     /// </summary>
-    static ErlArray Fighter(Dictionary<string, string> role, int uid, int position, int lv)
+    static ErlArray FormationSide(Account a, Garray garray)
+    {
+        List<ErlType> fighters = new List<ErlType>();
+        int power = 0;
+        for (int i = 0; i < garray.Positions.Length; i++)
+        {
+            Card card = a.Cards.Find(c => c.Uid == garray.Positions[i][0]);
+            if (card != null)
+            {
+                Dictionary<string, string> role = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+                fighters.Add(Fighter(card.Sid.ToString(), card.Uid, role["name"], Stats(a, card), (EArmsType)int.Parse(role["commanderType"]), i, (int)garray.Positions[i][1]));
+                power += Fighting(a, card);
+            }
+        }
+        return Side(0, fighters, power, a.Name, 1);
+    }
+
+    /// <summary>
+    /// 兵种的每兵血量：SoldierConfig 的 HP
+    /// </summary>
+    static long SoldierHp(EArmsType arms)
+    {
+        return long.Parse(Tables.Rows("Game/Role/SoldierConfig").Find(r => r["soldierType"] == ((int)arms).ToString())["HP"]);
+    }
+
+    /// <summary>
+    /// 武将：[fighter, sid, uid, 名字, 等级, 阶, 兵种, 技能, 站位, 战力, 经验, 血量, 最大血量, 带兵数, 0, 怒气, 武力, 智力, 统帅, 攻击, 防御, 命中, 闪避, 暴击...]，
+    /// 属性为万分数；血量为兵数乘兵种的每兵血量（SoldierConfig 的 HP）；技能为战斗表里武将的技能 1021
+    /// </summary>
+    static ErlArray Fighter(string sid, long uid, string name, HeroStats stats, EArmsType arms, int position, int soldiers)
     {
         ErlType[] v = new ErlType[42];
         for (int i = 0; i < v.Length; i++)
         {
             v[i] = new ErlInt(0);
         }
-        long hp = (20000 + 1000L * lv) * 10000;
+        long hp = soldiers * SoldierHp(arms) * 10000;
+        Func<double, ErlType> value = x => new ErlString(((long)Math.Round(x * 10000)).ToString());
         v[0] = new ErlAtom("fighter");
-        v[1] = new ErlInt(int.Parse(role["id"]));
-        v[2] = new ErlInt(uid);
-        v[3] = new ErlString(role["Name"]);
-        v[4] = new ErlInt(lv);
-        v[6] = new ErlInt((int)(role["PostitionType"] == "Far" ? EArmsType.Archer : EArmsType.Rider));
+        v[1] = new ErlInt(int.Parse(sid));
+        v[2] = Str(uid);
+        v[3] = new ErlString(name);
+        v[4] = new ErlInt(stats.Lv);
+        v[5] = new ErlInt(stats.Stage);
+        v[6] = new ErlInt((int)arms);
         v[7] = new ErlInt(1021);
         v[8] = new ErlInt(position);
         v[11] = new ErlString(hp.ToString());
         v[12] = new ErlString(hp.ToString());
-        v[13] = new ErlInt(1000);
-        v[16] = new ErlString(((100 + 10L * lv) * 10000).ToString());
-        v[17] = new ErlString(((50 + 5L * lv) * 10000).ToString());
-        v[18] = new ErlString(((100 + 10L * lv) * 10000).ToString());
-        v[19] = new ErlString(((100 + 10L * lv) * 10000).ToString());
-        v[20] = new ErlString(((50 + 5L * lv) * 10000).ToString());
+        v[13] = new ErlInt(soldiers);
+        v[16] = value(stats.Force);
+        v[17] = value(stats.Intelligence);
+        v[18] = value(stats.Commander);
+        v[19] = value(stats.Attack);
+        v[20] = value(stats.Defence);
         v[21] = new ErlInt(10000);
         v[23] = new ErlInt(1000);
         v[25] = new ErlInt(10 * 10000);
         v[26] = new ErlInt(10 * 10000);
+        v[39] = new ErlInt(stats.Star);
         return new ErlArray(v);
     }
 }

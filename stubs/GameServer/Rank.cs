@@ -72,10 +72,20 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 上阵武将的战力，同客户端 RoleData 的阵容战力：(统帅+武力+智力+主属性+攻击+防御+技能等级*100+带兵上限*0.1)^1.8*0.002；
-    /// 属性为武将表的初始值、随等级的成长与星级、阶级（及阶格）表、穿戴的装备与宝物（及其强化）的加成；坐骑、缘分、科技、封地的加成这里不计，阵中不带兵器
+    /// 上阵武将的战力，同客户端 RoleData 的阵容战力：(统帅+武力+智力+主属性+攻击+防御+技能等级*100+带兵上限*0.1)^1.8*0.002
     /// </summary>
     static int Fighting(Account a, Card c)
+    {
+        HeroStats h = Stats(a, c);
+        double fighting = h.Commander + h.Force + h.Intelligence + h.Main + h.Attack + h.Defence + (h.Star + 1) * 100 + h.MaxSoldiers * 0.1d;
+        return (int)Math.Round((float)(Math.Pow(fighting, 1.8d) * 0.002f));
+    }
+
+    /// <summary>
+    /// 武将的属性，同客户端 RoleData：武将表的初始值、随等级的成长与星级、阶级（及阶格）表、穿戴的装备与宝物（及其强化）的加成；
+    /// 坐骑、缘分、科技、封地的加成这里不计，阵中不带兵器
+    /// </summary>
+    static HeroStats Stats(Account a, Card c)
     {
         Dictionary<string, string> role = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
         int star = int.Parse(role["originalStar"]) + c.Star, stage = int.Parse(role["originalStage"]) + c.Stage, mainType = int.Parse(role["mainType"]);
@@ -119,7 +129,15 @@ public partial class GameWorld
         commander += added("CommanderValue");
         int soldiers = (int)Math.Round((float)(grown("MaxSoldierCount", "MaxSoldierCountGrowUpValue") + added("MaxSoldierCount")));
         double main = mainType == 1 ? intelligence : mainType == 2 ? force : mainType == 3 ? commander : 0;
-        double fighting = commander + force + intelligence + main + attack + defence + (star + 1) * 100 + soldiers * 0.1d;
-        return (int)Math.Round((float)(Math.Pow(fighting, 1.8d) * 0.002f));
+        return new HeroStats { Lv = lv, Star = star, Stage = stage, Force = force, Intelligence = intelligence, Commander = commander, Attack = attack, Defence = defence, Main = main, MaxSoldiers = soldiers };
     }
+}
+
+/// <summary>
+/// 武将的等级、星、阶与属性（GameWorld.Stats）
+/// </summary>
+public class HeroStats
+{
+    public int Lv, Star, Stage, MaxSoldiers;
+    public double Force, Intelligence, Commander, Attack, Defence, Main;
 }

@@ -78,6 +78,13 @@ namespace Game.Tests
             ThreeKingdomsBattle battle = YKApplication.Instance.GetManager<BattleManager>().Battle;
             Assert.True(battle.IsEnd);
             Assert.Equal(0, battle.VictorCamp);
+            // the attackers are formation 1: its hero with the soldiers he took; those who fell are gone from the formation
+            BattleRole hero = Assert.Single(battle.Attackers);
+            Assert.Equal("关羽", hero.Name);
+            Assert.Equal(10, hero.Data[ERoleProperty.MaxTroops]);
+            int left = (int)System.Math.Floor(hero.Data[ERoleProperty.Hp] / 100); // a rider's hp (SoldierConfig)
+            Assert.InRange(left, 1, 9);
+            Play.Until(() => FormationManager.Instance.FormationDic[1].GetRoleList()[0].CurrentSoldierCount == left, "the soldiers lost stay in the formation");
             Assert.True(GameObject.Find(over + "WinRoot").activeInHierarchy);
             Assert.Null(GameObject.Find(over + "LoseRoot"));
 
