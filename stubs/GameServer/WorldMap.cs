@@ -506,20 +506,6 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The towns' states (sids): [[sid, [state, start, end]]]; no town is fought over here, so each is MapCityState.Normalcy
-    /// </summary>
-    [Request("/game/town_port/get_towns_state")]
-    ErlType TownsState(Session s, ErlKVMessage req)
-    {
-        List<ErlType> states = new List<ErlType>();
-        foreach (ErlType sid in ((ErlArray)req.getValue("sids")).Value)
-        {
-            states.Add(Array(Str(sid.getValueString()), Array(new ErlInt((int)MapCityState.Normalcy), new ErlInt(0), new ErlInt(0))));
-        }
-        return new ErlArray(states.ToArray());
-    }
-
-    /// <summary>
     /// The armies exploring a town: [army] (the marches here go to resource points only, so none)
     /// </summary>
     [Request("/game/town_port/get_explore_roles")]
