@@ -36,7 +36,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 使用道具：[子类型名, 效果]；宝箱（box_goods）的效果是它的 useResult 各行（资源或道具id, 数量）给出的奖励
+    /// 使用道具：[子类型名, 效果]；宝箱（box_goods）的效果是它的 useResult 各行（资源或道具id, 数量）给出的奖励，增益道具（buff_goods）的是开始的增益
     /// </summary>
     [Request("/game/storage/use")]
     ErlType UseItem(Session s, ErlKVMessage req)
@@ -47,6 +47,10 @@ public partial class GameWorld
         TakeGoods(a, sid, num);
         Dictionary<string, string> item = Tables.Row("Game/ItemConfig", sid.ToString());
         ItemChildType childType = (ItemChildType)int.Parse(item["childType"]);
+        if (childType == ItemChildType.buff_goods)
+        {
+            return Array(new ErlString(childType.ToString()), StartBuff(a, long.Parse(item["buffId"]), num));
+        }
         List<ErlType> awards = new List<ErlType>();
         if (childType == ItemChildType.box_goods)
         {
@@ -112,7 +116,7 @@ public partial class GameWorld
         }
         if (name != null)
         {
-            FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
+            FieldInfo field = ResField(name);
             field.SetValue(a, (int)field.GetValue(a) + num);
             return Array(new ErlString(name), new ErlInt(num), new ErlInt((int)field.GetValue(a)));
         }
@@ -150,8 +154,18 @@ public partial class GameWorld
                 return "iron";
             case ResType.Res_Rmb:
                 return "rmb";
+            case ResType.Res_SociatyCoin:
+                return "corps_money";
         }
         return null;
+    }
+
+    /// <summary>
+    /// The Account field of a resource's name: its parts capitalized (corps_money: CorpsMoney)
+    /// </summary>
+    static FieldInfo ResField(string name)
+    {
+        return typeof(Account).GetField(string.Concat(System.Array.ConvertAll(name.Split('_'), part => char.ToUpper(part[0]) + part.Substring(1))));
     }
 
     /// <summary>
@@ -164,7 +178,7 @@ public partial class GameWorld
         {
             throw new RefusedException("input_error");
         }
-        FieldInfo field = typeof(Account).GetField(char.ToUpper(name[0]) + name.Substring(1));
+        FieldInfo field = ResField(name);
         int have = (int)field.GetValue(a);
         if (have < num)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the player's profile (renaming the role).
+// Stand-in for the game's server: the player's profile (renaming the role, prosperity, city buffs, the push setting that the server keeps).
 using System.Collections.Generic;
 
 public partial class Account
@@ -8,6 +8,16 @@ public partial class Account
     /// </summary>
     public long NameChangedAt;
     public int NameChanges;
+
+    /// <summary>
+    /// 服务器管的推送开关：PushType 第 20-30 位右移 20 位（客户端 LocalPushModel），默认全开
+    /// </summary>
+    public int PushSetting = 0x7ff;
+
+    /// <summary>
+    /// 生效中的增益：BuffConfig id -> [开始, 结束]（秒）
+    /// </summary>
+    public readonly Dictionary<long, int[]> Buffs = new Dictionary<long, int[]>();
 }
 
 public partial class GameWorld
@@ -45,5 +55,77 @@ public partial class GameWorld
         a.NameChangedAt = Now();
         a.NameChanges++;
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 设置 [[键, 值]]：键 1 为推送开关
+    /// </summary>
+    [UserSection("setting", "/game/role/get_extra_user")]
+    static ErlType Settings(Account a)
+    {
+        return Array(Array(new ErlInt(1), new ErlInt(a.PushSetting)));
+    }
+
+    /// <summary>
+    /// 改一项设置：只有键 1（推送开关）
+    /// </summary>
+    [Request("/game/drama/setting")]
+    ErlType ChangeSetting(Session s, ErlKVMessage req)
+    {
+        if (Int(req, "set_key") != 1)
+        {
+            throw new RefusedException("input_error");
+        }
+        Role(s).PushSetting = Int(req, "set_value");
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 繁荣度：FlourishConfig 的初始值加各建筑已升到的各级的 Awardcasfactor；没有什么使它损失，所以总在上限
+    /// </summary>
+    static int Flourish(Account a)
+    {
+        int points = int.Parse(Tables.Row("Game/FlourishConfig", "1")["initValue"]);
+        foreach (long[] building in Buildings(a).Values)
+        {
+            string[] factors = Tables.Row("Game/BuildingConfig", building[0].ToString())["Awardcasfactor"].Split('+');
+            for (int level = 1; level <= building[1] && level <= factors.Length; level++)
+            {
+                points += int.Parse(factors[level - 1]);
+            }
+        }
+        return points;
+    }
+
+    /// <summary>
+    /// 增益道具开始（或接着延长）它的增益，num 个各加一次 BuffConfig 的时长：[增益id, 开始, 结束]
+    /// </summary>
+    static ErlType StartBuff(Account a, long buff, int num)
+    {
+        int now = NowSeconds();
+        int[] time;
+        if (!a.Buffs.TryGetValue(buff, out time) || time[1] <= now)
+        {
+            time = a.Buffs[buff] = new[] { now, now };
+        }
+        time[1] += num * int.Parse(Tables.Row("Game/BuffConfig", buff.ToString())["time"]);
+        return Array(Str(buff.ToString()), new ErlInt(time[0]), new ErlInt(time[1]));
+    }
+
+    /// <summary>
+    /// 生效中的增益：[[[增益id, 开始, 结束]...], 活动给的增益[]]
+    /// </summary>
+    [UserSection("buff_active")]
+    static ErlType ActiveBuffs(Account a)
+    {
+        List<ErlType> buffs = new List<ErlType>();
+        foreach (KeyValuePair<long, int[]> buff in a.Buffs)
+        {
+            if (buff.Value[1] > NowSeconds())
+            {
+                buffs.Add(Array(Str(buff.Key.ToString()), new ErlInt(buff.Value[0]), new ErlInt(buff.Value[1])));
+            }
+        }
+        return Array(new ErlArray(buffs.ToArray()), Array());
     }
 }

@@ -145,6 +145,47 @@ namespace Game.Tests
             Wait(() => Play.Text("ArmamentView/Window#/ItemInfoPanel/Txt_Name") == "冲车+1", "the armament did not end");
         }
 
+        /// <summary>
+        /// A resource building (the farm, area 20002) gives from its ring what it made since the role began, at its level's rate
+        /// (3600 forage an hour), and the main page's forage shows it
+        /// </summary>
+        [Fact]
+        public void ResourceBuildingHarvestedFromItsRingAddsWhatItMade()
+        {
+            NewRole();
+            string forage = "UpMoveNode/RightTopView/ResTitle/Res4";
+            string before = "<color=#ffb56c>" + Play.Settings["forage"] + "</color>";
+            Assert.Equal(before, Play.Text(forage));
+            Tap(20002);
+            Play.Until(() => Play.Until("BuildingFunctionCircle/BtnS/Btn5").GetComponent<Button>().interactable, "no harvest in the ring", 15);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(() => Play.Text(forage) != before, "nothing harvested");
+            int gained = int.Parse(Play.Text(forage).Split('>', '<')[2]) - int.Parse(Play.Settings["forage"]);
+            Assert.InRange(gained, 1, 30);
+            // the harvest's icons fly to the forage on the page
+            Play.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<HarvestAninationUnit>(), u => !u.gameObject.activeInHierarchy), "the harvest still flies");
+        }
+
+        /// <summary>
+        /// The main page's quick queue: 城建 opens CityQuickQueue, whose upgrade button starts the selected building's upgrade; the
+        /// quick queue then counts the busy building queue
+        /// </summary>
+        [Fact]
+        public void BuildingUpgradedFromTheQuickQueueFillsItsQueue()
+        {
+            NewRole();
+            string city = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/0";
+            Assert.Equal("<color=#ffb56c>0/1</color>", Play.Text(city + "/Desc"));
+            Play.Do("click " + city);
+            Play.Until("CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
+            Assert.Equal("君主府 <color=#90d564>Lv.1</color>", Play.Text("CityQuickQueueLeftPanel/Content/0/Name"));
+            Play.Do("click CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
+            Play.Until("CityQuickQueue/CityQuickQueueBtnS/CancleBtn");
+            Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade));
+            Play.Do("click CityQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
