@@ -152,6 +152,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTreasureHandbookShowsTheTreasuresOwnedAndTheirTips()
+        {
+            Play.NewRole("hero_treasurebook", "herotreasurebook");
+            OpenTheHandbook();
+            Click(Page + "IllustrationView/RightPageTagPref/1/UnSelect");
+            string handbook = Page + "IllustrationView/TreasureIllustrateBG/TreasureIllustrateView/";
+            Assert.Equal("武将收集：1/1", Play.Text(handbook + "CollectDesc"));
+            Click(Shown(handbook + "HeroPanel/ScrollList/Grid/", "nameBG/Text", "玉玺").TrimEnd('/'));
+            Assert.Equal("玉玺", Play.Text(Page + "EquipTipView/Info/CurEquip/Item/itemPos/nameBG/Text"));
+        }
+
+        [Fact]
         public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
         {
             Play.NewRole("hero_poor", "heropoor");
