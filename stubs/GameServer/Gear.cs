@@ -28,6 +28,10 @@ public partial class Account
     public List<GearItem> Equipment = new List<GearItem>();
     public List<GearItem> Treasures = new List<GearItem>();
     public List<GearItem> Mounts = new List<GearItem>();
+    /// <summary>
+    /// 坐骑装备：Wearer 为装着它的坐骑 uid（0 在背包），Level 为品质
+    /// </summary>
+    public List<GearItem> MountEquipment = new List<GearItem>();
 
     public Dictionary<int, Garray> Garrays = new Dictionary<int, Garray>();
 
@@ -35,6 +39,11 @@ public partial class Account
     /// 驻守主城的编队 gid，0 为没有
     /// </summary>
     public int GarrisonGid;
+
+    /// <summary>
+    /// 宝物之魂（强化宝物的货币）；新角色带设置 treasureCoin 的数
+    /// </summary>
+    public int TreasureCoin;
 }
 
 /// <summary>
@@ -57,6 +66,7 @@ public partial class GameWorld
     /// </summary>
     void GiveStartingGear(Account a)
     {
+        a.TreasureCoin = int.Parse(settings["treasureCoin"]);
         foreach (long sid in Sids("cards"))
         {
             a.Cards.Add(new Card { Sid = sid, Uid = ++lastItemUid });
@@ -72,6 +82,10 @@ public partial class GameWorld
         foreach (long sid in Sids("mounts"))
         {
             a.Mounts.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+        }
+        foreach (long sid in Sids("mountEquipment"))
+        {
+            a.MountEquipment.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
         }
     }
 
@@ -98,7 +112,7 @@ public partial class GameWorld
         {
             cards.Add(CardInfo(a, c));
         }
-        return Array(Worn(a.Equipment, 0, EquipInfo), Goods(a), new ErlArray(cards.ToArray()), Worn(a.Treasures, 0, TreasureInfo), Worn(a.Mounts, 0, MountInfo), Array());
+        return Array(Worn(a.Equipment, 0, EquipInfo), Goods(a), new ErlArray(cards.ToArray()), Worn(a.Treasures, 0, TreasureInfo), Worn(a.Mounts, 0, m => MountInfo(a, m)), Worn(a.MountEquipment, 0, EquipInfo));
     }
 
     /// <summary>
@@ -109,7 +123,7 @@ public partial class GameWorld
         Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
         return Array(Str(c.Sid), Str(c.Uid), Str(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"]) + c.Stage), new ErlInt(int.Parse(config["originalStar"]) + c.Star),
             new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(Worn(a.Equipment, c.Uid, EquipInfo), One(Worn(a.Treasures, c.Uid, TreasureInfo))), StageCells(c),
-            One(Worn(a.Mounts, c.Uid, MountInfo)));
+            One(Worn(a.Mounts, c.Uid, m => MountInfo(a, m))));
     }
 
     /// <summary>
@@ -150,11 +164,11 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 坐骑：[sid, uid, 经验, 额外经验, [坐骑装备], 骑乘的武将 uid]
+    /// 坐骑：[sid, uid, 经验, 额外经验, [装着的坐骑装备 [sid, uid, 品质]], 骑乘的武将 uid]
     /// </summary>
-    static ErlType MountInfo(GearItem m)
+    static ErlType MountInfo(Account a, GearItem m)
     {
-        return Array(Str(m.Sid), Str(m.Uid), new ErlInt(m.Level), new ErlInt(0), Array(), Str(m.Wearer));
+        return Array(Str(m.Sid), Str(m.Uid), new ErlInt(m.Level), new ErlInt(0), Worn(a.MountEquipment, m.Uid, EquipInfo), Str(m.Wearer));
     }
 
     static T Find<T>(List<T> list, string uid, System.Func<T, long> uidOf) where T : class
@@ -170,15 +184,31 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 强化装备 num 次：每级花 EquipStrengthConfig 的 Money，不超过 EquipConfig 的 StrengthenMax；回复 [强化后等级]
+    /// 强化装备 num 次：每级花 EquipStrengthConfig 的 Money 银两，不超过 EquipConfig 的 StrengthenMax；回复 [强化后等级]
     /// </summary>
     [Request("/game/equipment/strength")]
     ErlType StrengthEquip(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        GearItem item = Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid);
-        int num = Int(req, "num");
-        string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
+        return Array(new ErlInt(Strengthen(Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid), Int(req, "num"), "Money", ref a.Money, "money_not_enough")));
+    }
+
+    /// <summary>
+    /// 强化宝物 num 次：每级花 EquipStrengthConfig 的 TreasureCoin 宝物之魂；回复 [强化后等级]
+    /// </summary>
+    [Request("/game/treasure/strength")]
+    ErlType StrengthTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return Array(new ErlInt(Strengthen(Find(a.Treasures, Text(req, "treasure_uid"), t => t.Uid), Int(req, "num"), "TreasureCoin", ref a.TreasureCoin, "treasure_coin_not_enough")));
+    }
+
+    /// <summary>
+    /// 一件升 num 级，各级的花费取 EquipStrengthConfig 的 costColumn 列，从 purse 里扣；超过 StrengthenMax 或钱不够时拒绝；返回新等级
+    /// </summary>
+    static int Strengthen(GearItem item, int num, string costColumn, ref int purse, string notEnoughCode)
+    {
+        string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())[costColumn].Split('+');
         int max = int.Parse(Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["StrengthenMax"]);
         if (num <= 0 || item.Level + num > max)
         {
@@ -189,13 +219,27 @@ public partial class GameWorld
         {
             cost += int.Parse(costs[level]);
         }
-        if (cost > a.Money)
+        if (cost > purse)
         {
-            throw new RefusedException("money_not_enough");
+            throw new RefusedException(notEnoughCode);
         }
-        a.Money -= cost;
+        purse -= cost;
         item.Level += num;
-        return Array(new ErlInt(item.Level));
+        return item.Level;
+    }
+
+    /// <summary>
+    /// 按 CompoundConfig 的 sid 行合成：花掉 CostPropArray 的碎片，得到 sid 那件装备（合成表的编号即成品的 EquipConfig id，同碎片 ItemConfig 的
+    /// roleId）；回复奖励 [[equipment, [[sid, uid, 等级]]]]
+    /// </summary>
+    [Request("/game/equipment/compound")]
+    ErlType CompoundEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error");
+        GearItem equipment = new GearItem { Sid = long.Parse(config["id"]), Uid = ++lastItemUid };
+        a.Equipment.Add(equipment);
+        return Array(Array(new ErlString("equipment"), Array(EquipInfo(equipment))));
     }
 
     /// <summary>
@@ -205,18 +249,25 @@ public partial class GameWorld
     ErlType PutEquipment(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
-        GearItem equipment = Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid);
+        return PutOnPart(a.Equipment, Find(a.Cards, Text(req, "card_uid"), c => c.Uid).Uid, Text(req, "equipment_uid"), Part);
+    }
+
+    /// <summary>
+    /// 一件装备（武将的或坐骑的）装到 wearer 身上，同部位原来的回背包；别处装着的不能拿；回复 ok
+    /// </summary>
+    static ErlType PutOnPart(List<GearItem> items, long wearer, string uid, System.Func<GearItem, int> partOf)
+    {
+        GearItem equipment = Find(items, uid, e => e.Uid);
         if (equipment.Wearer != 0)
         {
             throw new RefusedException("equipment_used");
         }
-        GearItem old = a.Equipment.Find(e => e.Wearer == card.Uid && Part(e) == Part(equipment));
+        GearItem old = items.Find(e => e.Wearer == wearer && partOf(e) == partOf(equipment));
         if (old != null)
         {
             old.Wearer = 0;
         }
-        equipment.Wearer = card.Uid;
+        equipment.Wearer = wearer;
         return new ErlAtom("ok");
     }
 
@@ -322,6 +373,38 @@ public partial class GameWorld
         GearItem mount = Find(a.Mounts, Text(req, "card_uid"), m => m.Uid);
         mount.Level = (int)UpToTop(mount.Level + UseExpGoods(a, Text(req, "props")), "Game/Mount/MountExpConfig");
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 坐骑装上坐骑装备（同部位原来的回背包）；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/put_equipment")]
+    ErlType PutMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return PutOnPart(a.MountEquipment, Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid).Uid, Text(req, "equipment_uid"), MountPart);
+    }
+
+    /// <summary>
+    /// 坐骑卸下 index 部位的坐骑装备 equipment_uid；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/off_equipment")]
+    ErlType OffMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        GearItem mount = Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid);
+        GearItem equipment = Find(a.MountEquipment, Text(req, "equipment_uid"), e => e.Uid);
+        if (equipment.Wearer != mount.Uid || MountPart(equipment) != Int(req, "index"))
+        {
+            throw new RefusedException("uid_error");
+        }
+        equipment.Wearer = 0;
+        return new ErlAtom("ok");
+    }
+
+    static int MountPart(GearItem equipment)
+    {
+        return int.Parse(Tables.Row("Game/MountEquiptment/MountEquipConfig", equipment.Sid.ToString())["equipPart"]);
     }
 
     /// <summary>

@@ -228,10 +228,21 @@ public partial class GameWorld
     ErlType Exchange(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Dictionary<string, string> compound = Tables.Row("Game/CompoundConfig", Text(req, "sid"));
+        Dictionary<string, string> compound = SpendCompound(a, Text(req, "sid"), "input_error");
+        List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
+        PushNewFetters(s, a);
+        return Array(CardAward(cards));
+    }
+
+    /// <summary>
+    /// 合成表(CompoundConfig)的 sid 行：花掉它 CostPropArray 的道具（不够时拒绝，一样不花），返回该行；没有该行时拒绝 missingCode
+    /// </summary>
+    Dictionary<string, string> SpendCompound(Account a, string sid, string missingCode)
+    {
+        Dictionary<string, string> compound = Tables.Row("Game/CompoundConfig", sid);
         if (compound == null)
         {
-            throw new RefusedException("input_error");
+            throw new RefusedException(missingCode);
         }
         string[] costs = compound["CostPropArray"].Split('|');
         foreach (string cost in costs)
@@ -248,9 +259,7 @@ public partial class GameWorld
             string[] sidCount = cost.Split('+');
             TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
         }
-        List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
-        PushNewFetters(s, a);
-        return Array(CardAward(cards));
+        return compound;
     }
 
     /// <summary>

@@ -11,6 +11,8 @@ namespace Game.Tests
         const string FormationButton = "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn";
         const string Slot = "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/";
         const string Entangle = "FormationFetterWindow/Window#/Entangle/FormationFetterWindow_Entangle/";
+        const string Smelt = "SmeltTreasureChildWindow/";
+        const string MountGear = "HeroWindow_Mount/Equip/EquipList/";
         const string BackSlot = "FormationView/Panel/ShowFormationPanel/root/3/item(Clone)/";
         const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
         const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
@@ -129,9 +131,7 @@ namespace Game.Tests
         public void AMountPutOnAHeroShowsOnTheHero()
         {
             Play.NewRole("gear-mount", "骑马者");
-            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
-            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            OpenTheFirstHerosMountPage();
             Assert.Equal(Lang.get("HeroWindowMount_1"), Play.Text("HeroWindow_Mount/Equip/center/Text"));
 
             Click("HeroWindow_Mount/Equip/center/btnAdd");
@@ -148,9 +148,7 @@ namespace Game.Tests
         public void AMountFedExpBooksRisesALevel()
         {
             Play.NewRole("gear-mountexp", "喂马者");
-            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
-            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            OpenTheFirstHerosMountPage();
             Click("HeroWindow_Mount/Equip/center/btnAdd");
             Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
             Play.Until(() => UnityEngine.GameObject.Find("MountWindow") == null, "MountWindow stays open");
@@ -167,6 +165,39 @@ namespace Game.Tests
             Assert.Equal("奔袭：坐骑行军速度提高10%", Play.Text("HeroWindow_Mount/Attr/Skill/desc"));
         }
 
+        /// <summary>
+        /// A new role's two 马鞍 (settings mountEquipment): after logging in again (the client learns a mount's rider from the
+        /// login data), one goes on the 赤兔马's first gear slot and comes off again
+        /// </summary>
+        [Fact]
+        public void MountGearGoesOnAndOffTheMount()
+        {
+            Play.NewRole("gear-saddle", "鞍马者");
+            OpenTheFirstHerosMountPage();
+            Click("HeroWindow_Mount/Equip/center/btnAdd");
+            Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID gear-saddle", "click TS_LoginPage/LoginnButton");
+            OpenTheFirstHerosMountPage();
+
+            Click(MountGear + "1");
+            Click("MountEquipWindow/Panel/ReplaceEquip/Btn_replace");
+            Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") == null, "the gear is not on");
+            Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment));
+
+            Click(MountGear + "1");
+            Click("MountEquipWindow/Panel/CurEquip/Btn_Putoff");
+            Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") != null, "the gear is not off");
+            Assert.Equal(2, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        static void OpenTheFirstHerosMountPage()
+        {
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+        }
+
         [Fact]
         public void ATreasureWornShowsOnTheHero()
         {
@@ -178,6 +209,39 @@ namespace Game.Tests
             Click("TreasureWindow/Window#/Btn_Wear");
             Assert.Equal(Lang.get("Force", ""), Play.Text("HeroWindow_Treasure/DescRoot/Grid_Attr/propPrefab(Clone)/name"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
+        }
+
+        /// <summary>
+        /// Bag → treasure tab → 玉玺 → 精炼: a level costs 100, 200 ... of a new role's 1000 treasure coins (settings
+        /// treasureCoin, EquipStrengthConfig's TreasureCoin)
+        /// </summary>
+        [Fact]
+        public void ATreasureSmeltedFromTheBagRisesALevel()
+        {
+            Play.NewRole("gear-smelt", "精炼者");
+            Click(ShopTests.BagButton);
+            Click("BagWindow/RightPageTagPref/1/UnSelect");
+            Click("BagWindow/BagItemInfoPanel/BtnGrid/Btn2");
+            Assert.Equal("<color=#7fb05e>1000</color>/100", Play.Text(Smelt + "SmeltTreasureBtn/UpDescription/Name/Writing"));
+
+            Click(Smelt + "SmeltTreasureBtn");
+            Play.Until(() => Play.Text(Smelt + "LeftPanel/CurItem/bottonRightTextBG/Text") == "<color=#90D564>+1</color>", "the treasure is not smelted");
+            Assert.Equal("<color=#7fb05e>900</color>/200", Play.Text(Smelt + "SmeltTreasureBtn/UpDescription/Name/Writing"));
+        }
+
+        /// <summary>
+        /// A new role's ten 青龙刀碎片 (settings goods) compound into a second 青龙刀 (CompoundConfig 20001)
+        /// </summary>
+        [Fact]
+        public void TenPartsCompoundIntoAnEquipment()
+        {
+            Play.NewRole("gear-compound", "合成者");
+            Click(ShopTests.BagButton);
+            Click("BagWindow/ListPanel/ScrollList/Grid/1");
+            Assert.Equal("青龙刀碎片", Play.Text("BagWindow/BagItemInfoPanel/itemPos/nameBG/Text"));
+            Click("BagWindow/BagItemInfoPanel/BtnGrid/Btn2");
+            Assert.Equal("青龙刀", Play.Text("GetAwardWindow/Window#/Sv/grid/20001/nameBG/Text"));
+            Assert.Equal(2, BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList.Count);
         }
 
         /// <summary>
