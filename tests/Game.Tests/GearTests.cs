@@ -230,14 +230,16 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role's ten 青龙刀碎片 (settings goods) compound into a second 青龙刀 (CompoundConfig 20001)
+        /// A new role's ten 青龙刀碎片 (settings goods), on the bag's equipment parts page, compound into a second 青龙刀 (CompoundConfig 20001)
         /// </summary>
         [Fact]
         public void TenPartsCompoundIntoAnEquipment()
         {
             Play.NewRole("gear-compound", "合成者");
             Click(ShopTests.BagButton);
-            Click("BagWindow/ListPanel/ScrollList/Grid/1");
+            Click("BagWindow/RightPageTagPref/4/UnSelect");
+            Click("BagWindow/TopPageTagPref/1/UnSelect");
+            Click("BagWindow/ListPanel/ScrollList/Grid/0");
             Assert.Equal("青龙刀碎片", Play.Text("BagWindow/BagItemInfoPanel/itemPos/nameBG/Text"));
             Click("BagWindow/BagItemInfoPanel/BtnGrid/Btn2");
             Assert.Equal("青龙刀", Play.Text("GetAwardWindow/Window#/Sv/grid/20001/nameBG/Text"));
