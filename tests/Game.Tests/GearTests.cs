@@ -71,6 +71,23 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The armoury (FormationView's BtnEquip) lists the formation's hero; a new role has no weapons, so equipping all is
+        /// refused with the window's message
+        /// </summary>
+        [Fact]
+        public void TheArmouryRefusesWeaponsThatTheRoleHasNot()
+        {
+            Play.NewRole("gear-armoury", "武装者");
+            Click(FormationButton);
+            Click(Slot + "0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Click("FormationView/BtnEquip");
+            Assert.Contains("关羽", Play.Text("ArmoryEquipWindow/Window#/Panel/grid/ArmoryEquipItem/nameBG/Text"));
+            Click("ArmoryEquipWindow/Window#/BtnOneKeyEquipment");
+            Play.UntilFloat(Lang.get("Tips_NotAvailabeWeapon"));
+        }
+
+        /// <summary>
         /// 冲车 built and 伏兵 researched at once with gold (the armoury's and the strategy house's idle bubbles), then worn by
         /// formation 1 from its armament slot and its first strategy slot
         /// </summary>
