@@ -402,6 +402,22 @@ public partial class GameWorld
         return new ErlAtom("ok");
     }
 
+    /// <summary>
+    /// 坐骑商店抽到的 times 件坐骑装备：依次取自坐骑装备表(从第 first 次抽起)；回复奖励格式2的坐骑装备项 ["mount_equipment", [[sid, uid, 品质]]]
+    /// </summary>
+    ErlType DrawMountEquipment(Account a, int first, int times)
+    {
+        List<Dictionary<string, string>> pool = Tables.Rows("Game/MountEquiptment/MountEquipConfig");
+        List<ErlType> drawn = new List<ErlType>();
+        for (int i = 0; i < times; i++)
+        {
+            GearItem equipment = new GearItem { Sid = long.Parse(pool[(first + i) % pool.Count]["id"]), Uid = ++lastItemUid };
+            a.MountEquipment.Add(equipment);
+            drawn.Add(EquipInfo(equipment));
+        }
+        return Array(new ErlString("mount_equipment"), new ErlArray(drawn.ToArray()));
+    }
+
     static int MountPart(GearItem equipment)
     {
         return int.Parse(Tables.Row("Game/MountEquiptment/MountEquipConfig", equipment.Sid.ToString())["equipPart"]);

@@ -327,7 +327,7 @@ public partial class GameWorld
         Lottery l;
         if (!a.Lotteries.TryGetValue(id, out l))
         {
-            l = new Lottery { FreeTime = int.Parse(config["freeTime"]) };
+            l = new Lottery { FreeTime = config.ContainsKey("freeTime") ? int.Parse(config["freeTime"]) : 0 }; // 坐骑商店(MountShopConfig)没有免费次数
             a.Lotteries.Add(id, l);
         }
         return l;
@@ -359,14 +359,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 招募武将：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝)，choose 为 1 免费、2 资源一次、
+    /// 招募武将：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝；坐骑商店的抽奖为 MountShopConfig 的 id，抽到坐骑装备)，choose 为 1 免费、2 资源一次、
     /// 3 资源十次、4 道具一次；抽到的武将依次取自武将表。回复奖励格式2的列表
     /// </summary>
     [Request("/game/lucky_draw/execute")]
     ErlType LotteryExecute(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id"));
+        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id")) ?? Tables.Row("Game/MountShopConfig", Text(req, "id"));
         if (config == null)
         {
             throw new RefusedException("input_error");
@@ -408,17 +408,22 @@ public partial class GameWorld
                 a.Rmb -= cost;
             }
         }
-        List<Dictionary<string, string>> pool = Tables.Rows("Game/Role/RoleConfig");
-        List<Card> cards = new List<Card>();
-        for (int i = 0; i < times; i++)
-        {
-            cards.Add(AddCard(a, long.Parse(pool[(l.SumTime + i) % pool.Count]["id"])));
-        }
+        int first = l.SumTime;
         l.TodayTime += times;
         l.SumTime += times;
         if (times == 10)
         {
             l.SumTenTimes++;
+        }
+        if (Tables.Row("Game/LotteryConfig", config["id"]) == null)
+        {
+            return Array(DrawMountEquipment(a, first, times));
+        }
+        List<Dictionary<string, string>> pool = Tables.Rows("Game/Role/RoleConfig");
+        List<Card> cards = new List<Card>();
+        for (int i = 0; i < times; i++)
+        {
+            cards.Add(AddCard(a, long.Parse(pool[(first + i) % pool.Count]["id"])));
         }
         PushNewFetters(s, a);
         return Array(CardAward(cards));

@@ -208,6 +208,21 @@ namespace Game.Tests
             Assert.Equal(2, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
         }
 
+        /// <summary>
+        /// The mount building (devel/10018) opens the mount shop; a copper draw (MountShopConfig 101) gives the first mount gear
+        /// of the table, a third 马鞍
+        /// </summary>
+        [Fact]
+        public void TheMountShopDrawsMountGear()
+        {
+            Play.NewRole("gear-mountshop", "马市者");
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10018");
+            Click("MountShopView/Bottom/Mount_1/Info/1/Once/Button");
+            Assert.Equal("马鞍", Play.Text("WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
+            Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
         static void OpenTheFirstHerosMountPage()
         {
             Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
