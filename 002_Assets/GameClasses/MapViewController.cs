@@ -30,10 +30,41 @@ public class MapViewController : MonoBehaviour
         mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(Resources.Load<TextAsset>("tilesViewRes/TileData").bytes, Resources.Load<TextAsset>("tilesViewRes/TileInfo").text);
         mapView.Initialization(mapTouch);
         mapView.OnInitOkCallBack = () => mapView.LocateToUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+        mapView.OnMoveEndCallBack = LoadPoints;
+        Main.Inst.GlobalEvent.AddEvent(eNameUI.UpdateMapPoint, DrawPoints);
         mapView.OnClickTileCallBack = (int u, int v) => ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v));
         MapFuncMenuManage.Inst.Init(mapView);
         topUIPanel.Initialization(mapView);
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingMapClose);
+    }
+
+    /// <summary>
+    /// 镜头停下处的逻辑块（5 格一块，MapUtils.GetLogicPos）变了：清掉远处的点，向服务器取镜头附近的点（角色的主城 ...）存入 MapModel 并画上
+    /// </summary>
+    void LoadPoints(int u, int v)
+    {
+        Vector2 logic = MapUtils.GetLogicPos(u, v, 5);
+        if (logic == loadedLogicPos)
+            return;
+        loadedLogicPos = logic;
+        if (MapModel.Inst.GetAllTileDataMap().Count > 0)
+            MapModel.Inst.ClearDataForPos(mapView, u, v);
+        GameNetBase.getNet<MapNet>().GetMapInfoExtra(MapUtils.UVToInt(u, v), (object arr) =>
+        {
+            if (this != null)
+                Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, MapNet.HandleMapInfo(arr as ErlArray, true));
+        });
+    }
+
+    Vector2 loadedLogicPos = new Vector2(-1, -1);
+
+    /// <summary>
+    /// 地图点有了变化（服务器推送、迁城 ...）：把它们的地表画到地图上（空点的 spriteId 为 0）
+    /// </summary>
+    void DrawPoints(params object[] args)
+    {
+        foreach (MapTileData data in (List<MapTileData>)args[0])
+            mapView.UpdateTileData((byte)data.spriteId, data.u, data.v);
     }
 
     /// <summary>
@@ -114,6 +145,7 @@ public class MapViewController : MonoBehaviour
 
     void OnDestroy()
     {
+        Main.Inst.GlobalEvent.RemoveEvent(eNameUI.UpdateMapPoint, DrawPoints);
         if (mapView != null)
         {
             Destroy(mapView.gameObject);

@@ -252,5 +252,26 @@ namespace Game.Tests
             Play.Do("click " + Map + "MapDayAndNightWindow/Mask", "click " + Map + "MapTopUIPanel/activeBtns/Btn_MapTownEquip");
             Assert.Equal(YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownEquipConfig>().Length, Play.Until(Map + "MapTownEquipShowWindow/AllCitys").transform.childCount);
         }
+
+        /// <summary>
+        /// The role's own city on the map: its menu's 更改外观 lists the city's skins; a locked one is unlocked for what its row asks and worn
+        /// </summary>
+        [Fact]
+        public void TheOwnCitysMenuUnlocksAndWearsASkin()
+        {
+            OnTheMap();
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Play.Until(() => TileMapData.IsPlayerCity(map.GetDataForUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY)), "the city is not on the map");
+            TapTile(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+            Assert.Equal("更改外观", Play.Text(Menu + "0/Writing"));
+            Play.Do("click " + Menu + "0");
+            Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1");
+            int money = Have(ResType.Res_Money);
+            Play.Do("click " + Map + "MapCitySkinView/Scrolllist/Grid/1", "click " + Map + "MapCitySkinView/Button");
+            Play.Until(() => Have(ResType.Res_Money) == money - 2000, "the skin is not paid for");
+            Play.Do("click " + Map + "MapCitySkinView/Button");
+            Play.Until(() => ResSkinModel.Inst.mineCitySkinSid == 1002, "the skin is not worn");
+            Assert.True(Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1/GrayPanel/UsingTag").activeInHierarchy);
+        }
     }
 }
