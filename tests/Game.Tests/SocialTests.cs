@@ -28,11 +28,7 @@ namespace Game.Tests
         {
             OtherPlayer other = OpenChat("Chatter2", "Otto2");
             string chat = SocialPlay.Window("ChatView");
-            // the private channel's player button, with no player chosen yet, opens the search
-            Play.Do("click " + chat + "Tabs/3", "click " + chat + "Op/Private/Player/Item");
-            string search = SocialPlay.Window("SearchUserWindow");
-            Play.Do("input " + search + "InputField Otto2", "click " + search + "Btn_Find");
-            string info = SocialPlay.Window("OtherUserInfoView") + "Info/";
+            string info = FindFromThePrivateTab(chat, "Otto2");
             Assert.Equal("Otto2", Play.Text(info + "root/Txt_Name_Other"));
             Play.Do("click " + info + "Op/Btn_Shield");
             Play.UntilFloat(Lang.get("Chat_ShieldSucceed"));
@@ -43,6 +39,52 @@ namespace Game.Tests
             Play.Do("wait 30");
 
             Assert.DoesNotContain("spam", Lines(chat, "Other"));
+
+            // the black list names the role; taken off it, its lines show again
+            Play.Do("click " + chat + "Btn_BlackList");
+            string row = chat + "BlackList/Panel/Grid/ChatView_BlackListItem(Clone)/root/";
+            Assert.Equal("Otto2", Play.Text(row + "Txt_Name"));
+            Play.Do("click " + row + "Btn_Remove");
+            Play.UntilFloat("已移出黑名单");
+            Assert.Null(GameObject.Find(row + "Txt_Name"));
+            Play.Do("click " + chat + "Tabs/0");
+            other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "friends again", "uid", "");
+            SocialPlay.Wait(() => Lines(chat, "Other").Contains("friends again"));
+        }
+
+        [Fact]
+        public void PrivateLinesGoBothWaysWithTheContactedRole()
+        {
+            OtherPlayer other = OpenChat("Whisper1", "Otto8");
+            string chat = SocialPlay.Window("ChatView");
+            Play.Do("click " + FindFromThePrivateTab(chat, "Otto8") + "Op/Btn_Contact");
+            Assert.Equal("Otto8", Play.Text(chat + "Op/Private/Player/Item/Name"));
+
+            Play.Do("input " + chat + "Op/Private/Text/InputField psst", "click " + chat + "Op/Private/Text/Btn_Send");
+            SocialPlay.Wait(() => other.Pushes().Contains("psst"));
+            string uid = other.Pushes().Split("chat msg=[[4,")[1].Split(',')[0];
+            other.Send("/game/chat", "channel", (int)ChatChannel.Private, "str", "psst back", "uid", uid);
+
+            SocialPlay.Wait(() => Lines(chat, "Other") == "psst back\n");
+            Assert.Equal("psst\n", Lines(chat, "Self"));
+        }
+
+        [Fact]
+        public void AChatBubbleUnlockedAndWornGoesWithTheLinesToOthers()
+        {
+            OtherPlayer other = OpenChat("Dandy1", "Otto10");
+            string chat = SocialPlay.Window("ChatView");
+            Play.Do("click " + chat + "Op/Common/Text/SkinBtn");
+            string skins = SocialPlay.Window("ChatSkinView");
+
+            Play.Do("click " + skins + "Scrolllist/Grid/1", "click " + skins + "Button");
+            Play.UntilFloat("已解锁金边");
+            Assert.Equal("900", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+            Play.Do("click " + skins + "Button", "wait 10", "click " + skins + "closeBtn");
+            Play.Do("input " + chat + "Op/Common/Text/InputField in gold", "click " + chat + "Op/Common/Text/Btn_Send");
+
+            SocialPlay.Wait(() => other.Pushes().Contains("in gold"));
+            Assert.EndsWith(",in gold,2002]]", other.Pushes());
         }
 
         [Fact]
@@ -74,6 +116,19 @@ namespace Game.Tests
 
             SocialPlay.Wait(() => other.Pushes().Contains("hear ye"));
             Assert.Null(ShopTests.Item(SocialPlay.Open(ShopTests.BagButton, "BagWindow"), "喇叭"));
+        }
+
+        [Fact]
+        public void AnotherRolesHornRunsOnTheMainPage()
+        {
+            SocialPlay.Enter("Listener1");
+            OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto9", 2);
+            other.Send("/game/shop/buy", "sname", "common", "sid", 202, "number", 1);
+
+            other.Send("/game/horn_port/send_horn", "str", "hear ye all");
+
+            Play.Until(SocialPlay.MainPage + "MainGameHornInfo/Info/Mask/Text");
+            Assert.EndsWith("<color=#7fb05e>Otto9</color>:hear ye all", Play.Text(SocialPlay.MainPage + "MainGameHornInfo/Info/Mask/Text"));
         }
 
         [Fact]
@@ -150,6 +205,17 @@ namespace Game.Tests
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
             Play.Do("click " + mail + "Tab/RightPageTagPref/1/UnSelect", "click " + mail + "Scroll/Grid/0");
             return SocialPlay.Window("ReadMailWindow") + "Window#/";
+        }
+
+        /// <summary>
+        /// The private channel's player button, with no player chosen yet, opens the search; the role so named is found. Returns the path of its info
+        /// </summary>
+        static string FindFromThePrivateTab(string chat, string name)
+        {
+            Play.Do("click " + chat + "Tabs/3", "click " + chat + "Op/Private/Player/Item");
+            string search = SocialPlay.Window("SearchUserWindow");
+            Play.Do("input " + search + "InputField " + name, "click " + search + "Btn_Find");
+            return SocialPlay.Window("OtherUserInfoView") + "Info/";
         }
 
         /// <summary>
