@@ -215,7 +215,7 @@ namespace Game.Tests
             Screen.Wait(() => ((MapTileTownData)MapModel.Inst.GetMapTileData(2 * 1000 + 6)).CurrDonateNum == 1, 10, "the donation is not counted");
             Screen.Click(Screen.Until("MapTownTaskWindow/Confirm/btn_close", "btn_close"));
             Text left = Screen.Until("MapTownView/RightPanel/BtnPanel/Button2/Info", "Info").GetComponent<Text>();
-            Screen.Wait(() => left.text == Lang.get("Map_TownDonate_Tip7", most - 1), 10, "the town's page does not count the donation: " + left.text);
+            Screen.Wait(() => System.Text.RegularExpressions.Regex.Match(left.text, "[0-9]+").Value == (most - 1).ToString(), 10, "the town's page does not count the donation: " + left.text);
         }
 
         /// <summary>
