@@ -17,16 +17,17 @@ public partial class GameWorld
     [UserSection("achieve", "/game/role/get_extra_user")]
     static ErlType TaskInfo(Account a)
     {
-        return Array(Array(), Each(Tables.Rows("Game/TaskSystemConfig"), row => TaskData(a, row)));
+        return Array(Array(), Each(Tables.Rows("Game/TaskSystemConfig").FindAll(row => !IsTownTask(row) || a.TownTasks.ContainsKey(long.Parse(row["id"]))), row => TaskData(a, row)));
     }
 
     /// <summary>
-    /// 一个任务：[sid, 类型, 步骤, [进度], 状态]
+    /// 一个任务：[sid, 类型, 步骤, [进度], 状态]；城池任务另有 [结束时间, 城池]（Towns.cs）
     /// </summary>
     static ErlType TaskData(Account a, Dictionary<string, string> row)
     {
         TaskState state = a.ClaimedTasks.Contains(long.Parse(row["id"])) ? TaskState.FinishAndGetAward : TaskFinished(a, row) ? TaskState.FinishButNotAward : TaskState.UnFinish;
-        return Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), Array(), new ErlInt((int)state));
+        ErlArray task = Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), Array(), new ErlInt((int)state));
+        return IsTownTask(row) ? TownTaskData(a, task) : task;
     }
 
     /// <summary>

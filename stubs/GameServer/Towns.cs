@@ -2,6 +2,15 @@
 using System;
 using System.Collections.Generic;
 
+public partial class Account
+{
+    /// <summary>
+    /// The town tasks taken (TaskSystemConfig rows of TaskType.MapTownTask): task sid -> [town sid, end time]; how many were given up
+    /// </summary>
+    public readonly Dictionary<long, long[]> TownTasks = new Dictionary<long, long[]>();
+    public int TownTasksGivenUp;
+}
+
 public partial class GameWorld
 {
     /// <summary>
@@ -128,5 +137,110 @@ public partial class GameWorld
         int index = Math.Min(int.Parse(uv[1]) * 1000 + int.Parse(uv[0]), areas.Length - 1);
         Dictionary<string, string> area = Tables.Row("Game/Map/MapAreaConfig", areas[index].ToString());
         return area == null ? "" : area["StateBelong"];
+    }
+
+    static bool IsTownTask(Dictionary<string, string> row)
+    {
+        return row["TaskType"] == ((int)TaskType.MapTownTask).ToString();
+    }
+
+    /// <summary>
+    /// A town task as TaskSystemModel.ParseServerData reads it: the task's [sid, type, step, [progress], state] and [end time, town sid]
+    /// </summary>
+    static ErlArray TownTaskData(Account a, ErlArray task)
+    {
+        long[] taken;
+        a.TownTasks.TryGetValue(long.Parse(task.Value[0].getValueString()), out taken);
+        List<ErlType> items = new List<ErlType>(task.Value) { new ErlInt(taken == null ? 0 : (int)taken[1]), new ErlInt(taken == null ? 0 : (int)taken[0]) };
+        return new ErlArray(items.ToArray());
+    }
+
+    /// <summary>
+    /// The tasks that a town held by the role's guild offers (every MapTownTask row): [[not taken], [taken there]]
+    /// </summary>
+    [Request("/game/achieve/town_achieve")]
+    ErlType TownTasks(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long town = HeldTown(a, Text(req, "town_sid"));
+        List<ErlType> open = new List<ErlType>(), taken = new List<ErlType>();
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/TaskSystemConfig").FindAll(IsTownTask))
+        {
+            long[] task;
+            if (!a.TownTasks.TryGetValue(long.Parse(row["id"]), out task))
+            {
+                open.Add(Str(row["id"]));
+            }
+            else if (task[0] == town)
+            {
+                taken.Add(Str(row["id"]));
+            }
+        }
+        return Array(new ErlArray(open.ToArray()), new ErlArray(taken.ToArray()));
+    }
+
+    /// <summary>
+    /// Takes a town's task until the day ends, within the day's count (UserConfig.MapTownTaskCount of the role's level, and its VIP level's addition)
+    /// </summary>
+    [Request("/game/achieve/accept")]
+    ErlType TakeTownTask(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long town = HeldTown(a, Text(req, "town_sid"));
+        Dictionary<string, string> row = Tables.Row("Game/TaskSystemConfig", Text(req, "m_sid"));
+        if (row == null || !IsTownTask(row) || a.TownTasks.ContainsKey(long.Parse(row["id"])))
+        {
+            throw new RefusedException("achieve_error");
+        }
+        if (a.TownTasks.Count >= int.Parse(RoleLevel(a)["MapTownTaskCount"]) + int.Parse(Tables.Row("Game/VipConfig", "0")["MapTownTaskCountAddition"]))
+        {
+            throw new RefusedException("achieve_max");
+        }
+        long now = Now();
+        a.TownTasks.Add(long.Parse(row["id"]), new[] { town, now - now % 86400 + 86400 });
+        return Array();
+    }
+
+    /// <summary>
+    /// Gives up a town task taken and not yet rewarded, within the day's count (UserConfig.MapTownTaskAbandonCount)
+    /// </summary>
+    [Request("/game/achieve/give_up")]
+    ErlType GiveUpTownTask(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long sid = Number(req, "asid");
+        if (!a.TownTasks.ContainsKey(sid) || a.ClaimedTasks.Contains(sid) || a.TownTasks[sid][0] != Number(req, "tsid"))
+        {
+            throw new RefusedException("achieve_error");
+        }
+        if (a.TownTasksGivenUp >= int.Parse(RoleLevel(a)["MapTownTaskAbandonCount"]))
+        {
+            throw new RefusedException("achieve_give_up_max");
+        }
+        a.TownTasks.Remove(sid);
+        a.TownTasksGivenUp++;
+        return Array();
+    }
+
+    /// <summary>
+    /// The UserConfig row of the role's level (the first whose experience the role has not reached), as Tasks.cs counts it
+    /// </summary>
+    static Dictionary<string, string> RoleLevel(Account a)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows("Game/UserConfig");
+        return levels.Find(l => a.Exp < int.Parse(l["Exp"])) ?? levels[levels.Count - 1];
+    }
+
+    /// <summary>
+    /// The town of the sid, which the role's guild must hold
+    /// </summary>
+    long HeldTown(Account a, string sid)
+    {
+        Guild holder;
+        if (!townHolders.TryGetValue(Number(sid), out holder) || holder != a.Guild)
+        {
+            throw new RefusedException("town_not_mine");
+        }
+        return Number(sid);
     }
 }

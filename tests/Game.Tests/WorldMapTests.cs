@@ -13,6 +13,7 @@ namespace Game.Tests
         const string PopContent = "PopWindow/Confirm/Lbl_Content";
         const string Menu = "FunctionCircle/BtnS/";
         const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
+        const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
 
         static int roles;
 
@@ -191,28 +192,57 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A guild's town and a donation to it: the role makes a guild, its army marches on 洛阳 (6,2) and takes it; the town's menu then lets
-        /// the role in, its page opens the donations, one is given, and the page counts it
+        /// The town 洛阳 (6,2), sid 4, and its tile's point
         /// </summary>
-        [Fact]
-        public void ADonationToTheGuildsTownIsCounted()
+        const long Town = 4;
+        const int TownPoint = 2 * 1000 + 6;
+
+        /// <summary>
+        /// A new role makes a guild (of the name given); its army marches on 洛阳 from the town's menu (its attack item) and takes it for the guild
+        /// </summary>
+        static void TheGuildTakesTheTown(string guild)
         {
-            const long town = 4;
-            OnTheMapWithAnArmy(() => Screen.GuildCreated("Towners"));
-            // the role's army marches on 洛阳 (6,2) from the town's menu (its attack item) and takes it for the guild
+            OnTheMapWithAnArmy(() => Screen.GuildCreated(guild));
             TapTile(6, 2, "BtnS2/");
             Play.Do("click FunctionCircle/BtnS2/1");
             Play.Until(Go);
             Play.Do("click " + Go);
-            Screen.Wait(() => MapTownModel.Inst.IsMineTown(town), 20, "the town is not taken");
+            Screen.Wait(() => MapTownModel.Inst.IsMineTown(Town), 20, "the town is not taken");
+        }
+
+        /// <summary>
+        /// The item of the tile's menu (town's, building's ... under BtnS2) that bears the function's name
+        /// </summary>
+        static void ClickMenuItem(PlayerMapFunc func)
+        {
+            string name = Lang.get("Map_Func_Name_" + (int)func);
+            Screen.Click(System.Array.Find(Screen.Until("FunctionCircle/BtnS2", "BtnS2").GetComponentsInChildren<Text>(), t => t.text == name).transform.parent);
+        }
+
+        /// <summary>
+        /// A new role in its guild's town 洛阳: the town taken, its menu's 进入城池 shows the town's page (MapTownView)
+        /// </summary>
+        static void InTheGuildsTown(string guild)
+        {
+            TheGuildTakesTheTown(guild);
             TapTile(6, 2, "BtnS2/");
-            string enter = Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.JingRuChengChi);
-            Screen.Click(System.Array.Find(Screen.Until("FunctionCircle/BtnS2", "BtnS2").GetComponentsInChildren<Text>(), t => t.text == enter).transform.parent);
+            ClickMenuItem(PlayerMapFunc.JingRuChengChi);
+            Screen.Until("MapTownView/RightPanel/BtnPanel/Button2", "Button2");
+        }
+
+        /// <summary>
+        /// A guild's town and a donation to it: the town's page opens the donations, one is given, and the page counts it
+        /// </summary>
+        [Fact]
+        public void ADonationToTheGuildsTownIsCounted()
+        {
+            const long town = Town;
+            InTheGuildsTown("Towners");
             Screen.Click(Screen.Until("MapTownView/RightPanel/BtnPanel/Button2", "Button2"));
             int most = MapTownModel.Inst.TownDataS[town].GetCurrTownLvConfig().maxDonateTime;
 
             Screen.Click(Screen.Until("DonationList/Grid/0/Btn1", "Btn1"));
-            Screen.Wait(() => ((MapTileTownData)MapModel.Inst.GetMapTileData(2 * 1000 + 6)).CurrDonateNum == 1, 10, "the donation is not counted");
+            Screen.Wait(() => ((MapTileTownData)MapModel.Inst.GetMapTileData(TownPoint)).CurrDonateNum == 1, 10, "the donation is not counted");
             Screen.Click(Screen.Until("MapTownTaskWindow/Confirm/btn_close", "btn_close"));
             Text left = Screen.Until("MapTownView/RightPanel/BtnPanel/Button2/Info", "Info").GetComponent<Text>();
             Screen.Wait(() => System.Text.RegularExpressions.Regex.Match(left.text, "[0-9]+").Value == (most - 1).ToString(), 10, "the town's page does not count the donation: " + left.text);
@@ -272,6 +302,35 @@ namespace Game.Tests
             Play.Do("click " + Map + "MapCitySkinView/Button");
             Play.Until(() => ResSkinModel.Inst.mineCitySkinSid == 1002, "the skin is not worn");
             Assert.True(Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1/GrayPanel/UsingTag").activeInHierarchy);
+        }
+
+        /// <summary>
+        /// A town's tasks (its page's task button): both are taken, then shown on the map's top bar (Button8): the finished one gives its reward,
+        /// the other is given up
+        /// </summary>
+        [Fact]
+        public void ATownsTasksAreTakenRewardedAndGivenUp()
+        {
+            InTheGuildsTown("Taskers");
+            Play.Do("click " + Map + "MapTownView/RightPanel/BtnPanel/Button1");
+            Play.Until(Map + "MapTownTaskWindow/Confirm/TaskList/Grid/1");
+            Play.Do("click " + Map + "MapTownTaskWindow/Confirm/TaskList/Grid/0/BtnRoot/Btn1");
+            Play.Until(() => MapTownTaskModel.Inst.TodayGetTaskNum() == 1, "the first task is not taken");
+            Play.Do("click " + Map + "MapTownTaskWindow/Confirm/TaskList/Grid/1/BtnRoot/Btn1");
+            Play.Until(() => MapTownTaskModel.Inst.TodayGetTaskNum() == 2, "the second task is not taken");
+            Play.Do("click " + Map + "MapTownTaskWindow/Confirm/btn_close", "click " + Map + "MapTownView/closeBtn", "click " + Map + "MapTopUIPanel/activeBtns/Button8");
+
+            const string Check = Map + "TownTaskCheckWindow/Confirm/TaskList/Grid/0/";
+            // 安民 (2401: the lord at level 1) is finished, 练兵 (2402: level 5) is not
+            TaskSystemConfig finished = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<TaskSystemConfig>(2401);
+            Assert.Equal(finished.TaskName, Play.Text(Check + "TaskTitle/Writing"));
+            int forage = Have(ResType.Res_Forage);
+            Play.Do("click " + Check + "BtnRoot/Btn1");
+            Play.Until(() => Have(ResType.Res_Forage) == forage + finished.rewardArr[0][1], "the task's reward is not given");
+            Play.Until(() => Play.Text(Check + "TaskTitle/Writing") == "练兵", "the rewarded task stays listed");
+            Play.Do("click " + Check + "BtnRoot/Btn1");
+            Play.Do("click " + PopSure);
+            Play.Until(() => MapTownTaskModel.Inst.GetTaskList().Count == 0, "the task is not given up");
         }
     }
 }
