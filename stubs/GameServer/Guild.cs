@@ -1,6 +1,7 @@
 // Stand-in for the game's server: guilds (军团, /game/corps/*): create, apply and accept, members, donations, tech, the pushes to the members.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public partial class Account
 {
@@ -15,6 +16,18 @@ public partial class Account
     /// </summary>
     public int CorpsMoney;
     public long GuildQuitTime;
+    /// <summary>
+    /// 首次入团奖励：0 未入团, 1 可领, 2 已领 (TaskState)
+    /// </summary>
+    public int GuildJoinAward;
+    /// <summary>
+    /// 领职位奖励的日子（DateTime.Today.Ticks），一天一次
+    /// </summary>
+    public long GuildPositionAwardDay;
+    /// <summary>
+    /// 协助成员的次数
+    /// </summary>
+    public int GuildHelpsGiven;
     /// <summary>
     /// 今日捐献次数，按资源类型
     /// </summary>
@@ -47,6 +60,28 @@ public class Guild
     /// 成员的求助（建筑升级队列），协助到 GlobalConfig 50 次或队列结束为止
     /// </summary>
     public readonly List<GuildHelp> Helps = new List<GuildHelp>();
+    /// <summary>
+    /// 招募条件 (SociatyRecruitWindow)：需要审批 1/0、条件全部满足 1/任一 0、主公等级、官邸等级（0 不限）
+    /// </summary>
+    public int NeedApproval = 1, AllConditions, RoleLevel, MansionLevel;
+    /// <summary>
+    /// 日志：[日志类型 (1 动态, 2 任务, 3 捐献, 4 城池, 5 其他), 客户端 SociatyData.ParseLog 读的一条]
+    /// </summary>
+    public readonly List<KeyValuePair<int, ErlArray>> Log = new List<KeyValuePair<int, ErlArray>>();
+
+    /// <summary>
+    /// 记一条动态日志：[类型码, 各项..., 时间]
+    /// </summary>
+    public void Note(int code, params object[] items)
+    {
+        List<ErlType> entry = new List<ErlType> { new ErlInt(code) };
+        foreach (object item in items)
+        {
+            entry.Add(new ErlString(item.ToString()));
+        }
+        entry.Add(new ErlString(DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()));
+        Log.Add(new KeyValuePair<int, ErlArray>(1, new ErlArray(entry.ToArray())));
+    }
 
     public Account President
     {
@@ -102,6 +137,8 @@ public partial class GameWorld
     const int NormalPosition = 6;
     const int ResMoney = 90005;
     const int ResRmb = 90101;
+    const long MansionSid = 30001;
+    const int FlagCost = 50;
     readonly List<Guild> guilds = new List<Guild>();
     long lastGuildUid = 1000;
 
@@ -146,16 +183,23 @@ public partial class GameWorld
     {
         Guild g = a.Guild;
         return Array(Str(g == null ? "0" : g.Uid), Str(g == null ? "" : g.Name), Str(a.GuildQuitTime),
-            Array(Array(), Array()), new ErlInt(0), new ErlInt(0));
+            Array(Array(), Array()), new ErlInt(0), new ErlInt(a.GuildJoinAward));
     }
 
     /// <summary>
-    /// 推荐、搜索的一项：[uid, 名, 等级, 军旗, 人数, [有申请限制, 官邸等级, 主公等级]]
+    /// 推荐、搜索的一项：[uid, 名, 等级, 军旗, 人数, 入团限制]
     /// </summary>
     static ErlType GuildItem(Guild g)
     {
-        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner), new ErlInt(g.Members.Count),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner), new ErlInt(g.Members.Count), JoinLimit(g));
+    }
+
+    /// <summary>
+    /// 入团限制：[有条件限制, 官邸等级, 主公等级]（SociatyData.InitSociatyLimit）
+    /// </summary>
+    static ErlType JoinLimit(Guild g)
+    {
+        return Array(new ErlInt(g.AllConditions), new ErlInt(g.MansionLevel), new ErlInt(g.RoleLevel));
     }
 
     /// <summary>
@@ -218,7 +262,7 @@ public partial class GameWorld
         }
         return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Exp), new ErlInt(g.Banner),
             new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PrivateNotice), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
-            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(0));
+            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(a.GuildPositionAwardDay == DateTime.Today.Ticks ? 1 : 0));
     }
 
     /// <summary>
@@ -229,8 +273,7 @@ public partial class GameWorld
     {
         Guild g = FindGuild(Text(req, "uid"));
         return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Level), new ErlInt(g.Banner),
-            new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+            new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1), JoinLimit(g));
     }
 
     /// <summary>
@@ -305,11 +348,14 @@ public partial class GameWorld
         a.Guild = g;
         a.GuildPosition = position;
         a.GuildContribution = 0;
+        a.GuildJoinAward = Math.Max(a.GuildJoinAward, (int)TaskState.FinishButNotAward);
         g.Members.Add(a);
+        g.Note(101, a.Name);
     }
 
     /// <summary>
-    /// 申请入团：[0] 等待审批（团长、副团长收到 corps_request）
+    /// 申请入团：军团要求全部条件时主公等级、官邸等级不够的拒绝；无需审批的军团直接加入，回 [1, [军团uid, [交战城池]]]，成员收到 corps_request_enter；
+    /// 否则 [0] 等待审批（团长、副团长收到 corps_request）
     /// </summary>
     [Request("/game/corps/request")]
     ErlType GuildRequest(Session s, ErlKVMessage req)
@@ -319,6 +365,16 @@ public partial class GameWorld
         if (a.Guild != null)
         {
             throw new RefusedException("corps_have_corps");
+        }
+        if (g.AllConditions == 1 && (RoleLevel(a) < g.RoleLevel || BuildingLevel(a, MansionSid) < g.MansionLevel))
+        {
+            throw new RefusedException("corps_condition_limit");
+        }
+        if (g.NeedApproval == 0)
+        {
+            PushToGuild(g, null, "corps_request_enter", Array(Str(g.Uid), Str(a.Uid)));
+            Enter(g, a, NormalPosition);
+            return Array(new ErlInt(1), Array(Str(g.Uid), Array()));
         }
         if (!g.Requests.Contains(a))
         {
@@ -419,6 +475,7 @@ public partial class GameWorld
         g.Members.Remove(a);
         a.Guild = null;
         a.GuildQuitTime = Now();
+        g.Note(103, a.Name);
         if (g.Members.Count == 0)
         {
             guilds.Remove(g);
@@ -488,6 +545,7 @@ public partial class GameWorld
         g.Members.Remove(a);
         a.Guild = null;
         a.GuildQuitTime = Now();
+        g.Note(104, a.Name, Member(s).GuildPosition, NormalPosition);
         return Array();
     }
 
@@ -509,6 +567,7 @@ public partial class GameWorld
             throw new RefusedException("corps_position_limit");
         }
         a.GuildPosition = pos;
+        g.Note(102, Member(s).Name, pos, a.Name);
         PushToGuild(g, Member(s), "corps_set_position", Array(Str(a.Uid), new ErlInt(pos)));
         return Array();
     }
@@ -522,6 +581,7 @@ public partial class GameWorld
         Account a = Subordinate(s, req, 0);
         Member(s).GuildPosition = NormalPosition;
         a.GuildPosition = 0;
+        a.Guild.Note(102, Member(s).Name, 0, a.Name);
         PushToGuild(a.Guild, Member(s), "corps_trans_position", Array(Str(a.Uid), new ErlInt(0)));
         return Array();
     }
@@ -569,6 +629,136 @@ public partial class GameWorld
         }
         PushToGuild(g, a, inner ? "corps_private_notice_time" : "corps_public_notice_time", Array(Str(Now()), Str(notice)));
         return Array();
+    }
+
+    /// <summary>
+    /// 招募条件：[需要审批, 全部条件, 主公等级, 官邸等级]
+    /// </summary>
+    [Request("/game/corps/get_condition")]
+    ErlType GuildCondition(Session s, ErlKVMessage req)
+    {
+        Guild g = FindGuild(Text(req, "cuid"));
+        return Array(new ErlInt(g.NeedApproval), new ErlInt(g.AllConditions), new ErlInt(g.RoleLevel), new ErlInt(g.MansionLevel));
+    }
+
+    /// <summary>
+    /// 设招募条件 (ef 需要审批, rf 全部条件, rlv 主公等级, clv 官邸等级)：成员以上的职位
+    /// </summary>
+    [Request("/game/corps/set_condition")]
+    ErlType GuildSetCondition(Session s, ErlKVMessage req)
+    {
+        Guild g = Officer(s, NormalPosition - 1).Guild;
+        g.NeedApproval = Int(req, "ef");
+        g.AllConditions = Int(req, "rf");
+        g.RoleLevel = Int(req, "rlv");
+        g.MansionLevel = Int(req, "clv");
+        return Array();
+    }
+
+    /// <summary>
+    /// 换军旗 (banner)：成员以上的职位花 50 元宝（SociatyEditFlagWindow 所示）；其他成员收到 corps_change_banner
+    /// </summary>
+    [Request("/game/corps/change_banner")]
+    ErlType GuildChangeBanner(Session s, ErlKVMessage req)
+    {
+        Account a = Officer(s, NormalPosition - 1);
+        Spend(a, ResType.Res_Rmb, FlagCost);
+        a.Guild.Banner = Int(req, "banner");
+        PushToGuild(a.Guild, a, "corps_change_banner", new ErlInt(a.Guild.Banner));
+        return Array();
+    }
+
+    /// <summary>
+    /// 日志 (type 1 动态 ... 5 其他)：该类的各条，新的在前
+    /// </summary>
+    [Request("/game/corps/get_corps_log")]
+    ErlType GuildLog(Session s, ErlKVMessage req)
+    {
+        int type = Int(req, "type");
+        List<ErlType> entries = MyGuild(s).Log.FindAll(e => e.Key == type).ConvertAll(e => (ErlType)e.Value);
+        entries.Reverse();
+        return new ErlArray(entries.ToArray());
+    }
+
+    /// <summary>
+    /// 成员信息 (ruid)：[VIP 等级, 贡献, 协助次数, 拥立, [[资源, 城池捐献]], 城战]（这里没有拥立、城池捐献与城战的记录）
+    /// </summary>
+    [Request("/game/corps/get_corps_show")]
+    ErlType GuildMemberShow(Session s, ErlKVMessage req)
+    {
+        Account a = MyGuild(s).Members.Find(m => m.Uid.ToString() == Text(req, "ruid"));
+        if (a == null)
+        {
+            throw new RefusedException("corps_not_member");
+        }
+        int vip = Tables.Rows("Game/VipConfig").FindAll(v => int.Parse(v["VipExp"]) <= a.VipExp).Max(v => int.Parse(v["id"]));
+        return Array(new ErlInt(vip), new ErlInt(a.GuildContribution), new ErlInt(a.GuildHelpsGiven), new ErlInt(0), Array(), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 按名搜军团的势力排行（同 get_rank type 3）：[[名次], [军团行]]
+    /// </summary>
+    [Request("/game/corps/search_rank")]
+    ErlType GuildSearchRank(Session s, ErlKVMessage req)
+    {
+        string name = Text(req, "name");
+        List<Guild> ranked = guilds.OrderByDescending(g => g.Members.Count).ToList();
+        List<Guild> found = ranked.FindAll(g => g.Name.Contains(name));
+        return Array(Each(found, g => new ErlInt(ranked.IndexOf(g) + 1)), Each(found, GuildRankRow));
+    }
+
+    /// <summary>
+    /// 首次入团奖励：入团后领一次 GlobalConfig 47 的奖励 (AwardConfig)，回奖励（格式 2）
+    /// </summary>
+    [Request("/game/corps/award_first_enter_corps")]
+    ErlType GuildJoinAward(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        if (a.GuildJoinAward != (int)TaskState.FinishButNotAward)
+        {
+            throw new RefusedException("award_not_finish");
+        }
+        a.GuildJoinAward = (int)TaskState.FinishAndGetAward;
+        return Awards(a, Tables.Row("Game/AwardConfig", Tables.Row("Game/GlobalConfig", ((int)GlobalDef.FirstJoinSocityAwaedSid).ToString())["value"])["awards"]);
+    }
+
+    /// <summary>
+    /// 职位奖励：每天一次，自己职位的 SociatySystemPositionConfig.AwardArray，回奖励（格式 2）
+    /// </summary>
+    [Request("/game/corps/position_award")]
+    ErlType GuildPositionAward(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        MyGuild(s);
+        if (a.GuildPositionAwardDay == DateTime.Today.Ticks)
+        {
+            throw new RefusedException("award_have_get");
+        }
+        a.GuildPositionAwardDay = DateTime.Today.Ticks;
+        return Awards(a, Tables.Row("Game/SociatySystem/SociatySystemPositionConfig", a.GuildPosition.ToString())["AwardArray"]);
+    }
+
+    /// <summary>
+    /// Gives the awards of a cell (id+count, joined by '|'): the awards as the client reads them (format 2)
+    /// </summary>
+    ErlArray Awards(Account a, string cell)
+    {
+        List<ErlType> awards = new List<ErlType>();
+        foreach (string item in cell.Split('|', StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] pair = item.Split('+');
+            awards.Add(Award(a, long.Parse(pair[0]), int.Parse(pair[1])));
+        }
+        return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
+    /// 主公等级：UserConfig 中经验未到的第一级（同客户端 GameUtils.ExpToLv）
+    /// </summary>
+    static int RoleLevel(Account a)
+    {
+        Dictionary<string, string> row = Tables.Rows("Game/UserConfig").Find(r => a.Exp < int.Parse(r["Exp"]));
+        return row == null ? Tables.Rows("Game/UserConfig").Count - 1 : int.Parse(row["id"]);
     }
 
     /// <summary>
@@ -744,15 +934,7 @@ public partial class GameWorld
         {
             throw new RefusedException("no_queue");
         }
-        int level = 0;
-        foreach (long[] b in Buildings(a).Values)
-        {
-            if (b[0] == sid)
-            {
-                level = (int)b[1];
-            }
-        }
-        GuildHelp help = new GuildHelp { Id = ++lastHelpId, Asker = a, Queue = queue, Level = level };
+        GuildHelp help = new GuildHelp { Id = ++lastHelpId, Asker = a, Queue = queue, Level = BuildingLevel(a, sid) };
         g.Helps.Add(help);
         foreach (Account m in g.Members)
         {
@@ -777,6 +959,7 @@ public partial class GameWorld
             if (help != null && help.Asker != a && !help.Helpers.Contains(a))
             {
                 help.Helpers.Add(a);
+                a.GuildHelpsGiven++;
                 help.Queue.Need -= speed;
                 done.Add(new ErlInt(help.Id));
             }

@@ -30,8 +30,16 @@ public partial class GameWorld
         }
         Func<Guild, int> guildValue = type == 2 ? g => g.Level : type == 3 || type == 6 ? g => g.Members.Count : g => g.Members.Sum(Power);
         List<Guild> ranked = guilds.FindAll(g => country == 0 || g.President.Country == country);
-        return Ranking(ranked, guildValue, a.Guild, req, type > 4 ? g => RoleRow(g.President, guildValue(g)) : g => Array(Str(g.Uid), Str(g.Name),
-            new ErlInt(g.President.Country), new ErlInt(g.Banner), new ErlInt(g.Members.Count), new ErlInt(g.Level), new ErlInt(0), Str(g.President.Name), new ErlInt(g.Members.Sum(Power))));
+        return Ranking(ranked, guildValue, a.Guild, req, type > 4 ? g => RoleRow(g.President, guildValue(g)) : GuildRankRow);
+    }
+
+    /// <summary>
+    /// 军团行：[uid, 名, 国家, 军旗, 人数, 等级, 城池数, 团长名, 总战力]
+    /// </summary>
+    static ErlType GuildRankRow(Guild g)
+    {
+        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President.Country), new ErlInt(g.Banner), new ErlInt(g.Members.Count), new ErlInt(g.Level),
+            new ErlInt(0), Str(g.President.Name), new ErlInt(g.Members.Sum(Power)));
     }
 
     /// <summary>

@@ -49,13 +49,25 @@ namespace Game.Tests
             Screen.Login("guild_donor", "Donor");
             Transform info = Screen.GuildCreated("Herons");
 
-            Screen.Click(info.Find("BtnLeftRoot/BtnContribution"));
-            Transform up = Screen.Until("SociatyContributeWindow/Window#/Panel/RightInfo/UpInfo", "UpInfo");
-            Screen.Click(up.Find("BtnOnce"));
-            Screen.Wait(() => SociatySystemModel.Inst.CurrDonateNum(ResType.Res_Money) == 1);
+            Donate(info, 1);
 
             Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
             Assert.Equal(new[] { "10" }, Screen.Texts("Panel1/ScrollList/Panel", "contribution"));
+        }
+
+        /// <summary>
+        /// The info page's contribution button: copper given the times, the window closed
+        /// </summary>
+        static void Donate(Transform info, int times)
+        {
+            Screen.Click(info.Find("BtnLeftRoot/BtnContribution"));
+            Transform up = Screen.Until("SociatyContributeWindow/Window#/Panel/RightInfo/UpInfo", "UpInfo");
+            for (int i = 0; i < times; i++)
+            {
+                Screen.Click(up.Find("BtnOnce"));
+            }
+            Screen.Wait(() => SociatySystemModel.Inst.CurrDonateNum(ResType.Res_Money) == times);
+            Screen.Click(Screen.Until("SociatyContributeWindow/Window#/closeBtn", "closeBtn"));
         }
 
         [Fact]
@@ -125,6 +137,9 @@ namespace Game.Tests
             Screen.OpenGuild();
             Screen.AgreeToTheApplication("Waiting");
             Assert.Contains("corps_agree_request", other.Pushes());
+            // a login in a closed war reads no canJoin (CrossBattleModel.InitCrossBattleData), so the model keeps the open war's: the next
+            // tests of this process start as a new player does
+            CrossBattleModel.Inst.canJoin = false;
         }
 
         [Fact]
@@ -213,6 +228,105 @@ namespace Game.Tests
             Play.UntilFloat(Lang.get("SociatyInfoWindow_7"));
             Assert.Equal("今晚攻城", info.Find("InputField/TextShow").GetComponent<AorTextIncSprites>().text);
             Assert.Contains("今晚攻城", reader.Pushes());
+        }
+
+        [Fact]
+        public void TheGuildIsRenamedWithACardFromTheGuildShop()
+        {
+            Screen.Login("guild_renamer", "Renamer");
+            Transform info = Screen.GuildCreated("Moles");
+            // two donations give 20 guild coins, the guild shop's price of a rename card
+            Donate(info, 2);
+
+            Screen.Click(Screen.Until("SociatySystemView/BtnShop", "BtnShop"));
+            Text coins = Screen.Until("SociatyShopWindow/Window/ResShow/Text", "Text").GetComponent<Text>();
+            Assert.Equal(Lang.get("SociatyShopWindow_1") + 20, coins.text);
+            Screen.Click(Screen.Until("SociatyShopWindow/Window/scrollView/Grid/0/Btn", "Btn"));
+            Screen.Click(Screen.Until("PopIconWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => coins.text == Lang.get("SociatyShopWindow_1") + 0);
+            Screen.Click(Screen.Until("GetAwardWindow/Window#/sureBtn", "sureBtn"));
+            Screen.Click(Screen.Until("SociatyShopWindow/Window/closeBtn", "closeBtn"));
+
+            Screen.Click(info.Find("infoRoot/Btn_ChangeName"));
+            Screen.Input(Screen.Until("ChangeNickNameWindow/Confirm/InputField", "InputField"), "Voles");
+            Screen.Click(Screen.Until("ChangeNickNameWindow/Confirm/EnsureBtn", "EnsureBtn"));
+            Screen.Wait(() => info.Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>().text == "Voles");
+
+            // the card is spent: a second rename is refused by the code's own check
+            Screen.Click(info.Find("infoRoot/Btn_ChangeName"));
+            Play.UntilFloat(Lang.get("ChangeNickName_Tip10", "军团改名卡"));
+        }
+
+        [Fact]
+        public void TheGuildsWindowsShowWhatItsMembersDid()
+        {
+            Screen.Login("guild_chronicler", "Chronicler");
+            Transform info = Screen.GuildCreated("Ravens");
+            Donate(info, 1);
+
+            // the flag: the next of the bottoms (the editor wraps past its fourth) for 50 gold
+            int flag = SociatySystemModel.Inst.MySociatyData.Icon;
+            Screen.Click(info.Find("infoRoot/BtnChangeFlag"));
+            Screen.Click(Screen.Until("SociatyEditFlagWindow/EditIconPanel/item0/BtnUp", "BtnUp"));
+            Screen.Click(Screen.Until("SociatyEditFlagWindow/EditIconPanel/BtnOk", "BtnOk"));
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.Icon == flag % 100 + (flag / 100 + 1 >= 5 ? 1 : flag / 100 + 1) * 100);
+            Assert.Equal("450", Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+
+            // the ranking lists the guild, the log its head's joining, the head's row its contribution
+            Screen.Click(Screen.Until("SociatySystemView/BtnRank", "BtnRank"));
+            Assert.Contains("Ravens", Screen.Texts("SociatyRankWindow/Panel/ScrollList/Grid", "name"));
+            Screen.Click(Screen.Until("SociatyRankWindow/closeBtn", "closeBtn"));
+            Screen.Click(Screen.Until("SociatySystemView/BtnLog", "BtnLog"));
+            Assert.Equal(new[] { Lang.get("SociatyData_2", "Chronicler") }, Screen.Texts("SociatyLogWindow/Window#/Panel/ScrollList/Panel", "name"));
+            Screen.Click(Screen.Until("SociatyLogWindow/Window#/closeBtn", "closeBtn"));
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
+            Screen.Wait(() => Row("Chronicler") != null);
+            Screen.Click(Row("Chronicler").Find("BtnInformation"));
+            Assert.Equal("10", Screen.Texts("SociatyMemberInfoView/Info/root/ScrollList/Grid", "Num")[0]);
+        }
+
+        [Fact]
+        public void AGuildWithoutApprovalTakesAnApplicantWhoMeetsItsConditions()
+        {
+            Screen.Login("guild_recruiter", "Recruiter");
+            Transform info = Screen.GuildCreated("Cranes");
+            Screen.Click(info.Find("infoRoot/recruitBtn"));
+            Screen.Click(Screen.Until("SociatyRecruitWindow/Window#/Panel/UpRoot/Item0", "Item0"));
+            Screen.Click(Screen.Until("SociatyRecruitWindow/Window#/Panel/DownRoot/Item1", "Item1"));
+            Screen.Click(Screen.Until("SociatyRecruitWindow/Window#/Panel/DownRoot/Item1_1", "Item1_1"));
+            Screen.Click(Screen.Until("SociatyRecruitWindow/Window#/closeBtn", "closeBtn"));
+            Screen.Wait(() => !ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.SociatyRecruitWindow));
+
+            // the lord's mansion at level 1 meets the condition (官邸 1): the applicant is a member at once
+            OtherPlayer joiner = new OtherPlayer("guild_joiner", "Joiner", 1);
+            ErlArray reply = (ErlArray)joiner.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid()).getValue("msg");
+            Assert.Equal("1", reply.Value[0].getValueString());
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
+            Screen.Wait(() => Row("Joiner") != null);
+
+            // the head asks for the lord's level 5 too: a new role (level 1) is refused
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 0);
+            Screen.Click(Screen.Until("SociatyInfoWindow/Panel0/infoRoot/recruitBtn", "recruitBtn"));
+            Screen.Click(Screen.Until("SociatyRecruitWindow/Window#/Panel/DownRoot/Item1_0", "Item1_0"));
+            Assert.Equal("5", Screen.Until("SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/TextBg/Text", "Text").GetComponent<Text>().text);
+            Screen.Click(Screen.Until("SociatyRecruitWindow/Window#/closeBtn", "closeBtn"));
+            Screen.Wait(() => !ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.SociatyRecruitWindow));
+            Assert.Contains("corps_condition_limit", new OtherPlayer("guild_novice", "Novice", 1).Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid()).getLogStr());
+        }
+
+        [Fact]
+        public void TheFirstJoiningIsAwardedOnce()
+        {
+            Screen.Login("guild_newcomer", "Newcomer");
+            Screen.GuildCreated("Finches");
+            Screen.Click(Screen.Until("SociatySystemView/closeBtn", "closeBtn"));
+
+            Play.Do("click RightTopView/Mask/activeBtns/Button9");
+            Screen.Click(Screen.Until("JoinSociatyAwardWindow/SubmitBtn", "SubmitBtn"));
+            Assert.Equal("铜钱", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90005/nameBG/Text"));
+            Screen.Wait(() => Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1") == "550");
+            Screen.Wait(() => !Screen.Shown("Button9"));
         }
 
         [Fact]
