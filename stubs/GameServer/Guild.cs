@@ -42,7 +42,7 @@ public partial class Account
     public Session Session;
 }
 
-public class Guild
+public partial class Guild
 {
     public string Uid;
     public string Name;
@@ -239,7 +239,7 @@ public partial class GameWorld
         {
             return null;
         }
-        return Array(GuildBaseInfo(a), Each(a.Guild.Members, MemberItem), Array(Array(), Array()), NoAlly());
+        return Array(GuildBaseInfo(a), Each(a.Guild.Members, MemberItem), HelpInfo(a), AllyInfo(a.Guild));
     }
 
     [Request("/game/corps/get_base")]
@@ -914,8 +914,13 @@ public partial class GameWorld
     [Request("/game/corps/get_help")]
     ErlType GuildHelps(Session s, ErlKVMessage req)
     {
-        Account a = Member(s);
-        List<GuildHelp> helps = OpenHelps(MyGuild(s));
+        MyGuild(s);
+        return HelpInfo(Member(s));
+    }
+
+    static ErlType HelpInfo(Account a)
+    {
+        List<GuildHelp> helps = OpenHelps(a.Guild);
         return Array(Each(helps.FindAll(h => h.Asker == a), h => Array(new ErlInt(h.Id), new ErlInt(h.Queue.Type), Str(h.Queue.Sid))),
             Each(helps.FindAll(h => !h.Helpers.Contains(a)), h => h.Item()));
     }
@@ -981,23 +986,6 @@ public partial class GameWorld
         return Array();
     }
 
-    /// <summary>
-    /// 联盟：军团还没有联盟
-    /// </summary>
-    [Request("/game/corps/ally_get_corps_info")]
-    ErlType GuildAlly(Session s, ErlKVMessage req)
-    {
-        MyGuild(s);
-        return NoAlly();
-    }
-
-    /// <summary>
-    /// 没有联盟：[[上次解盟时间 0], [联盟成员], [邀请]]
-    /// </summary>
-    static ErlType NoAlly()
-    {
-        return Array(Array(new ErlInt(0)), Array(), Array());
-    }
 
     /// <summary>
     /// The cell of an int[] column for a level (items joined by '+', the first for level 1... as the client indexes by level)

@@ -173,6 +173,17 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A second player (a client of its own) who applies to the head's guild and is accepted on the applications' tab
+        /// </summary>
+        static OtherPlayer NewMember(string user, string name)
+        {
+            OtherPlayer member = new OtherPlayer(user, name, 1);
+            member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            Screen.AgreeToTheApplication(name);
+            return member;
+        }
+
+        /// <summary>
         /// The members' tab: the row of the role (null when it is gone)
         /// </summary>
         static Transform Row(string role)
@@ -217,9 +228,7 @@ namespace Game.Tests
         {
             Screen.Login("guild_writer", "Writer");
             Transform info = Screen.GuildCreated("Storks");
-            OtherPlayer reader = new OtherPlayer("guild_reader", "Reader", 1);
-            reader.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
-            Screen.AgreeToTheApplication("Reader");
+            OtherPlayer reader = NewMember("guild_reader", "Reader");
             Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 0);
 
             Screen.Click(info.Find("BtnWriteNotice"));
@@ -327,6 +336,65 @@ namespace Game.Tests
             Assert.Equal("铜钱", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90005/nameBG/Text"));
             Screen.Wait(() => Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1") == "550");
             Screen.Wait(() => !Screen.Shown("Button9"));
+        }
+
+        [Fact]
+        public void AMembersRequestForHelpIsAnsweredFromTheSupportWindow()
+        {
+            Screen.Login("guild_helper", "Helper");
+            Transform info = Screen.GuildCreated("Beavers");
+            // a member upgrades the lord's mansion and asks the guild for help (from a client of its own: a new role's upgrades end within
+            // the free speed-up, before the building's bubble offers to ask)
+            OtherPlayer builder = NewMember("guild_builder", "Builder");
+            builder.Send("/game/building_port/up", "building_sid", "30001", "type", 1, "pos", 10001, "qid", 0);
+            builder.Send("/game/corps/request_help", "bsid", 30001);
+
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 0);
+            Screen.Click(Screen.Until("SociatyInfoWindow/Panel0/BtnLeftRoot/BtnSociatySupport", "BtnSociatySupport"));
+            Assert.Equal(new[] { "Builder" }, Screen.Texts("SociatySupportWindow/AskInfoPanel/ScrollRect/Grid", "Name"));
+            Screen.Click(Screen.Until("SociatySupportWindow/AllSpeedBtn", "AllSpeedBtn"));
+            Play.UntilFloat(Lang.get("SociatySupport_Tip2"));
+            Screen.Wait(() => builder.Pushes().Contains("complete_help"));
+            Assert.Empty(Screen.Texts("SociatySupportWindow/AskInfoPanel/ScrollRect/Grid", "Name"));
+        }
+
+        [Fact]
+        public void ThePositionAwardIsTakenOnce()
+        {
+            Screen.Login("guild_officer", "Officer");
+            Transform info = Screen.GuildCreated("Jays");
+            Screen.Click(info.Find("BtnGetAward"));
+            Transform window = Screen.Until("SociatyPositionAwardWindow/Window", "Window");
+            Assert.Equal("团长", window.Find("UpRoot/Title/position").GetComponent<Text>().text);
+            Screen.Click(window.Find("BtnGetAward"));
+            Assert.Equal("元宝", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90101/nameBG/Text"));
+            Screen.Wait(() => Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1") == "520");
+            Assert.False(window.Find("BtnGetAward").GetComponent<AorButton>().interactable);
+        }
+
+        [Fact]
+        public void TwoGuildsBecomeAlliesAndPart()
+        {
+            Screen.Login("guild_ally_head", "Ally");
+            Transform info = Screen.GuildCreated("Otters");
+            OtherPlayer other = new OtherPlayer("guild_ally_other", "Suitor", 1);
+            other.Send("/game/corps/create", "name", "Minks", "banner", 111);
+            other.Send("/game/corps/ally_request", "corps_uid", SociatySystemModel.Inst.GetMySociatyUid());
+
+            // the head's alliance window: the invitation, accepted; the info page names the ally
+            Screen.Click(info.Find("BtnManagement"));
+            Screen.ClickTag("SociatyAlly/window/TopPageTagPref", 1);
+            Assert.Equal(new[] { "Minks" }, Screen.Texts("SociatyAlly/window/Panel/panel1/panel/ScrollList/Grid", "name"));
+            Screen.Click(Screen.Until("panel1/panel/ScrollList/Grid/0/BtnAgree", "BtnAgree"));
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Assert.Equal("Minks", Screen.Until("SociatyAlly/window/Panel/panel0/infoRoot/SociatyName", "SociatyName").GetComponent<Text>().text);
+            Assert.Contains("ally_reply", other.Pushes());
+
+            // ended: the alliance's countdown starts, the other guild hears of it
+            Screen.Click(Screen.Until("panel0/infoRoot/RelieveAlly", "RelieveAlly"));
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => SociatyAllyModel.Instance.AllyState == SociatyAllyModel.EAllyState.Time);
+            Screen.Wait(() => other.Pushes().Contains("ally_delete"));
         }
 
         [Fact]
