@@ -79,6 +79,7 @@ public partial class GameWorld
                 {
                     PushTo(other, "town_change", Array(Str(sid), new ErlInt(a.Country), Str(g.Uid), Str(g.Name), new ErlInt(0), Array(new ErlInt(0), new ErlInt(0), new ErlInt(0))));
                 }
+                Broadcast("Marquee_TownTaken", g.Name, town["name"]);
             }
         }, null, MarchSeconds(a.CastlePoint, point) * 1000, Timeout.Infinite);
         armyTimers.Add(timer);
@@ -243,6 +244,7 @@ public partial class GameWorld
                 PushTo(other, "monarch_king", Array(new ErlInt(country), Str(lord.Uid)));
             }
         }
+        Broadcast("Marquee_KingNamed", lord.Name, Tables.Row("Game/Monarch/MonarchConfig", country.ToString())["name"]);
         return Array();
     }
 

@@ -38,6 +38,21 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// A system marquee to every role online: the broadcast push [[MarqueeType, text]] (MarqueeModel.AddMarquee), the text a LanguagePackage row's with the values put in
+    /// </summary>
+    void Broadcast(string key, params object[] values)
+    {
+        string text = string.Format(Tables.Rows("Game/LanguagePackage").Find(row => row["key"] == key)["value"], values);
+        foreach (Account a in accounts.Values)
+        {
+            if (a.HasRole)
+            {
+                PushTo(a, "broadcast", Array(Array(new ErlInt((int)MarqueeType.System), new ErlString(text))));
+            }
+        }
+    }
+
+    /// <summary>
     /// A push to another account's connection; a closed one is let go
     /// </summary>
     static void PushTo(Account a, string cmd, ErlType value)

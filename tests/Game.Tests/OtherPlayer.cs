@@ -25,10 +25,14 @@ namespace Game.Tests
             reader.Start();
             Send("/game/user_login", "userid", user, "timestamp", "0", "login_type", 0);
             Uid = Send("/game/create_role", "style", 1, "sex", 1, "name", name).getValue("msg").getValueString();
-            Send("/game/role/get_castle_point", "country", country);
+            CastlePoint = int.Parse(((ErlArray)Send("/game/role/get_castle_point", "country", country).getValue("msg")).Value[1].getValueString());
         }
 
         public string Uid;
+        /// <summary>
+        /// Where its city stands (v * 1000 + u)
+        /// </summary>
+        public int CastlePoint;
 
         /// <summary>
         /// A request with its key-value pairs; waits for the reply

@@ -132,6 +132,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATownTakenRunsOnTheMarqueeOfEveryRole()
+        {
+            SocialPlay.Enter("Watcher1");
+            OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto11", 2);
+            other.Send("/game/corps/create", "name", "Hawks", "banner", 1);
+            // the town nearest the other's city, whose march is the shortest
+            MapAreaTownConfig town = System.Linq.Enumerable.First(System.Linq.Enumerable.OrderBy(YoukiaCore.ConfigManager.Instance.GetConfigDic<MapAreaTownConfig>(),
+                t => System.Math.Abs(t.TownPosInt % 1000 - other.CastlePoint % 1000) + System.Math.Abs(t.TownPosInt / 1000 - other.CastlePoint / 1000)));
+
+            other.Send("/game/fight/marching_town", "gid", 1, "point", town.TownPosInt);
+
+            Assert.Equal("Hawks攻占了" + town.name, Play.Until("MarqueeView/Info/Mask/Text", 40).GetComponent<Text>().text);
+        }
+
+        [Fact]
         public void MailFromAnotherRoleIsListedAndRead()
         {
             OtherPlayer other = OpenChat("Reader1", "Otto3");
