@@ -35,7 +35,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 买下就用：[子类型名, 效果]，同使用道具
+    /// 买下就用：[子类型名, 效果]，同使用道具。客户端收到后自己扣价格（ResBuyUseView.SendBuyAndUseProp、VipView_Vip），所以效果里的总量是扣价格之前的
     /// </summary>
     [Request("/game/shop/buy_use")]
     ErlType ShopBuyUse(Session s, ErlKVMessage req)
@@ -43,12 +43,13 @@ public partial class GameWorld
         Account a = Role(s);
         long sid = Int(req, "sid");
         int number = Int(req, "number");
-        Buy(a, Text(req, "sname"), sid, number);
         Dictionary<string, string> goods = Tables.Row("Game/ShopGoodsConfig", sid.ToString());
         ErlKVMessage use = new ErlKVMessage("/game/storage/use");
         use.addValue("sid", new ErlInt(int.Parse(goods["goodsId"])));
         use.addValue("num", new ErlInt(int.Parse(goods["count"]) * number));
-        return UseItem(s, use);
+        ErlType used = null;
+        Buy(a, Text(req, "sname"), sid, number, () => used = UseItem(s, use));
+        return used;
     }
 
     /// <summary>
@@ -71,7 +72,10 @@ public partial class GameWorld
         return ShopInfo(a, sname);
     }
 
-    List<ErlType> Buy(Account a, string sname, long sid, int number)
+    /// <summary>
+    /// Buys the goods into the bag; with a use, the goods are used (then) before the price is taken
+    /// </summary>
+    List<ErlType> Buy(Account a, string sname, long sid, int number, System.Action then = null)
     {
         Dictionary<string, string> goods = Tables.Row("Game/ShopGoodsConfig", sid.ToString());
         if (goods == null || !ShopGoods(sname).Contains(sid) || number <= 0)
@@ -92,10 +96,17 @@ public partial class GameWorld
         {
             cost += int.Parse(price[System.Math.Min(times + i, price.Length - 1)]);
         }
-        Spend(a, (ResType)int.Parse(goods["priceType"]), cost);
+        ResType priceType = (ResType)int.Parse(goods["priceType"]);
+        Spend(a, priceType, cost);
         bought[sid] = times + number;
         List<ErlType> awards = new List<ErlType>();
         awards.Add(Award(a, long.Parse(goods["goodsId"]), int.Parse(goods["count"]) * number));
+        if (then != null)
+        {
+            Award(a, (long)priceType, cost);
+            then();
+            Spend(a, priceType, cost);
+        }
         return awards;
     }
 

@@ -72,6 +72,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ResourcesBoughtFromTheResourceButtonArriveForTheirPrice()
+        {
+            SocialPlay.Enter("Grocer1");
+            string view = SocialPlay.Open("UpMoveNode/RightTopView/ResTitle/ResBtn", "ResBuyUseView");
+            Play.Do("click " + view + "LeftPageTagPref/1/UnSelect");
+            Assert.Equal("粮草箱", Play.Text(view + "Res/Scroll/VisableView/Grid/D_0/root/Txt_Name"));
+
+            Play.Do("click " + view + "Res/Scroll/VisableView/Grid/D_0/root/Btn_BuyAndUse");
+
+            Assert.Equal("1000", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90001/bottonRightTextBG/Text"));
+            Assert.Equal("990", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+            Assert.Contains(">6000<", Play.Text(SocialPlay.MainPage + "UpMoveNode/RightTopView/ResTitle/Res4"));
+        }
+
+        [Fact]
+        public void TheVipGiftsGoldShowsTheTotalLessThePrice()
+        {
+            SocialPlay.Enter("Patron1");
+            string vip = SocialPlay.Open("UpMoveNode/RoleView/vipBtn", "VIPView");
+
+            Play.Do("click " + vip + "Info/VipView_Info/Vip/DownBounding/RightBounding/PurchaseBtn");
+            Play.Do("click " + SocialPlay.Window("PopWindow") + "Confirm/Op/Btn_Sure");
+
+            SocialPlay.Window("GetAwardWindow");
+            Assert.Equal("1040", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        [Fact]
         public void RechargeFromTheVipButtonAnswersUnpaidAndChangesNothing()
         {
             SocialPlay.Enter("Payer2");
