@@ -45,6 +45,7 @@ public partial class GameWorld
         {
             PushTo(other, "town_change", Array(Str(sid), new ErlInt(country), Str(g.Uid), Str(g.Name), new ErlInt(0), TownState(sid)));
         }
+        Broadcast("Marquee_TownTaken", g.Name, Tables.Row("Game/Map/MapAreaTownConfig", sid.ToString())["name"]);
     }
 
     /// <summary>
