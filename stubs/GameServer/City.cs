@@ -413,9 +413,11 @@ public partial class GameWorld
         {
             Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
             Enlist(a, heal, num);
+            CountDailyTask(s, a, heal ? TaskSubType.InvalidsTreatNum : TaskSubType.BarrackEmployNum, 1);
             return Array(new ErlInt(NowSeconds()));
         }
         Pay(a, items);
+        CountDailyTask(s, a, heal ? TaskSubType.InvalidsTreatNum : TaskSubType.BarrackEmployNum, 1);
         CityQueue queue = new CityQueue { Type = building, Sid = num, Start = NowSeconds(), Need = need };
         a.CityQueues.Add(queue);
         return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));

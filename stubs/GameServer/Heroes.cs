@@ -402,6 +402,7 @@ public partial class GameWorld
             l.SumTenTimes++;
         }
         PushNewFetters(s, a);
+        CountDailyTask(s, a, TaskSubType.TakeCardAchieveNum, times);
         return Array(CardAward(cards));
     }
 

@@ -1,12 +1,21 @@
-// Stand-in for the game's server: tasks and achievements (the main-line tasks of TaskSystemConfig and their rewards).
+// Stand-in for the game's server: tasks and achievements (the main-line tasks of TaskSystemConfig and their rewards; the daily
+// tasks, counted by the day, their activity points and the chests that the points open).
+using System;
 using System.Collections.Generic;
 
 public partial class Account
 {
     /// <summary>
-    /// 已领奖的任务
+    /// 已领奖的任务（日常任务只记当天的）
     /// </summary>
     public readonly HashSet<long> ClaimedTasks = new HashSet<long>();
+
+    /// <summary>
+    /// 日常任务的那一天；当天做过各类事的次数（TaskSubType -> 次数）与领过的活跃宝箱（从 1 起的序号）
+    /// </summary>
+    public DateTime TaskDay;
+    public readonly Dictionary<TaskSubType, int> DailyCounts = new Dictionary<TaskSubType, int>();
+    public readonly List<int> ClaimedBoxes = new List<int>();
 }
 
 public partial class GameWorld
@@ -17,31 +26,91 @@ public partial class GameWorld
     [UserSection("achieve", "/game/role/get_extra_user")]
     static ErlType TaskInfo(Account a)
     {
-        return Array(Array(), Each(Tables.Rows("Game/TaskSystemConfig"), row => TaskData(a, row)));
+        NewTaskDay(a);
+        return Array(Each(a.ClaimedBoxes, box => new ErlInt(box)), Each(Tables.Rows("Game/TaskSystemConfig"), row => TaskData(a, row)));
     }
 
     /// <summary>
-    /// 一个任务：[sid, 类型, 步骤, [进度], 状态]
+    /// 过了一天（客户端跨天后再要一次）：日常任务重新开始
+    /// </summary>
+    [Request("/game/achieve/get_achieves")]
+    ErlType AllTasks(Session s, ErlKVMessage req)
+    {
+        return TaskInfo(Role(s));
+    }
+
+    /// <summary>
+    /// 一个任务：[sid, 类型, 步骤, [进度], 状态]；日常任务的进度为当天的次数
     /// </summary>
     static ErlType TaskData(Account a, Dictionary<string, string> row)
     {
         TaskState state = a.ClaimedTasks.Contains(long.Parse(row["id"])) ? TaskState.FinishAndGetAward : TaskFinished(a, row) ? TaskState.FinishButNotAward : TaskState.UnFinish;
-        return Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), Array(), new ErlInt((int)state));
+        ErlType progress = IsDailyTask(row) ? Array(new ErlInt(DailyCount(a, row))) : Array();
+        return Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), progress, new ErlInt((int)state));
+    }
+
+    static bool IsDailyTask(Dictionary<string, string> row)
+    {
+        return (TaskType)int.Parse(row["TaskType"]) == TaskType.ActiveTask;
     }
 
     /// <summary>
-    /// 任务条件是否达成（主公等级：UserConfig 中经验未到的第一级）
+    /// 任务条件是否达成：主公等级（UserConfig 中经验未到的第一级），日常任务为当天的次数
     /// </summary>
     static bool TaskFinished(Account a, Dictionary<string, string> row)
     {
         string[] condition = row["TaskCondition"].Split('+');
+        if (IsDailyTask(row))
+        {
+            return DailyCount(a, row) >= int.Parse(condition[1]);
+        }
         if ((TaskSubType)int.Parse(condition[0]) != TaskSubType.AchieveLordLV)
         {
             return false;
         }
+        return LordLevel(a) >= int.Parse(condition[1]);
+    }
+
+    static int LordLevel(Account a)
+    {
         List<Dictionary<string, string>> levels = Tables.Rows("Game/UserConfig");
         Dictionary<string, string> level = levels.Find(l => a.Exp < int.Parse(l["Exp"]));
-        return int.Parse(level == null ? (levels.Count - 1).ToString() : level["id"]) >= int.Parse(condition[1]);
+        return int.Parse(level == null ? (levels.Count - 1).ToString() : level["id"]);
+    }
+
+    static int DailyCount(Account a, Dictionary<string, string> row)
+    {
+        int count;
+        NewTaskDay(a);
+        a.DailyCounts.TryGetValue((TaskSubType)int.Parse(row["TaskCondition"].Split('+')[0]), out count);
+        return count;
+    }
+
+    static void NewTaskDay(Account a)
+    {
+        if (a.TaskDay != DateTime.Today)
+        {
+            a.TaskDay = DateTime.Today;
+            a.DailyCounts.Clear();
+            a.ClaimedBoxes.Clear();
+            a.ClaimedTasks.RemoveWhere(id => IsDailyTask(Tables.Row("Game/TaskSystemConfig", id.ToString())));
+        }
+    }
+
+    /// <summary>
+    /// 做了一次日常任务所数的事（兵营招募、酒馆招募 ...）：当天的次数加上，推送 achieve 为数这类事的日常任务
+    /// </summary>
+    static void CountDailyTask(Session s, Account a, TaskSubType type, int times)
+    {
+        NewTaskDay(a);
+        int count;
+        a.DailyCounts.TryGetValue(type, out count);
+        a.DailyCounts[type] = count + times;
+        List<Dictionary<string, string>> counted = Tables.Rows("Game/TaskSystemConfig").FindAll(row => IsDailyTask(row) && row["TaskCondition"].Split('+')[0] == ((int)type).ToString());
+        if (counted.Count > 0)
+        {
+            s.Push("achieve", Each(counted, row => TaskData(a, row)));
+        }
     }
 
     /// <summary>
@@ -64,6 +133,38 @@ public partial class GameWorld
             awards.Add(Award(a, long.Parse(cells[0]), int.Parse(cells[1])));
         }
         s.Push("achieve", Array(TaskData(a, row)));
+        return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
+    /// 领活跃宝箱 index（从 1 起）：当天领过奖的日常任务的积分够它的 IntegralArr 时，给它 AwardBoxArr 的各项（道具或资源id:数量）；
+    /// 宝箱表取主公等级不超过其 id 的第一行，同客户端
+    /// </summary>
+    [Request("/game/achieve/star_award")]
+    ErlType ClaimTaskBox(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        NewTaskDay(a);
+        int index = Int(req, "index");
+        Dictionary<string, string> box = Tables.Rows("Game/TaskAwardBoxConfig").Find(row => LordLevel(a) <= int.Parse(row["id"]));
+        string[] integrals = box["IntegralArr"].Split('+');
+        int points = 0;
+        foreach (long id in a.ClaimedTasks)
+        {
+            Dictionary<string, string> task = Tables.Row("Game/TaskSystemConfig", id.ToString());
+            points += IsDailyTask(task) ? int.Parse(task["taskIntegral"]) : 0;
+        }
+        if (index < 1 || index > integrals.Length || a.ClaimedBoxes.Contains(index) || points < int.Parse(integrals[index - 1]))
+        {
+            throw new RefusedException("achieve_not_finish");
+        }
+        a.ClaimedBoxes.Add(index);
+        List<ErlType> awards = new List<ErlType>();
+        foreach (string award in box["AwardBoxArr"].Split('|')[index - 1].Split('+'))
+        {
+            string[] cells = award.Split(':');
+            awards.Add(Award(a, long.Parse(cells[0]), int.Parse(cells[1])));
+        }
         return new ErlArray(awards.ToArray());
     }
 }

@@ -93,6 +93,36 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The daily tab: recruiting soldiers once finishes its daily task; the task's points open the first chest, not yet the second
+        /// </summary>
+        [Fact]
+        public void ADailyTaskDoneGivesThePointsThatOpenAChest()
+        {
+            SocialPlay.Enter("Daily");
+            CampaignTests.Click("FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
+            CampaignTests.Click(SocialPlay.Stage + "Layer1/PopWindow/Confirm/Op/Btn_Sure");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            CampaignTests.Click("BarracksWindow/Window#/closeBtn");
+
+            string task = SocialPlay.Open("TS_MainButtomView/RightView/QuestBtn", "TaskWindow");
+            Play.Do("click " + task + "RightPageTagPref/1/UnSelect");
+            string chests = task + "TaskPanel/TaskShowNode/TaskWindow_ChestS/";
+            Assert.Equal(Lang.get("Task_CurrentIntegral", 0), Play.Text(chests + "LOGO/Writing"));
+            Assert.Equal("招募士兵", Play.Text(task + "TaskPanel/TaskShowNode/ScrollList/Content/0/Title/Writing"));
+            Assert.Equal(Lang.get("Task_Get"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+            Play.Do("click " + task + "AwardPanel/GoToBtn");
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            Play.Until(() => Play.Text(chests + "LOGO/Writing") == Lang.get("Task_CurrentIntegral", 50), "no points");
+
+            Play.Do("click " + chests + "AwardBoxContent/ItemPref(Clone)");
+            Assert.Equal("1000", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + chests + "AwardBoxContent/ItemPref(Clone)[1]", "wait 30");
+            Assert.Null(GameObject.Find(SocialPlay.Stage + "Layer1/GetAwardWindow"));
+        }
+
+        /// <summary>
         /// The main page's task bar shows the main line's task to claim, claims it, then shows the next one to be done
         /// </summary>
         [Fact]
@@ -102,7 +132,7 @@ namespace Game.Tests
             string bar = SocialPlay.Bottom + "TaskHintBar/";
             Assert.Equal("主公等级达到1级", Play.Text(bar + "Description"));
             Play.Until(bar + "GotoBtn/GetAwardIcon");
-            Play.Do("wait 30", "click " + bar + "GotoBtn");
+            Play.Do("click " + bar + "GotoBtn");
             Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
 
             Play.Until(() => Play.Text(bar + "Description") == "主公等级达到5级", "the next task is not shown");
