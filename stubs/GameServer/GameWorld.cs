@@ -89,7 +89,6 @@ public partial class GameWorld
             { "/game/role/get_data", UserInfo },
             { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
-            { "/game/task/get_tasks", (s, req) => Array(Array(), Array()) },
         };
         foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         {
@@ -161,6 +160,7 @@ public partial class GameWorld
         account.Name = name;
         account.Style = Int(req, "style");
         account.Sex = Int(req, "sex");
+        account.CreatedAt = Now();
         account.Money = int.Parse(settings["money"]);
         account.Rmb = int.Parse(settings["rmb"]);
         account.Wood = int.Parse(settings["wood"]);

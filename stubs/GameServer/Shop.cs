@@ -25,7 +25,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 购买：按已购次数的价格扣货币（priceType），给商品；返回奖励（格式2）。超出个人限购的拒绝
+    /// 购买：按已购次数的价格打上默认折扣（discount，万分之）扣货币（priceType），给商品；返回奖励（格式2）。超出个人限购的拒绝
     /// </summary>
     [Request("/game/shop/buy")]
     ErlType ShopBuy(Session s, ErlKVMessage req)
@@ -90,7 +90,7 @@ public partial class GameWorld
         int cost = 0;
         for (int i = 0; i < number; i++)
         {
-            cost += int.Parse(price[System.Math.Min(times + i, price.Length - 1)]);
+            cost += (int)(int.Parse(price[System.Math.Min(times + i, price.Length - 1)]) * (int.Parse(goods["discount"]) / 10000f));
         }
         Spend(a, (ResType)int.Parse(goods["priceType"]), cost);
         bought[sid] = times + number;

@@ -21,13 +21,14 @@ public partial class Account
 public partial class GameWorld
 {
     /// <summary>
-    /// 任务：[[已领宝箱], [任务...]]
+    /// 任务：[[已领宝箱], [主线与日常任务...]]（七日目标的任务另由 /game/task/get_tasks 给）
     /// </summary>
     [UserSection("achieve", "/game/role/get_extra_user")]
     static ErlType TaskInfo(Account a)
     {
         NewTaskDay(a);
-        return Array(Each(a.ClaimedBoxes, box => new ErlInt(box)), Each(Tables.Rows("Game/TaskSystemConfig"), row => TaskData(a, row)));
+        List<Dictionary<string, string>> tasks = Tables.Rows("Game/TaskSystemConfig").FindAll(row => (TaskType)int.Parse(row["TaskType"]) == TaskType.MainTask || IsDailyTask(row));
+        return Array(Each(a.ClaimedBoxes, box => new ErlInt(box)), Each(tasks, row => TaskData(a, row)));
     }
 
     /// <summary>
@@ -55,26 +56,39 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 任务条件是否达成：主公等级（UserConfig 中经验未到的第一级），日常任务为当天的次数
+    /// 任务条件是否达成：主公等级，建筑等级，达到等级的武将数；日常任务为当天的次数
     /// </summary>
     static bool TaskFinished(Account a, Dictionary<string, string> row)
     {
-        string[] condition = row["TaskCondition"].Split('+');
+        int[] condition = System.Array.ConvertAll(row["TaskCondition"].Split('+'), int.Parse);
         if (IsDailyTask(row))
         {
-            return DailyCount(a, row) >= int.Parse(condition[1]);
+            return DailyCount(a, row) >= condition[1];
         }
-        if ((TaskSubType)int.Parse(condition[0]) != TaskSubType.AchieveLordLV)
+        switch ((TaskSubType)condition[0])
         {
-            return false;
+            case TaskSubType.AchieveLordLV:
+                return LordLevel(a) >= condition[1];
+            case TaskSubType.AchieveBuildingLV:
+                return BuildingLevel(a, condition[1]) >= condition[2];
+            case TaskSubType.HeroLVAchieveNum:
+                return a.Cards.FindAll(card => LevelOf(card.Exp, "Game/Role/RoleExpConfig") >= condition[1]).Count >= condition[2];
         }
-        return LordLevel(a) >= int.Parse(condition[1]);
+        return false;
     }
 
     static int LordLevel(Account a)
     {
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/UserConfig");
-        Dictionary<string, string> level = levels.Find(l => a.Exp < int.Parse(l["Exp"]));
+        return LevelOf(a.Exp, "Game/UserConfig");
+    }
+
+    /// <summary>
+    /// 经验对应的等级：表中经验（Exp）未到的第一级
+    /// </summary>
+    static int LevelOf(long exp, string levelTable)
+    {
+        List<Dictionary<string, string>> levels = Tables.Rows(levelTable);
+        Dictionary<string, string> level = levels.Find(l => exp < long.Parse(l["Exp"]));
         return int.Parse(level == null ? (levels.Count - 1).ToString() : level["id"]);
     }
 
@@ -114,7 +128,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领取任务奖励（rewardArr 各行：资源或道具id, 数量）；未完成或已领过时拒绝；推送 achieve 为领过的任务
+    /// 领取任务奖励；未完成或已领过时拒绝；推送 achieve 为领过的任务
     /// </summary>
     [Request("/game/achieve/complete_achieve")]
     ErlType ClaimTask(Session s, ErlKVMessage req)
@@ -126,13 +140,22 @@ public partial class GameWorld
             throw new RefusedException("achieve_not_finish");
         }
         a.ClaimedTasks.Add(long.Parse(row["id"]));
+        ErlType awards = TaskRewards(a, row);
+        s.Push("achieve", Array(TaskData(a, row)));
+        return awards;
+    }
+
+    /// <summary>
+    /// 给任务的奖励（rewardArr 各行：资源或道具id, 数量），奖励格式2
+    /// </summary>
+    ErlType TaskRewards(Account a, Dictionary<string, string> row)
+    {
         List<ErlType> awards = new List<ErlType>();
         foreach (string reward in row["rewardArr"].Split('|'))
         {
             string[] cells = reward.Split('+');
             awards.Add(Award(a, long.Parse(cells[0]), int.Parse(cells[1])));
         }
-        s.Push("achieve", Array(TaskData(a, row)));
         return new ErlArray(awards.ToArray());
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for the game's server: welfare, the daily sign-in (/game/sign_in/*) with its rewards from SignInConfig, and the online gifts (/game/online_award/*).
+// Stand-in for the game's server: welfare, the daily sign-in (/game/sign_in/*) with its rewards from SignInConfig, the online gifts (/game/online_award/*),
+// and the first week's goals (/game/task/*: TaskSystemConfig's tasks that start on a day after the role's creation) and discounted goods.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +21,13 @@ public partial class Account
     /// </summary>
     public long OnlineGift = 1;
     public long OnlineGiftStart;
+
+    /// <summary>
+    /// 角色创建的时刻（秒）；七日目标领过奖的任务，与结束后定下的进度（set_step）
+    /// </summary>
+    public long CreatedAt;
+    public readonly HashSet<long> FirstWeekClaimed = new HashSet<long>();
+    public readonly Dictionary<long, int> FirstWeekSteps = new Dictionary<long, int>();
 }
 
 public partial class GameWorld
@@ -101,5 +109,105 @@ public partial class GameWorld
         a.OnlineGift = Tables.Row("Game/OnlineGiftConfig", (a.OnlineGift + 1).ToString()) != null ? a.OnlineGift + 1 : 0;
         a.OnlineGiftStart = Now();
         return Array(OnlineAward(a), Array(Award(a, award[0], (int)award[1])));
+    }
+
+    [UserSection("create_time", "/game/role/get_extra_user")]
+    static ErlType CreateTime(Account a)
+    {
+        return new ErlInt((int)a.CreatedAt);
+    }
+
+    /// <summary>
+    /// 七日目标的任务：TaskSystemConfig 中有开始日（TaskStartTime，创建角色那天为第 1 天）的
+    /// </summary>
+    static List<Dictionary<string, string>> FirstWeekTasks()
+    {
+        return Tables.Rows("Game/TaskSystemConfig").FindAll(row => row["TaskStartTime"] != "0");
+    }
+
+    /// <summary>
+    /// 创建角色后的第几天（那天为 1），同客户端 CommonModel.GetCreatPlayerPassDay
+    /// </summary>
+    static int PassDays(Account a)
+    {
+        return (DateTime.Today - DateTimeOffset.FromUnixTimeSeconds(a.CreatedAt).LocalDateTime.Date).Days + 1;
+    }
+
+    static TaskState FirstWeekState(Account a, Dictionary<string, string> row)
+    {
+        if (a.FirstWeekClaimed.Contains(long.Parse(row["id"])))
+        {
+            return TaskState.FinishAndGetAward;
+        }
+        return PassDays(a) >= int.Parse(row["TaskStartTime"]) && TaskFinished(a, row) ? TaskState.FinishButNotAward : TaskState.UnFinish;
+    }
+
+    /// <summary>
+    /// 七日目标：[[[任务sid, 进度, 状态, 结束后定下的进度(没有时 -1)]...], 折扣商品[[商品sid, 全服限购, 全服已购, 已购]...]]；
+    /// 折扣商品为 FirstWeekActivityConfig 各天的 goodsId，在折扣商店（half_price）买
+    /// </summary>
+    [Request("/game/task/get_tasks")]
+    ErlType FirstWeek(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        ErlArray tasks = Each(FirstWeekTasks(), row =>
+        {
+            int step;
+            if (!a.FirstWeekSteps.TryGetValue(long.Parse(row["id"]), out step))
+            {
+                step = -1;
+            }
+            return Array(Str(row["id"]), new ErlInt(0), new ErlInt((int)FirstWeekState(a, row)), new ErlInt(step));
+        });
+        Dictionary<long, int> bought = Bought(a, ShopNet.GetServerTypeWithShopType(Def.ShopType.HalfPrice));
+        ErlArray goods = Each(Tables.Rows("Game/Activity/FirstWeekActivityConfig"), day =>
+        {
+            int times;
+            bought.TryGetValue(long.Parse(day["goodsId"]), out times);
+            return Array(Str(day["goodsId"]), new ErlInt(0), new ErlInt(0), new ErlInt(times));
+        });
+        return Array(tasks, goods);
+    }
+
+    /// <summary>
+    /// 客户端算得已达成的任务（sids："sid,sid,..."）：返回其中确已达成的
+    /// </summary>
+    [Request("/game/task/update")]
+    ErlType FirstWeekDone(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<string> sids = new List<string>(Text(req, "sids").Split(','));
+        return Each(FirstWeekTasks().FindAll(row => sids.Contains(row["id"]) && FirstWeekState(a, row) == TaskState.FinishButNotAward), row => Str(row["id"]));
+    }
+
+    /// <summary>
+    /// 领七日目标的奖励；未达成或已领过时拒绝
+    /// </summary>
+    [Request("/game/task/complete")]
+    ErlType FirstWeekAward(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> row = FirstWeekTasks().Find(task => task["id"] == Text(req, "sid"));
+        if (row == null || FirstWeekState(a, row) != TaskState.FinishButNotAward)
+        {
+            throw new RefusedException("achieve_not_finish");
+        }
+        a.FirstWeekClaimed.Add(long.Parse(row["id"]));
+        return TaskRewards(a, row);
+    }
+
+    /// <summary>
+    /// 结束了的任务定下进度（sid_step："sid,进度,sid,进度,..."）
+    /// </summary>
+    [Request("/game/task/set_step")]
+    ErlType SetFirstWeekSteps(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        string[] cells = Text(req, "sid_step").Split(',');
+        for (int i = 0; i + 1 < cells.Length; i += 2)
+        {
+            a.FirstWeekSteps[long.Parse(cells[i])] = int.Parse(cells[i + 1]);
+        }
+        return Array();
     }
 }

@@ -47,6 +47,36 @@ namespace Game.Tests
             Play.Until(() => Play.Text(gift + "/Text").StartsWith("00:09:") || Play.Text(gift + "/Text").StartsWith("00:10:"), "the next gift does not count down");
         }
 
+        /// <summary>
+        /// The first week: day 1's goal already reached (the new role's two heroes) is claimed once; the day's discounted goods are
+        /// bought at their discount, once
+        /// </summary>
+        [Fact]
+        public void TheFirstWeeksGoalIsClaimedAndItsDiscountBoughtOnce()
+        {
+            SocialPlay.Enter("Weekly");
+            string week = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_Strategy", "FirstWeekWindow");
+            string goal = week + "TaskPanel/TaskList/Panel/0/";
+            Assert.Equal("拥有2名武将", Play.Text(goal + "Title/Text"));
+            Assert.Equal(Lang.get("OnlineGift_CanGet"), Play.Text(goal + "GetBtn/Text"));
+            Play.Do("click " + goal + "GetBtn");
+            Assert.Equal("50", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90101/bottonRightTextBG/Text"));
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            Play.Until(() => Play.Text(week + "TaskPanel/TaskList/Panel/1/GetBtn/Text") == Lang.get("Task_HasFinish"), "the goal is not claimed");
+            string rmb = SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1";
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) + 50).ToString(), Play.Text(rmb));
+
+            Play.Do("click " + week + "BottomPageTag/1/UnSelect");
+            Assert.Equal(Lang.get("Shop_NowPrice", 50 + Lang.get("Res_Rmb")), Play.Text(week + "ShopPanel/NowPrice"));
+            Play.Do("click " + week + "ShopPanel/BuyBtn");
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            Play.Until(week + "ShopPanel/BuyLimit");
+            Assert.Equal(Play.Settings["rmb"], Play.Text(rmb));
+            Play.Do("click " + week + "ShopPanel/BuyBtn");
+            Play.UntilFloat(Lang.get("ShopModel_2"));
+            Assert.Equal(Play.Settings["rmb"], Play.Text(rmb));
+        }
+
         [Fact]
         public void ExchangeActivityListsItsStagesAndAnExchangeIsMade()
         {
