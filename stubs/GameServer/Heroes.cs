@@ -438,6 +438,7 @@ public partial class GameWorld
         }
         a.Treasures.AddRange(treasures);
         PushNewFetters(s, a);
+        CountDailyTask(s, a, TaskSubType.TakeCardAchieveNum, times);
         return treasure ? Array(Array(new ErlString("treasure"), new ErlArray(treasures.ConvertAll(TreasureInfo).ToArray()))) : Array(CardAward(cards));
     }
 
