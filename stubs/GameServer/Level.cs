@@ -151,6 +151,38 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 扫荡：三星过关的大关卡（LevelConfig.cType large，同 LevelItemData.CanSweep）以 gid 队扫荡 number 次，不超过今日剩下的次数；不打仗，
+    /// 每次得关卡的经验（LevelConfig.Exp），加到该队每个武将：[奖励, 0, 每个武将得的经验]
+    /// </summary>
+    [Request("/game/duplicate_port/sweep")]
+    ErlType Sweep(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int sid = Int(req, "sid"), number = Int(req, "number");
+        Dictionary<string, string> level = Level(sid);
+        LevelRecord record;
+        if (!a.Levels.TryGetValue(sid, out record) || record.Stars < 3 || level["cType"] != "large")
+        {
+            throw new RefusedException("duplicate_not_sweep");
+        }
+        if (number < 1 || record.Times + number > int.Parse(level["maxTimes"]))
+        {
+            throw new RefusedException("duplicate_num_limit");
+        }
+        int exp = number * int.Parse(level["Exp"]);
+        foreach (long[] position in Garray(a, Int(req, "gid")).Positions)
+        {
+            Card card = a.Cards.Find(c => c.Uid == position[0]);
+            if (card != null)
+            {
+                card.Exp += exp;
+            }
+        }
+        record.Times += number;
+        return Array(Array(), new ErlInt(0), new ErlInt(exp));
+    }
+
+    /// <summary>
     /// 关卡战斗：关卡开放且今日还有次数时，gid 队（角色的编队）对关卡表的敌军，生成战斗数据（同 BattleData.Init 读的形状），记下等结果
     /// </summary>
     [Request("/game/duplicate_port/fight")]

@@ -100,6 +100,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWonLevelIsResetForRmbAndThenSweptForItsExperienceWithoutABattle()
+        {
+            LevelDetail("campaign3", 10, 2);
+            Click(Detail + "FightBtn");
+            HeroIntoTheFormation();
+            Click(Choice + "Btn_Go");
+            string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/";
+            Play.Until(over + "BtnRoot/closeBtn", 60);
+            Assert.Equal(0, YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp);
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+
+            // the reset costs the level's first price (LevelConfig.cost) and gives the day's attempts back
+            Click(Detail + "ResetBtn");
+            Click(Pop + "Op/Btn_Sure");
+            Play.Until(() => Play.Text(Detail + "UpNode/FightNumBack/FightNum") == "1/1", "not reset");
+
+            // three stars: the sweep takes the attempt with formation 1, no battle, and its heroes get the level's experience
+            RoleData hero = FormationManager.Instance.FormationDic[1].GetRoleList()[0];
+            long exp = hero.Exp;
+            Click(Detail + "SweepBtn");
+            Click(Choice + "Btn_Go");
+            Click(Level + "LevelSweepWindow/Window#/Op/BtnSweep");
+            Play.Until(Stage + "Layer1/GetAwardWindow/Window#/Sv/grid/90701");
+            Assert.Equal("10", Play.Text(Stage + "Layer1/GetAwardWindow/Window#/Sv/grid/90701/bottonRightTextBG/Text"));
+            Assert.Equal(exp + 10, hero.Exp);
+            Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+            Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage"));
+            Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn", "click " + Detail + "closeBtn");
+            Click("LevelView/TopRight/closeBtn");
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - 20).ToString(), Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        [Fact]
         public void AFightAfterTheDaysAttemptWasUsedOnAnotherDeviceIsRefusedWithItsMessage()
         {
             LevelDetail("campaign2", 10, 2);
