@@ -88,7 +88,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领取章节星级奖励：章节星数够该档位时记下，回奖励列表
+    /// 领取章节星级奖励：章节星数够该档位时记下，给该档的奖励（ChapterStarAwardsConfig 的 awards：[道具或资源 id, 数量]...），回奖励列表（格式2）
     /// </summary>
     [Request("/game/duplicate_port/star_award")]
     ErlType StarAward(Session s, ErlKVMessage req)
@@ -122,7 +122,8 @@ public partial class GameWorld
             throw new RefusedException("star_not_enough");
         }
         got.Add(index);
-        return Array();
+        Dictionary<string, string> awards = Tables.Rows("Game/Level/ChapterStarAwardsConfig").Find(r => r["chapterId"] == chapter.ToString() && r["gear"] == index.ToString());
+        return new ErlArray(System.Array.ConvertAll(awards == null ? new string[0] : awards["awards"].Split('|'), x => Award(a, long.Parse(x.Split('+')[0]), int.Parse(x.Split('+')[1]))));
     }
 
     /// <summary>

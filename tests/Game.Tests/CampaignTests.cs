@@ -95,6 +95,11 @@ namespace Game.Tests
             LevelItemData level = LevelModel.Instance.GetLevelItemData(2);
             Assert.Equal(LevelState.Passed, level.state);
             Assert.Equal(level.GotStarCount, GameObject.Find(stars).transform.childCount);
+            // the chapter's first box opens with the stars won and gives its award (ChapterStarAwardsConfig)
+            Click(Level + "LevelDownBox/BoxRoot/Box1");
+            Assert.Equal("500", Play.Text(Stage + "Layer1/GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn");
+            Assert.True(LevelModel.Instance.StarAwardDic[1].Contains(1));
             Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
             Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
         }
