@@ -366,7 +366,7 @@ public partial class GameWorld
         {
             throw new RefusedException("corps_have_corps");
         }
-        if (g.AllConditions == 1 && (RoleLevel(a) < g.RoleLevel || BuildingLevel(a, MansionSid) < g.MansionLevel))
+        if (g.AllConditions == 1 && (LordLevel(a) < g.RoleLevel || BuildingLevel(a, MansionSid) < g.MansionLevel))
         {
             throw new RefusedException("corps_condition_limit");
         }
@@ -750,15 +750,6 @@ public partial class GameWorld
             awards.Add(Award(a, long.Parse(pair[0]), int.Parse(pair[1])));
         }
         return new ErlArray(awards.ToArray());
-    }
-
-    /// <summary>
-    /// 主公等级：UserConfig 中经验未到的第一级（同客户端 GameUtils.ExpToLv）
-    /// </summary>
-    static int RoleLevel(Account a)
-    {
-        Dictionary<string, string> row = Tables.Rows("Game/UserConfig").Find(r => a.Exp < int.Parse(r["Exp"]));
-        return row == null ? Tables.Rows("Game/UserConfig").Count - 1 : int.Parse(row["id"]);
     }
 
     /// <summary>

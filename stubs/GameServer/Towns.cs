@@ -193,7 +193,7 @@ public partial class GameWorld
         {
             throw new RefusedException("achieve_error");
         }
-        if (a.TownTasks.Count >= int.Parse(RoleLevel(a)["MapTownTaskCount"]) + int.Parse(Tables.Row("Game/VipConfig", "0")["MapTownTaskCountAddition"]))
+        if (a.TownTasks.Count >= int.Parse(LordLevelRow(a)["MapTownTaskCount"]) + int.Parse(Tables.Row("Game/VipConfig", "0")["MapTownTaskCountAddition"]))
         {
             throw new RefusedException("achieve_max");
         }
@@ -214,7 +214,7 @@ public partial class GameWorld
         {
             throw new RefusedException("achieve_error");
         }
-        if (a.TownTasksGivenUp >= int.Parse(RoleLevel(a)["MapTownTaskAbandonCount"]))
+        if (a.TownTasksGivenUp >= int.Parse(LordLevelRow(a)["MapTownTaskAbandonCount"]))
         {
             throw new RefusedException("achieve_give_up_max");
         }
@@ -224,12 +224,11 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The UserConfig row of the role's level (the first whose experience the role has not reached), as Tasks.cs counts it
+    /// The UserConfig row of the role's level (Tasks.cs's LordLevel)
     /// </summary>
-    static Dictionary<string, string> RoleLevel(Account a)
+    static Dictionary<string, string> LordLevelRow(Account a)
     {
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/UserConfig");
-        return levels.Find(l => a.Exp < int.Parse(l["Exp"])) ?? levels[levels.Count - 1];
+        return Tables.Row("Game/UserConfig", LordLevel(a).ToString());
     }
 
     /// <summary>
