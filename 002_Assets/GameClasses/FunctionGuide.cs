@@ -129,13 +129,13 @@ public class FunctionGuide
     }
 
     /// <summary>
-    /// 回主城，镜头移到建筑区域并打开它的功能圈
+    /// 回主城，镜头移到建筑区域并打开它的功能圈（锁住点击：功能圈出现与收起后恢复，MainGameController.SetClickBuildingEvent）
     /// </summary>
     public void GuideBuildingAreaAndOpenCircleFunction(long buildingAreaSID, CallBack callBack = null)
     {
         GuideBuildingArea(buildingAreaSID, () =>
         {
-            YKApplication.Instance.GlobalEvent.DispatchEvent(MainGame.OpenCircleFunctionn, buildingAreaSID);
+            YKApplication.Instance.GlobalEvent.DispatchEvent(MainGame.OpenCircleFunctionn, buildingAreaSID, true);
             if (callBack != null)
             {
                 callBack();
@@ -218,7 +218,8 @@ public class FunctionGuide
     }
 
     /// <summary>
-    /// 回主城打开建筑的功能界面（与功能圈上的功能按钮相同，没有功能界面的打开功能圈）；建筑未解锁时移到它并打开功能圈
+    /// 回主城，镜头移到建筑（移完恢复点击，气泡点下时锁住的）再打开它的功能界面（与功能圈上的功能按钮相同，没有功能界面的打开功能圈）；
+    /// 建筑未解锁时移到它并打开功能圈
     /// </summary>
     public void GuideBuildingFunction(BuildingSID buildingSID, CallBack callBack = null)
     {
@@ -227,7 +228,7 @@ public class FunctionGuide
             GuideBuildingAndOpenCircleFunction(buildingSID, callBack);
             return;
         }
-        JumpFunction(() =>
+        GuideBuildingArea(AreaOf(buildingSID), () =>
         {
             OpenBuildingFunction(buildingSID);
             if (callBack != null)

@@ -13,6 +13,11 @@ public class CityQueue
     public int Need;
     public long Area;
     public int Pos;
+    /// <summary>
+    /// 兵器队列：兵器数与制造（0）或进阶（1）
+    /// </summary>
+    public int Count;
+    public int Kind;
 
     /// <summary>
     /// Over at its end; the client's clock may run a second ahead of the server's, so its request at the end is taken
@@ -43,6 +48,10 @@ public partial class Account
     /// 产出资源的建筑 sid -> 本次产出的开始时间（建成或上次收获时）
     /// </summary>
     public Dictionary<long, int> Outputs;
+    /// <summary>
+    /// 兵器 sid（兵种 * 1000 + 等级）-> 数量
+    /// </summary>
+    public Dictionary<int, int> Weapons = new Dictionary<int, int>();
 }
 
 public partial class GameWorld
@@ -50,6 +59,7 @@ public partial class GameWorld
     const int BuildingUpgradeQueue = 1;
     const int BarrackQueue = 32401;
     const int InvalidesQueue = 32501;
+    const int WeaponFactoryQueue = 33501;
     const int DirectlyFinish = 0;
     const int UseGold = 1;
 
@@ -158,6 +168,8 @@ public partial class GameWorld
             }
             queues[q.Type].Add(q.Type == BuildingUpgradeQueue
                 ? Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need), Str(q.Area), new ErlInt(q.Pos))
+                : q.Type == WeaponFactoryQueue
+                ? Array(new ErlInt(q.Kind), Str(q.Sid), new ErlInt(q.Count), new ErlInt(q.Need), new ErlInt(q.Start))
                 : Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need)));
         }
         List<ErlType> queueList = new List<ErlType>();
@@ -176,7 +188,7 @@ public partial class GameWorld
             studies.Add(Array(Str(building.Key), new ErlArray(levels.ToArray())));
         }
         ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), Str(0), Array());
-        ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(SoldiersInGarrays(a)), Array(), Array());
+        ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(SoldiersInGarrays(a)), Pairs(a.Weapons), Array());
         return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, OutputBuildings(a), Array(), Array());
     }
 
@@ -193,6 +205,19 @@ public partial class GameWorld
     static CityQueue QueueOf(Account a, int type, long sid)
     {
         return a.CityQueues.Find(q => q.Type == type && (sid < 0 || q.Sid == sid));
+    }
+
+    /// <summary>
+    /// 正在跑的队列；没有时拒绝
+    /// </summary>
+    static CityQueue Running(Account a, int type, long sid)
+    {
+        CityQueue queue = QueueOf(a, type, sid);
+        if (queue == null)
+        {
+            throw new RefusedException("no_queue");
+        }
+        return queue;
     }
 
     /// <summary>
@@ -248,11 +273,35 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 剩余时间折算元宝：每分钟 1 元宝，不足一分钟按一分钟
+    /// 时间（秒）与资源折算元宝，同客户端 GameUtils.GetTimeAndResChangeRmb：TimeResChangeConfig 中类型 1（时间）与类型 2（每项资源的数量）
+    /// 的行在系数区间上线性插值，加起来向上取整
     /// </summary>
-    static int GoldFor(int seconds)
+    static int GoldFor(long seconds, List<long[]> resources = null)
     {
-        return seconds <= 0 ? 0 : (seconds + 59) / 60;
+        double gold = Changed(1, seconds);
+        foreach (long[] item in resources ?? new List<long[]>())
+        {
+            gold += item[0] == 90101 ? 0 : Changed(2, item[1]);
+        }
+        return (int)Math.Ceiling(gold);
+    }
+
+    static double Changed(int type, long num)
+    {
+        double gold = 0;
+        foreach (Dictionary<string, string> row in Tables.Rows("Game/TimeResChangeConfig"))
+        {
+            if (num <= 0 || row["type"] != type.ToString())
+            {
+                continue;
+            }
+            double[] factor = System.Array.ConvertAll(row["factor"].Split('+'), double.Parse);
+            long[] interval = System.Array.ConvertAll(row["factorInterval"].Split('+'), long.Parse);
+            int n = System.Array.FindIndex(interval, i => num <= i);
+            n = n < 0 ? interval.Length - 1 : n;
+            gold += (factor[n] - factor[n - 1]) / (interval[n] - interval[n - 1]) * (num - interval[n - 1]) + factor[n - 1];
+        }
+        return gold;
     }
 
     /// <summary>
@@ -497,6 +546,117 @@ public partial class GameWorld
         int gold = FinishQueue(a, queue, Int(req, "type") == 1);
         Enlist(a, building == InvalidesQueue, (int)queue.Sid);
         return Array(new ErlInt((int)queue.Sid), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// [[sid, 数量]]
+    /// </summary>
+    static ErlArray Pairs(Dictionary<int, int> counts)
+    {
+        List<ErlType> pairs = new List<ErlType>();
+        foreach (KeyValuePair<int, int> c in counts)
+        {
+            pairs.Add(Array(Str(c.Key), new ErlInt(c.Value)));
+        }
+        return new ErlArray(pairs.ToArray());
+    }
+
+    static void AddWeapons(Account a, int sid, int num)
+    {
+        int have;
+        a.Weapons.TryGetValue(sid, out have);
+        if (have + num < 0)
+        {
+            throw new RefusedException("weapon_not_enough");
+        }
+        a.Weapons[sid] = have + num;
+    }
+
+    /// <summary>
+    /// 兵器工坊制造（create_type 0：sid 的兵器 num 个）或进阶（1：sid 的 num 个升为下一级）：WeaponConfig 的资源与时间（万分秒）乘数量，进阶为两级之差；
+    /// 数量不超过工坊等级的 WeaponFactoryConfig；type 0 扣资源进队列 [开始时间, 需时]，type 1 按时间与资源折算元宝立即完成
+    /// </summary>
+    [Request("/game/building_port/weapon_create")]
+    ErlType CreateWeapon(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int sid = int.Parse(Text(req, "sid"));
+        int num = Int(req, "num");
+        int kind = Int(req, "create_type");
+        Dictionary<string, string> from = Tables.Row("Game/WeaponConfig", sid.ToString());
+        Dictionary<string, string> to = Tables.Row("Game/WeaponConfig", (sid + kind).ToString());
+        int lv = BuildingLevel(a, WeaponFactoryQueue);
+        Dictionary<string, string> factory = Tables.Row("Game/WeaponFactoryConfig", lv.ToString());
+        if (from == null || to == null || num <= 0 || num > int.Parse(factory[kind == 0 ? "CanMakeNum" : "CanPromoteNum"]) || lv < int.Parse(to["NeedBuildingLV"]))
+        {
+            throw new RefusedException("input_error");
+        }
+        if (QueueOf(a, WeaponFactoryQueue, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        List<long[]> cost = WeaponCost(sid, kind, num);
+        int need = (int)Math.Ceiling((int.Parse(to["UpgradeNeedTime"]) - (kind == 0 ? 0 : int.Parse(from["UpgradeNeedTime"]))) * 0.0001 * num);
+        if (Int(req, "type") == UseGold)
+        {
+            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need, cost) } });
+            AddWeapons(a, sid, kind == 0 ? 0 : -num);
+            AddWeapons(a, sid + kind, num);
+            return Array(new ErlInt(NowSeconds()));
+        }
+        AddWeapons(a, sid, kind == 0 ? 0 : -num);
+        Pay(a, cost);
+        CityQueue queue = new CityQueue { Type = WeaponFactoryQueue, Sid = sid, Start = NowSeconds(), Need = need, Count = num, Kind = kind };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 制造 num 个兵器 sid（kind 0）或把它们进阶（kind 1，两级之差）的资源：WeaponConfig.ResourceCost 各项乘数量
+    /// </summary>
+    static List<long[]> WeaponCost(int sid, int kind, int num)
+    {
+        string[] from = Tables.Row("Game/WeaponConfig", sid.ToString())["ResourceCost"].Split('|');
+        string[] to = Tables.Row("Game/WeaponConfig", (sid + kind).ToString())["ResourceCost"].Split('|');
+        List<long[]> cost = new List<long[]>();
+        for (int i = 0; i < to.Length; i++)
+        {
+            string[] item = to[i].Split('+');
+            cost.Add(new long[] { long.Parse(item[0]), (long.Parse(item[1]) - (kind == 0 ? 0 : long.Parse(from[i].Split('+')[1]))) * num });
+        }
+        return cost;
+    }
+
+    /// <summary>
+    /// 兵器队列完成：[兵器数, 花费元宝]；type 1 花元宝提前完成
+    /// </summary>
+    [Request("/game/building_port/weapon_create_over")]
+    ErlType FinishWeapon(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = Running(a, WeaponFactoryQueue, -1);
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        AddWeapons(a, (int)queue.Sid + queue.Kind, queue.Count);
+        return Array(new ErlInt(queue.Count), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 取消兵器队列：返还扣的资源与进阶用的兵器：[资源奖励, [兵器 sid, 数量]]
+    /// </summary>
+    [Request("/game/building_port/weapon_queue_cancle")]
+    ErlType CancelWeapon(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = Running(a, WeaponFactoryQueue, -1);
+        a.CityQueues.Remove(queue);
+        List<ErlType> back = new List<ErlType>();
+        foreach (long[] item in WeaponCost((int)queue.Sid, queue.Kind, queue.Count))
+        {
+            back.Add(Award(a, item[0], (int)item[1]));
+        }
+        int returned = queue.Kind == 0 ? 0 : queue.Count;
+        AddWeapons(a, (int)queue.Sid, returned);
+        return Array(new ErlArray(back.ToArray()), Array(Str(queue.Sid), new ErlInt(returned)));
     }
 
     /// <summary>

@@ -186,6 +186,39 @@ namespace Game.Tests
             Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
         }
 
+        /// <summary>
+        /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
+        /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
+        /// </summary>
+        [Fact]
+        public void WeaponsMadeInTheFactoryArePromoted()
+        {
+            const string Window = "WeaponFactoryWindow/";
+            const string Count = Window + "UpPanel/RightContent/Item/Count/Text";
+            NewRole();
+            ClickIdleBubble(10010);
+            Play.Until(Window + "MakeDownPanel/RightBtn");
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 0), Play.Text(Count));
+            Play.Do("input " + Window + "MakeDownPanel/ChooseCount 3", "click " + Window + "MakeDownPanel/RightBtn");
+            Play.Until(Window + "InQueuePanel");
+            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not made");
+            Play.Do("click " + Window + "CloseBtn");
+            ClickIdleBubble(10010);
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 3), Play.Text(Count));
+
+            Play.Do("click " + Window + "UpPanel/RightContent/PromoteBtn");
+            Play.Until("WeaponPromoteWindow/DownPanel/RightBtn");
+            Play.Do("input WeaponPromoteWindow/DownPanel/ChooseCount 2", "click WeaponPromoteWindow/DownPanel/RightBtn");
+            Play.Until(Window + "InQueuePanel");
+            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not promoted");
+            Play.Do("click " + Window + "CloseBtn");
+            ClickIdleBubble(10010);
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 1), Play.Text(Count));
+            Play.Do("click " + Window + "UpPanel/LeftContent/RightCheckBtn");
+            Play.Until(() => Play.Text(Window + "UpPanel/RightContent/Item/nameBG/Text") == "铁盾", "no next level");
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 2), Play.Text(Count));
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
