@@ -85,6 +85,30 @@ namespace Game.Tests
             // the claimed task leaves the main line; the next one is still to be done
             Play.Until(() => Play.Text(task + "TaskPanel/TaskShowNode/MainLineTask/Title/Writing") == "小有所成", "claimed task stays");
             Assert.Equal(Lang.get("Task_GoTo"), Play.Text(task + "AwardPanel/GoToBtn/Writing"));
+
+            // 前往 on the task to be done goes where its TaskGoTo points (the campaign's level page) and closes the tasks
+            Play.Do("click " + task + "AwardPanel/GoToBtn");
+            Play.Until(SocialPlay.Stage + "MainLayer/LevelView/fbdi");
+            Assert.Null(GameObject.Find(task + "AwardPanel"));
+        }
+
+        /// <summary>
+        /// The main page's task bar shows the main line's task to claim, claims it, then shows the next one to be done
+        /// </summary>
+        [Fact]
+        public void TheTaskBarClaimsTheFinishedTaskAndShowsTheNext()
+        {
+            SocialPlay.Enter("Hinted");
+            string bar = SocialPlay.Bottom + "TaskHintBar/";
+            Assert.Equal("主公等级达到1级", Play.Text(bar + "Description"));
+            Play.Until(bar + "GotoBtn/GetAwardIcon");
+            Play.Do("wait 30", "click " + bar + "GotoBtn");
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+
+            Play.Until(() => Play.Text(bar + "Description") == "主公等级达到5级", "the next task is not shown");
+            Play.Until(bar + "GotoBtn/GoToIcon");
+            Assert.False(GameObject.Find(bar + "GotoBtn").transform.Find("GetAwardIcon").gameObject.activeSelf);
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) + 100).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
         }
 
         [Fact]
@@ -176,6 +200,81 @@ namespace Game.Tests
             Assert.Equal(season.Find("Text").GetComponent<UnityEngine.UI.Text>().text, SeasonModel.Instance.GetCurSeasonConfig().name);
             Assert.Equal("<color=#7fb05e>" + SeasonModel.Instance.GetCurSeasonConfig().name + "</color>", window.Find("Info/Season_1/Txt_Name").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("夏", window.Find("Info/Season_2/Txt_Name").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>
+        /// A new role's prosperity is its table's initial value (no building adds to it yet), full: the main page shows it, and its
+        /// window the same with the bonus of the first level it reaches
+        /// </summary>
+        [Fact]
+        public void TheProsperityShowsOnTheMainPageAndItsWindow()
+        {
+            SocialPlay.Enter("Prosper");
+            int initial = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<FlourishConfig>(1).initValue;
+            string full = initial + "/" + initial;
+            Play.Until(() => Play.Text(SocialPlay.MainPage + "UpMoveNode/RightTopView/Flourish/Txt_Value") == full, "the main page shows no prosperity");
+            string window = SocialPlay.Open("UpMoveNode/RightTopView/Flourish", "FlourishWindow") + "Window#/";
+            Assert.Equal(full, Play.Text(window + "Value"));
+            Assert.StartsWith(Lang.get("Flourish_ReachMaxValue", 100) + "，" + Lang.get("CityAttr_Hp"), Play.Text(window + "MaxAttr"));
+            Assert.Equal("00:00:00", Play.Text(window + "RecoverTime"));
+        }
+
+        /// <summary>
+        /// The buff button counts the fight buffs in force over their kinds; a buff item used from the bag puts its buff in force,
+        /// and the buffs' window shows its time left
+        /// </summary>
+        [Fact]
+        public void ABuffItemUsedShowsItsBuffInForce()
+        {
+            SocialPlay.Enter("Buffed");
+            string button = SocialPlay.MainPage + "UpMoveNode/RightTopView/Mask/activeBtns/Btn_MainBuff";
+            Assert.Equal(Lang.get("Buff_BtnName", 0, 2), Play.Text(button + "/Text"));
+            string bag = SocialPlay.Open(ShopTests.BagButton, "BagWindow");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + ShopTests.Item(bag, "攻击令").name, "click " + bag + "BagItemInfoPanel/Btn");
+            Play.Until(() => Play.Text(button + "/Text") == Lang.get("Buff_BtnName", 1, 2), "the buff is not in force");
+
+            Play.Do("click " + bag + "closeBtn");
+            string rows = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MainBuff", "MainBuffView") + "Window#/List/";
+            Assert.Equal("攻击增益", Play.Text(rows + "Item(Clone)/Name"));
+            Assert.Matches("^(01:00:00|00:59:)", Play.Text(rows + "Item(Clone)/Time"));
+            Assert.Equal(Lang.get("Buff_NotActive"), Play.Text(rows + "Item(Clone)[1]/Time"));
+        }
+
+        /// <summary>
+        /// Each push kind is a bit of the setting's mask: switching the first two off leaves the third as it was; the
+        /// troops' return is the server's (/game/drama/setting) and comes back on from it for a new role
+        /// </summary>
+        [Fact]
+        public void PushesSwitchedOffStaySoAndNoOtherChanges()
+        {
+            SocialPlay.Enter("Pusher");
+            bool[] before = Pushes(), after;
+            Assert.True(before[6]);
+            Play.Do("click " + SocialPlay.MainPage + "SettingView/PushSetting/ScrollList/Panel/ItemPref(Clone)[0]/Toggle",
+                "click " + SocialPlay.MainPage + "SettingView/PushSetting/ScrollList/Panel/ItemPref(Clone)[1]/Toggle",
+                "click " + SocialPlay.MainPage + "SettingView/PushSetting/ScrollList/Panel/ItemPref(Clone)[6]/Toggle",
+                "click " + SocialPlay.MainPage + "SettingView/Btn_Close");
+            Play.Until(() => GameObject.Find(SocialPlay.MainPage + "SettingView") == null, "the settings stay open");
+
+            after = Pushes();
+            Assert.Equal(new[] { !before[0], !before[1], before[2], before[3], before[4], before[5], false }, after);
+        }
+
+        /// <summary>
+        /// Opens the settings' push list and reads its switches
+        /// </summary>
+        static bool[] Pushes()
+        {
+            string setting = SocialPlay.Open("UpMoveNode/RightTopView/setting/Btn_Setting", "SettingView");
+            Play.Do("click " + setting + "Btn_Push");
+            Transform list = Play.Until(setting + "PushSetting/ScrollList/Panel").transform;
+            Assert.Equal(Lang.get("Setting_push_" + (int)PushType.PUSH_KEJI_COMPLETE), list.GetChild(2).Find("nameTxt").GetComponent<UnityEngine.UI.Text>().text);
+            bool[] on = new bool[list.childCount];
+            for (int i = 0; i < on.Length; i++)
+            {
+                on[i] = list.GetChild(i).Find("Toggle").GetComponent<UnityEngine.UI.Toggle>().isOn;
+            }
+            return on;
         }
 
         /// <summary>
