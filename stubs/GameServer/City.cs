@@ -273,20 +273,25 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 时间（秒）与资源折算元宝，同客户端 GameUtils.GetTimeAndResChangeRmb：TimeResChangeConfig 中类型 1（时间）与类型 2（每项资源的数量）
-    /// 的行在系数区间上线性插值，加起来向上取整
+    /// 时间（秒）与资源折算元宝，同客户端 GameUtils.GetTimeAndResChangeRmb：时间与每项资源各自按 TimeResChangeConfig 中类型 1（时间）或 2（资源数量）
+    /// 的行在系数区间上线性插值，各自向上取整后相加
     /// </summary>
     static int GoldFor(long seconds, List<long[]> resources = null)
     {
-        double gold = Changed(1, seconds);
+        int gold = Changed(1, seconds);
         foreach (long[] item in resources ?? new List<long[]>())
         {
             gold += item[0] == 90101 ? 0 : Changed(2, item[1]);
         }
-        return (int)Math.Ceiling(gold);
+        return gold;
     }
 
-    static double Changed(int type, long num)
+    static List<long[]> Gold(int gold)
+    {
+        return new List<long[]> { new long[] { 90101, gold } };
+    }
+
+    static int Changed(int type, long num)
     {
         double gold = 0;
         foreach (Dictionary<string, string> row in Tables.Rows("Game/TimeResChangeConfig"))
@@ -301,11 +306,11 @@ public partial class GameWorld
             n = n < 0 ? interval.Length - 1 : n;
             gold += (factor[n] - factor[n - 1]) / (interval[n] - interval[n - 1]) * (num - interval[n - 1]) + factor[n - 1];
         }
-        return gold;
+        return (int)Math.Ceiling(gold);
     }
 
     /// <summary>
-    /// 建筑升级：type 1 进队列 [开始时间, 需时, 奖励]；type 0 花元宝直接完成
+    /// 建筑升级：type 1 进队列 [开始时间, 需时, 奖励]；type 0 花元宝直接完成（时间减去 VIP 免费加速时间，与资源一同折算）
     /// </summary>
     [Request("/game/building_port/up")]
     ErlType UpgradeBuilding(Session s, ErlKVMessage req)
@@ -324,7 +329,7 @@ public partial class GameWorld
         int need = int.Parse(times[Math.Min((int)building[1], times.Length - 1)]);
         if (type == DirectlyFinish)
         {
-            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
+            Pay(a, Gold(GoldFor(Math.Max(0, need - FreeSpeedTime(a)), Cost(config["UpgradeResourceCost"], (int)building[1]))));
             building[1]++;
             return Array(new ErlInt(NowSeconds()), new ErlInt(0), Array());
         }
@@ -372,7 +377,7 @@ public partial class GameWorld
                 throw new RefusedException("time_not_over");
             }
             gold = GoldFor(left - FreeSpeedTime(a));
-            Pay(a, new List<long[]> { new long[] { 90101, gold } });
+            Pay(a, Gold(gold));
         }
         a.CityQueues.Remove(queue);
         return gold;
@@ -414,7 +419,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 研究（科技/军械/兵法/城防）：[开始时间, 需时]；type 1 花元宝立即完成
+    /// 研究（科技/军械/兵法/城防）：[开始时间, 需时]；type 1 按时间与资源折算元宝立即完成
     /// </summary>
     [Request("/game/building_port/study")]
     ErlType Study(Session s, ErlKVMessage req)
@@ -447,7 +452,7 @@ public partial class GameWorld
         int need = int.Parse(times[lv]);
         if (Int(req, "type") == UseGold)
         {
-            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
+            Pay(a, Gold(GoldFor(need, Cost(config["cost"], lv))));
             a.Studies[building][sid] = lv + 1;
             return Array(new ErlInt(NowSeconds()), new ErlInt(0));
         }
@@ -491,7 +496,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 兵营招募（32401）或伤兵营救治伤兵（32501）num 个：type 0 扣粮草进队列 [开始时间, 需时]（队列的 sid 为人数），type 1 花元宝立即完成
+    /// 兵营招募（32401）或伤兵营救治伤兵（32501）num 个：type 0 扣粮草进队列 [开始时间, 需时]（队列的 sid 为人数），type 1 按时间与粮草折算元宝立即完成
     /// </summary>
     [Request("/game/building_port/barracks")]
     ErlType Recruit(Session s, ErlKVMessage req)
@@ -520,7 +525,7 @@ public partial class GameWorld
         }
         if (Int(req, "type") == 1)
         {
-            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need) } });
+            Pay(a, Gold(GoldFor(need, items)));
             Enlist(a, heal, num);
             return Array(new ErlInt(NowSeconds()));
         }
@@ -599,7 +604,7 @@ public partial class GameWorld
         int need = (int)Math.Ceiling((int.Parse(to["UpgradeNeedTime"]) - (kind == 0 ? 0 : int.Parse(from["UpgradeNeedTime"]))) * 0.0001 * num);
         if (Int(req, "type") == UseGold)
         {
-            Pay(a, new List<long[]> { new long[] { 90101, GoldFor(need, cost) } });
+            Pay(a, Gold(GoldFor(need, cost)));
             AddWeapons(a, sid, kind == 0 ? 0 : -num);
             AddWeapons(a, sid + kind, num);
             return Array(new ErlInt(NowSeconds()));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -217,6 +218,33 @@ namespace Game.Tests
             Play.Do("click " + Window + "UpPanel/LeftContent/RightCheckBtn");
             Play.Until(() => Play.Text(Window + "UpPanel/RightContent/Item/nameBG/Text") == "铁盾", "no next level");
             Assert.Equal(Lang.get("WeaponFactory_Title1", 2), Play.Text(Count));
+        }
+
+        /// <summary>
+        /// A gold recruit in the barracks costs what the client's tables make of its time and forage (TimeResChangeConfig): the button
+        /// shows it, the server takes it, and the main page shows the same gold before and after a new login
+        /// </summary>
+        [Fact]
+        public void GoldRecruitCostsWhatItShowsOnTheServerToo()
+        {
+            string name = "gold" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10");
+            int cost = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            Assert.True(cost > 0);
+            Assert.EndsWith(cost.ToString(), Play.Text("BarracksWindow/Window#/Before/leftBtn/Cost"));
+            Play.Do("click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            string rmb = (int.Parse(Play.Settings["rmb"]) - cost).ToString();
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
         }
 
         [Fact]
