@@ -419,6 +419,29 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 用加速道具：building_sid 为队列类型（1 建筑升级，其余为功能建筑 sid），sid 为队列里的 sid，psid 道具 num 个；道具的 useResult 中
+    /// 该队列类型（或 -1 所有队列）的秒数乘个数从队列的需时中减去；回队列的新需时，到时为 0
+    /// </summary>
+    [Request("/game/building_port/reduce_queue_time")]
+    ErlType ReduceQueueTime(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int type = int.Parse(Text(req, "building_sid"));
+        CityQueue queue = Running(a, type, long.Parse(Text(req, "sid")));
+        long item = long.Parse(Text(req, "psid"));
+        int num = int.Parse(Text(req, "num"));
+        Dictionary<string, string> config = Tables.Row("Game/ItemConfig", item.ToString());
+        string speed = config == null ? null : System.Array.Find(config["useResult"].Split('|'), r => r.StartsWith(type + "+") || r.StartsWith("-1+"));
+        if (speed == null || num <= 0)
+        {
+            throw new RefusedException("input_error");
+        }
+        TakeGoods(a, item, num);
+        queue.Need = Math.Max(0, queue.Need - int.Parse(speed.Split('+')[1]) * num);
+        return new ErlInt(queue.IsOver ? 0 : queue.Need);
+    }
+
+    /// <summary>
     /// 研究（科技/军械/兵法/城防）：[开始时间, 需时]；type 1 按时间与资源折算元宝立即完成
     /// </summary>
     [Request("/game/building_port/study")]

@@ -247,6 +247,26 @@ namespace Game.Tests
             Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
         }
 
+        /// <summary>
+        /// A running recruitment sped up with goods: the barracks' item speed-up opens QueueSpeedWindow with the new role's speed-up goods,
+        /// the one nearest to the time left is chosen (5 minutes for 100 seconds) and ends the queue, one of them used
+        /// </summary>
+        [Fact]
+        public void RecruitmentSpedUpWithAGoodEndsAtOnce()
+        {
+            NewRole();
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/rightBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 100", "click BarracksWindow/Window#/Before/rightBtn");
+            Play.Until("BarracksWindow/Window#/After/Btn_UpgradeItemSpeed");
+            Play.Do("click BarracksWindow/Window#/After/Btn_UpgradeItemSpeed");
+            Play.Until("QueueSpeedWindow/UpgradeSpeedPanel/ScrollRect/Grid/1/select");
+            Assert.Equal("5", Play.Text("QueueSpeedWindow/UpgradeSpeedPanel/ScrollRect/Grid/1/bottonRightTextBG/Text"));
+            Play.Do("click QueueSpeedWindow/SpeedBtn");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 100, "the recruitment did not end");
+            Assert.Equal(4, BagManager.Inst.GetItemDataCountBySid(5201));
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
