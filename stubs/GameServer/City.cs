@@ -52,6 +52,11 @@ public partial class Account
     /// 兵器 sid（兵种 * 1000 + 等级）-> 数量
     /// </summary>
     public Dictionary<int, int> Weapons = new Dictionary<int, int>();
+    /// <summary>
+    /// 君主府官职（LordMansionConfig id）-> 任职武将的卡 uid；建筑区域 -> 派驻武将的卡 uid
+    /// </summary>
+    public Dictionary<int, long> Offices = new Dictionary<int, long>();
+    public Dictionary<long, long> Dispatched = new Dictionary<long, long>();
 }
 
 public partial class GameWorld
@@ -157,7 +162,9 @@ public partial class GameWorld
         List<ErlType> buildings = new List<ErlType>();
         foreach (KeyValuePair<long, long[]> b in Buildings(a))
         {
-            buildings.Add(Array(Str(b.Key), Str(b.Value[0]), new ErlInt((int)b.Value[1]), Str(0)));
+            long hero;
+            a.Dispatched.TryGetValue(b.Key, out hero);
+            buildings.Add(Array(Str(b.Key), Str(b.Value[0]), new ErlInt((int)b.Value[1]), Str(hero)));
         }
         Dictionary<int, List<ErlType>> queues = new Dictionary<int, List<ErlType>>();
         foreach (CityQueue q in a.CityQueues)
@@ -189,7 +196,108 @@ public partial class GameWorld
         }
         ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), Str(0), Array());
         ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(SoldiersInGarrays(a)), Pairs(a.Weapons), Array());
-        return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, OutputBuildings(a), Array(), Array());
+        return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, OutputBuildings(a), Offices(a), Array());
+    }
+
+    /// <summary>
+    /// 君主府官职：[[官职, 武将 uid, 武将 sid]]
+    /// </summary>
+    static ErlArray Offices(Account a)
+    {
+        List<ErlType> offices = new List<ErlType>();
+        foreach (KeyValuePair<int, long> o in a.Offices)
+        {
+            offices.Add(Array(new ErlInt(o.Key), Str(o.Value), Str(a.Cards.Find(c => c.Uid == o.Value).Sid)));
+        }
+        return new ErlArray(offices.ToArray());
+    }
+
+    /// <summary>
+    /// 君主府任命：武将 card_uid 任官职 pos（LordMansionConfig，君主府等级到了它的 unlockLv），离开原来的官职，原任者免职；card_uid 为 0 即免职
+    /// </summary>
+    [Request("/game/building_port/political")]
+    ErlType Political(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int pos = Int(req, "pos");
+        string uid = Text(req, "card_uid");
+        Office(a, pos);
+        Appoint(a, a.Offices, pos, uid);
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 君主府两个官职互换武将
+    /// </summary>
+    [Request("/game/building_port/change_political")]
+    ErlType ChangePolitical(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int pos1 = Int(req, "pos1"), pos2 = Int(req, "pos2");
+        Office(a, pos1);
+        Office(a, pos2);
+        long one, other;
+        bool hasOne = a.Offices.TryGetValue(pos1, out one), hasOther = a.Offices.TryGetValue(pos2, out other);
+        a.Offices.Remove(pos1);
+        a.Offices.Remove(pos2);
+        if (hasOne)
+        {
+            a.Offices[pos2] = one;
+        }
+        if (hasOther)
+        {
+            a.Offices[pos1] = other;
+        }
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 已解锁的官职；否则拒绝
+    /// </summary>
+    static void Office(Account a, int pos)
+    {
+        Dictionary<string, string> office = Tables.Row("Game/LordMansionConfig", pos.ToString());
+        if (office == null || BuildingLevel(a, 30001) < int.Parse(office["unlockLv"]))
+        {
+            throw new RefusedException("input_error");
+        }
+    }
+
+    /// <summary>
+    /// 派驻武将到建筑区域 pos（card_uid 为 0 即撤回）；武将离开原来派驻的建筑
+    /// </summary>
+    [Request("/game/building_port/dispatch")]
+    ErlType Dispatch(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long area = Int(req, "pos");
+        string uid = Text(req, "card_uid");
+        if (!Buildings(a).ContainsKey(area))
+        {
+            throw new RefusedException("building_error");
+        }
+        Appoint(a, a.Dispatched, area, uid);
+        return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 武将（卡 uid，"0" 为无人）坐到 seat 上：原在 seat 上的离开，武将离开他原来的位置
+    /// </summary>
+    static void Appoint<T>(Account a, Dictionary<T, long> seats, T seat, string uid)
+    {
+        seats.Remove(seat);
+        if (uid != "0")
+        {
+            Card card = Find(a.Cards, uid, c => c.Uid);
+            foreach (KeyValuePair<T, long> held in new List<KeyValuePair<T, long>>(seats))
+            {
+                if (held.Value == card.Uid)
+                {
+                    seats.Remove(held.Key);
+                }
+            }
+            seats[seat] = card.Uid;
+        }
     }
 
     static long[] BuildingAt(Account a, long area, long sid)

@@ -267,6 +267,45 @@ namespace Game.Tests
             Assert.Equal(4, BagManager.Inst.GetItemDataCountBySid(5201));
         }
 
+        /// <summary>
+        /// Heroes given city posts: an office of the lord's mansion (its ring's function; the empty seat opens the hero choice) and a
+        /// building's post (any ring's first button), each then showing the hero; the server keeps both for the next login
+        /// </summary>
+        [Fact]
+        public void HeroesTakeOfficesAndBuildingPosts()
+        {
+            const string Seat = "LordMansionView/ListPanel/ScrollList/Panel/1/Grid/0/Root/ItemPref";
+            const string Post = "BuildingLinkRoleView/ScrollList/Grid/0/";
+            string name = "posts" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            Tap(10001);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Seat);
+            Assert.Equal("", Play.Text(Seat + "/Txt_Name"));
+            Play.Do("click " + Seat);
+            Play.Until("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
+            string hero = Play.Text("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/RoleItemNew/nameBG/Text");
+            Play.Do("click LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
+            Play.Until(() => Play.Text(Seat + "/Txt_Name") == hero, "no hero in office");
+            Play.Do("click LordMansionView/Btn_Close");
+
+            Tap(10002);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn1");
+            Play.Until(Post + "RoleItem");
+            Assert.Equal("兵营 Lv.1", Play.Text(Post + "Title/Writing"));
+            Play.Do("click " + Post + "RoleItem");
+            Play.Until("BuildingLinkSelectRoleWindow/SureBtn");
+            Play.Do("click BuildingLinkSelectRoleWindow/SureBtn");
+            Play.Until(() => Play.Text(Post + "Condition1/Value") != Lang.get("BuildingLinkRole_BuildingFunctionDesc_51"), "no hero posted");
+            string posted = Play.Text(Post + "Condition1/Value");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            Assert.Equal(hero, BagManager.Inst.GetRoleDataByUid(LordMansionModel.Instance.GetHero(1).m_nUid).baseConfig.name);
+            Assert.Equal(posted, BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.Barrack).LinkRole.name);
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
