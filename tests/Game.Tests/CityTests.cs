@@ -306,6 +306,26 @@ namespace Game.Tests
             Assert.Equal(posted, BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.Barrack).LinkRole.name);
         }
 
+        /// <summary>
+        /// A hero's soldiers (the hero window's army icon): SoldierInfoWindow shows his soldier type at the level his stars give
+        /// (star + 1) and the next level, from SoldierConfig
+        /// </summary>
+        [Fact]
+        public void AHerosSoldierInfoShowsItsLevelAndTheNext()
+        {
+            NewRole();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Play.Until("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Play.Do("click HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Play.Until("HeroWindow_Card/Root/Info/Army");
+            Play.Do("click HeroWindow_Card/Root/Info/Army");
+            RoleData hero = (RoleData)Play.Until("SoldierInfoWindow").GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs[0];
+            string soldier = GameUtils.SoldierTypeToName(hero.baseConfig.commanderType);
+            Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 1), Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Name"));
+            Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 2), Play.Text("SoldierInfoWindow/Army/Grid/NewArmy/Txt_Name"));
+            Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
