@@ -34,6 +34,11 @@ public partial class Account
     public List<long> TreasureRecord = new List<long>();
     public List<long> Fetters = new List<long>();
     public Dictionary<long, Lottery> Lotteries = new Dictionary<long, Lottery>();
+    /// <summary>
+    /// 限时招募的积分与领过的积分奖励档
+    /// </summary>
+    public int RecruitScore;
+    public List<long> RecruitScoreTaken = new List<long>();
 }
 
 public partial class GameWorld
@@ -357,12 +362,12 @@ public partial class GameWorld
     ErlType LotteryExecute(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id"));
+        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id")) ?? RecruitLotteryConfig(Text(req, "id"));
         if (config == null)
         {
             throw new RefusedException("input_error");
         }
-        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "3" && config["type"] != "4" && config["type"] != "6")
+        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "3" && config["type"] != "4" && config["type"] != "5" && config["type"] != "6")
         {
             throw new RefusedException("input_error");
         }
@@ -382,6 +387,10 @@ public partial class GameWorld
         else if (choose == 4)
         {
             TakeGoods(a, long.Parse(config["itemId"]), 1);
+        }
+        else if (config["type"] == ((int)LotteryType.TimeLimitLottery).ToString())
+        {
+            TakeGoods(a, RecruitToken, RecruitStages[choose - 1][1]);
         }
         else
         {
@@ -423,8 +432,79 @@ public partial class GameWorld
         {
             l.SumTenTimes++;
         }
+        if (config["type"] == ((int)LotteryType.TimeLimitLottery).ToString())
+        {
+            a.RecruitScore += RecruitStages[choose - 1][2];
+        }
         PushNewFetters(s, a);
         return treasure ? Array(Array(new ErlString("treasure"), new ErlArray(treasures.ConvertAll(TreasureInfo).ToArray()))) : Array(CardAward(cards));
+    }
+
+    /// <summary>
+    /// 限时招募(活动 active_ld)：主推的武将、免费次数与其冷却秒数、招募令(ItemConfig)；各档(choose 1 免费、2 一次、3 十次) [次数, 花的招募令, 得的积分]；
+    /// 排名奖励 [名次起, 止, 道具或资源id, 数量]；积分奖励 [档, 要的积分, 道具或资源id, 数量]
+    /// </summary>
+    const long RecruitHero = 10101, RecruitToken = 5030;
+    const int RecruitFreeTime = 1, RecruitCold = 86400;
+    static readonly int[][] RecruitStages = { new[] { 1, 0, 10 }, new[] { 1, 1, 10 }, new[] { 10, 9, 100 } };
+    static readonly long[][] RecruitRankAwards = { new long[] { 1, 1, 90101, 500 }, new long[] { 2, 3, 90101, 300 }, new long[] { 4, 10, 90101, 100 } };
+    static readonly long[][] RecruitScoreAwards = { new long[] { 1, 10, 90005, 1000 }, new long[] { 2, 50, 90101, 50 }, new long[] { 3, 100, 20101, 5 } };
+
+    /// <summary>
+    /// 限时招募活动 sid 的抽奖，写成 LotteryConfig 一行的样子（类型 5 TimeLimitLottery，花招募令）；不是限时招募时为 null
+    /// </summary>
+    static Dictionary<string, string> RecruitLotteryConfig(string sid)
+    {
+        if (!ServerActives().Exists(row => row["id"] == sid && row["ScripeType"] == "active_ld"))
+        {
+            return null;
+        }
+        return new Dictionary<string, string> { { "id", sid }, { "type", ((int)LotteryType.TimeLimitLottery).ToString() }, { "freeTime", RecruitFreeTime.ToString() },
+            { "cd", RecruitCold.ToString() } };
+    }
+
+    /// <summary>
+    /// 限时招募：[[基本信息, [[主推武将, 免费次数, 冷却, 各档[次数, 花费(奖励格式2，mail_ 的只给客户端看), 积分]], 排名奖励[起, 止, [奖励(格式1)]], 积分奖励[档, 积分, [奖励(格式1)]]]],
+    /// 玩家的[[积分, [领过的档]], [0, 今日次数, 剩余免费次数, 距下次免费秒数, 总次数, 十连次数]]]
+    /// </summary>
+    [ActiveDetail("active_ld")]
+    ErlType RecruitActive(Account a, Dictionary<string, string> row)
+    {
+        Lottery l = LotteryOf(a, RecruitLotteryConfig(row["id"]));
+        ErlType lottery = Array(Str(RecruitHero), new ErlInt(RecruitFreeTime), new ErlInt(RecruitCold), new ErlArray(System.Array.ConvertAll(RecruitStages, stage =>
+            (ErlType)Array(new ErlInt(stage[0]), stage[1] == 0 ? Array() : Array(Array(new ErlString("mail_goods"), Str(RecruitToken), new ErlInt(stage[1]))), new ErlInt(stage[2])))));
+        ErlType rankAwards = new ErlArray(System.Array.ConvertAll(RecruitRankAwards, v => (ErlType)Array(new ErlInt((int)v[0]), new ErlInt((int)v[1]), Array(AwardPreview(v[2], v[3])))));
+        ErlType scoreAwards = new ErlArray(System.Array.ConvertAll(RecruitScoreAwards, v => (ErlType)Array(new ErlInt((int)v[0]), new ErlInt((int)v[1]), Array(AwardPreview(v[2], v[3])))));
+        ErlType times = Array(new ErlInt(0), new ErlInt(l.TodayTime), new ErlInt(l.FreeTime), new ErlInt((int)Math.Max(0, l.NextFree - Now())), new ErlInt(l.SumTime), new ErlInt(l.SumTenTimes));
+        return Array(Array(ActiveInfo(row), Array(lottery, rankAwards, scoreAwards)),
+            Array(Array(new ErlInt(a.RecruitScore), new ErlArray(a.RecruitScoreTaken.ConvertAll(n => Str(n)).ToArray())), times));
+    }
+
+    /// <summary>
+    /// 限时招募的排行(get_rank 的 type 为活动 sid)：有积分的角色按积分，行 [uid, 名字, 军团 uid, 军团名, 积分, 国家]
+    /// </summary>
+    ErlType RecruitRanking(Account a, ErlKVMessage req)
+    {
+        List<Account> roles = new List<Account>(accounts.Values).FindAll(r => r.HasRole && r.RecruitScore > 0);
+        roles.Sort((x, y) => x.Uid.CompareTo(y.Uid));
+        return Ranking(roles, r => r.RecruitScore, roles.Contains(a) ? a : null, req, r => Array(Str(r.Uid), Str(r.Name), Str(r.Guild == null ? "0" : r.Guild.Uid),
+            Str(r.Guild == null ? "" : r.Guild.Name), new ErlInt(r.RecruitScore), new ErlInt(r.Country)));
+    }
+
+    /// <summary>
+    /// 领活动的奖励：限时招募的积分奖励(sid 为档，积分够且未领过)；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/active_port/get")]
+    ErlType ActiveGet(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        long[] stage = System.Array.Find(RecruitScoreAwards, v => v[0] == Int(req, "sid"));
+        if (RecruitLotteryConfig(Text(req, "active_sid")) == null || stage == null || a.RecruitScore < stage[1] || a.RecruitScoreTaken.Contains(stage[0]))
+        {
+            throw new RefusedException("input_error");
+        }
+        a.RecruitScoreTaken.Add(stage[0]);
+        return Array(Award(a, stage[2], (int)stage[3]));
     }
 
     /// <summary>

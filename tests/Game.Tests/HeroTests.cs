@@ -164,6 +164,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALimitedTimeRecruitScoresAndRanksTheRecruiter()
+        {
+            Play.NewRole("hero_limited", "herolimited");
+            Click(Page + "UpMoveNode/RightTopView/Mask/activeBtns/Button10");
+            string view = Page + "LimitTimeRecruitView/";
+            Assert.Equal("我的排名：未上榜", Play.Text(view + "LeftPanel/Info1/Text"));
+            Click(view + "RightPanel/Panel1/Btn");
+            Assert.Equal("刘备", Play.Text(Page + "WineShopAwardWindow/Info/CardRoot/Card(Clone)/Info/Txt_Name"));
+            Ready(Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+            Play.Do("click " + Page + "WineShopAwardWindow/Info/Once/Btn_Cancel");
+            Play.Until(() => Play.Text(view + "LeftPanel/Info1/Text") == "我的排名：1", "no rank after the recruit");
+            Assert.Equal("我的积分：10", Play.Text(view + "LeftPanel/Info2/Text"));
+
+            // the ranking lists the recruiter with the score; the rank awards list their bands; the first score box gives its award
+            Click(view + "RightPanel/Panel2/ScrollList/Grid/0");
+            Assert.Equal("herolimited", Play.Text(Page + "LimitTimeRecruiteRankWindow/ScrollList/Grid/0/Name"));
+            Assert.Equal("10", Play.Text(Page + "LimitTimeRecruiteRankWindow/ScrollList/Grid/0/Info"));
+            Click(Page + "LimitTimeRecruiteRankWindow/closeBtn");
+            Click(view + "RightPanel/Panel1/ScrollList/Grid/1");
+            Assert.Equal("2-3", Play.Text(Page + "LimitTimeRecruiteAwardCheckWindow/ScrollList/Grid/1/Index/Text"));
+            Click(Page + "LimitTimeRecruiteAwardCheckWindow/closeBtn");
+            Click(view + "BottonPanel/Grid/Item(Clone)");
+            Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+        }
+
+        [Fact]
         public void TenRecruitsWithoutEnoughGoldAreRefusedWithTheGamesMessage()
         {
             Play.NewRole("hero_poor", "heropoor");
@@ -291,7 +317,7 @@ namespace Game.Tests
             Play.NewRole("hero_risestar", "herorisestar");
             Click(Page + "TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
             Click(Page + "HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            Click(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/2/UnSelect");
+            Click(Shown(Page + "HeroWindow/HeroWindow_Info/RightPageTagPref/", "UnSelect/Text", "升星") + "UnSelect");
             string page = Page + "HeroWindow/HeroWindow_Info/HeroWindow_RiseStar/";
             Assert.Equal("Lv.2", Play.Text(page + "RiseStarIconRoot/nameRoot/now/Title/Text/lv"));
             Click(page + "BtnRiseStar");
