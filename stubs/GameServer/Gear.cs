@@ -408,14 +408,65 @@ public partial class GameWorld
     ErlType DrawMountEquipment(Account a, int first, int times)
     {
         List<Dictionary<string, string>> pool = Tables.Rows("Game/MountEquiptment/MountEquipConfig");
-        List<ErlType> drawn = new List<ErlType>();
+        List<long> drawn = new List<long>();
         for (int i = 0; i < times; i++)
         {
-            GearItem equipment = new GearItem { Sid = long.Parse(pool[(first + i) % pool.Count]["id"]), Uid = ++lastItemUid };
-            a.MountEquipment.Add(equipment);
-            drawn.Add(EquipInfo(equipment));
+            drawn.Add(long.Parse(pool[(first + i) % pool.Count]["id"]));
         }
-        return Array(new ErlString("mount_equipment"), new ErlArray(drawn.ToArray()));
+        return GiveMountEquipment(a, drawn);
+    }
+
+    /// <summary>
+    /// 给这些 sid 的坐骑装备各一件；返回奖励格式2的坐骑装备项 ["mount_equipment", [[sid, uid, 品质]]]
+    /// </summary>
+    ErlType GiveMountEquipment(Account a, List<long> sids)
+    {
+        List<ErlType> given = new List<ErlType>();
+        foreach (long sid in sids)
+        {
+            GearItem equipment = new GearItem { Sid = sid, Uid = ++lastItemUid };
+            a.MountEquipment.Add(equipment);
+            given.Add(EquipInfo(equipment));
+        }
+        return Array(new ErlString("mount_equipment"), new ErlArray(given.ToArray()));
+    }
+
+    /// <summary>
+    /// 坐骑建筑（马厩）的锻造队列，队列类型即建筑 sid（同客户端 MSGQueueType.MountForge）
+    /// </summary>
+    const int MountForgeQueue = 33601;
+
+    /// <summary>
+    /// 锻造坐骑装备 sid：花它合成表(CompoundConfig)的 CostPropArray，进锻造队列 CostTime 秒（一次只一件）；回复 [开始时间, 需时]
+    /// </summary>
+    [Request("/game/mount_port/forging")]
+    ErlType ForgeMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        if (QueueOf(a, MountForgeQueue, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error");
+        CityQueue queue = new CityQueue { Type = MountForgeQueue, Sid = long.Parse(config["id"]), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 锻造结束：type 0 到时，1 按剩余时间花元宝；得到那件坐骑装备。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/mount_port/forging_over")]
+    ErlType MountForgingOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = QueueOf(a, MountForgeQueue, long.Parse(Text(req, "sid")));
+        if (queue == null)
+        {
+            throw new RefusedException("queue_error");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        return Array(Array(GiveMountEquipment(a, new List<long> { queue.Sid })), new ErlInt(gold));
     }
 
     static int MountPart(GearItem equipment)

@@ -13,6 +13,7 @@ namespace Game.Tests
         const string Entangle = "FormationFetterWindow/Window#/Entangle/FormationFetterWindow_Entangle/";
         const string Smelt = "SmeltTreasureChildWindow/";
         const string MountGear = "HeroWindow_Mount/Equip/EquipList/";
+        const string Forge = "MountForgeWindow/MountEquipNode/";
         const string BackSlot = "FormationView/Panel/ShowFormationPanel/root/3/item(Clone)/";
         const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
         const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
@@ -220,6 +221,24 @@ namespace Game.Tests
             Play.Do("tap devel/10018");
             Click("MountShopView/Bottom/Mount_1/Info/1/Once/Button");
             Assert.Equal("马鞍", Play.Text("WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
+            Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        /// <summary>
+        /// The main page's Btn_MountShop opens the mount forge: a 马鞍 forged from five of a new role's ten 马铁 (CompoundConfig
+        /// 31001, ten seconds) is ended at once (the speed-up, free within the VIP's free time) and comes as a third 马鞍
+        /// </summary>
+        [Fact]
+        public void AMountGearIsForgedFromMaterials()
+        {
+            Play.NewRole("gear-forge", "锻造者");
+            Click("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MountShop");
+            Click(Forge + "LeftPanel/LeftPageTagPref/2/UnSelect");
+            Click(Forge + "LeftPanel/ScrollRect/Grid/0");
+            Assert.Equal("<color=#dbdbdb>马铁:5/10</color>", Play.Text(Forge + "RightPanel/DescRoot/DisplayPanel/Grid/1/ResName"));
+            Click(Forge + "RightPanel/ForgeBtn");
+            Click(Forge + "RightPanel/Forge/MoneyAccelerateBtn");
+            Assert.Equal("马鞍", Play.Text("GetAwardWindow/Window#/Sv/grid/31001/nameBG/Text"));
             Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
         }
 
