@@ -32,6 +32,10 @@ public partial class Account
     /// 坐骑装备：Wearer 为装着它的坐骑 uid（0 在背包），Level 为品质
     /// </summary>
     public List<GearItem> MountEquipment = new List<GearItem>();
+    /// <summary>
+    /// 黑市制造中的珍宝材料：Sid 为队列号，Area 为材料 sid，Pos 为个数（不进登录的队列数据：客户端的队列要带上材料）
+    /// </summary>
+    public List<CityQueue> TreasureMaterialQueues = new List<CityQueue>();
 
     public Dictionary<int, Garray> Garrays = new Dictionary<int, Garray>();
 
@@ -467,6 +471,63 @@ public partial class GameWorld
         }
         int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
         return Array(Array(GiveMountEquipment(a, new List<long> { queue.Sid })), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 黑市的珍宝材料队列，队列类型即建筑 sid（同客户端 MSGQueueType.TreasureMaterial）
+    /// </summary>
+    const int TreasureMaterialQueue = 33201;
+
+    /// <summary>
+    /// 黑市制造珍宝材料 msid num 个：type 0 花它合成表(CompoundConfig)的 CostPropArray（资源）乘以 num，进第 qid 个队列 CostTime×num 秒；
+    /// 1 资源与时间都折成元宝（同客户端的即刻生成，时间按城里加速的折算），即刻得到。回复 [开始时间, 需时, 奖励]
+    /// </summary>
+    [Request("/game/building_port/black_market")]
+    ErlType MakeTreasureMaterial(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = Tables.Row("Game/CompoundConfig", Text(req, "msid"));
+        int num = Int(req, "num");
+        if (config == null || num <= 0 || num > int.Parse(config["onceNumLimit"]))
+        {
+            throw new RefusedException("input_error");
+        }
+        CityQueue queue = new CityQueue { Type = TreasureMaterialQueue, Sid = Int(req, "qid"), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) * num, Area = long.Parse(config["id"]), Pos = num };
+        if (Int(req, "type") == 0 && a.TreasureMaterialQueues.Exists(q => q.Sid == queue.Sid))
+        {
+            throw new RefusedException("queue_full");
+        }
+        if (Int(req, "type") != 0)
+        {
+            Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, GoldFor(queue.Need) } });
+            return Array(new ErlInt(queue.Start), new ErlInt(0), Array(Award(a, queue.Area, num)));
+        }
+        List<long[]> cost = new List<long[]>();
+        foreach (string row in config["CostPropArray"].Split('|'))
+        {
+            string[] sidCount = row.Split('+');
+            cost.Add(new long[] { long.Parse(sidCount[0]), long.Parse(sidCount[1]) * num });
+        }
+        Pay(a, cost);
+        a.TreasureMaterialQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need), Array());
+    }
+
+    /// <summary>
+    /// 黑市第 qid 个队列结束：type 0 到时，1 按剩余时间花元宝（VIP 免费加速时间内免费）；得到材料。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/building_port/black_market_over")]
+    ErlType TreasureMaterialOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = a.TreasureMaterialQueues.Find(q => q.Sid == Int(req, "qid"));
+        if (queue == null)
+        {
+            throw new RefusedException("queue_error");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        a.TreasureMaterialQueues.Remove(queue);
+        return Array(Array(Award(a, queue.Area, queue.Pos)), new ErlInt(gold));
     }
 
     static int MountPart(GearItem equipment)

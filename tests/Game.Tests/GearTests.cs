@@ -242,6 +242,26 @@ namespace Game.Tests
             Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
         }
 
+        /// <summary>
+        /// The black market's ring (devel/10014, Btn5) opens the treasure materials: ten 玄铁 (CompoundConfig 32001: 100 wood and
+        /// 100 stone each, 30 seconds each) take a five-minute queue, which the speed-up ends; the ten 玄铁 come
+        /// </summary>
+        [Fact]
+        public void TreasureMaterialsAreMadeInTheBlackMarket()
+        {
+            Play.NewRole("gear-material", "黑市者");
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10014");
+            Click("BuildingFunctionCircle/BtnS/Btn5");
+            Click("TreasureMaterialWindow/CostPanel/Btn1");
+            Assert.StartsWith("00:0", Play.Text("TreasureMaterialWindow/CostPanel/Slider2/Timer"));
+
+            Click("TreasureMaterialWindow/CostPanel/Btn2");
+            Click("PopWindow/Confirm/Op/Btn_Sure");
+            Assert.Equal("10", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
+            Assert.Equal(10, BagManager.Inst.GetItemDataCountBySid(32001));
+        }
+
         static void OpenTheFirstHerosMountPage()
         {
             Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
