@@ -247,6 +247,44 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 铁匠铺分解背包里的装备（uids 以逗号分隔）：退回各级强化花的银两（EquipStrengthConfig 的 Money），得到 EquipConfig 的 resolveItem（碎片 id+数量），
+    /// 同客户端 EquipData.Resolve；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/resolve_port/resolve_equipment")]
+    ErlType ResolveEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<GearItem> items = new List<GearItem>();
+        foreach (string uid in Text(req, "uids").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+        {
+            GearItem item = Find(a.Equipment, uid, e => e.Uid);
+            if (item.Wearer != 0)
+            {
+                throw new RefusedException("equipment_used");
+            }
+            items.Add(item);
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (GearItem item in items)
+        {
+            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
+            int money = 0;
+            for (int level = 0; level < item.Level; level++)
+            {
+                money += int.Parse(costs[level]);
+            }
+            if (money > 0)
+            {
+                awards.Add(Award(a, (long)ResType.Res_Money, money));
+            }
+            string[] part = Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["resolveItem"].Split('+');
+            awards.Add(Award(a, long.Parse(part[0]), int.Parse(part[1])));
+            a.Equipment.Remove(item);
+        }
+        return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
     /// 武将穿上装备（同部位原来的回背包）；回复 ok
     /// </summary>
     [Request("/game/equipment/put_equipment")]

@@ -217,8 +217,7 @@ namespace Game.Tests
         public void TheMountShopDrawsMountGear()
         {
             Play.NewRole("gear-mountshop", "马市者");
-            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
-            Play.Do("tap devel/10018");
+            TapBuilding(10018);
             Click("MountShopView/Bottom/Mount_1/Info/1/Once/Button");
             Assert.Equal("马鞍", Play.Text("WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
             Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
@@ -250,8 +249,7 @@ namespace Game.Tests
         public void TreasureMaterialsAreMadeInTheBlackMarket()
         {
             Play.NewRole("gear-material", "黑市者");
-            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
-            Play.Do("tap devel/10014");
+            TapBuilding(10014);
             Click("BuildingFunctionCircle/BtnS/Btn5");
             Click("TreasureMaterialWindow/CostPanel/Btn1");
             Assert.StartsWith("00:0", Play.Text("TreasureMaterialWindow/CostPanel/Slider2/Timer"));
@@ -260,6 +258,33 @@ namespace Game.Tests
             Click("PopWindow/Confirm/Op/Btn_Sure");
             Assert.Equal("10", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
             Assert.Equal(10, BagManager.Inst.GetItemDataCountBySid(32001));
+        }
+
+        /// <summary>
+        /// The smithy (devel/10013) opens the artifice; its equipment page (tab 2) picks the bag's 青龙刀 by itself (blue, a
+        /// quality the page takes), and resolving it gives its five 青龙刀碎片 (EquipConfig's resolveItem)
+        /// </summary>
+        [Fact]
+        public void AnEquipmentIsResolvedInTheSmithy()
+        {
+            Play.NewRole("gear-resolve", "分解者");
+            TapBuilding(10013);
+            Click("ArtificeView/BtnRoot/Sv/Panel/2");
+            Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Auto");
+            Assert.Equal("青龙刀", Play.Text("ArtificeView/ResolveEquipmentPanel/left/Root/0/root/RoleItemNew/nameBG/Text"));
+            Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Sure");
+            Play.Until("GetAwardWindow/Window#/Sv/grid/21001", 15);
+            Assert.Equal("青龙刀碎片", Play.Text("GetAwardWindow/Window#/Sv/grid/21001/nameBG/Text"));
+            Assert.Empty(BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList);
+        }
+
+        /// <summary>
+        /// A tap on a building of the city once the camera has stopped (the city takes no touch while it moves)
+        /// </summary>
+        static void TapBuilding(long area)
+        {
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/" + area);
         }
 
         static void OpenTheFirstHerosMountPage()
