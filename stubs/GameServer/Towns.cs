@@ -243,4 +243,143 @@ public partial class GameWorld
         }
         return Number(sid);
     }
+
+    /// <summary>
+    /// An explore's events come one each ExploreEventSeconds while the army explores; each finds ExploreFind of the resource that its
+    /// ExploreEventConfig row's type names (judgement: the table has no column for the amount)
+    /// </summary>
+    const int ExploreEventSeconds = 5, ExploreFind = 100;
+
+    /// <summary>
+    /// The events of an exploring army until the time given: [event row, time]
+    /// </summary>
+    static List<KeyValuePair<Dictionary<string, string>, int>> ExploreEvents(Army army, int until)
+    {
+        List<Dictionary<string, string>> rows = Tables.Rows("Game/Map/ExploreEventConfig");
+        List<KeyValuePair<Dictionary<string, string>, int>> events = new List<KeyValuePair<Dictionary<string, string>, int>>();
+        for (int k = 1; army.State == FormationServerState.Map_Explore1 && army.Start + k * ExploreEventSeconds <= Math.Min(until, army.End); k++)
+        {
+            events.Add(new KeyValuePair<Dictionary<string, string>, int>(rows[(k - 1) % rows.Count], army.Start + k * ExploreEventSeconds));
+        }
+        return events;
+    }
+
+    /// <summary>
+    /// An exploring army turns home at the time given with what its events found
+    /// </summary>
+    void ExploreGoBack(Session s, Account a, Army army, int at)
+    {
+        List<KeyValuePair<Dictionary<string, string>, int>> events = ExploreEvents(army, at);
+        army.Bear = events.Count * ExploreFind;
+        army.Carries = events.Count == 0 ? ResType.Res_Forage : (ResType)int.Parse(events[0].Key["type"]);
+        army.State = FormationServerState.Map_Explore_GoBack1;
+        Leg(s, a, army, at, MarchSeconds(army.From, army.To));
+    }
+
+    /// <summary>
+    /// The point of a town (its UVCoord, as MapUtils.UVToInt)
+    /// </summary>
+    static int TownPoint(long sid)
+    {
+        string[] uv = Tables.Row("Game/Map/MapAreaTownConfig", sid.ToString())["UVCoord"].Split('+');
+        return MapUtils.UVToInt(int.Parse(uv[0]), int.Parse(uv[1]));
+    }
+
+    /// <summary>
+    /// An army (formation gid) marches to explore a town that the role's guild holds
+    /// </summary>
+    [Request("/game/fight/marching_explore")]
+    ErlType MarchToExplore(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        long town = HeldTown(a, Text(req, "sid"));
+        March(s, a, Int(req, "gid"), TownPoint(town), FormationServerState.Map_Explore_March, MapInfoType.mapcity, town);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// The armies exploring a town: [army]
+    /// </summary>
+    [Request("/game/town_port/get_explore_roles")]
+    ErlType TownExplorers(Session s, ErlKVMessage req)
+    {
+        AdvanceArmies(s, Role(s));
+        long town = Number(req, "sid");
+        List<ErlType> list = new List<ErlType>();
+        foreach (Account a in accounts.Values)
+        {
+            foreach (Army army in a.Armies.Values)
+            {
+                if (army.State == FormationServerState.Map_Explore1 && army.ResSid == town)
+                {
+                    list.Add(ArmyInfo(a, army));
+                }
+            }
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
+    /// The role's army exploring the town: refused when there is none
+    /// </summary>
+    static Army Explorer(Account a, ErlKVMessage req)
+    {
+        Army army;
+        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != FormationServerState.Map_Explore1 || army.ResSid != Number(req, "sid"))
+        {
+            throw new RefusedException("army_not_explore");
+        }
+        return army;
+    }
+
+    /// <summary>
+    /// The client's explore timer: how many events the army has had
+    /// </summary>
+    [Request("/game/town_port/explore_event")]
+    ErlType ExploreEventCount(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        return new ErlInt(ExploreEvents(Explorer(a, req), (int)Now()).Count);
+    }
+
+    /// <summary>
+    /// An explore's details: [events from the index (1 the first): {event sid, time, won, [info], cost, award, exp}, the town's explorers, cost, found so far]
+    /// </summary>
+    [Request("/game/town_port/explore_check")]
+    ErlType ExploreCheck(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        Army army = Explorer(a, req);
+        List<KeyValuePair<Dictionary<string, string>, int>> events = ExploreEvents(army, (int)Now());
+        List<ErlType> list = new List<ErlType>();
+        for (int i = Math.Max(1, Int(req, "index")) - 1; i < events.Count; i++)
+        {
+            ResType found = (ResType)int.Parse(events[i].Key["type"]);
+            list.Add(Array(Str(events[i].Key["id"]), new ErlInt(events[i].Value - army.Start), new ErlInt(1), Array(), Array(),
+                Array(Array(new ErlString(awardNames[found]), new ErlInt(ExploreFind), new ErlInt(ResourceOf(a, (long)found)))), new ErlInt(0)));
+        }
+        ErlArray award = events.Count == 0 ? Array() : Array(Array(new ErlString(awardNames[(ResType)int.Parse(events[0].Key["type"])]), new ErlInt(events.Count * ExploreFind),
+            new ErlInt(ResourceOf(a, long.Parse(events[0].Key["type"])))));
+        return Array(new ErlArray(list.ToArray()), TownExplorers(s, req), Array(), award);
+    }
+
+    /// <summary>
+    /// An army defending a town's gate is called back home
+    /// </summary>
+    [Request("/game/fight/town_recall")]
+    ErlType RecallFromTown(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        Army army;
+        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != FormationServerState.Mapcity_Defense || army.To != Int(req, "point"))
+        {
+            throw new RefusedException("army_not_defense");
+        }
+        army.State = FormationServerState.Map_City_GoBack;
+        Leg(s, a, army, (int)Now(), MarchSeconds(army.From, army.To));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
 }

@@ -44,7 +44,11 @@ public class Army
     /// </summary>
     public MapInfoType EndType = MapInfoType.resource;
     public long ResSid;
+    /// <summary>
+    /// What the army brings home, and of which resource
+    /// </summary>
     public int Bear;
+    public ResType Carries;
     public int SpeedUps;
 }
 
@@ -178,15 +182,17 @@ public partial class GameWorld
                 army.State = FormationServerState.Mapcity_Defense;
                 Leg(s, a, army, army.End, -1);
                 break;
+            case FormationServerState.Map_Explore_March:
+                army.State = FormationServerState.Map_Explore1;
+                Leg(s, a, army, army.End, int.Parse(Tables.Row("Game/Map/MapAreaTownConfig", army.ResSid.ToString())["exploreMaxTime"]));
+                break;
+            case FormationServerState.Map_Explore1:
+                ExploreGoBack(s, a, army, army.End);
+                break;
             default:
                 a.Armies.Remove(army.Gid);
-                ErlArray award = Array();
-                if (army.State == FormationServerState.Collect_GoBack)
-                {
-                    award = Array(AddResource(a, (ResType)int.Parse(Output(army.ResSid, out amount)[0]), army.Bear));
-                }
                 army.State = FormationServerState.Idle;
-                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), award));
+                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), army.Bear > 0 ? Array(AddResource(a, army.Carries, army.Bear)) : Array()));
                 break;
         }
     }
@@ -227,6 +233,8 @@ public partial class GameWorld
     {
         army.State = FormationServerState.Collect_GoBack;
         army.Bear = bear;
+        int amount;
+        army.Carries = (ResType)int.Parse(Output(army.ResSid, out amount)[0]);
         Leg(s, a, army, start, MarchSeconds(army.From, army.To));
     }
 
@@ -294,9 +302,10 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The client's timer for an army ran out: the army moves on if its time has come
+    /// The client's timer for an army ran out (town_goback: one coming home from a town): the army moves on if its time has come
     /// </summary>
     [Request("/game/fight/arrive")]
+    [Request("/game/fight/town_goback")]
     ErlType ArmyArrive(Session s, ErlKVMessage req)
     {
         Text(req, "point");
@@ -313,7 +322,12 @@ public partial class GameWorld
         Account a = Role(s);
         AdvanceArmies(s, a);
         Army army;
-        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != FormationServerState.Collect)
+        if (a.Armies.TryGetValue(Int(req, "aid"), out army) && army.State == FormationServerState.Map_Explore1)
+        {
+            ExploreGoBack(s, a, army, (int)Now());
+            return new ErlAtom(ErlKVMessage.REPLY_OK);
+        }
+        if (army == null || army.State != FormationServerState.Collect)
         {
             throw new RefusedException("army_not_collect");
         }
@@ -503,16 +517,6 @@ public partial class GameWorld
         townHolders.TryGetValue(sid, out g);
         return Array(Str(sid), Array(new ErlInt((int)MapInfoType.mapcity), new ErlInt(g == null ? 0 : g.President.Country), Str(g == null ? "" : g.Uid), new ErlInt(g == null ? 0 : g.Banner),
             TownState(sid), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
-    }
-
-    /// <summary>
-    /// The armies exploring a town: [army] (the marches here go to resource points only, so none)
-    /// </summary>
-    [Request("/game/town_port/get_explore_roles")]
-    ErlType TownExplorers(Session s, ErlKVMessage req)
-    {
-        Text(req, "sid");
-        return Array();
     }
 
     [Request("/game/town_port/get_donate_num")]

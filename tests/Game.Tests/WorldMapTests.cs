@@ -9,18 +9,18 @@ namespace Game.Tests
     /// </summary>
     public class WorldMapTests
     {
-        const string Map = "MapViewPage/";
-        const string PopContent = "PopWindow/Confirm/Lbl_Content";
-        const string Menu = "FunctionCircle/BtnS/";
-        const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
-        const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
+        internal const string Map = "MapViewPage/";
+        internal const string PopContent = "PopWindow/Confirm/Lbl_Content";
+        internal const string Menu = "FunctionCircle/BtnS/";
+        internal const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
+        internal const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
 
         static int roles;
 
         /// <summary>
         /// The resource the client counts for the role (PlayerModel is internal to the game's assembly)
         /// </summary>
-        static int Have(ResType type)
+        internal static int Have(ResType type)
         {
             System.Type model = typeof(Main).Assembly.GetType("PlayerModel");
             object inst = model.GetProperty("Inst").GetValue(null);
@@ -30,7 +30,7 @@ namespace Game.Tests
         /// <summary>
         /// The message of the pop-up window, once it shows one
         /// </summary>
-        static string PopMessage()
+        internal static string PopMessage()
         {
             Text content = Play.Until(PopContent).GetComponent<Text>();
             Play.Until(() => content.text != "", "no message");
@@ -40,12 +40,12 @@ namespace Game.Tests
         /// <summary>
         /// A new role on the world map, reached from the main page's map button (after the clicks given on the main page), once the map is drawn
         /// </summary>
-        static void OnTheMap(params string[] clicksOnTheMainPage)
+        internal static void OnTheMap(params string[] clicksOnTheMainPage)
         {
             OnTheMap(null, clicksOnTheMainPage);
         }
 
-        static void OnTheMap(System.Action first, params string[] clicksOnTheMainPage)
+        internal static void OnTheMap(System.Action first, params string[] clicksOnTheMainPage)
         {
             NewRole();
             first?.Invoke();
@@ -62,7 +62,7 @@ namespace Game.Tests
         /// <summary>
         /// A new account's role (in the country given) on the main page: its account's name
         /// </summary>
-        static string NewRole(int country = 2)
+        internal static string NewRole(int country = 2)
         {
             string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
             foreach (char c in id)
@@ -77,7 +77,7 @@ namespace Game.Tests
         /// A new role on the world map with an army: (after what first does on the main page) soldiers recruited in the barracks (by its idle
         /// bubble on the main page), the first hero put in formation 1
         /// </summary>
-        static void OnTheMapWithAnArmy(System.Action first)
+        internal static void OnTheMapWithAnArmy(System.Action first)
         {
             OnTheMap(() =>
             {
@@ -98,7 +98,7 @@ namespace Game.Tests
         /// The menu of the tile (u, v), as a player brings it up: the coordinates typed in the top bar, the locate button (the tile flashes a
         /// moment), then a tap on the map where its camera looks; its buttons show under BtnS, a town's, a building's ... under BtnS2
         /// </summary>
-        static void TapTile(int u, int v, string buttons = "BtnS/")
+        internal static void TapTile(int u, int v, string buttons = "BtnS/")
         {
             Play.Do("input " + Map + "MapTopUIPanel/InputX " + u, "input " + Map + "MapTopUIPanel/InputY " + v, "click " + Map + "MapTopUIPanel/locateBtn", "wait 90");
             Play.Do("tap TileMap2DView45R/CameraPos#");
@@ -109,7 +109,7 @@ namespace Game.Tests
         /// <summary>
         /// The resource point just above the role's city: its menu (查看, 采集)
         /// </summary>
-        static MapResourseConfig TapTheResourcePointAboveTheCity()
+        internal static MapResourseConfig TapTheResourcePointAboveTheCity()
         {
             TapTile(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1);
             Assert.Equal("采集", Play.Text(Menu + "1/Writing"));
@@ -192,63 +192,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The town 洛阳 (6,2), sid 4, and its tile's point
-        /// </summary>
-        const long Town = 4;
-        const int TownPoint = 2 * 1000 + 6;
-
-        /// <summary>
-        /// A new role makes a guild (of the name given); its army marches on 洛阳 from the town's menu (its attack item) and takes it for the guild
-        /// </summary>
-        static void TheGuildTakesTheTown(string guild)
-        {
-            OnTheMapWithAnArmy(() => Screen.GuildCreated(guild));
-            TapTile(6, 2, "BtnS2/");
-            Play.Do("click FunctionCircle/BtnS2/1");
-            Play.Until(Go);
-            Play.Do("click " + Go);
-            Screen.Wait(() => MapTownModel.Inst.IsMineTown(Town), 20, "the town is not taken");
-        }
-
-        /// <summary>
-        /// The item of the tile's menu (town's, building's ... under BtnS2) that bears the function's name
-        /// </summary>
-        static void ClickMenuItem(PlayerMapFunc func)
-        {
-            string name = Lang.get("Map_Func_Name_" + (int)func);
-            Screen.Click(System.Array.Find(Screen.Until("FunctionCircle/BtnS2", "BtnS2").GetComponentsInChildren<Text>(), t => t.text == name).transform.parent);
-        }
-
-        /// <summary>
-        /// A new role in its guild's town 洛阳: the town taken, its menu's 进入城池 shows the town's page (MapTownView)
-        /// </summary>
-        static void InTheGuildsTown(string guild)
-        {
-            TheGuildTakesTheTown(guild);
-            TapTile(6, 2, "BtnS2/");
-            ClickMenuItem(PlayerMapFunc.JingRuChengChi);
-            Screen.Until("MapTownView/RightPanel/BtnPanel/Button2", "Button2");
-        }
-
-        /// <summary>
-        /// A guild's town and a donation to it: the town's page opens the donations, one is given, and the page counts it
-        /// </summary>
-        [Fact]
-        public void ADonationToTheGuildsTownIsCounted()
-        {
-            const long town = Town;
-            InTheGuildsTown("Towners");
-            Screen.Click(Screen.Until("MapTownView/RightPanel/BtnPanel/Button2", "Button2"));
-            int most = MapTownModel.Inst.TownDataS[town].GetCurrTownLvConfig().maxDonateTime;
-
-            Screen.Click(Screen.Until("DonationList/Grid/0/Btn1", "Btn1"));
-            Screen.Wait(() => ((MapTileTownData)MapModel.Inst.GetMapTileData(TownPoint)).CurrDonateNum == 1, 10, "the donation is not counted");
-            Screen.Click(Screen.Until("MapTownTaskWindow/Confirm/btn_close", "btn_close"));
-            Text left = Screen.Until("MapTownView/RightPanel/BtnPanel/Button2/Info", "Info").GetComponent<Text>();
-            Screen.Wait(() => System.Text.RegularExpressions.Regex.Match(left.text, "[0-9]+").Value == (most - 1).ToString(), 10, "the town's page does not count the donation: " + left.text);
-        }
-
-        /// <summary>
         /// A guild member's login asks the states of the guild's towns (SociatyData.InitMySociatyTown): it is answered, with no error shown
         /// </summary>
         [Fact]
@@ -302,35 +245,6 @@ namespace Game.Tests
             Play.Do("click " + Map + "MapCitySkinView/Button");
             Play.Until(() => ResSkinModel.Inst.mineCitySkinSid == 1002, "the skin is not worn");
             Assert.True(Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1/GrayPanel/UsingTag").activeInHierarchy);
-        }
-
-        /// <summary>
-        /// A town's tasks (its page's task button): both are taken, then shown on the map's top bar (Button8): the finished one gives its reward,
-        /// the other is given up
-        /// </summary>
-        [Fact]
-        public void ATownsTasksAreTakenRewardedAndGivenUp()
-        {
-            InTheGuildsTown("Taskers");
-            Play.Do("click " + Map + "MapTownView/RightPanel/BtnPanel/Button1");
-            Play.Until(Map + "MapTownTaskWindow/Confirm/TaskList/Grid/1");
-            Play.Do("click " + Map + "MapTownTaskWindow/Confirm/TaskList/Grid/0/BtnRoot/Btn1");
-            Play.Until(() => MapTownTaskModel.Inst.TodayGetTaskNum() == 1, "the first task is not taken");
-            Play.Do("click " + Map + "MapTownTaskWindow/Confirm/TaskList/Grid/1/BtnRoot/Btn1");
-            Play.Until(() => MapTownTaskModel.Inst.TodayGetTaskNum() == 2, "the second task is not taken");
-            Play.Do("click " + Map + "MapTownTaskWindow/Confirm/btn_close", "click " + Map + "MapTownView/closeBtn", "click " + Map + "MapTopUIPanel/activeBtns/Button8");
-
-            const string Check = Map + "TownTaskCheckWindow/Confirm/TaskList/Grid/0/";
-            // 安民 (2401: the lord at level 1) is finished, 练兵 (2402: level 5) is not
-            TaskSystemConfig finished = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<TaskSystemConfig>(2401);
-            Assert.Equal(finished.TaskName, Play.Text(Check + "TaskTitle/Writing"));
-            int forage = Have(ResType.Res_Forage);
-            Play.Do("click " + Check + "BtnRoot/Btn1");
-            Play.Until(() => Have(ResType.Res_Forage) == forage + finished.rewardArr[0][1], "the task's reward is not given");
-            Play.Until(() => Play.Text(Check + "TaskTitle/Writing") == "练兵", "the rewarded task stays listed");
-            Play.Do("click " + Check + "BtnRoot/Btn1");
-            Play.Do("click " + PopSure);
-            Play.Until(() => MapTownTaskModel.Inst.GetTaskList().Count == 0, "the task is not given up");
         }
     }
 }
