@@ -29,6 +29,10 @@ public partial class Account
     /// </summary>
     public int GuildHelpsGiven;
     /// <summary>
+    /// 邀请自己入团的军团
+    /// </summary>
+    public readonly List<Guild> GuildInvites = new List<Guild>();
+    /// <summary>
     /// 今日捐献次数，按资源类型
     /// </summary>
     public Dictionary<int, int> GuildDonations = new Dictionary<int, int>();
@@ -68,6 +72,20 @@ public partial class Guild
     /// 日志：[日志类型 (1 动态, 2 任务, 3 捐献, 4 城池, 5 其他), 客户端 SociatyData.ParseLog 读的一条]
     /// </summary>
     public readonly List<KeyValuePair<int, ErlArray>> Log = new List<KeyValuePair<int, ErlArray>>();
+    /// <summary>
+    /// 放弃中的城池：城池 sid -> [开始时间, 发起者的职位]
+    /// </summary>
+    public readonly Dictionary<long, int[]> Abandoning = new Dictionary<long, int[]>();
+    /// <summary>
+    /// 放弃城池的日子 (DateTime.Today.Ticks) 与当日放弃的个数
+    /// </summary>
+    public long AbandonDay;
+    public int AbandonedToday;
+
+    public int AbandonedOn(long day)
+    {
+        return AbandonDay == day ? AbandonedToday : 0;
+    }
 
     /// <summary>
     /// 记一条动态日志：[类型码, 各项..., 时间]
@@ -183,7 +201,7 @@ public partial class GameWorld
     {
         Guild g = a.Guild;
         return Array(Str(g == null ? "0" : g.Uid), Str(g == null ? "" : g.Name), Str(a.GuildQuitTime),
-            Array(Array(), Array()), new ErlInt(0), new ErlInt(a.GuildJoinAward));
+            Array(Array(), Array()), new ErlInt(g == null ? 0 : g.AbandonedOn(DateTime.Today.Ticks)), new ErlInt(a.GuildJoinAward));
     }
 
     /// <summary>
@@ -303,12 +321,77 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 邀请过自己的军团：这里没有邀请
+    /// 邀请过自己的军团：[uid, 名, 等级, 军旗]
     /// </summary>
     [Request("/game/corps/get_role_invite_list")]
     ErlType GuildInvites(Session s, ErlKVMessage req)
     {
-        Member(s);
+        return Each(Member(s).GuildInvites, InviteItem);
+    }
+
+    static ErlType InviteItem(Guild g)
+    {
+        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner));
+    }
+
+    /// <summary>
+    /// 可邀请的角色 (name 名字含它的，空为全部)：没有军团、未被本团邀请的角色，同申请者 [uid, 名, 等级, 坐标, 离线时间]，至多 20 个
+    /// </summary>
+    [Request("/game/corps/get_invite_role_list")]
+    ErlType GuildInviteRoles(Session s, ErlKVMessage req)
+    {
+        Guild g = MyGuild(s);
+        string name = Text(req, "name");
+        return Each(accounts.Values.Where(a => a.HasRole && a.Guild == null && !a.GuildInvites.Contains(g) && a.Name.Contains(name)).Take(20).ToList(), ApplyItem);
+    }
+
+    /// <summary>
+    /// 邀请入团 (ruids 逗号分隔)：成员以上的职位；没有军团的角色收到 corps_invite [uid, 名, 等级, 军旗]；回邀请到的 uid
+    /// </summary>
+    [Request("/game/corps/invite")]
+    ErlType GuildInvite(Session s, ErlKVMessage req)
+    {
+        Guild g = Officer(s, NormalPosition - 1).Guild;
+        List<ErlType> done = new List<ErlType>();
+        foreach (string uid in Text(req, "ruids").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            Account a = accounts.Values.FirstOrDefault(x => x.HasRole && x.Uid.ToString() == uid.Trim());
+            if (a != null && a.Guild == null && !a.GuildInvites.Contains(g))
+            {
+                a.GuildInvites.Add(g);
+                PushTo(a, "corps_invite", InviteItem(g));
+                done.Add(Str(a.Uid));
+            }
+        }
+        return new ErlArray(done.ToArray());
+    }
+
+    /// <summary>
+    /// 答复邀请 (cuid, type 1 加入 0 拒绝)：加入时成员收到 corps_agree_invite [军团uid, uid]；回交战城池 []
+    /// </summary>
+    [Request("/game/corps/check_invite")]
+    ErlType GuildCheckInvite(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = FindGuild(Text(req, "cuid"));
+        if (!a.GuildInvites.Remove(g))
+        {
+            throw new RefusedException("corps_not_invite");
+        }
+        if (Int(req, "type") == 1)
+        {
+            if (a.Guild != null)
+            {
+                throw new RefusedException("corps_have_corps");
+            }
+            if (g.Members.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["maxMember"]))
+            {
+                throw new RefusedException("corps_member_full");
+            }
+            a.GuildInvites.Clear();
+            PushToGuild(g, null, "corps_agree_invite", Array(Str(g.Uid), Str(a.Uid)));
+            Enter(g, a, NormalPosition);
+        }
         return Array();
     }
 
@@ -977,12 +1060,93 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 军团的城池（禁地）：军团还没有城池
+    /// 军团放弃中的城池：[[sid, 开始时间, 发起者职位]]
     /// </summary>
     [Request("/game/corps/get_corps_town")]
     ErlType GuildTowns(Session s, ErlKVMessage req)
     {
-        MyGuild(s);
+        return Each(MyGuild(s).Abandoning.ToList(), t => Array(Str(t.Key), new ErlInt(t.Value[0]), new ErlInt(t.Value[1])));
+    }
+
+    /// <summary>
+    /// 军团持有的城池 town_sid (团长、副团长)；放弃中的与否按 abandoning
+    /// </summary>
+    long HeldTown(Session s, ErlKVMessage req, bool abandoning)
+    {
+        Guild g = Officer(s, 1).Guild;
+        long sid = Int(req, "town_sid");
+        Guild holder;
+        if (!townHolders.TryGetValue(sid, out holder) || holder != g || g.Abandoning.ContainsKey(sid) != abandoning)
+        {
+            throw new RefusedException("town_error");
+        }
+        return sid;
+    }
+
+    /// <summary>
+    /// 放弃城池：本级每日可弃数 (DayGiveUpCityCount) 之内；GiveUpCityTime 秒后由客户端 abandon_town_assist 结束；
+    /// 成员收到 corps_abandoning_town [1, sid, 开始时间, 职位]
+    /// </summary>
+    [Request("/game/corps/abandon_town")]
+    ErlType GuildAbandonTown(Session s, ErlKVMessage req)
+    {
+        long sid = HeldTown(s, req, false);
+        Account a = Member(s);
+        Guild g = a.Guild;
+        if (g.AbandonedOn(DateTime.Today.Ticks) + g.Abandoning.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["DayGiveUpCityCount"]))
+        {
+            throw new RefusedException("corps_abandon_limit");
+        }
+        g.Abandoning[sid] = new[] { NowSeconds(), a.GuildPosition };
+        PushToGuild(g, null, "corps_abandoning_town", Array(new ErlInt(1), Str(sid), new ErlInt(NowSeconds()), new ErlInt(a.GuildPosition)));
+        return Array();
+    }
+
+    /// <summary>
+    /// 取消放弃：发起者的职位或更高；成员收到 corps_abandoning_town [2, sid]
+    /// </summary>
+    [Request("/game/corps/cancel_abandon_town")]
+    ErlType GuildCancelAbandonTown(Session s, ErlKVMessage req)
+    {
+        long sid = HeldTown(s, req, true);
+        Account a = Member(s);
+        if (a.GuildPosition > a.Guild.Abandoning[sid][1])
+        {
+            throw new RefusedException("corps_position_limit");
+        }
+        a.Guild.Abandoning.Remove(sid);
+        PushToGuild(a.Guild, null, "corps_abandoning_town", Array(new ErlInt(2), Str(sid)));
+        return Array();
+    }
+
+    /// <summary>
+    /// 放弃到时 (town_sid, corps_sid)：城池不再归军团，成员收到 corps_abandon_town [军团uid, sid, 0]，别的角色 town_change（无军团）
+    /// </summary>
+    [Request("/game/corps/abandon_town_assist")]
+    ErlType GuildAbandonTownOver(Session s, ErlKVMessage req)
+    {
+        Guild g = FindGuild(Text(req, "corps_sid"));
+        long sid = Int(req, "town_sid");
+        int[] abandoning;
+        if (!g.Abandoning.TryGetValue(sid, out abandoning) || NowSeconds() + 1 < abandoning[0] + int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["GiveUpCityTime"]))
+        {
+            throw new RefusedException("town_error");
+        }
+        g.Abandoning.Remove(sid);
+        townHolders.Remove(sid);
+        g.AbandonedToday = g.AbandonedOn(DateTime.Today.Ticks) + 1;
+        g.AbandonDay = DateTime.Today.Ticks;
+        foreach (Account other in accounts.Values)
+        {
+            if (g.Members.Contains(other))
+            {
+                PushTo(other, "corps_abandon_town", Array(Str(g.Uid), Str(sid), new ErlInt(0)));
+            }
+            else
+            {
+                PushTo(other, "town_change", Array(Str(sid), new ErlInt(0), Str(0), Str(""), new ErlInt(0), TownState(sid)));
+            }
+        }
         return Array();
     }
 

@@ -170,12 +170,13 @@ public partial class GameWorld
                 GoBack(s, a, army, army.End, amount);
                 break;
             case FormationServerState.Map_City_March:
+                // at its gate the army marches no more: the town that it takes is no longer fought over (TownState)
+                army.State = FormationServerState.Mapcity_Defense;
                 Guild holder;
                 if (a.Guild != null && (!townHolders.TryGetValue(army.ResSid, out holder) || holder != a.Guild))
                 {
                     TakeTown(army.ResSid, a.Guild);
                 }
-                army.State = FormationServerState.Mapcity_Defense;
                 Leg(s, a, army, army.End, -1);
                 break;
             default:

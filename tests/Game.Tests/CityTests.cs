@@ -36,7 +36,7 @@ namespace Game.Tests
         /// Waits in real time (30 frames a second), as the queues run on the server's clock; the frames that the commands
         /// run after them go faster than the clock, so the game's own time check sets the server time again first
         /// </summary>
-        static void Wait(Func<bool> done, string what)
+        internal static void Wait(Func<bool> done, string what)
         {
             SyncTime();
             DateTime end = DateTime.Now.AddSeconds(20);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -282,9 +283,11 @@ namespace Game.Tests
             Screen.Wait(() => SociatySystemModel.Inst.MySociatyData.Icon == flag % 100 + (flag / 100 + 1 >= 5 ? 1 : flag / 100 + 1) * 100);
             Assert.Equal("450", Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
 
-            // the ranking lists the guild, the log its head's joining, the head's row its contribution
+            // the ranking finds the guild by its name, the log lists its head's joining, the head's row its contribution
             Screen.Click(Screen.Until("SociatySystemView/BtnRank", "BtnRank"));
-            Assert.Contains("Ravens", Screen.Texts("SociatyRankWindow/Panel/ScrollList/Grid", "name"));
+            Screen.Input(Screen.Until("SociatyRankWindow/Panel/search/InputField", "InputField"), "Ravens");
+            Screen.Click(Screen.Until("SociatyRankWindow/Panel/search/Btn", "Btn"));
+            Screen.Wait(() => Screen.Texts("SociatyRankWindow/Panel/ScrollList/Grid", "name").SequenceEqual(new[] { "Ravens" }));
             Screen.Click(Screen.Until("SociatyRankWindow/closeBtn", "closeBtn"));
             Screen.Click(Screen.Until("SociatySystemView/BtnLog", "BtnLog"));
             Assert.Equal(new[] { Lang.get("SociatyData_2", "Chronicler") }, Screen.Texts("SociatyLogWindow/Window#/Panel/ScrollList/Panel", "name"));
@@ -395,6 +398,65 @@ namespace Game.Tests
             Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
             Screen.Wait(() => SociatyAllyModel.Instance.AllyState == SociatyAllyModel.EAllyState.Time);
             Screen.Wait(() => other.Pushes().Contains("ally_delete"));
+        }
+
+        [Fact]
+        public void TheHeadInvitesARoleWhoJoins()
+        {
+            Screen.Login("guild_inviter", "Inviter");
+            Screen.GuildCreated("Wrens");
+            OtherPlayer invitee = new OtherPlayer("guild_invitee", "Invitee", 1);
+
+            // the invitations' tab lists the roles with no guild; the one invited leaves the list
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 4);
+            Transform row = null;
+            Screen.Wait(() => (row = Screen.Until("Panel4/ScrollList/Grid", "Grid").Cast<Transform>().FirstOrDefault(r => r.gameObject.activeSelf && r.Find("name").GetComponent<Text>().text == "Invitee")) != null);
+            Screen.Click(row.Find("BtnInvite"));
+            Screen.Wait(() => invitee.Pushes().Contains("corps_invite"));
+            Screen.Wait(() => !Screen.Texts("Panel4/ScrollList/Grid", "name").Contains("Invitee"));
+
+            invitee.Send("/game/corps/check_invite", "cuid", SociatySystemModel.Inst.GetMySociatyUid(), "type", 1);
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 1);
+            Screen.Wait(() => Row("Invitee") != null);
+        }
+
+        [Fact]
+        public void AnInvitationIsAcceptedFromTheJoinWindow()
+        {
+            Screen.Login("guild_guest", "Guest");
+            OtherPlayer head = new OtherPlayer("guild_host", "Host", 1);
+            head.Send("/game/corps/create", "name", "Larks", "banner", 111);
+            ErlArray found = (ErlArray)head.Send("/game/corps/get_invite_role_list", "name", "Guest").getValue("msg");
+            head.Send("/game/corps/invite", "ruids", ((ErlArray)found.Value[0]).Value[0].getValueString());
+
+            Screen.OpenGuild();
+            Screen.Click(Screen.Until("JoinSociatyWindow/Grid/CheckInvatationBtn", "CheckInvatationBtn"));
+            Assert.Equal(new[] { "Larks" }, Screen.Texts("JoinSociatyWindow/Panel1/ScrollList/Grid", "name"));
+            Screen.Click(Screen.Until("Panel1/ScrollList/Grid/0/BtnAgree", "BtnAgree"));
+            Assert.Equal("Larks", Screen.Until("SociatyInfoWindow/Panel0", "Panel0").Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>().text);
+            Assert.Contains("corps_agree_invite", head.Pushes());
+        }
+
+        [Fact]
+        public void TheHeadAbandonsAGuildsTown()
+        {
+            const long town = 4;
+            Screen.Login("guild_lord", "Lord");
+            Screen.GuildCreated("Stags");
+            // a member's army takes 洛阳 (6,2) for the guild
+            NewMember("guild_taker", "Taker").Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
+            Screen.Wait(() => MapTownModel.Inst.IsMineTown(town), 20, "the town is not taken");
+
+            // the towns' tab: its second tag lists the guild's towns; the abandon button starts the guild level's GiveUpCityTime (a queue on the
+            // server's clock: waited in real time), at its end the town goes
+            Screen.ClickTag("SociatyInfoWindow/RightPageTagPref", 2);
+            Screen.ClickTag("SociatyInfoWindow/Panel2/RightPageTagPref", 1);
+            Assert.Equal(new[] { "洛阳" }, Screen.Texts("Panel2/ScrollList/Grid", "name"));
+            Screen.Click(Screen.Until("Panel2/ScrollList/Grid/0/FightType", "FightType"));
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => Screen.Texts("Panel2/ScrollList/Grid", "giveUpTimer")[0] != "");
+            CityTests.Wait(() => !MapTownModel.Inst.IsMineTown(town), "the town is not abandoned");
+            Screen.Wait(() => Screen.Texts("Panel2/ScrollList/Grid", "name").Count == 0);
         }
 
         [Fact]
