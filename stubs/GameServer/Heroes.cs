@@ -238,10 +238,21 @@ public partial class GameWorld
     ErlType Exchange(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Dictionary<string, string> compound = Tables.Row("Game/CompoundConfig", Text(req, "sid"));
+        Dictionary<string, string> compound = SpendCompound(a, Text(req, "sid"), "input_error");
+        List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
+        PushNewFetters(s, a);
+        return Array(CardAward(cards));
+    }
+
+    /// <summary>
+    /// 合成表(CompoundConfig)的 sid 行：花掉它 CostPropArray 的道具（不够时拒绝，一样不花），返回该行；没有该行时拒绝 missingCode
+    /// </summary>
+    Dictionary<string, string> SpendCompound(Account a, string sid, string missingCode)
+    {
+        Dictionary<string, string> compound = Tables.Row("Game/CompoundConfig", sid);
         if (compound == null)
         {
-            throw new RefusedException("input_error");
+            throw new RefusedException(missingCode);
         }
         string[] costs = compound["CostPropArray"].Split('|');
         foreach (string cost in costs)
@@ -258,9 +269,7 @@ public partial class GameWorld
             string[] sidCount = cost.Split('+');
             TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
         }
-        List<Card> cards = new List<Card> { AddCard(a, long.Parse(compound["id"])) };
-        PushNewFetters(s, a);
-        return Array(CardAward(cards));
+        return compound;
     }
 
     /// <summary>
@@ -318,7 +327,7 @@ public partial class GameWorld
         Lottery l;
         if (!a.Lotteries.TryGetValue(id, out l))
         {
-            l = new Lottery { FreeTime = int.Parse(config["freeTime"]) };
+            l = new Lottery { FreeTime = config.ContainsKey("freeTime") ? int.Parse(config["freeTime"]) : 0 }; // 坐骑商店(MountShopConfig)没有免费次数
             a.Lotteries.Add(id, l);
         }
         return l;
@@ -350,26 +359,26 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 招募武将：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝)，choose 为 1 免费、2 资源一次、
-    /// 3 资源十次、4 道具一次；抽到的武将依次取自武将表。回复奖励格式2的列表
+    /// 招募武将或寻宝：id 为 LotteryConfig 的 id(武将的抽奖：类型 1 铜钱、2 元宝、6 高级元宝；寻宝：3 铜钱、4 元宝；坐骑商店的抽奖为 MountShopConfig 的 id，
+    /// 抽到坐骑装备)，choose 为 1 免费、2 资源一次、3 资源十次、4 道具一次；抽到的武将依次取自武将表，宝物依次取自装备表的宝物(背包类型 treasure)。回复奖励格式2的列表
     /// </summary>
     [Request("/game/lucky_draw/execute")]
     ErlType LotteryExecute(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id"));
+        Dictionary<string, string> config = Tables.Row("Game/LotteryConfig", Text(req, "id")) ?? Tables.Row("Game/MountShopConfig", Text(req, "id"));
         if (config == null)
         {
             throw new RefusedException("input_error");
         }
-        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "6")
+        if (config["type"] != "1" && config["type"] != "2" && config["type"] != "3" && config["type"] != "4" && config["type"] != "6")
         {
             throw new RefusedException("input_error");
         }
         Lottery l = LotteryOf(a, config);
         int choose = Int(req, "choose");
         int times = choose == 3 ? 10 : 1;
-        bool coin = config["type"] == "1";
+        bool coin = config["type"] == "1" || config["type"] == "3";
         if (choose == 1)
         {
             if (l.FreeTime <= 0 || l.NextFree > Now())
@@ -399,20 +408,38 @@ public partial class GameWorld
                 a.Rmb -= cost;
             }
         }
-        List<Dictionary<string, string>> pool = Tables.Rows("Game/Role/RoleConfig");
-        List<Card> cards = new List<Card>();
-        for (int i = 0; i < times; i++)
-        {
-            cards.Add(AddCard(a, long.Parse(pool[(l.SumTime + i) % pool.Count]["id"])));
-        }
+        int first = l.SumTime;
         l.TodayTime += times;
         l.SumTime += times;
         if (times == 10)
         {
             l.SumTenTimes++;
         }
+        if (Tables.Row("Game/LotteryConfig", config["id"]) == null)
+        {
+            return Array(DrawMountEquipment(a, first, times));
+        }
+        bool treasure = config["type"] == "3" || config["type"] == "4";
+        List<Dictionary<string, string>> pool = treasure ? Tables.Rows("Game/Equipment/EquipConfig").FindAll(r => r["bagType"] == ((int)ItemBagType.treasure).ToString())
+            : Tables.Rows("Game/Role/RoleConfig");
+        List<Card> cards = new List<Card>();
+        List<GearItem> treasures = new List<GearItem>();
+        for (int i = 0; i < times; i++)
+        {
+            long sid = long.Parse(pool[(first + i) % pool.Count]["id"]);
+            if (treasure)
+            {
+                treasures.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+            }
+            else
+            {
+                cards.Add(AddCard(a, sid));
+            }
+        }
+        a.Treasures.AddRange(treasures);
         PushNewFetters(s, a);
-        return Array(CardAward(cards));
+        CountDailyTask(s, a, TaskSubType.TakeCardAchieveNum, times);
+        return treasure ? Array(Array(new ErlString("treasure"), new ErlArray(treasures.ConvertAll(TreasureInfo).ToArray()))) : Array(CardAward(cards));
     }
 
     /// <summary>

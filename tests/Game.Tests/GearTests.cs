@@ -11,6 +11,8 @@ namespace Game.Tests
         const string FormationButton = "TS_MainButtomView/DownMoveNode/Mask/node/formatBtn";
         const string Slot = "FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/";
         const string Entangle = "FormationFetterWindow/Window#/Entangle/FormationFetterWindow_Entangle/";
+        const string Smelt = "SmeltTreasureChildWindow/";
+        const string MountGear = "HeroWindow_Mount/Equip/EquipList/";
         const string BackSlot = "FormationView/Panel/ShowFormationPanel/root/3/item(Clone)/";
         const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
         const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
@@ -66,6 +68,23 @@ namespace Game.Tests
             Assert.Equal("黄忠", Play.Text(Entangle + "Self/nameBG/Text"));
             Assert.Equal("五虎上将", Play.Text(Entangle + "EntangleItem/VisibleView/Grid/Item(Clone)/Text"));
             Play.Until(Entangle + "ActivedLine/2/1");
+        }
+
+        /// <summary>
+        /// The armoury (FormationView's BtnEquip) lists the formation's hero; a new role has no weapons, so equipping all is
+        /// refused with the window's message
+        /// </summary>
+        [Fact]
+        public void TheArmouryRefusesWeaponsThatTheRoleHasNot()
+        {
+            Play.NewRole("gear-armoury", "武装者");
+            Click(FormationButton);
+            Click(Slot + "0");
+            Click("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Click("FormationView/BtnEquip");
+            Assert.Contains("关羽", Play.Text("ArmoryEquipWindow/Window#/Panel/grid/ArmoryEquipItem/nameBG/Text"));
+            Click("ArmoryEquipWindow/Window#/BtnOneKeyEquipment");
+            Play.UntilFloat(Lang.get("Tips_NotAvailabeWeapon"));
         }
 
         /// <summary>
@@ -129,9 +148,7 @@ namespace Game.Tests
         public void AMountPutOnAHeroShowsOnTheHero()
         {
             Play.NewRole("gear-mount", "骑马者");
-            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
-            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            OpenTheFirstHerosMountPage();
             Assert.Equal(Lang.get("HeroWindowMount_1"), Play.Text("HeroWindow_Mount/Equip/center/Text"));
 
             Click("HeroWindow_Mount/Equip/center/btnAdd");
@@ -148,9 +165,7 @@ namespace Game.Tests
         public void AMountFedExpBooksRisesALevel()
         {
             Play.NewRole("gear-mountexp", "喂马者");
-            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
-            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
-            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+            OpenTheFirstHerosMountPage();
             Click("HeroWindow_Mount/Equip/center/btnAdd");
             Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
             Play.Until(() => UnityEngine.GameObject.Find("MountWindow") == null, "MountWindow stays open");
@@ -167,6 +182,54 @@ namespace Game.Tests
             Assert.Equal("奔袭：坐骑行军速度提高10%", Play.Text("HeroWindow_Mount/Attr/Skill/desc"));
         }
 
+        /// <summary>
+        /// A new role's two 马鞍 (settings mountEquipment): after logging in again (the client learns a mount's rider from the
+        /// login data), one goes on the 赤兔马's first gear slot and comes off again
+        /// </summary>
+        [Fact]
+        public void MountGearGoesOnAndOffTheMount()
+        {
+            Play.NewRole("gear-saddle", "鞍马者");
+            OpenTheFirstHerosMountPage();
+            Click("HeroWindow_Mount/Equip/center/btnAdd");
+            Click("MountWindow/Panel/ReplaceEquip/Btn_replace");
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID gear-saddle", "click TS_LoginPage/LoginnButton");
+            OpenTheFirstHerosMountPage();
+
+            Click(MountGear + "1");
+            Click("MountEquipWindow/Panel/ReplaceEquip/Btn_replace");
+            Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") == null, "the gear is not on");
+            Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment));
+
+            Click(MountGear + "1");
+            Click("MountEquipWindow/Panel/CurEquip/Btn_Putoff");
+            Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") != null, "the gear is not off");
+            Assert.Equal(2, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        /// <summary>
+        /// The mount building (devel/10018) opens the mount shop; a copper draw (MountShopConfig 101) gives the first mount gear
+        /// of the table, a third 马鞍
+        /// </summary>
+        [Fact]
+        public void TheMountShopDrawsMountGear()
+        {
+            Play.NewRole("gear-mountshop", "马市者");
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10018");
+            Click("MountShopView/Bottom/Mount_1/Info/1/Once/Button");
+            Assert.Equal("马鞍", Play.Text("WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
+            Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        static void OpenTheFirstHerosMountPage()
+        {
+            Click("TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Click("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Click("HeroWindow/HeroWindow_Info/RightPageTagPref/4/UnSelect");
+        }
+
         [Fact]
         public void ATreasureWornShowsOnTheHero()
         {
@@ -178,6 +241,41 @@ namespace Game.Tests
             Click("TreasureWindow/Window#/Btn_Wear");
             Assert.Equal(Lang.get("Force", ""), Play.Text("HeroWindow_Treasure/DescRoot/Grid_Attr/propPrefab(Clone)/name"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
+        }
+
+        /// <summary>
+        /// Bag → treasure tab → 玉玺 → 精炼: a level costs 100, 200 ... of a new role's 1000 treasure coins (settings
+        /// treasureCoin, EquipStrengthConfig's TreasureCoin)
+        /// </summary>
+        [Fact]
+        public void ATreasureSmeltedFromTheBagRisesALevel()
+        {
+            Play.NewRole("gear-smelt", "精炼者");
+            Click(ShopTests.BagButton);
+            Click("BagWindow/RightPageTagPref/1/UnSelect");
+            Click("BagWindow/BagItemInfoPanel/BtnGrid/Btn2");
+            Assert.Equal("<color=#7fb05e>1000</color>/100", Play.Text(Smelt + "SmeltTreasureBtn/UpDescription/Name/Writing"));
+
+            Click(Smelt + "SmeltTreasureBtn");
+            Play.Until(() => Play.Text(Smelt + "LeftPanel/CurItem/bottonRightTextBG/Text") == "<color=#90D564>+1</color>", "the treasure is not smelted");
+            Assert.Equal("<color=#7fb05e>900</color>/200", Play.Text(Smelt + "SmeltTreasureBtn/UpDescription/Name/Writing"));
+        }
+
+        /// <summary>
+        /// A new role's ten 青龙刀碎片 (settings goods), on the bag's equipment parts page, compound into a second 青龙刀 (CompoundConfig 20001)
+        /// </summary>
+        [Fact]
+        public void TenPartsCompoundIntoAnEquipment()
+        {
+            Play.NewRole("gear-compound", "合成者");
+            Click(ShopTests.BagButton);
+            Click("BagWindow/RightPageTagPref/4/UnSelect");
+            Click("BagWindow/TopPageTagPref/1/UnSelect");
+            Click("BagWindow/ListPanel/ScrollList/Grid/0");
+            Assert.Equal("青龙刀碎片", Play.Text("BagWindow/BagItemInfoPanel/itemPos/nameBG/Text"));
+            Click("BagWindow/BagItemInfoPanel/BtnGrid/Btn2");
+            Assert.Equal("青龙刀", Play.Text("GetAwardWindow/Window#/Sv/grid/20001/nameBG/Text"));
+            Assert.Equal(2, BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList.Count);
         }
 
         /// <summary>
