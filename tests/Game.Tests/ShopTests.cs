@@ -24,6 +24,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnItemsIconTellsWhatItIsAndHowManyTheRoleHas()
+        {
+            string shop = OpenMarket("Looker1");
+            Buy(shop, 1);
+
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/5001");
+
+            string info = SocialPlay.Window("ItemInfoWindow") + "Panel/";
+            Assert.Equal("木箱", Play.Text(info + "NameBG/Name"));
+            Assert.Equal("拥有：1", Play.Text(info + "Count"));
+            Assert.Equal("木箱：打开得 1000 铜钱", Play.Text(info + "Desc"));
+        }
+
+        [Fact]
         public void BoxUsedFromTheBagGivesItsGoldAndLeavesTheBag()
         {
             string shop = OpenMarket("Opener1");
