@@ -38,6 +38,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEquipmentsDropSourceLeadsToTheCampaign()
+        {
+            SocialPlay.Enter("Seeker1");
+            string bag = SocialPlay.Open(BagButton, "BagWindow");
+            Play.Do("click " + bag + "RightPageTagPref/4/UnSelect");
+            Assert.Equal("青龙刀", Play.Text(bag + "BagItemInfoPanel/itemPos/nameBG/Text"));
+
+            Play.Do("click " + bag + "BagItemInfoPanel/BtnGrid/Btn1");
+            string row = SocialPlay.Window("DropSourceWindow") + "Scroll/Grid/Item(Clone)/root/";
+            Assert.Equal("征战各关卡获得", Play.Text(row + "Txt_Content"));
+            Play.Do("click " + row + "Btn_Go");
+
+            Play.Until(SocialPlay.Stage + "MainLayer/LevelView");
+        }
+
+        [Fact]
         public void BoxUsedFromTheBagGivesItsGoldAndLeavesTheBag()
         {
             string shop = OpenMarket("Opener1");
