@@ -22,7 +22,9 @@ namespace Launcher
     ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
     /// A few frames run at the start and after each command. The argument "teach" turns on the scene's teaching switch
-    /// (Main.IsShowTeach, a value that the scene sets; off without it): a role logging in goes through the tutorial.
+    /// (Main.IsShowTeach, a value that the scene sets; off without it): a role logging in goes through the tutorial. The argument
+    /// "recharge" turns on the scene's recharge switch (Main.IsOpenRecharge, likewise): the main page shows the first recharge,
+    /// month card and growth fund buttons; every payment still answers unpaid.
     /// </summary>
     public static class Program
     {
@@ -51,7 +53,7 @@ namespace Launcher
             reader.IsBackground = true;
             reader.Start();
 
-            StartScene(mainType, Array.IndexOf(args, "teach") >= 0);
+            StartScene(mainType, Array.IndexOf(args, "teach") >= 0, Array.IndexOf(args, "recharge") >= 0);
             EngineLoop.Run(FramesAfterCommand);
             Stopwatch clock = Stopwatch.StartNew();
             long frames = 0;
@@ -86,11 +88,12 @@ namespace Launcher
         /// <summary>
         /// The first scene: the platform SDK's object and the root "Main" with the game's Main component
         /// </summary>
-        public static void StartScene(Type mainType, bool teach = false)
+        public static void StartScene(Type mainType, bool teach = false, bool recharge = false)
         {
             new GameObject("AndroidSDKManager").AddComponent<SDKManager>();
             Component main = new GameObject("Main").AddComponent(mainType);
             mainType.GetField("IsShowTeach").SetValue(main, teach);
+            mainType.GetField("IsOpenRecharge").SetValue(main, recharge);
         }
 
         public static void Execute(string command)

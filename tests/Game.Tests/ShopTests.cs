@@ -146,6 +146,80 @@ namespace Game.Tests
             Assert.Equal("VIP0", Play.Text(SocialPlay.MainPage + "UpMoveNode/RoleView/vipBtn/Text"));
         }
 
+        [Fact]
+        public void TheRechargePagesOfTheMainPageAnswerEveryPaymentUnpaid()
+        {
+            EnterWithRecharge("Payer3", () =>
+            {
+                string buttons = "UpMoveNode/RightTopView/Mask/activeBtns/";
+                string first = SocialPlay.Open(buttons + "Btn_FirstRecharge", "FirstRechargeView");
+                Assert.Equal("张飞", Play.Text(first + "Role/Name/Txt_Name"));
+                Play.Do("click " + first + "Item/Btn_Recharge");
+                string vip = SocialPlay.Window("VIPView");
+                Play.Do("click " + vip + "Info/VipView_Info/Recharge/ScrollList/Grid/Item/Item(Clone)");
+                AnswersUnpaid();
+                Play.Do("click " + vip + "CloseBtn");
+
+                string month = SocialPlay.Open(buttons + "Btn_MonthCard", "MonthCardView");
+                Play.Do("click " + month + "1/Btn_Buy");
+                AnswersUnpaid();
+                Play.Do("click " + month + "closeBtn");
+
+                string gift = SocialPlay.Open(buttons + "Btn_LimitTimeGift", "LimitTimeGiftView") + "Window#/";
+                Assert.Equal("60", Play.Text(gift + "ImgBg/Img_Bg/Txt_Num"));
+                Play.Do("click " + gift + "Btn_Buy");
+                AnswersUnpaid();
+
+                Assert.Equal("1000", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+                Assert.Equal("VIP0", Play.Text(SocialPlay.MainPage + "UpMoveNode/RoleView/vipBtn/Text"));
+            });
+        }
+
+        [Fact]
+        public void TheGrowthFundIsBoughtWithGoldAndGivesItsAwardsBack()
+        {
+            EnterWithRecharge("Investor1", () =>
+            {
+                string funds = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Button1", "GrowUpFundsView") + "Window#/";
+                string gold = SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1";
+
+                Play.Do("click " + funds + "GrowUpFund/Buy/buyBtn");
+                SocialPlay.Wait(() => Play.Text(gold) == "500");
+                Play.Do("click " + funds + "Scroll/Grid/0/Root/GrowUpFund/btn");
+
+                SocialPlay.Wait(() => Play.Text(gold) == "700");
+                Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + funds + "Tab/TopPageTagPref/1/UnSelect");
+                Assert.Equal("1", Play.Text(funds + "ServerFund/Text_BuyNum"));
+            });
+        }
+
+        /// <summary>
+        /// A new role with the scene's recharge switch on (Main.IsOpenRecharge, as the launcher's argument recharge sets it), the switch off again after
+        /// </summary>
+        static void EnterWithRecharge(string role, System.Action then)
+        {
+            Play.Start();
+            Main.Inst.IsOpenRecharge = true;
+            try
+            {
+                SocialPlay.Enter(role);
+                then();
+            }
+            finally
+            {
+                Main.Inst.IsOpenRecharge = false;
+            }
+        }
+
+        /// <summary>
+        /// The pop window says the payment is not made; closes it
+        /// </summary>
+        static void AnswersUnpaid()
+        {
+            Assert.Equal(Lang.get("Receive_error_not_paid"), Screen.PopText());
+            Play.Do("click " + SocialPlay.Window("PopWindow") + "Confirm/Op/Btn_Sure");
+        }
+
         /// <summary>
         /// The market opened by the role; returns its path
         /// </summary>
