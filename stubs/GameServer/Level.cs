@@ -88,7 +88,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领取章节星级奖励：章节星数够该档位时记下，回奖励列表
+    /// 领取章节星级奖励：章节星数够该档位时记下，给该档的奖励（ChapterStarAwardsConfig 的 awards：[道具或资源 id, 数量]...），回奖励列表（格式2）
     /// </summary>
     [Request("/game/duplicate_port/star_award")]
     ErlType StarAward(Session s, ErlKVMessage req)
@@ -122,7 +122,8 @@ public partial class GameWorld
             throw new RefusedException("star_not_enough");
         }
         got.Add(index);
-        return Array();
+        Dictionary<string, string> awards = Tables.Rows("Game/Level/ChapterStarAwardsConfig").Find(r => r["chapterId"] == chapter.ToString() && r["gear"] == index.ToString());
+        return new ErlArray(System.Array.ConvertAll(awards == null ? new string[0] : awards["awards"].Split('|'), x => Award(a, long.Parse(x.Split('+')[0]), int.Parse(x.Split('+')[1]))));
     }
 
     /// <summary>
@@ -148,6 +149,38 @@ public partial class GameWorld
         record.Resets++;
         record.Times = 0;
         return Array();
+    }
+
+    /// <summary>
+    /// 扫荡：三星过关的大关卡（LevelConfig.cType large，同 LevelItemData.CanSweep）以 gid 队扫荡 number 次，不超过今日剩下的次数；不打仗，
+    /// 每次得关卡的经验（LevelConfig.Exp），加到该队每个武将：[奖励, 0, 每个武将得的经验]
+    /// </summary>
+    [Request("/game/duplicate_port/sweep")]
+    ErlType Sweep(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int sid = Int(req, "sid"), number = Int(req, "number");
+        Dictionary<string, string> level = Level(sid);
+        LevelRecord record;
+        if (!a.Levels.TryGetValue(sid, out record) || record.Stars < 3 || level["cType"] != "large")
+        {
+            throw new RefusedException("duplicate_not_sweep");
+        }
+        if (number < 1 || record.Times + number > int.Parse(level["maxTimes"]))
+        {
+            throw new RefusedException("duplicate_num_limit");
+        }
+        int exp = number * int.Parse(level["Exp"]);
+        foreach (long[] position in Garray(a, Int(req, "gid")).Positions)
+        {
+            Card card = a.Cards.Find(c => c.Uid == position[0]);
+            if (card != null)
+            {
+                card.Exp += exp;
+            }
+        }
+        record.Times += number;
+        return Array(Array(), new ErlInt(0), new ErlInt(exp));
     }
 
     /// <summary>
