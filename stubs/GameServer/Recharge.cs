@@ -134,7 +134,7 @@ public partial class GameWorld
             throw new RefusedException("input_error");
         }
         int condition = int.Parse(row["Condition"]);
-        if (row["Type"] == "0" ? !a.FundsBought || RoleLevel(a) < condition : FundsBuyers() < condition)
+        if (row["Type"] == "0" ? !a.FundsBought || LordLevel(a) < condition : FundsBuyers() < condition)
         {
             throw new RefusedException("funds_not_reach");
         }
@@ -150,16 +150,6 @@ public partial class GameWorld
             buyers += a.FundsBought ? 1 : 0;
         }
         return buyers;
-    }
-
-    /// <summary>
-    /// 主公等级，同 PlayerModel.GetLvByExp：UserConfig 里第一行 Exp 比经验大的
-    /// </summary>
-    static int RoleLevel(Account a)
-    {
-        List<Dictionary<string, string>> rows = Tables.Rows("Game/UserConfig");
-        Dictionary<string, string> row = rows.Find(r => a.Exp < int.Parse(r["Exp"]));
-        return row == null ? rows.Count - 1 : int.Parse(row["id"]);
     }
 
     /// <summary>
