@@ -66,6 +66,12 @@ namespace BattleSystem
             Battlefields = new YKVector2d[defenseCenters.Length + 1];
             Battlefields[0] = attackCenter;
             defenseCenters.CopyTo(Battlefields, 1);
+            // skipping the battle (the battle page's Pass dispatches Over): the frames left run at once, to the end that frame by frame would reach
+            scene.AddEvent(EBattleEvent.Over, args =>
+            {
+                while (IsStart && !IsEnd)
+                    Update();
+            });
         }
 
         public EBattleState State

@@ -140,6 +140,50 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABattleIsSpedUpPausedAndContinuedAndOnceTheLevelIsPassedSkippedToItsEnd()
+        {
+            LevelDetail("campaign4", 10, 2);
+            Click(Detail + "FightBtn");
+            HeroIntoTheFormation();
+            Click(Choice + "Btn_Go");
+            string buttons = Stage + "MainLayer/TS_BattlePage/Content/MoveUpNode/RightUpBtnS/";
+            Assert.Null(GameObject.Find(buttons + "Pass"));
+            // the battle starts at the speed that the player left the last one at (PlayerPrefs)
+            Click(buttons + "Accelerate");
+            if (Play.Text(buttons + "Accelerate/Writing") == "x1")
+            {
+                Click(buttons + "Accelerate");
+            }
+            Assert.Equal("x2", Play.Text(buttons + "Accelerate/Writing"));
+            Assert.Equal(1.5f, Time.timeScale);
+            Click(buttons + "PlayOrPause");
+            Play.Until(Stage + "MainLayer/TS_BattlePage/PauseWindow/level/btn_continue");
+            Assert.Equal(0f, Time.timeScale);
+            Play.Do("click " + Stage + "MainLayer/TS_BattlePage/PauseWindow/level/btn_continue");
+            Assert.Equal(1.5f, Time.timeScale);
+            Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage/PauseWindow"));
+            string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/";
+            Play.Until(over + "BtnRoot/closeBtn", 60);
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Click(Detail + "ResetBtn");
+            Click(Pop + "Op/Btn_Sure");
+
+            // the level passed, its battle can be skipped: the rest of the battle is simulated at once and its result answered
+            Click(Detail + "FightBtn");
+            Click(Choice + "Btn_Go");
+            ThreeKingdomsBattle battle = null;
+            Play.Until(() => (battle = YKApplication.Instance.GetManager<BattleManager>().Battle) != null && battle.IsStart, "the battle does not start", 20);
+            Click(buttons + "Pass");
+            Assert.True(battle.IsEnd);
+            Play.Until(over + "BtnRoot/closeBtn", 10);
+            Assert.Equal(battle.VictorCamp == 0, GameObject.Find(over + "WinRoot") != null);
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Assert.Equal(battle.VictorCamp == 0 ? "0/1" : "1/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+        }
+
+        [Fact]
         public void AFightAfterTheDaysAttemptWasUsedOnAnotherDeviceIsRefusedWithItsMessage()
         {
             LevelDetail("campaign2", 10, 2);
