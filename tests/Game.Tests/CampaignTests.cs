@@ -57,6 +57,17 @@ namespace Game.Tests
             Play.Until(() => Play.Text("SelectFormationWindow_Info/Army/FightValue/InfoRoot/soldierCountBg/soldierCount") != "0", "no soldiers shown in the formation");
         }
 
+        /// <summary>
+        /// A new role recruits soldiers, opens the level from the main page and fights it with its first hero in formation 1
+        /// </summary>
+        internal static void FightFromTheMainPage(string account, long levelId)
+        {
+            LevelDetail(account, 10, levelId);
+            Click(Detail + "FightBtn");
+            HeroIntoTheFormation();
+            Click(Choice + "Btn_Go");
+        }
+
         [Fact]
         public void ALevelFoughtFromTheLevelPageEndsInTheResultOfTheSimulationAndShowsPassed()
         {
@@ -107,10 +118,7 @@ namespace Game.Tests
         [Fact]
         public void AWonLevelIsResetForRmbAndThenSweptForItsExperienceWithoutABattle()
         {
-            LevelDetail("campaign3", 10, 2);
-            Click(Detail + "FightBtn");
-            HeroIntoTheFormation();
-            Click(Choice + "Btn_Go");
+            FightFromTheMainPage("campaign3", 2);
             string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/";
             Play.Until(over + "BtnRoot/closeBtn", 60);
             Assert.Equal(0, YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp);
@@ -142,10 +150,7 @@ namespace Game.Tests
         [Fact]
         public void ABattleIsSpedUpPausedAndContinuedAndOnceTheLevelIsPassedSkippedToItsEnd()
         {
-            LevelDetail("campaign4", 10, 2);
-            Click(Detail + "FightBtn");
-            HeroIntoTheFormation();
-            Click(Choice + "Btn_Go");
+            FightFromTheMainPage("campaign4", 2);
             string buttons = Stage + "MainLayer/TS_BattlePage/Content/MoveUpNode/RightUpBtnS/";
             Assert.Null(GameObject.Find(buttons + "Pass"));
             // the battle starts at the speed that the player left the last one at (PlayerPrefs)

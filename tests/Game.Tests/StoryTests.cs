@@ -87,21 +87,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>
-        /// A new role recruits soldiers, opens the level from the main page and fights it with its first hero in formation 1
-        /// </summary>
-        static void FightFromTheMainPage(string account, long levelId)
-        {
-            CampaignTests.LevelDetail(account, 10, levelId);
-            CampaignTests.Click(CampaignTests.Detail + "FightBtn");
-            CampaignTests.HeroIntoTheFormation();
-            CampaignTests.Click(CampaignTests.Choice + "Btn_Go");
-        }
-
         [Fact]
         public void AStoryDialogueShowsBeforeTheCampaignBattleThatTriggersIt()
         {
-            FightFromTheMainPage("story20", 1);
+            CampaignTests.FightFromTheMainPage("story20", 1);
             Assert.Equal("黄巾贼众来势汹汹，诸位随我迎敌！", Play.Until(Chat + "/TextBack/Text/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
             Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
             Assert.Equal("末将领命！", Play.Text(Chat + "/TextBack/Text/Text"));
@@ -113,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void ADuelInsideABattleIsDecidedByTheSimulation()
         {
-            FightFromTheMainPage("story18", 4);
+            CampaignTests.FightFromTheMainPage("story18", 4);
             BattleManager bm = null;
             Play.Until(() => (bm = YKApplication.Instance.GetManager<BattleManager>()) != null && bm.Battle != null, "no battle");
             bool? simulated = null;
@@ -138,7 +127,7 @@ namespace Game.Tests
         /// </summary>
         static string FightAndOpenItsReport(string account, out int winner)
         {
-            FightFromTheMainPage(account, 2);
+            CampaignTests.FightFromTheMainPage(account, 2);
             Play.Until(Over + "BtnRoot/closeBtn", 60);
             winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
             Play.Do("click " + Over + "BtnRoot/closeBtn");
