@@ -171,7 +171,17 @@ public partial class GameWorld
             throw new RefusedException("duplicate_num_limit");
         }
         int exp = number * int.Parse(level["Exp"]);
-        foreach (long[] position in Garray(a, Int(req, "gid")).Positions)
+        GainExp(a, Garray(a, Int(req, "gid")), exp);
+        record.Times += number;
+        return Array(Array(), new ErlInt(0), new ErlInt(exp));
+    }
+
+    /// <summary>
+    /// 编队里每个武将得 exp 经验
+    /// </summary>
+    static void GainExp(Account a, Garray garray, int exp)
+    {
+        foreach (long[] position in garray.Positions)
         {
             Card card = a.Cards.Find(c => c.Uid == position[0]);
             if (card != null)
@@ -179,8 +189,6 @@ public partial class GameWorld
                 card.Exp += exp;
             }
         }
-        record.Times += number;
-        return Array(Array(), new ErlInt(0), new ErlInt(exp));
     }
 
     /// <summary>
@@ -218,7 +226,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 战斗结果：按客户端发来的指令重放所等的战斗，胜（0）则记次数与星级（我方阵亡武将越少星越多）：[胜负, 校验, [阵亡数, 奖励, 首通奖励, 次数, 经验]]
+    /// 战斗结果：按客户端发来的指令重放所等的战斗，胜（0）则记次数与星级（我方阵亡武将越少星越多），编队的武将各得关卡的经验（LevelConfig.Exp）：
+    /// [胜负, 校验, [阵亡数, 奖励, 首通奖励, 次数, 经验]]
     /// </summary>
     [Request("/game/match_port/result")]
     ErlType FightResult(Session s, ErlKVMessage req)
@@ -263,9 +272,11 @@ public partial class GameWorld
             }
         }
         LevelRecord record = Record(a, fight.Sid);
+        int exp = int.Parse(Level((int)fight.Sid)["Exp"]);
+        GainExp(a, Garray(a, fight.Gid), exp);
         record.Times++;
         record.Stars = Math.Max(record.Stars, dead == 0 ? 3 : dead == 1 ? 2 : 1);
-        return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(record.Times), new ErlInt(0)));
+        return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(record.Times), new ErlInt(exp)));
     }
 
     /// <summary>
@@ -348,9 +359,9 @@ public partial class GameWorld
     /// <summary>
     /// 一方的战场：[battlefield, 阵营, [武将...], [锦囊...], 器械, 战力, 0, 名字, 评级, [buff...]]
     /// </summary>
-    static ErlArray Side(int camp, List<ErlType> fighters, int power, string name, int lv)
+    static ErlArray Side(int camp, List<ErlType> fighters, int power, string name, int lv, params ErlType[] stratagems)
     {
-        return Array(new ErlAtom("battlefield"), new ErlInt(camp), new ErlList(fighters.ToArray()), new ErlList(new ErlType[0]), Array(),
+        return Array(new ErlAtom("battlefield"), new ErlInt(camp), new ErlList(fighters.ToArray()), new ErlList(stratagems), Array(),
             new ErlInt(power), new ErlInt(0), new ErlString(name), new ErlInt(lv), Array());
     }
 
@@ -371,7 +382,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 角色的编队：各阵位（0 到 5 号位）上的武将，带着他的兵，兵种为武将表的 commanderType，属性同客户端（Stats）
+    /// 角色的编队：各阵位（0 到 5 号位）上的武将，带着他的兵，兵种为武将表的 commanderType，属性同客户端（Stats）；编队带的锦囊
+    /// [战斗行为, 锦囊 sid, 等级]：StrategyConfig 的锦囊，行为为战斗表里同 id 的 BattleBehaviorConfig，等级为谋略府（32801）研究到的
     /// </summary>
     static ErlArray FormationSide(Account a, Garray garray)
     {
@@ -387,7 +399,19 @@ public partial class GameWorld
                 power += Fighting(a, card);
             }
         }
-        return Side(0, fighters, power, a.Name, 1);
+        List<ErlType> stratagems = new List<ErlType>();
+        Dictionary<long, int> studied;
+        a.Studies.TryGetValue(32801, out studied);
+        foreach (long sid in garray.Skills)
+        {
+            int lv = 0;
+            if (sid != 0)
+            {
+                studied?.TryGetValue(sid, out lv);
+                stratagems.Add(Array(new ErlInt((int)sid), new ErlInt((int)sid), new ErlInt(Math.Max(lv, 1))));
+            }
+        }
+        return Side(0, fighters, power, a.Name, 1, stratagems.ToArray());
     }
 
     /// <summary>

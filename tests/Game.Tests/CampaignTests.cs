@@ -98,6 +98,10 @@ namespace Game.Tests
             Play.Until(() => FormationManager.Instance.FormationDic[1].GetRoleList()[0].CurrentSoldierCount == left, "the soldiers lost stay in the formation");
             Assert.True(GameObject.Find(over + "WinRoot").activeInHierarchy);
             Assert.Null(GameObject.Find(over + "LoseRoot"));
+            // the win shows the stars (no hero fell: three) and the hero's share of the level's experience (LevelConfig.Exp)
+            Play.Until(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info", 20);
+            Assert.Equal(3, GameObject.Find(over + "WinRoot/tittle/starRoot").transform.childCount);
+            Assert.EndsWith("10", Play.Text(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info"));
 
             // back on the level page the level shows its stars, its detail no attempt left
             Play.Do("click " + over + "BtnRoot/closeBtn");
