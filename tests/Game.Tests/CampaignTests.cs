@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net.Sockets;
 using BattleSystem;
 using UnityEngine;
@@ -148,7 +149,9 @@ namespace Game.Tests
             Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage"));
             Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn", "click " + Detail + "closeBtn");
             Click("LevelView/TopRight/closeBtn");
-            Assert.Equal((int.Parse(Play.Settings["rmb"]) - 20).ToString(), Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+            // the gold that the barracks' recruit of 10 took (as CityTests counts it), and the reset's 20
+            int recruit = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - recruit - 20).ToString(), Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
         }
 
         [Fact]
