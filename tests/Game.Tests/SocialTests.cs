@@ -108,11 +108,11 @@ namespace Game.Tests
             ShopTests.Buy(shop, 2);
             Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + shop + "closeBtn");
             string bag = SocialPlay.Open(ShopTests.BagButton, "BagWindow");
-            ShopTests.Item(bag, "喇叭").name = "Horn";
+            string horn = ShopTests.Item(bag, "喇叭").name;
 
-            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/Horn", "click " + bag + "BagItemInfoPanel/Btn");
-            string horn = SocialPlay.Window("HornWindow") + "Window#/";
-            Play.Do("input " + horn + "Content/InputField hear ye", "click " + horn + "BtnSend");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + horn, "click " + bag + "BagItemInfoPanel/Btn");
+            string window = SocialPlay.Window("HornWindow") + "Window#/";
+            Play.Do("input " + window + "Content/InputField hear ye", "click " + window + "BtnSend");
 
             SocialPlay.Wait(() => other.Pushes().Contains("hear ye"));
             Assert.Null(ShopTests.Item(SocialPlay.Open(ShopTests.BagButton, "BagWindow"), "喇叭"));
