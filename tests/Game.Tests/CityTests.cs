@@ -326,6 +326,24 @@ namespace Game.Tests
             Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
         }
 
+        /// <summary>
+        /// The city wall (its ring's function): CityDefenceView lists the defences of CityDefenceConfig; the first one built (a research
+        /// of the wall) shows its first level once its queue ends
+        /// </summary>
+        [Fact]
+        public void DefenceBuiltAtTheCityWallGainsItsFirstLevel()
+        {
+            const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
+            NewRole();
+            Tap(10008);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Instrument + "Free/Btn_Upgrade");
+            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
+            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
+            Play.Until(Instrument + "Upgrading");
+            Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
