@@ -496,18 +496,23 @@ public partial class GameWorld
     /// </summary>
     static int FreeSpeedTime(Account a)
     {
-        int free = 0;
-        int exp = -1;
+        return int.Parse(Vip(a)["FreeSpeedTime"]);
+    }
+
+    /// <summary>
+    /// 账号 VIP 等级的 VipConfig 行：VIP 经验够到的最高一级
+    /// </summary>
+    static Dictionary<string, string> Vip(Account a)
+    {
+        Dictionary<string, string> row = null;
         foreach (Dictionary<string, string> vip in Tables.Rows("Game/VipConfig"))
         {
-            int need = int.Parse(vip["VipExp"]);
-            if (need <= a.VipExp && need > exp)
+            if (int.Parse(vip["VipExp"]) <= a.VipExp && (row == null || int.Parse(vip["VipExp"]) > int.Parse(row["VipExp"])))
             {
-                exp = need;
-                free = int.Parse(vip["FreeSpeedTime"]);
+                row = vip;
             }
         }
-        return free;
+        return row;
     }
 
     /// <summary>

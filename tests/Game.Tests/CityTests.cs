@@ -344,6 +344,24 @@ namespace Game.Tests
             Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
         }
 
+        /// <summary>
+        /// Worship at the altar (a tap on it opens WorshipWindow): the first worship of the day is free and gives the lord level's base
+        /// forage (WorshipConfig), shown on the main page; the next costs gold (ResourceCost)
+        /// </summary>
+        [Fact]
+        public void WorshipAtTheAltarGivesForageThenCostsGold()
+        {
+            NewRole();
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10011");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Free");
+            Assert.Equal(Lang.get("Common_TodayRemainTime") + "5/5", Play.Text("WorshipWindow/Info/Times"));
+            Play.Do("click WorshipWindow/Info/Btn_Worship");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
+            Assert.Equal("10", Play.Text("WorshipWindow/Info/Btn_Worship/Cost"));
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
