@@ -17,7 +17,7 @@ namespace Launcher
     /// then the frame loop at 30 frames a second. Commands typed on standard input run between frames:
     ///   show              the active UI, one line per active node: path, text/image/toggle/slider/input
     ///   click PATH        a touch on that node (pointer enter, down, up, click, exit)
-    ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
+    ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit (a Slider there is dragged to the number TEXT)
     ///   tap PATH          a touch on the screen where the camera shows that scene object (a building of the city ...)
     ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
@@ -290,6 +290,13 @@ namespace Launcher
         static void TypeInto(GameObject go, string text)
         {
             InputField field = go.GetComponent<InputField>();
+            Slider slider = go.GetComponent<Slider>();
+            if (field == null && slider != null)
+            {
+                // a slider dragged to the number
+                slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+                return;
+            }
             if (field == null)
             {
                 Console.WriteLine("no InputField on " + go.name);

@@ -14,7 +14,7 @@ public class CityQueue
     public long Area;
     public int Pos;
     /// <summary>
-    /// 兵器队列：兵器数与制造（0）或进阶（1）
+    /// 兵器队列：兵器数与制造（0）或进阶（1）；铸币队列：铜钱数与所用资源（MintageType）
     /// </summary>
     public int Count;
     public int Kind;
@@ -65,6 +65,7 @@ public partial class GameWorld
     const int BarrackQueue = 32401;
     const int InvalidesQueue = 32501;
     const int WeaponFactoryQueue = 33501;
+    const int MintageQueue = 33301;
     const int DirectlyFinish = 0;
     const int UseGold = 1;
 
@@ -177,6 +178,8 @@ public partial class GameWorld
                 ? Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need), Str(q.Area), new ErlInt(q.Pos))
                 : q.Type == WeaponFactoryQueue
                 ? Array(new ErlInt(q.Kind), Str(q.Sid), new ErlInt(q.Count), new ErlInt(q.Need), new ErlInt(q.Start))
+                : q.Type == MintageQueue
+                ? Array(Str(q.Sid), new ErlInt(q.Kind), new ErlInt(q.Count), new ErlInt(q.Start), new ErlInt(q.Need))
                 : Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need)));
         }
         List<ErlType> queueList = new List<ErlType>();
@@ -687,6 +690,44 @@ public partial class GameWorld
         int gold = FinishQueue(a, queue, Int(req, "type") == 1);
         Enlist(a, building == InvalidesQueue, (int)queue.Sid);
         return Array(new ErlInt((int)queue.Sid), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 铸币：用 type（MintageType：1 木材 2 粮草 3 石料 4 铁矿）铸 num 个铜钱，按铸币厂等级的 MintageConfig 扣资源（数量 × ratio / 10000，向上取整）
+    /// 进队列（数量 × time / 10000 秒，向上取整）：[开始时间, 需时]
+    /// </summary>
+    [Request("/game/building_port/mintage")]
+    ErlType Mint(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int num = Int(req, "num");
+        int type = int.Parse(Text(req, "type"));
+        Dictionary<string, string> config = Tables.Rows("Game/MintageConfig").Find(r => r["level"] == BuildingLevel(a, MintageQueue).ToString());
+        long[] resources = { 90002, 90001, 90003, 90004 };
+        if (config == null || num <= 0 || type < 1 || type > resources.Length)
+        {
+            throw new RefusedException("input_error");
+        }
+        if (QueueOf(a, MintageQueue, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Pay(a, new List<long[]> { new long[] { resources[type - 1], (long)Math.Ceiling(num * long.Parse(config["ratio"]) * 0.0001) } });
+        CityQueue queue = new CityQueue { Type = MintageQueue, Sid = MintageQueue, Start = NowSeconds(), Need = (int)Math.Ceiling(num * long.Parse(config["time"]) * 0.0001), Count = num, Kind = type };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 领取铸好的铜钱：[铜钱奖励]
+    /// </summary>
+    [Request("/game/building_port/mintage_over")]
+    ErlType FinishMint(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = Running(a, MintageQueue, -1);
+        FinishQueue(a, queue, false);
+        return Array(Award(a, 90005, queue.Count));
     }
 
     /// <summary>

@@ -362,6 +362,28 @@ namespace Game.Tests
             Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
         }
 
+        /// <summary>
+        /// The mintage (its ring's function): coins minted from forage take forage at the level's ratio (1:1) and, once the queue ends,
+        /// are handed over as 铜钱
+        /// </summary>
+        [Fact]
+        public void CoinsMintedFromForageAreHandedOver()
+        {
+            NewRole();
+            Tap(10017);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until("MintageView/Info/Use/Btn_Mintage");
+            Play.Do("input MintageView/Info/Use/Slider 300");
+            Assert.Equal("300", Play.Text("MintageView/Info/Use/Res/Text"));
+            Play.Do("click MintageView/Info/Use/Btn_Mintage");
+            Play.Until("MintageView/Info/State/Btn_Cancel");
+            string forage = "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) - 300) + "</color>";
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == forage, "the forage was not taken");
+            Wait(() => GameObject.Find("MintageView/Info/Get/Btn_Get") != null, "the coins were not minted");
+            Play.Do("click MintageView/Info/Get/Btn_Get");
+            Assert.Equal("300", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
