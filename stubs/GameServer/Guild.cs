@@ -1,6 +1,7 @@
 // Stand-in for the game's server: guilds (军团, /game/corps/*): create, apply and accept, members, donations, tech, the pushes to the members.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public partial class Account
 {
@@ -16,6 +17,22 @@ public partial class Account
     public int CorpsMoney;
     public long GuildQuitTime;
     /// <summary>
+    /// 首次入团奖励：0 未入团, 1 可领, 2 已领 (TaskState)
+    /// </summary>
+    public int GuildJoinAward;
+    /// <summary>
+    /// 领职位奖励的日子（DateTime.Today.Ticks），一天一次
+    /// </summary>
+    public long GuildPositionAwardDay;
+    /// <summary>
+    /// 协助成员的次数
+    /// </summary>
+    public int GuildHelpsGiven;
+    /// <summary>
+    /// 邀请自己入团的军团
+    /// </summary>
+    public readonly List<Guild> GuildInvites = new List<Guild>();
+    /// <summary>
     /// 今日捐献次数，按资源类型
     /// </summary>
     public Dictionary<int, int> GuildDonations = new Dictionary<int, int>();
@@ -29,7 +46,7 @@ public partial class Account
     public Session Session;
 }
 
-public class Guild
+public partial class Guild
 {
     public string Uid;
     public string Name;
@@ -47,6 +64,42 @@ public class Guild
     /// 成员的求助（建筑升级队列），协助到 GlobalConfig 50 次或队列结束为止
     /// </summary>
     public readonly List<GuildHelp> Helps = new List<GuildHelp>();
+    /// <summary>
+    /// 招募条件 (SociatyRecruitWindow)：需要审批 1/0、条件全部满足 1/任一 0、主公等级、官邸等级（0 不限）
+    /// </summary>
+    public int NeedApproval = 1, AllConditions, RoleLevel, MansionLevel;
+    /// <summary>
+    /// 日志：[日志类型 (1 动态, 2 任务, 3 捐献, 4 城池, 5 其他), 客户端 SociatyData.ParseLog 读的一条]
+    /// </summary>
+    public readonly List<KeyValuePair<int, ErlArray>> Log = new List<KeyValuePair<int, ErlArray>>();
+    /// <summary>
+    /// 放弃中的城池：城池 sid -> [开始时间, 发起者的职位]
+    /// </summary>
+    public readonly Dictionary<long, int[]> Abandoning = new Dictionary<long, int[]>();
+    /// <summary>
+    /// 放弃城池的日子 (DateTime.Today.Ticks) 与当日放弃的个数
+    /// </summary>
+    public long AbandonDay;
+    public int AbandonedToday;
+
+    public int AbandonedOn(long day)
+    {
+        return AbandonDay == day ? AbandonedToday : 0;
+    }
+
+    /// <summary>
+    /// 记一条动态日志：[类型码, 各项..., 时间]
+    /// </summary>
+    public void Note(int code, params object[] items)
+    {
+        List<ErlType> entry = new List<ErlType> { new ErlInt(code) };
+        foreach (object item in items)
+        {
+            entry.Add(new ErlString(item.ToString()));
+        }
+        entry.Add(new ErlString(DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()));
+        Log.Add(new KeyValuePair<int, ErlArray>(1, new ErlArray(entry.ToArray())));
+    }
 
     public Account President
     {
@@ -102,6 +155,8 @@ public partial class GameWorld
     const int NormalPosition = 6;
     const int ResMoney = 90005;
     const int ResRmb = 90101;
+    const long MansionSid = 30001;
+    const int FlagCost = 50;
     readonly List<Guild> guilds = new List<Guild>();
     long lastGuildUid = 1000;
 
@@ -146,16 +201,23 @@ public partial class GameWorld
     {
         Guild g = a.Guild;
         return Array(Str(g == null ? "0" : g.Uid), Str(g == null ? "" : g.Name), Str(a.GuildQuitTime),
-            Array(Array(), Array()), new ErlInt(0), new ErlInt(0));
+            Array(Array(), Array()), new ErlInt(g == null ? 0 : g.AbandonedOn(DateTime.Today.Ticks)), new ErlInt(a.GuildJoinAward));
     }
 
     /// <summary>
-    /// 推荐、搜索的一项：[uid, 名, 等级, 军旗, 人数, [有申请限制, 官邸等级, 主公等级]]
+    /// 推荐、搜索的一项：[uid, 名, 等级, 军旗, 人数, 入团限制]
     /// </summary>
     static ErlType GuildItem(Guild g)
     {
-        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner), new ErlInt(g.Members.Count),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner), new ErlInt(g.Members.Count), JoinLimit(g));
+    }
+
+    /// <summary>
+    /// 入团限制：[有条件限制, 官邸等级, 主公等级]（SociatyData.InitSociatyLimit）
+    /// </summary>
+    static ErlType JoinLimit(Guild g)
+    {
+        return Array(new ErlInt(g.AllConditions), new ErlInt(g.MansionLevel), new ErlInt(g.RoleLevel));
     }
 
     /// <summary>
@@ -195,7 +257,7 @@ public partial class GameWorld
         {
             return null;
         }
-        return Array(GuildBaseInfo(a), Each(a.Guild.Members, MemberItem), Array(Array(), Array()), NoAlly());
+        return Array(GuildBaseInfo(a), Each(a.Guild.Members, MemberItem), HelpInfo(a), AllyInfo(a.Guild));
     }
 
     [Request("/game/corps/get_base")]
@@ -218,7 +280,7 @@ public partial class GameWorld
         }
         return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Exp), new ErlInt(g.Banner),
             new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PrivateNotice), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
-            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(0));
+            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(a.GuildPositionAwardDay == DateTime.Today.Ticks ? 1 : 0));
     }
 
     /// <summary>
@@ -229,8 +291,7 @@ public partial class GameWorld
     {
         Guild g = FindGuild(Text(req, "uid"));
         return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Level), new ErlInt(g.Banner),
-            new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+            new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1), JoinLimit(g));
     }
 
     /// <summary>
@@ -260,12 +321,77 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 邀请过自己的军团：这里没有邀请
+    /// 邀请过自己的军团：[uid, 名, 等级, 军旗]
     /// </summary>
     [Request("/game/corps/get_role_invite_list")]
     ErlType GuildInvites(Session s, ErlKVMessage req)
     {
-        Member(s);
+        return Each(Member(s).GuildInvites, InviteItem);
+    }
+
+    static ErlType InviteItem(Guild g)
+    {
+        return Array(Str(g.Uid), Str(g.Name), new ErlInt(g.Level), new ErlInt(g.Banner));
+    }
+
+    /// <summary>
+    /// 可邀请的角色 (name 名字含它的，空为全部)：没有军团、未被本团邀请的角色，同申请者 [uid, 名, 等级, 坐标, 离线时间]，至多 20 个
+    /// </summary>
+    [Request("/game/corps/get_invite_role_list")]
+    ErlType GuildInviteRoles(Session s, ErlKVMessage req)
+    {
+        Guild g = MyGuild(s);
+        string name = Text(req, "name");
+        return Each(accounts.Values.Where(a => a.HasRole && a.Guild == null && !a.GuildInvites.Contains(g) && a.Name.Contains(name)).Take(20).ToList(), ApplyItem);
+    }
+
+    /// <summary>
+    /// 邀请入团 (ruids 逗号分隔)：成员以上的职位；没有军团的角色收到 corps_invite [uid, 名, 等级, 军旗]；回邀请到的 uid
+    /// </summary>
+    [Request("/game/corps/invite")]
+    ErlType GuildInvite(Session s, ErlKVMessage req)
+    {
+        Guild g = Officer(s, NormalPosition - 1).Guild;
+        List<ErlType> done = new List<ErlType>();
+        foreach (string uid in Text(req, "ruids").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            Account a = accounts.Values.FirstOrDefault(x => x.HasRole && x.Uid.ToString() == uid.Trim());
+            if (a != null && a.Guild == null && !a.GuildInvites.Contains(g))
+            {
+                a.GuildInvites.Add(g);
+                PushTo(a, "corps_invite", InviteItem(g));
+                done.Add(Str(a.Uid));
+            }
+        }
+        return new ErlArray(done.ToArray());
+    }
+
+    /// <summary>
+    /// 答复邀请 (cuid, type 1 加入 0 拒绝)：加入时成员收到 corps_agree_invite [军团uid, uid]；回交战城池 []
+    /// </summary>
+    [Request("/game/corps/check_invite")]
+    ErlType GuildCheckInvite(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        Guild g = FindGuild(Text(req, "cuid"));
+        if (!a.GuildInvites.Remove(g))
+        {
+            throw new RefusedException("corps_not_invite");
+        }
+        if (Int(req, "type") == 1)
+        {
+            if (a.Guild != null)
+            {
+                throw new RefusedException("corps_have_corps");
+            }
+            if (g.Members.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["maxMember"]))
+            {
+                throw new RefusedException("corps_member_full");
+            }
+            a.GuildInvites.Clear();
+            PushToGuild(g, null, "corps_agree_invite", Array(Str(g.Uid), Str(a.Uid)));
+            Enter(g, a, NormalPosition);
+        }
         return Array();
     }
 
@@ -305,11 +431,14 @@ public partial class GameWorld
         a.Guild = g;
         a.GuildPosition = position;
         a.GuildContribution = 0;
+        a.GuildJoinAward = Math.Max(a.GuildJoinAward, (int)TaskState.FinishButNotAward);
         g.Members.Add(a);
+        g.Note(101, a.Name);
     }
 
     /// <summary>
-    /// 申请入团：[0] 等待审批（团长、副团长收到 corps_request）
+    /// 申请入团：军团要求全部条件时主公等级、官邸等级不够的拒绝；无需审批的军团直接加入，回 [1, [军团uid, [交战城池]]]，成员收到 corps_request_enter；
+    /// 否则 [0] 等待审批（团长、副团长收到 corps_request）
     /// </summary>
     [Request("/game/corps/request")]
     ErlType GuildRequest(Session s, ErlKVMessage req)
@@ -319,6 +448,16 @@ public partial class GameWorld
         if (a.Guild != null)
         {
             throw new RefusedException("corps_have_corps");
+        }
+        if (g.AllConditions == 1 && (LordLevel(a) < g.RoleLevel || BuildingLevel(a, MansionSid) < g.MansionLevel))
+        {
+            throw new RefusedException("corps_condition_limit");
+        }
+        if (g.NeedApproval == 0)
+        {
+            PushToGuild(g, null, "corps_request_enter", Array(Str(g.Uid), Str(a.Uid)));
+            Enter(g, a, NormalPosition);
+            return Array(new ErlInt(1), Array(Str(g.Uid), Array()));
         }
         if (!g.Requests.Contains(a))
         {
@@ -419,6 +558,7 @@ public partial class GameWorld
         g.Members.Remove(a);
         a.Guild = null;
         a.GuildQuitTime = Now();
+        g.Note(103, a.Name);
         if (g.Members.Count == 0)
         {
             guilds.Remove(g);
@@ -488,6 +628,7 @@ public partial class GameWorld
         g.Members.Remove(a);
         a.Guild = null;
         a.GuildQuitTime = Now();
+        g.Note(104, a.Name, Member(s).GuildPosition, NormalPosition);
         return Array();
     }
 
@@ -509,6 +650,7 @@ public partial class GameWorld
             throw new RefusedException("corps_position_limit");
         }
         a.GuildPosition = pos;
+        g.Note(102, Member(s).Name, pos, a.Name);
         PushToGuild(g, Member(s), "corps_set_position", Array(Str(a.Uid), new ErlInt(pos)));
         return Array();
     }
@@ -522,6 +664,7 @@ public partial class GameWorld
         Account a = Subordinate(s, req, 0);
         Member(s).GuildPosition = NormalPosition;
         a.GuildPosition = 0;
+        a.Guild.Note(102, Member(s).Name, 0, a.Name);
         PushToGuild(a.Guild, Member(s), "corps_trans_position", Array(Str(a.Uid), new ErlInt(0)));
         return Array();
     }
@@ -569,6 +712,127 @@ public partial class GameWorld
         }
         PushToGuild(g, a, inner ? "corps_private_notice_time" : "corps_public_notice_time", Array(Str(Now()), Str(notice)));
         return Array();
+    }
+
+    /// <summary>
+    /// 招募条件：[需要审批, 全部条件, 主公等级, 官邸等级]
+    /// </summary>
+    [Request("/game/corps/get_condition")]
+    ErlType GuildCondition(Session s, ErlKVMessage req)
+    {
+        Guild g = FindGuild(Text(req, "cuid"));
+        return Array(new ErlInt(g.NeedApproval), new ErlInt(g.AllConditions), new ErlInt(g.RoleLevel), new ErlInt(g.MansionLevel));
+    }
+
+    /// <summary>
+    /// 设招募条件 (ef 需要审批, rf 全部条件, rlv 主公等级, clv 官邸等级)：成员以上的职位
+    /// </summary>
+    [Request("/game/corps/set_condition")]
+    ErlType GuildSetCondition(Session s, ErlKVMessage req)
+    {
+        Guild g = Officer(s, NormalPosition - 1).Guild;
+        g.NeedApproval = Int(req, "ef");
+        g.AllConditions = Int(req, "rf");
+        g.RoleLevel = Int(req, "rlv");
+        g.MansionLevel = Int(req, "clv");
+        return Array();
+    }
+
+    /// <summary>
+    /// 换军旗 (banner)：成员以上的职位花 50 元宝（SociatyEditFlagWindow 所示）；其他成员收到 corps_change_banner
+    /// </summary>
+    [Request("/game/corps/change_banner")]
+    ErlType GuildChangeBanner(Session s, ErlKVMessage req)
+    {
+        Account a = Officer(s, NormalPosition - 1);
+        Spend(a, ResType.Res_Rmb, FlagCost);
+        a.Guild.Banner = Int(req, "banner");
+        PushToGuild(a.Guild, a, "corps_change_banner", new ErlInt(a.Guild.Banner));
+        return Array();
+    }
+
+    /// <summary>
+    /// 日志 (type 1 动态 ... 5 其他)：该类的各条，新的在前
+    /// </summary>
+    [Request("/game/corps/get_corps_log")]
+    ErlType GuildLog(Session s, ErlKVMessage req)
+    {
+        int type = Int(req, "type");
+        List<ErlType> entries = MyGuild(s).Log.FindAll(e => e.Key == type).ConvertAll(e => (ErlType)e.Value);
+        entries.Reverse();
+        return new ErlArray(entries.ToArray());
+    }
+
+    /// <summary>
+    /// 成员信息 (ruid)：[VIP 等级, 贡献, 协助次数, 拥立, [[资源, 城池捐献]], 城战]（这里没有拥立、城池捐献与城战的记录）
+    /// </summary>
+    [Request("/game/corps/get_corps_show")]
+    ErlType GuildMemberShow(Session s, ErlKVMessage req)
+    {
+        Account a = MyGuild(s).Members.Find(m => m.Uid.ToString() == Text(req, "ruid"));
+        if (a == null)
+        {
+            throw new RefusedException("corps_not_member");
+        }
+        int vip = Tables.Rows("Game/VipConfig").FindAll(v => int.Parse(v["VipExp"]) <= a.VipExp).Max(v => int.Parse(v["id"]));
+        return Array(new ErlInt(vip), new ErlInt(a.GuildContribution), new ErlInt(a.GuildHelpsGiven), new ErlInt(0), Array(), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 按名搜军团的势力排行（同 get_rank type 3）：[[名次], [军团行]]
+    /// </summary>
+    [Request("/game/corps/search_rank")]
+    ErlType GuildSearchRank(Session s, ErlKVMessage req)
+    {
+        string name = Text(req, "name");
+        List<Guild> ranked = guilds.OrderByDescending(g => g.Members.Count).ToList();
+        List<Guild> found = ranked.FindAll(g => g.Name.Contains(name));
+        return Array(Each(found, g => new ErlInt(ranked.IndexOf(g) + 1)), Each(found, GuildRankRow));
+    }
+
+    /// <summary>
+    /// 首次入团奖励：入团后领一次 GlobalConfig 47 的奖励 (AwardConfig)，回奖励（格式 2）
+    /// </summary>
+    [Request("/game/corps/award_first_enter_corps")]
+    ErlType GuildJoinAward(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        if (a.GuildJoinAward != (int)TaskState.FinishButNotAward)
+        {
+            throw new RefusedException("award_not_finish");
+        }
+        a.GuildJoinAward = (int)TaskState.FinishAndGetAward;
+        return Awards(a, Tables.Row("Game/AwardConfig", Tables.Row("Game/GlobalConfig", ((int)GlobalDef.FirstJoinSocityAwaedSid).ToString())["value"])["awards"]);
+    }
+
+    /// <summary>
+    /// 职位奖励：每天一次，自己职位的 SociatySystemPositionConfig.AwardArray，回奖励（格式 2）
+    /// </summary>
+    [Request("/game/corps/position_award")]
+    ErlType GuildPositionAward(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        MyGuild(s);
+        if (a.GuildPositionAwardDay == DateTime.Today.Ticks)
+        {
+            throw new RefusedException("award_have_get");
+        }
+        a.GuildPositionAwardDay = DateTime.Today.Ticks;
+        return Awards(a, Tables.Row("Game/SociatySystem/SociatySystemPositionConfig", a.GuildPosition.ToString())["AwardArray"]);
+    }
+
+    /// <summary>
+    /// Gives the awards of a cell (id+count, joined by '|'): the awards as the client reads them (format 2)
+    /// </summary>
+    ErlArray Awards(Account a, string cell)
+    {
+        List<ErlType> awards = new List<ErlType>();
+        foreach (string item in cell.Split('|', StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] pair = item.Split('+');
+            awards.Add(Award(a, long.Parse(pair[0]), int.Parse(pair[1])));
+        }
+        return new ErlArray(awards.ToArray());
     }
 
     /// <summary>
@@ -724,8 +988,13 @@ public partial class GameWorld
     [Request("/game/corps/get_help")]
     ErlType GuildHelps(Session s, ErlKVMessage req)
     {
-        Account a = Member(s);
-        List<GuildHelp> helps = OpenHelps(MyGuild(s));
+        MyGuild(s);
+        return HelpInfo(Member(s));
+    }
+
+    static ErlType HelpInfo(Account a)
+    {
+        List<GuildHelp> helps = OpenHelps(a.Guild);
         return Array(Each(helps.FindAll(h => h.Asker == a), h => Array(new ErlInt(h.Id), new ErlInt(h.Queue.Type), Str(h.Queue.Sid))),
             Each(helps.FindAll(h => !h.Helpers.Contains(a)), h => h.Item()));
     }
@@ -744,15 +1013,7 @@ public partial class GameWorld
         {
             throw new RefusedException("no_queue");
         }
-        int level = 0;
-        foreach (long[] b in Buildings(a).Values)
-        {
-            if (b[0] == sid)
-            {
-                level = (int)b[1];
-            }
-        }
-        GuildHelp help = new GuildHelp { Id = ++lastHelpId, Asker = a, Queue = queue, Level = level };
+        GuildHelp help = new GuildHelp { Id = ++lastHelpId, Asker = a, Queue = queue, Level = BuildingLevel(a, sid) };
         g.Helps.Add(help);
         foreach (Account m in g.Members)
         {
@@ -777,6 +1038,7 @@ public partial class GameWorld
             if (help != null && help.Asker != a && !help.Helpers.Contains(a))
             {
                 help.Helpers.Add(a);
+                a.GuildHelpsGiven++;
                 help.Queue.Need -= speed;
                 done.Add(new ErlInt(help.Id));
             }
@@ -789,32 +1051,96 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 军团的城池（禁地）：军团还没有城池
+    /// 军团放弃中的城池：[[sid, 开始时间, 发起者职位]]
     /// </summary>
     [Request("/game/corps/get_corps_town")]
     ErlType GuildTowns(Session s, ErlKVMessage req)
     {
-        MyGuild(s);
+        return Each(MyGuild(s).Abandoning.ToList(), t => Array(Str(t.Key), new ErlInt(t.Value[0]), new ErlInt(t.Value[1])));
+    }
+
+    /// <summary>
+    /// 军团持有的城池 town_sid (团长、副团长)；放弃中的与否按 abandoning
+    /// </summary>
+    long HeldTown(Session s, ErlKVMessage req, bool abandoning)
+    {
+        Guild g = Officer(s, 1).Guild;
+        long sid = Int(req, "town_sid");
+        Guild holder;
+        if (!townHolders.TryGetValue(sid, out holder) || holder != g || g.Abandoning.ContainsKey(sid) != abandoning)
+        {
+            throw new RefusedException("town_error");
+        }
+        return sid;
+    }
+
+    /// <summary>
+    /// 放弃城池：本级每日可弃数 (DayGiveUpCityCount) 之内；GiveUpCityTime 秒后由客户端 abandon_town_assist 结束；
+    /// 成员收到 corps_abandoning_town [1, sid, 开始时间, 职位]
+    /// </summary>
+    [Request("/game/corps/abandon_town")]
+    ErlType GuildAbandonTown(Session s, ErlKVMessage req)
+    {
+        long sid = HeldTown(s, req, false);
+        Account a = Member(s);
+        Guild g = a.Guild;
+        if (g.AbandonedOn(DateTime.Today.Ticks) + g.Abandoning.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["DayGiveUpCityCount"]))
+        {
+            throw new RefusedException("corps_abandon_limit");
+        }
+        g.Abandoning[sid] = new[] { NowSeconds(), a.GuildPosition };
+        PushToGuild(g, null, "corps_abandoning_town", Array(new ErlInt(1), Str(sid), new ErlInt(NowSeconds()), new ErlInt(a.GuildPosition)));
         return Array();
     }
 
     /// <summary>
-    /// 联盟：军团还没有联盟
+    /// 取消放弃：发起者的职位或更高；成员收到 corps_abandoning_town [2, sid]
     /// </summary>
-    [Request("/game/corps/ally_get_corps_info")]
-    ErlType GuildAlly(Session s, ErlKVMessage req)
+    [Request("/game/corps/cancel_abandon_town")]
+    ErlType GuildCancelAbandonTown(Session s, ErlKVMessage req)
     {
-        MyGuild(s);
-        return NoAlly();
+        long sid = HeldTown(s, req, true);
+        Account a = Member(s);
+        if (a.GuildPosition > a.Guild.Abandoning[sid][1])
+        {
+            throw new RefusedException("corps_position_limit");
+        }
+        a.Guild.Abandoning.Remove(sid);
+        PushToGuild(a.Guild, null, "corps_abandoning_town", Array(new ErlInt(2), Str(sid)));
+        return Array();
     }
 
     /// <summary>
-    /// 没有联盟：[[上次解盟时间 0], [联盟成员], [邀请]]
+    /// 放弃到时 (town_sid, corps_sid)：城池不再归军团，成员收到 corps_abandon_town [军团uid, sid, 0]，别的角色 town_change（无军团）
     /// </summary>
-    static ErlType NoAlly()
+    [Request("/game/corps/abandon_town_assist")]
+    ErlType GuildAbandonTownOver(Session s, ErlKVMessage req)
     {
-        return Array(Array(new ErlInt(0)), Array(), Array());
+        Guild g = FindGuild(Text(req, "corps_sid"));
+        long sid = Int(req, "town_sid");
+        int[] abandoning;
+        if (!g.Abandoning.TryGetValue(sid, out abandoning) || NowSeconds() + 1 < abandoning[0] + int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["GiveUpCityTime"]))
+        {
+            throw new RefusedException("town_error");
+        }
+        g.Abandoning.Remove(sid);
+        townHolders.Remove(sid);
+        g.AbandonedToday = g.AbandonedOn(DateTime.Today.Ticks) + 1;
+        g.AbandonDay = DateTime.Today.Ticks;
+        foreach (Account other in accounts.Values)
+        {
+            if (g.Members.Contains(other))
+            {
+                PushTo(other, "corps_abandon_town", Array(Str(g.Uid), Str(sid), new ErlInt(0)));
+            }
+            else
+            {
+                PushTo(other, "town_change", Array(Str(sid), new ErlInt(0), Str(0), Str(""), new ErlInt(0), TownState(sid)));
+            }
+        }
+        return Array();
     }
+
 
     /// <summary>
     /// The cell of an int[] column for a level (items joined by '+', the first for level 1... as the client indexes by level)

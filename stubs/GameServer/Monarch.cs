@@ -224,6 +224,7 @@ public partial class GameWorld
                 PushTo(other, "monarch_king", Array(new ErlInt(country), Str(lord.Uid)));
             }
         }
+        Broadcast("Marquee_KingNamed", lord.Name, Tables.Row("Game/Monarch/MonarchConfig", country.ToString())["name"]);
         return Array();
     }
 

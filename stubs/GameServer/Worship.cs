@@ -77,14 +77,4 @@ public partial class GameWorld
         }
         return done;
     }
-
-    /// <summary>
-    /// 主公等级：UserConfig 中经验未到的第一级
-    /// </summary>
-    static int LordLevel(Account a)
-    {
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/UserConfig");
-        Dictionary<string, string> level = levels.Find(l => a.Exp < int.Parse(l["Exp"]));
-        return level == null ? levels.Count - 1 : int.Parse(level["id"]);
-    }
 }
