@@ -188,7 +188,7 @@ public class MainGameBuildingShowItem : MonoSwitch
                     return;
 
             }
-            if (BuildingManager.Inst.IsResourceBuilding(type))
+            if (BuildingManager.Inst.IsResourceBuilding(type) || type == BuildingSID.TimberYard || type == BuildingSID.SilverMine)
             {
                 mBuildingBubble.InitBuildingBubbleResource(mMajorItemData.BuildingAreaItemData.BuildingItemData);
             }
