@@ -188,6 +188,28 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The quick queue's 军事 opens MilitaryQuickQueue (barracks, wounded camp, weapon factory on the left, the barracks' panel on
+        /// the right): a recruitment from it runs, the barracks' item shows it and the quick queue counts it
+        /// </summary>
+        [Fact]
+        public void SoldiersRecruitedFromTheMilitaryQuickQueueAreCounted()
+        {
+            const string Barracks = "MilitaryQuickQueue/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            NewRole();
+            string military = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2";
+            Assert.Equal("军事", Play.Text(military + "/Text"));
+            Play.Do("click " + military);
+            Play.Until(Barracks + "Before/rightBtn");
+            string item = "MilitaryQuickQueueLeftPanel/Content/MilitaryItemPref(Clone)";
+            Assert.StartsWith("兵营 ", Play.Text(item + "/Name"));
+            Play.Do("input " + Barracks + "Before/chooseCount/InputField 5", "click " + Barracks + "Before/rightBtn");
+            Play.Until(() => Play.Text(item + "/Descr").Contains(Lang.get("InRecruit")), "the barracks' item does not show the recruitment");
+            Play.Do("click MilitaryQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(military + "/Desc") == "<color=#ffb56c>1/3</color>", "the quick queue does not count the recruitment");
+            Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == 5, "the recruitment did not end");
+        }
+
+        /// <summary>
         /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
         /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
         /// </summary>
