@@ -188,6 +188,28 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The quick queue's 军事 opens MilitaryQuickQueue (barracks, wounded camp, weapon factory on the left, the barracks' panel on
+        /// the right): a recruitment from it runs, the barracks' item shows it and the quick queue counts it
+        /// </summary>
+        [Fact]
+        public void SoldiersRecruitedFromTheMilitaryQuickQueueAreCounted()
+        {
+            const string Barracks = "MilitaryQuickQueue/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            NewRole();
+            string military = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2";
+            Assert.Equal("军事", Play.Text(military + "/Text"));
+            Play.Do("click " + military);
+            Play.Until(Barracks + "Before/rightBtn");
+            string item = "MilitaryQuickQueueLeftPanel/Content/MilitaryItemPref(Clone)";
+            Assert.StartsWith("兵营 ", Play.Text(item + "/Name"));
+            Play.Do("input " + Barracks + "Before/chooseCount/InputField 5", "click " + Barracks + "Before/rightBtn");
+            Play.Until(() => Play.Text(item + "/Descr").Contains(Lang.get("InRecruit")), "the barracks' item does not show the recruitment");
+            Play.Do("click MilitaryQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(military + "/Desc") == "<color=#ffb56c>1/3</color>", "the quick queue does not count the recruitment");
+            Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == 5, "the recruitment did not end");
+        }
+
+        /// <summary>
         /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
         /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
         /// </summary>
@@ -324,6 +346,64 @@ namespace Game.Tests
             Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 1), Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Name"));
             Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 2), Play.Text("SoldierInfoWindow/Army/Grid/NewArmy/Txt_Name"));
             Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
+        }
+
+        /// <summary>
+        /// The city wall (its ring's function): CityDefenceView lists the defences of CityDefenceConfig; the first one built (a research
+        /// of the wall) shows its first level once its queue ends
+        /// </summary>
+        [Fact]
+        public void DefenceBuiltAtTheCityWallGainsItsFirstLevel()
+        {
+            const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
+            NewRole();
+            Tap(10008);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Instrument + "Free/Btn_Upgrade");
+            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
+            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
+            Play.Until(Instrument + "Upgrading");
+            Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
+        }
+
+        /// <summary>
+        /// Worship at the altar (a tap on it opens WorshipWindow): the first worship of the day is free and gives the lord level's base
+        /// forage (WorshipConfig), shown on the main page; the next costs gold (ResourceCost)
+        /// </summary>
+        [Fact]
+        public void WorshipAtTheAltarGivesForageThenCostsGold()
+        {
+            NewRole();
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10011");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Free");
+            Assert.Equal(Lang.get("Common_TodayRemainTime") + "5/5", Play.Text("WorshipWindow/Info/Times"));
+            Play.Do("click WorshipWindow/Info/Btn_Worship");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
+            Assert.Equal("10", Play.Text("WorshipWindow/Info/Btn_Worship/Cost"));
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
+        }
+
+        /// <summary>
+        /// The mintage (its ring's function): coins minted from forage take forage at the level's ratio (1:1) and, once the queue ends,
+        /// are handed over as 铜钱
+        /// </summary>
+        [Fact]
+        public void CoinsMintedFromForageAreHandedOver()
+        {
+            NewRole();
+            Tap(10017);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until("MintageView/Info/Use/Btn_Mintage");
+            Play.Do("input MintageView/Info/Use/Slider 300");
+            Assert.Equal("300", Play.Text("MintageView/Info/Use/Res/Text"));
+            Play.Do("click MintageView/Info/Use/Btn_Mintage");
+            Play.Until("MintageView/Info/State/Btn_Cancel");
+            string forage = "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) - 300) + "</color>";
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == forage, "the forage was not taken");
+            Wait(() => GameObject.Find("MintageView/Info/Get/Btn_Get") != null, "the coins were not minted");
+            Play.Do("click MintageView/Info/Get/Btn_Get");
+            Assert.Equal("300", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
         }
 
         [Fact]
