@@ -156,6 +156,8 @@ public partial class GameWorld
                 return "rmb";
             case ResType.Res_SociatyCoin:
                 return "corps_money";
+            case ResType.Res_CardSoul:
+                return "card_soul";
         }
         return null;
     }

@@ -48,6 +48,11 @@ public partial class Account
     /// 宝物之魂（强化宝物的货币）；新角色带设置 treasureCoin 的数
     /// </summary>
     public int TreasureCoin;
+
+    /// <summary>
+    /// 卡魂（分解武将所得）
+    /// </summary>
+    public int CardSoul;
 }
 
 /// <summary>
@@ -254,16 +259,7 @@ public partial class GameWorld
     ErlType ResolveEquipment(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        List<GearItem> items = new List<GearItem>();
-        foreach (string uid in Text(req, "uids").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
-        {
-            GearItem item = Find(a.Equipment, uid, e => e.Uid);
-            if (item.Wearer != 0)
-            {
-                throw new RefusedException("equipment_used");
-            }
-            items.Add(item);
-        }
+        List<GearItem> items = FindFree(a.Equipment, Text(req, "uids"), e => e.Uid, e => e.Wearer != 0, "equipment_used");
         List<ErlType> awards = new List<ErlType>();
         foreach (GearItem item in items)
         {
@@ -282,6 +278,102 @@ public partial class GameWorld
             a.Equipment.Remove(item);
         }
         return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
+    /// 铁匠铺分解武将（uids 以逗号分隔，不能在编队里）：同客户端 RoleData.Resolve 退回升阶格、各阶、各星花的银两与道具，各阶各星要的卡魂与激活卡的卡魂，
+    /// 经验折成经验书（GameUtils.ExpToProp）；武将身上的装备、宝物、坐骑回背包。回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    [Request("/game/resolve_port/resolve_card")]
+    ErlType ResolveCards(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<Card> cards = FindFree(a.Cards, Text(req, "uids"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray");
+        Dictionary<long, int> back = new Dictionary<long, int>();
+        List<ErlType> equipment = new List<ErlType>(), treasures = new List<ErlType>();
+        foreach (Card card in cards)
+        {
+            Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+            List<string> cells = card.StageCells.ConvertAll(n => n.ToString());
+            int soul = int.Parse(config["CardSoul"]);
+            AddCount(back, (long)ResType.Res_CardSoul, soul);
+            for (int stage = 1; stage <= int.Parse(config["originalStage"]) + card.Stage; stage++)
+            {
+                Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStageConfig").Find(r => r["stage"] == stage.ToString() && r["mainType"] == config["mainType"]);
+                AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+                AddCount(back, (long)ResType.Res_CardSoul, soul * int.Parse(rise["NeedCard"]));
+                cells.AddRange(rise["Condition"].Split('+', System.StringSplitOptions.RemoveEmptyEntries));
+            }
+            foreach (string id in cells)
+            {
+                Dictionary<string, string> cell = Tables.Row("Game/Role/RiseStageCellConfig", id);
+                AddCount(back, (long)ResType.Res_Money, int.Parse(cell["Money"]));
+                foreach (string cost in cell["CostPropArray"].Split('|', System.StringSplitOptions.RemoveEmptyEntries))
+                {
+                    AddCount(back, long.Parse(cost.Split('+')[0]), int.Parse(cost.Split('+')[1]));
+                }
+            }
+            for (int star = 1; star <= int.Parse(config["originalStar"]) + card.Star; star++)
+            {
+                Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStarConfig").Find(r => r["star"] == star.ToString() && r["quality"] == config["quality"]);
+                AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+                AddCount(back, (long)ResType.Res_CardSoul, soul * int.Parse(rise["NeedCard"]));
+            }
+            long exp = card.Exp;
+            List<Dictionary<string, string>> books = Tables.Rows("Game/ItemConfig").FindAll(i => i["showType"] == ((int)ItemType.其他道具).ToString() && i["childType"] == ((int)ItemChildType.role_Exp).ToString());
+            books.Sort((x, y) => long.Parse(y["propValue"].Split('+')[0]).CompareTo(long.Parse(x["propValue"].Split('+')[0])));
+            foreach (Dictionary<string, string> book in books)
+            {
+                long each = long.Parse(book["propValue"].Split('+')[0]);
+                AddCount(back, long.Parse(book["id"]), (int)(exp / each));
+                exp %= each;
+            }
+            foreach (GearItem item in a.Equipment.FindAll(e => e.Wearer == card.Uid))
+            {
+                item.Wearer = 0;
+                equipment.Add(EquipInfo(item));
+            }
+            foreach (GearItem item in a.Treasures.FindAll(t => t.Wearer == card.Uid))
+            {
+                item.Wearer = 0;
+                treasures.Add(TreasureInfo(item));
+            }
+            a.Mounts.ForEach(m => m.Wearer = m.Wearer == card.Uid ? 0 : m.Wearer);
+            a.Cards.Remove(card);
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (KeyValuePair<long, int> item in back)
+        {
+            if (item.Value > 0)
+            {
+                awards.Add(Award(a, item.Key, item.Value));
+            }
+        }
+        return Array(new ErlArray(equipment.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(awards.ToArray()));
+    }
+
+    /// <summary>
+    /// uids（以逗号分隔）的那些件；有一件正用着（busy：穿着、在编队里）时拒绝 busyCode
+    /// </summary>
+    static List<T> FindFree<T>(List<T> list, string uids, System.Func<T, long> uidOf, System.Func<T, bool> busy, string busyCode) where T : class
+    {
+        List<T> found = new List<T>();
+        foreach (string uid in uids.Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+        {
+            T item = Find(list, uid, uidOf);
+            if (busy(item))
+            {
+                throw new RefusedException(busyCode);
+            }
+            found.Add(item);
+        }
+        return found;
+    }
+
+    static void AddCount(Dictionary<long, int> counts, long id, int count)
+    {
+        counts.TryGetValue(id, out int have);
+        counts[id] = have + count;
     }
 
     /// <summary>

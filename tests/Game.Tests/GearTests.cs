@@ -279,6 +279,27 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The artifice's hero page (tab 1): 关羽, ticked in the hero choice, is resolved (a purple hero: the page asks first)
+        /// into his first star's 1000 copper (RiseStarConfig 301) and leaves the roster
+        /// </summary>
+        [Fact]
+        public void AHeroIsResolvedInTheSmithy()
+        {
+            Play.NewRole("gear-resolvehero", "化将者");
+            TapBuilding(10013);
+            Click("ArtificeView/BtnRoot/Sv/Panel/1");
+            Click("ArtificeView/ResolveRolePanel/left/Root/0/defaultBack/btn");
+            Assert.Contains("关羽", Play.Text("HeroRebirthView/ListPanelForHero/ScrollList/Content/0/nameBack/Text"));
+            Click("HeroRebirthView/ListPanelForHero/ScrollList/Content/0/BtnHook");
+            Click("HeroRebirthView/BtnOK");
+            Click("ArtificeView/ResolveRolePanel/right/Btn_Sure");
+            Click("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
+            Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.card));
+        }
+
+        /// <summary>
         /// A tap on a building of the city once the camera has stopped (the city takes no touch while it moves)
         /// </summary>
         static void TapBuilding(long area)
