@@ -290,44 +290,65 @@ public partial class GameWorld
         Account a = Role(s);
         List<Card> cards = FindFree(a.Cards, Text(req, "uids"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray");
         Dictionary<long, int> back = new Dictionary<long, int>();
-        List<ErlType> equipment = new List<ErlType>(), treasures = new List<ErlType>();
         foreach (Card card in cards)
         {
             Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
-            List<string> cells = card.StageCells.ConvertAll(n => n.ToString());
             int soul = int.Parse(config["CardSoul"]);
             AddCount(back, (long)ResType.Res_CardSoul, soul);
-            for (int stage = 1; stage <= int.Parse(config["originalStage"]) + card.Stage; stage++)
+            GiveBackGrowth(back, card, config, (long)ResType.Res_CardSoul, int.Parse(config["originalStage"]) + card.Stage, soul);
+            a.Cards.Remove(card);
+        }
+        return GearBackAndAwards(a, cards.ToArray(), back);
+    }
+
+    /// <summary>
+    /// 一个武将长成的所得（同客户端 RoleData.Resolve / Rebirth）：升阶格与 stages 个阶的银两与道具、各星的银两，阶星要的卡（每张折成 perCard 个
+    /// cardItem：分解为卡魂，重生为武将卡本身），经验折成经验书
+    /// </summary>
+    static void GiveBackGrowth(Dictionary<long, int> back, Card card, Dictionary<string, string> config, long cardItem, int stages, int perCard)
+    {
+        List<string> cells = card.StageCells.ConvertAll(n => n.ToString());
+        for (int stage = 1; stage <= stages; stage++)
+        {
+            Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStageConfig").Find(r => r["stage"] == stage.ToString() && r["mainType"] == config["mainType"]);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+            AddCount(back, cardItem, perCard * int.Parse(rise["NeedCard"]));
+            cells.AddRange(rise["Condition"].Split('+', System.StringSplitOptions.RemoveEmptyEntries));
+        }
+        foreach (string id in cells)
+        {
+            Dictionary<string, string> cell = Tables.Row("Game/Role/RiseStageCellConfig", id);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(cell["Money"]));
+            foreach (string cost in cell["CostPropArray"].Split('|', System.StringSplitOptions.RemoveEmptyEntries))
             {
-                Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStageConfig").Find(r => r["stage"] == stage.ToString() && r["mainType"] == config["mainType"]);
-                AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
-                AddCount(back, (long)ResType.Res_CardSoul, soul * int.Parse(rise["NeedCard"]));
-                cells.AddRange(rise["Condition"].Split('+', System.StringSplitOptions.RemoveEmptyEntries));
+                AddCount(back, long.Parse(cost.Split('+')[0]), int.Parse(cost.Split('+')[1]));
             }
-            foreach (string id in cells)
-            {
-                Dictionary<string, string> cell = Tables.Row("Game/Role/RiseStageCellConfig", id);
-                AddCount(back, (long)ResType.Res_Money, int.Parse(cell["Money"]));
-                foreach (string cost in cell["CostPropArray"].Split('|', System.StringSplitOptions.RemoveEmptyEntries))
-                {
-                    AddCount(back, long.Parse(cost.Split('+')[0]), int.Parse(cost.Split('+')[1]));
-                }
-            }
-            for (int star = 1; star <= int.Parse(config["originalStar"]) + card.Star; star++)
-            {
-                Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStarConfig").Find(r => r["star"] == star.ToString() && r["quality"] == config["quality"]);
-                AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
-                AddCount(back, (long)ResType.Res_CardSoul, soul * int.Parse(rise["NeedCard"]));
-            }
-            long exp = card.Exp;
-            List<Dictionary<string, string>> books = Tables.Rows("Game/ItemConfig").FindAll(i => i["showType"] == ((int)ItemType.其他道具).ToString() && i["childType"] == ((int)ItemChildType.role_Exp).ToString());
-            books.Sort((x, y) => long.Parse(y["propValue"].Split('+')[0]).CompareTo(long.Parse(x["propValue"].Split('+')[0])));
-            foreach (Dictionary<string, string> book in books)
-            {
-                long each = long.Parse(book["propValue"].Split('+')[0]);
-                AddCount(back, long.Parse(book["id"]), (int)(exp / each));
-                exp %= each;
-            }
+        }
+        for (int star = 1; star <= int.Parse(config["originalStar"]) + card.Star; star++)
+        {
+            Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStarConfig").Find(r => r["star"] == star.ToString() && r["quality"] == config["quality"]);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+            AddCount(back, cardItem, perCard * int.Parse(rise["NeedCard"]));
+        }
+        long exp = card.Exp;
+        List<Dictionary<string, string>> books = Tables.Rows("Game/ItemConfig").FindAll(i => i["showType"] == ((int)ItemType.其他道具).ToString() && i["childType"] == ((int)ItemChildType.role_Exp).ToString());
+        books.Sort((x, y) => long.Parse(y["propValue"].Split('+')[0]).CompareTo(long.Parse(x["propValue"].Split('+')[0])));
+        foreach (Dictionary<string, string> book in books)
+        {
+            long each = long.Parse(book["propValue"].Split('+')[0]);
+            AddCount(back, long.Parse(book["id"]), (int)(exp / each));
+            exp %= each;
+        }
+    }
+
+    /// <summary>
+    /// 这些武将身上的装备、宝物、坐骑回背包，所得（back）给了；回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    ErlType GearBackAndAwards(Account a, Card[] cards, Dictionary<long, int> back)
+    {
+        List<ErlType> equipment = new List<ErlType>(), treasures = new List<ErlType>(), awards = new List<ErlType>();
+        foreach (Card card in cards)
+        {
             foreach (GearItem item in a.Equipment.FindAll(e => e.Wearer == card.Uid))
             {
                 item.Wearer = 0;
@@ -339,9 +360,7 @@ public partial class GameWorld
                 treasures.Add(TreasureInfo(item));
             }
             a.Mounts.ForEach(m => m.Wearer = m.Wearer == card.Uid ? 0 : m.Wearer);
-            a.Cards.Remove(card);
         }
-        List<ErlType> awards = new List<ErlType>();
         foreach (KeyValuePair<long, int> item in back)
         {
             if (item.Value > 0)
@@ -350,6 +369,26 @@ public partial class GameWorld
             }
         }
         return Array(new ErlArray(equipment.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(awards.ToArray()));
+    }
+
+    /// <summary>
+    /// 铁匠铺重生武将 card_uid（不能在编队里）：花 RebirthConfig 1 行的元宝，同客户端 RoleData.Rebirth 退回升阶格、升上去的阶、各星花的银两与道具，
+    /// 阶星要的武将卡，经验折成经验书；武将回到初始（等级、阶、星、升阶格），身上的装备、宝物、坐骑回背包。回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    [Request("/game/resolve_port/reset_card")]
+    ErlType RebirthCard(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = FindFree(a.Cards, Text(req, "card_uid"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray")[0];
+        Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, long.Parse(Tables.Row("Game/RebirthConfig", "1")["cost"]) } });
+        Dictionary<long, int> back = new Dictionary<long, int>();
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+        GiveBackGrowth(back, card, config, card.Sid, card.Stage, 1);
+        card.Exp = 0;
+        card.Stage = 0;
+        card.Star = 0;
+        card.StageCells.Clear();
+        return GearBackAndAwards(a, new[] { card }, back);
     }
 
     /// <summary>

@@ -279,24 +279,38 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The artifice's hero page (tab 1): 关羽, ticked in the hero choice, is resolved (a purple hero: the page asks first)
-        /// into his first star's 1000 copper (RiseStarConfig 301) and leaves the roster
+        /// The artifice opens on rebirth: 关羽, chosen in the hero choice, is reborn for 50 gold (RebirthConfig 1; a purple hero: the
+        /// page asks first) and gives back his first star's 1000 copper (RiseStarConfig 301); then on the hero page (tab 1) he is
+        /// resolved into the same copper and leaves the roster
         /// </summary>
         [Fact]
-        public void AHeroIsResolvedInTheSmithy()
+        public void AHeroIsRebornAndResolvedInTheSmithy()
         {
             Play.NewRole("gear-resolvehero", "化将者");
             TapBuilding(10013);
+            Click("ArtificeView/RebirthPanel/left/Root/defaultBack/btn");
+            ChooseTheFirstHeroAndConfirm("ArtificeView/RebirthPanel/right/Btn_Sure");
+            Assert.Equal(2, BagManager.Inst.GetItemListWithBagType(ItemBagType.card).Count);
+            Click("GetAwardWindow/Window#/sureBtn");
+
             Click("ArtificeView/BtnRoot/Sv/Panel/1");
             Click("ArtificeView/ResolveRolePanel/left/Root/0/defaultBack/btn");
+            ChooseTheFirstHeroAndConfirm("ArtificeView/ResolveRolePanel/right/Btn_Sure");
+            Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.card));
+        }
+
+        /// <summary>
+        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered, gives 1000 copper
+        /// </summary>
+        static void ChooseTheFirstHeroAndConfirm(string button)
+        {
             Assert.Contains("关羽", Play.Text("HeroRebirthView/ListPanelForHero/ScrollList/Content/0/nameBack/Text"));
             Click("HeroRebirthView/ListPanelForHero/ScrollList/Content/0/BtnHook");
             Click("HeroRebirthView/BtnOK");
-            Click("ArtificeView/ResolveRolePanel/right/Btn_Sure");
+            Click(button);
             Click("PopWindow/Confirm/Op/Btn_Sure");
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
-            Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.card));
         }
 
         /// <summary>
