@@ -158,6 +158,8 @@ public partial class GameWorld
                 return "corps_money";
             case ResType.Res_CardSoul:
                 return "card_soul";
+            case ResType.Res_TreasureCoin:
+                return "treasure_money";
         }
         return null;
     }

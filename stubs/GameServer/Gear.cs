@@ -47,7 +47,7 @@ public partial class Account
     /// <summary>
     /// 宝物之魂（强化宝物的货币）；新角色带设置 treasureCoin 的数
     /// </summary>
-    public int TreasureCoin;
+    public int TreasureMoney;
 
     /// <summary>
     /// 卡魂（分解武将所得）
@@ -75,7 +75,7 @@ public partial class GameWorld
     /// </summary>
     void GiveStartingGear(Account a)
     {
-        a.TreasureCoin = int.Parse(settings["treasureCoin"]);
+        a.TreasureMoney = int.Parse(settings["treasureCoin"]);
         foreach (long sid in Sids("cards"))
         {
             a.Cards.Add(new Card { Sid = sid, Uid = ++lastItemUid });
@@ -209,7 +209,7 @@ public partial class GameWorld
     ErlType StrengthTreasure(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        return Array(new ErlInt(Strengthen(Find(a.Treasures, Text(req, "treasure_uid"), t => t.Uid), Int(req, "num"), "TreasureCoin", ref a.TreasureCoin, "treasure_coin_not_enough")));
+        return Array(new ErlInt(Strengthen(Find(a.Treasures, Text(req, "treasure_uid"), t => t.Uid), Int(req, "num"), "TreasureCoin", ref a.TreasureMoney, "treasure_coin_not_enough")));
     }
 
     /// <summary>
@@ -259,23 +259,40 @@ public partial class GameWorld
     ErlType ResolveEquipment(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        List<GearItem> items = FindFree(a.Equipment, Text(req, "uids"), e => e.Uid, e => e.Wearer != 0, "equipment_used");
+        return Resolve(a, a.Equipment, Text(req, "uids"), "Money", ResType.Res_Money);
+    }
+
+    /// <summary>
+    /// 铁匠铺分解背包里的宝物（uids 以逗号分隔）：退回各级精炼花的宝物之魂（EquipStrengthConfig 的 TreasureCoin）与 resolveItem；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/resolve_port/resolve_treasure")]
+    ErlType ResolveTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return Resolve(a, a.Treasures, Text(req, "uids"), "TreasureCoin", ResType.Res_TreasureCoin);
+    }
+
+    /// <summary>
+    /// 分解 items 里背包中的这些件：各级强化花的（EquipStrengthConfig 的 costColumn 列，货币 coin）退回，得到 EquipConfig 的 resolveItem
+    /// </summary>
+    ErlType Resolve(Account a, List<GearItem> items, string uids, string costColumn, ResType coin)
+    {
         List<ErlType> awards = new List<ErlType>();
-        foreach (GearItem item in items)
+        foreach (GearItem item in FindFree(items, uids, e => e.Uid, e => e.Wearer != 0, "equipment_used"))
         {
-            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
-            int money = 0;
+            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())[costColumn].Split('+');
+            int spent = 0;
             for (int level = 0; level < item.Level; level++)
             {
-                money += int.Parse(costs[level]);
+                spent += int.Parse(costs[level]);
             }
-            if (money > 0)
+            if (spent > 0)
             {
-                awards.Add(Award(a, (long)ResType.Res_Money, money));
+                awards.Add(Award(a, (long)coin, spent));
             }
             string[] part = Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["resolveItem"].Split('+');
             awards.Add(Award(a, long.Parse(part[0]), int.Parse(part[1])));
-            a.Equipment.Remove(item);
+            items.Remove(item);
         }
         return new ErlArray(awards.ToArray());
     }

@@ -262,10 +262,11 @@ namespace Game.Tests
 
         /// <summary>
         /// The smithy (devel/10013) opens the artifice; its equipment page (tab 2) picks the bag's 青龙刀 by itself (blue, a
-        /// quality the page takes), and resolving it gives its five 青龙刀碎片 (EquipConfig's resolveItem)
+        /// quality the page takes), and resolving it gives its five 青龙刀碎片 (EquipConfig's resolveItem); on the treasure page
+        /// (tab 3) the 玉玺, chosen in the recycle choice, gives its five 玄铁
         /// </summary>
         [Fact]
-        public void AnEquipmentIsResolvedInTheSmithy()
+        public void AnEquipmentAndATreasureAreResolvedInTheSmithy()
         {
             Play.NewRole("gear-resolve", "分解者");
             TapBuilding(10013);
@@ -273,9 +274,21 @@ namespace Game.Tests
             Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Auto");
             Assert.Equal("青龙刀", Play.Text("ArtificeView/ResolveEquipmentPanel/left/Root/0/root/RoleItemNew/nameBG/Text"));
             Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Sure");
+            TapTheEffectAway();
             Play.Until("GetAwardWindow/Window#/Sv/grid/21001", 15);
             Assert.Equal("青龙刀碎片", Play.Text("GetAwardWindow/Window#/Sv/grid/21001/nameBG/Text"));
             Assert.Empty(BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList);
+            CloseTheAwards();
+
+            Click("ArtificeView/BtnRoot/Sv/Panel/3");
+            Click("ArtificeView/ResolveTreasurePanel/left/Root/0/defaultBack/btn");
+            Click("EquipRecycleSelectView/ListPanelForEquip/ScrollList/Content/0/BtnHook");
+            Click("EquipRecycleSelectView/BtnOK");
+            Click("ArtificeView/ResolveTreasurePanel/right/Btn_Sure");
+            TapTheEffectAway();
+            Play.Until("GetAwardWindow/Window#/Sv/grid/32001", 15);
+            Assert.Equal("5", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
+            Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
         }
 
         /// <summary>
@@ -291,7 +304,6 @@ namespace Game.Tests
             Click("ArtificeView/RebirthPanel/left/Root/defaultBack/btn");
             ChooseTheFirstHeroAndConfirm("ArtificeView/RebirthPanel/right/Btn_Sure");
             Assert.Equal(2, BagManager.Inst.GetItemListWithBagType(ItemBagType.card).Count);
-            Click("GetAwardWindow/Window#/sureBtn");
 
             Click("ArtificeView/BtnRoot/Sv/Panel/1");
             Click("ArtificeView/ResolveRolePanel/left/Root/0/defaultBack/btn");
@@ -300,7 +312,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered, gives 1000 copper
+        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered and its effect
+        /// tapped away (the page's mask), gives 1000 copper
         /// </summary>
         static void ChooseTheFirstHeroAndConfirm(string button)
         {
@@ -309,8 +322,35 @@ namespace Game.Tests
             Click("HeroRebirthView/BtnOK");
             Click(button);
             Click("PopWindow/Confirm/Op/Btn_Sure");
+            TapTheEffectAway();
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            CloseTheAwards();
+        }
+
+        /// <summary>
+        /// A resolve's question (a high quality) answered, its effect plays under the artifice's mask, whose tap shows the awards
+        /// at once (their timer would show them again and again); the rebirth shows no mask
+        /// </summary>
+        static void TapTheEffectAway()
+        {
+            Play.Until(() => UnityEngine.GameObject.Find("GetAwardWindow") != null || UnityEngine.GameObject.Find("ArtificeView/Mask") != null
+                || UnityEngine.GameObject.Find("PopWindow/Confirm/Op/Btn_Sure") != null, "no answer", 15);
+            if (UnityEngine.GameObject.Find("PopWindow/Confirm/Op/Btn_Sure") != null)
+            {
+                Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+                TapTheEffectAway();
+            }
+            else if (UnityEngine.GameObject.Find("ArtificeView/Mask") != null)
+            {
+                Play.Do("click ArtificeView/Mask");
+            }
+        }
+
+        static void CloseTheAwards()
+        {
+            Click("GetAwardWindow/Window#/sureBtn");
+            Play.Until(() => UnityEngine.GameObject.Find("GetAwardWindow") == null, "the awards stay");
         }
 
         /// <summary>
