@@ -263,10 +263,11 @@ namespace Game.Tests
         /// <summary>
         /// The smithy (devel/10013) opens the artifice; its equipment page (tab 2) picks the bag's 青龙刀 by itself (blue, a
         /// quality the page takes), and resolving it gives its five 青龙刀碎片 (EquipConfig's resolveItem); on the treasure page
-        /// (tab 3) the 玉玺, chosen in the recycle choice, gives its five 玄铁
+        /// (tab 3) the 玉玺, chosen in the recycle choice, gives its five 玄铁; on the blueprint page (tab 4) one of a new role's
+        /// two 玉玺图纸 (settings goods) is sold for its 500 copper
         /// </summary>
         [Fact]
-        public void AnEquipmentAndATreasureAreResolvedInTheSmithy()
+        public void EquipmentTreasuresAndBlueprintsAreResolvedInTheSmithy()
         {
             Play.NewRole("gear-resolve", "分解者");
             TapBuilding(10013);
@@ -289,6 +290,16 @@ namespace Game.Tests
             Play.Until("GetAwardWindow/Window#/Sv/grid/32001", 15);
             Assert.Equal("5", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
+            CloseTheAwards();
+
+            Click("ArtificeView/BtnRoot/Sv/Panel/4");
+            Click("ArtificeView/ResolveTreasureBluePrintPanel/left/Root/0/defaultBack/btn");
+            Click("TreasureBluePrintSelectView/ListPanelForEquip/ScrollList/Content/0/BtnHook");
+            Click("TreasureBluePrintSelectView/BtnOK");
+            Click("ArtificeView/ResolveTreasureBluePrintPanel/right/Btn_Sure");
+            TapTheEffectAway();
+            Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
+            Assert.Equal("500", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
         }
 
         /// <summary>
