@@ -423,14 +423,27 @@ public class MapNet : GameNetBase
         });
     }
 
+    /// <summary>
+    /// 部队状态变化：记入 MapModel，地图上画出其行军线
+    /// </summary>
     public void AddMapArmyStateListen()
     {
-        Listen("army_state", (ErlArray arr) => MapModel.Inst.UpdataMapArmyDataList(HandleMapArmyListInfo(arr)));
+        Listen("army_state", (ErlArray arr) =>
+        {
+            List<MapArmyData> list = HandleMapArmyListInfo(arr);
+            MapModel.Inst.UpdataMapArmyDataList(list);
+            list.ForEach(LocalPushGorArmy);
+        });
     }
 
     public void AddOtherMapArmyStateListen()
     {
-        Listen("other_army_state", (ErlArray arr) => MapModel.Inst.UpdataOtherMapArmyDataList(HandleMapArmyListInfo(arr)));
+        Listen("other_army_state", (ErlArray arr) =>
+        {
+            List<MapArmyData> list = HandleMapArmyListInfo(arr);
+            MapModel.Inst.UpdataOtherMapArmyDataList(list);
+            list.ForEach(LocalPushGorArmy);
+        });
     }
 
     /// <summary>

@@ -29,10 +29,22 @@ public class MapViewController : MonoBehaviour
     {
         mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(Resources.Load<TextAsset>("tilesViewRes/TileData").bytes, Resources.Load<TextAsset>("tilesViewRes/TileInfo").text);
         mapView.Initialization(mapTouch);
-        mapView.OnInitOkCallBack = () => mapView.LocateToUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+        mapView.OnInitOkCallBack = () =>
+        {
+            MapEffectManage.Inst.InitEffectGroupPiont(mapView);
+            UpdateMapArmyDataList(Armies());
+            mapView.LocateToUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+        };
         mapView.OnMoveEndCallBack = LoadPoints;
         Main.Inst.GlobalEvent.AddEvent(eNameUI.UpdateMapPoint, DrawPoints);
-        mapView.OnClickTileCallBack = (int u, int v) => ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v));
+        mapView.OnClickTileCallBack = (int u, int v) =>
+        {
+            MapArmyData army = ArmyAt(u, v);
+            if (army != null)
+                MapEffectManage.Inst.OnClickArmy(army);
+            else
+                ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v));
+        };
         MapFuncMenuManage.Inst.Init(mapView);
         topUIPanel.Initialization(mapView);
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingMapClose);
@@ -114,15 +126,41 @@ public class MapViewController : MonoBehaviour
     }
 
     /// <summary>
-    /// 镜头移到部队当前所在（按行军时间在起止点间插值）并选中它
+    /// 部队当前所在（按行军时间在起止点间插值）
+    /// </summary>
+    static Vector2 ArmyPos(MapArmyData data)
+    {
+        float t = data.endTime > data.startTime ? Mathf.Clamp01((float)(TimeKit.GetSecondTime() - data.startTime) / (data.endTime - data.startTime)) : 1f;
+        return Vector2.Lerp(data.startPos, data.endPos, t);
+    }
+
+    /// <summary>
+    /// 行军中（有行军线）而此刻走到地块 (u, v) 上的部队（自己的、他人的），没有为 null
+    /// </summary>
+    static MapArmyData ArmyAt(int u, int v)
+    {
+        return Armies().Find(army => army.HasLine && Vector2.Distance(ArmyPos(army), new Vector2(u, v)) < 1.5f);
+    }
+
+    /// <summary>
+    /// 地图上的部队（自己的、他人的）
+    /// </summary>
+    static List<MapArmyData> Armies()
+    {
+        List<MSGQueueItemData> queue = new List<MSGQueueItemData>(MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Formation));
+        queue.AddRange(MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.OtherArmyState));
+        return queue.FindAll(item => item.Arg is MapArmyData).ConvertAll(item => (MapArmyData)item.Arg);
+    }
+
+    /// <summary>
+    /// 镜头移到部队当前所在并选中它
     /// </summary>
     public static void JumpMapArmy(MapArmyData data)
     {
         MapViewController controller = MapModel.Inst.GetMapViewCotroller();
         if (controller == null)
             return;
-        float t = data.endTime > data.startTime ? Mathf.Clamp01((float)(TimeKit.GetSecondTime() - data.startTime) / (data.endTime - data.startTime)) : 1f;
-        Vector2 pos = Vector2.Lerp(data.startPos, data.endPos, t);
+        Vector2 pos = ArmyPos(data);
         controller.mapView.LocateToUV(Mathf.RoundToInt(pos.x), Mathf.RoundToInt(pos.y));
         MapEffectManage.Inst.OnClickArmy(data);
     }

@@ -119,18 +119,23 @@ public partial class GameWorld
         return Math.Max(1, Math.Abs(from % 1000 - to % 1000) + Math.Abs(from / 1000 - to / 1000));
     }
 
+    /// <summary>
+    /// A march's seconds: MarchSecondsPerTile a tile of the straight way (as the client's MapArmyData.MoveDistance measures it), at least one tile
+    /// </summary>
     static int MarchSeconds(int from, int to)
     {
-        return Distance(from, to) * MarchSecondsPerTile;
+        int du = from % 1000 - to % 1000, dv = from / 1000 - to / 1000;
+        return Math.Max(1, (int)Math.Ceiling(Math.Sqrt(du * du + dv * dv))) * MarchSecondsPerTile;
     }
 
     /// <summary>
-    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear]
+    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear];
+    /// its speed, a tile's pixels (GlobalConfig MapNorSize) each MarchSecondsPerTile, is how the client moves it on the map
     /// </summary>
     static ErlArray ArmyInfo(Account a, Army army)
     {
         return Array(new ErlString(a.Uid.ToString()), new ErlInt(army.Gid), new ErlInt((int)army.State), new ErlString(army.From.ToString()),
-            new ErlString(army.To.ToString()), new ErlInt(1), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(army.SpeedUps),
+            new ErlString(army.To.ToString()), new ErlInt(int.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.MapNorSize).ToString())["value"]) / MarchSecondsPerTile), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(army.SpeedUps),
             new ErlInt((int)army.EndType), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
     }
 
@@ -335,6 +340,65 @@ public partial class GameWorld
         Output(army.ResSid, out amount);
         int gathered = amount * (now - army.Start) / Math.Max(1, army.End - army.Start);
         GoBack(s, a, army, now, gathered);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// An order to an army of the role (its formation aid) on its way out (a state named …March), or for a speed-up also on its way back (…GoBack),
+    /// paid for (res 1: the mall's price of the goods of the order's ItemChildType, ShopGoodsConfig; else one such item); refused else
+    /// </summary>
+    Army ArmyOrder(Session s, Account a, ErlKVMessage req, ItemChildType type)
+    {
+        AdvanceArmies(s, a);
+        Army army;
+        string state = a.Armies.TryGetValue(Int(req, "aid"), out army) ? army.State.ToString() : "";
+        if (!state.EndsWith("March") && !(type == ItemChildType.army_speedup && state.ToLower().Contains("goback")))
+        {
+            throw new RefusedException("army_not_march");
+        }
+        Dictionary<string, string> goods = Tables.Rows("Game/ShopGoodsConfig").Find(g =>
+        {
+            Dictionary<string, string> item = Tables.Row("Game/ItemConfig", g["goodsId"]);
+            return item != null && item["childType"] == ((int)type).ToString();
+        });
+        if (Int(req, "res") == 1)
+        {
+            Pay(a, new List<long[]> { new[] { long.Parse(goods["priceType"]), long.Parse(goods["price"].Split('+')[0]) } });
+        }
+        else
+        {
+            TakeGoods(a, long.Parse(goods["goodsId"]), 1);
+        }
+        return army;
+    }
+
+    /// <summary>
+    /// A marching army turns home from where it has come to (its march's end is that point now), taking as long as it has marched
+    /// </summary>
+    [Request("/game/fight/recall")]
+    ErlType RecallMarch(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Army army = ArmyOrder(s, a, req, ItemChildType.army_callback);
+        int now = (int)Now();
+        float done = (float)(now - army.Start) / Math.Max(1, army.End - army.Start);
+        army.To = MapUtils.UVToInt((int)Math.Round(army.From % 1000 + (army.To % 1000 - army.From % 1000) * done), (int)Math.Round(army.From / 1000 + (army.To / 1000 - army.From / 1000) * done));
+        army.State = FormationServerState.March_GoBack;
+        Leg(s, a, army, now, now - army.Start);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// A marching army goes twice as fast: what is left of its leg halves
+    /// </summary>
+    [Request("/game/fight/speed_up")]
+    ErlType SpeedUpMarch(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Army army = ArmyOrder(s, a, req, ItemChildType.army_speedup);
+        int now = (int)Now();
+        army.SpeedUps++;
+        Leg(s, a, army, army.Start, army.End - army.Start - (army.End - now) / 2);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 

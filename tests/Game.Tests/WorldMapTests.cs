@@ -246,5 +246,41 @@ namespace Game.Tests
             Play.Until(() => ResSkinModel.Inst.mineCitySkinSid == 1002, "the skin is not worn");
             Assert.True(Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1/GrayPanel/UsingTag").activeInHierarchy);
         }
+
+        /// <summary>
+        /// A marching army tapped on the map (its army object) shows its menu: 部队查看 shows its formation, 加速 (MapArmyFuncWindow, at the mall's
+        /// price) halves the time left, 行军召回 turns it home
+        /// </summary>
+        [Fact]
+        public void AMarchingArmysMenuShowsItSpeedsItUpAndCallsItBack()
+        {
+            OnTheMapWithAnArmy(null);
+            // a resource point far along the row above the cities
+            TapTile(999, 1);
+            Play.Do("click " + Menu + "1");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            FormationData formation = FormationManager.Instance.FormationDic[1];
+            Play.Until(() => formation.CurrentState == FormationState.March, "the army does not march");
+            System.Func<MapArmyData> army = () => (MapArmyData)MSGQuequeManager.Inst.GetMSGQueue(1, MSGQueueType.Formation).Arg;
+            Play.Do("input " + Map + "MapTopUIPanel/InputX " + MapModel.Inst.MyCityPosX, "input " + Map + "MapTopUIPanel/InputY " + MapModel.Inst.MyCityPosY,
+                "click " + Map + "MapTopUIPanel/locateBtn", "wait 30");
+            Play.Until("armyObj");
+            Play.Do("tap armyObj");
+            Assert.Equal(Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.BuDuiChaKan), Play.Text(Menu + "0/Writing"));
+
+            Play.Do("click " + Menu + "0");
+            Assert.Contains(formation.PositionDataArray[0].roleData.baseConfig.name, Play.Text(Map + "CheckFormationWindow/Army/0/Army/down/name"));
+            Play.Do("click " + Map + "CheckFormationWindow/btn_close");
+
+            int rmb = Have(ResType.Res_Rmb), left = army().endTime - YoukiaCore.TimeKit.GetSecondTime();
+            Play.Do("click " + Menu + "2", "click " + Map + "MapArmyFuncWindow/Confirm/Btn_Sure");
+            Play.Until(() => army().UseSpeedItemCount == 1, "the army is not sped up");
+            Assert.InRange(army().endTime - YoukiaCore.TimeKit.GetSecondTime(), left / 2 - 3, left / 2 + 3);
+            Assert.Equal(rmb - 10, Have(ResType.Res_Rmb));
+
+            Play.Do("click " + Map + "MapArmyFuncWindow/Confirm/btn_close", "click " + Menu + "1", "click " + Map + "MapArmyFuncWindow/Confirm/Btn_Sure");
+            Play.Until(() => formation.CurrentState == FormationState.March_GoBack, "the army is not called back");
+        }
     }
 }
