@@ -45,6 +45,7 @@ public partial class GameWorld
         {
             PushTo(other, "town_change", Array(Str(sid), new ErlInt(country), Str(g.Uid), Str(g.Name), new ErlInt(0), TownState(sid)));
         }
+        Broadcast("Marquee_TownTaken", g.Name, Tables.Row("Game/Map/MapAreaTownConfig", sid.ToString())["name"]);
     }
 
     /// <summary>
@@ -192,7 +193,7 @@ public partial class GameWorld
         {
             throw new RefusedException("achieve_error");
         }
-        if (a.TownTasks.Count >= int.Parse(RoleLevel(a)["MapTownTaskCount"]) + int.Parse(Tables.Row("Game/VipConfig", "0")["MapTownTaskCountAddition"]))
+        if (a.TownTasks.Count >= int.Parse(LordLevelRow(a)["MapTownTaskCount"]) + int.Parse(Tables.Row("Game/VipConfig", "0")["MapTownTaskCountAddition"]))
         {
             throw new RefusedException("achieve_max");
         }
@@ -213,7 +214,7 @@ public partial class GameWorld
         {
             throw new RefusedException("achieve_error");
         }
-        if (a.TownTasksGivenUp >= int.Parse(RoleLevel(a)["MapTownTaskAbandonCount"]))
+        if (a.TownTasksGivenUp >= int.Parse(LordLevelRow(a)["MapTownTaskAbandonCount"]))
         {
             throw new RefusedException("achieve_give_up_max");
         }
@@ -223,12 +224,11 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The UserConfig row of the role's level (the first whose experience the role has not reached), as Tasks.cs counts it
+    /// The UserConfig row of the role's level (Tasks.cs's LordLevel)
     /// </summary>
-    static Dictionary<string, string> RoleLevel(Account a)
+    static Dictionary<string, string> LordLevelRow(Account a)
     {
-        List<Dictionary<string, string>> levels = Tables.Rows("Game/UserConfig");
-        return levels.Find(l => a.Exp < int.Parse(l["Exp"])) ?? levels[levels.Count - 1];
+        return Tables.Row("Game/UserConfig", LordLevel(a).ToString());
     }
 
     /// <summary>

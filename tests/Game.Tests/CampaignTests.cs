@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net.Sockets;
 using BattleSystem;
 using UnityEngine;
@@ -57,6 +58,17 @@ namespace Game.Tests
             Play.Until(() => Play.Text("SelectFormationWindow_Info/Army/FightValue/InfoRoot/soldierCountBg/soldierCount") != "0", "no soldiers shown in the formation");
         }
 
+        /// <summary>
+        /// A new role recruits soldiers, opens the level from the main page and fights it with its first hero in formation 1
+        /// </summary>
+        internal static void FightFromTheMainPage(string account, long levelId)
+        {
+            LevelDetail(account, 10, levelId);
+            Click(Detail + "FightBtn");
+            HeroIntoTheFormation();
+            Click(Choice + "Btn_Go");
+        }
+
         [Fact]
         public void ALevelFoughtFromTheLevelPageEndsInTheResultOfTheSimulationAndShowsPassed()
         {
@@ -87,6 +99,10 @@ namespace Game.Tests
             Play.Until(() => FormationManager.Instance.FormationDic[1].GetRoleList()[0].CurrentSoldierCount == left, "the soldiers lost stay in the formation");
             Assert.True(GameObject.Find(over + "WinRoot").activeInHierarchy);
             Assert.Null(GameObject.Find(over + "LoseRoot"));
+            // the win shows the stars (no hero fell: three) and the hero's share of the level's experience (LevelConfig.Exp)
+            Play.Until(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info", 20);
+            Assert.Equal(3, GameObject.Find(over + "WinRoot/tittle/starRoot").transform.childCount);
+            Assert.EndsWith("10", Play.Text(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info"));
 
             // back on the level page the level shows its stars, its detail no attempt left
             Play.Do("click " + over + "BtnRoot/closeBtn");
@@ -95,8 +111,88 @@ namespace Game.Tests
             LevelItemData level = LevelModel.Instance.GetLevelItemData(2);
             Assert.Equal(LevelState.Passed, level.state);
             Assert.Equal(level.GotStarCount, GameObject.Find(stars).transform.childCount);
+            // the chapter's first box opens with the stars won and gives its award (ChapterStarAwardsConfig)
+            Click(Level + "LevelDownBox/BoxRoot/Box1");
+            Assert.Equal("500", Play.Text(Stage + "Layer1/GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn");
+            Assert.True(LevelModel.Instance.StarAwardDic[1].Contains(1));
             Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
             Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+        }
+
+        [Fact]
+        public void AWonLevelIsResetForRmbAndThenSweptForItsExperienceWithoutABattle()
+        {
+            FightFromTheMainPage("campaign3", 2);
+            string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/";
+            Play.Until(over + "BtnRoot/closeBtn", 60);
+            Assert.Equal(0, YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp);
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+
+            // the reset costs the level's first price (LevelConfig.cost) and gives the day's attempts back
+            Click(Detail + "ResetBtn");
+            Click(Pop + "Op/Btn_Sure");
+            Play.Until(() => Play.Text(Detail + "UpNode/FightNumBack/FightNum") == "1/1", "not reset");
+
+            // three stars: the sweep takes the attempt with formation 1, no battle, and its heroes get the level's experience
+            RoleData hero = FormationManager.Instance.FormationDic[1].GetRoleList()[0];
+            long exp = hero.Exp;
+            Click(Detail + "SweepBtn");
+            Click(Choice + "Btn_Go");
+            Click(Level + "LevelSweepWindow/Window#/Op/BtnSweep");
+            Play.Until(Stage + "Layer1/GetAwardWindow/Window#/Sv/grid/90701");
+            Assert.Equal("10", Play.Text(Stage + "Layer1/GetAwardWindow/Window#/Sv/grid/90701/bottonRightTextBG/Text"));
+            Assert.Equal(exp + 10, hero.Exp);
+            Assert.Equal("0/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
+            Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage"));
+            Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn", "click " + Detail + "closeBtn");
+            Click("LevelView/TopRight/closeBtn");
+            // the gold that the barracks' recruit of 10 took (as CityTests counts it), and the reset's 20
+            int recruit = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - recruit - 20).ToString(), Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        [Fact]
+        public void ABattleIsSpedUpPausedAndContinuedAndOnceTheLevelIsPassedSkippedToItsEnd()
+        {
+            FightFromTheMainPage("campaign4", 2);
+            string buttons = Stage + "MainLayer/TS_BattlePage/Content/MoveUpNode/RightUpBtnS/";
+            Assert.Null(GameObject.Find(buttons + "Pass"));
+            // the battle starts at the speed that the player left the last one at (PlayerPrefs)
+            Click(buttons + "Accelerate");
+            if (Play.Text(buttons + "Accelerate/Writing") == "x1")
+            {
+                Click(buttons + "Accelerate");
+            }
+            Assert.Equal("x2", Play.Text(buttons + "Accelerate/Writing"));
+            Assert.Equal(1.5f, Time.timeScale);
+            Click(buttons + "PlayOrPause");
+            Play.Until(Stage + "MainLayer/TS_BattlePage/PauseWindow/level/btn_continue");
+            Assert.Equal(0f, Time.timeScale);
+            Play.Do("click " + Stage + "MainLayer/TS_BattlePage/PauseWindow/level/btn_continue");
+            Assert.Equal(1.5f, Time.timeScale);
+            Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage/PauseWindow"));
+            string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/";
+            Play.Until(over + "BtnRoot/closeBtn", 60);
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Click(Detail + "ResetBtn");
+            Click(Pop + "Op/Btn_Sure");
+
+            // the level passed, its battle can be skipped: the rest of the battle is simulated at once and its result answered
+            Click(Detail + "FightBtn");
+            Click(Choice + "Btn_Go");
+            ThreeKingdomsBattle battle = null;
+            Play.Until(() => (battle = YKApplication.Instance.GetManager<BattleManager>().Battle) != null && battle.IsStart, "the battle does not start", 20);
+            Click(buttons + "Pass");
+            Assert.True(battle.IsEnd);
+            Play.Until(over + "BtnRoot/closeBtn", 10);
+            Assert.Equal(battle.VictorCamp == 0, GameObject.Find(over + "WinRoot") != null);
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Click(Level + "fbdi/lastRoot/levelRoot/2/icon");
+            Assert.Equal(battle.VictorCamp == 0 ? "0/1" : "1/1", Play.Text(Detail + "UpNode/FightNumBack/FightNum"));
         }
 
         [Fact]
