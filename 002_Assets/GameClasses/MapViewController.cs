@@ -174,8 +174,16 @@ public class MapViewController : MonoBehaviour
         {
             GameNetBase.getNet<MapNet>().MoveCity(u, v, (object pos) =>
             {
+                // 迁城的花费（MapCityMoveView 所示）：有高级迁城令用一个，否则元宝
+                ItemConfig item = BagManager.GetItemConfigByChildType(ItemChildType.adv_city_move);
+                if (item != null && BagManager.Inst.CheckItemCountEnough(item.id, 1, false))
+                    BagManager.Inst.RemoveItemData(item.id, 1);
+                else
+                    PlayerModel.Inst.UseCoinResource(ResType.Res_Rmb, GameUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost)));
                 Vector2 uv = (Vector2)pos;
                 MapModel.Inst.ChangeMyCityMapPos((int)uv.x, (int)uv.y);
+                // 新城址附近的点重新取来画上（城在新址）
+                MapModel.Inst.GetMapViewCotroller().loadedLogicPos = new Vector2(-1, -1);
                 JumpMapPoint((int)uv.x, (int)uv.y);
             });
         });

@@ -475,6 +475,45 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// The tiles of a city at the point: it and the tiles above and to the right of it (2×2, as MapCityMoveView checks them)
+    /// </summary>
+    static int[] CityTiles(int point)
+    {
+        return new[] { point, point - 1000, point + 1, point - 1000 + 1 };
+    }
+
+    /// <summary>
+    /// Moves the role's city to the point, whose tiles must lie on the map clear of the other cities, the resource points and the towns,
+    /// for an adv_city_move item if the role has one, else GlobalConfig Advance_CityMoveCost gold ("0": the next founding point); the new point
+    /// </summary>
+    [Request("/game/role/move_castle")]
+    ErlType MoveCastle(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int point = Text(req, "point") == "0" ? ++lastCastlePoint : Int(req, "point");
+        foreach (int tile in CityTiles(point))
+        {
+            if (tile < 0 || tile % 1000 == 999 || resourcePoints.ContainsKey(tile) || TownAt(tile) != null
+                || new List<Account>(accounts.Values).Exists(other => other != a && other.CastlePoint != 0 && System.Array.IndexOf(CityTiles(other.CastlePoint), tile) >= 0))
+            {
+                throw new RefusedException("point_error");
+            }
+        }
+        Dictionary<string, string> item = Tables.Rows("Game/ItemConfig").Find(row => row["childType"] == ((int)ItemChildType.adv_city_move).ToString());
+        int have = 0;
+        if (item != null && GoodsOf(a).TryGetValue(long.Parse(item["id"]), out have) && have > 0)
+        {
+            TakeGoods(a, long.Parse(item["id"]), 1);
+        }
+        else
+        {
+            Pay(a, new List<long[]> { new[] { (long)ResType.Res_Rmb, long.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.Advance_CityMoveCost).ToString())["value"]) } });
+        }
+        a.CastlePoint = point;
+        return Str(point);
+    }
+
+    /// <summary>
     /// Saves a bookmark; one a point
     /// </summary>
     [Request("/game/favorite/set")]

@@ -282,5 +282,22 @@ namespace Game.Tests
             Play.Do("click " + Map + "MapArmyFuncWindow/Confirm/btn_close", "click " + Menu + "1", "click " + Map + "MapArmyFuncWindow/Confirm/Btn_Sure");
             Play.Until(() => formation.CurrentState == FormationState.March_GoBack, "the army is not called back");
         }
+
+        /// <summary>
+        /// An empty tile's 迁城 (MapCityMoveWin) moves the city there for its cost in gold: the city stands at the new point on the map
+        /// </summary>
+        [Fact]
+        public void TheCityMovesToAnEmptyTile()
+        {
+            OnTheMap();
+            int u = MapModel.Inst.MyCityPosX, v = 300, gold = Have(ResType.Res_Rmb);
+            TapTile(u, v);
+            Assert.Equal(Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.QianCheng), Play.Text(Menu + "0/Writing"));
+            Play.Do("click " + Menu + "0", "click " + Map + "MapCityMoveWin/moveNode/SureButton");
+            Play.Until(() => MapModel.Inst.MyCityPosY == v, "the city is not moved");
+            Assert.Equal(gold - int.Parse(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost)), Have(ResType.Res_Rmb));
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Play.Until(() => TileMapData.IsPlayerCity(map.GetDataForUV(u, v)), "the city is not drawn at its new point");
+        }
     }
 }
