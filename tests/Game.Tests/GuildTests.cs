@@ -18,6 +18,8 @@ namespace Game.Tests
             Transform info = Screen.GuildCreated("Wolves");
             Assert.Equal("Wolves", info.Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>().text);
             Assert.Equal("Maker", info.Find("infoRoot/PresidentName/Text").GetComponent<Text>().text);
+            // the head's five tabs show words, not their keys (Guild_name9 ...)
+            Assert.Equal(new[] { "信息", "成员", "城池", "申请", "邀请" }, new[] { 0, 1, 2, 3, 4 }.Select(i => Screen.Until("SociatyInfoWindow/RightPageTagPref/" + i, i.ToString()).GetComponentsInChildren<Text>()[0].text));
         }
 
         [Fact]
