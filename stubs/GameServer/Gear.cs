@@ -32,6 +32,10 @@ public partial class Account
     /// 坐骑装备：Wearer 为装着它的坐骑 uid（0 在背包），Level 为品质
     /// </summary>
     public List<GearItem> MountEquipment = new List<GearItem>();
+    /// <summary>
+    /// 黑市制造中的珍宝材料：Sid 为队列号，Area 为材料 sid，Pos 为个数（不进登录的队列数据：客户端的队列要带上材料）
+    /// </summary>
+    public List<CityQueue> TreasureMaterialQueues = new List<CityQueue>();
 
     public Dictionary<int, Garray> Garrays = new Dictionary<int, Garray>();
 
@@ -243,6 +247,44 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 铁匠铺分解背包里的装备（uids 以逗号分隔）：退回各级强化花的银两（EquipStrengthConfig 的 Money），得到 EquipConfig 的 resolveItem（碎片 id+数量），
+    /// 同客户端 EquipData.Resolve；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/resolve_port/resolve_equipment")]
+    ErlType ResolveEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<GearItem> items = new List<GearItem>();
+        foreach (string uid in Text(req, "uids").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+        {
+            GearItem item = Find(a.Equipment, uid, e => e.Uid);
+            if (item.Wearer != 0)
+            {
+                throw new RefusedException("equipment_used");
+            }
+            items.Add(item);
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (GearItem item in items)
+        {
+            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
+            int money = 0;
+            for (int level = 0; level < item.Level; level++)
+            {
+                money += int.Parse(costs[level]);
+            }
+            if (money > 0)
+            {
+                awards.Add(Award(a, (long)ResType.Res_Money, money));
+            }
+            string[] part = Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["resolveItem"].Split('+');
+            awards.Add(Award(a, long.Parse(part[0]), int.Parse(part[1])));
+            a.Equipment.Remove(item);
+        }
+        return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
     /// 武将穿上装备（同部位原来的回背包）；回复 ok
     /// </summary>
     [Request("/game/equipment/put_equipment")]
@@ -408,14 +450,122 @@ public partial class GameWorld
     ErlType DrawMountEquipment(Account a, int first, int times)
     {
         List<Dictionary<string, string>> pool = Tables.Rows("Game/MountEquiptment/MountEquipConfig");
-        List<ErlType> drawn = new List<ErlType>();
+        List<long> drawn = new List<long>();
         for (int i = 0; i < times; i++)
         {
-            GearItem equipment = new GearItem { Sid = long.Parse(pool[(first + i) % pool.Count]["id"]), Uid = ++lastItemUid };
-            a.MountEquipment.Add(equipment);
-            drawn.Add(EquipInfo(equipment));
+            drawn.Add(long.Parse(pool[(first + i) % pool.Count]["id"]));
         }
-        return Array(new ErlString("mount_equipment"), new ErlArray(drawn.ToArray()));
+        return GiveMountEquipment(a, drawn);
+    }
+
+    /// <summary>
+    /// 给这些 sid 的坐骑装备各一件；返回奖励格式2的坐骑装备项 ["mount_equipment", [[sid, uid, 品质]]]
+    /// </summary>
+    ErlType GiveMountEquipment(Account a, List<long> sids)
+    {
+        List<ErlType> given = new List<ErlType>();
+        foreach (long sid in sids)
+        {
+            GearItem equipment = new GearItem { Sid = sid, Uid = ++lastItemUid };
+            a.MountEquipment.Add(equipment);
+            given.Add(EquipInfo(equipment));
+        }
+        return Array(new ErlString("mount_equipment"), new ErlArray(given.ToArray()));
+    }
+
+    /// <summary>
+    /// 坐骑建筑（马厩）的锻造队列，队列类型即建筑 sid（同客户端 MSGQueueType.MountForge）
+    /// </summary>
+    const int MountForgeQueue = 33601;
+
+    /// <summary>
+    /// 锻造坐骑装备 sid：花它合成表(CompoundConfig)的 CostPropArray，进锻造队列 CostTime 秒（一次只一件）；回复 [开始时间, 需时]
+    /// </summary>
+    [Request("/game/mount_port/forging")]
+    ErlType ForgeMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        if (QueueOf(a, MountForgeQueue, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error");
+        CityQueue queue = new CityQueue { Type = MountForgeQueue, Sid = long.Parse(config["id"]), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 锻造结束：type 0 到时，1 按剩余时间花元宝；得到那件坐骑装备。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/mount_port/forging_over")]
+    ErlType MountForgingOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = QueueOf(a, MountForgeQueue, long.Parse(Text(req, "sid")));
+        if (queue == null)
+        {
+            throw new RefusedException("queue_error");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        return Array(Array(GiveMountEquipment(a, new List<long> { queue.Sid })), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 黑市的珍宝材料队列，队列类型即建筑 sid（同客户端 MSGQueueType.TreasureMaterial）
+    /// </summary>
+    const int TreasureMaterialQueue = 33201;
+
+    /// <summary>
+    /// 黑市制造珍宝材料 msid num 个：type 0 花它合成表(CompoundConfig)的 CostPropArray（资源）乘以 num，进第 qid 个队列 CostTime×num 秒；
+    /// 1 资源与时间都折成元宝（同客户端的即刻生成，时间按城里加速的折算），即刻得到。回复 [开始时间, 需时, 奖励]
+    /// </summary>
+    [Request("/game/building_port/black_market")]
+    ErlType MakeTreasureMaterial(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = Tables.Row("Game/CompoundConfig", Text(req, "msid"));
+        int num = Int(req, "num");
+        if (config == null || num <= 0 || num > int.Parse(config["onceNumLimit"]))
+        {
+            throw new RefusedException("input_error");
+        }
+        CityQueue queue = new CityQueue { Type = TreasureMaterialQueue, Sid = Int(req, "qid"), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) * num, Area = long.Parse(config["id"]), Pos = num };
+        if (Int(req, "type") == 0 && a.TreasureMaterialQueues.Exists(q => q.Sid == queue.Sid))
+        {
+            throw new RefusedException("queue_full");
+        }
+        if (Int(req, "type") != 0)
+        {
+            Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, GoldFor(queue.Need) } });
+            return Array(new ErlInt(queue.Start), new ErlInt(0), Array(Award(a, queue.Area, num)));
+        }
+        List<long[]> cost = new List<long[]>();
+        foreach (string row in config["CostPropArray"].Split('|'))
+        {
+            string[] sidCount = row.Split('+');
+            cost.Add(new long[] { long.Parse(sidCount[0]), long.Parse(sidCount[1]) * num });
+        }
+        Pay(a, cost);
+        a.TreasureMaterialQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need), Array());
+    }
+
+    /// <summary>
+    /// 黑市第 qid 个队列结束：type 0 到时，1 按剩余时间花元宝（VIP 免费加速时间内免费）；得到材料。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/building_port/black_market_over")]
+    ErlType TreasureMaterialOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = a.TreasureMaterialQueues.Find(q => q.Sid == Int(req, "qid"));
+        if (queue == null)
+        {
+            throw new RefusedException("queue_error");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        a.TreasureMaterialQueues.Remove(queue);
+        return Array(Array(Award(a, queue.Area, queue.Pos)), new ErlInt(gold));
     }
 
     static int MountPart(GearItem equipment)
