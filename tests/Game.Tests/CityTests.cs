@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,7 +37,7 @@ namespace Game.Tests
         /// Waits in real time (30 frames a second), as the queues run on the server's clock; the frames that the commands
         /// run after them go faster than the clock, so the game's own time check sets the server time again first
         /// </summary>
-        static void Wait(Func<bool> done, string what)
+        internal static void Wait(Func<bool> done, string what)
         {
             SyncTime();
             DateTime end = DateTime.Now.AddSeconds(20);
@@ -184,6 +185,145 @@ namespace Game.Tests
             Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade));
             Play.Do("click CityQuickQueue/CloseBtn");
             Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
+        }
+
+        /// <summary>
+        /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
+        /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
+        /// </summary>
+        [Fact]
+        public void WeaponsMadeInTheFactoryArePromoted()
+        {
+            const string Window = "WeaponFactoryWindow/";
+            const string Count = Window + "UpPanel/RightContent/Item/Count/Text";
+            NewRole();
+            ClickIdleBubble(10010);
+            Play.Until(Window + "MakeDownPanel/RightBtn");
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 0), Play.Text(Count));
+            Play.Do("input " + Window + "MakeDownPanel/ChooseCount 3", "click " + Window + "MakeDownPanel/RightBtn");
+            Play.Until(Window + "InQueuePanel");
+            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not made");
+            Play.Do("click " + Window + "CloseBtn");
+            ClickIdleBubble(10010);
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 3), Play.Text(Count));
+
+            Play.Do("click " + Window + "UpPanel/RightContent/PromoteBtn");
+            Play.Until("WeaponPromoteWindow/DownPanel/RightBtn");
+            Play.Do("input WeaponPromoteWindow/DownPanel/ChooseCount 2", "click WeaponPromoteWindow/DownPanel/RightBtn");
+            Play.Until(Window + "InQueuePanel");
+            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not promoted");
+            Play.Do("click " + Window + "CloseBtn");
+            ClickIdleBubble(10010);
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 1), Play.Text(Count));
+            Play.Do("click " + Window + "UpPanel/LeftContent/RightCheckBtn");
+            Play.Until(() => Play.Text(Window + "UpPanel/RightContent/Item/nameBG/Text") == "铁盾", "no next level");
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 2), Play.Text(Count));
+        }
+
+        /// <summary>
+        /// A gold recruit in the barracks costs what the client's tables make of its time and forage (TimeResChangeConfig): the button
+        /// shows it, the server takes it, and the main page shows the same gold before and after a new login
+        /// </summary>
+        [Fact]
+        public void GoldRecruitCostsWhatItShowsOnTheServerToo()
+        {
+            string name = "gold" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10");
+            int cost = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            Assert.True(cost > 0);
+            Assert.EndsWith(cost.ToString(), Play.Text("BarracksWindow/Window#/Before/leftBtn/Cost"));
+            Play.Do("click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            string rmb = (int.Parse(Play.Settings["rmb"]) - cost).ToString();
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        /// <summary>
+        /// A running recruitment sped up with goods: the barracks' item speed-up opens QueueSpeedWindow with the new role's speed-up goods,
+        /// the one nearest to the time left is chosen (5 minutes for 100 seconds) and ends the queue, one of them used
+        /// </summary>
+        [Fact]
+        public void RecruitmentSpedUpWithAGoodEndsAtOnce()
+        {
+            NewRole();
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/rightBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 100", "click BarracksWindow/Window#/Before/rightBtn");
+            Play.Until("BarracksWindow/Window#/After/Btn_UpgradeItemSpeed");
+            Play.Do("click BarracksWindow/Window#/After/Btn_UpgradeItemSpeed");
+            Play.Until("QueueSpeedWindow/UpgradeSpeedPanel/ScrollRect/Grid/1/select");
+            Assert.Equal("5", Play.Text("QueueSpeedWindow/UpgradeSpeedPanel/ScrollRect/Grid/1/bottonRightTextBG/Text"));
+            Play.Do("click QueueSpeedWindow/SpeedBtn");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 100, "the recruitment did not end");
+            Assert.Equal(4, BagManager.Inst.GetItemDataCountBySid(5201));
+        }
+
+        /// <summary>
+        /// Heroes given city posts: an office of the lord's mansion (its ring's function; the empty seat opens the hero choice) and a
+        /// building's post (any ring's first button), each then showing the hero; the server keeps both for the next login
+        /// </summary>
+        [Fact]
+        public void HeroesTakeOfficesAndBuildingPosts()
+        {
+            const string Seat = "LordMansionView/ListPanel/ScrollList/Panel/1/Grid/0/Root/ItemPref";
+            const string Post = "BuildingLinkRoleView/ScrollList/Grid/0/";
+            string name = "posts" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            Tap(10001);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Seat);
+            Assert.Equal("", Play.Text(Seat + "/Txt_Name"));
+            Play.Do("click " + Seat);
+            Play.Until("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
+            string hero = Play.Text("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/RoleItemNew/nameBG/Text");
+            Play.Do("click LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
+            Play.Until(() => Play.Text(Seat + "/Txt_Name") == hero, "no hero in office");
+            Play.Do("click LordMansionView/Btn_Close");
+
+            Tap(10002);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn1");
+            Play.Until(Post + "RoleItem");
+            Assert.Equal("兵营 Lv.1", Play.Text(Post + "Title/Writing"));
+            Play.Do("click " + Post + "RoleItem");
+            Play.Until("BuildingLinkSelectRoleWindow/SureBtn");
+            Play.Do("click BuildingLinkSelectRoleWindow/SureBtn");
+            Play.Until(() => Play.Text(Post + "Condition1/Value") != Lang.get("BuildingLinkRole_BuildingFunctionDesc_51"), "no hero posted");
+            string posted = Play.Text(Post + "Condition1/Value");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            Assert.Equal(hero, BagManager.Inst.GetRoleDataByUid(LordMansionModel.Instance.GetHero(1).m_nUid).baseConfig.name);
+            Assert.Equal(posted, BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.Barrack).LinkRole.name);
+        }
+
+        /// <summary>
+        /// A hero's soldiers (the hero window's army icon): SoldierInfoWindow shows his soldier type at the level his stars give
+        /// (star + 1) and the next level, from SoldierConfig
+        /// </summary>
+        [Fact]
+        public void AHerosSoldierInfoShowsItsLevelAndTheNext()
+        {
+            NewRole();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Play.Until("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Play.Do("click HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Play.Until("HeroWindow_Card/Root/Info/Army");
+            Play.Do("click HeroWindow_Card/Root/Info/Army");
+            RoleData hero = (RoleData)Play.Until("SoldierInfoWindow").GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs[0];
+            string soldier = GameUtils.SoldierTypeToName(hero.baseConfig.commanderType);
+            Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 1), Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Name"));
+            Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 2), Play.Text("SoldierInfoWindow/Army/Grid/NewArmy/Txt_Name"));
+            Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
         }
 
         [Fact]

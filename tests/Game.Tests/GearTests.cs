@@ -13,6 +13,7 @@ namespace Game.Tests
         const string Entangle = "FormationFetterWindow/Window#/Entangle/FormationFetterWindow_Entangle/";
         const string Smelt = "SmeltTreasureChildWindow/";
         const string MountGear = "HeroWindow_Mount/Equip/EquipList/";
+        const string Forge = "MountForgeWindow/MountEquipNode/";
         const string BackSlot = "FormationView/Panel/ShowFormationPanel/root/3/item(Clone)/";
         const string EquipList = "HeroWindow_Info/HeroWindow_Info/Equip/EquipList/";
         const string Level = "EquipmentStrengthWindow/Window/CurEquip/EquipmentStrength_EquipInfoPanel/Item/Sv/Panel/Grid/Attr(Clone)/Lv";
@@ -216,11 +217,74 @@ namespace Game.Tests
         public void TheMountShopDrawsMountGear()
         {
             Play.NewRole("gear-mountshop", "马市者");
-            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
-            Play.Do("tap devel/10018");
+            TapBuilding(10018);
             Click("MountShopView/Bottom/Mount_1/Info/1/Once/Button");
             Assert.Equal("马鞍", Play.Text("WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
             Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        /// <summary>
+        /// The main page's Btn_MountShop opens the mount forge: a 马鞍 forged from five of a new role's ten 马铁 (CompoundConfig
+        /// 31001, ten seconds) is ended at once (the speed-up, free within the VIP's free time) and comes as a third 马鞍
+        /// </summary>
+        [Fact]
+        public void AMountGearIsForgedFromMaterials()
+        {
+            Play.NewRole("gear-forge", "锻造者");
+            Click("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MountShop");
+            Click(Forge + "LeftPanel/LeftPageTagPref/2/UnSelect");
+            Click(Forge + "LeftPanel/ScrollRect/Grid/0");
+            Assert.Equal("<color=#dbdbdb>马铁:5/10</color>", Play.Text(Forge + "RightPanel/DescRoot/DisplayPanel/Grid/1/ResName"));
+            Click(Forge + "RightPanel/ForgeBtn");
+            Click(Forge + "RightPanel/Forge/MoneyAccelerateBtn");
+            Assert.Equal("马鞍", Play.Text("GetAwardWindow/Window#/Sv/grid/31001/nameBG/Text"));
+            Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        /// <summary>
+        /// The black market's ring (devel/10014, Btn5) opens the treasure materials: ten 玄铁 (CompoundConfig 32001: 100 wood and
+        /// 100 stone each, 30 seconds each) take a five-minute queue, which the speed-up ends; the ten 玄铁 come
+        /// </summary>
+        [Fact]
+        public void TreasureMaterialsAreMadeInTheBlackMarket()
+        {
+            Play.NewRole("gear-material", "黑市者");
+            TapBuilding(10014);
+            Click("BuildingFunctionCircle/BtnS/Btn5");
+            Click("TreasureMaterialWindow/CostPanel/Btn1");
+            Assert.StartsWith("00:0", Play.Text("TreasureMaterialWindow/CostPanel/Slider2/Timer"));
+
+            Click("TreasureMaterialWindow/CostPanel/Btn2");
+            Click("PopWindow/Confirm/Op/Btn_Sure");
+            Assert.Equal("10", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
+            Assert.Equal(10, BagManager.Inst.GetItemDataCountBySid(32001));
+        }
+
+        /// <summary>
+        /// The smithy (devel/10013) opens the artifice; its equipment page (tab 2) picks the bag's 青龙刀 by itself (blue, a
+        /// quality the page takes), and resolving it gives its five 青龙刀碎片 (EquipConfig's resolveItem)
+        /// </summary>
+        [Fact]
+        public void AnEquipmentIsResolvedInTheSmithy()
+        {
+            Play.NewRole("gear-resolve", "分解者");
+            TapBuilding(10013);
+            Click("ArtificeView/BtnRoot/Sv/Panel/2");
+            Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Auto");
+            Assert.Equal("青龙刀", Play.Text("ArtificeView/ResolveEquipmentPanel/left/Root/0/root/RoleItemNew/nameBG/Text"));
+            Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Sure");
+            Play.Until("GetAwardWindow/Window#/Sv/grid/21001", 15);
+            Assert.Equal("青龙刀碎片", Play.Text("GetAwardWindow/Window#/Sv/grid/21001/nameBG/Text"));
+            Assert.Empty(BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList);
+        }
+
+        /// <summary>
+        /// A tap on a building of the city once the camera has stopped (the city takes no touch while it moves)
+        /// </summary>
+        static void TapBuilding(long area)
+        {
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/" + area);
         }
 
         static void OpenTheFirstHerosMountPage()
