@@ -19,7 +19,7 @@ namespace YoukiaCore
     /// 数组与 List 的各项以 + 分隔，二维数组的各行以 | 分隔；
     /// 配置类型的字段写所引用配置的编号（在该类型或其基类的表中查找）；
     /// 数值写 $编号 时取 ConfigLevelVar 表中该编号按等级变化的数值。
-    /// 空单元格保留字段的初始值。有单元格解析不了的行报错并跳过。
+    /// 空单元格保留字段的初始值（没有初始值的字符串为空串，数组为空数组：客户端不加检查地读它们）。有单元格解析不了的行报错并跳过。
     /// </summary>
     public class ConfigManager
     {
@@ -268,7 +268,7 @@ namespace YoukiaCore
                         {
                             handler(id, names[column], ref cell);
                         }
-                        if (cell.Length == 0 && !fields[column].FieldType.IsArray)
+                        if (cell.Length == 0 && !fields[column].FieldType.IsArray && !(fields[column].FieldType == typeof(string) && fields[column].GetValue(config) == null))
                         {
                             continue;
                         }

@@ -10,13 +10,18 @@ public partial class GameWorld
     /// type 是排行窗口三个页签之和（GameUtils.RankTypeSConvertToServerType：个人 0/军团 2 + 全国 0/魏 1/蜀 2/吴 3 + 依据 0/1/2），
     /// 数值重叠，这里每个数取一种读法，行的形状按客户端的解析（RankModel.IsSociatyType：2、3、4 为军团行，其余为个人行）：
     /// 0 武功、1 最高战力、5 吴国角色的总兵力；2 军团等级、3 军团势力（军团没有城池，按人数）、4 军团总战力（成员战力之和）；
-    /// 6 吴国军团的势力、7 吴国军团的总战力，按个人行列出各军团的团长
+    /// 6 吴国军团的势力、7 吴国军团的总战力，按个人行列出各军团的团长；活动的 sid 为该活动的排行（Activity.cs）
     /// </summary>
     [Request("/game/rank/get_rank")]
     ErlType GetRank(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
         int type = Int(req, "type");
+        Dictionary<string, string> active = ServerActives().Find(row => row["id"] == type.ToString());
+        if (active != null)
+        {
+            return ActiveRanking(a, active, req);
+        }
         if (type < 0 || type > 7)
         {
             throw new RefusedException("input_error");
