@@ -343,13 +343,18 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领排行活动的名次奖励（active_sid；sid、index 不用）：活动结束后、得奖且未领过时给 AwardConfig 那一行的奖励（格式2）
+    /// 领活动的奖励（active_sid）：限时招募的积分奖励（Heroes.cs）；排行活动的名次奖励（sid、index 不用）：活动结束后、得奖且未领过时
+    /// 给 AwardConfig 那一行的奖励（格式2）
     /// </summary>
     [Request("/game/active_port/get")]
     ErlType ActiveGet(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
         Dictionary<string, string> row = ServerActives().Find(r => r["id"] == Text(req, "active_sid"));
+        if (row != null && row["ScripeType"] == "active_ld")
+        {
+            return RecruitScoreAward(a, req);
+        }
         if (row == null || (row["ScripeType"] != "active_castle_rank" && row["ScripeType"] != "active_duplicate_star_rank"))
         {
             throw new RefusedException("active_not_award");

@@ -27,7 +27,8 @@ public partial class GameWorld
     static ErlType TaskInfo(Account a)
     {
         NewTaskDay(a);
-        List<Dictionary<string, string>> tasks = Tables.Rows("Game/TaskSystemConfig").FindAll(row => (TaskType)int.Parse(row["TaskType"]) == TaskType.MainTask || IsDailyTask(row));
+        List<Dictionary<string, string>> tasks = Tables.Rows("Game/TaskSystemConfig").FindAll(row => (TaskType)int.Parse(row["TaskType"]) == TaskType.MainTask || IsDailyTask(row)
+            || IsTownTask(row) && a.TownTasks.ContainsKey(long.Parse(row["id"])));
         return Array(Each(a.ClaimedBoxes, box => new ErlInt(box)), Each(tasks, row => TaskData(a, row)));
     }
 
@@ -41,13 +42,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 一个任务：[sid, 类型, 步骤, [进度], 状态]；日常任务的进度为当天的次数
+    /// 一个任务：[sid, 类型, 步骤, [进度], 状态]；日常任务的进度为当天的次数；城池任务另有 [结束时间, 城池]（Towns.cs）
     /// </summary>
     static ErlType TaskData(Account a, Dictionary<string, string> row)
     {
         TaskState state = a.ClaimedTasks.Contains(long.Parse(row["id"])) ? TaskState.FinishAndGetAward : TaskFinished(a, row) ? TaskState.FinishButNotAward : TaskState.UnFinish;
         ErlType progress = IsDailyTask(row) ? Array(new ErlInt(DailyCount(a, row))) : Array();
-        return Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), progress, new ErlInt((int)state));
+        ErlArray task = Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), progress, new ErlInt((int)state));
+        return IsTownTask(row) ? TownTaskData(a, task) : task;
     }
 
     static bool IsDailyTask(Dictionary<string, string> row)
