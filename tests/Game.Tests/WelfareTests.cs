@@ -1,4 +1,5 @@
 using UnityEngine;
+using YoukiaCore;
 using Xunit;
 
 namespace Game.Tests
@@ -114,12 +115,89 @@ namespace Game.Tests
         static string OpenExchange(string name)
         {
             SocialPlay.Enter(name);
+            return OpenActivity(0, "ExchangeActivityWindow");
+        }
+
+        /// <summary>
+        /// Opens the activities from the main page and clicks the go button of the entry at the place (0 the first; the activities in
+        /// progress by their serial number: 兑换, 武功争霸, 军团争雄, 主城争先, 过关斩将, 讨伐首领; then those to come); returns the window's path
+        /// </summary>
+        static string OpenActivity(int place, string window)
+        {
             string hub = SocialPlay.Open("TS_MainButtomView/RightView/ActionBtn", "ActivityView");
             string list = hub + "Window#/Panel/ScrollList/Panel";
-            Play.Until(() => GameObject.Find(list) != null && GameObject.Find(list).transform.childCount > 0 && GameObject.Find(list).transform.GetChild(0).Find("switch").childCount > 0, "no activity listed");
-            Transform entry = GameObject.Find(list).transform.GetChild(0).Find("switch").GetChild(0);
+            Play.Until(() => GameObject.Find(list) != null && GameObject.Find(list).transform.childCount > place && GameObject.Find(list).transform.GetChild(place).Find("switch").childCount > 0, "no activity listed");
+            Transform entry = GameObject.Find(list).transform.GetChild(place).Find("switch").GetChild(0);
             Play.Do("click " + list + "/" + entry.parent.parent.name + "/switch/" + entry.name + "[0]/Btn");
-            return SocialPlay.Window("ExchangeActivityWindow");
+            return SocialPlay.Window(window);
+        }
+
+        /// <summary>
+        /// The feats contest: its score target counts the role's feats, its ranking lists the role in its place, the place awards come
+        /// from the activity's RankAward rows; the second term, not started, tells when it starts
+        /// </summary>
+        [Fact]
+        public void TheFeatsContestRanksTheRolesAndShowsItsAwards()
+        {
+            SocialPlay.Enter("Contender");
+            string window = OpenActivity(1, "PersonRankActivityWindow") + "Window#/Panel/";
+            Assert.EndsWith("0</color>/100", Play.Text(window + "panel0/ScrollList/Panel/0/tittleBack/Text"));
+            Play.Do("click " + window + "TopPageTagPref/1/UnSelect");
+            Transform rows = Play.Until(window + "panel1/ScrollList/Panel/0").transform.parent;
+            int place = 0;
+            for (int i = 0; i < rows.childCount; i++)
+            {
+                place = rows.GetChild(i).Find("playerName").GetComponent<UnityEngine.UI.Text>().text == "Contender" ? i + 1 : place;
+            }
+            Assert.True(place > 0);
+            Assert.EndsWith(place + "</color>", Play.Text(window + "panel1/Top/myRank"));
+
+            Play.Do("click " + window + "panel1/Top/previewBtn");
+            string awards = SocialPlay.Window("ActivityPreviewAwardWindow") + "Window#/Panel/ScrollList/Panel/";
+            Assert.Equal("500", Play.Text(awards + "0/ScrollList/Panel/0/bottonRightTextBG/Text"));
+            Assert.Equal("2~3", Play.Text(awards + "1/Txt_Rank"));
+            Play.Do("click " + SocialPlay.MainPage + "ActivityPreviewAwardWindow/Window#/closeBtn", "click " + SocialPlay.MainPage + "PersonRankActivityWindow/Window#/closeBtn");
+
+            Play.Do("click " + SocialPlay.MainPage + "ActivityView/Window#/Panel/ScrollList/Panel/6");
+            string tip = SocialPlay.Window("ActivityTipWindow");
+            Assert.Equal(ConfigManager.Instance.GetConfigFromDic<ActivityConfig>(1704).Tip, Play.Text(tip + "ScrollList/Panel/des"));
+        }
+
+        /// <summary>
+        /// The palace treasure from the main page: without a token the draw asks to buy one; a bought token pays a draw, which gives the
+        /// integral of a draw and lists its award in the record
+        /// </summary>
+        [Fact]
+        public void APalaceTreasureDrawSpendsABoughtTokenForItsIntegral()
+        {
+            SocialPlay.Enter("Seeker");
+            string window = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_PalaceTreasure", "PalaceTreasureActivityWindow");
+            Play.Do("click " + window + "RollPanel/DrawOne");
+            CampaignTests.Click(window + "HintWindow/Sure");
+            CampaignTests.Click(window + "ExchangeWindow/Buy/BuyBtn");
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - 20).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+            Play.Until(() => Play.Text(window + "RollPanel/MidBG/Deposit/Writing") == "1", "no token bought");
+
+            Play.Do("click " + window + "RollPanel/DrawOne");
+            Play.Until(() => Play.Text(window + "RightPanel/IntegralShop/Deposit/Writing") == "10", "the draw gives no integral", 60);
+            Assert.Equal("0", Play.Text(window + "RollPanel/MidBG/Deposit/Writing"));
+            Assert.Equal("49", Play.Text(window + "RollPanel/MidBG/LeftTimesBG/LeftTimes/Writing"));
+            Assert.Contains("*", Play.Text(window + "RightPanel/MyRecord/ScrollRect/Grid/0/Left"));
+        }
+
+        /// <summary>
+        /// The red packets from the main page: the packets that recharges give, with what a role may get of each (none yet: recharge is unpaid)
+        /// </summary>
+        [Fact]
+        public void TheRedPacketsShowWhatARoleMayGet()
+        {
+            SocialPlay.Enter("Packeted");
+            string grid = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_RedPack", "RedPackView") + "Item/ItemList/Grid/";
+            Assert.Equal("小红包", Play.Text(grid + "OnlyBagItem/nameBG/Text"));
+            Assert.Equal("大红包", Play.Text(grid + "OnlyBagItem[1]/nameBG/Text"));
+            Play.Do("click " + grid + "OnlyBagItem");
+            Assert.Contains(Lang.get("RedPack_Desc_Bag_2", 0), Play.Text(SocialPlay.Window("ItemInfoWindow") + "Panel/Desc"));
         }
 
         static string Stage(string window, int index)
