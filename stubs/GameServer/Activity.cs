@@ -37,6 +37,12 @@ public partial class Account
     public int SeekToday;
     public readonly List<long[]> SeekRecord = new List<long[]>();
     public readonly Dictionary<long, int> SeekShopBought = new Dictionary<long, int>();
+
+    /// <summary>
+    /// 时间签到：签过的天数与最后签到的日子
+    /// </summary>
+    public int TimeSignDays;
+    public DateTime TimeSignedOn;
 }
 
 public partial class GameWorld
@@ -343,7 +349,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领活动的奖励（active_sid）：限时招募的积分奖励（Heroes.cs）；排行活动的名次奖励（sid、index 不用）：活动结束后、得奖且未领过时
+    /// 领活动的奖励（active_sid）：限时招募的积分奖励（Heroes.cs）；时间签到的一天；排行活动的名次奖励（sid、index 不用）：活动结束后、得奖且未领过时
     /// 给 AwardConfig 那一行的奖励（格式2）
     /// </summary>
     [Request("/game/active_port/get")]
@@ -354,6 +360,10 @@ public partial class GameWorld
         if (row != null && row["ScripeType"] == "active_ld")
         {
             return RecruitScoreAward(a, req);
+        }
+        if (row != null && row["ScripeType"] == "active_sign_in")
+        {
+            return TimeSign(a, row, req);
         }
         if (row == null || (row["ScripeType"] != "active_castle_rank" && row["ScripeType"] != "active_duplicate_star_rank"))
         {
@@ -549,5 +559,51 @@ public partial class GameWorld
         ErlArray packs = Each(Tables.Rows("Game/RedPackConfig"), pack => Array(new ErlInt(int.Parse(pack["id"])),
             Str(Tables.Rows("Game/Recharge/RechargeConfig").Find(goods => int.Parse(goods["amount"]) >= int.Parse(pack["min"]))["id"]), new ErlInt(0), new ErlInt(1)));
         return Array(Array(ActiveInfo(row), packs), Array(Array(), Array(), Array()));
+    }
+
+    /// <summary>
+    /// 时间签到（active_sign_in）的各天：AwardConfig 中 id 为活动 id*10+第几天（从 1 起）的行，有几行就几天
+    /// </summary>
+    static List<string[]> TimeSignAwards(Dictionary<string, string> row)
+    {
+        List<string[]> days = new List<string[]>();
+        for (Dictionary<string, string> day; (day = Tables.Row("Game/AwardConfig", (long.Parse(row["id"]) * 10 + days.Count + 1).ToString())) != null;)
+        {
+            days.Add(day["awards"].Split('|'));
+        }
+        return days;
+    }
+
+    /// <summary>
+    /// 时间签到：[[基本信息, [[天 sid, [奖励(格式1)]]...]], [签过的天数, 今天可签时为今天（一年中的第几天），否则 0]]
+    /// </summary>
+    [ActiveDetail("active_sign_in")]
+    ErlType TimeSignActive(Account a, Dictionary<string, string> row)
+    {
+        List<string[]> days = TimeSignAwards(row);
+        ErlArray list = new ErlArray(days.ConvertAll(day => (ErlType)Array(new ErlInt(days.IndexOf(day) + 1),
+            new ErlArray(System.Array.ConvertAll(day, item => AwardPreview(long.Parse(item.Split('+')[0]), long.Parse(item.Split('+')[1])))))).ToArray());
+        bool canSign = a.TimeSignedOn != DateTime.Today && a.TimeSignDays < days.Count;
+        return Array(Array(ActiveInfo(row), list), Array(new ErlInt(a.TimeSignDays), new ErlInt(canSign ? DateTime.Today.DayOfYear : 0)));
+    }
+
+    /// <summary>
+    /// 时间签到签下一天（sid 为那天）：一天签一次，依次签；给那天的奖励（格式2）
+    /// </summary>
+    ErlType TimeSign(Account a, Dictionary<string, string> row, ErlKVMessage req)
+    {
+        List<string[]> days = TimeSignAwards(row);
+        if (!ActiveRunning(row) || a.TimeSignedOn == DateTime.Today || Int(req, "sid") != a.TimeSignDays + 1 || a.TimeSignDays >= days.Count)
+        {
+            throw new RefusedException("active_not_award");
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (string item in days[a.TimeSignDays])
+        {
+            awards.Add(Award(a, long.Parse(item.Split('+')[0]), int.Parse(item.Split('+')[1])));
+        }
+        a.TimeSignDays++;
+        a.TimeSignedOn = DateTime.Today;
+        return new ErlArray(awards.ToArray());
     }
 }

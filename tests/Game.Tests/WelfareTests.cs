@@ -120,7 +120,7 @@ namespace Game.Tests
 
         /// <summary>
         /// Opens the activities from the main page and clicks the go button of the entry at the place (0 the first; the activities in
-        /// progress by their serial number: 兑换, 武功争霸, 军团争雄, 主城争先, 过关斩将, 讨伐首领; then those to come); returns the window's path
+        /// progress by their serial number: 兑换, 武功争霸, 军团争雄, 主城争先, 过关斩将, 讨伐首领, 七日签到; then those to come); returns the window's path
         /// </summary>
         static string OpenActivity(int place, string window)
         {
@@ -158,9 +158,26 @@ namespace Game.Tests
             Assert.Equal("2~3", Play.Text(awards + "1/Txt_Rank"));
             Play.Do("click " + SocialPlay.MainPage + "ActivityPreviewAwardWindow/Window#/closeBtn", "click " + SocialPlay.MainPage + "PersonRankActivityWindow/Window#/closeBtn");
 
-            Play.Do("click " + SocialPlay.MainPage + "ActivityView/Window#/Panel/ScrollList/Panel/6");
+            Play.Do("click " + SocialPlay.MainPage + "ActivityView/Window#/Panel/ScrollList/Panel/7");
             string tip = SocialPlay.Window("ActivityTipWindow");
             Assert.Equal(ConfigManager.Instance.GetConfigFromDic<ActivityConfig>(1704).Tip, Play.Text(tip + "ScrollList/Panel/des"));
+        }
+
+        /// <summary>
+        /// The seven days' sign-in: the first day is signed for its award, the next waits for its day
+        /// </summary>
+        [Fact]
+        public void TheTimedSignInSignsTheFirstDayOnce()
+        {
+            SocialPlay.Enter("Timesigner");
+            string days = OpenActivity(6, "TimeSignInActivityWindow") + "Window#/Panel/panel/ScrollList/Panel/";
+            Assert.Equal(Lang.get("TS_MainPage_7"), Play.Text(days + "0/btn/Text"));
+            Assert.Equal(Lang.get("FirstWeekTaskPanel_1"), Play.Text(days + "1/btn/Text"));
+            Play.Do("click " + days + "0/btn");
+            Assert.Equal("1000", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            Play.Until(() => GameObject.Find(days + "0/btn") == null, "the first day stays to sign");
+            Assert.Equal(Lang.get("FirstWeekTaskPanel_1"), Play.Text(days + "1/btn/Text"));
         }
 
         /// <summary>
