@@ -606,4 +606,74 @@ public partial class GameWorld
         a.TimeSignedOn = DateTime.Today;
         return new ErlArray(awards.ToArray());
     }
+
+    /// <summary>
+    /// 充值活动的各档：表行 ScoreArray 的金额，每档奖励为 AwardConfig 中 id 为活动 id*10+档序的一行：[档序, 金额, [奖励(格式1)]]
+    /// </summary>
+    static List<ErlType[]> RechargeTiers(Dictionary<string, string> row)
+    {
+        List<ErlType[]> tiers = new List<ErlType[]>();
+        string[] amounts = row["ScoreArray"].Split('+');
+        for (int i = 0; i < amounts.Length; i++)
+        {
+            List<ErlType> items = new List<ErlType>();
+            foreach (string award in Tables.Row("Game/AwardConfig", (long.Parse(row["id"]) * 10 + i + 1).ToString())["awards"].Split('|'))
+            {
+                items.Add(AwardPreview(long.Parse(award.Split('+')[0]), long.Parse(award.Split('+')[1])));
+            }
+            tiers.Add(new ErlType[] { new ErlInt(i + 1), new ErlInt(int.Parse(amounts[i])), new ErlArray(items.ToArray()) });
+        }
+        return tiers;
+    }
+
+    /// <summary>
+    /// 累计充值：[[基本信息, [[档, 累计金额, [奖励]]...]], [[领过的档], 累计充值（CashTotal，充值不付款，总为 0）]]
+    /// </summary>
+    [ActiveDetail("active_total_cash")]
+    ErlType TotalCashActive(Account a, Dictionary<string, string> row)
+    {
+        return Array(Array(ActiveInfo(row), new ErlArray(RechargeTiers(row).ConvertAll(t => (ErlType)new ErlArray(t)).ToArray())), Array(Array(), new ErlInt(a.CashTotal)));
+    }
+
+    /// <summary>
+    /// 单笔充值：[[基本信息, [[档, 单笔金额, [奖励], 可领次数 1]...]], [[档, 领过的次数, 够该档的单笔充值次数]...]]
+    /// </summary>
+    [ActiveDetail("active_one_cash")]
+    ErlType OneCashActive(Account a, Dictionary<string, string> row)
+    {
+        List<ErlType[]> tiers = RechargeTiers(row);
+        return Array(Array(ActiveInfo(row), new ErlArray(tiers.ConvertAll(t => (ErlType)Array(t[0], t[1], t[2], new ErlInt(1))).ToArray())),
+            new ErlArray(tiers.ConvertAll(t => (ErlType)Array(t[0], new ErlInt(0), new ErlInt(a.CashBought.FindAll(id =>
+                int.Parse(Tables.Row("Game/Recharge/RechargeConfig", id)["amount"]) >= ((ErlInt)t[1]).Value).Count))).ToArray()));
+    }
+
+    /// <summary>
+    /// 每日充值：第 n 天充够 ScoreArray 第 n 项的金额，得可选的（AwardConfig 活动 id*10+1 的各项，选一）、固定的（*10+2）与累计的（*10+3）奖励：
+    /// [[基本信息, [[天, 金额, [可选], [固定], [累计]]...]], [第几天, 当天充值（充值不付款，为 0）, 当天领过, 领过累计奖励]]
+    /// </summary>
+    [ActiveDetail("active_everday_cash")]
+    ErlType EveryDayCashActive(Account a, Dictionary<string, string> row)
+    {
+        string[] amounts = row["ScoreArray"].Split('+'), groups = { "1", "2", "3" };
+        ErlType[] awards = System.Array.ConvertAll(groups, g => (ErlType)new ErlArray(System.Array.ConvertAll(Tables.Row("Game/AwardConfig", row["id"] + g)["awards"].Split('|'),
+            award => AwardPreview(long.Parse(award.Split('+')[0]), long.Parse(award.Split('+')[1])))));
+        int day = (int)((Now() - ((ErlInt)((ErlArray)ActiveTimes(row)).Value[0]).Value) / 86400) + 1;
+        ErlType[] days = new ErlType[amounts.Length];
+        for (int i = 0; i < days.Length; i++)
+        {
+            days[i] = Array(new ErlInt(i + 1), new ErlInt(int.Parse(amounts[i])), awards[0], awards[1], awards[2]);
+        }
+        return Array(Array(ActiveInfo(row), new ErlArray(days)),
+            Array(new ErlInt(day), new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// 每日充值（二）：每天充够 ScoreArray 的金额得 AwardConfig 活动 id*10+1 的奖励：[[基本信息, [[金额, [奖励]]]], [当天充值（为 0）, 领奖那天（没领过为 0）]]
+    /// </summary>
+    [ActiveDetail("active_everday_cash_two")]
+    ErlType EveryDayCashTwoActive(Account a, Dictionary<string, string> row)
+    {
+        ErlType[] tier = RechargeTiers(row)[0];
+        return Array(Array(ActiveInfo(row), Array(Array(tier[1], tier[2]))), Array(new ErlInt(0), new ErlInt(0)));
+    }
 }

@@ -204,6 +204,25 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The recharge activities from the main page: each tier against what the role recharged (nothing: recharge is unpaid), and
+        /// their button to recharge; the main page's mount forge button opens the second daily recharge
+        /// </summary>
+        [Fact]
+        public void TheRechargeActivitiesShowTheirTiersAgainstTheUnpaidRecharge()
+        {
+            SocialPlay.Enter("Recharger");
+            string tiers = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Button5", "TotalRechargeActivityWindow") + "Window#/Panel/panel/ScrollList/Panel/";
+            Assert.Equal("0/60", Play.Text(tiers + "0/stateBack/Text"));
+            Assert.Equal(Lang.get("EveryDayRechargeActivityWindow_1"), Play.Text(tiers + "0/btn/Text"));
+            Play.Do("click " + tiers + "0/btn");
+            Play.Until(SocialPlay.MainPage + "VIPView/Info/VipView_Info/Recharge");
+
+            string daily = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MountForge", "EveryDayRechargeActivityTwoWindow") + "Window#/Panel/InfoRoot/";
+            Assert.Equal("6", Play.Text(daily + "CurrentCount/NeedRecharge_0/RemainCount"));
+            Assert.Equal("60", Play.Text(daily + "ScrollList/Panel/0/bottonRightTextBG/Text"));
+        }
+
+        /// <summary>
         /// The red packets from the main page: the packets that recharges give, with what a role may get of each (none yet: recharge is unpaid)
         /// </summary>
         [Fact]
