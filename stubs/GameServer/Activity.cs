@@ -43,6 +43,11 @@ public partial class Account
     /// </summary>
     public int TimeSignDays;
     public DateTime TimeSignedOn;
+
+    /// <summary>
+    /// 兑换过的礼包码
+    /// </summary>
+    public readonly HashSet<string> GiftCodesUsed = new HashSet<string>();
 }
 
 public partial class GameWorld
@@ -675,5 +680,31 @@ public partial class GameWorld
     {
         ErlType[] tier = RechargeTiers(row)[0];
         return Array(Array(ActiveInfo(row), Array(Array(tier[1], tier[2]))), Array(new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// 礼包码兑换（活动里的礼包兑换，ActivityConfig 1002）：设置 giftcodes 列出礼包码（码|道具或资源id*数量+...，各码以 ; 分开），
+    /// 每个角色每个码兑换一次；给礼包（格式2）
+    /// </summary>
+    [Request("/game/role_gift_port/code_exchange_gift")]
+    ErlType GiftCode(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        string code = Text(req, "code");
+        string gift = System.Array.Find(settings["giftcodes"].Split(';'), c => c.Split('|')[0] == code);
+        if (gift == null)
+        {
+            throw new RefusedException("gift_code_error");
+        }
+        if (!a.GiftCodesUsed.Add(code))
+        {
+            throw new RefusedException("gift_code_used");
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (string item in gift.Split('|')[1].Split('+'))
+        {
+            awards.Add(Award(a, long.Parse(item.Split('*')[0]), int.Parse(item.Split('*')[1])));
+        }
+        return new ErlArray(awards.ToArray());
     }
 }

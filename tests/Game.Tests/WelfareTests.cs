@@ -120,7 +120,7 @@ namespace Game.Tests
 
         /// <summary>
         /// Opens the activities from the main page and clicks the go button of the entry at the place (0 the first; the activities in
-        /// progress by their serial number: 兑换, 武功争霸, 军团争雄, 主城争先, 过关斩将, 讨伐首领, 七日签到; then those to come); returns the window's path
+        /// progress by their serial number: 兑换, 武功争霸, 军团争雄, 主城争先, 过关斩将, 讨伐首领, 七日签到, 礼包兑换, VIP礼包; then those to come); returns the window's path
         /// </summary>
         static string OpenActivity(int place, string window)
         {
@@ -158,7 +158,7 @@ namespace Game.Tests
             Assert.Equal("2~3", Play.Text(awards + "1/Txt_Rank"));
             Play.Do("click " + SocialPlay.MainPage + "ActivityPreviewAwardWindow/Window#/closeBtn", "click " + SocialPlay.MainPage + "PersonRankActivityWindow/Window#/closeBtn");
 
-            Play.Do("click " + SocialPlay.MainPage + "ActivityView/Window#/Panel/ScrollList/Panel/7");
+            Play.Do("click " + SocialPlay.MainPage + "ActivityView/Window#/Panel/ScrollList/Panel/9");
             string tip = SocialPlay.Window("ActivityTipWindow");
             Assert.Equal(ConfigManager.Instance.GetConfigFromDic<ActivityConfig>(1704).Tip, Play.Text(tip + "ScrollList/Panel/des"));
         }
@@ -220,6 +220,39 @@ namespace Game.Tests
             string daily = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MountForge", "EveryDayRechargeActivityTwoWindow") + "Window#/Panel/InfoRoot/";
             Assert.Equal("6", Play.Text(daily + "CurrentCount/NeedRecharge_0/RemainCount"));
             Assert.Equal("60", Play.Text(daily + "ScrollList/Panel/0/bottonRightTextBG/Text"));
+        }
+
+        /// <summary>
+        /// The activities' gift code: a code of the server's list gives its gift once, the same code again is refused
+        /// </summary>
+        [Fact]
+        public void AGiftCodeGivesItsGiftOnce()
+        {
+            SocialPlay.Enter("Coded");
+            string hub = SocialPlay.Open("TS_MainButtomView/RightView/ActionBtn", "ActivityView");
+            string entry = Play.Until(hub + "Window#/Panel/ScrollList/Panel/7/switch/1002$1002").name;
+            string code = hub + "Window#/Panel/ScrollList/Panel/7/switch/" + entry + "/";
+            Play.Do("input " + code + "InputField SANGUO2024", "click " + code + "Btn");
+            Assert.Equal("100", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90101/bottonRightTextBG/Text"));
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn");
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) + 100).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+
+            Play.Do("click " + code + "Btn");
+            Assert.Equal(Lang.get("Receive_error_gift_code_used"), Play.Text("PopWindow/Confirm/Lbl_Content"));
+        }
+
+        /// <summary>
+        /// The VIP gift bags from the activities: the bag of the role's VIP level is bought and used at once
+        /// </summary>
+        [Fact]
+        public void TheVipGiftBagOfTheRolesLevelIsBoughtAndUsed()
+        {
+            SocialPlay.Enter("Vipped");
+            string bags = OpenActivity(8, "VipGiftView") + "Window#/Panel/DataList/Panel/";
+            Assert.Equal(Lang.get("Vip_Gift_Tip1", 0), Play.Text(bags + "0/Title/Text"));
+            Play.Do("click " + bags + "0/SureBtn");
+            Assert.Equal("50", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90101/bottonRightTextBG/Text"));
+            Assert.Equal((int.Parse(Play.Settings["rmb"]) - 10 + 50).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
         }
 
         /// <summary>
