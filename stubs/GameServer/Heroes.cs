@@ -508,12 +508,10 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 领活动的奖励：限时招募的积分奖励(sid 为档，积分够且未领过)；回复奖励格式2的列表
+    /// 领限时招募的积分奖励(/game/active_port/get，Activity.cs 按活动分派；sid 为档，积分够且未领过)；回复奖励格式2的列表
     /// </summary>
-    [Request("/game/active_port/get")]
-    ErlType ActiveGet(Session s, ErlKVMessage req)
+    ErlType RecruitScoreAward(Account a, ErlKVMessage req)
     {
-        Account a = Role(s);
         long[] stage = System.Array.Find(RecruitScoreAwards, v => v[0] == Int(req, "sid"));
         if (RecruitLotteryConfig(Text(req, "active_sid")) == null || stage == null || a.RecruitScore < stage[1] || a.RecruitScoreTaken.Contains(stage[0]))
         {
