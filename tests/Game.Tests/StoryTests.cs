@@ -119,6 +119,27 @@ namespace Game.Tests
             Assert.False(bm.Pause);
         }
 
+        [Fact]
+        public void AFightWithADuelIsReplayedFromItsResultToTheSameEnd()
+        {
+            CampaignTests.FightFromTheMainPage("story29d", 4);
+            Play.Until(Solo + "/Top", 60);
+            Play.Do("click " + Solo + "/Pass");
+            Play.Until(Over + "BtnRoot/BtnReview", 60);
+            BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
+            ThreeKingdomsBattle fought = bm.Battle;
+            // the battle page's end (its slow motion and a second after) has run, as the result's animations take
+            Play.Do("wait 60", "click " + Over + "BtnRoot/BtnReview");
+
+            // the replay plays the duel again: its show passes, the battle goes on to the same end
+            Play.Until(Solo + "/Top", 60);
+            Play.Do("click " + Solo + "/Pass");
+            Play.Until(() => bm.Battle != fought && bm.Battle.IsEnd, "the replay did not end", 60);
+            Assert.Equal(fought.VictorCamp, bm.Battle.VictorCamp);
+            Assert.Equal(fought.Frame, bm.Battle.Frame);
+            Assert.Null(GameObject.Find("Layer1/Dantiao_effect"));
+        }
+
         const string Over = "TS_BattlePage/GameOverView/Window#/";
 
         /// <summary>

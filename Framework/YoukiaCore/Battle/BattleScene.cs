@@ -80,6 +80,25 @@ namespace YoukiaCore
             });
         }
 
+        /// <summary>
+        /// An event of the scene; a duel's start runs its listeners on the game's time: the battle page's show pauses the battle's
+        /// frames and waits on the timers it adds (BattleManager._onDuelStart), which the frames would never count
+        /// </summary>
+        public new void DispatchEvent(object type, params object[] args)
+        {
+            Action<float, Action, int> frameTimer = TimerManager.FrameTimer;
+            if (EBattleEvent.DuelStart.Equals(type))
+                TimerManager.FrameTimer = null;
+            try
+            {
+                base.DispatchEvent(type, args);
+            }
+            finally
+            {
+                TimerManager.FrameTimer = frameTimer;
+            }
+        }
+
         /// <summary>Runs body with the timers that it adds to TimerManager kept by this scene and counted in its frames, so that a replay times them alike.</summary>
         internal void CountTimers(Action body)
         {
