@@ -193,5 +193,31 @@ namespace Game.Tests
             Play.Do("click " + chat + "Msg/ScrollView/Panel/" + line.transform.parent.parent.parent.parent.name + "/Self/Content/Txt_Content/Img_Report");
             Assert.Equal("广宗之战", Play.Text(SocialPlay.Window("BattleReportView") + "Window#/Panel/BattleReport/root/Right/Role/name"));
         }
+
+        [Fact]
+        public void AReportsStatisticsListTheHeroesDamageAndItIsSharedPrivatelyWithARoleFound()
+        {
+            OtherPlayer other = new OtherPlayer("story29p2", "Otto29", 2);
+            string report = FightAndOpenItsReport("story29p", out _);
+            Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnStatistics");
+            string statistics = SocialPlay.Window("BattleReportStatisticsWindow") + "Window#/";
+            Play.Until(statistics + "MyPanel/ScrollList/Grid/0/Content/name");
+            Assert.Contains("关羽", Play.Text(statistics + "MyPanel/ScrollList/Grid/0/Content/name"));
+            Assert.NotEqual("0", Play.Text(statistics + "MyPanel/ScrollList/Grid/0/Content/normalHurt"));
+            Assert.Contains("黄巾弓手", Play.Text(statistics + "EnemyPanel/ScrollList/Grid/0/Content/name"));
+            Play.Do("click " + statistics + "closeBtn");
+
+            // the private tab: no one chatted with yet, the player button finds the role by name; the share reaches that role alone
+            Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnShare");
+            string share = SocialPlay.Window("BattleReportShareWindow");
+            Play.Do("click " + share + "Tab/Toggle_4", "click " + share + "Player/Item");
+            string search = SocialPlay.Window("SearchUserWindow");
+            Play.Do("input " + search + "InputField Otto29", "click " + search + "Btn_Find");
+            Play.Until(() => Play.Text(share + "Player/Item/Name") == "Otto29", "the role found is not the one chosen");
+            Play.Do("click " + share + "Btn_Share");
+            Play.UntilFloat(Lang.get("Tips_ShareSucceed"));
+            SocialPlay.Wait(() => other.Pushes().Contains("{battle:"));
+            Assert.DoesNotContain("Exception", Play.Errors());
+        }
     }
 }
