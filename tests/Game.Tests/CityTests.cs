@@ -67,6 +67,20 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Ten soldiers recruited at once for gold from the barracks' idle bubble, the barracks window then closed
+        /// </summary>
+        static void BuyTenSoldiers()
+        {
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Play.Do("click BarracksWindow/Window#/closeBtn");
+        }
+
+        /// <summary>
         /// The level over a building of the city
         /// </summary>
         static string Level(long buildingArea)
@@ -207,6 +221,32 @@ namespace Game.Tests
             Play.Do("click MilitaryQuickQueue/CloseBtn");
             Play.Until(() => Play.Text(military + "/Desc") == "<color=#ffb56c>1/3</color>", "the quick queue does not count the recruitment");
             Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == 5, "the recruitment did not end");
+        }
+
+        /// <summary>
+        /// The quick queue's 部队 opens FormationQuickQueue with the team that has a hero (put in with no soldiers, then soldiers
+        /// bought): its one-click supplement gives him the idle soldiers, as its slot and the team's count show
+        /// </summary>
+        [Fact]
+        public void TeamSupplementedFromTheFormationQuickQueueTakesTheIdleSoldiers()
+        {
+            const string Window = "FormationQuickQueue/";
+            const string Slot = Window + "FormationQuickQueueRightPanel/FormationQuickQueueFormation/0/";
+            NewRole();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Play.Do("click FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "wait 10", "click FormationView/closeBtn");
+            BuyTenSoldiers();
+            Play.Do("click TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/1");
+            Play.Until(Window + "FormationQuickQueueBtnS/OneKeySupplementBtn");
+            Assert.Equal("0", Play.Text(Slot + "Slider/Text"));
+            Assert.Equal(Lang.get("HeroView_MaxSoldierCountHasSpace", 0), Play.Text(Window + "FormationQuickQueueRightPanel/Info/SoldierCount"));
+            Play.Do("click " + Window + "FormationQuickQueueBtnS/OneKeySupplementBtn");
+            Play.Until(() => Shown(Slot + "Slider/Text") == "10", "the hero got no soldiers");
+            Assert.Equal(Lang.get("HeroView_MaxSoldierCountHasSpace", 10), Play.Text(Window + "FormationQuickQueueRightPanel/Info/SoldierCount"));
+            Assert.Equal(0, BarracksModel.Inst.Data.IdleSoldierCount);
         }
 
         /// <summary>
@@ -464,13 +504,8 @@ namespace Game.Tests
             const string Hero = Allocate + "Panel/grid/AllocateSoldierItem/soldierCount";
             string name = "soldiers" + DateTime.Now.Ticks % 1000000;
             Play.NewRole(name, name);
-            ClickIdleBubble(10002);
-            Play.Until("BarracksWindow/Window#/Before/leftBtn");
-            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
-            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
-            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
-            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
-            Play.Do("click BarracksWindow/Window#/closeBtn", "click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            BuyTenSoldiers();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
             Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
