@@ -250,6 +250,35 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Soldiers lost in a campaign fight become wounded (the wounded camp has room for them): after a new login the wounded camp's
+        /// window shows them, and healing them brings them back to the barracks' idle soldiers
+        /// </summary>
+        [Fact]
+        public void SoldiersLostInAFightAreWoundedAndHealedBackToTheBarracks()
+        {
+            const string Window = "InvalidesWindow/Window#/";
+            string name = "wounded" + DateTime.Now.Ticks % 1000000;
+            CampaignTests.FightFromTheMainPage(name, 2);
+            Play.Until("TS_BattlePage/GameOverView/Window#/BtnRoot/closeBtn", 60);
+            Play.Until(() => FormationManager.Instance.FormationDic[1].GetRoleList()[0].CurrentSoldierCount < 10, "no soldiers lost");
+            int lost = 10 - FormationManager.Instance.FormationDic[1].GetRoleList()[0].CurrentSoldierCount;
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            Play.Until(() => GameObject.Find("LoadingWindow") == null, "the loading screen stays");
+            Tap(10003);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Window + "Before/rightBtn");
+            Assert.Equal(lost, InvalidesModel.Inst.Data.NowWoundedCount);
+            Assert.Equal(Lang.get("Invalides_Capacity") + ":" + lost + "/2000", Play.Text(Window + "infoPanel/InfoGrid/Text1"));
+            Play.Do("click " + Window + "Before/rightBtn");
+            Play.Until(Window + "After/surplusTime");
+            Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == lost, "the wounded were not healed");
+            Assert.Equal(0, InvalidesModel.Inst.Data.NowWoundedCount);
+        }
+
+        /// <summary>
         /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
         /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
         /// </summary>
