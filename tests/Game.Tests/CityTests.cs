@@ -15,7 +15,7 @@ namespace Game.Tests
     {
         static int accounts;
 
-        static void NewRole()
+        internal static void NewRole()
         {
             string name = "city" + DateTime.Now.Ticks % 1000000 + accounts++;
             Play.NewRole(name, name);
@@ -26,7 +26,7 @@ namespace Game.Tests
         /// A tap on a building of the city, where the scene's camera shows it, once the camera has stopped (the city takes no
         /// touch while it moves): its ring menu opens
         /// </summary>
-        static void Tap(long buildingArea)
+        internal static void Tap(long buildingArea)
         {
             Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
             Play.Do("tap devel/" + buildingArea);
@@ -59,7 +59,7 @@ namespace Game.Tests
         /// <summary>
         /// The bubble over an idle building on the main page, that opens its function's window
         /// </summary>
-        static void ClickIdleBubble(long buildingArea)
+        internal static void ClickIdleBubble(long buildingArea)
         {
             string bubble = "FloatUIBackLayer#/" + buildingArea + "/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
             Play.Until(() => Shown(bubble + "/Writing") == Lang.get("MSGQueue_Idle"), "no idle bubble over " + buildingArea);
@@ -83,7 +83,7 @@ namespace Game.Tests
         /// <summary>
         /// The level over a building of the city
         /// </summary>
-        static string Level(long buildingArea)
+        internal static string Level(long buildingArea)
         {
             return "FloatUIBackLayer#/" + buildingArea + "/ActiveNode/Name/LV/Writing";
         }
@@ -158,27 +158,6 @@ namespace Game.Tests
             Play.Do("click ArmamentView/Window#/Free/Btn_Upgrade");
             Play.Until("ArmamentView/Window#/Upgrading");
             Wait(() => Play.Text("ArmamentView/Window#/ItemInfoPanel/Txt_Name") == "冲车+1", "the armament did not end");
-        }
-
-        /// <summary>
-        /// A resource building (the farm, area 20002) gives from its ring what it made since the role began, at its level's rate
-        /// (3600 forage an hour), and the main page's forage shows it
-        /// </summary>
-        [Fact]
-        public void ResourceBuildingHarvestedFromItsRingAddsWhatItMade()
-        {
-            NewRole();
-            string forage = "UpMoveNode/RightTopView/ResTitle/Res4";
-            string before = "<color=#ffb56c>" + Play.Settings["forage"] + "</color>";
-            Assert.Equal(before, Play.Text(forage));
-            Tap(20002);
-            Play.Until(() => Play.Until("BuildingFunctionCircle/BtnS/Btn5").GetComponent<Button>().interactable, "no harvest in the ring", 15);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
-            Play.Until(() => Play.Text(forage) != before, "nothing harvested");
-            int gained = int.Parse(Play.Text(forage).Split('>', '<')[2]) - int.Parse(Play.Settings["forage"]);
-            Assert.InRange(gained, 1, 30);
-            // the harvest's icons fly to the forage on the page
-            Play.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<HarvestAninationUnit>(), u => !u.gameObject.activeInHierarchy), "the harvest still flies");
         }
 
         /// <summary>
@@ -276,39 +255,6 @@ namespace Game.Tests
             Play.Until(Window + "After/surplusTime");
             Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == lost, "the wounded were not healed");
             Assert.Equal(0, InvalidesModel.Inst.Data.NowWoundedCount);
-        }
-
-        /// <summary>
-        /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
-        /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
-        /// </summary>
-        [Fact]
-        public void WeaponsMadeInTheFactoryArePromoted()
-        {
-            const string Window = "WeaponFactoryWindow/";
-            const string Count = Window + "UpPanel/RightContent/Item/Count/Text";
-            NewRole();
-            ClickIdleBubble(10010);
-            Play.Until(Window + "MakeDownPanel/RightBtn");
-            Assert.Equal(Lang.get("WeaponFactory_Title1", 0), Play.Text(Count));
-            Play.Do("input " + Window + "MakeDownPanel/ChooseCount 3", "click " + Window + "MakeDownPanel/RightBtn");
-            Play.Until(Window + "InQueuePanel");
-            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not made");
-            Play.Do("click " + Window + "CloseBtn");
-            ClickIdleBubble(10010);
-            Assert.Equal(Lang.get("WeaponFactory_Title1", 3), Play.Text(Count));
-
-            Play.Do("click " + Window + "UpPanel/RightContent/PromoteBtn");
-            Play.Until("WeaponPromoteWindow/DownPanel/RightBtn");
-            Play.Do("input WeaponPromoteWindow/DownPanel/ChooseCount 2", "click WeaponPromoteWindow/DownPanel/RightBtn");
-            Play.Until(Window + "InQueuePanel");
-            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not promoted");
-            Play.Do("click " + Window + "CloseBtn");
-            ClickIdleBubble(10010);
-            Assert.Equal(Lang.get("WeaponFactory_Title1", 1), Play.Text(Count));
-            Play.Do("click " + Window + "UpPanel/LeftContent/RightCheckBtn");
-            Play.Until(() => Play.Text(Window + "UpPanel/RightContent/Item/nameBG/Text") == "铁盾", "no next level");
-            Assert.Equal(Lang.get("WeaponFactory_Title1", 2), Play.Text(Count));
         }
 
         /// <summary>
@@ -415,64 +361,6 @@ namespace Game.Tests
             Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 1), Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Name"));
             Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 2), Play.Text("SoldierInfoWindow/Army/Grid/NewArmy/Txt_Name"));
             Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
-        }
-
-        /// <summary>
-        /// The city wall (its ring's function): CityDefenceView lists the defences of CityDefenceConfig; the first one built (a research
-        /// of the wall) shows its first level once its queue ends
-        /// </summary>
-        [Fact]
-        public void DefenceBuiltAtTheCityWallGainsItsFirstLevel()
-        {
-            const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
-            NewRole();
-            Tap(10008);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
-            Play.Until(Instrument + "Free/Btn_Upgrade");
-            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
-            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
-            Play.Until(Instrument + "Upgrading");
-            Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
-        }
-
-        /// <summary>
-        /// Worship at the altar (a tap on it opens WorshipWindow): the first worship of the day is free and gives the lord level's base
-        /// forage (WorshipConfig), shown on the main page; the next costs gold (ResourceCost)
-        /// </summary>
-        [Fact]
-        public void WorshipAtTheAltarGivesForageThenCostsGold()
-        {
-            NewRole();
-            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
-            Play.Do("tap devel/10011");
-            Play.Until("WorshipWindow/Info/Btn_Worship/Free");
-            Assert.Equal(Lang.get("Common_TodayRemainTime") + "5/5", Play.Text("WorshipWindow/Info/Times"));
-            Play.Do("click WorshipWindow/Info/Btn_Worship");
-            Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
-            Assert.Equal("10", Play.Text("WorshipWindow/Info/Btn_Worship/Cost"));
-            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
-        }
-
-        /// <summary>
-        /// The mintage (its ring's function): coins minted from forage take forage at the level's ratio (1:1) and, once the queue ends,
-        /// are handed over as 铜钱
-        /// </summary>
-        [Fact]
-        public void CoinsMintedFromForageAreHandedOver()
-        {
-            NewRole();
-            Tap(10017);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
-            Play.Until("MintageView/Info/Use/Btn_Mintage");
-            Play.Do("input MintageView/Info/Use/Slider 300");
-            Assert.Equal("300", Play.Text("MintageView/Info/Use/Res/Text"));
-            Play.Do("click MintageView/Info/Use/Btn_Mintage");
-            Play.Until("MintageView/Info/State/Btn_Cancel");
-            string forage = "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) - 300) + "</color>";
-            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == forage, "the forage was not taken");
-            Wait(() => GameObject.Find("MintageView/Info/Get/Btn_Get") != null, "the coins were not minted");
-            Play.Do("click MintageView/Info/Get/Btn_Get");
-            Assert.Equal("300", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
         }
 
         [Fact]
