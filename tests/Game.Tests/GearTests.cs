@@ -281,23 +281,13 @@ namespace Game.Tests
             Assert.Empty(BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList);
             CloseTheAwards();
 
-            Click("ArtificeView/BtnRoot/Sv/Panel/3");
-            Click("ArtificeView/ResolveTreasurePanel/left/Root/0/defaultBack/btn");
-            Click("EquipRecycleSelectView/ListPanelForEquip/ScrollList/Content/0/BtnHook");
-            Click("EquipRecycleSelectView/BtnOK");
-            Click("ArtificeView/ResolveTreasurePanel/right/Btn_Sure");
-            TapTheEffectAway();
+            ResolveTheFirstChosenOnPage(3, "ResolveTreasurePanel", "EquipRecycleSelectView");
             Play.Until("GetAwardWindow/Window#/Sv/grid/32001", 15);
             Assert.Equal("5", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
             CloseTheAwards();
 
-            Click("ArtificeView/BtnRoot/Sv/Panel/4");
-            Click("ArtificeView/ResolveTreasureBluePrintPanel/left/Root/0/defaultBack/btn");
-            Click("TreasureBluePrintSelectView/ListPanelForEquip/ScrollList/Content/0/BtnHook");
-            Click("TreasureBluePrintSelectView/BtnOK");
-            Click("ArtificeView/ResolveTreasureBluePrintPanel/right/Btn_Sure");
-            TapTheEffectAway();
+            ResolveTheFirstChosenOnPage(4, "ResolveTreasureBluePrintPanel", "TreasureBluePrintSelectView");
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("500", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
         }
@@ -337,6 +327,19 @@ namespace Game.Tests
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
             CloseTheAwards();
+        }
+
+        /// <summary>
+        /// On the artifice's page (tab) the first slot's + opens the choice, whose first item is ticked; the page resolves it
+        /// </summary>
+        static void ResolveTheFirstChosenOnPage(int tab, string page, string choice)
+        {
+            Click("ArtificeView/BtnRoot/Sv/Panel/" + tab);
+            Click("ArtificeView/" + page + "/left/Root/0/defaultBack/btn");
+            Click(choice + "/ListPanelForEquip/ScrollList/Content/0/BtnHook");
+            Click(choice + "/BtnOK");
+            Click("ArtificeView/" + page + "/right/Btn_Sure");
+            TapTheEffectAway();
         }
 
         /// <summary>
