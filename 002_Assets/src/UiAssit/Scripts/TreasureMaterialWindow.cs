@@ -135,7 +135,6 @@ public class TreasureMaterialWindow : GuiTreeController
         RefreshInfoView();
 
         OnTimer();
-        AorButton.IsDisableAllBtn = false;
 
         Main.Inst.GlobalEvent.AddEvent(MSGQueueState.QueueChange, OnQueueChange);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, OnReceiveVipFreeReachUpdate);
