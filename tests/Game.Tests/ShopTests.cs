@@ -61,9 +61,9 @@ namespace Game.Tests
             Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + shop + "closeBtn");
 
             string bag = SocialPlay.Open(BagButton, "BagWindow");
-            Item(bag, "锦盒").name = "Box";
+            string box = Item(bag, "锦盒").name;
             int gold = int.Parse(Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
-            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/Box", "click " + bag + "BagItemInfoPanel/Btn");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + box, "click " + bag + "BagItemInfoPanel/Btn");
 
             Assert.Equal("90101", Play.Until(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid").transform.GetChild(0).name);
             Assert.Equal((gold + 50).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));

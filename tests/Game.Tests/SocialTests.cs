@@ -108,9 +108,9 @@ namespace Game.Tests
             ShopTests.Buy(shop, 2);
             Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + shop + "closeBtn");
             string bag = SocialPlay.Open(ShopTests.BagButton, "BagWindow");
-            ShopTests.Item(bag, "喇叭").name = "Horn";
+            string item = ShopTests.Item(bag, "喇叭").name;
 
-            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/Horn", "click " + bag + "BagItemInfoPanel/Btn");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + item, "click " + bag + "BagItemInfoPanel/Btn");
             string horn = SocialPlay.Window("HornWindow") + "Window#/";
             Play.Do("input " + horn + "Content/InputField hear ye", "click " + horn + "BtnSend");
 
