@@ -61,6 +61,7 @@ namespace Game.Tests
             Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + shop + "closeBtn");
 
             string bag = SocialPlay.Open(BagButton, "BagWindow");
+            // a bag item's node is named by its place in the bag, which the click reads
             string box = Item(bag, "锦盒").name;
             int gold = int.Parse(Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
             Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + box, "click " + bag + "BagItemInfoPanel/Btn");
