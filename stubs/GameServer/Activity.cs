@@ -270,14 +270,12 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 军团等级活动：[[基本信息, [排名奖励, 积分目标]], [军团的积分（ScoreArray 中军团等级那一项）]]；排名即军团等级的排行
+    /// 军团城池活动（active_corps_town_score）：[[基本信息, 排名奖励]]；排名为各军团占着的城池数
     /// </summary>
-    [ActiveDetail("active_corps_level")]
-    ErlType GuildLevelActive(Account a, Dictionary<string, string> row)
+    [ActiveDetail("active_corps_town_score")]
+    ErlType GuildTownActive(Account a, Dictionary<string, string> row)
     {
-        string[] scores = row["ScoreArray"].Split('+');
-        int score = a.Guild == null || a.Guild.Level >= scores.Length ? 0 : int.Parse(scores[a.Guild.Level]);
-        return Array(Array(ActiveInfo(row), Array(RankAwards(row), ScoreTargets(row))), Array(new ErlInt(score)));
+        return Array(Array(ActiveInfo(row), RankAwards(row)));
     }
 
     /// <summary>
@@ -302,7 +300,7 @@ public partial class GameWorld
     /// <summary>
     /// 活动排行（/game/rank/get_rank 的 type 为活动 sid）：[[自己的名次, 0, 分数], [行...]]，行的形状按客户端 RankModel：
     /// 武功 [uid, 名字, 军团uid, 军团名, 分数, 国家]；主城等级、关卡星数 [uid, 名字, 军团uid, 军团名, 国家, 军团旗, 分数]；
-    /// 地图首领为军团的讨伐数 [军团uid, 名字, 国家, 旗, 等级, 数]，这里没有首领，无人上榜
+    /// 军团城池为各军团占着的城池数 [军团uid, 名字, 国家, 旗, 等级, 城池数]；地图首领为军团的讨伐数（行的形状同军团城池），这里没有首领，无人上榜
     /// </summary>
     ErlType ActiveRanking(Account a, Dictionary<string, string> row, ErlKVMessage req)
     {
@@ -317,6 +315,11 @@ public partial class GameWorld
                 Func<Account, int> score = ActiveScore(row);
                 return Ranking(roles, score, a, req, r => Array(Str(r.Uid), Str(r.Name), Str(r.Guild == null ? 0 : r.Guild.Uid), Str(r.Guild == null ? "" : r.Guild.Name),
                     new ErlInt(r.Country), new ErlInt(r.Guild == null ? 0 : r.Guild.Banner), new ErlInt(score(r))));
+        }
+        if (row["ScripeType"] == "active_corps_town_score")
+        {
+            Func<Guild, int> towns = g => System.Linq.Enumerable.Count(townHolders.Values, holder => holder == g);
+            return Ranking(guilds, towns, a.Guild, req, g => Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President.Country), new ErlInt(g.Banner), new ErlInt(g.Level), new ErlInt(towns(g))));
         }
         return Array(Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)), Array());
     }

@@ -120,7 +120,7 @@ namespace Game.Tests
 
         /// <summary>
         /// Opens the activities from the main page and clicks the go button of the entry at the place (0 the first; the activities in
-        /// progress by their serial number: 兑换, 武功争霸, 军团争雄, 主城争先, 过关斩将, 讨伐首领, 七日签到, 礼包兑换, VIP礼包; then those to come); returns the window's path
+        /// progress by their serial number: 兑换, 武功争霸, 城池争夺, 主城争先, 过关斩将, 讨伐首领, 七日签到, 礼包兑换, VIP礼包; then those to come); returns the window's path
         /// </summary>
         static string OpenActivity(int place, string window)
         {
