@@ -47,7 +47,12 @@ public partial class Account
     /// <summary>
     /// 宝物之魂（强化宝物的货币）；新角色带设置 treasureCoin 的数
     /// </summary>
-    public int TreasureCoin;
+    public int TreasureMoney;
+
+    /// <summary>
+    /// 卡魂（分解武将所得）
+    /// </summary>
+    public int CardSoul;
 }
 
 /// <summary>
@@ -70,7 +75,7 @@ public partial class GameWorld
     /// </summary>
     void GiveStartingGear(Account a)
     {
-        a.TreasureCoin = int.Parse(settings["treasureCoin"]);
+        a.TreasureMoney = int.Parse(settings["treasureCoin"]);
         foreach (long sid in Sids("cards"))
         {
             a.Cards.Add(new Card { Sid = sid, Uid = ++lastItemUid });
@@ -204,7 +209,7 @@ public partial class GameWorld
     ErlType StrengthTreasure(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        return Array(new ErlInt(Strengthen(Find(a.Treasures, Text(req, "treasure_uid"), t => t.Uid), Int(req, "num"), "TreasureCoin", ref a.TreasureCoin, "treasure_coin_not_enough")));
+        return Array(new ErlInt(Strengthen(Find(a.Treasures, Text(req, "treasure_uid"), t => t.Uid), Int(req, "num"), "TreasureCoin", ref a.TreasureMoney, "treasure_coin_not_enough")));
     }
 
     /// <summary>
@@ -254,34 +259,177 @@ public partial class GameWorld
     ErlType ResolveEquipment(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        List<GearItem> items = new List<GearItem>();
-        foreach (string uid in Text(req, "uids").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
-        {
-            GearItem item = Find(a.Equipment, uid, e => e.Uid);
-            if (item.Wearer != 0)
-            {
-                throw new RefusedException("equipment_used");
-            }
-            items.Add(item);
-        }
+        return Resolve(a, a.Equipment, Text(req, "uids"), "Money", ResType.Res_Money);
+    }
+
+    /// <summary>
+    /// 铁匠铺分解背包里的宝物（uids 以逗号分隔）：退回各级精炼花的宝物之魂（EquipStrengthConfig 的 TreasureCoin）与 resolveItem；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/resolve_port/resolve_treasure")]
+    ErlType ResolveTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return Resolve(a, a.Treasures, Text(req, "uids"), "TreasureCoin", ResType.Res_TreasureCoin);
+    }
+
+    /// <summary>
+    /// 分解 items 里背包中的这些件：各级强化花的（EquipStrengthConfig 的 costColumn 列，货币 coin）退回，得到 EquipConfig 的 resolveItem
+    /// </summary>
+    ErlType Resolve(Account a, List<GearItem> items, string uids, string costColumn, ResType coin)
+    {
         List<ErlType> awards = new List<ErlType>();
-        foreach (GearItem item in items)
+        foreach (GearItem item in FindFree(items, uids, e => e.Uid, e => e.Wearer != 0, "equipment_used"))
         {
-            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
-            int money = 0;
+            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())[costColumn].Split('+');
+            int spent = 0;
             for (int level = 0; level < item.Level; level++)
             {
-                money += int.Parse(costs[level]);
+                spent += int.Parse(costs[level]);
             }
-            if (money > 0)
+            if (spent > 0)
             {
-                awards.Add(Award(a, (long)ResType.Res_Money, money));
+                awards.Add(Award(a, (long)coin, spent));
             }
             string[] part = Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["resolveItem"].Split('+');
             awards.Add(Award(a, long.Parse(part[0]), int.Parse(part[1])));
-            a.Equipment.Remove(item);
+            items.Remove(item);
         }
         return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
+    /// 铁匠铺分解武将（uids 以逗号分隔，不能在编队里）：同客户端 RoleData.Resolve 退回升阶格、各阶、各星花的银两与道具，各阶各星要的卡魂与激活卡的卡魂，
+    /// 经验折成经验书（GameUtils.ExpToProp）；武将身上的装备、宝物、坐骑回背包。回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    [Request("/game/resolve_port/resolve_card")]
+    ErlType ResolveCards(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<Card> cards = FindFree(a.Cards, Text(req, "uids"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray");
+        Dictionary<long, int> back = new Dictionary<long, int>();
+        foreach (Card card in cards)
+        {
+            Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+            int soul = int.Parse(config["CardSoul"]);
+            AddCount(back, (long)ResType.Res_CardSoul, soul);
+            GiveBackGrowth(back, card, config, (long)ResType.Res_CardSoul, int.Parse(config["originalStage"]) + card.Stage, soul);
+            a.Cards.Remove(card);
+        }
+        return GearBackAndAwards(a, cards.ToArray(), back);
+    }
+
+    /// <summary>
+    /// 一个武将长成的所得（同客户端 RoleData.Resolve / Rebirth）：升阶格与 stages 个阶的银两与道具、各星的银两，阶星要的卡（每张折成 perCard 个
+    /// cardItem：分解为卡魂，重生为武将卡本身），经验折成经验书
+    /// </summary>
+    static void GiveBackGrowth(Dictionary<long, int> back, Card card, Dictionary<string, string> config, long cardItem, int stages, int perCard)
+    {
+        List<string> cells = card.StageCells.ConvertAll(n => n.ToString());
+        for (int stage = 1; stage <= stages; stage++)
+        {
+            Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStageConfig").Find(r => r["stage"] == stage.ToString() && r["mainType"] == config["mainType"]);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+            AddCount(back, cardItem, perCard * int.Parse(rise["NeedCard"]));
+            cells.AddRange(rise["Condition"].Split('+', System.StringSplitOptions.RemoveEmptyEntries));
+        }
+        foreach (string id in cells)
+        {
+            Dictionary<string, string> cell = Tables.Row("Game/Role/RiseStageCellConfig", id);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(cell["Money"]));
+            foreach (string cost in cell["CostPropArray"].Split('|', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                AddCount(back, long.Parse(cost.Split('+')[0]), int.Parse(cost.Split('+')[1]));
+            }
+        }
+        for (int star = 1; star <= int.Parse(config["originalStar"]) + card.Star; star++)
+        {
+            Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStarConfig").Find(r => r["star"] == star.ToString() && r["quality"] == config["quality"]);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+            AddCount(back, cardItem, perCard * int.Parse(rise["NeedCard"]));
+        }
+        long exp = card.Exp;
+        List<Dictionary<string, string>> books = Tables.Rows("Game/ItemConfig").FindAll(i => i["showType"] == ((int)ItemType.其他道具).ToString() && i["childType"] == ((int)ItemChildType.role_Exp).ToString());
+        books.Sort((x, y) => long.Parse(y["propValue"].Split('+')[0]).CompareTo(long.Parse(x["propValue"].Split('+')[0])));
+        foreach (Dictionary<string, string> book in books)
+        {
+            long each = long.Parse(book["propValue"].Split('+')[0]);
+            AddCount(back, long.Parse(book["id"]), (int)(exp / each));
+            exp %= each;
+        }
+    }
+
+    /// <summary>
+    /// 这些武将身上的装备、宝物、坐骑回背包，所得（back）给了；回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    ErlType GearBackAndAwards(Account a, Card[] cards, Dictionary<long, int> back)
+    {
+        List<ErlType> equipment = new List<ErlType>(), treasures = new List<ErlType>(), awards = new List<ErlType>();
+        foreach (Card card in cards)
+        {
+            foreach (GearItem item in a.Equipment.FindAll(e => e.Wearer == card.Uid))
+            {
+                item.Wearer = 0;
+                equipment.Add(EquipInfo(item));
+            }
+            foreach (GearItem item in a.Treasures.FindAll(t => t.Wearer == card.Uid))
+            {
+                item.Wearer = 0;
+                treasures.Add(TreasureInfo(item));
+            }
+            a.Mounts.ForEach(m => m.Wearer = m.Wearer == card.Uid ? 0 : m.Wearer);
+        }
+        foreach (KeyValuePair<long, int> item in back)
+        {
+            if (item.Value > 0)
+            {
+                awards.Add(Award(a, item.Key, item.Value));
+            }
+        }
+        return Array(new ErlArray(equipment.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(awards.ToArray()));
+    }
+
+    /// <summary>
+    /// 铁匠铺重生武将 card_uid（不能在编队里）：花 RebirthConfig 1 行的元宝，同客户端 RoleData.Rebirth 退回升阶格、升上去的阶、各星花的银两与道具，
+    /// 阶星要的武将卡，经验折成经验书；武将回到初始（等级、阶、星、升阶格），身上的装备、宝物、坐骑回背包。回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    [Request("/game/resolve_port/reset_card")]
+    ErlType RebirthCard(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = FindFree(a.Cards, Text(req, "card_uid"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray")[0];
+        Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, long.Parse(Tables.Row("Game/RebirthConfig", "1")["cost"]) } });
+        Dictionary<long, int> back = new Dictionary<long, int>();
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+        GiveBackGrowth(back, card, config, card.Sid, card.Stage, 1);
+        card.Exp = 0;
+        card.Stage = 0;
+        card.Star = 0;
+        card.StageCells.Clear();
+        return GearBackAndAwards(a, new[] { card }, back);
+    }
+
+    /// <summary>
+    /// uids（以逗号分隔）的那些件；有一件正用着（busy：穿着、在编队里）时拒绝 busyCode
+    /// </summary>
+    static List<T> FindFree<T>(List<T> list, string uids, System.Func<T, long> uidOf, System.Func<T, bool> busy, string busyCode) where T : class
+    {
+        List<T> found = new List<T>();
+        foreach (string uid in uids.Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+        {
+            T item = Find(list, uid, uidOf);
+            if (busy(item))
+            {
+                throw new RefusedException(busyCode);
+            }
+            found.Add(item);
+        }
+        return found;
+    }
+
+    static void AddCount(Dictionary<long, int> counts, long id, int count)
+    {
+        counts.TryGetValue(id, out int have);
+        counts[id] = have + count;
     }
 
     /// <summary>

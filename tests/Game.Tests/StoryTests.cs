@@ -119,6 +119,27 @@ namespace Game.Tests
             Assert.False(bm.Pause);
         }
 
+        [Fact]
+        public void AFightWithADuelIsReplayedFromItsResultToTheSameEnd()
+        {
+            CampaignTests.FightFromTheMainPage("story29d", 4);
+            Play.Until(Solo + "/Top", 60);
+            Play.Do("click " + Solo + "/Pass");
+            Play.Until(Over + "BtnRoot/BtnReview", 60);
+            BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
+            ThreeKingdomsBattle fought = bm.Battle;
+            // the battle page's end (its slow motion and a second after) has run, as the result's animations take
+            Play.Do("wait 60", "click " + Over + "BtnRoot/BtnReview");
+
+            // the replay plays the duel again: its show passes, the battle goes on to the same end
+            Play.Until(Solo + "/Top", 60);
+            Play.Do("click " + Solo + "/Pass");
+            Play.Until(() => bm.Battle != fought && bm.Battle.IsEnd, "the replay did not end", 60);
+            Assert.Equal(fought.VictorCamp, bm.Battle.VictorCamp);
+            Assert.Equal(fought.Frame, bm.Battle.Frame);
+            Assert.Null(GameObject.Find("Layer1/Dantiao_effect"));
+        }
+
         const string Over = "TS_BattlePage/GameOverView/Window#/";
 
         /// <summary>
@@ -171,6 +192,32 @@ namespace Game.Tests
             Play.Until(() => (line = System.Array.Find(GameObject.Find(chat + "Msg/ScrollView/Panel").GetComponentsInChildren<Transform>(), t => t.name == "Img_Report")?.gameObject) != null, "no report line");
             Play.Do("click " + chat + "Msg/ScrollView/Panel/" + line.transform.parent.parent.parent.parent.name + "/Self/Content/Txt_Content/Img_Report");
             Assert.Equal("广宗之战", Play.Text(SocialPlay.Window("BattleReportView") + "Window#/Panel/BattleReport/root/Right/Role/name"));
+        }
+
+        [Fact]
+        public void AReportsStatisticsListTheHeroesDamageAndItIsSharedPrivatelyWithARoleFound()
+        {
+            OtherPlayer other = new OtherPlayer("story29p2", "Otto29", 2);
+            string report = FightAndOpenItsReport("story29p", out _);
+            Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnStatistics");
+            string statistics = SocialPlay.Window("BattleReportStatisticsWindow") + "Window#/";
+            Play.Until(statistics + "MyPanel/ScrollList/Grid/0/Content/name");
+            Assert.Contains("关羽", Play.Text(statistics + "MyPanel/ScrollList/Grid/0/Content/name"));
+            Assert.NotEqual("0", Play.Text(statistics + "MyPanel/ScrollList/Grid/0/Content/normalHurt"));
+            Assert.Contains("黄巾弓手", Play.Text(statistics + "EnemyPanel/ScrollList/Grid/0/Content/name"));
+            Play.Do("click " + statistics + "closeBtn");
+
+            // the private tab: no one chatted with yet, the player button finds the role by name; the share reaches that role alone
+            Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnShare");
+            string share = SocialPlay.Window("BattleReportShareWindow");
+            Play.Do("click " + share + "Tab/Toggle_4", "click " + share + "Player/Item");
+            string search = SocialPlay.Window("SearchUserWindow");
+            Play.Do("input " + search + "InputField Otto29", "click " + search + "Btn_Find");
+            Play.Until(() => Play.Text(share + "Player/Item/Name") == "Otto29", "the role found is not the one chosen");
+            Play.Do("click " + share + "Btn_Share");
+            Play.UntilFloat(Lang.get("Tips_ShareSucceed"));
+            SocialPlay.Wait(() => other.Pushes().Contains("{battle:"));
+            Assert.DoesNotContain("Exception", Play.Errors());
         }
     }
 }
