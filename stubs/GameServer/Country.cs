@@ -140,7 +140,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 俸禄：每天一次，官职的 award；回奖励
+    /// 俸禄：每天一次，官职的 award；回奖励（格式2）
     /// </summary>
     [Request("/game/official/get_award")]
     ErlType Salary(Session s, ErlKVMessage req)
@@ -157,7 +157,7 @@ public partial class GameWorld
             throw new RefusedException("have_awarded");
         }
         a.SalaryDay = day;
-        return Array();
+        return Awards(a, Tables.Row("Game/OfficialConfig", a.OfficialPost)["award"]);
     }
 }
 

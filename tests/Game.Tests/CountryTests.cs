@@ -62,6 +62,38 @@ namespace Game.Tests
             string holders = Screen.Texts("ScrollView/Grid", "Top/Condition2/Value")[0];
             Assert.EndsWith("/100", holders);
             Assert.NotEqual("0/100", holders);
+            // each post lists its bonuses (AddAttrConfig of its attr) and its salary goods; the next post up shows its promotion award
+            Assert.Equal(" +5%", Screen.Texts("ScrollView/Grid", "Down/Reward2/Value")[1]);
+            Transform general = Screen.Until("ScrollView/Grid", "Grid").GetChild(1);
+            Assert.Equal(2, general.Find("Down/Salary/Content").childCount);
+            Assert.True(general.Find("Down/UpAwardBtn").gameObject.activeSelf);
+            Assert.Equal("", Play.Errors());
+
+            // the salary is the post's award, once a day
+            Screen.Click(Screen.Until("Official2rdWindow/CloseBtn", "CloseBtn"));
+            Screen.Click(left.Find("Btn_Salary"));
+            Assert.Equal("1000", Screen.Until("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text", "Text").GetComponent<Text>().text);
+            Screen.Click(Screen.Until("GetAwardWindow/Window#/sureBtn", "sureBtn"));
+            Screen.Click(left.Find("Btn_Salary"));
+            Assert.Equal(Lang.get("PlayerInfo_HadGotSalary"), Screen.PopText());
+        }
+
+        [Fact]
+        public void TheNationPageCountsTheTownsOfTheCountry()
+        {
+            Screen.CapitalTaken("nation_head", "NationHead", "Eagles", "nation_member", "NationMarcher");
+
+            // the minimap's country detail: Wei holds one town (洛阳, of type 3: not a capital, MapAreaTownConfig.IsCapital), held by the guild
+            Screen.ClickOnMap("miniMapBtn");
+            Screen.Click(Screen.Until("MapMiniWindow/NationalPower/DetailBtn", "DetailBtn"));
+            Transform nation = Screen.Until("National_2Window", "National_2Window");
+            Assert.Equal("1", nation.Find("NationalSummary/OccupyTown/Writing").GetComponent<Text>().text);
+            Assert.Equal("100", nation.Find("NationalSummary/Power/Writing").GetComponent<Text>().text);
+            Assert.Contains("Eagles", nation.Find("NationalInfo/TownSociaty1").GetComponent<Text>().text);
+
+            // Shu's tab: nothing held
+            Screen.ClickTag("National_2Window/RightPageTagPref", 1);
+            Assert.Equal("0", nation.Find("NationalSummary/OccupyTown/Writing").GetComponent<Text>().text);
         }
 
         [Fact]
@@ -85,15 +117,7 @@ namespace Game.Tests
         [Fact]
         public void TheGuildHoldingTheCapitalAcclaimsTheKingOfTheCourt()
         {
-            Screen.Login("court_head", "Head");
-            Screen.GuildCreated("Dragons");
-
-            // a member, from a client of its own, marches on Wei's capital 洛阳 (6,2) and takes it for the guild
-            OtherPlayer member = new OtherPlayer("court_member", "Marcher", 1);
-            member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
-            Screen.AgreeToTheApplication("Marcher");
-            member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
-            Screen.Wait(() => MonarchModel.Instance.CheckEnableAssignMonarch(), 20, "the capital is not taken");
+            OtherPlayer member = Screen.CapitalTaken("court_head", "Head", "Dragons", "court_member", "Marcher");
 
             // the court waits for its king; the head of the guild holding the capital acclaims one of its members
             Screen.OpenCourt();
@@ -169,6 +193,21 @@ namespace Game.Tests
             Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Exists(a => a.name == role));
             Click(Until("SociatyInfoWindow/Panel3/back/BtnAgree", "BtnAgree"));
             Wait(() => SociatySystemModel.Inst.MySociatyData.GetApplyList().Count == 0);
+        }
+
+        /// <summary>
+        /// A new role of Wei heads a new guild; a member, from a client of its own, marches on Wei's capital 洛阳 (6,2) and takes it for the guild
+        /// </summary>
+        public static OtherPlayer CapitalTaken(string user, string name, string guild, string memberUser, string memberName)
+        {
+            Login(user, name);
+            GuildCreated(guild);
+            OtherPlayer member = new OtherPlayer(memberUser, memberName, 1);
+            member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            AgreeToTheApplication(memberName);
+            member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
+            Wait(() => MonarchModel.Instance.CheckEnableAssignMonarch(), 20, "the capital is not taken");
+            return member;
         }
 
         /// <summary>
