@@ -59,7 +59,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 各国官职：[[[官职, [[uid, 名, 头像, 功勋, 联盟名, 战力], ...]], ...] 魏, 蜀, 吴]；
+    /// 各国官职：[[[官职, [[uid, 名, 头像, 功勋, 联盟名, 战力], ...]], ...] 魏, 蜀, 吴]，每个官职都在（无人任职时名单为空）；
     /// 一国的角色按功勋从高到低，先满足高官职的条件（功勋、等级）且未满员者先任
     /// </summary>
     [Request("/game/official/get_official")]
@@ -70,14 +70,10 @@ public partial class GameWorld
         for (int c = 1; c <= 3; c++)
         {
             Dictionary<string, List<ErlType>> posts = new Dictionary<string, List<ErlType>>();
+            Tables.Rows("Game/OfficialConfig").ForEach(row => posts.Add(row["id"], new List<ErlType>()));
             foreach (Account a in CountryOfficials(c))
             {
-                List<ErlType> holders;
-                if (!posts.TryGetValue(a.OfficialPost, out holders))
-                {
-                    posts.Add(a.OfficialPost, holders = new List<ErlType>());
-                }
-                holders.Add(Array(Str(a.Uid), Str(a.Name), new ErlInt(a.Style), new ErlInt(a.Feats),
+                posts[a.OfficialPost].Add(Array(Str(a.Uid), Str(a.Name), new ErlInt(a.Style), new ErlInt(a.Feats),
                     Str(a.Guild == null ? "" : a.Guild.Name), new ErlInt(0)));
             }
             List<ErlType> items = new List<ErlType>();

@@ -229,7 +229,26 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 任免官职（official 0 为罢免）：君主才可，官员为持有都城的军团成员；受任者收到 monarch_role_official
+    /// 找可任官职的人（MonarchAssignView 的其他玩家）：本国名字含所搜文字的角色 [[uid, 名, 联盟名, 等级]]
+    /// </summary>
+    [Request("/game/monarch_port/search_set_official")]
+    ErlType MonarchSearchOfficial(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        string name = Text(req, "name");
+        List<ErlType> found = new List<ErlType>();
+        foreach (Account other in accounts.Values)
+        {
+            if (other.HasRole && other.Country == a.Country && other.Name.Contains(name))
+            {
+                found.Add(Array(Str(other.Uid), Str(other.Name), Str(other.Guild == null ? "" : other.Guild.Name), new ErlInt(LordLevel(other))));
+            }
+        }
+        return new ErlArray(found.ToArray());
+    }
+
+    /// <summary>
+    /// 任免官职（official 0 为罢免）：君主才可，官员为本国的角色（本团成员或搜到的其他玩家）；受任者收到 monarch_role_official
     /// </summary>
     [Request("/game/monarch_port/set_official")]
     ErlType MonarchSetOfficial(Session s, ErlKVMessage req)
@@ -242,7 +261,14 @@ public partial class GameWorld
         }
         string uid = Text(req, "ruid");
         int office = Int(req, "official");
-        Account target = CapitalGuild(a.Country).Members.Find(m => m.Uid.ToString() == uid);
+        Account target = null;
+        foreach (Account other in accounts.Values)
+        {
+            if (other.HasRole && other.Country == a.Country && other.Uid.ToString() == uid)
+            {
+                target = other;
+            }
+        }
         if (target == null)
         {
             throw new RefusedException("monarch_not_member");

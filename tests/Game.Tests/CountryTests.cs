@@ -133,6 +133,29 @@ namespace Game.Tests
             Assert.Equal("Head", king.text);
             Assert.Equal("", waiting.text);
             Assert.Contains("monarch_king", member.Pushes());
+
+            // the king names a minister: 魏丞相's empty seat opens the assignment; the member of the guild takes it
+            Transform minister = Screen.Until("ChamberlainView/Left/Panel", "Panel").GetChild(0);
+            Screen.Click(minister.Find("EmptyTip/Add"));
+            Assert.Equal(new[] { "Head", "Marcher" }, Screen.Texts("MonarchAssignView/SociatyMember/Grid", "root/Txt_Name"));
+            Screen.Click(Screen.Until("MonarchAssignView/SociatyMember/Grid", "Grid").GetChild(1).Find("root/Btn_Go"));
+            Screen.Wait(() => minister.Find("Txt_Name").GetComponent<Text>().text == "Marcher");
+            Assert.Contains("monarch_role_official", member.Pushes());
+
+            // another role of Wei is found by its name on the other tab
+            new OtherPlayer("court_other", "Stranger", 1);
+            Screen.Click(minister.parent.GetChild(1).Find("EmptyTip/Add"));
+            Screen.ClickTag("MonarchAssignView/TopPageTagPref", 1);
+            Screen.Input(Screen.Until("Other/Top/InputField", "InputField"), "Strang");
+            Screen.Click(Screen.Until("Other/Top/Btn_Search", "Btn_Search"));
+            Assert.Equal(new[] { "Stranger" }, Screen.Texts("MonarchAssignView/Other/Player/Grid", "root/Txt_Name"));
+            Screen.Click(Screen.Until("MonarchAssignView/closeBtn", "closeBtn"));
+
+            // the king's policy: 屯田 is prepared for its readyTime
+            Screen.Click(Screen.Until("Policy/Btn_PolicyImplement", "Btn_PolicyImplement"));
+            Screen.Click(Screen.Until("MonarchNationPolicyView_Item(Clone)/Btn_Use", "Btn_Use"));
+            Text time = Screen.Until("MonarchNationPolicyView_Item(Clone)/Txt_Time", "Txt_Time").GetComponent<Text>();
+            Screen.Wait(() => time.text.StartsWith("准备中 00:59:"));
         }
 
         [Fact]
