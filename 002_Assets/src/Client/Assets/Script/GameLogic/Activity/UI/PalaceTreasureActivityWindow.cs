@@ -538,8 +538,8 @@ internal class PalaceTreasureActivityWindow : GuiTreeController
                         TimerManager.AddTimer(0.8f, () =>
                         {
                             mIsInDraw = false;
-                        });
-                    });
+                        }, true);
+                    }, true);
 
                     break;
                 }
