@@ -56,11 +56,11 @@ public partial class Account
 }
 
 /// <summary>
-/// 一个编队：6 个阵位上的 [武将 uid, 带兵数]（0 为空位）、器械 sid、两个锦囊 sid、是否自动补兵
+/// 一个编队：6 个阵位上的 [武将 uid, 带兵数, 兵器 sid, 兵器数]（0 为空位）、器械 sid、两个锦囊 sid、是否自动补兵
 /// </summary>
 public class Garray
 {
-    public long[][] Positions = { new long[2], new long[2], new long[2], new long[2], new long[2], new long[2] };
+    public long[][] Positions = { new long[4], new long[4], new long[4], new long[4], new long[4], new long[4] };
     public long Armament;
     public long[] Skills = new long[2];
     public bool AutoSupply;
@@ -796,7 +796,7 @@ public partial class GameWorld
 
     /// <summary>
     /// 武将上阵到 gid 队的 index 位（从 1 起；card_uid 为 0 即让该位下阵），离开原来的阵位（在别的队时须以 already_gid 指明）；
-    /// 上阵的武将带上兵营的空闲兵，至多到它的带兵上限（同客户端 FormationData.AddRole）；回复 ok
+    /// 上阵的武将带上兵营的空闲兵，至多到它的带兵上限，与兵器库里他兵种最高一级的兵器（同客户端 FormationData.AddRole）；回复 ok
     /// </summary>
     [Request("/game/garray_port/change_card")]
     ErlType ChangeCard(Session s, ErlKVMessage req)
@@ -827,6 +827,20 @@ public partial class GameWorld
         position[0] = card.Uid;
         position[1] = System.Math.Min(a.Soldiers, MaxSoldiers(card));
         a.Soldiers -= (int)position[1];
+        // 兵器：兵器库里他兵种的最高一级，至多到带兵数（同客户端 FormationData.AddRole 与 WeaponModel.GetMaxWeaponNum）
+        int type = int.Parse(Tables.Row("Game/Role/RoleConfig", card.Sid.ToString())["commanderType"]);
+        foreach (KeyValuePair<int, int> weapon in a.Weapons)
+        {
+            if (weapon.Key > type * 1000 && weapon.Key <= type * 1000 + 100 && weapon.Key >= position[2])
+            {
+                position[2] = weapon.Key;
+                position[3] = System.Math.Min(weapon.Value, position[1]);
+            }
+        }
+        if (position[3] > 0)
+        {
+            AddWeapons(a, (int)position[2], -(int)position[3]);
+        }
         return new ErlString("ok");
     }
 
@@ -862,15 +876,13 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 两个阵位互换武将与兵数
+    /// 两个阵位互换武将、兵数与兵器
     /// </summary>
     static void Swap(long[] one, long[] other)
     {
         long[] kept = (long[])one.Clone();
-        one[0] = other[0];
-        one[1] = other[1];
-        other[0] = kept[0];
-        other[1] = kept[1];
+        System.Array.Copy(other, one, one.Length);
+        System.Array.Copy(kept, other, other.Length);
     }
 
     static long[] Position(Account a, int gid, int index)
@@ -884,12 +896,16 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 武将下阵：带的兵回兵营成为空闲兵
+    /// 武将下阵：带的兵回兵营成为空闲兵，兵器回兵器库
     /// </summary>
     static void Leave(Account a, long[] position)
     {
         a.Soldiers += (int)position[1];
-        position[0] = position[1] = 0;
+        if (position[3] > 0)
+        {
+            AddWeapons(a, (int)position[2], (int)position[3]);
+        }
+        System.Array.Clear(position, 0, position.Length);
     }
 
     /// <summary>
@@ -909,7 +925,8 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 设一队各武将的带兵数（uid_nums：uid,兵数,兵器,兵器数, ...），多带的兵取自兵营的空闲兵，少带的回兵营；空闲兵不够时拒绝；回复 ok
+    /// 设一队各武将的带兵数与兵器（uid_nums：uid,兵数,兵器 sid,兵器数, ...），多带的兵取自兵营的空闲兵，少带的回兵营，原来的兵器回兵器库、
+    /// 新的取自兵器库（同客户端 ArmoryEquipWindow 的武装）；空闲兵或兵器不够时拒绝；回复 ok
     /// </summary>
     [Request("/game/garray_port/set_soldiers")]
     ErlType SetSoldiers(Session s, ErlKVMessage req)
@@ -917,7 +934,8 @@ public partial class GameWorld
         Account a = Role(s);
         long[][] positions = Garray(a, Int(req, "gid")).Positions;
         string[] values = Text(req, "uid_nums").Split(',');
-        Dictionary<long[], long> counts = new Dictionary<long[], long>();
+        Dictionary<long[], long[]> counts = new Dictionary<long[], long[]>();
+        Dictionary<long, int> weapons = new Dictionary<long, int>();
         long more = 0;
         for (int i = 0; i + 1 < values.Length; i += 4)
         {
@@ -925,8 +943,11 @@ public partial class GameWorld
             {
                 if (position[0].ToString() == values[i])
                 {
-                    counts[position] = long.Parse(values[i + 1]);
-                    more += counts[position] - position[1];
+                    long[] set = { position[0], long.Parse(values[i + 1]), i + 3 < values.Length ? long.Parse(values[i + 2]) : position[2], i + 3 < values.Length ? long.Parse(values[i + 3]) : position[3] };
+                    counts[position] = set;
+                    more += set[1] - position[1];
+                    AddCount(weapons, position[2], (int)position[3]);
+                    AddCount(weapons, set[2], -(int)set[3]);
                 }
             }
         }
@@ -934,10 +955,26 @@ public partial class GameWorld
         {
             throw new RefusedException("soldier_not_enough");
         }
-        a.Soldiers -= (int)more;
-        foreach (KeyValuePair<long[], long> count in counts)
+        foreach (KeyValuePair<long, int> weapon in weapons)
         {
-            count.Key[1] = count.Value;
+            int have;
+            a.Weapons.TryGetValue((int)weapon.Key, out have);
+            if (weapon.Key > 0 && have + weapon.Value < 0)
+            {
+                throw new RefusedException("weapon_not_enough");
+            }
+        }
+        a.Soldiers -= (int)more;
+        foreach (KeyValuePair<long, int> weapon in weapons)
+        {
+            if (weapon.Key > 0)
+            {
+                AddWeapons(a, (int)weapon.Key, weapon.Value);
+            }
+        }
+        foreach (KeyValuePair<long[], long[]> count in counts)
+        {
+            System.Array.Copy(count.Value, count.Key, count.Key.Length);
         }
         return new ErlString("ok");
     }
@@ -1017,9 +1054,9 @@ public partial class GameWorld
         foreach (long[] position in positions)
         {
             soldiers.Add(Array(Str(position[0]), new ErlInt((int)position[1])));
-            weapons.Add(Array(new ErlInt(0), new ErlInt(0)));
+            weapons.Add(Array(new ErlInt((int)position[2]), new ErlInt((int)position[3])));
         }
-        return Array(new ErlInt(gid), new ErlArray(soldiers.ToArray()), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), new ErlArray(weapons.ToArray()), Array());
+        return Array(new ErlInt(gid), new ErlArray(soldiers.ToArray()), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), new ErlArray(weapons.ToArray()), Pairs(a.Weapons));
     }
 
     /// <summary>

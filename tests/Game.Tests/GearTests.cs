@@ -86,6 +86,8 @@ namespace Game.Tests
             Assert.Contains("关羽", Play.Text("ArmoryEquipWindow/Window#/Panel/grid/ArmoryEquipItem/nameBG/Text"));
             Click("ArmoryEquipWindow/Window#/BtnOneKeyEquipment");
             Play.UntilFloat(Lang.get("Tips_NotAvailabeWeapon"));
+            Click("ArmoryEquipWindow/Window#/closeBtn");
+            Click("FormationView/closeBtn");
         }
 
         /// <summary>
