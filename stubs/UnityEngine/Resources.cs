@@ -9,7 +9,7 @@ namespace UnityEngine
     /// Resources/&lt;path&gt;.prefab is a view (see ViewLoader); .txt/.bytes/.json/.csv/.xml is a TextAsset.
     /// Art that is not here (Sprite, Texture, Material, Font, AudioClip, AnimationClip ...) loads as a blank
     /// placeholder named after the path; a missing view or text gives null, like Unity. Loaded with no type, a blank
-    /// sound file (.ogg) here loads as a placeholder AudioClip.
+    /// sound file (.ogg) here loads as a placeholder AudioClip, a blank animation file (.anim) as a placeholder AnimationClip.
     /// </summary>
     public static class Resources
     {
@@ -128,6 +128,10 @@ namespace UnityEngine
                 if (any && Locate(path + ".ogg") != null)
                 {
                     return Placeholder(typeof(AudioClip), name);
+                }
+                if (any && Locate(path + ".anim") != null)
+                {
+                    return Placeholder(typeof(AnimationClip), name);
                 }
                 return null;
             }

@@ -102,6 +102,11 @@ namespace Game.Tests
             Play.Until(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info", 20);
             Assert.Equal(3, GameObject.Find(over + "WinRoot/tittle/starRoot").transform.childCount);
             Assert.EndsWith("10", Play.Text(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info"));
+            // the battle page showed the hero's box; the result's 战绩 tab lists his damage
+            Assert.Equal("关羽", Play.Text(Stage + "MainLayer/TS_BattlePage/Content/MoveDownNode/RoleInfoGroup/RoleInfoBox0/Box/Name"));
+            Play.Do("click " + over + "Btn2");
+            Assert.Equal("关羽", Play.Text(over + "DataRoot/panelDown/grid/prefab(Clone)/name"));
+            Assert.NotEqual("0", Play.Text(over + "DataRoot/panelDown/grid/prefab(Clone)/attackHurt"));
 
             // back on the level page the level shows its stars, its detail no attempt left
             Play.Do("click " + over + "BtnRoot/closeBtn");

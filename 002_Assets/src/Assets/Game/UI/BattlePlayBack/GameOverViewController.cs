@@ -348,6 +348,7 @@ public class GameOverViewController : YoukiaUnity.GUI.GuiTreeController
             _btn2.onClick.RemoveAllListeners();
             _btn2.onClick.AddListener(() =>
             {
+                ShowData();
                 m_winRoot.gameObject.SetActive(false);
                 m_DataRoot.gameObject.SetActive(true);
                 m_loseRoot.gameObject.SetActive(false);
