@@ -17,12 +17,14 @@ namespace Launcher
     /// then the frame loop at 30 frames a second. Commands typed on standard input run between frames:
     ///   show              the active UI, one line per active node: path, text/image/toggle/slider/input
     ///   click PATH        a touch on that node (pointer enter, down, up, click, exit)
-    ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit
+    ///   input PATH TEXT   types TEXT into the InputField on that node and ends the edit (a Slider there is dragged to the number TEXT)
     ///   tap PATH          a touch on the screen where the camera shows that scene object (a building of the city ...)
     ///   wait N            runs N frames at 30 a second
     ///   quit              quits the player
     /// A few frames run at the start and after each command. The argument "teach" turns on the scene's teaching switch
-    /// (Main.IsShowTeach, a value that the scene sets; off without it): a role logging in goes through the tutorial.
+    /// (Main.IsShowTeach, a value that the scene sets; off without it): a role logging in goes through the tutorial. The argument
+    /// "recharge" turns on the scene's recharge switch (Main.IsOpenRecharge, likewise): the main page shows the first recharge,
+    /// month card and growth fund buttons; every payment still answers unpaid.
     /// </summary>
     public static class Program
     {
@@ -51,7 +53,7 @@ namespace Launcher
             reader.IsBackground = true;
             reader.Start();
 
-            StartScene(mainType, Array.IndexOf(args, "teach") >= 0);
+            StartScene(mainType, Array.IndexOf(args, "teach") >= 0, Array.IndexOf(args, "recharge") >= 0);
             EngineLoop.Run(FramesAfterCommand);
             Stopwatch clock = Stopwatch.StartNew();
             long frames = 0;
@@ -86,11 +88,12 @@ namespace Launcher
         /// <summary>
         /// The first scene: the platform SDK's object and the root "Main" with the game's Main component
         /// </summary>
-        public static void StartScene(Type mainType, bool teach = false)
+        public static void StartScene(Type mainType, bool teach = false, bool recharge = false)
         {
             new GameObject("AndroidSDKManager").AddComponent<SDKManager>();
             Component main = new GameObject("Main").AddComponent(mainType);
             mainType.GetField("IsShowTeach").SetValue(main, teach);
+            mainType.GetField("IsOpenRecharge").SetValue(main, recharge);
         }
 
         public static void Execute(string command)
@@ -290,6 +293,13 @@ namespace Launcher
         static void TypeInto(GameObject go, string text)
         {
             InputField field = go.GetComponent<InputField>();
+            Slider slider = go.GetComponent<Slider>();
+            if (field == null && slider != null)
+            {
+                // a slider dragged to the number
+                slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+                return;
+            }
             if (field == null)
             {
                 Console.WriteLine("no InputField on " + go.name);

@@ -28,6 +28,14 @@ public partial class Account
     public List<GearItem> Equipment = new List<GearItem>();
     public List<GearItem> Treasures = new List<GearItem>();
     public List<GearItem> Mounts = new List<GearItem>();
+    /// <summary>
+    /// 坐骑装备：Wearer 为装着它的坐骑 uid（0 在背包），Level 为品质
+    /// </summary>
+    public List<GearItem> MountEquipment = new List<GearItem>();
+    /// <summary>
+    /// 黑市制造中的珍宝材料：Sid 为队列号，Area 为材料 sid，Pos 为个数（不进登录的队列数据：客户端的队列要带上材料）
+    /// </summary>
+    public List<CityQueue> TreasureMaterialQueues = new List<CityQueue>();
 
     public Dictionary<int, Garray> Garrays = new Dictionary<int, Garray>();
 
@@ -35,6 +43,16 @@ public partial class Account
     /// 驻守主城的编队 gid，0 为没有
     /// </summary>
     public int GarrisonGid;
+
+    /// <summary>
+    /// 宝物之魂（强化宝物的货币）；新角色带设置 treasureCoin 的数
+    /// </summary>
+    public int TreasureMoney;
+
+    /// <summary>
+    /// 卡魂（分解武将所得）
+    /// </summary>
+    public int CardSoul;
 }
 
 /// <summary>
@@ -57,6 +75,7 @@ public partial class GameWorld
     /// </summary>
     void GiveStartingGear(Account a)
     {
+        a.TreasureMoney = int.Parse(settings["treasureCoin"]);
         foreach (long sid in Sids("cards"))
         {
             a.Cards.Add(new Card { Sid = sid, Uid = ++lastItemUid });
@@ -72,6 +91,10 @@ public partial class GameWorld
         foreach (long sid in Sids("mounts"))
         {
             a.Mounts.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
+        }
+        foreach (long sid in Sids("mountEquipment"))
+        {
+            a.MountEquipment.Add(new GearItem { Sid = sid, Uid = ++lastItemUid });
         }
     }
 
@@ -98,7 +121,7 @@ public partial class GameWorld
         {
             cards.Add(CardInfo(a, c));
         }
-        return Array(Worn(a.Equipment, 0, EquipInfo), Goods(a), new ErlArray(cards.ToArray()), Worn(a.Treasures, 0, TreasureInfo), Worn(a.Mounts, 0, MountInfo), Array());
+        return Array(Worn(a.Equipment, 0, EquipInfo), Goods(a), new ErlArray(cards.ToArray()), Worn(a.Treasures, 0, TreasureInfo), Worn(a.Mounts, 0, m => MountInfo(a, m)), Worn(a.MountEquipment, 0, EquipInfo));
     }
 
     /// <summary>
@@ -109,7 +132,7 @@ public partial class GameWorld
         Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", c.Sid.ToString());
         return Array(Str(c.Sid), Str(c.Uid), Str(c.Exp), new ErlInt(0), new ErlInt(int.Parse(config["originalStage"]) + c.Stage), new ErlInt(int.Parse(config["originalStar"]) + c.Star),
             new ErlInt(int.Parse(config["quality"])), new ErlInt(GarrayOf(a, c.Uid)), Array(Worn(a.Equipment, c.Uid, EquipInfo), One(Worn(a.Treasures, c.Uid, TreasureInfo))), StageCells(c),
-            One(Worn(a.Mounts, c.Uid, MountInfo)));
+            One(Worn(a.Mounts, c.Uid, m => MountInfo(a, m))));
     }
 
     /// <summary>
@@ -150,11 +173,11 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 坐骑：[sid, uid, 经验, 额外经验, [坐骑装备], 骑乘的武将 uid]
+    /// 坐骑：[sid, uid, 经验, 额外经验, [装着的坐骑装备 [sid, uid, 品质]], 骑乘的武将 uid]
     /// </summary>
-    static ErlType MountInfo(GearItem m)
+    static ErlType MountInfo(Account a, GearItem m)
     {
-        return Array(Str(m.Sid), Str(m.Uid), new ErlInt(m.Level), new ErlInt(0), Array(), Str(m.Wearer));
+        return Array(Str(m.Sid), Str(m.Uid), new ErlInt(m.Level), new ErlInt(0), Worn(a.MountEquipment, m.Uid, EquipInfo), Str(m.Wearer));
     }
 
     static T Find<T>(List<T> list, string uid, System.Func<T, long> uidOf) where T : class
@@ -170,15 +193,31 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 强化装备 num 次：每级花 EquipStrengthConfig 的 Money，不超过 EquipConfig 的 StrengthenMax；回复 [强化后等级]
+    /// 强化装备 num 次：每级花 EquipStrengthConfig 的 Money 银两，不超过 EquipConfig 的 StrengthenMax；回复 [强化后等级]
     /// </summary>
     [Request("/game/equipment/strength")]
     ErlType StrengthEquip(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        GearItem item = Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid);
-        int num = Int(req, "num");
-        string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())["Money"].Split('+');
+        return Array(new ErlInt(Strengthen(Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid), Int(req, "num"), "Money", ref a.Money, "money_not_enough")));
+    }
+
+    /// <summary>
+    /// 强化宝物 num 次：每级花 EquipStrengthConfig 的 TreasureCoin 宝物之魂；回复 [强化后等级]
+    /// </summary>
+    [Request("/game/treasure/strength")]
+    ErlType StrengthTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return Array(new ErlInt(Strengthen(Find(a.Treasures, Text(req, "treasure_uid"), t => t.Uid), Int(req, "num"), "TreasureCoin", ref a.TreasureMoney, "treasure_coin_not_enough")));
+    }
+
+    /// <summary>
+    /// 一件升 num 级，各级的花费取 EquipStrengthConfig 的 costColumn 列，从 purse 里扣；超过 StrengthenMax 或钱不够时拒绝；返回新等级
+    /// </summary>
+    static int Strengthen(GearItem item, int num, string costColumn, ref int purse, string notEnoughCode)
+    {
+        string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())[costColumn].Split('+');
         int max = int.Parse(Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["StrengthenMax"]);
         if (num <= 0 || item.Level + num > max)
         {
@@ -189,13 +228,208 @@ public partial class GameWorld
         {
             cost += int.Parse(costs[level]);
         }
-        if (cost > a.Money)
+        if (cost > purse)
         {
-            throw new RefusedException("money_not_enough");
+            throw new RefusedException(notEnoughCode);
         }
-        a.Money -= cost;
+        purse -= cost;
         item.Level += num;
-        return Array(new ErlInt(item.Level));
+        return item.Level;
+    }
+
+    /// <summary>
+    /// 按 CompoundConfig 的 sid 行合成：花掉 CostPropArray 的碎片，得到 sid 那件装备（合成表的编号即成品的 EquipConfig id，同碎片 ItemConfig 的
+    /// roleId）；回复奖励 [[equipment, [[sid, uid, 等级]]]]
+    /// </summary>
+    [Request("/game/equipment/compound")]
+    ErlType CompoundEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error");
+        GearItem equipment = new GearItem { Sid = long.Parse(config["id"]), Uid = ++lastItemUid };
+        a.Equipment.Add(equipment);
+        return Array(Array(new ErlString("equipment"), Array(EquipInfo(equipment))));
+    }
+
+    /// <summary>
+    /// 铁匠铺分解背包里的装备（uids 以逗号分隔）：退回各级强化花的银两（EquipStrengthConfig 的 Money），得到 EquipConfig 的 resolveItem（碎片 id+数量），
+    /// 同客户端 EquipData.Resolve；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/resolve_port/resolve_equipment")]
+    ErlType ResolveEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return Resolve(a, a.Equipment, Text(req, "uids"), "Money", ResType.Res_Money);
+    }
+
+    /// <summary>
+    /// 铁匠铺分解背包里的宝物（uids 以逗号分隔）：退回各级精炼花的宝物之魂（EquipStrengthConfig 的 TreasureCoin）与 resolveItem；回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/resolve_port/resolve_treasure")]
+    ErlType ResolveTreasure(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return Resolve(a, a.Treasures, Text(req, "uids"), "TreasureCoin", ResType.Res_TreasureCoin);
+    }
+
+    /// <summary>
+    /// 分解 items 里背包中的这些件：各级强化花的（EquipStrengthConfig 的 costColumn 列，货币 coin）退回，得到 EquipConfig 的 resolveItem
+    /// </summary>
+    ErlType Resolve(Account a, List<GearItem> items, string uids, string costColumn, ResType coin)
+    {
+        List<ErlType> awards = new List<ErlType>();
+        foreach (GearItem item in FindFree(items, uids, e => e.Uid, e => e.Wearer != 0, "equipment_used"))
+        {
+            string[] costs = Tables.Row("Game/Equipment/EquipStrengthConfig", item.Sid.ToString())[costColumn].Split('+');
+            int spent = 0;
+            for (int level = 0; level < item.Level; level++)
+            {
+                spent += int.Parse(costs[level]);
+            }
+            if (spent > 0)
+            {
+                awards.Add(Award(a, (long)coin, spent));
+            }
+            string[] part = Tables.Row("Game/Equipment/EquipConfig", item.Sid.ToString())["resolveItem"].Split('+');
+            awards.Add(Award(a, long.Parse(part[0]), int.Parse(part[1])));
+            items.Remove(item);
+        }
+        return new ErlArray(awards.ToArray());
+    }
+
+    /// <summary>
+    /// 铁匠铺分解武将（uids 以逗号分隔，不能在编队里）：同客户端 RoleData.Resolve 退回升阶格、各阶、各星花的银两与道具，各阶各星要的卡魂与激活卡的卡魂，
+    /// 经验折成经验书（GameUtils.ExpToProp）；武将身上的装备、宝物、坐骑回背包。回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    [Request("/game/resolve_port/resolve_card")]
+    ErlType ResolveCards(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        List<Card> cards = FindFree(a.Cards, Text(req, "uids"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray");
+        Dictionary<long, int> back = new Dictionary<long, int>();
+        foreach (Card card in cards)
+        {
+            Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+            int soul = int.Parse(config["CardSoul"]);
+            AddCount(back, (long)ResType.Res_CardSoul, soul);
+            GiveBackGrowth(back, card, config, (long)ResType.Res_CardSoul, int.Parse(config["originalStage"]) + card.Stage, soul);
+            a.Cards.Remove(card);
+        }
+        return GearBackAndAwards(a, cards.ToArray(), back);
+    }
+
+    /// <summary>
+    /// 一个武将长成的所得（同客户端 RoleData.Resolve / Rebirth）：升阶格与 stages 个阶的银两与道具、各星的银两，阶星要的卡（每张折成 perCard 个
+    /// cardItem：分解为卡魂，重生为武将卡本身），经验折成经验书
+    /// </summary>
+    static void GiveBackGrowth(Dictionary<long, int> back, Card card, Dictionary<string, string> config, long cardItem, int stages, int perCard)
+    {
+        List<string> cells = card.StageCells.ConvertAll(n => n.ToString());
+        for (int stage = 1; stage <= stages; stage++)
+        {
+            Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStageConfig").Find(r => r["stage"] == stage.ToString() && r["mainType"] == config["mainType"]);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+            AddCount(back, cardItem, perCard * int.Parse(rise["NeedCard"]));
+            cells.AddRange(rise["Condition"].Split('+', System.StringSplitOptions.RemoveEmptyEntries));
+        }
+        foreach (string id in cells)
+        {
+            Dictionary<string, string> cell = Tables.Row("Game/Role/RiseStageCellConfig", id);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(cell["Money"]));
+            foreach (string cost in cell["CostPropArray"].Split('|', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                AddCount(back, long.Parse(cost.Split('+')[0]), int.Parse(cost.Split('+')[1]));
+            }
+        }
+        for (int star = 1; star <= int.Parse(config["originalStar"]) + card.Star; star++)
+        {
+            Dictionary<string, string> rise = Tables.Rows("Game/Role/RiseStarConfig").Find(r => r["star"] == star.ToString() && r["quality"] == config["quality"]);
+            AddCount(back, (long)ResType.Res_Money, int.Parse(rise["Money"]));
+            AddCount(back, cardItem, perCard * int.Parse(rise["NeedCard"]));
+        }
+        long exp = card.Exp;
+        List<Dictionary<string, string>> books = Tables.Rows("Game/ItemConfig").FindAll(i => i["showType"] == ((int)ItemType.其他道具).ToString() && i["childType"] == ((int)ItemChildType.role_Exp).ToString());
+        books.Sort((x, y) => long.Parse(y["propValue"].Split('+')[0]).CompareTo(long.Parse(x["propValue"].Split('+')[0])));
+        foreach (Dictionary<string, string> book in books)
+        {
+            long each = long.Parse(book["propValue"].Split('+')[0]);
+            AddCount(back, long.Parse(book["id"]), (int)(exp / each));
+            exp %= each;
+        }
+    }
+
+    /// <summary>
+    /// 这些武将身上的装备、宝物、坐骑回背包，所得（back）给了；回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    ErlType GearBackAndAwards(Account a, Card[] cards, Dictionary<long, int> back)
+    {
+        List<ErlType> equipment = new List<ErlType>(), treasures = new List<ErlType>(), awards = new List<ErlType>();
+        foreach (Card card in cards)
+        {
+            foreach (GearItem item in a.Equipment.FindAll(e => e.Wearer == card.Uid))
+            {
+                item.Wearer = 0;
+                equipment.Add(EquipInfo(item));
+            }
+            foreach (GearItem item in a.Treasures.FindAll(t => t.Wearer == card.Uid))
+            {
+                item.Wearer = 0;
+                treasures.Add(TreasureInfo(item));
+            }
+            a.Mounts.ForEach(m => m.Wearer = m.Wearer == card.Uid ? 0 : m.Wearer);
+        }
+        foreach (KeyValuePair<long, int> item in back)
+        {
+            if (item.Value > 0)
+            {
+                awards.Add(Award(a, item.Key, item.Value));
+            }
+        }
+        return Array(new ErlArray(equipment.ToArray()), new ErlArray(treasures.ToArray()), new ErlArray(awards.ToArray()));
+    }
+
+    /// <summary>
+    /// 铁匠铺重生武将 card_uid（不能在编队里）：花 RebirthConfig 1 行的元宝，同客户端 RoleData.Rebirth 退回升阶格、升上去的阶、各星花的银两与道具，
+    /// 阶星要的武将卡，经验折成经验书；武将回到初始（等级、阶、星、升阶格），身上的装备、宝物、坐骑回背包。回复 [[回背包的装备], [回背包的宝物], [奖励]]
+    /// </summary>
+    [Request("/game/resolve_port/reset_card")]
+    ErlType RebirthCard(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Card card = FindFree(a.Cards, Text(req, "card_uid"), c => c.Uid, c => GarrayOf(a, c.Uid) != 0, "card_in_garray")[0];
+        Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, long.Parse(Tables.Row("Game/RebirthConfig", "1")["cost"]) } });
+        Dictionary<long, int> back = new Dictionary<long, int>();
+        Dictionary<string, string> config = Tables.Row("Game/Role/RoleConfig", card.Sid.ToString());
+        GiveBackGrowth(back, card, config, card.Sid, card.Stage, 1);
+        card.Exp = 0;
+        card.Stage = 0;
+        card.Star = 0;
+        card.StageCells.Clear();
+        return GearBackAndAwards(a, new[] { card }, back);
+    }
+
+    /// <summary>
+    /// uids（以逗号分隔）的那些件；有一件正用着（busy：穿着、在编队里）时拒绝 busyCode
+    /// </summary>
+    static List<T> FindFree<T>(List<T> list, string uids, System.Func<T, long> uidOf, System.Func<T, bool> busy, string busyCode) where T : class
+    {
+        List<T> found = new List<T>();
+        foreach (string uid in uids.Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+        {
+            T item = Find(list, uid, uidOf);
+            if (busy(item))
+            {
+                throw new RefusedException(busyCode);
+            }
+            found.Add(item);
+        }
+        return found;
+    }
+
+    static void AddCount(Dictionary<long, int> counts, long id, int count)
+    {
+        counts.TryGetValue(id, out int have);
+        counts[id] = have + count;
     }
 
     /// <summary>
@@ -205,18 +439,25 @@ public partial class GameWorld
     ErlType PutEquipment(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
-        Card card = Find(a.Cards, Text(req, "card_uid"), c => c.Uid);
-        GearItem equipment = Find(a.Equipment, Text(req, "equipment_uid"), e => e.Uid);
+        return PutOnPart(a.Equipment, Find(a.Cards, Text(req, "card_uid"), c => c.Uid).Uid, Text(req, "equipment_uid"), Part);
+    }
+
+    /// <summary>
+    /// 一件装备（武将的或坐骑的）装到 wearer 身上，同部位原来的回背包；别处装着的不能拿；回复 ok
+    /// </summary>
+    static ErlType PutOnPart(List<GearItem> items, long wearer, string uid, System.Func<GearItem, int> partOf)
+    {
+        GearItem equipment = Find(items, uid, e => e.Uid);
         if (equipment.Wearer != 0)
         {
             throw new RefusedException("equipment_used");
         }
-        GearItem old = a.Equipment.Find(e => e.Wearer == card.Uid && Part(e) == Part(equipment));
+        GearItem old = items.Find(e => e.Wearer == wearer && partOf(e) == partOf(equipment));
         if (old != null)
         {
             old.Wearer = 0;
         }
-        equipment.Wearer = card.Uid;
+        equipment.Wearer = wearer;
         return new ErlAtom("ok");
     }
 
@@ -322,6 +563,162 @@ public partial class GameWorld
         GearItem mount = Find(a.Mounts, Text(req, "card_uid"), m => m.Uid);
         mount.Level = (int)UpToTop(mount.Level + UseExpGoods(a, Text(req, "props")), "Game/Mount/MountExpConfig");
         return new ErlString("ok");
+    }
+
+    /// <summary>
+    /// 坐骑装上坐骑装备（同部位原来的回背包）；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/put_equipment")]
+    ErlType PutMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        return PutOnPart(a.MountEquipment, Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid).Uid, Text(req, "equipment_uid"), MountPart);
+    }
+
+    /// <summary>
+    /// 坐骑卸下 index 部位的坐骑装备 equipment_uid；回复 ok
+    /// </summary>
+    [Request("/game/mount_port/off_equipment")]
+    ErlType OffMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        GearItem mount = Find(a.Mounts, Text(req, "mount_uid"), m => m.Uid);
+        GearItem equipment = Find(a.MountEquipment, Text(req, "equipment_uid"), e => e.Uid);
+        if (equipment.Wearer != mount.Uid || MountPart(equipment) != Int(req, "index"))
+        {
+            throw new RefusedException("uid_error");
+        }
+        equipment.Wearer = 0;
+        return new ErlAtom("ok");
+    }
+
+    /// <summary>
+    /// 坐骑商店抽到的 times 件坐骑装备：依次取自坐骑装备表(从第 first 次抽起)；回复奖励格式2的坐骑装备项 ["mount_equipment", [[sid, uid, 品质]]]
+    /// </summary>
+    ErlType DrawMountEquipment(Account a, int first, int times)
+    {
+        List<Dictionary<string, string>> pool = Tables.Rows("Game/MountEquiptment/MountEquipConfig");
+        List<long> drawn = new List<long>();
+        for (int i = 0; i < times; i++)
+        {
+            drawn.Add(long.Parse(pool[(first + i) % pool.Count]["id"]));
+        }
+        return GiveMountEquipment(a, drawn);
+    }
+
+    /// <summary>
+    /// 给这些 sid 的坐骑装备各一件；返回奖励格式2的坐骑装备项 ["mount_equipment", [[sid, uid, 品质]]]
+    /// </summary>
+    ErlType GiveMountEquipment(Account a, List<long> sids)
+    {
+        List<ErlType> given = new List<ErlType>();
+        foreach (long sid in sids)
+        {
+            GearItem equipment = new GearItem { Sid = sid, Uid = ++lastItemUid };
+            a.MountEquipment.Add(equipment);
+            given.Add(EquipInfo(equipment));
+        }
+        return Array(new ErlString("mount_equipment"), new ErlArray(given.ToArray()));
+    }
+
+    /// <summary>
+    /// 坐骑建筑（马厩）的锻造队列，队列类型即建筑 sid（同客户端 MSGQueueType.MountForge）
+    /// </summary>
+    const int MountForgeQueue = 33601;
+
+    /// <summary>
+    /// 锻造坐骑装备 sid：花它合成表(CompoundConfig)的 CostPropArray，进锻造队列 CostTime 秒（一次只一件）；回复 [开始时间, 需时]
+    /// </summary>
+    [Request("/game/mount_port/forging")]
+    ErlType ForgeMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        if (QueueOf(a, MountForgeQueue, -1) != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error");
+        CityQueue queue = new CityQueue { Type = MountForgeQueue, Sid = long.Parse(config["id"]), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) };
+        a.CityQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
+    }
+
+    /// <summary>
+    /// 锻造结束：type 0 到时，1 按剩余时间花元宝；得到那件坐骑装备。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/mount_port/forging_over")]
+    ErlType MountForgingOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = QueueOf(a, MountForgeQueue, long.Parse(Text(req, "sid")));
+        if (queue == null)
+        {
+            throw new RefusedException("queue_error");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        return Array(Array(GiveMountEquipment(a, new List<long> { queue.Sid })), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 黑市的珍宝材料队列，队列类型即建筑 sid（同客户端 MSGQueueType.TreasureMaterial）
+    /// </summary>
+    const int TreasureMaterialQueue = 33201;
+
+    /// <summary>
+    /// 黑市制造珍宝材料 msid num 个：type 0 花它合成表(CompoundConfig)的 CostPropArray（资源）乘以 num，进第 qid 个队列 CostTime×num 秒；
+    /// 1 资源与时间都折成元宝（同客户端的即刻生成，时间按城里加速的折算），即刻得到。回复 [开始时间, 需时, 奖励]
+    /// </summary>
+    [Request("/game/building_port/black_market")]
+    ErlType MakeTreasureMaterial(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = Tables.Row("Game/CompoundConfig", Text(req, "msid"));
+        int num = Int(req, "num");
+        if (config == null || num <= 0 || num > int.Parse(config["onceNumLimit"]))
+        {
+            throw new RefusedException("input_error");
+        }
+        CityQueue queue = new CityQueue { Type = TreasureMaterialQueue, Sid = Int(req, "qid"), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) * num, Area = long.Parse(config["id"]), Pos = num };
+        if (Int(req, "type") == 0 && a.TreasureMaterialQueues.Exists(q => q.Sid == queue.Sid))
+        {
+            throw new RefusedException("queue_full");
+        }
+        if (Int(req, "type") != 0)
+        {
+            Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, GoldFor(queue.Need) } });
+            return Array(new ErlInt(queue.Start), new ErlInt(0), Array(Award(a, queue.Area, num)));
+        }
+        List<long[]> cost = new List<long[]>();
+        foreach (string row in config["CostPropArray"].Split('|'))
+        {
+            string[] sidCount = row.Split('+');
+            cost.Add(new long[] { long.Parse(sidCount[0]), long.Parse(sidCount[1]) * num });
+        }
+        Pay(a, cost);
+        a.TreasureMaterialQueues.Add(queue);
+        return Array(new ErlInt(queue.Start), new ErlInt(queue.Need), Array());
+    }
+
+    /// <summary>
+    /// 黑市第 qid 个队列结束：type 0 到时，1 按剩余时间花元宝（VIP 免费加速时间内免费）；得到材料。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/building_port/black_market_over")]
+    ErlType TreasureMaterialOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = a.TreasureMaterialQueues.Find(q => q.Sid == Int(req, "qid"));
+        if (queue == null)
+        {
+            throw new RefusedException("queue_error");
+        }
+        int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
+        a.TreasureMaterialQueues.Remove(queue);
+        return Array(Array(Award(a, queue.Area, queue.Pos)), new ErlInt(gold));
+    }
+
+    static int MountPart(GearItem equipment)
+    {
+        return int.Parse(Tables.Row("Game/MountEquiptment/MountEquipConfig", equipment.Sid.ToString())["equipPart"]);
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 // Stand-in for the game's server: the monarch court of each country (/game/monarch_port/*): its lord, the offices the lord gives, the national policies; the towns the guilds take (a country's capital makes its court).
 using System;
 using System.Collections.Generic;
-using System.Threading;
 
 /// <summary>
 /// A country's court: the lord that the guild holding the country's capital (GameWorld.CapitalGuild) acclaims,
@@ -49,39 +48,21 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army of a guild's member marches on a town (point as MapUtils.UVToInt): when it arrives the town passes to the guild (the towns'
-    /// rows name no garrison) and every role gets town_change [sid, country, guild uid, guild name, exp, {state, start, end}]
+    /// An army (formation gid) of a guild's member marches on a town (point: one of its tiles, as MapUtils.UVToInt): when it arrives, the town
+    /// passes to the guild (the towns' rows name no garrison; TakeTown) and the army stays at the town's gate to defend it (WorldMap.cs, Arrive)
     /// </summary>
     [Request("/game/fight/marching_town")]
     ErlType MarchToTown(Session s, ErlKVMessage req)
     {
         Account a = Member(s);
         int point = Int(req, "point");
-        Dictionary<string, string> town = Tables.Rows("Game/Map/MapAreaTownConfig").Find(row =>
-        {
-            string[] uv = row["UVCoord"].Split('+');
-            return MapUtils.UVToInt(int.Parse(uv[0]), int.Parse(uv[1])) == point;
-        });
+        Dictionary<string, string> town = TownAt(point);
         if (town == null)
         {
             throw new RefusedException("point_error");
         }
-        Guild g = MyGuild(s);
-        long sid = long.Parse(town["id"]);
-        Timer timer = null;
-        timer = new Timer(_ =>
-        {
-            lock (accounts)
-            {
-                armyTimers.Remove(timer);
-                townHolders[sid] = g;
-                foreach (Account other in accounts.Values)
-                {
-                    PushTo(other, "town_change", Array(Str(sid), new ErlInt(a.Country), Str(g.Uid), Str(g.Name), new ErlInt(0), Array(new ErlInt(0), new ErlInt(0), new ErlInt(0))));
-                }
-            }
-        }, null, MarchSeconds(a.CastlePoint, point) * 1000, Timeout.Infinite);
-        armyTimers.Add(timer);
+        MyGuild(s);
+        March(s, a, Int(req, "gid"), point, FormationServerState.Map_City_March, MapInfoType.mapcity, long.Parse(town["id"]));
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 
@@ -243,11 +224,31 @@ public partial class GameWorld
                 PushTo(other, "monarch_king", Array(new ErlInt(country), Str(lord.Uid)));
             }
         }
+        Broadcast("Marquee_KingNamed", lord.Name, Tables.Row("Game/Monarch/MonarchConfig", country.ToString())["name"]);
         return Array();
     }
 
     /// <summary>
-    /// 任免官职（official 0 为罢免）：君主才可，官员为持有都城的军团成员；受任者收到 monarch_role_official
+    /// 找可任官职的人（MonarchAssignView 的其他玩家）：本国名字含所搜文字的角色 [[uid, 名, 联盟名, 等级]]
+    /// </summary>
+    [Request("/game/monarch_port/search_set_official")]
+    ErlType MonarchSearchOfficial(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        string name = Text(req, "name");
+        List<ErlType> found = new List<ErlType>();
+        foreach (Account other in accounts.Values)
+        {
+            if (other.HasRole && other.Country == a.Country && other.Name.Contains(name))
+            {
+                found.Add(Array(Str(other.Uid), Str(other.Name), Str(other.Guild == null ? "" : other.Guild.Name), new ErlInt(LordLevel(other))));
+            }
+        }
+        return new ErlArray(found.ToArray());
+    }
+
+    /// <summary>
+    /// 任免官职（official 0 为罢免）：君主才可，官员为本国的角色（本团成员或搜到的其他玩家）；受任者收到 monarch_role_official
     /// </summary>
     [Request("/game/monarch_port/set_official")]
     ErlType MonarchSetOfficial(Session s, ErlKVMessage req)
@@ -260,7 +261,14 @@ public partial class GameWorld
         }
         string uid = Text(req, "ruid");
         int office = Int(req, "official");
-        Account target = CapitalGuild(a.Country).Members.Find(m => m.Uid.ToString() == uid);
+        Account target = null;
+        foreach (Account other in accounts.Values)
+        {
+            if (other.HasRole && other.Country == a.Country && other.Uid.ToString() == uid)
+            {
+                target = other;
+            }
+        }
         if (target == null)
         {
             throw new RefusedException("monarch_not_member");

@@ -35,9 +35,21 @@ public class Army
     public int From;
     public int To;
     public int Start;
+    /// <summary>
+    /// When the present leg ends; -1 while the army stays (a town's defence, a garrison)
+    /// </summary>
     public int End;
+    /// <summary>
+    /// What stands at the march's end, and its sid there: a resource point's MapResourseConfig id, a town's sid, a role's uid
+    /// </summary>
+    public MapInfoType EndType = MapInfoType.resource;
     public long ResSid;
+    /// <summary>
+    /// What the army brings home, and of which resource
+    /// </summary>
     public int Bear;
+    public ResType Carries;
+    public int SpeedUps;
 }
 
 public partial class GameWorld
@@ -107,19 +119,24 @@ public partial class GameWorld
         return Math.Max(1, Math.Abs(from % 1000 - to % 1000) + Math.Abs(from / 1000 - to / 1000));
     }
 
+    /// <summary>
+    /// A march's seconds: MarchSecondsPerTile a tile of the straight way (as the client's MapArmyData.MoveDistance measures it), at least one tile
+    /// </summary>
     static int MarchSeconds(int from, int to)
     {
-        return Distance(from, to) * MarchSecondsPerTile;
+        int du = from % 1000 - to % 1000, dv = from / 1000 - to / 1000;
+        return Math.Max(1, (int)Math.Ceiling(Math.Sqrt(du * du + dv * dv))) * MarchSecondsPerTile;
     }
 
     /// <summary>
-    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear]
+    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear];
+    /// its speed, a tile's pixels (GlobalConfig MapNorSize) each MarchSecondsPerTile, is how the client moves it on the map
     /// </summary>
     static ErlArray ArmyInfo(Account a, Army army)
     {
         return Array(new ErlString(a.Uid.ToString()), new ErlInt(army.Gid), new ErlInt((int)army.State), new ErlString(army.From.ToString()),
-            new ErlString(army.To.ToString()), new ErlInt(1), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(0),
-            new ErlInt((int)MapInfoType.resource), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
+            new ErlString(army.To.ToString()), new ErlInt(int.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.MapNorSize).ToString())["value"]) / MarchSecondsPerTile), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(army.SpeedUps),
+            new ErlInt((int)army.EndType), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
     }
 
     static string[] Output(long resSid, out int amount)
@@ -130,49 +147,101 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// Moves the account's armies on to where the time has brought them (at their timers, and at the role's requests): a march ends in gathering, gathering in the way back,
-    /// the way back at home with what was gathered (push army_goback [armies, award])
+    /// Moves the account's armies on to where the time has brought them (at their timers, and at the role's requests)
     /// </summary>
     void AdvanceArmies(Session s, Account a)
     {
         int now = (int)Now();
         foreach (Army army in new List<Army>(a.Armies.Values))
         {
-            while (army.End <= now && a.Armies.ContainsKey(army.Gid))
+            while (army.End >= 0 && army.End <= now && a.Armies.ContainsKey(army.Gid))
             {
-                int amount;
-                if (army.State == FormationServerState.March)
-                {
-                    army.State = FormationServerState.Collect;
-                    army.Start = army.End;
-                    army.End = army.Start + GatherSeconds;
-                    s.Push("army_state", Array(ArmyInfo(a, army)));
-                    WhenLegEnds(s, a, army);
-                }
-                else if (army.State == FormationServerState.Collect)
-                {
-                    Output(army.ResSid, out amount);
-                    GoBack(s, a, army, army.End, amount);
-                }
-                else
-                {
-                    a.Armies.Remove(army.Gid);
-                    ResType type = (ResType)int.Parse(Output(army.ResSid, out amount)[0]);
-                    army.State = FormationServerState.Idle;
-                    s.Push("army_goback", Array(Array(ArmyInfo(a, army)), Array(AddResource(a, type, army.Bear))));
-                }
+                Arrive(s, a, army);
             }
         }
+    }
+
+    /// <summary>
+    /// An army's leg has ended: a march on a resource point ends in gathering, gathering in the way back; a march on a town takes it for the guild if
+    /// another holds it, and the army stays at its gate (Mapcity_Defense); a way back ends at home with what it brings (push army_goback [armies, award])
+    /// </summary>
+    void Arrive(Session s, Account a, Army army)
+    {
+        int amount;
+        switch (army.State)
+        {
+            case FormationServerState.March:
+                army.State = FormationServerState.Collect;
+                Leg(s, a, army, army.End, GatherSeconds);
+                break;
+            case FormationServerState.Collect:
+                Output(army.ResSid, out amount);
+                GoBack(s, a, army, army.End, amount);
+                break;
+            case FormationServerState.Map_City_March:
+                // at its gate the army marches no more: the town that it takes is no longer fought over (TownState)
+                army.State = FormationServerState.Mapcity_Defense;
+                Guild holder;
+                if (a.Guild != null && (!townHolders.TryGetValue(army.ResSid, out holder) || holder != a.Guild))
+                {
+                    TakeTown(army.ResSid, a.Guild);
+                }
+                Leg(s, a, army, army.End, -1);
+                break;
+            case FormationServerState.Map_Explore_March:
+                army.State = FormationServerState.Map_Explore1;
+                Leg(s, a, army, army.End, int.Parse(Tables.Row("Game/Map/MapAreaTownConfig", army.ResSid.ToString())["exploreMaxTime"]));
+                break;
+            case FormationServerState.Map_Explore1:
+                ExploreGoBack(s, a, army, army.End);
+                break;
+            default:
+                a.Armies.Remove(army.Gid);
+                army.State = FormationServerState.Idle;
+                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), army.Bear > 0 ? Array(AddResource(a, army.Carries, army.Bear)) : Array()));
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The army's next leg from start, seconds long (-1: it stays until called back), pushed to the role (army_state)
+    /// </summary>
+    void Leg(Session s, Account a, Army army, int start, int seconds)
+    {
+        army.Start = start;
+        army.End = seconds < 0 ? -1 : start + seconds;
+        s.Push("army_state", Array(ArmyInfo(a, army)));
+        if (seconds >= 0)
+        {
+            WhenLegEnds(s, a, army);
+        }
+    }
+
+    /// <summary>
+    /// An army (formation gid) leaves the role's city for the point in the state given, for a marching order
+    /// </summary>
+    void March(Session s, Account a, int gid, int point, FormationServerState state, MapInfoType endType, long endSid)
+    {
+        AdvanceArmies(s, a);
+        if (a.Armies.ContainsKey(gid))
+        {
+            throw new RefusedException("army_out");
+        }
+        int now = (int)Now();
+        Army army = new Army { Gid = gid, State = state, From = a.CastlePoint, To = point, EndType = endType, ResSid = endSid };
+        a.Armies.Add(gid, army);
+        a.PvpSpent++;
+        a.PvpSpentAt = now;
+        Leg(s, a, army, now, MarchSeconds(a.CastlePoint, point));
     }
 
     void GoBack(Session s, Account a, Army army, int start, int bear)
     {
         army.State = FormationServerState.Collect_GoBack;
         army.Bear = bear;
-        army.Start = start;
-        army.End = start + MarchSeconds(army.From, army.To);
-        s.Push("army_state", Array(ArmyInfo(a, army)));
-        WhenLegEnds(s, a, army);
+        int amount;
+        army.Carries = (ResType)int.Parse(Output(army.ResSid, out amount)[0]);
+        Leg(s, a, army, start, MarchSeconds(army.From, army.To));
     }
 
     /// <summary>
@@ -203,14 +272,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The role's marching orders as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change]]; a role has its VIP
-    /// level's TokenLimit, less one a march
+    /// The role's marching orders and prosperity as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change],
+    /// ["flourish", points, time of the last recovery]]; a role has its VIP level's TokenLimit, less one a march
     /// </summary>
     [UserSection("restore")]
     static ErlType Restore(Account a)
     {
         int most = int.Parse(Tables.Row("Game/VipConfig", "0")["TokenLimit"]);
-        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)));
+        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)), Array(new ErlString("flourish"), new ErlInt(Flourish(a)), new ErlInt(0)));
     }
 
     /// <summary>
@@ -227,10 +296,6 @@ public partial class GameWorld
         {
             throw new RefusedException("point_error");
         }
-        if (a.Armies.ContainsKey(gid))
-        {
-            throw new RefusedException("army_out");
-        }
         foreach (Army other in a.Armies.Values)
         {
             if (other.To == point)
@@ -238,20 +303,15 @@ public partial class GameWorld
                 throw new RefusedException("point_occupied");
             }
         }
-        int now = (int)Now();
-        Army army = new Army { Gid = gid, State = FormationServerState.March, From = a.CastlePoint, To = point, Start = now, End = now + MarchSeconds(a.CastlePoint, point), ResSid = resSid };
-        a.Armies.Add(gid, army);
-        a.PvpSpent++;
-        a.PvpSpentAt = now;
-        s.Push("army_state", Array(ArmyInfo(a, army)));
-        WhenLegEnds(s, a, army);
+        March(s, a, gid, point, FormationServerState.March, MapInfoType.resource, resSid);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 
     /// <summary>
-    /// The client's timer for an army ran out: the army moves on if its time has come
+    /// The client's timer for an army ran out (town_goback: one coming home from a town): the army moves on if its time has come
     /// </summary>
     [Request("/game/fight/arrive")]
+    [Request("/game/fight/town_goback")]
     ErlType ArmyArrive(Session s, ErlKVMessage req)
     {
         Text(req, "point");
@@ -268,7 +328,12 @@ public partial class GameWorld
         Account a = Role(s);
         AdvanceArmies(s, a);
         Army army;
-        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != FormationServerState.Collect)
+        if (a.Armies.TryGetValue(Int(req, "aid"), out army) && army.State == FormationServerState.Map_Explore1)
+        {
+            ExploreGoBack(s, a, army, (int)Now());
+            return new ErlAtom(ErlKVMessage.REPLY_OK);
+        }
+        if (army == null || army.State != FormationServerState.Collect)
         {
             throw new RefusedException("army_not_collect");
         }
@@ -276,6 +341,65 @@ public partial class GameWorld
         Output(army.ResSid, out amount);
         int gathered = amount * (now - army.Start) / Math.Max(1, army.End - army.Start);
         GoBack(s, a, army, now, gathered);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// An order to an army of the role (its formation aid) on its way out (a state named …March), or for a speed-up also on its way back (…GoBack),
+    /// paid for (res 1: the mall's price of the goods of the order's ItemChildType, ShopGoodsConfig; else one such item); refused else
+    /// </summary>
+    Army ArmyOrder(Session s, Account a, ErlKVMessage req, ItemChildType type)
+    {
+        AdvanceArmies(s, a);
+        Army army;
+        string state = a.Armies.TryGetValue(Int(req, "aid"), out army) ? army.State.ToString() : "";
+        if (!state.EndsWith("March") && !(type == ItemChildType.army_speedup && state.ToLower().Contains("goback")))
+        {
+            throw new RefusedException("army_not_march");
+        }
+        Dictionary<string, string> goods = Tables.Rows("Game/ShopGoodsConfig").Find(g =>
+        {
+            Dictionary<string, string> item = Tables.Row("Game/ItemConfig", g["goodsId"]);
+            return item != null && item["childType"] == ((int)type).ToString();
+        });
+        if (Int(req, "res") == 1)
+        {
+            Pay(a, new List<long[]> { new[] { long.Parse(goods["priceType"]), long.Parse(goods["price"].Split('+')[0]) } });
+        }
+        else
+        {
+            TakeGoods(a, long.Parse(goods["goodsId"]), 1);
+        }
+        return army;
+    }
+
+    /// <summary>
+    /// A marching army turns home from where it has come to (its march's end is that point now), taking as long as it has marched
+    /// </summary>
+    [Request("/game/fight/recall")]
+    ErlType RecallMarch(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Army army = ArmyOrder(s, a, req, ItemChildType.army_callback);
+        int now = (int)Now();
+        float done = (float)(now - army.Start) / Math.Max(1, army.End - army.Start);
+        army.To = MapUtils.UVToInt((int)Math.Round(army.From % 1000 + (army.To % 1000 - army.From % 1000) * done), (int)Math.Round(army.From / 1000 + (army.To / 1000 - army.From / 1000) * done));
+        army.State = FormationServerState.March_GoBack;
+        Leg(s, a, army, now, now - army.Start);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// A marching army goes twice as fast: what is left of its leg halves
+    /// </summary>
+    [Request("/game/fight/speed_up")]
+    ErlType SpeedUpMarch(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Army army = ArmyOrder(s, a, req, ItemChildType.army_speedup);
+        int now = (int)Now();
+        army.SpeedUps++;
+        Leg(s, a, army, army.Start, army.End - army.Start - (army.End - now) / 2);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 
@@ -344,10 +468,49 @@ public partial class GameWorld
             {
                 list.Add(Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
                     Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
-                    Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(0))));
+                    Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity)))));
             }
         }
         return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
+    /// The tiles of a city at the point: it and the tiles above and to the right of it (2×2, as MapCityMoveView checks them)
+    /// </summary>
+    static int[] CityTiles(int point)
+    {
+        return new[] { point, point - 1000, point + 1, point - 1000 + 1 };
+    }
+
+    /// <summary>
+    /// Moves the role's city to the point, whose tiles must lie on the map clear of the other cities, the resource points and the towns,
+    /// for an adv_city_move item if the role has one, else GlobalConfig Advance_CityMoveCost gold ("0": the next founding point); the new point
+    /// </summary>
+    [Request("/game/role/move_castle")]
+    ErlType MoveCastle(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int point = Text(req, "point") == "0" ? ++lastCastlePoint : Int(req, "point");
+        foreach (int tile in CityTiles(point))
+        {
+            if (tile < 0 || tile % 1000 == 999 || resourcePoints.ContainsKey(tile) || TownAt(tile) != null
+                || new List<Account>(accounts.Values).Exists(other => other != a && other.CastlePoint != 0 && System.Array.IndexOf(CityTiles(other.CastlePoint), tile) >= 0))
+            {
+                throw new RefusedException("point_error");
+            }
+        }
+        Dictionary<string, string> item = Tables.Rows("Game/ItemConfig").Find(row => row["childType"] == ((int)ItemChildType.adv_city_move).ToString());
+        int have = 0;
+        if (item != null && GoodsOf(a).TryGetValue(long.Parse(item["id"]), out have) && have > 0)
+        {
+            TakeGoods(a, long.Parse(item["id"]), 1);
+        }
+        else
+        {
+            Pay(a, new List<long[]> { new[] { (long)ResType.Res_Rmb, long.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.Advance_CityMoveCost).ToString())["value"]) } });
+        }
+        a.CastlePoint = point;
+        return Str(point);
     }
 
     /// <summary>
@@ -457,17 +620,7 @@ public partial class GameWorld
         Guild g;
         townHolders.TryGetValue(sid, out g);
         return Array(Str(sid), Array(new ErlInt((int)MapInfoType.mapcity), new ErlInt(g == null ? 0 : g.President.Country), Str(g == null ? "" : g.Uid), new ErlInt(g == null ? 0 : g.Banner),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
-    }
-
-    /// <summary>
-    /// The armies exploring a town: [army] (the marches here go to resource points only, so none)
-    /// </summary>
-    [Request("/game/town_port/get_explore_roles")]
-    ErlType TownExplorers(Session s, ErlKVMessage req)
-    {
-        Text(req, "sid");
-        return Array();
+            TownState(sid), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
     }
 
     [Request("/game/town_port/get_donate_num")]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,7 +37,7 @@ namespace Game.Tests
         /// Waits in real time (30 frames a second), as the queues run on the server's clock; the frames that the commands
         /// run after them go faster than the clock, so the game's own time check sets the server time again first
         /// </summary>
-        static void Wait(Func<bool> done, string what)
+        internal static void Wait(Func<bool> done, string what)
         {
             SyncTime();
             DateTime end = DateTime.Now.AddSeconds(20);
@@ -63,6 +64,20 @@ namespace Game.Tests
             string bubble = "FloatUIBackLayer#/" + buildingArea + "/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
             Play.Until(() => Shown(bubble + "/Writing") == Lang.get("MSGQueue_Idle"), "no idle bubble over " + buildingArea);
             Play.Do("click " + bubble);
+        }
+
+        /// <summary>
+        /// Ten soldiers recruited at once for gold from the barracks' idle bubble, the barracks window then closed
+        /// </summary>
+        static void BuyTenSoldiers()
+        {
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Play.Do("click BarracksWindow/Window#/closeBtn");
         }
 
         /// <summary>
@@ -145,6 +160,292 @@ namespace Game.Tests
             Wait(() => Play.Text("ArmamentView/Window#/ItemInfoPanel/Txt_Name") == "冲车+1", "the armament did not end");
         }
 
+        /// <summary>
+        /// A resource building (the farm, area 20002) gives from its ring what it made since the role began, at its level's rate
+        /// (3600 forage an hour), and the main page's forage shows it
+        /// </summary>
+        [Fact]
+        public void ResourceBuildingHarvestedFromItsRingAddsWhatItMade()
+        {
+            NewRole();
+            string forage = "UpMoveNode/RightTopView/ResTitle/Res4";
+            string before = "<color=#ffb56c>" + Play.Settings["forage"] + "</color>";
+            Assert.Equal(before, Play.Text(forage));
+            Tap(20002);
+            Play.Until(() => Play.Until("BuildingFunctionCircle/BtnS/Btn5").GetComponent<Button>().interactable, "no harvest in the ring", 15);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(() => Play.Text(forage) != before, "nothing harvested");
+            int gained = int.Parse(Play.Text(forage).Split('>', '<')[2]) - int.Parse(Play.Settings["forage"]);
+            Assert.InRange(gained, 1, 30);
+            // the harvest's icons fly to the forage on the page
+            Play.Until(() => Array.TrueForAll(UnityEngine.Object.FindObjectsOfType<HarvestAninationUnit>(), u => !u.gameObject.activeInHierarchy), "the harvest still flies");
+        }
+
+        /// <summary>
+        /// The main page's quick queue: 城建 opens CityQuickQueue, whose upgrade button starts the selected building's upgrade; the
+        /// quick queue then counts the busy building queue
+        /// </summary>
+        [Fact]
+        public void BuildingUpgradedFromTheQuickQueueFillsItsQueue()
+        {
+            NewRole();
+            string city = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/0";
+            Assert.Equal("<color=#ffb56c>0/1</color>", Play.Text(city + "/Desc"));
+            Play.Do("click " + city);
+            Play.Until("CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
+            Assert.Equal("君主府 <color=#90d564>Lv.1</color>", Play.Text("CityQuickQueueLeftPanel/Content/0/Name"));
+            Play.Do("click CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
+            Play.Until("CityQuickQueue/CityQuickQueueBtnS/CancleBtn");
+            Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade));
+            Play.Do("click CityQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
+        }
+
+        /// <summary>
+        /// The quick queue's 军事 opens MilitaryQuickQueue (barracks, wounded camp, weapon factory on the left, the barracks' panel on
+        /// the right): a recruitment from it runs, the barracks' item shows it and the quick queue counts it
+        /// </summary>
+        [Fact]
+        public void SoldiersRecruitedFromTheMilitaryQuickQueueAreCounted()
+        {
+            const string Barracks = "MilitaryQuickQueue/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            NewRole();
+            string military = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2";
+            Assert.Equal("军事", Play.Text(military + "/Text"));
+            Play.Do("click " + military);
+            Play.Until(Barracks + "Before/rightBtn");
+            string item = "MilitaryQuickQueueLeftPanel/Content/MilitaryItemPref(Clone)";
+            Assert.StartsWith("兵营 ", Play.Text(item + "/Name"));
+            Play.Do("input " + Barracks + "Before/chooseCount/InputField 5", "click " + Barracks + "Before/rightBtn");
+            Play.Until(() => Play.Text(item + "/Descr").Contains(Lang.get("InRecruit")), "the barracks' item does not show the recruitment");
+            Play.Do("click MilitaryQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(military + "/Desc") == "<color=#ffb56c>1/3</color>", "the quick queue does not count the recruitment");
+            Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == 5, "the recruitment did not end");
+        }
+
+        /// <summary>
+        /// The quick queue's 部队 opens FormationQuickQueue with the team that has a hero (put in with no soldiers, then soldiers
+        /// bought): its one-click supplement gives him the idle soldiers, as its slot and the team's count show
+        /// </summary>
+        [Fact]
+        public void TeamSupplementedFromTheFormationQuickQueueTakesTheIdleSoldiers()
+        {
+            const string Window = "FormationQuickQueue/";
+            const string Slot = Window + "FormationQuickQueueRightPanel/FormationQuickQueueFormation/0/";
+            NewRole();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Play.Do("click FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "wait 10", "click FormationView/closeBtn");
+            BuyTenSoldiers();
+            Play.Do("click TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/1");
+            Play.Until(Window + "FormationQuickQueueBtnS/OneKeySupplementBtn");
+            Assert.Equal("0", Play.Text(Slot + "Slider/Text"));
+            Assert.Equal(Lang.get("HeroView_MaxSoldierCountHasSpace", 0), Play.Text(Window + "FormationQuickQueueRightPanel/Info/SoldierCount"));
+            Play.Do("click " + Window + "FormationQuickQueueBtnS/OneKeySupplementBtn");
+            Play.Until(() => Shown(Slot + "Slider/Text") == "10", "the hero got no soldiers");
+            Assert.Equal(Lang.get("HeroView_MaxSoldierCountHasSpace", 10), Play.Text(Window + "FormationQuickQueueRightPanel/Info/SoldierCount"));
+            Assert.Equal(0, BarracksModel.Inst.Data.IdleSoldierCount);
+        }
+
+        /// <summary>
+        /// The weapon factory (its idle bubble): weapons made in its queue are counted once it ends, and some of them promoted in
+        /// WeaponPromoteWindow leave the rest and become the next level's (木盾 → 铁盾), as the window shows when opened again
+        /// </summary>
+        [Fact]
+        public void WeaponsMadeInTheFactoryArePromoted()
+        {
+            const string Window = "WeaponFactoryWindow/";
+            const string Count = Window + "UpPanel/RightContent/Item/Count/Text";
+            NewRole();
+            ClickIdleBubble(10010);
+            Play.Until(Window + "MakeDownPanel/RightBtn");
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 0), Play.Text(Count));
+            Play.Do("input " + Window + "MakeDownPanel/ChooseCount 3", "click " + Window + "MakeDownPanel/RightBtn");
+            Play.Until(Window + "InQueuePanel");
+            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not made");
+            Play.Do("click " + Window + "CloseBtn");
+            ClickIdleBubble(10010);
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 3), Play.Text(Count));
+
+            Play.Do("click " + Window + "UpPanel/RightContent/PromoteBtn");
+            Play.Until("WeaponPromoteWindow/DownPanel/RightBtn");
+            Play.Do("input WeaponPromoteWindow/DownPanel/ChooseCount 2", "click WeaponPromoteWindow/DownPanel/RightBtn");
+            Play.Until(Window + "InQueuePanel");
+            Wait(() => GameObject.Find(Window + "MakeDownPanel") != null, "the weapons were not promoted");
+            Play.Do("click " + Window + "CloseBtn");
+            ClickIdleBubble(10010);
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 1), Play.Text(Count));
+            Play.Do("click " + Window + "UpPanel/LeftContent/RightCheckBtn");
+            Play.Until(() => Play.Text(Window + "UpPanel/RightContent/Item/nameBG/Text") == "铁盾", "no next level");
+            Assert.Equal(Lang.get("WeaponFactory_Title1", 2), Play.Text(Count));
+        }
+
+        /// <summary>
+        /// A gold recruit in the barracks costs what the client's tables make of its time and forage (TimeResChangeConfig): the button
+        /// shows it, the server takes it, and the main page shows the same gold before and after a new login
+        /// </summary>
+        [Fact]
+        public void GoldRecruitCostsWhatItShowsOnTheServerToo()
+        {
+            string name = "gold" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10");
+            int cost = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            Assert.True(cost > 0);
+            Assert.EndsWith(cost.ToString(), Play.Text("BarracksWindow/Window#/Before/leftBtn/Cost"));
+            Play.Do("click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            string rmb = (int.Parse(Play.Settings["rmb"]) - cost).ToString();
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Assert.Equal(rmb, Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        /// <summary>
+        /// A running recruitment sped up with goods: the barracks' item speed-up opens QueueSpeedWindow with the new role's speed-up goods,
+        /// the one nearest to the time left is chosen (5 minutes for 100 seconds) and ends the queue, one of them used
+        /// </summary>
+        [Fact]
+        public void RecruitmentSpedUpWithAGoodEndsAtOnce()
+        {
+            NewRole();
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/rightBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 100", "click BarracksWindow/Window#/Before/rightBtn");
+            Play.Until("BarracksWindow/Window#/After/Btn_UpgradeItemSpeed");
+            Play.Do("click BarracksWindow/Window#/After/Btn_UpgradeItemSpeed");
+            Play.Until("QueueSpeedWindow/UpgradeSpeedPanel/ScrollRect/Grid/1/select");
+            Assert.Equal("5", Play.Text("QueueSpeedWindow/UpgradeSpeedPanel/ScrollRect/Grid/1/bottonRightTextBG/Text"));
+            Play.Do("click QueueSpeedWindow/SpeedBtn");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 100, "the recruitment did not end");
+            Assert.Equal(4, BagManager.Inst.GetItemDataCountBySid(5201));
+        }
+
+        /// <summary>
+        /// Heroes given city posts: an office of the lord's mansion (its ring's function; the empty seat opens the hero choice) and a
+        /// building's post (any ring's first button), each then showing the hero; the server keeps both for the next login
+        /// </summary>
+        [Fact]
+        public void HeroesTakeOfficesAndBuildingPosts()
+        {
+            const string Seat = "LordMansionView/ListPanel/ScrollList/Panel/1/Grid/0/Root/ItemPref";
+            const string Post = "BuildingLinkRoleView/ScrollList/Grid/0/";
+            string name = "posts" + DateTime.Now.Ticks % 1000000;
+            Play.NewRole(name, name);
+            Tap(10001);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Seat);
+            Assert.Equal("", Play.Text(Seat + "/Txt_Name"));
+            Play.Do("click " + Seat);
+            Play.Until("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
+            string hero = Play.Text("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/RoleItemNew/nameBG/Text");
+            Play.Do("click LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
+            Play.Until(() => Play.Text(Seat + "/Txt_Name") == hero, "no hero in office");
+            Play.Do("click LordMansionView/Btn_Close");
+
+            Tap(10002);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn1");
+            Play.Until(Post + "RoleItem");
+            Assert.Equal("兵营 Lv.1", Play.Text(Post + "Title/Writing"));
+            Play.Do("click " + Post + "RoleItem");
+            Play.Until("BuildingLinkSelectRoleWindow/SureBtn");
+            Play.Do("click BuildingLinkSelectRoleWindow/SureBtn");
+            Play.Until(() => Play.Text(Post + "Condition1/Value") != Lang.get("BuildingLinkRole_BuildingFunctionDesc_51"), "no hero posted");
+            string posted = Play.Text(Post + "Condition1/Value");
+
+            Play.Start();
+            Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
+            Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
+            Assert.Equal(hero, BagManager.Inst.GetRoleDataByUid(LordMansionModel.Instance.GetHero(1).m_nUid).baseConfig.name);
+            Assert.Equal(posted, BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.Barrack).LinkRole.name);
+        }
+
+        /// <summary>
+        /// A hero's soldiers (the hero window's army icon): SoldierInfoWindow shows his soldier type at the level his stars give
+        /// (star + 1) and the next level, from SoldierConfig
+        /// </summary>
+        [Fact]
+        public void AHerosSoldierInfoShowsItsLevelAndTheNext()
+        {
+            NewRole();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/heroBtn");
+            Play.Until("HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Play.Do("click HeroView/ListPanelForHero/ScrollList/Grid/0/Btn");
+            Play.Until("HeroWindow_Card/Root/Info/Army");
+            Play.Do("click HeroWindow_Card/Root/Info/Army");
+            RoleData hero = (RoleData)Play.Until("SoldierInfoWindow").GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs[0];
+            string soldier = GameUtils.SoldierTypeToName(hero.baseConfig.commanderType);
+            Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 1), Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Name"));
+            Assert.Equal(soldier + " " + Lang.get("Common_Level", hero.Star + 2), Play.Text("SoldierInfoWindow/Army/Grid/NewArmy/Txt_Name"));
+            Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
+        }
+
+        /// <summary>
+        /// The city wall (its ring's function): CityDefenceView lists the defences of CityDefenceConfig; the first one built (a research
+        /// of the wall) shows its first level once its queue ends
+        /// </summary>
+        [Fact]
+        public void DefenceBuiltAtTheCityWallGainsItsFirstLevel()
+        {
+            const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
+            NewRole();
+            Tap(10008);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Instrument + "Free/Btn_Upgrade");
+            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
+            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
+            Play.Until(Instrument + "Upgrading");
+            Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
+        }
+
+        /// <summary>
+        /// Worship at the altar (a tap on it opens WorshipWindow): the first worship of the day is free and gives the lord level's base
+        /// forage (WorshipConfig), shown on the main page; the next costs gold (ResourceCost)
+        /// </summary>
+        [Fact]
+        public void WorshipAtTheAltarGivesForageThenCostsGold()
+        {
+            NewRole();
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10011");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Free");
+            Assert.Equal(Lang.get("Common_TodayRemainTime") + "5/5", Play.Text("WorshipWindow/Info/Times"));
+            Play.Do("click WorshipWindow/Info/Btn_Worship");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
+            Assert.Equal("10", Play.Text("WorshipWindow/Info/Btn_Worship/Cost"));
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
+        }
+
+        /// <summary>
+        /// The mintage (its ring's function): coins minted from forage take forage at the level's ratio (1:1) and, once the queue ends,
+        /// are handed over as 铜钱
+        /// </summary>
+        [Fact]
+        public void CoinsMintedFromForageAreHandedOver()
+        {
+            NewRole();
+            Tap(10017);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until("MintageView/Info/Use/Btn_Mintage");
+            Play.Do("input MintageView/Info/Use/Slider 300");
+            Assert.Equal("300", Play.Text("MintageView/Info/Use/Res/Text"));
+            Play.Do("click MintageView/Info/Use/Btn_Mintage");
+            Play.Until("MintageView/Info/State/Btn_Cancel");
+            string forage = "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) - 300) + "</color>";
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == forage, "the forage was not taken");
+            Wait(() => GameObject.Find("MintageView/Info/Get/Btn_Get") != null, "the coins were not minted");
+            Play.Do("click MintageView/Info/Get/Btn_Get");
+            Assert.Equal("300", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
@@ -203,13 +504,8 @@ namespace Game.Tests
             const string Hero = Allocate + "Panel/grid/AllocateSoldierItem/soldierCount";
             string name = "soldiers" + DateTime.Now.Ticks % 1000000;
             Play.NewRole(name, name);
-            ClickIdleBubble(10002);
-            Play.Until("BarracksWindow/Window#/Before/leftBtn");
-            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
-            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
-            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
-            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
-            Play.Do("click BarracksWindow/Window#/closeBtn", "click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            BuyTenSoldiers();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
             Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");

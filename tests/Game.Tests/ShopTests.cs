@@ -24,6 +24,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnItemsIconTellsWhatItIsAndHowManyTheRoleHas()
+        {
+            string shop = OpenMarket("Looker1");
+            Buy(shop, 1);
+
+            Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/5001");
+
+            string info = SocialPlay.Window("ItemInfoWindow") + "Panel/";
+            Assert.Equal("木箱", Play.Text(info + "NameBG/Name"));
+            Assert.Equal("拥有：1", Play.Text(info + "Count"));
+            Assert.Equal("木箱：打开得 1000 铜钱", Play.Text(info + "Desc"));
+        }
+
+        [Fact]
+        public void AnEquipmentsDropSourceLeadsToTheCampaign()
+        {
+            SocialPlay.Enter("Seeker1");
+            string bag = SocialPlay.Open(BagButton, "BagWindow");
+            Play.Do("click " + bag + "RightPageTagPref/4/UnSelect");
+            Assert.Equal("青龙刀", Play.Text(bag + "BagItemInfoPanel/itemPos/nameBG/Text"));
+
+            Play.Do("click " + bag + "BagItemInfoPanel/BtnGrid/Btn1");
+            string row = SocialPlay.Window("DropSourceWindow") + "Scroll/Grid/Item(Clone)/root/";
+            Assert.Equal("征战各关卡获得", Play.Text(row + "Txt_Content"));
+            Play.Do("click " + row + "Btn_Go");
+
+            Play.Until(SocialPlay.Stage + "MainLayer/LevelView");
+        }
+
+        [Fact]
         public void BoxUsedFromTheBagGivesItsGoldAndLeavesTheBag()
         {
             string shop = OpenMarket("Opener1");
@@ -31,9 +61,10 @@ namespace Game.Tests
             Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + shop + "closeBtn");
 
             string bag = SocialPlay.Open(BagButton, "BagWindow");
-            Item(bag, "锦盒").name = "Box";
+            // a bag item's node is named by its place in the bag, which the click reads
+            string box = Item(bag, "锦盒").name;
             int gold = int.Parse(Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
-            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/Box", "click " + bag + "BagItemInfoPanel/Btn");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + box, "click " + bag + "BagItemInfoPanel/Btn");
 
             Assert.Equal("90101", Play.Until(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid").transform.GetChild(0).name);
             Assert.Equal((gold + 50).ToString(), Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
@@ -72,6 +103,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ResourcesBoughtFromTheResourceButtonArriveForTheirPrice()
+        {
+            SocialPlay.Enter("Grocer1");
+            string view = SocialPlay.Open("UpMoveNode/RightTopView/ResTitle/ResBtn", "ResBuyUseView");
+            Play.Do("click " + view + "LeftPageTagPref/1/UnSelect");
+            Assert.Equal("粮草箱", Play.Text(view + "Res/Scroll/VisableView/Grid/D_0/root/Txt_Name"));
+
+            Play.Do("click " + view + "Res/Scroll/VisableView/Grid/D_0/root/Btn_BuyAndUse");
+
+            Assert.Equal("1000", Play.Text(SocialPlay.Window("GetAwardWindow") + "Window#/Sv/grid/90001/bottonRightTextBG/Text"));
+            Assert.Equal("990", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+            Assert.Contains(">6000<", Play.Text(SocialPlay.MainPage + "UpMoveNode/RightTopView/ResTitle/Res4"));
+        }
+
+        [Fact]
+        public void TheVipGiftsGoldShowsTheTotalLessThePrice()
+        {
+            SocialPlay.Enter("Patron1");
+            string vip = SocialPlay.Open("UpMoveNode/RoleView/vipBtn", "VIPView");
+
+            Play.Do("click " + vip + "Info/VipView_Info/Vip/DownBounding/RightBounding/PurchaseBtn");
+            Play.Do("click " + SocialPlay.Window("PopWindow") + "Confirm/Op/Btn_Sure");
+
+            SocialPlay.Window("GetAwardWindow");
+            Assert.Equal("1040", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+        }
+
+        [Fact]
         public void RechargeFromTheVipButtonAnswersUnpaidAndChangesNothing()
         {
             SocialPlay.Enter("Payer2");
@@ -86,6 +145,80 @@ namespace Game.Tests
             Assert.Equal(progress, Play.Text(vip + "TopBounding/UpgradeProgressBar/CountDown"));
             Assert.Equal(rmb, Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
             Assert.Equal("VIP0", Play.Text(SocialPlay.MainPage + "UpMoveNode/RoleView/vipBtn/Text"));
+        }
+
+        [Fact]
+        public void TheRechargePagesOfTheMainPageAnswerEveryPaymentUnpaid()
+        {
+            EnterWithRecharge("Payer3", () =>
+            {
+                string buttons = "UpMoveNode/RightTopView/Mask/activeBtns/";
+                string first = SocialPlay.Open(buttons + "Btn_FirstRecharge", "FirstRechargeView");
+                Assert.Equal("张飞", Play.Text(first + "Role/Name/Txt_Name"));
+                Play.Do("click " + first + "Item/Btn_Recharge");
+                string vip = SocialPlay.Window("VIPView");
+                Play.Do("click " + vip + "Info/VipView_Info/Recharge/ScrollList/Grid/Item/Item(Clone)");
+                AnswersUnpaid();
+                Play.Do("click " + vip + "CloseBtn");
+
+                string month = SocialPlay.Open(buttons + "Btn_MonthCard", "MonthCardView");
+                Play.Do("click " + month + "1/Btn_Buy");
+                AnswersUnpaid();
+                Play.Do("click " + month + "closeBtn");
+
+                string gift = SocialPlay.Open(buttons + "Btn_LimitTimeGift", "LimitTimeGiftView") + "Window#/";
+                Assert.Equal("60", Play.Text(gift + "ImgBg/Img_Bg/Txt_Num"));
+                Play.Do("click " + gift + "Btn_Buy");
+                AnswersUnpaid();
+
+                Assert.Equal("1000", Play.Text(SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1"));
+                Assert.Equal("VIP0", Play.Text(SocialPlay.MainPage + "UpMoveNode/RoleView/vipBtn/Text"));
+            });
+        }
+
+        [Fact]
+        public void TheGrowthFundIsBoughtWithGoldAndGivesItsAwardsBack()
+        {
+            EnterWithRecharge("Investor1", () =>
+            {
+                string funds = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Button1", "GrowUpFundsView") + "Window#/";
+                string gold = SocialPlay.MainPage + "UpMoveNode/MoneyTitle/Res1";
+
+                Play.Do("click " + funds + "GrowUpFund/Buy/buyBtn");
+                SocialPlay.Wait(() => Play.Text(gold) == "500");
+                Play.Do("click " + funds + "Scroll/Grid/0/Root/GrowUpFund/btn");
+
+                SocialPlay.Wait(() => Play.Text(gold) == "700");
+                Play.Do("click " + SocialPlay.Window("GetAwardWindow") + "Window#/sureBtn", "click " + funds + "Tab/TopPageTagPref/1/UnSelect");
+                Assert.Equal("1", Play.Text(funds + "ServerFund/Text_BuyNum"));
+            });
+        }
+
+        /// <summary>
+        /// A new role with the scene's recharge switch on (Main.IsOpenRecharge, as the launcher's argument recharge sets it), the switch off again after
+        /// </summary>
+        static void EnterWithRecharge(string role, System.Action then)
+        {
+            Play.Start();
+            Main.Inst.IsOpenRecharge = true;
+            try
+            {
+                SocialPlay.Enter(role);
+                then();
+            }
+            finally
+            {
+                Main.Inst.IsOpenRecharge = false;
+            }
+        }
+
+        /// <summary>
+        /// The pop window says the payment is not made; closes it
+        /// </summary>
+        static void AnswersUnpaid()
+        {
+            Assert.Equal(Lang.get("Receive_error_not_paid"), Screen.PopText());
+            Play.Do("click " + SocialPlay.Window("PopWindow") + "Confirm/Op/Btn_Sure");
         }
 
         /// <summary>

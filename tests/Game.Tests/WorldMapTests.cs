@@ -9,17 +9,18 @@ namespace Game.Tests
     /// </summary>
     public class WorldMapTests
     {
-        const string Map = "MapViewPage/";
-        const string PopContent = "PopWindow/Confirm/Lbl_Content";
-        const string Menu = "FunctionCircle/BtnS/";
-        const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
+        internal const string Map = "MapViewPage/";
+        internal const string PopContent = "PopWindow/Confirm/Lbl_Content";
+        internal const string Menu = "FunctionCircle/BtnS/";
+        internal const string Go = "SelectFormationWindow_Info/Op/Self/Btn_Go";
+        internal const string PopSure = "PopWindow/Confirm/Op/Btn_Sure";
 
         static int roles;
 
         /// <summary>
         /// The resource the client counts for the role (PlayerModel is internal to the game's assembly)
         /// </summary>
-        static int Have(ResType type)
+        internal static int Have(ResType type)
         {
             System.Type model = typeof(Main).Assembly.GetType("PlayerModel");
             object inst = model.GetProperty("Inst").GetValue(null);
@@ -29,7 +30,7 @@ namespace Game.Tests
         /// <summary>
         /// The message of the pop-up window, once it shows one
         /// </summary>
-        static string PopMessage()
+        internal static string PopMessage()
         {
             Text content = Play.Until(PopContent).GetComponent<Text>();
             Play.Until(() => content.text != "", "no message");
@@ -39,19 +40,14 @@ namespace Game.Tests
         /// <summary>
         /// A new role on the world map, reached from the main page's map button (after the clicks given on the main page), once the map is drawn
         /// </summary>
-        static void OnTheMap(params string[] clicksOnTheMainPage)
+        internal static void OnTheMap(params string[] clicksOnTheMainPage)
         {
             OnTheMap(null, clicksOnTheMainPage);
         }
 
-        static void OnTheMap(System.Action first, params string[] clicksOnTheMainPage)
+        internal static void OnTheMap(System.Action first, params string[] clicksOnTheMainPage)
         {
-            string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
-            foreach (char c in id)
-            {
-                name += "零一二三四五六七八九"[c - '0'];
-            }
-            Play.NewRole("map" + id, name);
+            NewRole();
             first?.Invoke();
             foreach (string path in clicksOnTheMainPage)
             {
@@ -64,10 +60,24 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A new account's role (in the country given) on the main page: its account's name
+        /// </summary>
+        internal static string NewRole(int country = 2)
+        {
+            string id = (System.DateTime.Now.Ticks / 10000 % 100000000 + ++roles).ToString(), name = "";
+            foreach (char c in id)
+            {
+                name += "零一二三四五六七八九"[c - '0'];
+            }
+            Play.NewRole("map" + id, name, country);
+            return "map" + id;
+        }
+
+        /// <summary>
         /// A new role on the world map with an army: (after what first does on the main page) soldiers recruited in the barracks (by its idle
         /// bubble on the main page), the first hero put in formation 1
         /// </summary>
-        static void OnTheMapWithAnArmy(System.Action first)
+        internal static void OnTheMapWithAnArmy(System.Action first)
         {
             OnTheMap(() =>
             {
@@ -88,7 +98,7 @@ namespace Game.Tests
         /// The menu of the tile (u, v), as a player brings it up: the coordinates typed in the top bar, the locate button (the tile flashes a
         /// moment), then a tap on the map where its camera looks; its buttons show under BtnS, a town's, a building's ... under BtnS2
         /// </summary>
-        static void TapTile(int u, int v, string buttons = "BtnS/")
+        internal static void TapTile(int u, int v, string buttons = "BtnS/")
         {
             Play.Do("input " + Map + "MapTopUIPanel/InputX " + u, "input " + Map + "MapTopUIPanel/InputY " + v, "click " + Map + "MapTopUIPanel/locateBtn", "wait 90");
             Play.Do("tap TileMap2DView45R/CameraPos#");
@@ -99,7 +109,7 @@ namespace Game.Tests
         /// <summary>
         /// The resource point just above the role's city: its menu (查看, 采集)
         /// </summary>
-        static MapResourseConfig TapTheResourcePointAboveTheCity()
+        internal static MapResourseConfig TapTheResourcePointAboveTheCity()
         {
             TapTile(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY + 1);
             Assert.Equal("采集", Play.Text(Menu + "1/Writing"));
@@ -182,31 +192,112 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A guild's town and a donation to it: the role makes a guild, its army marches on 洛阳 (6,2) and takes it; the town's menu then lets
-        /// the role in, its page opens the donations, one is given, and the page counts it
+        /// A guild member's login asks the states of the guild's towns (SociatyData.InitMySociatyTown): it is answered, with no error shown
         /// </summary>
         [Fact]
-        public void ADonationToTheGuildsTownIsCounted()
+        public void AGuildMembersLoginIsAnsweredTheTownsStates()
         {
-            const long town = 4;
-            OnTheMapWithAnArmy(() => Screen.GuildCreated("Towners"));
-            // the role's army marches on 洛阳 (6,2) from the town's menu (its attack item) and takes it for the guild
-            TapTile(6, 2, "BtnS2/");
-            Play.Do("click FunctionCircle/BtnS2/1");
+            string user = NewRole();
+            Screen.GuildCreated("Logins");
+            Screen.LoginAgain(user);
+            Play.Do("wait 60");
+            Assert.DoesNotContain("get_towns_state", Play.Errors());
+            Assert.False(Screen.Shown("Lbl_Content"));
+        }
+
+        /// <summary>
+        /// The top bar's windows: the minimap names the capital of the area where the map looks and takes the map to the coordinates typed in it;
+        /// day and night shows the time of day that the server's time gives; the town equipment lists a row for each of its table's
+        /// </summary>
+        [Fact]
+        public void TheTopBarsMinimapDayAndNightAndTownEquipment()
+        {
+            OnTheMap();
+            Play.Do("click " + Map + "MapTopUIPanel/miniMapBtn");
+            MapAreaConfig area = MapModel.Inst.GetAreaForUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+            Assert.Equal(MapTownModel.Inst.TownDataS[area.CapitalID].config.name, Play.Text(Map + "MapMiniWindow/TopPanel/WritingSizeFitter/AreaName"));
+            Play.Do("input " + Map + "MapMiniWindow/TopPanel/InputX 6", "input " + Map + "MapMiniWindow/TopPanel/InputY 2", "click " + Map + "MapMiniWindow/TopPanel/GoToBtn");
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Play.Until(() => map.logicIndexU == 6 && map.logicIndexV == 2, "the map does not go to 6, 2");
+
+            Play.Do("click " + Map + "MapTopUIPanel/activeBtns/DayAndNightBtn");
+            Assert.Equal(DayAndNightModel.Inst.GetCurrConfig().name, Play.Text(Map + "MapDayAndNightWindow/Panel/Info/Bg_Value/Txt_Value"));
+            Play.Do("click " + Map + "MapDayAndNightWindow/Mask", "click " + Map + "MapTopUIPanel/activeBtns/Btn_MapTownEquip");
+            Assert.Equal(YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownEquipConfig>().Length, Play.Until(Map + "MapTownEquipShowWindow/AllCitys").transform.childCount);
+        }
+
+        /// <summary>
+        /// The role's own city on the map: its menu's 更改外观 lists the city's skins; a locked one is unlocked for what its row asks and worn
+        /// </summary>
+        [Fact]
+        public void TheOwnCitysMenuUnlocksAndWearsASkin()
+        {
+            OnTheMap();
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Play.Until(() => TileMapData.IsPlayerCity(map.GetDataForUV(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY)), "the city is not on the map");
+            TapTile(MapModel.Inst.MyCityPosX, MapModel.Inst.MyCityPosY);
+            Assert.Equal("更改外观", Play.Text(Menu + "0/Writing"));
+            Play.Do("click " + Menu + "0");
+            Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1");
+            int money = Have(ResType.Res_Money);
+            Play.Do("click " + Map + "MapCitySkinView/Scrolllist/Grid/1", "click " + Map + "MapCitySkinView/Button");
+            Play.Until(() => Have(ResType.Res_Money) == money - 2000, "the skin is not paid for");
+            Play.Do("click " + Map + "MapCitySkinView/Button");
+            Play.Until(() => ResSkinModel.Inst.mineCitySkinSid == 1002, "the skin is not worn");
+            Assert.True(Play.Until(Map + "MapCitySkinView/Scrolllist/Grid/1/GrayPanel/UsingTag").activeInHierarchy);
+        }
+
+        /// <summary>
+        /// A marching army tapped on the map (its army object) shows its menu: 部队查看 shows its formation, 加速 (MapArmyFuncWindow, at the mall's
+        /// price) halves the time left, 行军召回 turns it home
+        /// </summary>
+        [Fact]
+        public void AMarchingArmysMenuShowsItSpeedsItUpAndCallsItBack()
+        {
+            OnTheMapWithAnArmy(null);
+            // a resource point far along the row above the cities
+            TapTile(999, 1);
+            Play.Do("click " + Menu + "1");
             Play.Until(Go);
             Play.Do("click " + Go);
-            Screen.Wait(() => MapTownModel.Inst.IsMineTown(town), 20, "the town is not taken");
-            TapTile(6, 2, "BtnS2/");
-            string enter = Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.JingRuChengChi);
-            Screen.Click(System.Array.Find(Screen.Until("FunctionCircle/BtnS2", "BtnS2").GetComponentsInChildren<Text>(), t => t.text == enter).transform.parent);
-            Screen.Click(Screen.Until("MapTownView/RightPanel/BtnPanel/Button2", "Button2"));
-            int most = MapTownModel.Inst.TownDataS[town].GetCurrTownLvConfig().maxDonateTime;
+            FormationData formation = FormationManager.Instance.FormationDic[1];
+            Play.Until(() => formation.CurrentState == FormationState.March, "the army does not march");
+            System.Func<MapArmyData> army = () => (MapArmyData)MSGQuequeManager.Inst.GetMSGQueue(1, MSGQueueType.Formation).Arg;
+            Play.Do("input " + Map + "MapTopUIPanel/InputX " + MapModel.Inst.MyCityPosX, "input " + Map + "MapTopUIPanel/InputY " + MapModel.Inst.MyCityPosY,
+                "click " + Map + "MapTopUIPanel/locateBtn", "wait 30");
+            Play.Until("armyObj");
+            Play.Do("tap armyObj");
+            Assert.Equal(Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.BuDuiChaKan), Play.Text(Menu + "0/Writing"));
 
-            Screen.Click(Screen.Until("DonationList/Grid/0/Btn1", "Btn1"));
-            Screen.Wait(() => ((MapTileTownData)MapModel.Inst.GetMapTileData(2 * 1000 + 6)).CurrDonateNum == 1, 10, "the donation is not counted");
-            Screen.Click(Screen.Until("MapTownTaskWindow/Confirm/btn_close", "btn_close"));
-            Text left = Screen.Until("MapTownView/RightPanel/BtnPanel/Button2/Info", "Info").GetComponent<Text>();
-            Screen.Wait(() => left.text == Lang.get("Map_TownDonate_Tip7", most - 1), 10, "the town's page does not count the donation: " + left.text);
+            Play.Do("click " + Menu + "0");
+            Assert.Contains(formation.PositionDataArray[0].roleData.baseConfig.name, Play.Text(Map + "CheckFormationWindow/Army/0/Army/down/name"));
+            Play.Do("click " + Map + "CheckFormationWindow/btn_close");
+
+            int rmb = Have(ResType.Res_Rmb), left = army().endTime - YoukiaCore.TimeKit.GetSecondTime();
+            Play.Do("click " + Menu + "2", "click " + Map + "MapArmyFuncWindow/Confirm/Btn_Sure");
+            Play.Until(() => army().UseSpeedItemCount == 1, "the army is not sped up");
+            Assert.InRange(army().endTime - YoukiaCore.TimeKit.GetSecondTime(), left / 2 - 3, left / 2 + 3);
+            Assert.Equal(rmb - 10, Have(ResType.Res_Rmb));
+
+            Play.Do("click " + Map + "MapArmyFuncWindow/Confirm/btn_close", "click " + Menu + "1", "click " + Map + "MapArmyFuncWindow/Confirm/Btn_Sure");
+            Play.Until(() => formation.CurrentState == FormationState.March_GoBack, "the army is not called back");
+        }
+
+        /// <summary>
+        /// An empty tile's 迁城 (MapCityMoveWin) moves the city there for its cost in gold: the city stands at the new point on the map
+        /// </summary>
+        [Fact]
+        public void TheCityMovesToAnEmptyTile()
+        {
+            OnTheMap();
+            int u = MapModel.Inst.MyCityPosX, v = 300, gold = Have(ResType.Res_Rmb);
+            TapTile(u, v);
+            Assert.Equal(Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.QianCheng), Play.Text(Menu + "0/Writing"));
+            Play.Do("click " + Menu + "0", "click " + Map + "MapCityMoveWin/moveNode/SureButton");
+            Play.Until(() => MapModel.Inst.MyCityPosY == v, "the city is not moved");
+            Assert.Equal(gold - int.Parse(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost)), Have(ResType.Res_Rmb));
+            MapTileView map = MapModel.Inst.GetMapViewCotroller().mapView;
+            Play.Until(() => TileMapData.IsPlayerCity(map.GetDataForUV(u, v)), "the city is not drawn at its new point");
         }
     }
 }
