@@ -280,19 +280,22 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 战后各武将带的兵只剩血量还够的（剩下的血量除以兵种的每兵血量），推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]
+    /// 战后各武将只剩血量还够的兵（剩下的血量除以兵种的每兵血量），损失的兵按城里的规矩（City.LoseSoldiers）成为伤兵或阵亡；
+    /// 推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]
     /// </summary>
     void TakeSoldiersLost(Session s, Account a, int gid, List<BattleRole> attackers)
     {
         Garray garray = Garray(a, gid);
+        Dictionary<long, int> lost = new Dictionary<long, int>();
         foreach (BattleRole role in attackers)
         {
             long[] position = System.Array.Find(garray.Positions, p => p[0] == role.Data.Uid && p[0] != 0);
             if (position != null)
             {
-                position[1] = Math.Min(position[1], (long)Math.Floor(Math.Max(0, role.Data[ERoleProperty.Hp]) / SoldierHp(role.Data.ArmsType)));
+                lost[position[0]] = (int)Math.Max(0, position[1] - (long)Math.Floor(Math.Max(0, role.Data[ERoleProperty.Hp]) / SoldierHp(role.Data.ArmsType)));
             }
         }
+        LoseSoldiers(a, gid, lost);
         ErlArray soldiers = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(Str(p[0]), new ErlInt((int)p[1]))));
         ErlArray weapons = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(new ErlInt(0), new ErlInt(0))));
         s.Push("garray_change", Array(Array(Array(new ErlInt(gid), Array(soldiers, weapons))), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), Array(), Array()));
