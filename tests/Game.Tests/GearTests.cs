@@ -277,7 +277,7 @@ namespace Game.Tests
             Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Auto");
             Assert.Equal("青龙刀", Play.Text("ArtificeView/ResolveEquipmentPanel/left/Root/0/root/RoleItemNew/nameBG/Text"));
             Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Sure");
-            TapTheEffectAway();
+            AnswerTheResolvesQuestion();
             Play.Until("GetAwardWindow/Window#/Sv/grid/21001", 15);
             Assert.Equal("青龙刀碎片", Play.Text("GetAwardWindow/Window#/Sv/grid/21001/nameBG/Text"));
             Assert.Empty(BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList);
@@ -315,8 +315,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered and its effect
-        /// tapped away (the page's mask), gives 1000 copper
+        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered, gives 1000 copper
+        /// once its effect has played
         /// </summary>
         static void ChooseTheFirstHeroAndConfirm(string button)
         {
@@ -325,7 +325,7 @@ namespace Game.Tests
             Click("HeroRebirthView/BtnOK");
             Click(button);
             Click("PopWindow/Confirm/Op/Btn_Sure");
-            TapTheEffectAway();
+            AnswerTheResolvesQuestion();
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
             CloseTheAwards();
@@ -341,25 +341,20 @@ namespace Game.Tests
             Click(choice + "/ListPanelForEquip/ScrollList/Content/0/BtnHook");
             Click(choice + "/BtnOK");
             Click("ArtificeView/" + page + "/right/Btn_Sure");
-            TapTheEffectAway();
+            AnswerTheResolvesQuestion();
         }
 
         /// <summary>
-        /// A resolve's question (a high quality) answered, its effect plays under the artifice's mask, whose tap shows the awards
-        /// at once (their timer would show them again and again); the rebirth shows no mask
+        /// A resolve's question (a high quality) answered; its effect plays under the artifice's mask until its timer shows the awards
         /// </summary>
-        static void TapTheEffectAway()
+        static void AnswerTheResolvesQuestion()
         {
             Play.Until(() => UnityEngine.GameObject.Find("GetAwardWindow") != null || UnityEngine.GameObject.Find("ArtificeView/Mask") != null
                 || UnityEngine.GameObject.Find("PopWindow/Confirm/Op/Btn_Sure") != null, "no answer", 15);
             if (UnityEngine.GameObject.Find("PopWindow/Confirm/Op/Btn_Sure") != null)
             {
                 Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
-                TapTheEffectAway();
-            }
-            else if (UnityEngine.GameObject.Find("ArtificeView/Mask") != null)
-            {
-                Play.Do("click ArtificeView/Mask");
+                AnswerTheResolvesQuestion();
             }
         }
 
@@ -367,6 +362,9 @@ namespace Game.Tests
         {
             Click("GetAwardWindow/Window#/sureBtn");
             Play.Until(() => UnityEngine.GameObject.Find("GetAwardWindow") == null, "the awards stay");
+            // the awards show once
+            Play.Do("wait 90");
+            Assert.Null(UnityEngine.GameObject.Find("GetAwardWindow"));
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ public class ArtificeView_ResolveEquipment
                         m_nResolveEquipmentDataList.Clear();
                         UpdateData();
                     };
-                    TimerManager.AddTimer(2.5f, _handle);
+                    TimerManager.AddTimer(2.5f, _handle, true);
                     m_parent.SetMaskClickEvent(() =>
                     {
                         TimerManager.RemoveTimer(_handle);
@@ -493,7 +493,7 @@ public class ArtificeView_ResolveRole
                     m_nResolveRoleDataList.Clear();
                     UpdateData();
                 };
-                TimerManager.AddTimer(1, _handle);
+                TimerManager.AddTimer(1, _handle, true);
                 m_parent.SetMaskClickEvent(() =>
                 {
                     TimerManager.RemoveTimer(_handle);

@@ -188,7 +188,7 @@ public class ArtificeView_ResolveTreasureBluePrint
                     m_nResolveTreasureDataList.Clear();
                     UpdateData();
                 };
-                YoukiaCore.TimerManager.AddTimer((1000 / 1000.0f), _handle);
+                YoukiaCore.TimerManager.AddTimer((1000 / 1000.0f), _handle, true);
 
                 m_parent.SetMaskClickEvent(delegate()
                 {
