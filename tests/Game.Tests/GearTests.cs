@@ -86,6 +86,8 @@ namespace Game.Tests
             Assert.Contains("关羽", Play.Text("ArmoryEquipWindow/Window#/Panel/grid/ArmoryEquipItem/nameBG/Text"));
             Click("ArmoryEquipWindow/Window#/BtnOneKeyEquipment");
             Play.UntilFloat(Lang.get("Tips_NotAvailabeWeapon"));
+            Click("ArmoryEquipWindow/Window#/closeBtn");
+            Click("FormationView/closeBtn");
         }
 
         /// <summary>
@@ -275,29 +277,19 @@ namespace Game.Tests
             Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Auto");
             Assert.Equal("青龙刀", Play.Text("ArtificeView/ResolveEquipmentPanel/left/Root/0/root/RoleItemNew/nameBG/Text"));
             Click("ArtificeView/ResolveEquipmentPanel/right/Btn_Sure");
-            TapTheEffectAway();
+            AnswerTheResolvesQuestion();
             Play.Until("GetAwardWindow/Window#/Sv/grid/21001", 15);
             Assert.Equal("青龙刀碎片", Play.Text("GetAwardWindow/Window#/Sv/grid/21001/nameBG/Text"));
             Assert.Empty(BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList);
             CloseTheAwards();
 
-            Click("ArtificeView/BtnRoot/Sv/Panel/3");
-            Click("ArtificeView/ResolveTreasurePanel/left/Root/0/defaultBack/btn");
-            Click("EquipRecycleSelectView/ListPanelForEquip/ScrollList/Content/0/BtnHook");
-            Click("EquipRecycleSelectView/BtnOK");
-            Click("ArtificeView/ResolveTreasurePanel/right/Btn_Sure");
-            TapTheEffectAway();
+            ResolveTheFirstChosenOnPage(3, "ResolveTreasurePanel", "EquipRecycleSelectView");
             Play.Until("GetAwardWindow/Window#/Sv/grid/32001", 15);
             Assert.Equal("5", Play.Text("GetAwardWindow/Window#/Sv/grid/32001/bottonRightTextBG/Text"));
             Assert.Empty(BagManager.Inst.GetItemListWithBagType(ItemBagType.treasure));
             CloseTheAwards();
 
-            Click("ArtificeView/BtnRoot/Sv/Panel/4");
-            Click("ArtificeView/ResolveTreasureBluePrintPanel/left/Root/0/defaultBack/btn");
-            Click("TreasureBluePrintSelectView/ListPanelForEquip/ScrollList/Content/0/BtnHook");
-            Click("TreasureBluePrintSelectView/BtnOK");
-            Click("ArtificeView/ResolveTreasureBluePrintPanel/right/Btn_Sure");
-            TapTheEffectAway();
+            ResolveTheFirstChosenOnPage(4, "ResolveTreasureBluePrintPanel", "TreasureBluePrintSelectView");
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("500", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
         }
@@ -323,8 +315,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered and its effect
-        /// tapped away (the page's mask), gives 1000 copper
+        /// In the hero choice: ticks 关羽, the first, and goes back; the page's button, its question answered, gives 1000 copper
+        /// once its effect has played
         /// </summary>
         static void ChooseTheFirstHeroAndConfirm(string button)
         {
@@ -333,28 +325,36 @@ namespace Game.Tests
             Click("HeroRebirthView/BtnOK");
             Click(button);
             Click("PopWindow/Confirm/Op/Btn_Sure");
-            TapTheEffectAway();
+            AnswerTheResolvesQuestion();
             Play.Until("GetAwardWindow/Window#/Sv/grid/90005", 15);
             Assert.Equal("1000", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
             CloseTheAwards();
         }
 
         /// <summary>
-        /// A resolve's question (a high quality) answered, its effect plays under the artifice's mask, whose tap shows the awards
-        /// at once (their timer would show them again and again); the rebirth shows no mask
+        /// On the artifice's page (tab) the first slot's + opens the choice, whose first item is ticked; the page resolves it
         /// </summary>
-        static void TapTheEffectAway()
+        static void ResolveTheFirstChosenOnPage(int tab, string page, string choice)
+        {
+            Click("ArtificeView/BtnRoot/Sv/Panel/" + tab);
+            Click("ArtificeView/" + page + "/left/Root/0/defaultBack/btn");
+            Click(choice + "/ListPanelForEquip/ScrollList/Content/0/BtnHook");
+            Click(choice + "/BtnOK");
+            Click("ArtificeView/" + page + "/right/Btn_Sure");
+            AnswerTheResolvesQuestion();
+        }
+
+        /// <summary>
+        /// A resolve's question (a high quality) answered; its effect plays under the artifice's mask until its timer shows the awards
+        /// </summary>
+        static void AnswerTheResolvesQuestion()
         {
             Play.Until(() => UnityEngine.GameObject.Find("GetAwardWindow") != null || UnityEngine.GameObject.Find("ArtificeView/Mask") != null
                 || UnityEngine.GameObject.Find("PopWindow/Confirm/Op/Btn_Sure") != null, "no answer", 15);
             if (UnityEngine.GameObject.Find("PopWindow/Confirm/Op/Btn_Sure") != null)
             {
                 Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
-                TapTheEffectAway();
-            }
-            else if (UnityEngine.GameObject.Find("ArtificeView/Mask") != null)
-            {
-                Play.Do("click ArtificeView/Mask");
+                AnswerTheResolvesQuestion();
             }
         }
 
@@ -362,6 +362,9 @@ namespace Game.Tests
         {
             Click("GetAwardWindow/Window#/sureBtn");
             Play.Until(() => UnityEngine.GameObject.Find("GetAwardWindow") == null, "the awards stay");
+            // the awards show once
+            Play.Do("wait 90");
+            Assert.Null(UnityEngine.GameObject.Find("GetAwardWindow"));
         }
 
         /// <summary>
