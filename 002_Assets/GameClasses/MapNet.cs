@@ -51,7 +51,7 @@ public class MapNet : GameNetBase
     }
 
     /// <summary>
-    /// 部队 [userUid, armySid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear]（同 FormationData 的队列格式）
+    /// 部队 [userUid, armySid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, userName, bear, fightValue]（前 13 项同 FormationData 的队列格式）
     /// </summary>
     public static MapArmyData HandleMapArmyInfo(ErlArray array)
     {
@@ -67,7 +67,9 @@ public class MapNet : GameNetBase
         data.UseSpeedItemCount = GameUtils.Str2Int(array.Value[8].getValueString());
         data.endPosype = (MapInfoType)GameUtils.Str2Int(array.Value[9].getValueString());
         data.endPosInfo = GameUtils.Str2Long(array.Value[10].getValueString());
+        data.userName = array.Value[11].getValueString();
         data.bear = GameUtils.Str2Int(array.Value[12].getValueString());
+        data.fightValue = array.Value.Length > 13 ? array.Value[13].getValueString() : "";
         if (data.State == FormationState.March_GoBack)
         {
             Vector2 temp = data.startPos;

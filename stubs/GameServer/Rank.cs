@@ -73,12 +73,23 @@ public partial class GameWorld
     static int Power(Account a)
     {
         int power = 0;
-        foreach (Garray garray in a.Garrays.Values)
+        foreach (int gid in a.Garrays.Keys)
         {
-            foreach (long[] position in garray.Positions)
-            {
-                power += position[0] == 0 ? 0 : Fighting(a, a.Cards.Find(c => c.Uid == position[0]));
-            }
+            power += FormationPower(a, gid);
+        }
+        return power;
+    }
+
+    /// <summary>
+    /// A formation's power: its heroes' (as the map shows an army's)
+    /// </summary>
+    static int FormationPower(Account a, int gid)
+    {
+        int power = 0;
+        Garray garray;
+        foreach (long[] position in a.Garrays.TryGetValue(gid, out garray) ? garray.Positions : new long[0][])
+        {
+            power += position[0] == 0 ? 0 : Fighting(a, a.Cards.Find(c => c.Uid == position[0]));
         }
         return power;
     }

@@ -33,10 +33,45 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The guild takes the town: every role gets town_change [sid, country, guild uid, guild name, exp, {state, start, end}], and the towns' events keep it
+    /// Each town's first taking, as MapTileTownData.InitFirstOccupyData reads it: [country, guild name, who broke most wall, how much, who beat most army, how much]
     /// </summary>
-    void TakeTown(long sid, Guild g)
+    readonly Dictionary<long, ErlArray> firstTakings = new Dictionary<long, ErlArray>();
+
+    /// <summary>
+    /// The role's army takes the town for the role's guild: every role gets town_change [sid, country, guild uid, guild name, exp, {state, start, end}], the
+    /// towns' events keep it; a town's first taking is kept with what the army broke (the town's wall, MapTownLvConfig Town3WallHP/Town4WallHP) and beat
+    /// (its soldiers; judgement: the towns have no garrison, so the taking army's strength stands for it)
+    /// </summary>
+    void TakeTown(long sid, Account a, Army army)
     {
+        Guild g = a.Guild;
+        if (!firstTakings.ContainsKey(sid))
+        {
+            Dictionary<string, string> town = Tables.Row("Game/Map/MapAreaTownConfig", sid.ToString());
+            int wall = int.Parse(Tables.Row("Game/Map/MapTownLvConfig", town["minlevel"])[town["type"] == "3" ? "Town3WallHP" : "Town4WallHP"]);
+            Garray garray;
+            long soldiers = 0;
+            foreach (long[] position in a.Garrays.TryGetValue(army.Gid, out garray) ? garray.Positions : new long[0][])
+            {
+                soldiers += position[1];
+            }
+            firstTakings[sid] = Array(new ErlInt(a.Country), Str(g.Name), Str(a.Name), new ErlInt(wall), Str(a.Name), new ErlInt((int)soldiers));
+        }
+        // the armies of other guilds holding the town's gates are beaten and go home
+        foreach (Account other in accounts.Values)
+        {
+            foreach (Army defender in other.Armies.Values)
+            {
+                if (defender.State == FormationServerState.Mapcity_Defense && defender.ResSid == sid && other.Guild != g)
+                {
+                    defender.State = FormationServerState.Map_City_GoBack;
+                    defender.Start = (int)Now();
+                    defender.End = defender.Start + MarchSeconds(defender.From, defender.To);
+                    PushTo(other, "army_state", Array(ArmyInfo(other, defender)));
+                    WhenLegEnds(other.Session, other, defender);
+                }
+            }
+        }
         townHolders[sid] = g;
         int country = g.President.Country;
         townEvents.Add(Array(new ErlInt((int)Now()), new ErlInt((int)TownEventType.BelongChange), new ErlInt(country), Str(g.Name), new ErlInt((int)sid),
@@ -381,5 +416,52 @@ public partial class GameWorld
         army.State = FormationServerState.Map_City_GoBack;
         Leg(s, a, army, (int)Now(), MarchSeconds(army.From, army.To));
         return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// A town's first taking ([] before it), as get_town writes it
+    /// </summary>
+    ErlArray FirstTaking(long sid)
+    {
+        ErlArray taking;
+        return firstTakings.TryGetValue(sid, out taking) ? taking : Array();
+    }
+
+    /// <summary>
+    /// A town's first taking's ranks (CityFirstOccupyRank): [[{wall broken, name}], [{army beaten, name}]]
+    /// </summary>
+    [Request("/game/town_port/first_occupy_rank")]
+    ErlType FirstTakingRank(Session s, ErlKVMessage req)
+    {
+        ErlArray taking = FirstTaking(Number(req, "sid"));
+        if (taking.Value.Length == 0)
+        {
+            throw new RefusedException("town_not_occupied");
+        }
+        return Array(Array(Array(taking.Value[3], taking.Value[2])), Array(Array(taking.Value[5], taking.Value[4])));
+    }
+
+    /// <summary>
+    /// The armies defending a town's gates (Mapcity_Defense), by the gate's point
+    /// </summary>
+    Dictionary<int, List<ErlType>> TownGates(long sid)
+    {
+        Dictionary<int, List<ErlType>> gates = new Dictionary<int, List<ErlType>>();
+        foreach (Account a in accounts.Values)
+        {
+            foreach (Army army in a.Armies.Values)
+            {
+                if (army.State == FormationServerState.Mapcity_Defense && army.ResSid == sid)
+                {
+                    List<ErlType> list;
+                    if (!gates.TryGetValue(army.To, out list))
+                    {
+                        gates.Add(army.To, list = new List<ErlType>());
+                    }
+                    list.Add(ArmyInfo(a, army));
+                }
+            }
+        }
+        return gates;
     }
 }

@@ -129,14 +129,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, _, bear];
+    /// An army as the client's MapNet.HandleMapArmyInfo reads it: [uid, sid, state, start, end, speed, startTime, endTime, speedItems, endPosType, endPosInfo, role's name, bear, power];
     /// its speed, a tile's pixels (GlobalConfig MapNorSize) each MarchSecondsPerTile, is how the client moves it on the map
     /// </summary>
     static ErlArray ArmyInfo(Account a, Army army)
     {
         return Array(new ErlString(a.Uid.ToString()), new ErlInt(army.Gid), new ErlInt((int)army.State), new ErlString(army.From.ToString()),
             new ErlString(army.To.ToString()), new ErlInt(int.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.MapNorSize).ToString())["value"]) / MarchSecondsPerTile), new ErlInt(army.Start), new ErlInt(army.End), new ErlInt(army.SpeedUps),
-            new ErlInt((int)army.EndType), new ErlString(army.ResSid.ToString()), new ErlInt(0), new ErlInt(army.Bear));
+            new ErlInt((int)army.EndType), new ErlString(army.ResSid.ToString()), new ErlString(a.Name), new ErlInt(army.Bear), Str(FormationPower(a, army.Gid)));
     }
 
     static string[] Output(long resSid, out int amount)
@@ -184,7 +184,7 @@ public partial class GameWorld
                 Guild holder;
                 if (a.Guild != null && (!townHolders.TryGetValue(army.ResSid, out holder) || holder != a.Guild))
                 {
-                    TakeTown(army.ResSid, a.Guild);
+                    TakeTown(army.ResSid, a, army);
                 }
                 Leg(s, a, army, army.End, -1);
                 break;
@@ -609,18 +609,26 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// A town as MapTileTownData.HandleServceData reads it: [sid, {type, country, guild uid, banner, {state, start, end}, gates' holders, guild name, wall hp,
-    /// first taking, exp, gates' armies, most wall hp, abandon time}] (its guild from the towns the guilds took; the towns' rows name no garrison)
+    /// A town as MapNet.HandleMapCityInfo reads it: [sid, {type, country, guild uid, banner, {state, start, end}, gates' holders, guild name, wall hp,
+    /// first taking, exp, gates' army counts [[point, count]], most wall hp, abandon time}, the armies at the point asked] (its guild from the towns
+    /// the guilds took; the towns' rows name no garrison, so the roles' armies hold its gates)
     /// </summary>
     [Request("/game/town_port/get_town")]
     ErlType Town(Session s, ErlKVMessage req)
     {
-        Text(req, "point");
+        int point = Int(req, "point");
         long sid = long.Parse(Text(req, "sid"));
         Guild g;
         townHolders.TryGetValue(sid, out g);
+        Dictionary<int, List<ErlType>> gates = TownGates(sid);
+        List<ErlType> counts = new List<ErlType>();
+        foreach (KeyValuePair<int, List<ErlType>> gate in gates)
+        {
+            counts.Add(Array(Str(gate.Key), new ErlInt(gate.Value.Count)));
+        }
         return Array(Str(sid), Array(new ErlInt((int)MapInfoType.mapcity), new ErlInt(g == null ? 0 : g.President.Country), Str(g == null ? "" : g.Uid), new ErlInt(g == null ? 0 : g.Banner),
-            TownState(sid), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), Array(), new ErlInt(0), Array(), new ErlInt(0), new ErlInt(0)));
+            TownState(sid), Array(), Str(g == null ? "" : g.Name), new ErlInt(0), FirstTaking(sid), new ErlInt(0), new ErlArray(counts.ToArray()), new ErlInt(0), new ErlInt(0)),
+            new ErlArray(gates.ContainsKey(point) ? gates[point].ToArray() : new ErlType[0]));
     }
 
     [Request("/game/town_port/get_donate_num")]

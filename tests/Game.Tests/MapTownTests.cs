@@ -27,7 +27,8 @@ namespace Game.Tests
             Play.Do("click FunctionCircle/BtnS2/1");
             Play.Until(Go);
             Play.Do("click " + Go);
-            Screen.Wait(() => MapTownModel.Inst.IsMineTown(Town), 20, "the town is not taken");
+            // the march takes a second a tile of the way
+            Screen.Wait(() => MapTownModel.Inst.IsMineTown(Town), 10 + (int)Vector2.Distance(MapModel.Inst.myCityMapPos, new Vector2(6, 2)), "the town is not taken");
         }
 
         /// <summary>
@@ -138,6 +139,31 @@ namespace Game.Tests
             Play.Do("click " + Map + "VisitRecallView/Garrison/Op/Self/Btn_Recall", "click " + PopSure);
             Play.Until(() => army.CurrentState == FormationState.Idle, "the explorers do not come home", 20);
             Assert.True(WorldMapTests.Have(ResType.Res_Forage) >= forage + 100, "nothing found is brought home");
+        }
+
+        /// <summary>
+        /// A town's pages: before a first taking its menu's 首占奖励 lists the ranks' awards (许县, which no test takes); after the guild takes 洛阳, its
+        /// menu's 查看 (MapCityInfoView) shows the guild holding it and the army at the gate, and the first taking's rank lists its taker
+        /// </summary>
+        [Fact]
+        public void ATownsPagesShowItsHolderItsGateAndItsFirstTaking()
+        {
+            TheGuildTakesTheTown("Viewers");
+            TapTile(10, 12, "BtnS2/");
+            Play.Do("click FunctionCircle/CityInfoPanel/Info1/Grid/BtnS/OccupyFirst");
+            Assert.Equal("第一名", Play.Text(Map + "FirstOccupyAwardInfoWindow/InfoPanel/LeftPanel/ScrollList/Grid/0/Title"));
+            Play.Do("click " + Map + "FirstOccupyAwardInfoWindow/BG/btn_close");
+
+            TapTile(6, 2, "BtnS2/");
+            ClickMenuItem(PlayerMapFunc.ChaKan);
+            Play.Until(() => Play.Text(Map + "MapCityInfoView/Info/Panel/Occupy/Name") == "Viewers", "the town's holder is not shown");
+            Assert.Equal("1." + RoleName, Play.Text(Map + "MapCityInfoView/Info/Panel/Army/Grid/Item(Clone)/Name"));
+            Play.Do("click " + Map + "MapCityInfoView/closeBtn");
+            TapTile(6, 2, "BtnS2/");
+            Play.Do("click FunctionCircle/CityInfoPanel/FirstOccupy/Btn");
+            // the first taking is whoever's took the town first (another test's role, when they run in one process)
+            MapTileTownData.FirstOccupyData first = ((MapTileTownData)MapModel.Inst.GetMapTileData(TownPoint, true)).OccupyData;
+            Assert.Equal(first.m_strPlayerName_MaxHurtArmyHp, Play.Text(Map + "FirstOccupyRankWindow/InfoPanel/LeftPanel/ScrollList/Grid/0/Name"));
         }
     }
 }

@@ -60,6 +60,11 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The name of the last role that NewRole made
+        /// </summary>
+        internal static string RoleName;
+
+        /// <summary>
         /// A new account's role (in the country given) on the main page: its account's name
         /// </summary>
         internal static string NewRole(int country = 2)
@@ -70,6 +75,7 @@ namespace Game.Tests
                 name += "零一二三四五六七八九"[c - '0'];
             }
             Play.NewRole("map" + id, name, country);
+            RoleName = name;
             return "map" + id;
         }
 
