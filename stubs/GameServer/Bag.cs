@@ -156,6 +156,10 @@ public partial class GameWorld
                 return "rmb";
             case ResType.Res_SociatyCoin:
                 return "corps_money";
+            case ResType.Res_CardSoul:
+                return "card_soul";
+            case ResType.Res_TreasureCoin:
+                return "treasure_money";
         }
         return null;
     }

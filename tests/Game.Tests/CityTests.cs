@@ -67,6 +67,20 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Ten soldiers recruited at once for gold from the barracks' idle bubble, the barracks window then closed
+        /// </summary>
+        static void BuyTenSoldiers()
+        {
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
+            Play.Do("click BarracksWindow/Window#/closeBtn");
+        }
+
+        /// <summary>
         /// The level over a building of the city
         /// </summary>
         static string Level(long buildingArea)
@@ -185,6 +199,54 @@ namespace Game.Tests
             Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade));
             Play.Do("click CityQuickQueue/CloseBtn");
             Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
+        }
+
+        /// <summary>
+        /// The quick queue's 军事 opens MilitaryQuickQueue (barracks, wounded camp, weapon factory on the left, the barracks' panel on
+        /// the right): a recruitment from it runs, the barracks' item shows it and the quick queue counts it
+        /// </summary>
+        [Fact]
+        public void SoldiersRecruitedFromTheMilitaryQuickQueueAreCounted()
+        {
+            const string Barracks = "MilitaryQuickQueue/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            NewRole();
+            string military = "TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2";
+            Assert.Equal("军事", Play.Text(military + "/Text"));
+            Play.Do("click " + military);
+            Play.Until(Barracks + "Before/rightBtn");
+            string item = "MilitaryQuickQueueLeftPanel/Content/MilitaryItemPref(Clone)";
+            Assert.StartsWith("兵营 ", Play.Text(item + "/Name"));
+            Play.Do("input " + Barracks + "Before/chooseCount/InputField 5", "click " + Barracks + "Before/rightBtn");
+            Play.Until(() => Play.Text(item + "/Descr").Contains(Lang.get("InRecruit")), "the barracks' item does not show the recruitment");
+            Play.Do("click MilitaryQuickQueue/CloseBtn");
+            Play.Until(() => Play.Text(military + "/Desc") == "<color=#ffb56c>1/3</color>", "the quick queue does not count the recruitment");
+            Wait(() => BarracksModel.Inst.Data.IdleSoldierCount == 5, "the recruitment did not end");
+        }
+
+        /// <summary>
+        /// The quick queue's 部队 opens FormationQuickQueue with the team that has a hero (put in with no soldiers, then soldiers
+        /// bought): its one-click supplement gives him the idle soldiers, as its slot and the team's count show
+        /// </summary>
+        [Fact]
+        public void TeamSupplementedFromTheFormationQuickQueueTakesTheIdleSoldiers()
+        {
+            const string Window = "FormationQuickQueue/";
+            const string Slot = Window + "FormationQuickQueueRightPanel/FormationQuickQueueFormation/0/";
+            NewRole();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
+            Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
+            Play.Do("click FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet", "wait 10", "click FormationView/closeBtn");
+            BuyTenSoldiers();
+            Play.Do("click TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/1");
+            Play.Until(Window + "FormationQuickQueueBtnS/OneKeySupplementBtn");
+            Assert.Equal("0", Play.Text(Slot + "Slider/Text"));
+            Assert.Equal(Lang.get("HeroView_MaxSoldierCountHasSpace", 0), Play.Text(Window + "FormationQuickQueueRightPanel/Info/SoldierCount"));
+            Play.Do("click " + Window + "FormationQuickQueueBtnS/OneKeySupplementBtn");
+            Play.Until(() => Shown(Slot + "Slider/Text") == "10", "the hero got no soldiers");
+            Assert.Equal(Lang.get("HeroView_MaxSoldierCountHasSpace", 10), Play.Text(Window + "FormationQuickQueueRightPanel/Info/SoldierCount"));
+            Assert.Equal(0, BarracksModel.Inst.Data.IdleSoldierCount);
         }
 
         /// <summary>
@@ -326,6 +388,64 @@ namespace Game.Tests
             Assert.Equal(Lang.get("hp") + " <color=#7fb05e>100</color>", Play.Text("SoldierInfoWindow/Army/Grid/OldArmy/Txt_Hp"));
         }
 
+        /// <summary>
+        /// The city wall (its ring's function): CityDefenceView lists the defences of CityDefenceConfig; the first one built (a research
+        /// of the wall) shows its first level once its queue ends
+        /// </summary>
+        [Fact]
+        public void DefenceBuiltAtTheCityWallGainsItsFirstLevel()
+        {
+            const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
+            NewRole();
+            Tap(10008);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Instrument + "Free/Btn_Upgrade");
+            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
+            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
+            Play.Until(Instrument + "Upgrading");
+            Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
+        }
+
+        /// <summary>
+        /// Worship at the altar (a tap on it opens WorshipWindow): the first worship of the day is free and gives the lord level's base
+        /// forage (WorshipConfig), shown on the main page; the next costs gold (ResourceCost)
+        /// </summary>
+        [Fact]
+        public void WorshipAtTheAltarGivesForageThenCostsGold()
+        {
+            NewRole();
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10011");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Free");
+            Assert.Equal(Lang.get("Common_TodayRemainTime") + "5/5", Play.Text("WorshipWindow/Info/Times"));
+            Play.Do("click WorshipWindow/Info/Btn_Worship");
+            Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
+            Assert.Equal("10", Play.Text("WorshipWindow/Info/Btn_Worship/Cost"));
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
+        }
+
+        /// <summary>
+        /// The mintage (its ring's function): coins minted from forage take forage at the level's ratio (1:1) and, once the queue ends,
+        /// are handed over as 铜钱
+        /// </summary>
+        [Fact]
+        public void CoinsMintedFromForageAreHandedOver()
+        {
+            NewRole();
+            Tap(10017);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until("MintageView/Info/Use/Btn_Mintage");
+            Play.Do("input MintageView/Info/Use/Slider 300");
+            Assert.Equal("300", Play.Text("MintageView/Info/Use/Res/Text"));
+            Play.Do("click MintageView/Info/Use/Btn_Mintage");
+            Play.Until("MintageView/Info/State/Btn_Cancel");
+            string forage = "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) - 300) + "</color>";
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == forage, "the forage was not taken");
+            Wait(() => GameObject.Find("MintageView/Info/Get/Btn_Get") != null, "the coins were not minted");
+            Play.Do("click MintageView/Info/Get/Btn_Get");
+            Assert.Equal("300", Play.Text("GetAwardWindow/Window#/Sv/grid/90005/bottonRightTextBG/Text"));
+        }
+
         [Fact]
         public void UpgradeRefusedWithTheCodesMessageWithoutResourcesOrAFreeQueue()
         {
@@ -384,13 +504,8 @@ namespace Game.Tests
             const string Hero = Allocate + "Panel/grid/AllocateSoldierItem/soldierCount";
             string name = "soldiers" + DateTime.Now.Ticks % 1000000;
             Play.NewRole(name, name);
-            ClickIdleBubble(10002);
-            Play.Until("BarracksWindow/Window#/Before/leftBtn");
-            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
-            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
-            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
-            Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == 10, "no soldiers recruited");
-            Play.Do("click BarracksWindow/Window#/closeBtn", "click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
+            BuyTenSoldiers();
+            Play.Do("click TS_MainButtomView/DownMoveNode/Mask/node/formatBtn");
             Play.Until("FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Play.Do("click FormationView/Panel/ShowFormationPanel/root/0/item(Clone)/0");
             Play.Until("FormationSelectRoleView/ListPanelForHero/ScrollList/Content/0/BtnGet");
