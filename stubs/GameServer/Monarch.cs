@@ -12,6 +12,17 @@ public class Court
     public readonly Dictionary<int, Account> Offices = new Dictionary<int, Account>();
     public readonly Dictionary<int, long> Removed = new Dictionary<int, long>();
     public readonly Dictionary<int, int[]> Policies = new Dictionary<int, int[]>();
+    /// <summary>
+    /// 帝都（QunXiong 的朝廷）的诏令：ImperialEdictConfig id -> 受诏的军团、开始时间（准备 readyTime 后生效）、撤回时间（其后冷却 cd，0 未撤回）
+    /// </summary>
+    public readonly Dictionary<int, Edict> Edicts = new Dictionary<int, Edict>();
+}
+
+public class Edict
+{
+    public Guild Guild;
+    public long Start;
+    public long Cancelled;
 }
 
 public partial class GameWorld
@@ -102,13 +113,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The ChamberlainConfig id of the lord of a country
+    /// The ChamberlainConfig id of the lord of a country; the emperor's (PlayerCountry.QunXiong, the court of the imperial capital) is the row of
+    /// country 0, as MonarchModel.GetKingChamberConfig reads it
     /// </summary>
     static int LordOffice(int country)
     {
         foreach (Dictionary<string, string> row in Tables.Rows("Game/Monarch/ChamberlainConfig"))
         {
-            if (row["type"] == LordType && row["country"] == country.ToString())
+            if (row["type"] == LordType && row["country"] == (country == (int)PlayerCountry.QunXiong ? 0 : country).ToString())
             {
                 return int.Parse(row["id"]);
             }
@@ -117,27 +129,49 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// get_data 的 monarch：[[国家, 君主 uid, [生效的国策]], ...]
+    /// get_data 的 monarch：[[国家, 君主 uid, [生效的国策]], ...]，帝都（QunXiong）另有 [[受诏军团 uid, 生效的诏令], ...]
     /// </summary>
     [UserSection("monarch", "/game/role/get_extra_user")]
     ErlType MonarchData(Account a)
     {
         List<ErlType> items = new List<ErlType>();
-        for (int country = 1; country <= 3; country++)
+        for (int country = 1; country <= (int)PlayerCountry.QunXiong; country++)
         {
             Court c = CourtOf(country);
-            List<ErlType> policies = new List<ErlType>();
+            List<ErlType> policies = new List<ErlType>(), edicts = new List<ErlType>();
             foreach (int sid in c.Policies.Keys)
             {
                 policies.Add(new ErlInt(sid));
             }
-            items.Add(Array(new ErlInt(country), Str(c.Lord == null ? "0" : c.Lord.Uid.ToString()), new ErlArray(policies.ToArray())));
+            foreach (KeyValuePair<int, Edict> e in c.Edicts)
+            {
+                if (EdictState(e.Key, e.Value)[0] == (int)MonarchQueueState.Valid)
+                {
+                    edicts.Add(Array(Str(e.Value.Guild.Uid), new ErlInt(e.Key)));
+                }
+            }
+            items.Add(Array(new ErlInt(country), Str(c.Lord == null ? "0" : c.Lord.Uid.ToString()), new ErlArray(policies.ToArray()), new ErlArray(edicts.ToArray())));
         }
         return new ErlArray(items.ToArray());
     }
 
     /// <summary>
-    /// [现在, [[uid, 名, 联盟名, 等级, 官职]], [[被罢免的官职, 罢免时间]], [[国策, 状态, 时间]]]
+    /// An edict's state now and since when: prepared for readyTime from its start, then valid; once cancelled, cooling down for cd, then free
+    /// </summary>
+    static int[] EdictState(int sid, Edict e)
+    {
+        Dictionary<string, string> row = Tables.Row("Game/Monarch/ImperialEdictConfig", sid.ToString());
+        long ready = e.Start + int.Parse(row["readyTime"]);
+        if (e.Cancelled != 0)
+        {
+            return new[] { (int)(Now() < e.Cancelled + int.Parse(row["cd"]) ? MonarchQueueState.ColdDown : MonarchQueueState.Free), (int)e.Cancelled };
+        }
+        return Now() < ready ? new[] { (int)MonarchQueueState.Prepare, (int)e.Start } : new[] { (int)MonarchQueueState.Valid, (int)ready };
+    }
+
+    /// <summary>
+    /// [现在, [[uid, 名, 联盟名, 等级, 官职]], [[被罢免的官职, 罢免时间]], [[国策, 状态, 时间]], [[诏令, 状态, 状态开始时间, 军团 uid, 军团名, 国家]]]
+    /// （诏令只在帝都的朝廷，ImperialEdictModel.PraseData）
     /// </summary>
     [Request("/game/monarch_port/get_monarch")]
     ErlType MonarchInfo(Session s, ErlKVMessage req)
@@ -153,7 +187,17 @@ public partial class GameWorld
         {
             removed.Add(Array(new ErlInt(r.Key), new ErlInt((int)r.Value)));
         }
-        return Array(new ErlInt((int)Now()), new ErlArray(offices.ToArray()), new ErlArray(removed.ToArray()), Policies(c));
+        List<ErlType> edicts = new List<ErlType>();
+        foreach (KeyValuePair<int, Edict> e in c.Edicts)
+        {
+            int[] state = EdictState(e.Key, e.Value);
+            if (state[0] != (int)MonarchQueueState.Free)
+            {
+                edicts.Add(Array(new ErlInt(e.Key), new ErlInt(state[0]), new ErlInt(state[1]), Str(e.Value.Guild.Uid), Str(e.Value.Guild.Name),
+                    new ErlInt(e.Value.Guild.President.Country)));
+            }
+        }
+        return Array(new ErlInt((int)Now()), new ErlArray(offices.ToArray()), new ErlArray(removed.ToArray()), Policies(c), new ErlArray(edicts.ToArray()));
     }
 
     static ErlArray Policies(Court c)
@@ -219,12 +263,12 @@ public partial class GameWorld
         c.Offices[office] = lord;
         foreach (Account other in accounts.Values)
         {
-            if (other.Country == country)
+            if (other.Country == country || country == (int)PlayerCountry.QunXiong)
             {
                 PushTo(other, "monarch_king", Array(new ErlInt(country), Str(lord.Uid)));
             }
         }
-        Broadcast("Marquee_KingNamed", lord.Name, Tables.Row("Game/Monarch/MonarchConfig", country.ToString())["name"]);
+        Broadcast("Marquee_KingNamed", lord.Name, Tables.Rows("Game/Monarch/MonarchConfig").Find(row => row["country"] == country.ToString())["name"]);
         return Array();
     }
 
@@ -295,11 +339,72 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 颁布国策：君主才可，进入准备；本国的人收到 monarch_country_police [状态, 国策, 国家]
+    /// 找可受诏的军团（MonarchSelectSociatyView）：名字含所搜文字的军团 [[uid, 名, 国家]]
+    /// </summary>
+    [Request("/game/monarch_port/search_set_police")]
+    ErlType MonarchSearchGuild(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        string name = Text(req, "name");
+        return Each(guilds.FindAll(g => g.Name.Contains(name)), g => Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President.Country)));
+    }
+
+    /// <summary>
+    /// 帝王的诏令（v 为受诏军团 uid）：帝王才可；颁布 (set_police) 进入准备，撤回 (cancel_police) 进入冷却；人人收到 monarch_corps_police [军团 uid, 诏令, 状态]
+    /// </summary>
+    ErlType MonarchEdict(Session s, ErlKVMessage req, bool cancel)
+    {
+        Account a = Member(s);
+        Court c = CourtOf((int)PlayerCountry.QunXiong);
+        int pid = Int(req, "pid");
+        Edict e;
+        if (c.Lord != a)
+        {
+            throw new RefusedException("monarch_not_lord");
+        }
+        if (Tables.Row("Game/Monarch/ImperialEdictConfig", pid.ToString()) == null)
+        {
+            throw new RefusedException("input_error");
+        }
+        if (cancel)
+        {
+            if (!c.Edicts.TryGetValue(pid, out e) || e.Cancelled != 0)
+            {
+                throw new RefusedException("input_error");
+            }
+            e.Cancelled = Now();
+        }
+        else
+        {
+            if (c.Edicts.TryGetValue(pid, out e) && EdictState(pid, e)[0] != (int)MonarchQueueState.Free)
+            {
+                throw new RefusedException("monarch_edict_used");
+            }
+            c.Edicts[pid] = e = new Edict { Guild = FindGuild(Text(req, "v")), Start = Now() };
+        }
+        foreach (Account other in accounts.Values)
+        {
+            PushTo(other, "monarch_corps_police", Array(Str(e.Guild.Uid), new ErlInt(pid), new ErlInt(EdictState(pid, e)[0])));
+        }
+        return Array();
+    }
+
+    [Request("/game/monarch_port/cancel_police")]
+    ErlType MonarchCancelEdict(Session s, ErlKVMessage req)
+    {
+        return MonarchEdict(s, req, true);
+    }
+
+    /// <summary>
+    /// 颁布国策：君主才可，进入准备；本国的人收到 monarch_country_police [状态, 国策, 国家]；受诏军团 v 不为 0 时是帝王的诏令
     /// </summary>
     [Request("/game/monarch_port/set_police")]
     ErlType MonarchSetPolicy(Session s, ErlKVMessage req)
     {
+        if (Text(req, "v") != "0")
+        {
+            return MonarchEdict(s, req, false);
+        }
         Account a = Member(s);
         Court c = CourtOf(a.Country);
         int pid = Int(req, "pid");

@@ -159,6 +159,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheEmperorGivesAGuildAnEdict()
+        {
+            // the guild takes the imperial capital 长安 (sid 5, the 5x5 town at 14,6); its tile's menu offers the emperor's map (HanDi)
+            Screen.CapitalTaken("edict_head", "EdictHead", "Ravens", "edict_member", "EdictMarcher", 6 * 1000 + 14, 5);
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Screen.Wait(() => MapModel.Inst.GetMapViewCotroller()?.mapView?.isInit == true, 10, "the map is not drawn");
+            WorldMapTests.TapTile(14, 6, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.HanDi);
+
+            // no emperor yet: the head of the guild holding it acclaims himself
+            Transform map = Screen.Until("MonarchMapView", "MonarchMapView");
+            Screen.Click(map.Find("Part_M/ComfireBtn"));
+            Screen.Click(Screen.Until("MonarchSelectRoleView/ScrollList/Grid", "Grid").GetChild(0).Find("root/Btn"));
+            Screen.Wait(() => map.Find("Part_M/Name").GetComponent<Text>().text == "EdictHead");
+
+            // the emperor's edict 赏赐 goes to a guild found by its name: it is prepared, then withdrawn (cooling down)
+            Transform reward = Screen.Until("MonarchMapView/Part_L/Grid", "Grid").GetChild(0);
+            Screen.Click(reward.Find("ComfireBtn"));
+            Screen.Input(Screen.Until("MonarchSelectSociatyView/search/InputField", "InputField"), "Rave");
+            Screen.Click(Screen.Until("MonarchSelectSociatyView/search/Btn", "Btn"));
+            Assert.Equal(new[] { "Ravens" }, Screen.Texts("MonarchSelectSociatyView/SociatyMember/Grid", "root/Txt_1"));
+            Screen.Click(Screen.Until("MonarchSelectSociatyView/SociatyMember/Grid", "Grid").GetChild(0).Find("root/Btn"));
+            Screen.Wait(() => reward.Find("State1/NameBG/Value").GetComponent<Text>().text == "Ravens" && reward.Find("State1/TimerTip").GetComponent<Text>().text.StartsWith("准备中"));
+            Screen.Click(reward.Find("State1/CancelBtn"));
+            Screen.Wait(() => reward.Find("ColdDownTip").GetComponent<Text>().text.StartsWith("冷却中"));
+        }
+
+        [Fact]
         public void TheCrossServerWarInfoListsTheGuildsOfTheGroup()
         {
             // the war in its first round, as the setting crossWar opens it
@@ -219,17 +247,18 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role of Wei heads a new guild; a member, from a client of its own, marches on Wei's capital 洛阳 (6,2) and takes it for the guild
+        /// A new role of Wei heads a new guild; a member, from a client of its own, marches on Wei's capital 洛阳 (6,2; or the town of the sid
+        /// whose tile is at the point given) and takes it for the guild
         /// </summary>
-        public static OtherPlayer CapitalTaken(string user, string name, string guild, string memberUser, string memberName)
+        public static OtherPlayer CapitalTaken(string user, string name, string guild, string memberUser, string memberName, int point = 2 * 1000 + 6, long town = 4)
         {
             Login(user, name);
             GuildCreated(guild);
             OtherPlayer member = new OtherPlayer(memberUser, memberName, 1);
             member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
             AgreeToTheApplication(memberName);
-            member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
-            Wait(() => MonarchModel.Instance.CheckEnableAssignMonarch(), 20, "the capital is not taken");
+            member.Send("/game/fight/marching_town", "gid", 1, "point", point);
+            Wait(() => MapTownModel.Inst.TownDataS[town].SociatyUid == SociatySystemModel.Inst.GetMySociatyUid(), 20, "the town is not taken");
             return member;
         }
 
