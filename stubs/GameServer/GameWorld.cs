@@ -69,13 +69,17 @@ public partial class GameWorld
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
     readonly Dictionary<string, Handler> handlers;
     readonly Dictionary<UserSectionAttribute, MethodInfo> sections = new Dictionary<UserSectionAttribute, MethodInfo>();
-    readonly long startTime = Now();
+    /// <summary>
+    /// The server's start, by the machine's clock (the setting clock moves the server's clock ahead of it)
+    /// </summary>
+    readonly long startTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     long lastUid;
     int lastCastlePoint;
 
     public GameWorld(Dictionary<string, string> settings)
     {
         this.settings = settings;
+        clockSettings = settings;
         handlers = new Dictionary<string, Handler>
         {
             { "echo", (s, req) => new ErlString(Now().ToString()) },
@@ -87,7 +91,6 @@ public partial class GameWorld
             { "/game/role/get_user", UserInfo },
             { "/game/role/get_extra_user", UserInfo },
             { "/game/role/get_data", UserInfo },
-            { "/game/town_port/get_cycle_town_info", (s, req) => Array() },
             { "/game/cross_battle_port/get_battle_rank_shop_info", (s, req) => Array(new ErlInt(0), new ErlInt(0)) },
         };
         foreach (MethodInfo method in typeof(GameWorld).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -280,8 +283,14 @@ public partial class GameWorld
         return new ErlArray(items);
     }
 
+    /// <summary>
+    /// The settings that hold clock: seconds that the server's clock runs ahead of the machine's (empty: none), read at each call
+    /// </summary>
+    static Dictionary<string, string> clockSettings;
+
     static long Now()
     {
-        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        string ahead;
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (clockSettings != null && clockSettings.TryGetValue("clock", out ahead) && ahead != "" ? long.Parse(ahead) : 0);
     }
 }

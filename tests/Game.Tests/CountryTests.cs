@@ -187,6 +187,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheImperialCapitalsShopExchangesWhileItsFightIsOpen()
+        {
+            // the fight closes the emperor's term (a week from the server's start): not open now, the shop's button hides
+            Screen.Login("capital_early", "Early");
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Screen.Until("MapTopUIPanel/activeBtns", "activeBtns");
+            Assert.False(Screen.Shown("Btn_ImperialCapitalShop"));
+
+            // the server's clock 6 days 21 hours on: the fight is open, the shop exchanges a good for 元宝
+            Play.Settings["clock"] = "594000";
+            try
+            {
+                Screen.Login("capital_shopper", "Shopper");
+                Screen.ClickOnMap("activeBtns/Btn_ImperialCapitalShop");
+                Transform exchange = Screen.Until("ImperialCapitalShopWindow/Exchange/ImperialCapitalShop_Exchange", "ImperialCapitalShop_Exchange");
+                int rmb = WorldMapTests.Have(ResType.Res_Rmb);
+                Screen.Click(exchange.Find("1"));
+                Screen.Click(exchange.Find("Once/Btn_Use"));
+                Screen.Click(Screen.Until("PopIconWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+                Assert.Equal("喇叭", Screen.Until("GetAwardWindow/Window#/Sv/grid/5002/nameBG/Text", "Text").GetComponent<Text>().text);
+                Assert.Equal(rmb - 10, WorldMapTests.Have(ResType.Res_Rmb));
+                Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5002));
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+        }
+
+        [Fact]
         public void TheCrossServerWarInfoListsTheGuildsOfTheGroup()
         {
             // the war in its first round, as the setting crossWar opens it
