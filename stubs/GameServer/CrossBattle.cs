@@ -171,14 +171,11 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 本服排行（type 偶数为个人 [名次, 名, 军团名, 战场, 值]，奇数为军团 [名次, 军团名, 团长名, 战场, 值]；
-    /// 8/9 积分, 10/11 攻城, 12/13 功勋，组内排行为其百倍加一），名次 start_rank..end_rank
+    /// A ranking's rows, the highest value first: type (or its group form, a hundred times it plus one) even for roles [name, guild name, uid],
+    /// odd for guilds [guild name, head's name, uid]; 8/9 score, 10/11 towns attacked, 12/13 feats; only: the roles of that guild
     /// </summary>
-    [Request("/game/cross_battle_port/get_battle_progress")]
-    ErlType CrossBattleRank(Session s, ErlKVMessage req)
+    List<KeyValuePair<string[], int>> CrossRows(int type, Guild only = null)
     {
-        Member(s);
-        int type = Int(req, "type");
         int kind = type > 100 ? (type - 1) / 100 : type;
         Func<Account, int> value = kind <= 9 ? a => a.CrossScore : kind <= 11 ? a => a.CrossAttackCity : (Func<Account, int>)(a => a.Feats);
         List<KeyValuePair<string[], int>> rows = new List<KeyValuePair<string[], int>>();
@@ -186,9 +183,9 @@ public partial class GameWorld
         {
             foreach (Account a in accounts.Values)
             {
-                if (a.HasRole)
+                if (a.HasRole && (only == null || a.Guild == only))
                 {
-                    rows.Add(new KeyValuePair<string[], int>(new[] { a.Name, a.Guild == null ? "" : a.Guild.Name }, value(a)));
+                    rows.Add(new KeyValuePair<string[], int>(new[] { a.Name, a.Guild == null ? "" : a.Guild.Name, a.Uid.ToString() }, value(a)));
                 }
             }
         }
@@ -198,10 +195,22 @@ public partial class GameWorld
             {
                 int sum = 0;
                 g.Members.ForEach(m => sum += value(m));
-                rows.Add(new KeyValuePair<string[], int>(new[] { g.Name, g.President.Name }, sum));
+                rows.Add(new KeyValuePair<string[], int>(new[] { g.Name, g.President.Name, g.Uid }, sum));
             }
         }
         rows.Sort((x, y) => y.Value.CompareTo(x.Value));
+        return rows;
+    }
+
+    /// <summary>
+    /// 本服排行（type 偶数为个人 [名次, 名, 军团名, 战场, 值]，奇数为军团 [名次, 军团名, 团长名, 战场, 值]；
+    /// 8/9 积分, 10/11 攻城, 12/13 功勋，组内排行为其百倍加一），名次 start_rank..end_rank
+    /// </summary>
+    [Request("/game/cross_battle_port/get_battle_progress")]
+    ErlType CrossBattleRank(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        List<KeyValuePair<string[], int>> rows = CrossRows(Int(req, "type"));
         List<ErlType> items = new List<ErlType>();
         for (int rank = Math.Max(1, Int(req, "start_rank")); rank <= Math.Min(rows.Count, Int(req, "end_rank")); rank++)
         {
@@ -209,6 +218,63 @@ public partial class GameWorld
             items.Add(Array(new ErlInt(rank), Str(row.Key[0]), Str(row.Key[1]), Str(ServerName), new ErlInt(row.Value)));
         }
         return new ErlArray(items.ToArray());
+    }
+
+    /// <summary>
+    /// 赛区排行（CrossBattleSeasonData）：[自己或本军团的名次 (0 不在榜上), [[名次, 名, 值, 服务器名, uid]]]，名次 start_rank..end_rank；
+    /// select_type 1 只列本军团成员
+    /// </summary>
+    [Request("/game/cross_battle_area_port/get_cross_battle_rank")]
+    ErlType CrossAreaRank(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        List<KeyValuePair<string[], int>> rows = CrossRows(Int(req, "type"), Int(req, "select_type") == 1 ? a.Guild : null);
+        string mine = Int(req, "type") % 2 == 0 ? a.Uid.ToString() : a.Guild == null ? "" : a.Guild.Uid;
+        List<ErlType> items = new List<ErlType>();
+        for (int rank = Math.Max(1, Int(req, "start_rank")); rank <= Math.Min(rows.Count, Int(req, "end_rank")); rank++)
+        {
+            KeyValuePair<string[], int> row = rows[rank - 1];
+            items.Add(Array(new ErlInt(rank), Str(row.Key[0]), new ErlInt(row.Value), Str(ServerName), Str(row.Key[2])));
+        }
+        return Array(new ErlInt(rows.FindIndex(r => r.Key[2] == mine) + 1), new ErlArray(items.ToArray()));
+    }
+
+    /// <summary>
+    /// 本军团在跨服地图上占领的（type 0 城池、1 资源点即粮仓）：[城池 sid]
+    /// </summary>
+    [Request("/game/cross_battle_area_port/get_cross_battle_progress")]
+    ErlType CrossProgress(Session s, ErlKVMessage req)
+    {
+        Guild mine = MyGuild(s);
+        bool granaries = Int(req, "type") == (int)Engine.CrossBattleSeasonOccupyType.Resource;
+        List<ErlType> sids = new List<ErlType>();
+        foreach (KeyValuePair<long, Guild> t in townHolders)
+        {
+            Dictionary<string, string> town = Tables.Row("Game/Map/MapAreaTownConfig", t.Key.ToString());
+            if (t.Value == mine && town["mapType"] == ((int)MapType.CrossServer).ToString() && TileMapData.IsGranary(int.Parse(town["mapShowType"])) == granaries)
+            {
+                sids.Add(Str(t.Key));
+            }
+        }
+        return new ErlArray(sids.ToArray());
+    }
+
+    /// <summary>
+    /// 某人（type 2）或某军团（type 1）本赛季各轮的积分：[[积分]]，到本轮为止；积分只记总数，算在本轮
+    /// </summary>
+    [Request("/game/cross_battle_area_port/get_single_info")]
+    ErlType CrossRoundScores(Session s, ErlKVMessage req)
+    {
+        Member(s);
+        string uid = Text(req, "uid");
+        List<KeyValuePair<string[], int>> rows = CrossRows(Int(req, "type") == 1 ? 9 : 8);
+        int score = rows.Exists(r => r.Key[2] == uid) ? rows.Find(r => r.Key[2] == uid).Value : 0;
+        List<ErlType> rounds = new List<ErlType>();
+        for (int round = 1; round <= Math.Min(CrossRound, CrossRounds); round++)
+        {
+            rounds.Add(Array(new ErlInt(round == CrossRound ? score : 0)));
+        }
+        return new ErlArray(rounds.ToArray());
     }
 
     /// <summary>
