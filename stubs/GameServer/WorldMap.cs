@@ -272,6 +272,16 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// The territories the role holds (MapResCheckModel.Init): [time of the last yield, [[point, MapResourseConfig id]]]; the stand-in's roles
+    /// gather resource points but hold none
+    /// </summary>
+    [UserSection("res")]
+    static ErlType Territories(Account a)
+    {
+        return Array(new ErlInt((int)Now()), Array());
+    }
+
+    /// <summary>
     /// The role's marching orders and prosperity as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change],
     /// ["flourish", points, time of the last recovery]]; a role has its VIP level's TokenLimit, less one a march
     /// </summary>

@@ -24,7 +24,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSeasonPagesRankTheGroup()
+        public void TheSeasonAndBuildingPagesShowTheGroup()
         {
             InTheWar("season_ranked", "Ranked", "Hawks");
 
@@ -42,6 +42,14 @@ namespace Game.Tests
             Screen.Click(Screen.Until("CrossBattleSeasonGroupRankWindow/Window#/Panel/closeBtn", "closeBtn"));
             Screen.Click(season.Find("RightBtns/Btn_Award"));
             Assert.Equal(new[] { "第1名", "第2-3名" }, Screen.Texts("SingleRound/UnionRank/RankScroll/Grid", "Txt_Rank"));
+            Screen.Click(Screen.Until("CrossBattleSeasonAwardWindow/Window#/Panel/closeBtn", "closeBtn"));
+            Screen.Click(season.Find("closeBtn"));
+
+            // the war's buildings: the guild's tab asks the guild's (none built yet)
+            Screen.Click(Screen.Until("RightView/BuildButton", "BuildButton"));
+            Screen.ClickTag("CrossServeraWarBuildingView/PageTag", 1);
+            Text none = Screen.Until("CrossServeraWarBuildingView/NoBuild/NoBuilddes", "NoBuilddes").GetComponent<Text>();
+            Screen.Wait(() => none.text == Lang.get("CrossServeraWarBuildingViewdes2"));
         }
     }
 }
