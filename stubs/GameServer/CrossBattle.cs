@@ -9,6 +9,10 @@ public partial class Account
     /// </summary>
     public int CrossScore;
     public int CrossAttackCity;
+    /// <summary>
+    /// 搬往跨服战、还没取进战场的道具：道具 id -> 数量（替身只有一个背包，战场与本服同用）
+    /// </summary>
+    public readonly Dictionary<long, int> CrossGoods = new Dictionary<long, int>();
 }
 
 public partial class GameWorld
@@ -291,5 +295,71 @@ public partial class GameWorld
             return sum;
         };
         return Array(new ErlInt(score(mine)), new ErlInt(guilds.FindAll(g => score(g) > score(mine)).Count + 1));
+    }
+
+    /// <summary>
+    /// 搬运的 str：道具 id,数量
+    /// </summary>
+    static long[] TransferGoods(ErlKVMessage req)
+    {
+        string[] parts = Text(req, "str").Split(',');
+        long sid, count;
+        if (parts.Length != 2 || !long.TryParse(parts[0], out sid) || !long.TryParse(parts[1], out count) || count <= 0)
+        {
+            throw new RefusedException("input_error");
+        }
+        return new[] { sid, count };
+    }
+
+    /// <summary>
+    /// 本服把道具搬往跨服战（战事进行中、有军团才可）：道具离开背包，等着在战场里取
+    /// </summary>
+    [Request("/game/cross_battle_port/transfer_res")]
+    ErlType CrossTransferOut(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        long[] goods = TransferGoods(req);
+        if (CrossState != CrossBattleState.Opened || a.Guild == null)
+        {
+            throw new RefusedException("cross_battle_not_open");
+        }
+        TakeGoods(a, goods[0], (int)goods[1]);
+        int have;
+        a.CrossGoods.TryGetValue(goods[0], out have);
+        a.CrossGoods[goods[0]] = have + (int)goods[1];
+        return Array();
+    }
+
+    /// <summary>
+    /// 战场里可取的搬来的东西：[元宝 (不搬), [[道具 id, 数量]]]
+    /// </summary>
+    [Request("/game/cross_battle_area_port/get_transter_info")]
+    ErlType CrossTransferInfo(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        List<ErlType> goods = new List<ErlType>();
+        foreach (KeyValuePair<long, int> g in a.CrossGoods)
+        {
+            goods.Add(Array(Str(g.Key), new ErlInt(g.Value)));
+        }
+        return Array(new ErlInt(0), new ErlArray(goods.ToArray()));
+    }
+
+    /// <summary>
+    /// 在战场里取进搬来的道具：从等着的里扣，进背包
+    /// </summary>
+    [Request("/game/cross_battle_area_port/transfer_res")]
+    ErlType CrossTransferIn(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        long[] goods = TransferGoods(req);
+        int have;
+        if (!a.CrossGoods.TryGetValue(goods[0], out have) || have < goods[1])
+        {
+            throw new RefusedException("prop_not_enough");
+        }
+        a.CrossGoods[goods[0]] = have - (int)goods[1];
+        Award(a, goods[0], (int)goods[1]);
+        return Array();
     }
 }

@@ -234,12 +234,7 @@ namespace Game.Tests
         [Fact]
         public void TheCrossServerWarIsEnteredAndItsRankingRead()
         {
-            // the war in its first round, as the setting crossWar opens it
-            Play.Settings["crossWar"] = "3*24*12";
-            Screen.Login("cross_ranked", "Ranked");
-            Screen.GuildCreated("Foxes");
-            // who may join is settled with the season's state, which the login brings
-            Screen.LoginAgain("cross_ranked");
+            Screen.ReadyForTheWar("cross_ranked", "Ranked", "Foxes");
 
             Screen.ClickOnMap("activeBtns/Btn_CrossBattleRank");
             Screen.Until("CrossBattleRankWindow/Window#/Panel/PersonalRank", "PersonalRank");
@@ -248,7 +243,7 @@ namespace Game.Tests
             // with a guild the role joins: the connection moves to the war's server, and the map shows there
             Screen.Click(Screen.Until("CrossBattleRankWindow/Window#/closeBtn", "closeBtn"));
             Screen.Click(Screen.Until("MapTopUIPanel/activeBtns/Btn_CrossBattle", "Btn_CrossBattle"));
-            Screen.Wait(() => CrossBattleModel.Inst.IsInServer && GameObject.Find("MapViewPage/MapTopUIPanel/activeBtns/Btn_ExitCrossBattle") != null, 20, "not in the cross-server war");
+            Screen.Entered();
         }
     }
 
@@ -347,6 +342,34 @@ namespace Game.Tests
         {
             CreateGuild(name);
             return Until("SociatyInfoWindow/Panel0", "Panel0");
+        }
+
+        /// <summary>
+        /// The war in its first round, as the setting crossWar opens it: a new role of Wei heads a new guild and logs in again (who may join is
+        /// settled with the season's state, which the login brings)
+        /// </summary>
+        public static void ReadyForTheWar(string user, string name, string guild)
+        {
+            Play.Settings["crossWar"] = "3*24*12";
+            Login(user, name);
+            GuildCreated(guild);
+            LoginAgain(user);
+        }
+
+        /// <summary>
+        /// Once the war's button is clicked: the connection moves to the war's server, and the map shows there
+        /// </summary>
+        public static void Entered()
+        {
+            Wait(() => CrossBattleModel.Inst.IsInServer && GameObject.Find("MapViewPage/MapTopUIPanel/activeBtns/Btn_ExitCrossBattle") != null, 20, "not in the cross-server war");
+        }
+
+        /// <summary>
+        /// The bottom bar's bag button
+        /// </summary>
+        public static void OpenBag()
+        {
+            Click(Until("DownMoveNode/Mask/node/bagBtn", "bagBtn"));
         }
 
         /// <summary>

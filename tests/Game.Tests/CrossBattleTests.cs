@@ -10,35 +10,64 @@ namespace Game.Tests
     public class CrossBattleTests
     {
         /// <summary>
-        /// The war in its first round (the setting crossWar): a new role of Wei heads a new guild, logs in again (who may join comes with the
-        /// login) and enters the war from the map's button; the war's map shows
+        /// Ready for the war (Screen.ReadyForTheWar), the role enters it from the map's button
         /// </summary>
         internal static void InTheWar(string user, string name, string guild)
         {
-            Play.Settings["crossWar"] = "3*24*12";
-            Screen.Login(user, name);
-            Screen.GuildCreated(guild);
-            Screen.LoginAgain(user);
+            Screen.ReadyForTheWar(user, name, guild);
             Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
-            Screen.Wait(() => CrossBattleModel.Inst.IsInServer && GameObject.Find("MapViewPage/MapTopUIPanel/activeBtns/Btn_ExitCrossBattle") != null, 20, "not in the cross-server war");
+            Screen.Entered();
+        }
+
+        /// <summary>
+        /// The bag's 加速5分钟 (ItemConfig 5201, movable) moved by PropRemovalWindow: its slider set to the count, BtnOK
+        /// </summary>
+        static void MoveSpeedUps(int count)
+        {
+            Transform bag = Screen.Until("BagWindow", "BagWindow");
+            Screen.Click(ShopTests.Item(Screen.Path(bag) + "/", "加速5分钟"));
+            Screen.Click(Screen.Until("BagWindow/BagItemInfoPanel/Btn", "Btn"));
+            Screen.Input(Screen.Until("PropRemovalWindow/Slider", "Slider"), count.ToString());
+            Screen.Click(Screen.Until("PropRemovalWindow/BtnOK", "BtnOK"));
+            Play.UntilFloat(Lang.get("RemovalSuccessTip"));
+        }
+
+        [Fact]
+        public void GoodsMovedTowardTheWarAreTakenInThere()
+        {
+            // at home, while the war is open, two of the five speed-ups leave the bag for the war
+            Screen.ReadyForTheWar("goods_mover", "GoodsMover", "Movers");
+            Screen.OpenBag();
+            MoveSpeedUps(2);
+            Assert.Equal(3, BagManager.Inst.GetItemDataCountBySid(5201));
+
+            // in the war, the two waiting are taken into the bag
+            Screen.Click(Screen.Until("BagWindow/closeBtn", "closeBtn"));
+            Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
+            Screen.Entered();
+            Screen.Click(Screen.Until("TS_MainButtomView/DownMoveNode/ShowBtn", "ShowBtn"));
+            Screen.OpenBag();
+            Screen.Wait(() => Screen.Shown("BagWindow"));
+            MoveSpeedUps(2);
+            Assert.Equal(5, BagManager.Inst.GetItemDataCountBySid(5201));
         }
 
         [Fact]
         public void TheSeasonAndBuildingPagesShowTheGroup()
         {
-            InTheWar("season_ranked", "Ranked", "Hawks");
+            InTheWar("season_ranked", "SeasonRanked", "Hawks");
 
             // the season: round 1 of season 1, the group's roles ranked by their score
             Screen.Click(Screen.Until("RightView/SeasonBtn", "SeasonBtn"));
             Transform season = Screen.Until("CrossBattleSeasonWindow/Window#", "Window#");
             Assert.Equal("1", season.Find("Info/Txt_Round").GetComponent<Text>().text);
-            Assert.Contains("Ranked", Screen.Texts("GroupRank/PersonalRank/ScrollList/Grid", "Txt_Name"));
+            Assert.Contains("SeasonRanked", Screen.Texts("GroupRank/PersonalRank/ScrollList/Grid", "Txt_Name"));
 
             // the group ranking gives the role's own place; the award page lists the tables' awards
             Screen.Click(season.Find("RightBtns/Btn_PersonalScore"));
             Text rank = Screen.Until("CrossBattleSeasonGroupRankWindow/Window#/Panel/Personal/Txt_Rank", "Txt_Rank").GetComponent<Text>();
             Screen.Wait(() => rank.text != "");
-            Assert.Equal((1 + System.Array.IndexOf(Screen.Texts("Personal/RankScroll/Grid", "Txt_Name").ToArray(), "Ranked")).ToString(), rank.text);
+            Assert.Equal((1 + System.Array.IndexOf(Screen.Texts("Personal/RankScroll/Grid", "Txt_Name").ToArray(), "SeasonRanked")).ToString(), rank.text);
             Screen.Click(Screen.Until("CrossBattleSeasonGroupRankWindow/Window#/Panel/closeBtn", "closeBtn"));
             Screen.Click(season.Find("RightBtns/Btn_Award"));
             Assert.Equal(new[] { "第1名", "第2-3名" }, Screen.Texts("SingleRound/UnionRank/RankScroll/Grid", "Txt_Rank"));
