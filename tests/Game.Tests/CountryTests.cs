@@ -159,6 +159,64 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheEmperorGivesAGuildAnEdict()
+        {
+            // the guild takes the imperial capital 长安 (sid 5, the 5x5 town at 14,6); its tile's menu offers the emperor's map (HanDi)
+            Screen.CapitalTaken("edict_head", "EdictHead", "Ravens", "edict_member", "EdictMarcher", 6 * 1000 + 14, 5);
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Screen.Wait(() => MapModel.Inst.GetMapViewCotroller()?.mapView?.isInit == true, 10, "the map is not drawn");
+            WorldMapTests.TapTile(14, 6, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.HanDi);
+
+            // no emperor yet: the head of the guild holding it acclaims himself
+            Transform map = Screen.Until("MonarchMapView", "MonarchMapView");
+            Screen.Click(map.Find("Part_M/ComfireBtn"));
+            Screen.Click(Screen.Until("MonarchSelectRoleView/ScrollList/Grid", "Grid").GetChild(0).Find("root/Btn"));
+            Screen.Wait(() => map.Find("Part_M/Name").GetComponent<Text>().text == "EdictHead");
+
+            // the emperor's edict 赏赐 goes to a guild found by its name: it is prepared, then withdrawn (cooling down)
+            Transform reward = Screen.Until("MonarchMapView/Part_L/Grid", "Grid").GetChild(0);
+            Screen.Click(reward.Find("ComfireBtn"));
+            Screen.Input(Screen.Until("MonarchSelectSociatyView/search/InputField", "InputField"), "Rave");
+            Screen.Click(Screen.Until("MonarchSelectSociatyView/search/Btn", "Btn"));
+            Assert.Equal(new[] { "Ravens" }, Screen.Texts("MonarchSelectSociatyView/SociatyMember/Grid", "root/Txt_1"));
+            Screen.Click(Screen.Until("MonarchSelectSociatyView/SociatyMember/Grid", "Grid").GetChild(0).Find("root/Btn"));
+            Screen.Wait(() => reward.Find("State1/NameBG/Value").GetComponent<Text>().text == "Ravens" && reward.Find("State1/TimerTip").GetComponent<Text>().text.StartsWith("准备中"));
+            Screen.Click(reward.Find("State1/CancelBtn"));
+            Screen.Wait(() => reward.Find("ColdDownTip").GetComponent<Text>().text.StartsWith("冷却中"));
+        }
+
+        [Fact]
+        public void TheImperialCapitalsShopExchangesWhileItsFightIsOpen()
+        {
+            // the fight closes the emperor's term (a week from the server's start): not open now, the shop's button hides
+            Screen.Login("capital_early", "Early");
+            Play.Do("click TS_MainPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Screen.Until("MapTopUIPanel/activeBtns", "activeBtns");
+            Assert.False(Screen.Shown("Btn_ImperialCapitalShop"));
+
+            // the server's clock 6 days 21 hours on: the fight is open, the shop exchanges a good for 元宝
+            Play.Settings["clock"] = "594000";
+            try
+            {
+                Screen.Login("capital_shopper", "Shopper");
+                Screen.ClickOnMap("activeBtns/Btn_ImperialCapitalShop");
+                Transform exchange = Screen.Until("ImperialCapitalShopWindow/Exchange/ImperialCapitalShop_Exchange", "ImperialCapitalShop_Exchange");
+                int rmb = WorldMapTests.Have(ResType.Res_Rmb);
+                Screen.Click(exchange.Find("1"));
+                Screen.Click(exchange.Find("Once/Btn_Use"));
+                Screen.Click(Screen.Until("PopIconWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+                Assert.Equal("喇叭", Screen.Until("GetAwardWindow/Window#/Sv/grid/5002/nameBG/Text", "Text").GetComponent<Text>().text);
+                Assert.Equal(rmb - 10, WorldMapTests.Have(ResType.Res_Rmb));
+                Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5002));
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+        }
+
+        [Fact]
         public void TheCrossServerWarInfoListsTheGuildsOfTheGroup()
         {
             // the war in its first round, as the setting crossWar opens it
@@ -176,12 +234,7 @@ namespace Game.Tests
         [Fact]
         public void TheCrossServerWarIsEnteredAndItsRankingRead()
         {
-            // the war in its first round, as the setting crossWar opens it
-            Play.Settings["crossWar"] = "3*24*12";
-            Screen.Login("cross_ranked", "Ranked");
-            Screen.GuildCreated("Foxes");
-            // who may join is settled with the season's state, which the login brings
-            Screen.LoginAgain("cross_ranked");
+            Screen.ReadyForTheWar("cross_ranked", "Ranked", "Foxes");
 
             Screen.ClickOnMap("activeBtns/Btn_CrossBattleRank");
             Screen.Until("CrossBattleRankWindow/Window#/Panel/PersonalRank", "PersonalRank");
@@ -190,7 +243,7 @@ namespace Game.Tests
             // with a guild the role joins: the connection moves to the war's server, and the map shows there
             Screen.Click(Screen.Until("CrossBattleRankWindow/Window#/closeBtn", "closeBtn"));
             Screen.Click(Screen.Until("MapTopUIPanel/activeBtns/Btn_CrossBattle", "Btn_CrossBattle"));
-            Screen.Wait(() => CrossBattleModel.Inst.IsInServer && GameObject.Find("MapViewPage/MapTopUIPanel/activeBtns/Btn_ExitCrossBattle") != null, 20, "not in the cross-server war");
+            Screen.Entered();
         }
     }
 
@@ -219,17 +272,18 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role of Wei heads a new guild; a member, from a client of its own, marches on Wei's capital 洛阳 (6,2) and takes it for the guild
+        /// A new role of Wei heads a new guild; a member, from a client of its own, marches on Wei's capital 洛阳 (6,2; or the town of the sid
+        /// whose tile is at the point given) and takes it for the guild
         /// </summary>
-        public static OtherPlayer CapitalTaken(string user, string name, string guild, string memberUser, string memberName)
+        public static OtherPlayer CapitalTaken(string user, string name, string guild, string memberUser, string memberName, int point = 2 * 1000 + 6, long town = 4)
         {
             Login(user, name);
             GuildCreated(guild);
             OtherPlayer member = new OtherPlayer(memberUser, memberName, 1);
             member.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
             AgreeToTheApplication(memberName);
-            member.Send("/game/fight/marching_town", "gid", 1, "point", 2 * 1000 + 6);
-            Wait(() => MonarchModel.Instance.CheckEnableAssignMonarch(), 20, "the capital is not taken");
+            member.Send("/game/fight/marching_town", "gid", 1, "point", point);
+            Wait(() => MapTownModel.Inst.TownDataS[town].SociatyUid == SociatySystemModel.Inst.GetMySociatyUid(), 20, "the town is not taken");
             return member;
         }
 
@@ -288,6 +342,34 @@ namespace Game.Tests
         {
             CreateGuild(name);
             return Until("SociatyInfoWindow/Panel0", "Panel0");
+        }
+
+        /// <summary>
+        /// The war in its first round, as the setting crossWar opens it: a new role of Wei heads a new guild and logs in again (who may join is
+        /// settled with the season's state, which the login brings)
+        /// </summary>
+        public static void ReadyForTheWar(string user, string name, string guild)
+        {
+            Play.Settings["crossWar"] = "3*24*12";
+            Login(user, name);
+            GuildCreated(guild);
+            LoginAgain(user);
+        }
+
+        /// <summary>
+        /// Once the war's button is clicked: the connection moves to the war's server, and the map shows there
+        /// </summary>
+        public static void Entered()
+        {
+            Wait(() => CrossBattleModel.Inst.IsInServer && GameObject.Find("MapViewPage/MapTopUIPanel/activeBtns/Btn_ExitCrossBattle") != null, 20, "not in the cross-server war");
+        }
+
+        /// <summary>
+        /// The bottom bar's bag button
+        /// </summary>
+        public static void OpenBag()
+        {
+            Click(Until("DownMoveNode/Mask/node/bagBtn", "bagBtn"));
         }
 
         /// <summary>
