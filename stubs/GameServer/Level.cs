@@ -31,6 +31,12 @@ public partial class Account
     public Dictionary<long, LevelRecord> Levels = new Dictionary<long, LevelRecord>();
     public Dictionary<long, List<int>> StarAwards = new Dictionary<long, List<int>>();
     public PendingFight Fight;
+    /// <summary>
+    /// 名将关卡（炼狱）：名将所选的日子，当日胜的次数，各关 [名将序号（从 1 起）, 换将次数]
+    /// </summary>
+    public DateTime FamousDay;
+    public int FamousWon;
+    public Dictionary<long, int[]> Famous = new Dictionary<long, int[]>();
 }
 
 public partial class GameWorld
@@ -38,7 +44,7 @@ public partial class GameWorld
     static readonly Random fightSeeds = new Random();
 
     /// <summary>
-    /// 关卡信息（登录后 get_data 的 duplicate 段，同 LevelModel.GetInfoFromServer）：[[关卡sid, 0, 次数, 重置次数, 星级]...], [[类型, 值]...]
+    /// 关卡信息（登录后 get_data 的 duplicate 段，同 LevelModel.GetInfoFromServer）：[[关卡sid, 0, 次数, 重置次数, 星级]...], [[类型, 值]...]（类型 2：今日胜名将的次数）
     /// </summary>
     [Request("/game/duplicate_port/get_duplicate_info")]
     ErlType DuplicateInfo(Session s, ErlKVMessage req)
@@ -54,7 +60,8 @@ public partial class GameWorld
         {
             levels.Add(Array(new ErlInt((int)level.Key), new ErlInt(0), new ErlInt(level.Value.Times), new ErlInt(level.Value.Resets), new ErlInt(level.Value.Stars)));
         }
-        return Array(new ErlArray(levels.ToArray()), Array());
+        Famous(a);
+        return Array(new ErlArray(levels.ToArray()), Array(Array(new ErlInt(2), new ErlInt(a.FamousWon))));
     }
 
     /// <summary>
@@ -78,13 +85,78 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 名将关卡：今日的名将与换将次数；这里没有名将关
+    /// 名将关卡：各炼狱关今日的名将与换将次数 [[关卡sid, 名将序号（从 1 起）, 换将次数]...]
     /// </summary>
     [Request("/game/duplicate_port/get_famous_duplicate_info")]
     ErlType FamousDuplicateInfo(Session s, ErlKVMessage req)
     {
-        Role(s);
-        return Array();
+        List<ErlType> levels = new List<ErlType>();
+        foreach (KeyValuePair<long, int[]> level in Famous(Role(s)))
+        {
+            levels.Add(Array(new ErlInt((int)level.Key), new ErlInt(level.Value[0]), new ErlInt(level.Value[1])));
+        }
+        return new ErlArray(levels.ToArray());
+    }
+
+    /// <summary>
+    /// 换将：花元宝（LevelConfig.cost 的第 换将次数 个价，用完后取最后一个，同 LevelDetailHeroView.UseMoney）给这一关另选一个名将，回新名将的序号
+    /// </summary>
+    [Request("/game/duplicate_port/famous_duplicate_change_card")]
+    ErlType FamousChangeCard(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int[] pick;
+        if (!Famous(a).TryGetValue(Int(req, "sid"), out pick))
+        {
+            throw new RefusedException("duplicate_not_exist");
+        }
+        Dictionary<string, string> level = Level(Int(req, "sid"));
+        string[] costs = level["cost"].Split('+');
+        int cost = int.Parse(costs[Math.Min(pick[1], costs.Length - 1)]), count = FamousColumn(level, "CheckPointId").Length;
+        if (a.Rmb < cost)
+        {
+            throw new RefusedException("rmb_not_enough");
+        }
+        a.Rmb -= cost;
+        lock (fightSeeds)
+        {
+            pick[0] = count < 2 ? pick[0] : (pick[0] + fightSeeds.Next(count - 1)) % count + 1;
+        }
+        pick[1]++;
+        return new ErlInt(pick[0]);
+    }
+
+    /// <summary>
+    /// 今日的名将：新的一天（或头一回）给每个炼狱关（章节 style TZ）从它的候选名将中随机选一个，胜的次数清零
+    /// </summary>
+    static Dictionary<long, int[]> Famous(Account a)
+    {
+        if (a.FamousDay != DateTime.Today)
+        {
+            a.FamousDay = DateTime.Today;
+            a.FamousWon = 0;
+            a.Famous.Clear();
+            foreach (Dictionary<string, string> level in Tables.Rows("Game/Level/LevelConfig"))
+            {
+                if (Tables.Row("Game/Level/ChapterConfig", level["chapterId"])?["style"] == "TZ")
+                {
+                    lock (fightSeeds)
+                    {
+                        a.Famous.Add(long.Parse(level["id"]), new[] { fightSeeds.Next(FamousColumn(level, "CheckPointId").Length) + 1, 0 });
+                    }
+                }
+            }
+        }
+        return a.Famous;
+    }
+
+    /// <summary>
+    /// 炼狱关在 WillChallengeConfig 的一格（CheckPointId 名将、Award 奖励）：章节那一行中第 n 列，n 为这一关在章节里的次序（同 LevelModel.GetTZDiffcultIndex）
+    /// </summary>
+    static string[] FamousColumn(Dictionary<string, string> level, string column)
+    {
+        List<Dictionary<string, string>> chapter = Tables.Rows("Game/Level/LevelConfig").FindAll(r => r["chapterId"] == level["chapterId"]);
+        return Tables.Row("Game/WillChallengeConfig", level["chapterId"])[column + (chapter.FindIndex(r => r["id"] == level["id"]) + 1)].Split('+');
     }
 
     /// <summary>
@@ -192,7 +264,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 关卡战斗：关卡开放且今日还有次数时，gid 队（角色的编队）对关卡表的敌军，生成战斗数据（同 BattleData.Init 读的形状），记下等结果
+    /// 关卡战斗：关卡开放且今日还有次数时（炼狱关：今日胜名将的次数不到 GlobalConfig 64），gid 队（角色的编队）对关卡表的敌军（炼狱关：今日的名将），生成战斗数据（同 BattleData.Init 读的形状），记下等结果
     /// </summary>
     [Request("/game/duplicate_port/fight")]
     ErlType LevelFight(Session s, ErlKVMessage req)
@@ -205,7 +277,9 @@ public partial class GameWorld
         {
             throw new RefusedException("duplicate_not_open");
         }
-        if (a.Levels.ContainsKey(sid) && a.Levels[sid].Times >= int.Parse(level["maxTimes"]))
+        int[] famous;
+        bool isFamous = Famous(a).TryGetValue(sid, out famous);
+        if (isFamous ? a.FamousWon >= int.Parse(Tables.Row("Game/GlobalConfig", "64")["value"]) : a.Levels.ContainsKey(sid) && a.Levels[sid].Times >= int.Parse(level["maxTimes"]))
         {
             throw new RefusedException("duplicate_num_limit");
         }
@@ -218,7 +292,7 @@ public partial class GameWorld
             Array(new ErlAtom("seed"), new ErlInt(seed)),
             Array(new ErlAtom("auto"), new ErlInt(0)),
             Array(new ErlAtom("fight_role"), FormationSide(a, garray)),
-            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { Side(1, level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]) })),
+            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]) })),
             Array(new ErlAtom("fight_type"), new ErlInt(0)),
             Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
         a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
@@ -226,7 +300,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 战斗结果：按客户端发来的指令重放所等的战斗，胜（0）则记次数与星级（我方阵亡武将越少星越多），编队的武将各得关卡的经验（LevelConfig.Exp）：
+    /// 战斗结果：按客户端发来的指令重放所等的战斗，胜（0）则记次数与星级（我方阵亡武将越少星越多），编队的武将各得关卡的经验（LevelConfig.Exp），炼狱关另得名将的奖励：
     /// [胜负, 校验, [阵亡数, 奖励, 首通奖励, 次数, 经验]]
     /// </summary>
     [Request("/game/match_port/result")]
@@ -276,7 +350,18 @@ public partial class GameWorld
         GainExp(a, Garray(a, fight.Gid), exp);
         record.Times++;
         record.Stars = Math.Max(record.Stars, dead == 0 ? 3 : dead == 1 ? 2 : 1);
-        return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(record.Times), new ErlInt(exp)));
+        List<ErlType> awards = new List<ErlType>();
+        int[] famous;
+        if (Famous(a).TryGetValue(fight.Sid, out famous))
+        {
+            // 胜了名将：今日的次数，他那一格的奖励（AwardConfig 类型 1 的掉落，各一个）
+            a.FamousWon++;
+            foreach (string item in Tables.Row("Game/AwardConfig", FamousColumn(Level((int)fight.Sid), "Award")[famous[0] - 1])["awards"].Split('+'))
+            {
+                awards.Add(Award(a, long.Parse(item), 1));
+            }
+        }
+        return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), new ErlArray(awards.ToArray()), Array(), new ErlInt(record.Times), new ErlInt(exp)));
     }
 
     /// <summary>

@@ -33,6 +33,15 @@ namespace Game.Tests
         /// </summary>
         internal static void LevelDetail(string account, int soldiers, long level)
         {
+            LevelPage(account, soldiers);
+            Click(Level + "fbdi/lastRoot/levelRoot/" + level + "/icon");
+        }
+
+        /// <summary>
+        /// A new role recruits soldiers at once in the barracks and opens the level page from the main page
+        /// </summary>
+        static void LevelPage(string account, int soldiers)
+        {
             Play.NewRole(account, account);
             Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
             Click("FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
@@ -42,7 +51,6 @@ namespace Game.Tests
             Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == soldiers, "no soldiers recruited");
             Click("BarracksWindow/Window#/closeBtn");
             Click("TS_MainButtomView/RightView/FbButton");
-            Click(Level + "fbdi/lastRoot/levelRoot/" + level + "/icon");
         }
 
         /// <summary>
@@ -223,6 +231,63 @@ namespace Game.Tests
             Click(Choice + "Btn_Go");
             Assert.Equal(Lang.get("Receive_error_duplicate_num_limit"), Play.Text(Pop + "Lbl_Content"));
             Assert.Null(GameObject.Find(Stage + "MainLayer/TS_BattlePage"));
+        }
+
+        [Fact]
+        public void TheDaysFamousGeneralIsChangedForRmbAndBeatenForHisDrops()
+        {
+            LevelPage("famous", 20);
+            // the black market and the treasury stand in the city: the purgatory tab shows the day's generals that the server chose
+            Click(Level + "TopLeft/purgatory");
+            Assert.Equal(Lang.get("LevelDetailHeroView_6", 5, 5), Play.Text(Level + "Top/timesbgback/times"));
+            LevelItemData level = LevelModel.Instance.GetLevelItemData(3);
+            int[] generals = LevelModel.Instance.GetWillChallengeConfig(3, 1);
+            string general = new RoleData(generals[level.indexPoint]).name;
+            string item = Level + "fbdi/lastRoot/levelRoot/3/";
+            Assert.Contains(general, Play.Text(item + "back/Text"));
+            Click(item + "icon");
+            string detail = Level + "LevelDetailHeroView/Window#/";
+            Assert.Contains(general, Play.Text(detail + "HeroName"));
+            Assert.Equal(FirstDrop(level), Play.Text(detail + "HeroAward/Awaroot/AwardContent/BagItem/nameBG/Text"));
+
+            // the change: the price of the first change (LevelConfig.cost), another general of the level
+            Click(detail + "Replacehero");
+            Assert.Equal(Lang.get("LevelDetailHeroView_5", 20), Play.Text(Pop + "Lbl_Content"));
+            Play.Do("click " + Pop + "Op/Btn_Sure");
+            Play.Until(() => level.ChangeHeroTimes == 1, "the general not changed");
+            general = new RoleData(generals[level.indexPoint]).name;
+            Assert.Contains(general, Play.Text(item + "back/Text"));
+
+            // the fight: the formation against the general; his drops (AwardConfig of his cell) come with the win
+            Click(item + "icon");
+            Click(detail + "FightBtn");
+            HeroIntoTheFormation();
+            Click(Choice + "Btn_Go");
+            string over = Stage + "MainLayer/TS_BattlePage/GameOverView/Window#/", solo = Stage + "MainLayer/TS_BattlePage/Content/BattleSoloView/Pass";
+            Play.Until(() =>
+            {
+                if (GameObject.Find(solo) != null)
+                {
+                    Play.Do("click " + solo);
+                }
+                return GameObject.Find(over + "BtnRoot/closeBtn") != null;
+            }, "no result", 60);
+            ThreeKingdomsBattle battle = YKApplication.Instance.GetManager<BattleManager>().Battle;
+            Assert.Equal(general, battle.Defensers[0][0].Name);
+            Assert.Equal(0, battle.VictorCamp);
+            Play.Until(over + "WinRoot/panelUp/grid/ResourcePrefab(Clone)", 20);
+            Assert.Equal(FirstDrop(level), Play.Text(over + "WinRoot/panelUp/grid/ResourcePrefab(Clone)/nameBG/Text"));
+            Play.Do("click " + over + "BtnRoot/closeBtn");
+            Play.Until(() => Play.Text(Level + "Top/timesbgback/times") == Lang.get("LevelDetailHeroView_6", 4, 5), "the day's count not taken");
+        }
+
+        /// <summary>
+        /// The name of the first drop of the general that the first purgatory level has today (WillChallengeConfig's award cell, an AwardConfig drop list)
+        /// </summary>
+        static string FirstDrop(LevelItemData level)
+        {
+            string[] drops = ConfigManager.Instance.GetConfigFromDic<AwardConfig>(LevelModel.Instance.GetWillChallengeAwardConfig(3, 1)[level.indexPoint]).awards[0];
+            return ConfigManager.Instance.GetConfigFromDic<ItemConfig>(long.Parse(drops[0])).name;
         }
 
         static ErlType Send(NetworkStream stream, ErlKVMessage msg, params object[] pairs)
