@@ -660,6 +660,30 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 兑换要的同种坐骑装备件数（同客户端 MountExchangeModel.SELECT_NUM）
+    /// </summary>
+    const int MountExchangeCount = 10;
+
+    /// <summary>
+    /// 坐骑装备兑换：收走 MountExchangeCount 件没穿的坐骑装备 sid，换一件坐骑装备表里同部位、品质高一阶的。回复 [[奖励], [收走的 uid]]
+    /// </summary>
+    [Request("/game/mount_port/exchange")]
+    ErlType ExchangeMountEquipment(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> config = Tables.Row("Game/MountEquiptment/MountEquipConfig", Text(req, "sid"));
+        Dictionary<string, string> next = config == null ? null : Tables.Rows("Game/MountEquiptment/MountEquipConfig").Find(r => r["equipPart"] == config["equipPart"] && int.Parse(r["quality"]) == int.Parse(config["quality"]) + 1);
+        List<GearItem> taken = a.MountEquipment.FindAll(e => e.Sid.ToString() == Text(req, "sid") && e.Wearer == 0);
+        if (next == null || taken.Count < MountExchangeCount)
+        {
+            throw new RefusedException("input_error");
+        }
+        taken = taken.GetRange(0, MountExchangeCount);
+        taken.ForEach(e => a.MountEquipment.Remove(e));
+        return Array(Array(GiveMountEquipment(a, new List<long> { long.Parse(next["id"]) })), new ErlArray(taken.ConvertAll(e => Str(e.Uid)).ToArray()));
+    }
+
+    /// <summary>
     /// 黑市的珍宝材料队列，队列类型即建筑 sid（同客户端 MSGQueueType.TreasureMaterial）
     /// </summary>
     const int TreasureMaterialQueue = 33201;

@@ -186,7 +186,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new role's two 马鞍 (settings mountEquipment): after logging in again (the client learns a mount's rider from the
+        /// A new role's ten 马鞍 (settings mountEquipment): after logging in again (the client learns a mount's rider from the
         /// login data), one goes on the 赤兔马's first gear slot and comes off again
         /// </summary>
         [Fact]
@@ -203,17 +203,17 @@ namespace Game.Tests
             Click(MountGear + "1");
             Click("MountEquipWindow/Panel/ReplaceEquip/Btn_replace");
             Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") == null, "the gear is not on");
-            Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment));
+            Assert.Equal(9, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
 
             Click(MountGear + "1");
             Click("MountEquipWindow/Panel/CurEquip/Btn_Putoff");
             Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") != null, "the gear is not off");
-            Assert.Equal(2, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+            Assert.Equal(10, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
         }
 
         /// <summary>
         /// The mount building (devel/10018) opens the mount shop; a copper draw (MountShopConfig 101) gives the first mount gear
-        /// of the table, a third 马鞍
+        /// of the table, an eleventh 马鞍
         /// </summary>
         [Fact]
         public void TheMountShopDrawsMountGear()
@@ -222,12 +222,12 @@ namespace Game.Tests
             TapBuilding(10018);
             Click("MountShopView/Bottom/Mount_1/Info/1/Once/Button");
             Assert.Equal("马鞍", Play.Text("WineShopAwardWindow/Info/CardRoot/TreasureCard(Clone)/Info/Txt_Name"));
-            Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+            Assert.Equal(11, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
         }
 
         /// <summary>
         /// The main page's Btn_MountShop opens the mount forge: a 马鞍 forged from five of a new role's ten 马铁 (CompoundConfig
-        /// 31001, ten seconds) is ended at once (the speed-up, free within the VIP's free time) and comes as a third 马鞍
+        /// 31001, ten seconds) is ended at once (the speed-up, free within the VIP's free time) and comes as an eleventh 马鞍
         /// </summary>
         [Fact]
         public void AMountGearIsForgedFromMaterials()
@@ -240,7 +240,23 @@ namespace Game.Tests
             Click(Forge + "RightPanel/ForgeBtn");
             Click(Forge + "RightPanel/Forge/MoneyAccelerateBtn");
             Assert.Equal("马鞍", Play.Text("GetAwardWindow/Window#/Sv/grid/31001/nameBG/Text"));
-            Assert.Equal(3, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+            Assert.Equal(11, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+        }
+
+        /// <summary>
+        /// The main page's Btn_MountExchange opens the mount gear exchange: a new role's ten 马鞍 (MountExchangeModel.SELECT_NUM)
+        /// go for one 雕鞍, the 马鞍's part a quality higher, which the window then lists alone
+        /// </summary>
+        [Fact]
+        public void TenMountGearAreExchangedForOneOfTheNextQuality()
+        {
+            Play.NewRole("gear-exchange", "换鞍者");
+            Click("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MountExchange");
+            Assert.Equal("雕鞍", Play.Text("MountExchangeWindow/NextItem/nameBG/Text"));
+            Click("MountExchangeWindow/ExchangeBtn");
+            Assert.Equal("雕鞍", Play.Text("GetAwardWindow/Window#/Sv/grid/31002/nameBG/Text"));
+            Assert.Equal("1/10", Play.Text("MountExchangeWindow/Num"));
+            Assert.Equal("雕鞍", Play.Text("MountExchangeWindow/ScrollRect/Grid/0/nameBG/Text"));
         }
 
         /// <summary>
