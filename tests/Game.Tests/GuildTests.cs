@@ -363,6 +363,49 @@ namespace Game.Tests
             Assert.Empty(Screen.Texts("SociatySupportWindow/AskInfoPanel/ScrollRect/Grid", "Name"));
         }
 
+        /// <summary>
+        /// The lord's mansion upgraded to 3 (600 s, past the VIP's free 300 s) offers the guild's help in its bubble: the head asks by
+        /// clicks; a member's help (from a client of its own) takes a minute (GlobalConfig 51) off the head's countdown
+        /// </summary>
+        [Fact]
+        public void AnUpgradePastTheFreeSpeedUpAsksTheGuildForHelpFromItsBubble()
+        {
+            Screen.Login("guild_asker", "Asker");
+            Screen.GuildCreated("Herons");
+            OtherPlayer aider = NewMember("guild_aider", "Aider");
+            Play.Do("click SociatySystemView/closeBtn");
+            string mansion = "FloatUIBackLayer#/10001/ActiveNode/";
+            UpgradeTheMansion();
+            ClickBubble(mansion, Lang.get("SpeedQueue"));
+            Screen.Wait(() => Play.Text(mansion + "Name/LV/Writing") == "2");
+            UpgradeTheMansion();
+            ClickBubble(mansion, Lang.get("AskSociatyHelp"));
+            Play.UntilFloat(Lang.get("SociatySupport_Tip1"));
+
+            ErlArray helps = (aider.Send("/game/corps/get_help").getValue("msg") as ErlArray).Value[1] as ErlArray;
+            aider.Send("/game/corps/help_other", "id", (helps.Value[0] as ErlArray).Value[0].getValueString());
+            Screen.Wait(() => string.CompareOrdinal(Play.Text(mansion + "BuildingUpgradeBar/CountDown/Writing"), "00:09:00") <= 0);
+        }
+
+        /// <summary>
+        /// The lord's mansion's ring (devel/10001), its upgrade
+        /// </summary>
+        static void UpgradeTheMansion()
+        {
+            Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
+            Play.Do("tap devel/10001");
+            Play.Until("BuildingFunctionCircle/BtnS/Btn3");
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn3");
+            Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
+            Play.Do("click BuildingUpgradeView/BtnS/UpgradeBtn");
+        }
+
+        static void ClickBubble(string building, string text)
+        {
+            Screen.Wait(() => Play.Text(building + "BuildingFunctionHint/Tip/BuildingFunctionHint/Writing") == text);
+            Play.Do("click " + building + "BuildingFunctionHint/Tip/BuildingFunctionHint");
+        }
+
         [Fact]
         public void ThePositionAwardIsTakenOnce()
         {
