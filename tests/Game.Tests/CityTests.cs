@@ -422,6 +422,9 @@ namespace Game.Tests
             Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
             Assert.Equal("10", Play.Text("WorshipWindow/Info/Btn_Worship/Cost"));
             Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 1000) + "</color>", "no forage from the worship");
+            // the paid one gives its forage too (its award comes once the first worship's delayed calls are over)
+            Play.Do("click GetAwardWindow/Window#/sureBtn", "click WorshipWindow/Info/Btn_Worship");
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) + 2000) + "</color>", "no forage from the second worship");
         }
 
         /// <summary>

@@ -294,8 +294,8 @@ internal class WorshipController : GuiTreeController
                     jnj.transform.SetParent(this.m_objEffectRoot.transform);
                     jnj.transform.localPosition = Vector3.zero;
                     jnj.transform.localScale = Vector3.one;
-                    TimerManager.AddTimer(1.2f, ShowHarvest);
-                    TimerManager.AddTimer(2.5f, ShowGetAward);
+                    TimerManager.AddTimer(1.2f, ShowHarvest, true);
+                    TimerManager.AddTimer(2.5f, ShowGetAward, true);
                 });
             };
 
@@ -372,7 +372,7 @@ internal class WorshipController : GuiTreeController
                 oje.transform.SetParent(this.m_objEffectRoot.transform);
                 oje.transform.localPosition = Vector3.zero;
                 oje.transform.localScale = Vector3.one;
-                TimerManager.AddTimer(1.5f, ClearEffect);
+                TimerManager.AddTimer(1.5f, ClearEffect, true);
             });
         }
 
