@@ -371,7 +371,7 @@ namespace Game.Tests
         public void AnUpgradePastTheFreeSpeedUpAsksTheGuildForHelpFromItsBubble()
         {
             Screen.Login("guild_asker", "Asker");
-            Screen.GuildCreated("Herons");
+            Screen.GuildCreated("Helpers");
             OtherPlayer aider = NewMember("guild_aider", "Aider");
             Play.Do("click SociatySystemView/closeBtn");
             string mansion = "FloatUIBackLayer#/10001/ActiveNode/";
