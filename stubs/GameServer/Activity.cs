@@ -516,12 +516,16 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 寻宝的积分商店：[[道具(格式2，只给看)], [所需积分], [可兑换次数], [已兑换次数]]
+    /// 寻宝的积分商店：[[道具(格式2，只给看)], [所需积分], [可兑换次数], [已兑换次数]]；讨伐首领的是首领的页（MapMonsters.cs）
     /// </summary>
     [Request("/game/active_port/get_active_extra")]
     ErlType SeekShopInfo(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
+        if (Text(req, "active_sid") == BossActive()["id"])
+        {
+            return BossRanking(a, req);
+        }
         RunningActive(req, "active_seek_precious");
         return Array(new ErlArray(System.Array.ConvertAll(SeekShop, g => ShownAward(a, g[0], g[1]))), new ErlArray(System.Array.ConvertAll(SeekShop, g => (ErlType)new ErlInt((int)g[2]))),
             new ErlArray(System.Array.ConvertAll(SeekShop, g => (ErlType)new ErlInt((int)g[3]))), new ErlArray(System.Array.ConvertAll(SeekShop, g => (ErlType)new ErlInt(SeekBought(a, g[0])))));

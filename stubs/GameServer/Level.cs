@@ -284,19 +284,43 @@ public partial class GameWorld
             throw new RefusedException("duplicate_num_limit");
         }
         int seed;
+        ErlArray data = FightData(a, garray, Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]), 0, out seed,
+            Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
+        a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
+        return data;
+    }
+
+    /// <summary>
+    /// 一场战斗的数据（同 BattleData.Init 读的形状）：角色的编队对敌军，新的随机种子；auto 1 为自动战斗（地图上的战斗，没有玩家的指令）
+    /// </summary>
+    static ErlArray FightData(Account a, Garray garray, ErlArray enemy, int auto, out int seed, params ErlType[] more)
+    {
         lock (fightSeeds)
         {
             seed = fightSeeds.Next(1, int.MaxValue);
         }
-        ErlArray data = Array(
-            Array(new ErlAtom("seed"), new ErlInt(seed)),
-            Array(new ErlAtom("auto"), new ErlInt(0)),
-            Array(new ErlAtom("fight_role"), FormationSide(a, garray)),
-            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]) })),
-            Array(new ErlAtom("fight_type"), new ErlInt(0)),
-            Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
-        a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
-        return data;
+        List<ErlType> data = new List<ErlType> { Array(new ErlAtom("seed"), new ErlInt(seed)), Array(new ErlAtom("auto"), new ErlInt(auto)),
+            Array(new ErlAtom("fight_role"), FormationSide(a, garray)), Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { enemy })), Array(new ErlAtom("fight_type"), new ErlInt(0)) };
+        data.AddRange(more);
+        return new ErlArray(data.ToArray());
+    }
+
+    /// <summary>
+    /// 模拟一场战斗到结束：按玩家的指令（地图上的战斗没有）
+    /// </summary>
+    static ThreeKingdomsBattle Simulate(ErlArray fightData, List<string> cmds)
+    {
+        ImportBattleTables();
+        BattleData data = new BattleData();
+        data.Init(fightData);
+        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(new BattleScene(), data);
+        battle.GetExternalAction(cmds);
+        battle.Start();
+        while (!battle.IsEnd)
+        {
+            battle.Update();
+        }
+        return battle;
     }
 
     /// <summary>
@@ -320,17 +344,7 @@ public partial class GameWorld
         {
             cmds.Add(cmd.readString());
         }
-        ImportBattleTables();
-        BattleData data = new BattleData();
-        data.Init(fight.Data);
-        BattleScene scene = new BattleScene();
-        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
-        battle.GetExternalAction(cmds);
-        battle.Start();
-        while (!battle.IsEnd)
-        {
-            battle.Update();
-        }
+        ThreeKingdomsBattle battle = Simulate(fight.Data, cmds);
         TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
         ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
         if (battle.VictorCamp != 0)

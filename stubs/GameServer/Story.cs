@@ -119,9 +119,16 @@ public partial class GameWorld
     {
         ErlType type = new ErlInt((int)GameBattleType.AttackPlayer), result = new ErlInt(victorCamp == 0 ? 0 : 1);
         ErlArray theme = Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1)), Array(Str(enemy), Str(""), new ErlInt(0))), Str(0), Str(0));
-        ErlArray attacker = Array(Str(a.Uid), Str(a.Name), Str(0), Str(1), Str(a.Country), Str(0), Str(""), Str(0), Str(a.CastlePoint));
         ErlArray defender = Array(Str(0), Str(enemy), Str(0), Str(0), Str(0), Str(0), Str(""), Str(0), Str(0));
-        AddBattleReport(s, a, a.Name, theme, Array(type, data, Array(attacker, Array(defender), result, Array(), Str(a.CastlePoint), Str(Now()), Array())));
+        AddBattleReport(s, a, a.Name, theme, Array(type, data, Array(ReportSide(a), Array(defender), result, Array(), Str(a.CastlePoint), Str(Now()), Array())));
+    }
+
+    /// <summary>
+    /// The role's side of a report: [uid, name, group, level, country, guild uid, guild, guild icon, point]
+    /// </summary>
+    static ErlArray ReportSide(Account a)
+    {
+        return Array(Str(a.Uid), Str(a.Name), Str(0), Str(1), Str(a.Country), Str(0), Str(""), Str(0), Str(a.CastlePoint));
     }
 
     /// <summary>

@@ -50,6 +50,10 @@ public class Army
     public int Bear;
     public ResType Carries;
     public int SpeedUps;
+    /// <summary>
+    /// The goods the army brings home (a monster's drops), one of each
+    /// </summary>
+    public readonly List<long> Drops = new List<long>();
 }
 
 public partial class GameWorld
@@ -170,6 +174,9 @@ public partial class GameWorld
         int amount;
         switch (army.State)
         {
+            case FormationServerState.March when army.EndType != MapInfoType.resource:
+                FightMonster(s, a, army);
+                break;
             case FormationServerState.March:
                 army.State = FormationServerState.Collect;
                 Leg(s, a, army, army.End, GatherSeconds);
@@ -198,7 +205,12 @@ public partial class GameWorld
             default:
                 a.Armies.Remove(army.Gid);
                 army.State = FormationServerState.Idle;
-                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), army.Bear > 0 ? Array(AddResource(a, army.Carries, army.Bear)) : Array()));
+                List<ErlType> award = army.Drops.ConvertAll(id => Award(a, id, 1));
+                if (army.Bear > 0)
+                {
+                    award.Add(AddResource(a, army.Carries, army.Bear));
+                }
+                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), new ErlArray(award.ToArray())));
                 break;
         }
     }
@@ -293,7 +305,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army (formation gid) marches from the role's city to a resource point to gather it, for a marching order
+    /// An army (formation gid) marches from the role's city to a resource point to gather it, or to a monster or a boss to fight it (MapMonsters.cs), for a marching order
     /// </summary>
     [Request("/game/fight/marching_monster")]
     ErlType MarchToResource(Session s, ErlKVMessage req)
@@ -301,6 +313,12 @@ public partial class GameWorld
         Account a = Role(s);
         AdvanceArmies(s, a);
         int gid = Int(req, "gid"), point = Int(req, "point");
+        MapInfoType monster = MapPointAt(point);
+        if (monster == MapInfoType.monster || monster == MapInfoType.monster2)
+        {
+            March(s, a, gid, point, FormationServerState.March, monster, MonsterUid(point, monster));
+            return new ErlAtom(ErlKVMessage.REPLY_OK);
+        }
         long resSid;
         if (!resourcePoints.TryGetValue(point, out resSid))
         {
@@ -464,7 +482,7 @@ public partial class GameWorld
 
     /// <summary>
     /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
-    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]]
+    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]], then the monsters, bosses and event stations near it (MapMonsters.cs)
     /// </summary>
     [Request("/game/point_port/get_extra")]
     ErlType CitiesNear(Session s, ErlKVMessage req)
@@ -481,6 +499,7 @@ public partial class GameWorld
                     Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity)))));
             }
         }
+        list.AddRange(MapPointsNear(point));
         return new ErlArray(list.ToArray());
     }
 

@@ -81,9 +81,9 @@ namespace Game.Tests
 
         /// <summary>
         /// A new role on the world map with an army: (after what first does on the main page) soldiers recruited in the barracks (by its idle
-        /// bubble on the main page), the first hero put in formation 1
+        /// bubble on the main page; three unless told), the first hero put in formation 1
         /// </summary>
-        internal static void OnTheMapWithAnArmy(System.Action first)
+        internal static void OnTheMapWithAnArmy(System.Action first, int soldiers = 3)
         {
             OnTheMap(() =>
             {
@@ -92,7 +92,7 @@ namespace Game.Tests
                 Play.Until(() => GameObject.Find(bubble + "/Writing") != null && GameObject.Find(bubble + "/Writing").GetComponent<Text>().text == Lang.get("MSGQueue_Idle"), "no idle bubble over the barracks");
                 Play.Do("click " + bubble);
                 Play.Until("BarracksWindow/Window#/Before/rightBtn");
-                Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 3", "click BarracksWindow/Window#/Before/rightBtn");
+                Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField " + soldiers, "click BarracksWindow/Window#/Before/rightBtn");
                 Play.Until("BarracksWindow/Window#/After/Tip");
                 Main.Inst.ModifyTime();
                 Play.Until("BarracksWindow/Window#/Before/rightBtn", 20);

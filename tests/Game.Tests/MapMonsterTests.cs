@@ -1,0 +1,66 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.WorldMapTests;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The map's monsters, bosses and event stations (issue 24 item 4), on the row above the resource points
+    /// </summary>
+    public class MapMonsterTests
+    {
+        /// <summary>
+        /// The point of the kind given (exactly that class) nearest the role's city, among those the map has loaded around it
+        /// </summary>
+        static T Nearest<T>() where T : MapTileData
+        {
+            T found = null;
+            Play.Until(() => (found = MapModel.Inst.GetAllTileDataMap().Where(d => d.GetType() == typeof(T)).Cast<T>()
+                .OrderBy(d => Vector2.Distance(MapModel.Inst.myCityMapPos, new Vector2(d.u, d.v))).FirstOrDefault()) != null, "no " + typeof(T).Name + " near the city");
+            return found;
+        }
+
+        /// <summary>
+        /// Formation 1 (ten soldiers) sent on the point from its menu's 攻击 (item 1): it marches, fights there and comes home
+        /// </summary>
+        static FormationData Attack(MapTileData point, string buttons = "BtnS/")
+        {
+            TapTile(point.u, point.v, buttons);
+            Assert.Equal("攻击", Play.Text("FunctionCircle/" + buttons + "1/Writing"));
+            Play.Do("click FunctionCircle/" + buttons + "1");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            FormationData army = FormationManager.Instance.FormationDic[1];
+            Play.Until(() => army.CurrentState == FormationState.March, "the army does not march");
+            Play.Until(() => army.CurrentState == FormationState.Idle, "the army does not come home", 30);
+            return army;
+        }
+
+        /// <summary>
+        /// A monster near the city: 查看 shows its level and drops (MapMonsterInfoWindow); 攻击 sends formation 1, which beats it on the map's
+        /// battlefield (the formation against the monster's battle role), loses soldiers, brings home one of each drop (AwardConfig of its
+        /// dropItemRes)
+        /// </summary>
+        [Fact]
+        public void AMonsterBeatenGivesItsDrops()
+        {
+            OnTheMapWithAnArmy(null, 10);
+            MapTileMonsterData monster = Nearest<MapTileMonsterData>();
+            TapTile(monster.u, monster.v);
+            Play.Do("click " + Menu + "0");
+            Assert.Equal("<color=#fa4e4e>黄巾贼</color> 1级", Play.Text(Map + "MapMonsterInfoWindow/Confirm/Panel/Title/Text"));
+            Play.Do("click " + Map + "MapMonsterInfoWindow/Confirm/btn_close");
+
+            string[] drops = monster.Config.DropItemRes;
+            int[] had = drops.Select(d => BagManager.Inst.GetItemDataCountBySid(long.Parse(d))).ToArray();
+            FormationData army = Attack(monster);
+            for (int i = 0; i < drops.Length; i++)
+            {
+                Play.Until(() => BagManager.Inst.GetItemDataCountBySid(long.Parse(drops[i])) == had[i] + 1, "the drop " + drops[i] + " is not brought home");
+            }
+            Assert.InRange(army.GetRoleList()[0].CurrentSoldierCount, 1, 9);
+
+        }
+    }
+}
