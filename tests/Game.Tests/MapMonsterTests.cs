@@ -30,7 +30,12 @@ namespace Game.Tests
             Assert.Equal("攻击", Play.Text("FunctionCircle/" + buttons + "1/Writing"));
             Play.Do("click FunctionCircle/" + buttons + "1");
             Play.Until(Go);
-            Play.Do("click " + Go);
+            Play.Do("click " + Go, "wait 10");
+            // a new role's army short of the soldiers advised is asked whether it goes all the same
+            if (GameObject.Find(PopSure) != null)
+            {
+                Play.Do("click " + PopSure);
+            }
             FormationData army = FormationManager.Instance.FormationDic[1];
             Play.Until(() => army.CurrentState == FormationState.March, "the army does not march");
             Play.Until(() => army.CurrentState == FormationState.Idle, "the army does not come home", 30);
@@ -61,6 +66,30 @@ namespace Game.Tests
             }
             Assert.InRange(army.GetRoleList()[0].CurrentSoldierCount, 1, 9);
 
+        }
+
+        /// <summary>
+        /// A boss of 讨伐首领 near the city: formation 1 fights it and kills some of its soldiers; its page (MapMonsterBossInfoWindow) then
+        /// ranks the role by the soldiers killed and shows what is left of the boss; 排行奖励 lists its RankAward rows
+        /// </summary>
+        [Fact]
+        public void ABossRanksTheRolesBySoldiersKilled()
+        {
+            OnTheMapWithAnArmy(null, 10);
+            MapTileMonster2Data boss = Nearest<MapTileMonster2Data>();
+            Attack(boss);
+            TapTile(boss.u, boss.v);
+            Play.Do("click " + Menu + "0");
+            string page = Map + "MapMonsterBossInfoWindow/";
+            Play.Until(page + "Part3/RankList/Grid/0/Name");
+            Assert.Equal(RoleName, Play.Text(page + "Part3/RankList/Grid/0/Name"));
+            int killed = int.Parse(Play.Text(page + "Part3/RankList/Grid/0/Info2"));
+            Assert.InRange(killed, 1, boss.Config.RecommendSoliderNum);
+            Assert.Equal("1", Play.Text(page + "Part3/MyOrder/Text"));
+            Assert.Equal(Lang.get("Activity_NanManRuQin_Tip3", boss.Config.RecommendSoliderNum - killed, boss.Config.RecommendSoliderNum), Play.Text(page + "Part1/Num1"));
+            Play.Do("click " + page + "Part3/ShowAwardBtn");
+            // its two RankAward rows (first place; second to third), each with its place's image
+            Play.Until(Map + "MapMonsterBossRankAwardWindow/AwardList/Grid/1/RankImage");
         }
     }
 }
