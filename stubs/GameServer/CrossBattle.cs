@@ -13,6 +13,12 @@ public partial class Account
     /// 搬往跨服战、还没取进战场的道具：道具 id -> 数量（替身只有一个背包，战场与本服同用）
     /// </summary>
     public readonly Dictionary<long, int> CrossGoods = new Dictionary<long, int>();
+    /// <summary>
+    /// 跨服战的间谍：招得的数量，招募队列 [开始时间, 所需秒数, 数量]（null 没有），侦查点 -> 结束时间
+    /// </summary>
+    public int Spies;
+    public int[] SpyRecruit;
+    public readonly Dictionary<int, int> SpyStations = new Dictionary<int, int>();
 }
 
 public partial class GameWorld
@@ -146,13 +152,99 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 间谍：[总数, 招募队列, [[侦查点, 结束时间]], [间谍的军队]]：还没有招募
+    /// 间谍：[总数, 招募队列 ([开始时间, 所需秒数, 数量] 或 []), [[侦查点, 结束时间]], [间谍的军队]]
     /// </summary>
     [Request("/game/map_spy_port/get_recruit_info")]
     ErlType CrossSpies(Session s, ErlKVMessage req)
     {
-        Member(s);
-        return Array(new ErlInt(0), Array(), Array(), Array());
+        Account a = Member(s);
+        ErlType queue = a.SpyRecruit == null ? Array() : Array(new ErlInt(a.SpyRecruit[0]), new ErlInt(a.SpyRecruit[1]), new ErlInt(a.SpyRecruit[2]));
+        List<ErlType> stations = new List<ErlType>();
+        foreach (KeyValuePair<int, int> station in a.SpyStations)
+        {
+            stations.Add(Array(new ErlInt(station.Key), new ErlInt(station.Value)));
+        }
+        return Array(new ErlInt(a.Spies), queue, new ErlArray(stations.ToArray()), Array());
+    }
+
+    /// <summary>
+    /// 君主府等级的 MapPlayerCityConfig 行（间谍的上限、招募的消耗与时间）
+    /// </summary>
+    static Dictionary<string, string> CityConfig(Account a)
+    {
+        return Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString());
+    }
+
+    /// <summary>
+    /// 招募 num 个间谍的消耗：RecruitOnceCost 首行为一万个的秒数，其后各行 [资源, 一万个的数量]，按数量向上取整（同 MapCrossServerSpyModel）
+    /// </summary>
+    static List<long[]> SpyCost(Account a, int num, out int seconds)
+    {
+        string[] rows = CityConfig(a)["RecruitOnceCost"].Split('|');
+        seconds = (int)Math.Ceiling(long.Parse(rows[0].Split('+')[0]) / 10000.0 * num);
+        List<long[]> cost = new List<long[]>();
+        for (int i = 1; i < rows.Length; i++)
+        {
+            string[] cells = rows[i].Split('+');
+            cost.Add(new[] { long.Parse(cells[0]), (long)Math.Ceiling(long.Parse(cells[1]) / 10000.0 * num) });
+        }
+        return cost;
+    }
+
+    /// <summary>
+    /// 招募间谍（不超过单次上限与携带上限，同时只一队）：付消耗，开始招募队列 [开始时间, 所需秒数]
+    /// </summary>
+    [Request("/game/map_spy_port/recruit")]
+    ErlType RecruitSpies(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int num = Int(req, "num"), seconds;
+        Dictionary<string, string> config = CityConfig(a);
+        if (num <= 0 || num > int.Parse(config["SpyRecruitOnceLimit"]) || a.Spies + num > Math.Min(4000, int.Parse(config["SpyMaxNum"])))
+        {
+            throw new RefusedException("input_error");
+        }
+        if (a.SpyRecruit != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Pay(a, SpyCost(a, num, out seconds));
+        a.SpyRecruit = new[] { (int)Now(), seconds, num };
+        return Array(new ErlInt(a.SpyRecruit[0]), new ErlInt(seconds));
+    }
+
+    /// <summary>
+    /// 招募队列到时（客户端的队列计时到了才来；它的钟按帧走，可能比替身的快，替身不再核对时间）：间谍入数，[招得的数量, 0]
+    /// </summary>
+    [Request("/game/map_spy_port/recruit_over")]
+    ErlType SpiesRecruited(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        if (a.SpyRecruit == null)
+        {
+            throw new RefusedException("not_recruit");
+        }
+        int num = a.SpyRecruit[2];
+        a.Spies += num;
+        a.SpyRecruit = null;
+        return Array(new ErlInt(num), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 取消招募：消耗退回，[奖励]
+    /// </summary>
+    [Request("/game/map_spy_port/cancel")]
+    ErlType CancelSpyRecruit(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        if (a.SpyRecruit == null)
+        {
+            throw new RefusedException("not_recruit");
+        }
+        int seconds;
+        List<ErlType> back = SpyCost(a, a.SpyRecruit[2], out seconds).ConvertAll(c => Award(a, c[0], (int)c[1]));
+        a.SpyRecruit = null;
+        return new ErlArray(back.ToArray());
     }
 
     [Request("/game/cross_battle_port/get_battle_info")]

@@ -80,5 +80,27 @@ namespace Game.Tests
             Text none = Screen.Until("CrossServeraWarBuildingView/NoBuild/NoBuilddes", "NoBuilddes").GetComponent<Text>();
             Screen.Wait(() => none.text == Lang.get("CrossServeraWarBuildingViewdes2"));
         }
+
+        [Fact]
+        public void SpiesAreRecruitedFromTheQuickQueue()
+        {
+            InTheWar("spy_master", "SpyMaster", "Owls");
+
+            // the quick queue's spy item: a recruiting of 1000 spies cancelled gives its 1000 forage back
+            Screen.Click(Screen.Until("MapViewPage/TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2", "2"));
+            Transform spies = Screen.Until("MapCrossServerSpyWindow/Window#", "Window#");
+            int forage = WorldMapTests.Have(ResType.Res_Forage);
+            Screen.Input(spies.Find("Before/Slider"), "1000");
+            Screen.Click(spies.Find("Before/rightBtn"));
+            Screen.Click(Screen.Until("After/Btn_Cancel", "Btn_Cancel"));
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => spies.Find("Before").gameObject.activeSelf && WorldMapTests.Have(ResType.Res_Forage) == forage);
+
+            // recruited, they count once the recruiting is over; the forage is spent
+            Screen.Click(spies.Find("Before/rightBtn"));
+            Text count = spies.Find("infoPanel/InfoGrid/Text1").GetComponent<Text>();
+            Screen.Wait(() => count.text == Lang.get("SpyWindow_Info_1", 1000, 4000), 30);
+            Assert.Equal(forage - 1000, WorldMapTests.Have(ResType.Res_Forage));
+        }
     }
 }
