@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the cross-server war (跨服战, /game/cross_battle_port/*): its season and rounds, the groups of guilds, the rankings.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 public partial class Account
 {
@@ -100,6 +101,11 @@ public partial class GameWorld
     [UserSection("cb1")]
     ErlType CrossBattleInfo(Account a)
     {
+        if (crossStateTimer == null)
+        {
+            crossStateLast = CrossState;
+            crossStateTimer = new Timer(_ => PushCrossState(), null, 1000, 1000);
+        }
         CrossBattleState state = CrossState;
         if (state == CrossBattleState.Closed)
         {
@@ -108,6 +114,51 @@ public partial class GameWorld
         int round = CrossRound;
         return Array(new ErlInt((int)state), new ErlInt(1), new ErlInt(round), CrossRoundTimes(), new ErlInt(CrossRoundOpen(round)),
             new ErlInt(CrossOpenTime), new ErlByte((byte)(a.Guild != null ? 1 : 0)), new ErlByte(1), Array(new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// Pushes cross_battle_state when the war's state changes (started at the first login, held so that it runs)
+    /// </summary>
+    Timer crossStateTimer;
+    CrossBattleState crossStateLast;
+
+    /// <summary>
+    /// cross_battle_state [轮次, 状态, 本轮开启时间, 开战时长] to every role, when the state has changed (a round's war over: Rest; the season over: Closed)
+    /// </summary>
+    void PushCrossState()
+    {
+        lock (accounts)
+        {
+            CrossBattleState state = CrossState;
+            if (state == crossStateLast)
+            {
+                return;
+            }
+            crossStateLast = state;
+            int round = Math.Max(1, Math.Min(CrossRound, CrossRounds));
+            foreach (Account a in accounts.Values)
+            {
+                PushTo(a, "cross_battle_state", Array(new ErlInt(round), new ErlInt((int)state), new ErlInt(CrossRoundOpen(round)), new ErlInt(CrossOpenTime)));
+            }
+        }
+    }
+
+    /// <summary>
+    /// 结算（CrossBattleResultData）：[[赛季军团名次, 个人名次, 个人积分], [[各轮军团名次, 个人名次, 个人积分]]]，名次 0 为不在榜上；积分只记总数，算在本轮（到过的最后一轮）
+    /// </summary>
+    [Request("/game/cross_battle_port/get_end_rank_info")]
+    ErlType CrossEndRanks(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        string guild = a.Guild == null ? "" : a.Guild.Uid;
+        ErlType total = Array(new ErlInt(CrossRows(9).FindIndex(r => r.Key[2] == guild) + 1), new ErlInt(CrossRows(8).FindIndex(r => r.Key[2] == a.Uid.ToString()) + 1),
+            new ErlInt(a.CrossScore));
+        List<ErlType> rounds = new List<ErlType>();
+        for (int round = 1; round <= Math.Min(CrossRound, CrossRounds); round++)
+        {
+            rounds.Add(round == Math.Min(CrossRound, CrossRounds) ? total : Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+        }
+        return Array(total, new ErlArray(rounds.ToArray()));
     }
 
     /// <summary>

@@ -102,5 +102,30 @@ namespace Game.Tests
             Screen.Wait(() => count.text == Lang.get("SpyWindow_Info_1", 1000, 4000), 30);
             Assert.Equal(forage - 1000, WorldMapTests.Have(ResType.Res_Forage));
         }
+
+        [Fact]
+        public void TheRoundsEndTakesTheRoleHomeToItsResult()
+        {
+            InTheWar("round_ender", "RoundEnder", "Ravens");
+
+            // the server's clock moves to the end of the round's war: the end's effect, the way home, the round's result
+            long end = CrossBattleModel.Inst.CurOpenTime + CrossBattleModel.Inst.CurDurationTime;
+            Play.Settings["clock"] = (end - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()).ToString();
+            try
+            {
+                Screen.Until("CrossBattleEndWindow", "CrossBattleEndWindow");
+                Transform info = Screen.Until("CrossBattleResultWindow/Panel/Info", "Info", 20);
+                Screen.Wait(() => info.Find("Txt_PersonalScore/Rank").GetComponent<Text>().text != "");
+                Assert.False(CrossBattleModel.Inst.IsInServer);
+                Assert.Equal(new[] { "第一轮" }, Screen.Texts("CrossBattleResultWindow/Panel/TopPageTagPref", "Select/Text"));
+                Assert.Equal("0", info.Find("Txt_PersonalScore/Rank").GetComponent<Text>().text);
+                Assert.True(int.Parse(info.Find("Txt_UnionRank/Rank").GetComponent<Text>().text) >= 1);
+                Assert.True(int.Parse(info.Find("Txt_PersonalRank/Rank").GetComponent<Text>().text) >= 1);
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+        }
     }
 }
