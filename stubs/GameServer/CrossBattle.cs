@@ -193,13 +193,21 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 跨服地图上的视野：侦查站还没有，没有视野
+    /// 跨服地图上的视野：还在的侦查点四周，[[点, 半径]]
     /// </summary>
     [Request("/game/cross_battle_area_port/get_horizon")]
     ErlType CrossHorizon(Session s, ErlKVMessage req)
     {
-        Member(s);
-        return Array();
+        Account a = Member(s);
+        List<ErlType> horizon = new List<ErlType>();
+        foreach (KeyValuePair<int, int> station in a.SpyStations)
+        {
+            if (station.Value > Now())
+            {
+                horizon.Add(Array(Str(station.Key), new ErlInt(SpyHorizon)));
+            }
+        }
+        return new ErlArray(horizon.ToArray());
     }
 
     /// <summary>
@@ -438,6 +446,76 @@ public partial class GameWorld
             return sum;
         };
         return Array(new ErlInt(score(mine)), new ErlInt(guilds.FindAll(g => score(g) > score(mine)).Count + 1));
+    }
+
+    /// <summary>
+    /// 间谍一次派出的人数（MapFuncMenuManage 的跨服侦查）、侦查点揭开的视野半径（格，猜的）
+    /// </summary>
+    const int SpiesSent = 1000, SpyHorizon = 5;
+
+    /// <summary>
+    /// 派 1000 名间谍去跨服地图上的一点（侦查队列未满时）：间谍的部队（Spy_March，部队号 100 起）行军，推 army_state
+    /// </summary>
+    [Request("/game/fight/marching_spy")]
+    ErlType MarchSpies(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        AdvanceArmies(s, a);
+        int point = int.Parse(Text(req, "point_uid")), now = (int)Now();
+        int queues = new List<Army>(a.Armies.Values).FindAll(army => army.State == FormationServerState.Spy_March).Count
+            + new List<int>(a.SpyStations.Values).FindAll(end => end > now).Count;
+        if (a.Spies < SpiesSent)
+        {
+            throw new RefusedException("spy_not_enough");
+        }
+        if (queues >= int.Parse(CityConfig(a)["SpyMaxQueueNum"]))
+        {
+            throw new RefusedException("queue_full");
+        }
+        a.Spies -= SpiesSent;
+        int gid = 100;
+        while (a.Armies.ContainsKey(gid))
+        {
+            gid++;
+        }
+        Army spies = new Army { Gid = gid, State = FormationServerState.Spy_March, From = a.CastlePoint, To = point, EndType = MapInfoType.None };
+        a.Armies.Add(gid, spies);
+        Leg(s, a, spies, now, MarchSeconds(a.CastlePoint, point));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// 间谍到了：那点成了侦查点，留 SpyOnceTime 秒（推 map_spy_build_change [点, 结束时间]），揭开四周的视野（推 add_horizon [[[点, 半径]], [], []]）；间谍的部队散去（客户端的行军队列到时自己了结）
+    /// </summary>
+    void SpiesArrive(Session s, Account a, Army spies)
+    {
+        int end = spies.End + int.Parse(CityConfig(a)["SpyOnceTime"]);
+        a.SpyStations[spies.To] = end;
+        s.Push("map_spy_build_change", Array(new ErlInt(spies.To), new ErlInt(end)));
+        s.Push("add_horizon", Array(Array(Array(Str(spies.To), new ErlInt(SpyHorizon))), Array(), Array()));
+        a.Armies.Remove(spies.Gid);
+    }
+
+    /// <summary>
+    /// 驻守某点（puid）的部队，第 sindex 个（1 起）起的一页十个：[总数, sindex, [[角色 uid, 角色名, 战力]]]；驻守的是停在那点、不再行军的部队（End -1：守城、驻守）
+    /// </summary>
+    [Request("/game/point_port/get_occ")]
+    ErlType PointOccupiers(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        int point = Int(req, "puid"), from = Math.Max(1, Int(req, "sindex"));
+        List<ErlType> armies = new List<ErlType>();
+        foreach (Account a in accounts.Values)
+        {
+            foreach (Army army in a.Armies.Values)
+            {
+                if (army.To == point && army.End < 0)
+                {
+                    armies.Add(Array(Str(a.Uid), Str(a.Name), new ErlInt(FormationPower(a, army.Gid))));
+                }
+            }
+        }
+        return Array(new ErlInt(armies.Count), new ErlInt(from), new ErlArray(armies.GetRange(Math.Min(from - 1, armies.Count), Math.Max(0, Math.Min(10, armies.Count - from + 1))).ToArray()));
     }
 
     /// <summary>

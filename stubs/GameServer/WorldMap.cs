@@ -195,6 +195,9 @@ public partial class GameWorld
             case FormationServerState.Map_Explore1:
                 ExploreGoBack(s, a, army, army.End);
                 break;
+            case FormationServerState.Spy_March:
+                SpiesArrive(s, a, army);
+                break;
             default:
                 a.Armies.Remove(army.Gid);
                 army.State = FormationServerState.Idle;

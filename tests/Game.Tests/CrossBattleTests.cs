@@ -82,9 +82,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpiesAreRecruitedFromTheQuickQueue()
+        public void SpiesRecruitedFromTheQuickQueueSpyOnAPoint()
         {
-            InTheWar("spy_master", "SpyMaster", "Owls");
+            InTheWar("spy_master", "SpyMaster", "Spymasters");
 
             // the quick queue's spy item: a recruiting of 1000 spies cancelled gives its 1000 forage back
             Screen.Click(Screen.Until("MapViewPage/TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2", "2"));
@@ -101,12 +101,21 @@ namespace Game.Tests
             Text count = spies.Find("infoPanel/InfoGrid/Text1").GetComponent<Text>();
             Screen.Wait(() => count.text == Lang.get("SpyWindow_Info_1", 1000, 4000), 30);
             Assert.Equal(forage - 1000, WorldMapTests.Have(ResType.Res_Forage));
+
+            // sent to spy on an empty point of the war's map (its menu's 侦查), they march there: a spy point, the fog lifted around it
+            Screen.Click(spies.Find("closeBtn"));
+            WorldMapTests.TapTile(5, 5);
+            Play.Do("click " + WorldMapTests.Menu + "0");
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => MapCrossServerSpyModel.Inst.SpyStationgDic.ContainsKey(5005), 20);
+            Assert.Equal(0, MapCrossServerSpyModel.Inst.TotalSpyNum);
+            Assert.True(MapModel.Inst.IsNotFogPoint(5006));
         }
 
         [Fact]
         public void TheRoundsEndTakesTheRoleHomeToItsResult()
         {
-            InTheWar("round_ender", "RoundEnder", "Ravens");
+            InTheWar("round_ender", "RoundEnder", "RoundEnders");
 
             // the server's clock moves to the end of the round's war: the end's effect, the way home, the round's result
             long end = CrossBattleModel.Inst.CurOpenTime + CrossBattleModel.Inst.CurDurationTime;
