@@ -463,7 +463,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
+    /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them, and the map buildings there (MapBuildings.cs):
     /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]]
     /// </summary>
     [Request("/game/point_port/get_extra")]
@@ -481,6 +481,7 @@ public partial class GameWorld
                     Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity)))));
             }
         }
+        BuildingsNear(point, list);
         return new ErlArray(list.ToArray());
     }
 

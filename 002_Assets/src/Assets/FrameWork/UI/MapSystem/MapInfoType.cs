@@ -23,5 +23,5 @@ public enum MapInfoType
     CrossServerYuanshaoStation = 12,//塘关
     SpyStation = 13,//侦察站
     MapGranary = 14,//粮仓
-    PublicBuilding = 15,//公共建筑：不属本国的城池里的建筑
+    PublicBuilding = SociatyBuilding,//不在本方城池里的建筑（空地上）：军团建筑
 }
