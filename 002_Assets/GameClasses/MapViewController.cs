@@ -40,7 +40,9 @@ public class MapViewController : MonoBehaviour
         mapView.OnClickTileCallBack = (int u, int v) =>
         {
             MapArmyData army = ArmyAt(u, v);
-            if (army != null)
+            if (MapBuildingModel.Inst.IsInSocArmamentAtk)
+                MapBuildingModel.Inst.OnTileClick(mapView, u, v);
+            else if (army != null)
                 MapEffectManage.Inst.OnClickArmy(army);
             else
                 ShowTileMenu(u, v, () => MapFuncMenuManage.Inst.ShowFuncMenu(u, v));

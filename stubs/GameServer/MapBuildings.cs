@@ -20,6 +20,10 @@ public class MapBuilding
     public int SinceBefore;
     public int Donated;
     public int DestroyerPosition;
+    /// <summary>
+    /// An armament's uses (MapBuildingAttributeType.Times a level) and its last use (then its CD)
+    /// </summary>
+    public int Uses, LastUse;
 }
 
 public partial class GameWorld
@@ -105,7 +109,7 @@ public partial class GameWorld
         return Array(Str(b.Point), Array(new ErlInt(int.Parse(row["type"])), Str(b.Town == 0 ? g.Uid : b.Town.ToString()), Str(b.Sid),
             new ErlInt(b.Level == 0 ? 0 : Item(row, "hpValue", b.Level - 1)), new ErlInt(b.Level), new ErlInt(0), new ErlInt(b.Since),
             Array(new ErlInt((int)b.State), new ErlInt(b.Since)), Array(new ErlInt((int)b.StateBefore), new ErlInt(b.SinceBefore)),
-            Array(new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(0)),
+            Array(new ErlInt(b.Uses), new ErlInt(b.LastUse), new ErlInt(0), new ErlInt(0), new ErlInt(0)),
             Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President == null ? 0 : g.President.Country)), new ErlInt(0)));
     }
 
@@ -336,6 +340,61 @@ public partial class GameWorld
         int stopped = (int)Now() - b.Since;
         b.State = b.StateBefore;
         b.Since = b.SinceBefore + (b.StateBefore == MapBuildingState.Idle ? 0 : stopped);
+        PushBuilding(b);
+        return Array();
+    }
+
+    /// <summary>
+    /// A level's attribute of a building's row (attrValue: a level a row of "type,value" items), 0 when it has none
+    /// </summary>
+    static int Attribute(Dictionary<string, string> row, int level, MapBuildingAttributeType type)
+    {
+        string[] levels = row["attrValue"].Split('|');
+        foreach (string item in levels[Math.Max(0, Math.Min(level - 1, levels.Length - 1))].Split('+'))
+        {
+            string[] pair = item.Split(',');
+            if (int.Parse(pair[0]) == (int)type)
+            {
+                return int.Parse(pair[1]);
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// The guild's armament (MapBuildingEffectType.SocArmament, mb_puid), standing, with a use left and its CD over, knocks away the city of
+    /// another guild's role (puid) within its area: that city moves to the next founding point (castle_point to its role, map_change to all)
+    /// </summary>
+    [Request("/game/map_build_port/fly")]
+    ErlType KnockAwayCity(Session s, ErlKVMessage req)
+    {
+        Account a = Officer(s, NormalPosition);
+        MapBuilding b = BuildingAt(Int(req, "mb_puid"));
+        int target = Int(req, "puid"), now = (int)Now();
+        Dictionary<string, string> row = b == null ? null : BuildingRow(b.Sid);
+        if (b == null || b.Guild != a.Guild || row["effect"] != ((int)MapBuildingEffectType.SocArmament).ToString() || b.Level == 0
+            || (b.State != MapBuildingState.Idle && b.State != MapBuildingState.Upgrade))
+        {
+            throw new RefusedException("map_build_not_exist");
+        }
+        if (b.Uses >= Attribute(row, b.Level, MapBuildingAttributeType.Times) || now < b.LastUse + Attribute(row, b.Level, MapBuildingAttributeType.CD))
+        {
+            throw new RefusedException("map_build_cd");
+        }
+        Account city = new List<Account>(accounts.Values).Find(other => other.CastlePoint == target && other.HasRole);
+        int area = Attribute(row, b.Level, MapBuildingAttributeType.Area);
+        if (city == null || city.Guild == a.Guild || Math.Abs(target % 1000 - b.Point % 1000) > area || Math.Abs(target / 1000 - b.Point / 1000) > area)
+        {
+            throw new RefusedException("point_error");
+        }
+        b.Uses++;
+        b.LastUse = now;
+        city.CastlePoint = ++lastCastlePoint;
+        PushTo(city, "castle_point", Array(Str(city.CastlePoint)));
+        foreach (Account other in accounts.Values)
+        {
+            PushTo(other, "map_change", Array(Array(Str(target), Array(new ErlInt((int)MapInfoType.None))), CityInfo(city)));
+        }
         PushBuilding(b);
         return Array();
     }

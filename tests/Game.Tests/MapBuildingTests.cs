@@ -24,13 +24,14 @@ namespace Game.Tests
         /// A new role makes a guild and, on the empty tile (u, v), its 选择建筑 opens the guild's buildings: 100 wood donated (the building's
         /// cost) let 建造 place 军团箭塔 there
         /// </summary>
-        static void TheGuildBuilds(string guild, int u, int v)
+        static void TheGuildBuilds(string guild, int u, int v, int listed = 0)
         {
             OnTheMap(() => Screen.GuildCreated(guild));
             TapTile(u, v);
             Assert.Equal("选择建筑", Play.Text(Menu + "0/Writing"));
             Play.Do("click " + Menu + "0");
-            Assert.Equal("已建造：0/1", Play.Text(Panel + "tip2"));
+            Play.Do("click " + Map + "MapBuildingSelectBuildWindow/InfoPanel/InfoList/scrollList/Grid/" + listed);
+            Play.Until(() => Play.Text(Panel + "tip2") == "已建造：0/1", "the guild's buildings are not listed");
             int wood = Have(ResType.Res_Wood);
             Play.Do("input " + Panel + "Grid/resSlider1/Slider 100", "click " + Panel + "btnGrid/Btn1");
             Play.Until(() => Play.Text(Panel + "tip1") == "可建造：0/1", "the donation does not pay for a building");
@@ -38,6 +39,9 @@ namespace Game.Tests
             Play.Do("click " + Panel + "btnGrid/Btn2");
             Play.Do("click " + Map + "MapBuildAndMoveView/moveNode/SureButton");
             Play.Until(() => BuildingAt(u, v) != null, "the building does not stand on the map");
+            Play.Until(() => BuildingAt(u, v).Lv == 1, "the building is not finished", 15);
+            // the client's clock may run a second ahead of the server's
+            Play.Do("wait 60");
         }
 
         [Fact]
@@ -47,8 +51,6 @@ namespace Game.Tests
             MapTileSocBuildingData building = BuildingAt(10, 5);
             Assert.Equal(SociatySystemModel.Inst.GetMySociatyUid(), building.SocUid);
             Assert.Equal(1101, building.InfoSid);
-            // its 5 seconds of building over, it stands at level 1
-            Play.Until(() => BuildingAt(10, 5).Lv == 1, "the building is not finished");
             Assert.Equal("", Play.Errors());
         }
 
@@ -60,9 +62,6 @@ namespace Game.Tests
         public void AGuildBuildingIsUpgradedFromDonationsAndItsDestroyIsCalledOff()
         {
             TheGuildBuilds("Wrights", 10, 7);
-            Play.Until(() => BuildingAt(10, 7).Lv == 1, "the building is not finished", 15);
-            // the client's clock may run a second ahead of the server's
-            Play.Do("wait 60");
             TapTile(10, 7, "BtnS2/");
             MapTownTests.ClickMenuItem(PlayerMapFunc.Shengji_DiTuJianZhu);
             Play.Do("input " + Upgrade + "Grid/resSlider1/Slider 150", "click " + Upgrade + "SureBtn");
@@ -81,6 +80,32 @@ namespace Game.Tests
             Play.Do("click FunctionCircle/TestShowItem/StateLabel/Btn", "click " + PopSure);
             Play.Until(() => BuildingAt(10, 7).buildingServceState == MapBuildingState.Idle, "the destroy is not called off");
             Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// A guild's 军械厂 (the list's second building) near another role's city: its menu's 击飞, then a tap on that city and the confirm,
+        /// knock the city away from its point
+        /// </summary>
+        [Fact]
+        public void AnArmamentKnocksAnotherRolesCityAway()
+        {
+            NewRole();
+            int u = MapModel.Inst.MyCityPosX, v = MapModel.Inst.MyCityPosY;
+            TheGuildBuilds("Catapults", u, v + 4, 1);
+            Assert.IsType<MapTileRoleData>(MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true));
+            TapTile(u, v + 4, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.JiFei_RoleCity);
+            Play.Do("input " + Map + "MapTopUIPanel/InputX " + u, "input " + Map + "MapTopUIPanel/InputY " + v, "click " + Map + "MapTopUIPanel/locateBtn", "wait 90");
+            Play.Do("tap TileMap2DView45R/CameraPos#");
+            const string Knock = "确定击飞该主城吗？";
+            // (a pop-up of the city's own menu may come first)
+            if (Play.Text(PopContent) != Knock)
+            {
+                Play.Do("click PopWindow/Confirm/btn_close");
+            }
+            Play.Until(() => Play.Text(PopContent) == Knock, "no confirm of the knock");
+            Play.Do("click " + PopSure);
+            Play.Until(() => !(MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true) is MapTileRoleData), "the city stays at its point");
         }
     }
 }
