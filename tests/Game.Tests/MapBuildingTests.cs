@@ -107,5 +107,22 @@ namespace Game.Tests
             Play.Do("click " + PopSure);
             Play.Until(() => !(MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true) is MapTileRoleData), "the city stays at its point");
         }
+
+        /// <summary>
+        /// The guild's town: its menu's 选择建筑 lists the town's buildings (城池箭塔, TownBuildingUnlockConfig), and a donation to it is counted
+        /// for the town (placing it takes a drag of MapBuildAndMoveView into the town's area, which the launcher has not)
+        /// </summary>
+        [Fact]
+        public void TheGuildsTownTakesDonationsForItsBuilding()
+        {
+            MapTownTests.TheGuildTakesTheTown("Burghers");
+            TapTile(6, 2, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.XuanZe_DiTuJianZhu);
+            Assert.Equal("城池建筑", Play.Text(Map + "MapBuildingSelectBuildWindow/Title/Text"));
+            Play.Until(() => Play.Text(Panel + "tip2") == "已建造：0/1", "the town's buildings are not listed");
+            Play.Do("input " + Panel + "Grid/resSlider3/Slider 100", "click " + Panel + "btnGrid/Btn1");
+            Play.Until(() => Play.Text(Panel + "tip1") == "可建造：0/1", "the donation does not pay for the town's building");
+            Assert.Equal(100, MapBuildingModel.Inst.GetBuildData(MapTownTests.Town, 1201).currDonateValue);
+        }
     }
 }
