@@ -486,6 +486,7 @@ public partial class GameWorld
     /// <summary>
     /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
     /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]], then the monsters, bosses and event stations near it (MapMonsters.cs)
+    /// and the map buildings there (MapBuildings.cs)
     /// </summary>
     [Request("/game/point_port/get_extra")]
     ErlType CitiesNear(Session s, ErlKVMessage req)
@@ -497,13 +498,19 @@ public partial class GameWorld
         {
             if (a.HasRole && a.CastlePoint != 0 && Distance(a.CastlePoint, point) <= NearTiles)
             {
-                list.Add(Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
-                    Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
-                    Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity)))));
+                list.Add(CityInfo(a));
             }
         }
         list.AddRange(MapPointsNear(point));
+        BuildingsNear(point, list);
         return new ErlArray(list.ToArray());
+    }
+
+    static ErlArray CityInfo(Account a)
+    {
+        return Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
+            Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
+            Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity))));
     }
 
     /// <summary>

@@ -1,0 +1,128 @@
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.WorldMapTests;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Map buildings (issue 24 item 10): a guild's building on an empty tile, built and upgraded from its members' donations, destroyed and kept
+    /// </summary>
+    public class MapBuildingTests
+    {
+        const string Panel = Map + "MapBuildingSelectBuildWindow/InfoPanel/InfoPanel/Part3/";
+        const string Upgrade = Map + "MapBuildingUpgradeView/Part2/";
+
+        /// <summary>
+        /// The guild building 军团箭塔 (MapBuildingConfig 1101) at the tile's point once it is built, else null
+        /// </summary>
+        static MapTileSocBuildingData BuildingAt(int u, int v)
+        {
+            return MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true) as MapTileSocBuildingData;
+        }
+
+        /// <summary>
+        /// A new role makes a guild and, on the empty tile (u, v), its 选择建筑 opens the guild's buildings: 100 wood donated (the building's
+        /// cost) let 建造 place 军团箭塔 there
+        /// </summary>
+        static void TheGuildBuilds(string guild, int u, int v, int listed = 0)
+        {
+            OnTheMap(() => Screen.GuildCreated(guild));
+            TapTile(u, v);
+            Assert.Equal("选择建筑", Play.Text(Menu + "0/Writing"));
+            Play.Do("click " + Menu + "0");
+            Play.Do("click " + Map + "MapBuildingSelectBuildWindow/InfoPanel/InfoList/scrollList/Grid/" + listed);
+            Play.Until(() => Play.Text(Panel + "tip2") == "已建造：0/1", "the guild's buildings are not listed");
+            int wood = Have(ResType.Res_Wood);
+            Play.Do("input " + Panel + "Grid/resSlider1/Slider 100", "click " + Panel + "btnGrid/Btn1");
+            Play.Until(() => Play.Text(Panel + "tip1") == "可建造：0/1", "the donation does not pay for a building");
+            Assert.Equal(wood - 100, Have(ResType.Res_Wood));
+            Play.Do("click " + Panel + "btnGrid/Btn2");
+            Play.Do("click " + Map + "MapBuildAndMoveView/moveNode/SureButton");
+            Play.Until(() => BuildingAt(u, v) != null, "the building does not stand on the map");
+            Play.Until(() => BuildingAt(u, v).Lv == 1, "the building is not finished", 15);
+            // the client's clock may run a second ahead of the server's
+            Play.Do("wait 60");
+        }
+
+        [Fact]
+        public void TheGuildsDonationsBuildABuildingOnAnEmptyTile()
+        {
+            TheGuildBuilds("Masons", 10, 5);
+            MapTileSocBuildingData building = BuildingAt(10, 5);
+            Assert.Equal(SociatySystemModel.Inst.GetMySociatyUid(), building.SocUid);
+            Assert.Equal(1101, building.InfoSid);
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// 升级 (MapBuildingUpgradeView) counts a donation towards the next level's 200 and starts the upgrade once it is paid; 拆除 starts the
+        /// building's destroy, and the float's cancel gives it back
+        /// </summary>
+        [Fact]
+        public void AGuildBuildingIsUpgradedFromDonationsAndItsDestroyIsCalledOff()
+        {
+            TheGuildBuilds("Wrights", 10, 7);
+            TapTile(10, 7, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.Shengji_DiTuJianZhu);
+            Play.Do("input " + Upgrade + "Grid/resSlider1/Slider 150", "click " + Upgrade + "SureBtn");
+            Play.Until(() => Play.Text(Upgrade + "Slider/Text") == "150/200", "the donation is not counted");
+            Play.Do("input " + Upgrade + "Grid/resSlider2/Slider 50", "click " + Upgrade + "SureBtn");
+            Play.Until(() => BuildingAt(10, 7).buildingServceState == MapBuildingState.Upgrade, "the paid upgrade does not start");
+            Play.Until(() => BuildingAt(10, 7).Lv == 2, "the upgrade does not end at level 2", 15);
+            Play.Do("wait 60");
+
+            Play.Do("wait 30");
+            TapTile(10, 7, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.CuiHui_DiTuJianZhu);
+            Play.Do("click " + PopSure);
+            Play.Until(() => BuildingAt(10, 7).buildingServceState == MapBuildingState.Destory, "the destroy does not start");
+            TapTile(10, 7, "BtnS2/");
+            Play.Do("click FunctionCircle/TestShowItem/StateLabel/Btn", "click " + PopSure);
+            Play.Until(() => BuildingAt(10, 7).buildingServceState == MapBuildingState.Idle, "the destroy is not called off");
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// A guild's 军械厂 (the list's second building) near another role's city: its menu's 击飞, then a tap on that city and the confirm,
+        /// knock the city away from its point
+        /// </summary>
+        [Fact]
+        public void AnArmamentKnocksAnotherRolesCityAway()
+        {
+            NewRole();
+            int u = MapModel.Inst.MyCityPosX, v = MapModel.Inst.MyCityPosY;
+            TheGuildBuilds("Catapults", u, v + 4, 1);
+            Assert.IsType<MapTileRoleData>(MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true));
+            TapTile(u, v + 4, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.JiFei_RoleCity);
+            Play.Do("input " + Map + "MapTopUIPanel/InputX " + u, "input " + Map + "MapTopUIPanel/InputY " + v, "click " + Map + "MapTopUIPanel/locateBtn", "wait 90");
+            Play.Do("tap TileMap2DView45R/CameraPos#");
+            const string Knock = "确定击飞该主城吗？";
+            // (a pop-up of the city's own menu may come first)
+            if (Play.Text(PopContent) != Knock)
+            {
+                Play.Do("click PopWindow/Confirm/btn_close");
+            }
+            Play.Until(() => Play.Text(PopContent) == Knock, "no confirm of the knock");
+            Play.Do("click " + PopSure);
+            Play.Until(() => !(MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true) is MapTileRoleData), "the city stays at its point");
+        }
+
+        /// <summary>
+        /// The guild's town: its menu's 选择建筑 lists the town's buildings (城池箭塔, TownBuildingUnlockConfig), and a donation to it is counted
+        /// for the town (placing it takes a drag of MapBuildAndMoveView into the town's area, which the launcher has not)
+        /// </summary>
+        [Fact]
+        public void TheGuildsTownTakesDonationsForItsBuilding()
+        {
+            MapTownTests.TheGuildTakesTheTown("Burghers");
+            TapTile(6, 2, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.XuanZe_DiTuJianZhu);
+            Assert.Equal("城池建筑", Play.Text(Map + "MapBuildingSelectBuildWindow/Title/Text"));
+            Play.Until(() => Play.Text(Panel + "tip2") == "已建造：0/1", "the town's buildings are not listed");
+            Play.Do("input " + Panel + "Grid/resSlider3/Slider 100", "click " + Panel + "btnGrid/Btn1");
+            Play.Until(() => Play.Text(Panel + "tip1") == "可建造：0/1", "the donation does not pay for the town's building");
+            Assert.Equal(100, MapBuildingModel.Inst.GetBuildData(MapTownTests.Town, 1201).currDonateValue);
+        }
+    }
+}
