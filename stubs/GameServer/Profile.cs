@@ -81,6 +81,21 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// 另一角色主城的繁荣度（地图上点到其城时）：[当前, 上限]，总在上限
+    /// </summary>
+    [Request("/game/point_port/get_flourish")]
+    ErlType CityFlourish(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        Account a = RoleByUid(Number(req, "uid"));
+        if (a == null)
+        {
+            throw new RefusedException("role_not_exist");
+        }
+        return Array(new ErlInt(Flourish(a)), new ErlInt(Flourish(a)));
+    }
+
+    /// <summary>
     /// 繁荣度：FlourishConfig 的初始值加各建筑已升到的各级的 Awardcasfactor；没有什么使它损失，所以总在上限
     /// </summary>
     static int Flourish(Account a)

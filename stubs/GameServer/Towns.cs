@@ -406,16 +406,7 @@ public partial class GameWorld
     [Request("/game/fight/town_recall")]
     ErlType RecallFromTown(Session s, ErlKVMessage req)
     {
-        Account a = Role(s);
-        AdvanceArmies(s, a);
-        Army army;
-        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != FormationServerState.Mapcity_Defense || army.To != Int(req, "point"))
-        {
-            throw new RefusedException("army_not_defense");
-        }
-        army.State = FormationServerState.Map_City_GoBack;
-        Leg(s, a, army, (int)Now(), MarchSeconds(army.From, army.To));
-        return new ErlAtom(ErlKVMessage.REPLY_OK);
+        return CallHome(s, req, FormationServerState.Mapcity_Defense, FormationServerState.Map_City_GoBack, "army_not_defense", true);
     }
 
     /// <summary>

@@ -163,7 +163,7 @@ public partial class GameWorld
 
     /// <summary>
     /// An army's leg has ended: a march on a resource point ends in gathering, gathering in the way back; a march on a town takes it for the guild if
-    /// another holds it, and the army stays at its gate (Mapcity_Defense); a way back ends at home with what it brings (push army_goback [armies, award])
+    /// another holds it, and the army stays at its gate (Mapcity_Defense); a march to help defend a city stays there (HelpDefense); a way back ends at home with what it brings (push army_goback [armies, award])
     /// </summary>
     void Arrive(Session s, Account a, Army army)
     {
@@ -194,6 +194,10 @@ public partial class GameWorld
                 break;
             case FormationServerState.Map_Explore1:
                 ExploreGoBack(s, a, army, army.End);
+                break;
+            case FormationServerState.HelpDefense_March:
+                army.State = FormationServerState.HelpDefense;
+                Leg(s, a, army, army.End, -1);
                 break;
             default:
                 a.Armies.Remove(army.Gid);
@@ -396,6 +400,50 @@ public partial class GameWorld
         army.To = MapUtils.UVToInt((int)Math.Round(army.From % 1000 + (army.To % 1000 - army.From % 1000) * done), (int)Math.Round(army.From / 1000 + (army.To / 1000 - army.From / 1000) * done));
         army.State = FormationServerState.March_GoBack;
         Leg(s, a, army, now, now - army.Start);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// An army (formation gid) marches to help defend the city (at the point) of a role of the guild or its ally (the client's OtherPlayerInfoData.IsFriend);
+    /// there it stays (HelpDefense) until called back
+    /// </summary>
+    [Request("/game/fight/marching_garrison")]
+    ErlType MarchToGarrison(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int point = Int(req, "point");
+        Account host = new List<Account>(accounts.Values).Find(o => o != a && o.HasRole && o.CastlePoint == point);
+        if (host == null || a.Guild == null || host.Guild != a.Guild && host.Guild != a.Guild.Ally)
+        {
+            throw new RefusedException("point_error");
+        }
+        March(s, a, Int(req, "gid"), point, FormationServerState.HelpDefense_March, MapInfoType.role_show, host.Uid);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// An army helping to defend a city is called back home
+    /// </summary>
+    [Request("/game/fight/garrison_recall")]
+    ErlType RecallGarrison(Session s, ErlKVMessage req)
+    {
+        return CallHome(s, req, FormationServerState.HelpDefense, FormationServerState.HelpDefense_GoBack, "army_not_garrison", false);
+    }
+
+    /// <summary>
+    /// An army of the role (aid) that stays where it went (in the state given; atPoint: at the request's point) turns home in the state given
+    /// </summary>
+    ErlType CallHome(Session s, ErlKVMessage req, FormationServerState staying, FormationServerState back, string refusal, bool atPoint)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        Army army;
+        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != staying || atPoint && army.To != Int(req, "point"))
+        {
+            throw new RefusedException(refusal);
+        }
+        army.State = back;
+        Leg(s, a, army, (int)Now(), MarchSeconds(army.From, army.To));
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 

@@ -142,6 +142,36 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// 协防: the city of a member of the role's guild (a client of its own, its city founded beside the role's) offers it; the role's army
+        /// marches there and stays (its menu then offers 驻防召回), and 驻防召回 (VisitRecallView) brings it home
+        /// </summary>
+        [Fact]
+        public void AnArmyHelpsDefendAMembersCityAndIsCalledBack()
+        {
+            OtherPlayer host = null;
+            OnTheMapWithAnArmy(() =>
+            {
+                Screen.GuildCreated("Helpers");
+                host = new OtherPlayer("town_helped" + RoleName, "Helped", 1);
+                host.Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+                Screen.AgreeToTheApplication("Helped");
+            });
+            FormationData army = FormationManager.Instance.FormationDic[1];
+            TapTile(host.CastlePoint % 1000, host.CastlePoint / 1000);
+            Assert.Equal("协防", Play.Text(Menu + "1/Writing"));
+            Play.Do("click " + Menu + "1");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            Play.Until(() => army.CurrentState == FormationState.HelpDefense, "the army does not stay at the member's city", 20);
+
+            TapTile(host.CastlePoint % 1000, host.CastlePoint / 1000);
+            Assert.Equal("驻防召回", Play.Text(Menu + "1/Writing"));
+            Play.Do("click " + Menu + "1", "click " + Map + "VisitRecallView/Garrison/Op/Self/Btn_Recall", "click " + PopSure);
+            Play.Until(() => army.CurrentState == FormationState.March_GoBack, "the army is not called back");
+            Play.Until(() => army.CurrentState == FormationState.Idle, "the army does not come home", 20);
+        }
+
+        /// <summary>
         /// A town's pages: before a first taking its menu's 首占奖励 lists the ranks' awards (许县, which no test takes); after the guild takes 洛阳, its
         /// menu's 查看 (MapCityInfoView) shows the guild holding it and the army at the gate, and the first taking's rank lists its taker
         /// </summary>
