@@ -60,6 +60,22 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The guild (of the name given) takes the town, whose army stays at its gate; the menu's 城池战召回 (VisitRecallView) sends it home: the army, once home
+        /// </summary>
+        static FormationData TheTownsArmyCalledHome(string guild)
+        {
+            TheGuildTakesTheTown(guild);
+            FormationData army = FormationManager.Instance.FormationDic[1];
+            Play.Until(() => army.CurrentState == FormationState.Mapcity_Defense, "the army does not stay at the town");
+            TapTile(6, 2, "BtnS2/");
+            ClickMenuItem(PlayerMapFunc.ChengChiZhaohui);
+            Play.Do("click " + Map + "VisitRecallView/Garrison/Op/Self/Btn_Recall", "click " + PopSure);
+            Play.Until(() => army.CurrentState == FormationState.March_GoBack, "the army is not called back");
+            Play.Until(() => army.CurrentState == FormationState.Idle, "the army does not come home", 20);
+            return army;
+        }
+
+        /// <summary>
         /// A guild's town and a donation to it: the town's page opens the donations, one is given, and the page counts it
         /// </summary>
         [Fact]
@@ -112,14 +128,7 @@ namespace Game.Tests
         [Fact]
         public void TheTownsArmyIsCalledBackThenExploresTheTown()
         {
-            TheGuildTakesTheTown("Guards");
-            FormationData army = FormationManager.Instance.FormationDic[1];
-            Play.Until(() => army.CurrentState == FormationState.Mapcity_Defense, "the army does not stay at the town");
-            TapTile(6, 2, "BtnS2/");
-            ClickMenuItem(PlayerMapFunc.ChengChiZhaohui);
-            Play.Do("click " + Map + "VisitRecallView/Garrison/Op/Self/Btn_Recall", "click " + PopSure);
-            Play.Until(() => army.CurrentState == FormationState.March_GoBack, "the army is not called back");
-            Play.Until(() => army.CurrentState == FormationState.Idle, "the army does not come home", 20);
+            FormationData army = TheTownsArmyCalledHome("Guards");
 
             EnterTheTown();
             Play.Do("click " + Map + "MapTownView/LeftPanel/BtnPanel/Button2");
@@ -139,6 +148,23 @@ namespace Game.Tests
             Play.Do("click " + Map + "VisitRecallView/Garrison/Op/Self/Btn_Recall", "click " + PopSure);
             Play.Until(() => army.CurrentState == FormationState.Idle, "the explorers do not come home", 20);
             Assert.True(WorldMapTests.Have(ResType.Res_Forage) >= forage + 100, "nothing found is brought home");
+        }
+
+        /// <summary>
+        /// 驻防 on the guild's own town: its army, called home from the gate, marches back with the menu's 驻防 and stays at the gate (no taking: the
+        /// guild holds the town)
+        /// </summary>
+        [Fact]
+        public void AnArmyGarrisonsTheGuildsTown()
+        {
+            FormationData army = TheTownsArmyCalledHome("Garrisons");
+
+            TapTile(6, 2, "BtnS2/");
+            ClickMenuItem(PlayerMapFunc.ZhuFangChengChi);
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            Play.Until(() => army.CurrentState == FormationState.Mapcity_Defense, "the army does not garrison the town", 20);
+            Assert.True(MapTownModel.Inst.IsMineTown(Town));
         }
 
         /// <summary>
