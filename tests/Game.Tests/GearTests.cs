@@ -327,6 +327,7 @@ namespace Game.Tests
             Click("ArtificeView/BtnRoot/Sv/Panel/1");
             Click("ArtificeView/ResolveRolePanel/left/Root/0/defaultBack/btn");
             ChooseTheFirstHeroAndConfirm("ArtificeView/ResolveRolePanel/right/Btn_Sure");
+            Play.Do("wait 600");
             Assert.Single(BagManager.Inst.GetItemListWithBagType(ItemBagType.card));
         }
 

@@ -4391,9 +4391,9 @@ public class GameUtils
                 TimerManager.AddTimer(6, () =>
                 {
                     AnimationPlay(anim);
-                });
+                }, true);
             }
-        });
+        }, true);
     }
     /// <summary>
     /// 将坐标转换为带下划线的坐标
