@@ -31,6 +31,11 @@ public partial class GameWorld
     readonly Dictionary<int, MapBoss> bosses = new Dictionary<int, MapBoss>();
 
     /// <summary>
+    /// The event stations' values left, by point (a station not fought has its whole value)
+    /// </summary>
+    readonly Dictionary<int, int> stationValues = new Dictionary<int, int>();
+
+    /// <summary>
     /// What stands at a point: on the monsters' row the odd tiles clear of the towns, u ending in 3 a boss (monster2), in 7 an event station,
     /// the others a monster; None elsewhere
     /// </summary>
@@ -99,7 +104,7 @@ public partial class GameWorld
             if (type == MapInfoType.CrossServerYuanshaoStation)
             {
                 int wave = StationAttr(MapBuildingAttributeType.Yusnshao_WheelTime), now = (int)Now();
-                info = Array(new ErlInt((int)type), Str(0), Str(5), Str(0), Str(0), Str(0), Str(0), Str(now - (now - (int)startTime) % Math.Max(1, wave)));
+                info = Array(new ErlInt((int)type), Str(0), Str(5), Str(StationValue(at)), Str(now), Str(0), Str(0), Str(now - (now - (int)startTime) % Math.Max(1, wave)));
             }
             else if (type == MapInfoType.monster2)
             {
@@ -119,7 +124,7 @@ public partial class GameWorld
     /// </summary>
     static int StationAttr(MapBuildingAttributeType type)
     {
-        foreach (string pair in Tables.Row("Game/Map/MapBuildingConfig", Tables.Row("Game/GlobalConfig", "68")["value"])["attrValue"].Split('|')[0].Split('+'))
+        foreach (string pair in Station()["attrValue"].Split('|')[0].Split('+'))
         {
             if (pair.Split(',')[0] == ((int)type).ToString())
             {
@@ -130,16 +135,51 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// The event station's row: MapBuildingConfig of GlobalConfig 68
+    /// </summary>
+    static Dictionary<string, string> Station()
+    {
+        return Tables.Row("Game/Map/MapBuildingConfig", Tables.Row("Game/GlobalConfig", "68")["value"]);
+    }
+
+    /// <summary>
+    /// What is left of an event station's value (its level 1 hpValue whole)
+    /// </summary>
+    int StationValue(int point)
+    {
+        int left;
+        return stationValues.TryGetValue(point, out left) ? left : int.Parse(Station()["hpValue"].Split('+')[0]);
+    }
+
+    /// <summary>
+    /// An army (formation gid) marches on an event station to attack it (attack 1), for a marching order; it fights the station's garrison there (FightMonster)
+    /// </summary>
+    [Request("/game/fight/marching_build")]
+    ErlType MarchToStation(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        int point = Int(req, "point");
+        if (MapPointAt(point) != MapInfoType.CrossServerYuanshaoStation || Int(req, "attack") != 1)
+        {
+            throw new RefusedException("point_error");
+        }
+        March(s, a, Int(req, "gid"), point, FormationServerState.March, MapInfoType.CrossServerYuanshaoStation, 0);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
     /// An army has reached a monster or a boss: it fights it (automatic, on the map's battlefield: Level.cs's battle of its formation against the
     /// monster's battle role, the BattleRoleConfig row of the monster's id, at its level), loses its soldiers (Level.cs), and turns home. A monster beaten, or a
     /// boss that lost soldiers, gives its drops (the AwardConfig type 1 row of dropItemRes, one of each) when the army is home; a boss keeps the
-    /// soldiers each role killed, and stands again whole once it has none left. A report (AttackWildMonster) and army_fight [point, time]
+    /// soldiers each role killed, and stands again whole once it has none left. A report (AttackWildMonster) and army_fight [point, time].
+    /// An event station's garrison is the common monster's battle role, named after the station (StationFought)
     /// </summary>
     void FightMonster(Session s, Account a, Army army)
     {
         Dictionary<string, string> monster = MonsterOf(army.EndType);
         int seed, killed = 0, now = (int)Now();
-        ErlArray data = FightData(a, Garray(a, army.Gid), Side(1, monster["id"], int.Parse(monster["Lv"]), monster["name"]), 1, out seed,
+        bool station = army.EndType == MapInfoType.CrossServerYuanshaoStation;
+        ErlArray data = FightData(a, Garray(a, army.Gid), Side(1, monster["id"], int.Parse(monster["Lv"]), station ? Station()["name"] : monster["name"]), 1, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(MapBattlefield)));
         ThreeKingdomsBattle battle = Simulate(data, new List<string>());
         TakeSoldiersLost(s, a, army.Gid, battle.Attackers);
@@ -160,21 +200,52 @@ public partial class GameWorld
             }
         }
         bool won = battle.VictorCamp == 0;
-        List<ErlType> shown = new List<ErlType>();
-        if (won || army.EndType == MapInfoType.monster2 && killed > 0)
+        if (station)
         {
-            foreach (string item in Tables.Row("Game/AwardConfig", monster["dropItemRes"])["awards"].Split('+'))
-            {
-                army.Drops.Add(long.Parse(item));
-                shown.Add(ShownAward(a, long.Parse(item), 1));
-            }
+            StationFought(s, a, army, data, won, killed, now);
         }
-        ErlType type = new ErlInt((int)GameBattleType.AttackWildMonster), result = new ErlInt(won ? 0 : 1), sid = Str(monster["id"]);
-        AddBattleReport(s, a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), sid),
-            Array(type, data, Array(ReportSide(a), Array(), result, Array(), Str(army.To), Str(now), Array(Array(), new ErlArray(shown.ToArray())), sid)));
+        else
+        {
+            List<ErlType> shown = new List<ErlType>();
+            if (won || army.EndType == MapInfoType.monster2 && killed > 0)
+            {
+                foreach (string item in Tables.Row("Game/AwardConfig", monster["dropItemRes"])["awards"].Split('+'))
+                {
+                    army.Drops.Add(long.Parse(item));
+                    shown.Add(ShownAward(a, long.Parse(item), 1));
+                }
+            }
+            ErlType type = new ErlInt((int)GameBattleType.AttackWildMonster), result = new ErlInt(won ? 0 : 1), sid = Str(monster["id"]);
+            AddBattleReport(s, a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), sid),
+                Array(type, data, Array(ReportSide(a), Array(), result, Array(), Str(army.To), Str(now), Array(Array(), new ErlArray(shown.ToArray())), sid)));
+        }
         s.Push("army_fight", Array(Str(army.To), new ErlInt(now)));
         army.State = FormationServerState.March_GoBack;
         Leg(s, a, army, army.End, MarchSeconds(army.From, army.To));
+    }
+
+    /// <summary>
+    /// An event station fought: won, it loses as much of its value as the garrison's soldiers killed, and stands again whole once it has none left
+    /// (report AttackMapEventValue: theme [type, result, [[attacker]], level, value lost]); lost, the garrison holds (AttackMapEventNpc: theme [type, result,
+    /// [[attacker]], level, waves beaten 0]); detail [type, battle data, [attacker, [], result, [], point, time, award]]. No drops: MapBuildingConfig names none
+    /// </summary>
+    void StationFought(Session s, Account a, Army army, ErlArray data, bool won, int killed, int now)
+    {
+        if (won)
+        {
+            int left = StationValue(army.To) - killed;
+            if (left > 0)
+            {
+                stationValues[army.To] = left;
+            }
+            else
+            {
+                stationValues.Remove(army.To);
+            }
+        }
+        ErlType type = new ErlInt((int)(won ? GameBattleType.AttackMapEventValue : GameBattleType.AttackMapEventNpc)), result = new ErlInt(won ? 0 : 1);
+        AddBattleReport(s, a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), Str(1), Str(won ? killed : 0)),
+            Array(type, data, Array(ReportSide(a), Array(), result, Array(), Str(army.To), Str(now), Array(Array(), Array()))));
     }
 
     /// <summary>
