@@ -22,13 +22,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Formation 1 (ten soldiers) sent on the point from its menu's 攻击 (item 1): it marches, fights there and comes home
+        /// Formation 1 (ten soldiers) sent on the point from its menu's 攻击 (item 1 of BtnS, or the button given): it marches, fights there and comes home
         /// </summary>
-        static FormationData Attack(MapTileData point, string buttons = "BtnS/")
+        static FormationData Attack(MapTileData point, string button = "BtnS/1")
         {
-            TapTile(point.u, point.v, buttons);
-            Assert.Equal("攻击", Play.Text("FunctionCircle/" + buttons + "1/Writing"));
-            Play.Do("click FunctionCircle/" + buttons + "1");
+            TapTile(point.u, point.v, button.Split('/')[0] + "/");
+            Assert.Equal("攻击", Play.Text("FunctionCircle/" + button + "/Writing"));
+            Play.Do("click FunctionCircle/" + button);
             Play.Until(Go);
             Play.Do("click " + Go, "wait 10");
             // a new role's army short of the soldiers advised is asked whether it goes all the same
@@ -90,6 +90,30 @@ namespace Game.Tests
             Play.Do("click " + page + "Part3/ShowAwardBtn");
             // its two RankAward rows (first place; second to third), each with its place's image
             Play.Until(Map + "MapMonsterBossRankAwardWindow/AwardList/Grid/1/RankImage");
+        }
+
+        /// <summary>
+        /// An event station near the city: 攻击 (its menu's first button) sends formation 1, which beats the station's garrison; the station loses
+        /// the soldiers killed from its value (MapBuildingConfig hpValue), which its float (MapEventInfoPanel) shows once the map asks for its points again;
+        /// the menu's float panels wake with no error
+        /// </summary>
+        [Fact]
+        public void AStationFoughtLosesItsValue()
+        {
+            OnTheMapWithAnArmy(null, 10);
+            MapTileYuanshaoStationData station = Nearest<MapTileYuanshaoStationData>();
+            int whole = station.GetMaxHp(station.Lv);
+            Assert.Equal(whole, station.BuildingValue);
+            Attack(station, "BtnS2/0");
+            // the camera moved away and back: the map asks for the points near it again
+            Play.Do("input " + Map + "MapTopUIPanel/InputX " + (station.u + 30), "click " + Map + "MapTopUIPanel/locateBtn", "wait 60");
+            TapTile(station.u, station.v, "BtnS2/");
+            string shown = Play.Text("FunctionCircle/MapEventInfoPanel/BuildingValueProgress/ProgressValue");
+            Assert.StartsWith(Lang.get("YuanShaoStationUI_BuildValue"), shown);
+            string[] value = shown.Substring(Lang.get("YuanShaoStationUI_BuildValue").Length).Split('/');
+            Assert.Equal(whole.ToString(), value[1]);
+            Assert.InRange(int.Parse(value[0]), 0, whole - 1);
+            Assert.Equal("", Play.Errors());
         }
     }
 }
