@@ -76,7 +76,7 @@ public class MapLoadingView : YoukiaUnity.App.MonoSwitch
             ShowWindowManager.Instance.CloseUI(Def.eWindowType.MapLoadingView);
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.LoadingComplete);
             SGGame.Instance.OnReceiceLoadingFinish();
-        });
+        }, true);
 
     }
 

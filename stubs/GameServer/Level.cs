@@ -283,6 +283,14 @@ public partial class GameWorld
         {
             throw new RefusedException("duplicate_num_limit");
         }
+        return StartFight(a, sid, gid, FormationSide(a, garray), Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]), EBattleType.Level);
+    }
+
+    /// <summary>
+    /// 生成战斗数据（同 BattleData.Init 读的形状）：新的种子，我方，敌方，战斗类型，关卡；记下等结果
+    /// </summary>
+    static ErlArray StartFight(Account a, long sid, int gid, ErlArray role, ErlArray enemy, EBattleType type)
+    {
         int seed;
         lock (fightSeeds)
         {
@@ -291,10 +299,10 @@ public partial class GameWorld
         ErlArray data = Array(
             Array(new ErlAtom("seed"), new ErlInt(seed)),
             Array(new ErlAtom("auto"), new ErlInt(0)),
-            Array(new ErlAtom("fight_role"), FormationSide(a, garray)),
-            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]) })),
-            Array(new ErlAtom("fight_type"), new ErlInt(0)),
-            Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
+            Array(new ErlAtom("fight_role"), role),
+            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { enemy })),
+            Array(new ErlAtom("fight_type"), new ErlInt((int)type)),
+            Array(new ErlAtom("duplicate_sid"), new ErlInt((int)sid)));
         a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
         return data;
     }
@@ -331,8 +339,12 @@ public partial class GameWorld
         {
             battle.Update();
         }
-        TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
-        ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
+        bool guide = fight.Sid == GuideLevel;
+        if (!guide)
+        {
+            TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
+            ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
+        }
         if (battle.VictorCamp != 0)
         {
             return Array(new ErlInt(1), new ErlString(fight.Seed.ToString()));
@@ -344,6 +356,11 @@ public partial class GameWorld
             {
                 dead++;
             }
+        }
+        if (guide)
+        {
+            // the tutorial's battle was the guide level's helpers': the role gains and loses nothing
+            return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(0), new ErlInt(0)));
         }
         LevelRecord record = Record(a, fight.Sid);
         int exp = int.Parse(Level((int)fight.Sid)["Exp"]);

@@ -8,6 +8,10 @@ public partial class Account
     /// (GuideView.OnGuideComplete), so a role starts at 10000
     /// </summary>
     public long GuideStep = 10000;
+    /// <summary>
+    /// The tutorial's award steps whose award was taken
+    /// </summary>
+    public HashSet<long> GuideAwards = new HashSet<long>();
     public List<long> StoriesSeen = new List<long>();
     public List<BattleReport> BattleReports = new List<BattleReport>();
 }
@@ -50,6 +54,51 @@ public partial class GameWorld
         }
         account.GuideStep = step;
         return Array();
+    }
+
+    /// <summary>
+    /// The tutorial's battle level (LevelModel.GuidLevelSid)
+    /// </summary>
+    const long GuideLevel = 610000;
+
+    /// <summary>
+    /// The tutorial's battle (GuideView.ShowGuideBattle, PreloadBattle): the guide level's helpers (LevelConfig.helperSids) against its enemies
+    /// (showEnemys), both from the battle tables at the level's monster level as a campaign level's enemies are, fight type TUTORIAL; its result
+    /// comes back by /game/match_port/result as a level's (Level.cs) and changes nothing of the role. The battle that waits for its result is
+    /// sent again (the step preloadBattle asks for it before showGuideBattle does)
+    /// </summary>
+    [Request("/game/drama/get_fight_info")]
+    ErlType GuideFightInfo(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        if (a.Fight != null && a.Fight.Sid == GuideLevel)
+        {
+            return a.Fight.Data;
+        }
+        Dictionary<string, string> level = Level((int)GuideLevel);
+        int lv = int.Parse(level["monsterLv"]);
+        return StartFight(a, GuideLevel, 0, Side(0, level["helperSids"], lv, a.Name), Side(1, level["showEnemys"], lv, level["name"]), BattleSystem.EBattleType.TUTORIAL);
+    }
+
+    /// <summary>
+    /// The award of the tutorial's step that the role has reached (GuideView.ShowGetAward), once: the AwardConfig row that the step's
+    /// param names ([id+count]|...), given (format 2); refused where the step gives none or gave it already
+    /// </summary>
+    [Request("/game/drama/get_award")]
+    ErlType GuideAward(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        Dictionary<string, string> step = Tables.Row("Game/GuideConfig", a.GuideStep.ToString());
+        if (step == null || step["action"] != "showGetAward" || !a.GuideAwards.Add(a.GuideStep))
+        {
+            throw new RefusedException("no_award");
+        }
+        List<ErlType> awards = new List<ErlType>();
+        foreach (string item in Tables.Row("Game/AwardConfig", step["param"])["awards"].Split('|'))
+        {
+            awards.Add(Award(a, long.Parse(item.Split('+')[0]), int.Parse(item.Split('+')[1])));
+        }
+        return new ErlArray(awards.ToArray());
     }
 
     /// <summary>

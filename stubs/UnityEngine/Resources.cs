@@ -9,7 +9,8 @@ namespace UnityEngine
     /// Resources/&lt;path&gt;.prefab is a view (see ViewLoader); .txt/.bytes/.json/.csv/.xml is a TextAsset.
     /// Art that is not here (Sprite, Texture, Material, Font, AudioClip, AnimationClip ...) loads as a blank
     /// placeholder named after the path; a missing view or text gives null, like Unity. Loaded with no type, a blank
-    /// sound file (.ogg) here loads as a placeholder AudioClip, a blank animation file (.anim) as a placeholder AnimationClip.
+    /// sound file (.ogg) here loads as a placeholder AudioClip, a blank animation file (.anim) as a placeholder AnimationClip,
+    /// a blank animator controller (.controller) as a placeholder RuntimeAnimatorController.
     /// </summary>
     public static class Resources
     {
@@ -132,6 +133,10 @@ namespace UnityEngine
                 if (any && Locate(path + ".anim") != null)
                 {
                     return Placeholder(typeof(AnimationClip), name);
+                }
+                if (any && Locate(path + ".controller") != null)
+                {
+                    return Placeholder(typeof(RuntimeAnimatorController), name);
                 }
                 return null;
             }

@@ -63,7 +63,8 @@ namespace YoukiaUnity.Resource
                 return;
             }
             GameObject go = Instantiate(prefab);
-            go.name = prefab.name;
+            // a path "bundle$asset" names the asset after the $ (Scenes/zhucheng02$zhucheng_scene_Combined: zhucheng_scene_Combined)
+            go.name = prefab.name.Substring(prefab.name.LastIndexOf('$') + 1);
             FResourceRefKeeper keeper = go.AddComponent<FResourceRefKeeper>();
             keeper.Ref = resRef;
             callBack(keeper);

@@ -83,7 +83,7 @@ public class GuideGetRoleView : MonoSwitch
                     TimerManager.AddTimer(float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(49).value), () =>
                     {
                         GameAudioManager.Inst.PlaySoundWithConfigID(10000);
-                    });
+                    }, true);
                     // 英雄跑步动画
                     aniHero = role_.GetComponent<Animation>();
                     aniHero.Play("run");
@@ -158,7 +158,7 @@ public class GuideGetRoleView : MonoSwitch
         for (int i = 0; i < xiaobings.Count; i++)
             xiaobings[i].Play("blue_idle");
 
-        TimerManager.AddTimer(1f, OnRoleStartPlayAnimation);
+        TimerManager.AddTimer(1f, OnRoleStartPlayAnimation, true);
     }
 
     private void OnRoleStartPlayAnimation()
@@ -187,7 +187,7 @@ public class GuideGetRoleView : MonoSwitch
 
             Destroy(root.gameObject);
             Destroy(gameObject);
-        });
+        }, true);
         OnCallBackSuccess();
         gameObject.SetActive(false);
     }
