@@ -36,18 +36,65 @@ namespace Game.Tests
             Assert.Equal("主公，欢迎来到城中！", Play.Text(Talk + "/context/Text"));
             Assert.Equal("军师", Play.Text(Talk + "/context/npc_left/name"));
             Play.Do("wait 5", "click " + Talk);
-            Assert.Equal("先去关卡里立些战功吧。", Play.Text(Talk + "/context/Text"));
+            UntilTalk(HeroTalk);
 
-            // the server kept the step reached: the next time the tutorial goes on from there, and past its last step it stays done
+            // the server kept the step reached: the next time the tutorial goes on from there
             ComeBackTaught("guide21");
-            Assert.Equal("先去关卡里立些战功吧。", Play.Text(Talk + "/context/Text"));
-            Play.Do("wait 5", "click " + Talk, "wait 5");
-            Assert.Null(GameObject.Find(Talk));
-            ComeBackTaught("guide21");
+            UntilTalk(HeroTalk);
+            Assert.DoesNotContain("GuideView", Play.Errors());
+            }
+            finally
+            {
+                Main.Inst.IsShowTeach = false;
+            }
+        }
+
+        /// <summary>
+        /// 张飞's talk once he has ridden into the city (GuideGetRoleView)
+        /// </summary>
+        const string HeroTalk = "俺乃燕人张飞，愿随主公征战天下！";
+
+        static void UntilTalk(string text, int seconds = 10)
+        {
+            Play.Until(() => GameObject.Find(Talk + "/context/Text")?.GetComponent<UnityEngine.UI.Text>().text == text, "no talk: " + text, seconds);
+        }
+
+        [Fact]
+        public void TheTutorialGivesAHeroAndFightsTheGuideBattleThenEndsOnTheMap()
+        {
+            Play.NewRole("guide29", "学徒二");
+            try
+            {
+            ComeBackTaught("guide29");
+            UntilTalk("主公，欢迎来到城中！");
+            Play.Do("wait 5", "click " + Talk);
+            // the hero rides in and speaks; riding on, the tutorial's award gives him to the role (once)
+            UntilTalk(HeroTalk);
+            Play.Do("click " + Talk);
+            Assert.Equal("张飞", Play.Text("WineShopAwardWindow/Info/CardRoot/Card(Clone)/Info/Txt_Name"));
+            Play.Until(() => BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None).FindAll(r => r.sid == 10103).Count == 1, "张飞 not given");
+            UntilTalk("先去关卡里立些战功吧。");
+
+            // the guide battle: the guide level's helpers against its enemies, to the simulation's end and the result from the server
+            Play.Do("click " + Talk);
+            Play.Until(Over + "BtnRoot/closeBtn", 60);
+            BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
+            Assert.Equal(EBattleType.TUTORIAL, bm.Battle.BattleType);
+            Assert.Equal(new[] { "刘备", "关羽", "张飞" }, bm.Battle.Attackers.ConvertAll(r => r.Name).ToArray());
+            Assert.Equal(bm.Battle.VictorCamp == 0, GameObject.Find(Over + "WinRoot") != null);
+            Play.Do("click " + Over + "BtnRoot/closeBtn");
+
+            // back at the levels, a talk sends the player to the map, where the map's introduction ends the tutorial
+            UntilTalk("此战告捷！天下之大，主公再去地图上看看吧。", 20);
+            Play.Do("click " + Talk, "click LevelView/TopRight/closeBtn", "wait 30", "click TS_MainButtomView/DownMoveNode/mapViewBtn");
+            Assert.Equal(Lang.get("GuideMapView_1"), Play.Text("GuideMapView/left/Text"));
+            Play.Until(() => !GuideView.Inst.IsInGuide(), "the tutorial did not end");
+            ComeBackTaught("guide29");
             Play.Until(() => !AorButton.IsDisableAllBtn, "the main page's opening");
             Play.Do("wait 10");
             Assert.Null(GameObject.Find(Talk));
-            Assert.DoesNotContain("GuideView", Play.Errors());
+            Assert.Equal(1, BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None).FindAll(r => r.sid == 10103).Count);
+            Assert.DoesNotContain("Exception", Play.Errors());
             }
             finally
             {
@@ -76,9 +123,9 @@ namespace Game.Tests
             Play.Do("click MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
             Assert.Equal("主公，欢迎来到城中！", Play.Until(Talk + "/context/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
             Play.Do("wait 5", "click " + Talk);
-            Assert.Equal("先去关卡里立些战功吧。", Play.Text(Talk + "/context/Text"));
+            UntilTalk(HeroTalk);
             ComeBackTaught("guide21n");
-            Assert.Equal("先去关卡里立些战功吧。", Play.Text(Talk + "/context/Text"));
+            UntilTalk(HeroTalk);
             Assert.DoesNotContain("GuideView", Play.Errors());
             }
             finally
