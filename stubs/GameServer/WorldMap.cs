@@ -464,12 +464,12 @@ public partial class GameWorld
 
     /// <summary>
     /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
-    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]]
+    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]];
+    /// the map's public view, asked also before a role exists (the tutorial's opening map)
     /// </summary>
     [Request("/game/point_port/get_extra")]
     ErlType CitiesNear(Session s, ErlKVMessage req)
     {
-        Role(s);
         int point = Int(req, "point");
         List<ErlType> list = new List<ErlType>();
         foreach (Account a in accounts.Values)
