@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the cross-server war (跨服战, /game/cross_battle_port/*): its season and rounds, the groups of guilds, the rankings.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 public partial class Account
 {
@@ -13,6 +14,12 @@ public partial class Account
     /// 搬往跨服战、还没取进战场的道具：道具 id -> 数量（替身只有一个背包，战场与本服同用）
     /// </summary>
     public readonly Dictionary<long, int> CrossGoods = new Dictionary<long, int>();
+    /// <summary>
+    /// 跨服战的间谍：招得的数量，招募队列 [开始时间, 所需秒数, 数量]（null 没有），侦查点 -> 结束时间
+    /// </summary>
+    public int Spies;
+    public int[] SpyRecruit;
+    public readonly Dictionary<int, int> SpyStations = new Dictionary<int, int>();
 }
 
 public partial class GameWorld
@@ -94,6 +101,11 @@ public partial class GameWorld
     [UserSection("cb1")]
     ErlType CrossBattleInfo(Account a)
     {
+        if (crossStateTimer == null)
+        {
+            crossStateLast = CrossState;
+            crossStateTimer = new Timer(_ => PushCrossState(), null, 1000, 1000);
+        }
         CrossBattleState state = CrossState;
         if (state == CrossBattleState.Closed)
         {
@@ -102,6 +114,51 @@ public partial class GameWorld
         int round = CrossRound;
         return Array(new ErlInt((int)state), new ErlInt(1), new ErlInt(round), CrossRoundTimes(), new ErlInt(CrossRoundOpen(round)),
             new ErlInt(CrossOpenTime), new ErlByte((byte)(a.Guild != null ? 1 : 0)), new ErlByte(1), Array(new ErlInt(0), new ErlInt(0)));
+    }
+
+    /// <summary>
+    /// Pushes cross_battle_state when the war's state changes (started at the first login, held so that it runs)
+    /// </summary>
+    Timer crossStateTimer;
+    CrossBattleState crossStateLast;
+
+    /// <summary>
+    /// cross_battle_state [轮次, 状态, 本轮开启时间, 开战时长] to every role, when the state has changed (a round's war over: Rest; the season over: Closed)
+    /// </summary>
+    void PushCrossState()
+    {
+        lock (accounts)
+        {
+            CrossBattleState state = CrossState;
+            if (state == crossStateLast)
+            {
+                return;
+            }
+            crossStateLast = state;
+            int round = Math.Max(1, Math.Min(CrossRound, CrossRounds));
+            foreach (Account a in accounts.Values)
+            {
+                PushTo(a, "cross_battle_state", Array(new ErlInt(round), new ErlInt((int)state), new ErlInt(CrossRoundOpen(round)), new ErlInt(CrossOpenTime)));
+            }
+        }
+    }
+
+    /// <summary>
+    /// 结算（CrossBattleResultData）：[[赛季军团名次, 个人名次, 个人积分], [[各轮军团名次, 个人名次, 个人积分]]]，名次 0 为不在榜上；积分只记总数，算在本轮（到过的最后一轮）
+    /// </summary>
+    [Request("/game/cross_battle_port/get_end_rank_info")]
+    ErlType CrossEndRanks(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        string guild = a.Guild == null ? "" : a.Guild.Uid;
+        ErlType total = Array(new ErlInt(CrossRows(9).FindIndex(r => r.Key[2] == guild) + 1), new ErlInt(CrossRows(8).FindIndex(r => r.Key[2] == a.Uid.ToString()) + 1),
+            new ErlInt(a.CrossScore));
+        List<ErlType> rounds = new List<ErlType>();
+        for (int round = 1; round <= Math.Min(CrossRound, CrossRounds); round++)
+        {
+            rounds.Add(round == Math.Min(CrossRound, CrossRounds) ? total : Array(new ErlInt(0), new ErlInt(0), new ErlInt(0)));
+        }
+        return Array(total, new ErlArray(rounds.ToArray()));
     }
 
     /// <summary>
@@ -136,23 +193,117 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 跨服地图上的视野：侦查站还没有，没有视野
+    /// 跨服地图上的视野：还在的侦查点四周，[[点, 半径]]
     /// </summary>
     [Request("/game/cross_battle_area_port/get_horizon")]
     ErlType CrossHorizon(Session s, ErlKVMessage req)
     {
-        Member(s);
-        return Array();
+        Account a = Member(s);
+        List<ErlType> horizon = new List<ErlType>();
+        foreach (KeyValuePair<int, int> station in a.SpyStations)
+        {
+            if (station.Value > Now())
+            {
+                horizon.Add(Array(Str(station.Key), new ErlInt(SpyHorizon)));
+            }
+        }
+        return new ErlArray(horizon.ToArray());
     }
 
     /// <summary>
-    /// 间谍：[总数, 招募队列, [[侦查点, 结束时间]], [间谍的军队]]：还没有招募
+    /// 间谍：[总数, 招募队列 ([开始时间, 所需秒数, 数量] 或 []), [[侦查点, 结束时间]], [间谍的军队]]
     /// </summary>
     [Request("/game/map_spy_port/get_recruit_info")]
     ErlType CrossSpies(Session s, ErlKVMessage req)
     {
-        Member(s);
-        return Array(new ErlInt(0), Array(), Array(), Array());
+        Account a = Member(s);
+        ErlType queue = a.SpyRecruit == null ? Array() : Array(new ErlInt(a.SpyRecruit[0]), new ErlInt(a.SpyRecruit[1]), new ErlInt(a.SpyRecruit[2]));
+        List<ErlType> stations = new List<ErlType>();
+        foreach (KeyValuePair<int, int> station in a.SpyStations)
+        {
+            stations.Add(Array(new ErlInt(station.Key), new ErlInt(station.Value)));
+        }
+        return Array(new ErlInt(a.Spies), queue, new ErlArray(stations.ToArray()), Array());
+    }
+
+    /// <summary>
+    /// 君主府等级的 MapPlayerCityConfig 行（间谍的上限、招募的消耗与时间）
+    /// </summary>
+    static Dictionary<string, string> CityConfig(Account a)
+    {
+        return Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString());
+    }
+
+    /// <summary>
+    /// 招募 num 个间谍的消耗：RecruitOnceCost 首行为一万个的秒数，其后各行 [资源, 一万个的数量]，按数量向上取整（同 MapCrossServerSpyModel）
+    /// </summary>
+    static List<long[]> SpyCost(Account a, int num, out int seconds)
+    {
+        string[] rows = CityConfig(a)["RecruitOnceCost"].Split('|');
+        seconds = (int)Math.Ceiling(long.Parse(rows[0].Split('+')[0]) / 10000.0 * num);
+        List<long[]> cost = new List<long[]>();
+        for (int i = 1; i < rows.Length; i++)
+        {
+            string[] cells = rows[i].Split('+');
+            cost.Add(new[] { long.Parse(cells[0]), (long)Math.Ceiling(long.Parse(cells[1]) / 10000.0 * num) });
+        }
+        return cost;
+    }
+
+    /// <summary>
+    /// 招募间谍（不超过单次上限与携带上限，同时只一队）：付消耗，开始招募队列 [开始时间, 所需秒数]
+    /// </summary>
+    [Request("/game/map_spy_port/recruit")]
+    ErlType RecruitSpies(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int num = Int(req, "num"), seconds;
+        Dictionary<string, string> config = CityConfig(a);
+        if (num <= 0 || num > int.Parse(config["SpyRecruitOnceLimit"]) || a.Spies + num > Math.Min(4000, int.Parse(config["SpyMaxNum"])))
+        {
+            throw new RefusedException("input_error");
+        }
+        if (a.SpyRecruit != null)
+        {
+            throw new RefusedException("queue_full");
+        }
+        Pay(a, SpyCost(a, num, out seconds));
+        a.SpyRecruit = new[] { (int)Now(), seconds, num };
+        return Array(new ErlInt(a.SpyRecruit[0]), new ErlInt(seconds));
+    }
+
+    /// <summary>
+    /// 招募队列到时（客户端的队列计时到了才来；它的钟按帧走，可能比替身的快，替身不再核对时间）：间谍入数，[招得的数量, 0]
+    /// </summary>
+    [Request("/game/map_spy_port/recruit_over")]
+    ErlType SpiesRecruited(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        if (a.SpyRecruit == null)
+        {
+            throw new RefusedException("not_recruit");
+        }
+        int num = a.SpyRecruit[2];
+        a.Spies += num;
+        a.SpyRecruit = null;
+        return Array(new ErlInt(num), new ErlInt(0));
+    }
+
+    /// <summary>
+    /// 取消招募：消耗退回，[奖励]
+    /// </summary>
+    [Request("/game/map_spy_port/cancel")]
+    ErlType CancelSpyRecruit(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        if (a.SpyRecruit == null)
+        {
+            throw new RefusedException("not_recruit");
+        }
+        int seconds;
+        List<ErlType> back = SpyCost(a, a.SpyRecruit[2], out seconds).ConvertAll(c => Award(a, c[0], (int)c[1]));
+        a.SpyRecruit = null;
+        return new ErlArray(back.ToArray());
     }
 
     [Request("/game/cross_battle_port/get_battle_info")]
@@ -295,6 +446,76 @@ public partial class GameWorld
             return sum;
         };
         return Array(new ErlInt(score(mine)), new ErlInt(guilds.FindAll(g => score(g) > score(mine)).Count + 1));
+    }
+
+    /// <summary>
+    /// 间谍一次派出的人数（MapFuncMenuManage 的跨服侦查）、侦查点揭开的视野半径（格，猜的）
+    /// </summary>
+    const int SpiesSent = 1000, SpyHorizon = 5;
+
+    /// <summary>
+    /// 派 1000 名间谍去跨服地图上的一点（侦查队列未满时）：间谍的部队（Spy_March，部队号 100 起）行军，推 army_state
+    /// </summary>
+    [Request("/game/fight/marching_spy")]
+    ErlType MarchSpies(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        AdvanceArmies(s, a);
+        int point = int.Parse(Text(req, "point_uid")), now = (int)Now();
+        int queues = new List<Army>(a.Armies.Values).FindAll(army => army.State == FormationServerState.Spy_March).Count
+            + new List<int>(a.SpyStations.Values).FindAll(end => end > now).Count;
+        if (a.Spies < SpiesSent)
+        {
+            throw new RefusedException("spy_not_enough");
+        }
+        if (queues >= int.Parse(CityConfig(a)["SpyMaxQueueNum"]))
+        {
+            throw new RefusedException("queue_full");
+        }
+        a.Spies -= SpiesSent;
+        int gid = 100;
+        while (a.Armies.ContainsKey(gid))
+        {
+            gid++;
+        }
+        Army spies = new Army { Gid = gid, State = FormationServerState.Spy_March, From = a.CastlePoint, To = point, EndType = MapInfoType.None };
+        a.Armies.Add(gid, spies);
+        Leg(s, a, spies, now, MarchSeconds(a.CastlePoint, point));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// 间谍到了：那点成了侦查点，留 SpyOnceTime 秒（推 map_spy_build_change [点, 结束时间]），揭开四周的视野（推 add_horizon [[[点, 半径]], [], []]）；间谍的部队散去（客户端的行军队列到时自己了结）
+    /// </summary>
+    void SpiesArrive(Session s, Account a, Army spies)
+    {
+        int end = spies.End + int.Parse(CityConfig(a)["SpyOnceTime"]);
+        a.SpyStations[spies.To] = end;
+        s.Push("map_spy_build_change", Array(new ErlInt(spies.To), new ErlInt(end)));
+        s.Push("add_horizon", Array(Array(Array(Str(spies.To), new ErlInt(SpyHorizon))), Array(), Array()));
+        a.Armies.Remove(spies.Gid);
+    }
+
+    /// <summary>
+    /// 驻守某点（puid）的部队，第 sindex 个（1 起）起的一页十个：[总数, sindex, [[角色 uid, 角色名, 战力]]]；驻守的是停在那点、不再行军的部队（End -1：守城、驻守）
+    /// </summary>
+    [Request("/game/point_port/get_occ")]
+    ErlType PointOccupiers(Session s, ErlKVMessage req)
+    {
+        Role(s);
+        int point = Int(req, "puid"), from = Math.Max(1, Int(req, "sindex"));
+        List<ErlType> armies = new List<ErlType>();
+        foreach (Account a in accounts.Values)
+        {
+            foreach (Army army in a.Armies.Values)
+            {
+                if (army.To == point && army.End < 0)
+                {
+                    armies.Add(Array(Str(a.Uid), Str(a.Name), new ErlInt(FormationPower(a, army.Gid))));
+                }
+            }
+        }
+        return Array(new ErlInt(armies.Count), new ErlInt(from), new ErlArray(armies.GetRange(Math.Min(from - 1, armies.Count), Math.Max(0, Math.Min(10, armies.Count - from + 1))).ToArray()));
     }
 
     /// <summary>

@@ -283,28 +283,44 @@ public partial class GameWorld
         {
             throw new RefusedException("duplicate_num_limit");
         }
-        return StartFight(a, sid, gid, FormationSide(a, garray), Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]), EBattleType.Level);
+        int seed;
+        ErlArray data = FightData(FormationSide(a, garray), Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]), 0, EBattleType.Level, out seed,
+            Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
+        a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
+        return data;
     }
 
     /// <summary>
-    /// 生成战斗数据（同 BattleData.Init 读的形状）：新的种子，我方，敌方，战斗类型，关卡；记下等结果
+    /// 一场战斗的数据（同 BattleData.Init 读的形状）：我方（角色的编队，或新手引导战斗的助战武将）对敌军，新的随机种子；auto 1 为自动战斗（地图上的战斗，没有玩家的指令）；战斗类型
     /// </summary>
-    static ErlArray StartFight(Account a, long sid, int gid, ErlArray role, ErlArray enemy, EBattleType type)
+    static ErlArray FightData(ErlArray role, ErlArray enemy, int auto, EBattleType type, out int seed, params ErlType[] more)
     {
-        int seed;
         lock (fightSeeds)
         {
             seed = fightSeeds.Next(1, int.MaxValue);
         }
-        ErlArray data = Array(
-            Array(new ErlAtom("seed"), new ErlInt(seed)),
-            Array(new ErlAtom("auto"), new ErlInt(0)),
-            Array(new ErlAtom("fight_role"), role),
-            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { enemy })),
-            Array(new ErlAtom("fight_type"), new ErlInt((int)type)),
-            Array(new ErlAtom("duplicate_sid"), new ErlInt((int)sid)));
-        a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
-        return data;
+        List<ErlType> data = new List<ErlType> { Array(new ErlAtom("seed"), new ErlInt(seed)), Array(new ErlAtom("auto"), new ErlInt(auto)),
+            Array(new ErlAtom("fight_role"), role), Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { enemy })), Array(new ErlAtom("fight_type"), new ErlInt((int)type)) };
+        data.AddRange(more);
+        return new ErlArray(data.ToArray());
+    }
+
+    /// <summary>
+    /// 模拟一场战斗到结束：按玩家的指令（地图上的战斗没有）
+    /// </summary>
+    static ThreeKingdomsBattle Simulate(ErlArray fightData, List<string> cmds)
+    {
+        ImportBattleTables();
+        BattleData data = new BattleData();
+        data.Init(fightData);
+        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(new BattleScene(), data);
+        battle.GetExternalAction(cmds);
+        battle.Start();
+        while (!battle.IsEnd)
+        {
+            battle.Update();
+        }
+        return battle;
     }
 
     /// <summary>
@@ -328,17 +344,7 @@ public partial class GameWorld
         {
             cmds.Add(cmd.readString());
         }
-        ImportBattleTables();
-        BattleData data = new BattleData();
-        data.Init(fight.Data);
-        BattleScene scene = new BattleScene();
-        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
-        battle.GetExternalAction(cmds);
-        battle.Start();
-        while (!battle.IsEnd)
-        {
-            battle.Update();
-        }
+        ThreeKingdomsBattle battle = Simulate(fight.Data, cmds);
         bool guide = fight.Sid == GuideLevel;
         if (!guide)
         {
