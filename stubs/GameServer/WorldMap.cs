@@ -167,7 +167,7 @@ public partial class GameWorld
 
     /// <summary>
     /// An army's leg has ended: a march on a resource point ends in gathering, gathering in the way back; a march on a town takes it for the guild if
-    /// another holds it, and the army stays at its gate (Mapcity_Defense); a way back ends at home with what it brings (push army_goback [armies, award])
+    /// another holds it, and the army stays at its gate (Mapcity_Defense); a march to help defend a city stays there (HelpDefense); a way back ends at home with what it brings (push army_goback [armies, award])
     /// </summary>
     void Arrive(Session s, Account a, Army army)
     {
@@ -204,6 +204,10 @@ public partial class GameWorld
                 break;
             case FormationServerState.Spy_March:
                 SpiesArrive(s, a, army);
+                break;
+            case FormationServerState.HelpDefense_March:
+                army.State = FormationServerState.HelpDefense;
+                Leg(s, a, army, army.End, -1);
                 break;
             default:
                 a.Armies.Remove(army.Gid);
@@ -421,6 +425,50 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// An army (formation gid) marches to help defend the city (at the point) of a role of the guild or its ally (the client's OtherPlayerInfoData.IsFriend);
+    /// there it stays (HelpDefense) until called back
+    /// </summary>
+    [Request("/game/fight/marching_garrison")]
+    ErlType MarchToGarrison(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int point = Int(req, "point");
+        Account host = new List<Account>(accounts.Values).Find(o => o != a && o.HasRole && o.CastlePoint == point);
+        if (host == null || a.Guild == null || host.Guild != a.Guild && host.Guild != a.Guild.Ally)
+        {
+            throw new RefusedException("point_error");
+        }
+        March(s, a, Int(req, "gid"), point, FormationServerState.HelpDefense_March, MapInfoType.role_show, host.Uid);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// An army helping to defend a city is called back home
+    /// </summary>
+    [Request("/game/fight/garrison_recall")]
+    ErlType RecallGarrison(Session s, ErlKVMessage req)
+    {
+        return CallHome(s, req, FormationServerState.HelpDefense, FormationServerState.HelpDefense_GoBack, "army_not_garrison", false);
+    }
+
+    /// <summary>
+    /// An army of the role (aid) that stays where it went (in the state given; atPoint: at the request's point) turns home in the state given
+    /// </summary>
+    ErlType CallHome(Session s, ErlKVMessage req, FormationServerState staying, FormationServerState back, string refusal, bool atPoint)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        Army army;
+        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != staying || atPoint && army.To != Int(req, "point"))
+        {
+            throw new RefusedException(refusal);
+        }
+        army.State = back;
+        Leg(s, a, army, (int)Now(), MarchSeconds(army.From, army.To));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
     /// A marching army goes twice as fast: what is left of its leg halves
     /// </summary>
     [Request("/game/fight/speed_up")]
@@ -485,8 +533,8 @@ public partial class GameWorld
 
     /// <summary>
     /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
-    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]], then the monsters, bosses and event stations near it (MapMonsters.cs);
-    /// the map's public view, asked also before a role exists (the tutorial's opening map)
+    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]], then the monsters, bosses and event stations near it (MapMonsters.cs)
+    /// and the map buildings there (MapBuildings.cs); the map's public view, asked also before a role exists (the tutorial's opening map)
     /// </summary>
     [Request("/game/point_port/get_extra")]
     ErlType CitiesNear(Session s, ErlKVMessage req)
@@ -497,13 +545,19 @@ public partial class GameWorld
         {
             if (a.HasRole && a.CastlePoint != 0 && Distance(a.CastlePoint, point) <= NearTiles)
             {
-                list.Add(Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
-                    Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
-                    Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity)))));
+                list.Add(CityInfo(a));
             }
         }
         list.AddRange(MapPointsNear(point));
+        BuildingsNear(point, list);
         return new ErlArray(list.ToArray());
+    }
+
+    static ErlArray CityInfo(Account a)
+    {
+        return Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
+            Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
+            Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity))));
     }
 
     /// <summary>
