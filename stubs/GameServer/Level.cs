@@ -284,23 +284,23 @@ public partial class GameWorld
             throw new RefusedException("duplicate_num_limit");
         }
         int seed;
-        ErlArray data = FightData(a, garray, Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]), 0, out seed,
+        ErlArray data = FightData(FormationSide(a, garray), Side(1, isFamous ? FamousColumn(level, "CheckPointId")[famous[0] - 1] : level["showEnemys"], int.Parse(level["monsterLv"]), level["name"]), 0, EBattleType.Level, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(sid)));
         a.Fight = new PendingFight { Sid = sid, Gid = gid, Seed = seed, Data = data };
         return data;
     }
 
     /// <summary>
-    /// 一场战斗的数据（同 BattleData.Init 读的形状）：角色的编队对敌军，新的随机种子；auto 1 为自动战斗（地图上的战斗，没有玩家的指令）
+    /// 一场战斗的数据（同 BattleData.Init 读的形状）：我方（角色的编队，或新手引导战斗的助战武将）对敌军，新的随机种子；auto 1 为自动战斗（地图上的战斗，没有玩家的指令）；战斗类型
     /// </summary>
-    static ErlArray FightData(Account a, Garray garray, ErlArray enemy, int auto, out int seed, params ErlType[] more)
+    static ErlArray FightData(ErlArray role, ErlArray enemy, int auto, EBattleType type, out int seed, params ErlType[] more)
     {
         lock (fightSeeds)
         {
             seed = fightSeeds.Next(1, int.MaxValue);
         }
         List<ErlType> data = new List<ErlType> { Array(new ErlAtom("seed"), new ErlInt(seed)), Array(new ErlAtom("auto"), new ErlInt(auto)),
-            Array(new ErlAtom("fight_role"), FormationSide(a, garray)), Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { enemy })), Array(new ErlAtom("fight_type"), new ErlInt(0)) };
+            Array(new ErlAtom("fight_role"), role), Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { enemy })), Array(new ErlAtom("fight_type"), new ErlInt((int)type)) };
         data.AddRange(more);
         return new ErlArray(data.ToArray());
     }
@@ -345,8 +345,12 @@ public partial class GameWorld
             cmds.Add(cmd.readString());
         }
         ThreeKingdomsBattle battle = Simulate(fight.Data, cmds);
-        TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
-        ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
+        bool guide = fight.Sid == GuideLevel;
+        if (!guide)
+        {
+            TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
+            ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
+        }
         if (battle.VictorCamp != 0)
         {
             return Array(new ErlInt(1), new ErlString(fight.Seed.ToString()));
@@ -358,6 +362,11 @@ public partial class GameWorld
             {
                 dead++;
             }
+        }
+        if (guide)
+        {
+            // the tutorial's battle was the guide level's helpers': the role gains and loses nothing
+            return Array(new ErlInt(0), new ErlString(fight.Seed.ToString()), Array(new ErlInt(dead), Array(), Array(), new ErlInt(0), new ErlInt(0)));
         }
         LevelRecord record = Record(a, fight.Sid);
         int exp = int.Parse(Level((int)fight.Sid)["Exp"]);

@@ -179,7 +179,7 @@ public partial class GameWorld
         Dictionary<string, string> monster = MonsterOf(army.EndType);
         int seed, killed = 0, now = (int)Now();
         bool station = army.EndType == MapInfoType.CrossServerYuanshaoStation;
-        ErlArray data = FightData(a, Garray(a, army.Gid), Side(1, monster["id"], int.Parse(monster["Lv"]), station ? Station()["name"] : monster["name"]), 1, out seed,
+        ErlArray data = FightData(FormationSide(a, Garray(a, army.Gid)), Side(1, monster["id"], int.Parse(monster["Lv"]), station ? Station()["name"] : monster["name"]), 1, EBattleType.Level, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(MapBattlefield)));
         ThreeKingdomsBattle battle = Simulate(data, new List<string>());
         TakeSoldiersLost(s, a, army.Gid, battle.Attackers);

@@ -534,12 +534,11 @@ public partial class GameWorld
     /// <summary>
     /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
     /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]], then the monsters, bosses and event stations near it (MapMonsters.cs)
-    /// and the map buildings there (MapBuildings.cs)
+    /// and the map buildings there (MapBuildings.cs); the map's public view, asked also before a role exists (the tutorial's opening map)
     /// </summary>
     [Request("/game/point_port/get_extra")]
     ErlType CitiesNear(Session s, ErlKVMessage req)
     {
-        Role(s);
         int point = Int(req, "point");
         List<ErlType> list = new List<ErlType>();
         foreach (Account a in accounts.Values)
