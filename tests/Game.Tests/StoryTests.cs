@@ -100,6 +100,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelsStoriesPlayBeforeItsBattleAfterTheWinAndAfterTheResult()
+        {
+            CampaignTests.FightFromTheMainPage("story29s", 2);
+            // before the fight: the preface's lines (then its talk, chained to the preface's end)
+            Play.Until("Layer1/GameStoryPrefaceWindow/Window#/TextBack/Grid/Text(Clone)", 30);
+            Assert.Equal("苍天已死，黄天当立。", Play.Text("Layer1/GameStoryPrefaceWindow/Window#/TextBack/Grid/Text(Clone)"));
+
+            // after the win, before the result: the talk, tapped through
+            Play.Until(() => GameObject.Find(Chat + "/TextBack/Text/Text")?.GetComponent<UnityEngine.UI.Text>()?.text == "张角已死，黄巾大势去矣。", "no talk after the win", 120);
+            Assert.Null(GameObject.Find(Over + "BtnRoot/closeBtn"));
+            Play.Do("click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
+
+            // closing the result: the description, then back to the levels once it has played to its end
+            CampaignTests.Click(Over + "BtnRoot/closeBtn");
+            Assert.Equal("张角既死，黄巾渐平；董卓入京专权，天下诸侯起兵讨之。", Play.Until("Layer1/GameStoryDescWindow/Window#/TextBack/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Play.Until("LevelView/TopRight/closeBtn", 20);
+            Assert.False(GameStoryManager.s_instanc.IsPlayStory);
+            Assert.DoesNotContain("Exception", Play.Errors());
+        }
+
+        [Fact]
         public void ADuelInsideABattleIsDecidedByTheSimulation()
         {
             CampaignTests.FightFromTheMainPage("story18", 4);
