@@ -113,7 +113,8 @@ namespace Game.Tests
             Play.Do("click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
 
             // closing the result: the description, then back to the levels once it has played to its end
-            CampaignTests.Click(Over + "BtnRoot/closeBtn");
+            Play.Until(Over + "BtnRoot/closeBtn", 20);
+            Play.Do("wait 60", "click " + Over + "BtnRoot/closeBtn");
             Assert.Equal("张角既死，黄巾渐平；董卓入京专权，天下诸侯起兵讨之。", Play.Until("Layer1/GameStoryDescWindow/Window#/TextBack/Text").GetComponent<UnityEngine.UI.Text>().text);
             Play.Until("LevelView/TopRight/closeBtn", 20);
             Assert.False(GameStoryManager.s_instanc.IsPlayStory);
@@ -172,7 +173,8 @@ namespace Game.Tests
             CampaignTests.FightFromTheMainPage(account, 2);
             Play.Until(Over + "BtnRoot/closeBtn", 60);
             winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
-            Play.Do("click " + Over + "BtnRoot/closeBtn");
+            // the result's animations have run (level 2's story after the result keeps the battle's page a while)
+            Play.Do("wait 60", "click " + Over + "BtnRoot/closeBtn");
             Play.Until("LevelView/TopRight/closeBtn", 20);
             Play.Do("click LevelView/TopRight/closeBtn");
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
