@@ -147,6 +147,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelsStoriesPlayBeforeItsBattleAfterTheWinAndAfterTheResult()
+        {
+            CampaignTests.FightFromTheMainPage("story29s", 2);
+            // before the fight: the preface's lines (then its talk, chained to the preface's end)
+            Play.Until("Layer1/GameStoryPrefaceWindow/Window#/TextBack/Grid/Text(Clone)", 30);
+            Assert.Equal("苍天已死，黄天当立。", Play.Text("Layer1/GameStoryPrefaceWindow/Window#/TextBack/Grid/Text(Clone)"));
+
+            // after the win, before the result: the talk, tapped through
+            Play.Until(() => GameObject.Find(Chat + "/TextBack/Text/Text")?.GetComponent<UnityEngine.UI.Text>()?.text == "张角已死，黄巾大势去矣。", "no talk after the win", 120);
+            Assert.Null(GameObject.Find(Over + "BtnRoot/closeBtn"));
+            Play.Do("click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
+
+            // closing the result: the description, then back to the levels once it has played to its end
+            Play.Until(Over + "BtnRoot/closeBtn", 20);
+            Play.Do("wait 60", "click " + Over + "BtnRoot/closeBtn");
+            Assert.Equal("张角既死，黄巾渐平；董卓入京专权，天下诸侯起兵讨之。", Play.Until("Layer1/GameStoryDescWindow/Window#/TextBack/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Play.Until("LevelView/TopRight/closeBtn", 20);
+            Assert.False(GameStoryManager.s_instanc.IsPlayStory);
+            Assert.DoesNotContain("Exception", Play.Errors());
+        }
+
+        [Fact]
         public void ADuelInsideABattleIsDecidedByTheSimulation()
         {
             CampaignTests.FightFromTheMainPage("story18", 4);
@@ -198,7 +220,8 @@ namespace Game.Tests
             CampaignTests.FightFromTheMainPage(account, 2);
             Play.Until(Over + "BtnRoot/closeBtn", 60);
             winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
-            Play.Do("click " + Over + "BtnRoot/closeBtn");
+            // the result's animations have run (level 2's story after the result keeps the battle's page a while)
+            Play.Do("wait 60", "click " + Over + "BtnRoot/closeBtn");
             Play.Until("LevelView/TopRight/closeBtn", 20);
             Play.Do("click LevelView/TopRight/closeBtn");
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
