@@ -36,7 +36,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 使用道具：[子类型名, 效果]；宝箱（box_goods）的效果是它的 useResult 各行（资源或道具id, 数量）给出的奖励，增益道具（buff_goods）的是开始的增益
+    /// 使用道具：[子类型名, 效果]；宝箱（box_goods）的效果是它的 useResult 各行（资源或道具id, 数量）给出的奖励，增益道具（buff_goods、资源增产的 buff_goods_res）的是开始的增益
     /// </summary>
     [Request("/game/storage/use")]
     ErlType UseItem(Session s, ErlKVMessage req)
@@ -47,7 +47,7 @@ public partial class GameWorld
         TakeGoods(a, sid, num);
         Dictionary<string, string> item = Tables.Row("Game/ItemConfig", sid.ToString());
         ItemChildType childType = (ItemChildType)int.Parse(item["childType"]);
-        if (childType == ItemChildType.buff_goods)
+        if (childType == ItemChildType.buff_goods || childType == ItemChildType.buff_goods_res)
         {
             return Array(new ErlString(childType.ToString()), StartBuff(a, long.Parse(item["buffId"]), num));
         }

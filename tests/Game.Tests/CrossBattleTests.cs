@@ -53,6 +53,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AForageBoostBoughtInTheWarRunsForItsPrice()
+        {
+            InTheWar("forage_booster", "ForageBooster", "Boosters");
+
+            // the map page's war resource bar opens the war's resource page; its forage tab sells 屯田令 (ShopGoodsConfig 701) of the war's shop
+            int rmb = WorldMapTests.Have(ResType.Res_Rmb);
+            Screen.Click(Screen.Until("ResTitle/CrossResTitleN/ResBtn", "ResBtn"));
+            Screen.ClickTag("CrossBattleResBuyUseView/LeftPageTagPref", 1);
+            Transform row = Screen.Until("CrossBattleResBuyUseView/Res/Scroll/VisableView/Grid/B_0", "B_0");
+            Assert.Equal("屯田令", row.Find("root/Txt_Name").GetComponent<Text>().text);
+
+            // bought and used: its buff (BuffConfig 703, an hour) runs, shown on the row, for its 50 元宝
+            Screen.Click(row.Find("root/Btn_BuyAndUse"));
+            Transform time = row.Find("root/Buff/Txt_Time");
+            Screen.Wait(() => time.gameObject.activeSelf);
+            Assert.StartsWith(Lang.get("InternalAffair_PersistTime", ""), time.GetComponent<Text>().text);
+            Assert.True(MSGQuequeManager.Inst.IsInMSGQueue(703, MSGQueueType.Buff));
+            Assert.Equal(rmb - 50, WorldMapTests.Have(ResType.Res_Rmb));
+        }
+
+        [Fact]
         public void TheSeasonAndBuildingPagesShowTheGroup()
         {
             InTheWar("season_ranked", "SeasonRanked", "Hawks");
