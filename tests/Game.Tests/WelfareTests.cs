@@ -164,6 +164,21 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The guild contest (军团争雄): a new guild is ranked, its row with the guild's flag
+        /// </summary>
+        [Fact]
+        public void TheGuildContestRanksANewGuildWithItsFlag()
+        {
+            Screen.Login("contest_head" + System.DateTime.Now.Ticks, "Chief");
+            Screen.CreateGuild("Pumas");
+            Screen.Until("SociatyInfoWindow/Panel0", "Panel0");
+            Play.Do("click SociatySystemView/closeBtn");
+            string rows = OpenActivity(2, "SociatyRankActivityWindow") + "Window#/Panel/panel1/ScrollList/Panel";
+            Play.Until(() => System.Linq.Enumerable.Any(Play.Until(rows).GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.name == "sociatyName" && t.text == "Pumas"), "the guild is not ranked");
+            Assert.DoesNotContain("SetFlag", Play.Errors());
+        }
+
+        /// <summary>
         /// The seven days' sign-in: the first day is signed for its award, the next waits for its day
         /// </summary>
         [Fact]
