@@ -503,7 +503,7 @@ namespace Game.Tests
 
             Click("EquipmentStrengthWindow/Window/Strengthen/Btn_StrengthOnce");
             Assert.Contains(">3<", Play.Text(Level));
-            string refused = Lang.get("Tips_NotReachReq");
+            string refused = "未满足强化条件";
             Play.Until(() => System.Array.Exists(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.gameObject.activeInHierarchy && t.text == refused), "not shown: " + refused);
         }
     }
