@@ -320,18 +320,8 @@ public partial class GameWorld
         {
             cmds.Add(cmd.readString());
         }
-        ImportBattleTables();
-        BattleData data = new BattleData();
-        data.Init(fight.Data);
-        BattleScene scene = new BattleScene();
-        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(scene, data);
-        battle.GetExternalAction(cmds);
-        battle.Start();
-        while (!battle.IsEnd)
-        {
-            battle.Update();
-        }
-        TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
+        ThreeKingdomsBattle battle = Simulate(fight.Data, cmds);
+        TakeSoldiersLost(a, fight.Gid, battle.Attackers);
         ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
         if (battle.VictorCamp != 0)
         {
@@ -365,10 +355,34 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 战后各武将只剩血量还够的兵（剩下的血量除以兵种的每兵血量），损失的兵按城里的规矩（City.LoseSoldiers）成为伤兵或阵亡；
-    /// 推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]
+    /// 战斗模拟：按战斗数据与指令打到结束
     /// </summary>
-    void TakeSoldiersLost(Session s, Account a, int gid, List<BattleRole> attackers)
+    static ThreeKingdomsBattle Simulate(ErlArray fightData, List<string> cmds)
+    {
+        ImportBattleTables();
+        BattleData data = new BattleData();
+        data.Init(fightData);
+        ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(new BattleScene(), data);
+        battle.GetExternalAction(cmds);
+        battle.Start();
+        while (!battle.IsEnd)
+        {
+            battle.Update();
+        }
+        return battle;
+    }
+
+    /// <summary>
+    /// 战后各武将只剩血量还够的兵（剩下的血量除以兵种的每兵血量），损失的兵按城里的规矩（City.LoseSoldiers）成为伤兵或阵亡；
+    /// 推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]；回各武将损失的兵与其中成为伤兵的总数
+    /// </summary>
+    static Dictionary<long, int> TakeSoldiersLost(Account a, int gid, List<BattleRole> attackers)
+    {
+        int wounded;
+        return TakeSoldiersLost(a, gid, attackers, out wounded);
+    }
+
+    static Dictionary<long, int> TakeSoldiersLost(Account a, int gid, List<BattleRole> attackers, out int wounded)
     {
         Garray garray = Garray(a, gid);
         Dictionary<long, int> lost = new Dictionary<long, int>();
@@ -380,10 +394,11 @@ public partial class GameWorld
                 lost[position[0]] = (int)Math.Max(0, position[1] - (long)Math.Floor(Math.Max(0, role.Data[ERoleProperty.Hp]) / SoldierHp(role.Data.ArmsType)));
             }
         }
-        LoseSoldiers(a, gid, lost);
+        wounded = LoseSoldiers(a, gid, lost);
         ErlArray soldiers = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(Str(p[0]), new ErlInt((int)p[1]))));
         ErlArray weapons = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(new ErlInt(0), new ErlInt(0))));
-        s.Push("garray_change", Array(Array(Array(new ErlInt(gid), Array(soldiers, weapons))), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), Array(), Array()));
+        PushTo(a, "garray_change", Array(Array(Array(new ErlInt(gid), Array(soldiers, weapons))), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), Array(), Array()));
+        return lost;
     }
 
     /// <summary>
@@ -473,7 +488,7 @@ public partial class GameWorld
     /// 角色的编队：各阵位（0 到 5 号位）上的武将，带着他的兵，兵种为武将表的 commanderType，属性同客户端（Stats）；编队带的锦囊
     /// [战斗行为, 锦囊 sid, 等级]：StrategyConfig 的锦囊，行为为战斗表里同 id 的 BattleBehaviorConfig，等级为谋略府（32801）研究到的
     /// </summary>
-    static ErlArray FormationSide(Account a, Garray garray)
+    static ErlArray FormationSide(Account a, Garray garray, int camp = 0)
     {
         List<ErlType> fighters = new List<ErlType>();
         int power = 0;
@@ -499,7 +514,7 @@ public partial class GameWorld
                 stratagems.Add(Array(new ErlInt((int)sid), new ErlInt((int)sid), new ErlInt(Math.Max(lv, 1))));
             }
         }
-        return Side(0, fighters, power, a.Name, 1, stratagems.ToArray());
+        return Side(camp, fighters, power, a.Name, 1, stratagems.ToArray());
     }
 
     /// <summary>

@@ -97,16 +97,16 @@ public partial class GameWorld
 
     /// <summary>
     /// A fight's report for the role (from the module whose fight it was): the mail [uid, sender, source 10 (fight),
-    /// theme, content, state, flag, start time, end time, attachment state] and the detail, with the push battle_report
+    /// theme, content, state, flag, start time, end time, attachment state] and the detail, with the push battle_report (source: MailSourceType, 12 a spy's report)
     /// </summary>
-    public void AddBattleReport(Session s, Account a, string sender, ErlArray theme, ErlArray detail)
+    public void AddBattleReport(Session s, Account a, string sender, ErlArray theme, ErlArray detail, int source = 10)
     {
         long now = Now();
         BattleReport report = new BattleReport { Uid = ++lastReportUid, Detail = detail };
-        report.Mail = Array(new ErlString(report.Uid.ToString()), new ErlString(sender), new ErlInt(10), theme, Array(),
+        report.Mail = Array(new ErlString(report.Uid.ToString()), new ErlString(sender), new ErlInt(source), theme, Array(),
             new ErlInt(0), new ErlInt(0), new ErlInt((int)now), new ErlInt(0), new ErlInt(0));
         a.BattleReports.Add(report);
-        s.Push("battle_report", Array());
+        PushTo(a, "battle_report", Array());
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ public class Bookmark
     public string Info;
 }
 
-public class Army
+public partial class Army
 {
     public int Gid;
     public FormationServerState State;
@@ -170,6 +170,9 @@ public partial class GameWorld
         int amount;
         switch (army.State)
         {
+            case FormationServerState.March when army.EndType == MapInfoType.role_show:
+                AttackCity(s, a, army);
+                break;
             case FormationServerState.March:
                 army.State = FormationServerState.Collect;
                 Leg(s, a, army, army.End, GatherSeconds);
@@ -198,7 +201,7 @@ public partial class GameWorld
             default:
                 a.Armies.Remove(army.Gid);
                 army.State = FormationServerState.Idle;
-                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), army.Bear > 0 ? Array(AddResource(a, army.Carries, army.Bear)) : Array()));
+                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), army.Bear > 0 ? Array(AddResource(a, army.Carries, army.Bear)) : BringPlunder(a, army)));
                 break;
         }
     }

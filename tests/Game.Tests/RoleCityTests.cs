@@ -1,0 +1,101 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.WorldMapTests;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Another role's city on the world map (issue 24): the attack on it, the spy's report, the defender's warning (a class of its own: its two
+    /// roles' cities stand side by side, so that the marches stay short)
+    /// </summary>
+    public class RoleCityTests
+    {
+        static int others;
+
+        /// <summary>
+        /// A second role (its city founded next to the last one) made while the first is on the main page
+        /// </summary>
+        static OtherPlayer Neighbour(out string name)
+        {
+            name = "邻" + "零一二三四五六七八九"[++others % 10] + System.DateTime.Now.Ticks % 100000;
+            return new OtherPlayer("rolecity" + System.DateTime.Now.Ticks, name, 2);
+        }
+
+        /// <summary>
+        /// The newest report in the mail's report list, opened from the map page: the path of its report window
+        /// </summary>
+        static string NewestReport()
+        {
+            Play.Do("click " + Map + "TS_MainButtomView/DownMoveNode/ChatView/Button");
+            Play.Until("MailView/Window#/Scroll/Grid/0");
+            Play.Do("click MailView/Window#/Scroll/Grid/0");
+            Play.Until("BattleReportView/Window#/Panel");
+            return "BattleReportView/Window#/Panel/";
+        }
+
+        /// <summary>
+        /// 出征 on another role's city: the army fights the city (it holds no formation, so it falls), the defender is warned of the army and gets its
+        /// report, the attacker's report shows the win over the city's owner, and the army brings home a tenth of each of its resources
+        /// </summary>
+        [Fact]
+        public void AnArmyMarchedOnAnotherRolesCityBeatsItAndBringsItsPlunderHome()
+        {
+            OtherPlayer enemy = null;
+            string name = null;
+            OnTheMapWithAnArmy(() => enemy = Neighbour(out name));
+            int forage = Have(ResType.Res_Forage);
+            TapTile(enemy.CastlePoint % 1000, enemy.CastlePoint / 1000);
+            Assert.Equal(Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.ChuZheng), Play.Text(Menu + "2/Writing"));
+            Play.Do("click " + Menu + "2");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            Play.Until(() => Have(ResType.Res_Forage) > forage, "no plunder is brought home", 20);
+            Assert.Equal(int.Parse(Play.Settings["forage"]) / 10, Have(ResType.Res_Forage) - forage);
+            Assert.Contains("army_state", enemy.Pushes());
+            Assert.Contains("battle_report", enemy.Pushes());
+            string report = NewestReport() + "BattleReport/";
+            Assert.Equal(name, Play.Text(report + "root/Right/Role/name"));
+            Assert.Contains(name, Play.Text(report + "ThemeRoot/Coord"));
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// 侦查 on another role's city, paid in gold: the spy's report shows the city's owner and what it holds
+        /// </summary>
+        [Fact]
+        public void ASpyOnAnotherRolesCityReportsItsOwnerAndResources()
+        {
+            OtherPlayer enemy = null;
+            string name = null;
+            OnTheMap(() => enemy = Neighbour(out name));
+            int gold = Have(ResType.Res_Rmb);
+            TapTile(enemy.CastlePoint % 1000, enemy.CastlePoint / 1000);
+            Play.Do("click " + Menu + "1");
+            Play.Until(PopSure);
+            Play.Do("click " + PopSure);
+            Play.Until(() => Have(ResType.Res_Rmb) == gold - int.Parse(GameUtils.GetGlobalDef(GlobalDef.SpyOnCost).Split('+')[1]), "the spy is not paid for");
+            string report = NewestReport() + "InvestigationReport/";
+            Assert.Equal(name, Play.Text(report + "root/Right/Role/name"));
+            Assert.Equal(Play.Settings["forage"], Play.Text(report + "AwardScroll/ResourcePanel/ResourceGrid/ResourcePrefab(Clone)/Value"));
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// An army marching on the role's city shows the top bar's warning: CityEarlyWarningWindow lists it with its role (get_warning_role)
+        /// </summary>
+        [Fact]
+        public void AnArmyMarchingOnTheCityIsListedInTheWarning()
+        {
+            OtherPlayer enemy = null;
+            string name = null;
+            OnTheMap(() => enemy = Neighbour(out name));
+            int home = MapModel.Inst.MyCityPosInt;
+            enemy.Send("/game/role/move_castle", "point", (home % 1000 + 40 * 1000).ToString());
+            enemy.Send("/game/fight/marching_role", "gid", 1, "point", home.ToString());
+            Play.Until(Map + "MapTopUIPanel/activeBtns/Button3");
+            Play.Do("click " + Map + "MapTopUIPanel/activeBtns/Button3");
+            Assert.Equal(name, Play.Text(Map + "CityEarlyWarningWindow/ListPanel/ScrollList/Grid/0/root/Txt_1/Text"));
+            Assert.Equal("", Play.Errors());
+        }
+    }
+}
