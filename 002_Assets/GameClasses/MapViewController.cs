@@ -51,7 +51,8 @@ public class MapViewController : MonoBehaviour
     }
 
     /// <summary>
-    /// 镜头停下处的逻辑块（5 格一块，MapUtils.GetLogicPos）变了：清掉远处的点，向服务器取镜头附近的点（角色的主城 ...）存入 MapModel 并画上
+    /// 镜头停下处的逻辑块（5 格一块，MapUtils.GetLogicPos）变了：清掉远处的点，向服务器取镜头附近的点（角色的主城 ...）存入 MapModel 并画上，
+    /// 再发 OnMapInfoUpdate [点, 所取的坐标, 逻辑块]（复仇、附近等等它们到了再看）
     /// </summary>
     void LoadPoints(int u, int v)
     {
@@ -63,8 +64,10 @@ public class MapViewController : MonoBehaviour
             MapModel.Inst.ClearDataForPos(mapView, u, v);
         GameNetBase.getNet<MapNet>().GetMapInfoExtra(MapUtils.UVToInt(u, v), (object arr) =>
         {
-            if (this != null)
-                Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, MapNet.HandleMapInfo(arr as ErlArray, true));
+            if (this == null)
+                return;
+            Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, MapNet.HandleMapInfo(arr as ErlArray, true));
+            Main.Inst.GlobalEvent.DispatchEvent(eNameUI.OnMapInfoUpdate, arr, MapUtils.UVToInt(u, v), logic);
         });
     }
 

@@ -81,20 +81,30 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// An army marching on the role's city shows the top bar's warning: CityEarlyWarningWindow lists it with its role (get_warning_role)
+        /// An army marching on the role's city shows the top bar's warning: CityEarlyWarningWindow lists it with its role (get_warning_role); the city
+        /// falls (it holds no formation) and its report's 复仇, once the enemy's city has moved, finds where it went for a 复仇令
         /// </summary>
         [Fact]
-        public void AnArmyMarchingOnTheCityIsListedInTheWarning()
+        public void TheDefenderIsWarnedOfTheArmyAndItsReportsRevengeFindsTheEnemysMovedCity()
         {
             OtherPlayer enemy = null;
             string name = null;
             OnTheMap(() => enemy = Neighbour(out name));
             int home = MapModel.Inst.MyCityPosInt;
-            enemy.Send("/game/role/move_castle", "point", (home % 1000 + 40 * 1000).ToString());
+            enemy.Send("/game/role/move_castle", "point", (home % 1000 + 10 * 1000).ToString());
             enemy.Send("/game/fight/marching_role", "gid", 1, "point", home.ToString());
             Play.Until(Map + "MapTopUIPanel/activeBtns/Button3");
             Play.Do("click " + Map + "MapTopUIPanel/activeBtns/Button3");
             Assert.Equal(name, Play.Text(Map + "CityEarlyWarningWindow/ListPanel/ScrollList/Grid/0/root/Txt_1/Text"));
+            Play.Do("click " + Map + "CityEarlyWarningWindow/closeBtn");
+
+            Play.Until(() => ((ErlArray)enemy.Send("/game/battle_report/get_reports", "max", "0").getValue("msg")).Value.Length > 0, "the army does not fight", 20);
+            enemy.Send("/game/role/move_castle", "point", (home % 1000 + 20 * 1000).ToString());
+            Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5243));
+            Play.Do("click " + NewestReport() + "BattleReport/BtnGrid/BtnRevenge");
+            Play.Until(PopSure, 20);
+            Play.Do("click " + PopSure);
+            Play.Until(() => BagManager.Inst.GetItemDataCountBySid(5243) == 0, "the revenge item is not used");
             Assert.Equal("", Play.Errors());
         }
     }
