@@ -18,6 +18,11 @@ public partial class GameWorld
     /// </summary>
     const int PlunderShare = 10;
 
+    /// <summary>
+    /// The battlefield (BattleConfig id, which the fight data names as duplicate_sid) of a fight at a city: the first (judgement: the tables name none for the map)
+    /// </summary>
+    const int CityBattlefield = 1;
+
     static readonly ResType[] plunderable = { ResType.Res_Forage, ResType.Res_Wood, ResType.Res_Mineral, ResType.Res_Iron };
 
     Account RoleByUid(string uid)
@@ -88,7 +93,7 @@ public partial class GameWorld
         ErlArray data = Array(Array(new ErlAtom("seed"), new ErlInt(seed)), Array(new ErlAtom("auto"), new ErlInt(1)),
             Array(new ErlAtom("fight_role"), FormationSide(a, garray)),
             Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1) })),
-            Array(new ErlAtom("fight_type"), new ErlInt(0)));
+            Array(new ErlAtom("fight_type"), new ErlInt(0)), Array(new ErlAtom("duplicate_sid"), new ErlInt(CityBattlefield)));
         bool won = dgid == 0;
         ErlArray damage = Array(Array(Array(), Array()));
         if (dgid != 0 && System.Array.Exists(garray.Positions, p => p[0] != 0 && p[1] > 0))
