@@ -60,6 +60,38 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// 出征 on a city whose owner has a formation at home with soldiers (10 recruited, its first hero in formation 1, by requests): the two
+        /// formations fight, each loses soldiers, and each role has its report of the fight
+        /// </summary>
+        [Fact]
+        public void AnArmyFightsTheFormationThatHoldsTheCityAndBothLoseSoldiers()
+        {
+            OtherPlayer enemy = null;
+            string name = null;
+            OnTheMapWithAnArmy(() =>
+            {
+                enemy = Neighbour(out name);
+                ErlArray storage = (ErlArray)System.Array.Find(((ErlArray)enemy.Send("/game/role/get_user").getValue("msg")).Value, v => ((ErlArray)v).Value[0].getValueString() == "storage");
+                string card = ((ErlArray)((ErlArray)((ErlArray)storage.Value[1]).Value[2]).Value[0]).Value[1].getValueString();
+                enemy.Send("/game/building_port/barracks", "building_sid", "32401", "num", 10, "type", 1);
+                enemy.Send("/game/garray_port/change_card", "card_uid", card, "gid", 1, "index", 1);
+            });
+            FormationData formation = FormationManager.Instance.FormationDic[1];
+            int soldiers = formation.GetSoldierInFormation();
+            TapTile(enemy.CastlePoint % 1000, enemy.CastlePoint / 1000);
+            Play.Do("click " + Menu + "2");
+            Play.Until(Go);
+            Play.Do("click " + Go);
+            Play.Until(() => formation.GetSoldierInFormation() < soldiers, "the army loses no soldiers", 20);
+            Assert.Contains("garray_change", enemy.Pushes());
+            Assert.Contains("battle_report", enemy.Pushes());
+            string report = NewestReport() + "BattleReport/";
+            Assert.Equal(name, Play.Text(report + "root/Right/Role/name"));
+            Assert.NotEqual("10/10", Play.Text(report + "root/Right/Role/Sld_Exp/soldierCount"));
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
         /// 侦查 on another role's city, paid in gold: the spy's report shows the city's owner and what it holds
         /// </summary>
         [Fact]
