@@ -85,15 +85,9 @@ public partial class GameWorld
     {
         Account d = RoleByUid(army.ResSid.ToString());
         int dgid = DefendingGarray(d), seed;
-        lock (fightSeeds)
-        {
-            seed = fightSeeds.Next(1, int.MaxValue);
-        }
         Garray garray = Garray(a, army.Gid);
-        ErlArray data = Array(Array(new ErlAtom("seed"), new ErlInt(seed)), Array(new ErlAtom("auto"), new ErlInt(1)),
-            Array(new ErlAtom("fight_role"), FormationSide(a, garray)),
-            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1) })),
-            Array(new ErlAtom("fight_type"), new ErlInt(0)), Array(new ErlAtom("duplicate_sid"), new ErlInt(CityBattlefield)));
+        ErlArray data = FightData(a, garray, dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1), 1, out seed,
+            Array(new ErlAtom("duplicate_sid"), new ErlInt(CityBattlefield)));
         bool won = dgid == 0;
         ErlArray damage = Array(Array(Array(), Array()));
         if (dgid != 0 && System.Array.Exists(garray.Positions, p => p[0] != 0 && p[1] > 0))
@@ -215,17 +209,6 @@ public partial class GameWorld
             list.Add(Array(Str(start), new ErlArray(armies.ToArray())));
         }
         return new ErlArray(list.ToArray());
-    }
-
-    /// <summary>
-    /// A role's city's prosperity over its menu: [points, most] (the stand-in's prosperity stays at its most, Profile.cs)
-    /// </summary>
-    [Request("/game/point_port/get_flourish")]
-    ErlType CityFlourish(Session s, ErlKVMessage req)
-    {
-        Role(s);
-        int flourish = Flourish(RoleByUid(Text(req, "uid")));
-        return Array(new ErlInt(flourish), new ErlInt(flourish));
     }
 
     /// <summary>

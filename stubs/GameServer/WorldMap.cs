@@ -50,6 +50,10 @@ public partial class Army
     public int Bear;
     public ResType Carries;
     public int SpeedUps;
+    /// <summary>
+    /// The goods the army brings home (a monster's drops), one of each
+    /// </summary>
+    public readonly List<long> Drops = new List<long>();
 }
 
 public partial class GameWorld
@@ -163,7 +167,7 @@ public partial class GameWorld
 
     /// <summary>
     /// An army's leg has ended: a march on a resource point ends in gathering, gathering in the way back; a march on a town takes it for the guild if
-    /// another holds it, and the army stays at its gate (Mapcity_Defense); a way back ends at home with what it brings (push army_goback [armies, award])
+    /// another holds it, and the army stays at its gate (Mapcity_Defense); a march to help defend a city stays there (HelpDefense); a way back ends at home with what it brings (push army_goback [armies, award])
     /// </summary>
     void Arrive(Session s, Account a, Army army)
     {
@@ -172,6 +176,9 @@ public partial class GameWorld
         {
             case FormationServerState.March when army.EndType == MapInfoType.role_show:
                 AttackCity(s, a, army);
+                break;
+            case FormationServerState.March when army.EndType != MapInfoType.resource:
+                FightMonster(s, a, army);
                 break;
             case FormationServerState.March:
                 army.State = FormationServerState.Collect;
@@ -198,10 +205,23 @@ public partial class GameWorld
             case FormationServerState.Map_Explore1:
                 ExploreGoBack(s, a, army, army.End);
                 break;
+            case FormationServerState.Spy_March:
+                SpiesArrive(s, a, army);
+                break;
+            case FormationServerState.HelpDefense_March:
+                army.State = FormationServerState.HelpDefense;
+                Leg(s, a, army, army.End, -1);
+                break;
             default:
                 a.Armies.Remove(army.Gid);
                 army.State = FormationServerState.Idle;
-                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), army.Bear > 0 ? Array(AddResource(a, army.Carries, army.Bear)) : BringPlunder(a, army)));
+                List<ErlType> award = army.Drops.ConvertAll(id => Award(a, id, 1));
+                if (army.Bear > 0)
+                {
+                    award.Add(AddResource(a, army.Carries, army.Bear));
+                }
+                award.AddRange(BringPlunder(a, army).Value);
+                s.Push("army_goback", Array(Array(ArmyInfo(a, army)), new ErlArray(award.ToArray())));
                 break;
         }
     }
@@ -296,7 +316,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army (formation gid) marches from the role's city to a resource point to gather it, for a marching order
+    /// An army (formation gid) marches from the role's city to a resource point to gather it, or to a monster or a boss to fight it (MapMonsters.cs), for a marching order
     /// </summary>
     [Request("/game/fight/marching_monster")]
     ErlType MarchToResource(Session s, ErlKVMessage req)
@@ -304,6 +324,12 @@ public partial class GameWorld
         Account a = Role(s);
         AdvanceArmies(s, a);
         int gid = Int(req, "gid"), point = Int(req, "point");
+        MapInfoType monster = MapPointAt(point);
+        if (monster == MapInfoType.monster || monster == MapInfoType.monster2)
+        {
+            March(s, a, gid, point, FormationServerState.March, monster, MonsterUid(point, monster));
+            return new ErlAtom(ErlKVMessage.REPLY_OK);
+        }
         long resSid;
         if (!resourcePoints.TryGetValue(point, out resSid))
         {
@@ -403,6 +429,50 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// An army (formation gid) marches to help defend the city (at the point) of a role of the guild or its ally (the client's OtherPlayerInfoData.IsFriend);
+    /// there it stays (HelpDefense) until called back
+    /// </summary>
+    [Request("/game/fight/marching_garrison")]
+    ErlType MarchToGarrison(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int point = Int(req, "point");
+        Account host = new List<Account>(accounts.Values).Find(o => o != a && o.HasRole && o.CastlePoint == point);
+        if (host == null || a.Guild == null || host.Guild != a.Guild && host.Guild != a.Guild.Ally)
+        {
+            throw new RefusedException("point_error");
+        }
+        March(s, a, Int(req, "gid"), point, FormationServerState.HelpDefense_March, MapInfoType.role_show, host.Uid);
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
+    /// An army helping to defend a city is called back home
+    /// </summary>
+    [Request("/game/fight/garrison_recall")]
+    ErlType RecallGarrison(Session s, ErlKVMessage req)
+    {
+        return CallHome(s, req, FormationServerState.HelpDefense, FormationServerState.HelpDefense_GoBack, "army_not_garrison", false);
+    }
+
+    /// <summary>
+    /// An army of the role (aid) that stays where it went (in the state given; atPoint: at the request's point) turns home in the state given
+    /// </summary>
+    ErlType CallHome(Session s, ErlKVMessage req, FormationServerState staying, FormationServerState back, string refusal, bool atPoint)
+    {
+        Account a = Role(s);
+        AdvanceArmies(s, a);
+        Army army;
+        if (!a.Armies.TryGetValue(Int(req, "aid"), out army) || army.State != staying || atPoint && army.To != Int(req, "point"))
+        {
+            throw new RefusedException(refusal);
+        }
+        army.State = back;
+        Leg(s, a, army, (int)Now(), MarchSeconds(army.From, army.To));
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
+    }
+
+    /// <summary>
     /// A marching army goes twice as fast: what is left of its leg halves
     /// </summary>
     [Request("/game/fight/speed_up")]
@@ -467,7 +537,8 @@ public partial class GameWorld
 
     /// <summary>
     /// The roles' cities near a point (within NearTiles tiles), as MapTileRoleData reads them:
-    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]]
+    /// [[point, {role_show, uid, name, city level, guild uid, guild banner, {protected, until}, country, guild name, chamberlain, skin}]], then the monsters, bosses and event stations near it (MapMonsters.cs)
+    /// and the map buildings there (MapBuildings.cs)
     /// </summary>
     [Request("/game/point_port/get_extra")]
     ErlType CitiesNear(Session s, ErlKVMessage req)
@@ -479,12 +550,19 @@ public partial class GameWorld
         {
             if (a.HasRole && a.CastlePoint != 0 && Distance(a.CastlePoint, point) <= NearTiles)
             {
-                list.Add(Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
-                    Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
-                    Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity)))));
+                list.Add(CityInfo(a));
             }
         }
+        list.AddRange(MapPointsNear(point));
+        BuildingsNear(point, list);
         return new ErlArray(list.ToArray());
+    }
+
+    static ErlArray CityInfo(Account a)
+    {
+        return Array(Str(a.CastlePoint), Array(new ErlInt((int)MapInfoType.role_show), Str(a.Uid), Str(a.Name),
+            Str(BuildingLevel(a, (long)BuildingSID.LordMansion)), Str(a.Guild == null ? "" : a.Guild.Uid), Str(a.Guild == null ? 0 : a.Guild.Banner),
+            Array(new ErlInt(0), new ErlInt(0)), Str(a.Country), Str(a.Guild == null ? "" : a.Guild.Name), Str(0), Str(SkinWorn(a, ResSkinType.MapCity))));
     }
 
     /// <summary>

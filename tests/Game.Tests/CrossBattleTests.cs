@@ -80,5 +80,61 @@ namespace Game.Tests
             Text none = Screen.Until("CrossServeraWarBuildingView/NoBuild/NoBuilddes", "NoBuilddes").GetComponent<Text>();
             Screen.Wait(() => none.text == Lang.get("CrossServeraWarBuildingViewdes2"));
         }
+
+        [Fact]
+        public void SpiesRecruitedFromTheQuickQueueSpyOnAPoint()
+        {
+            InTheWar("spy_master", "SpyMaster", "Spymasters");
+
+            // the quick queue's spy item: a recruiting of 1000 spies cancelled gives its 1000 forage back
+            Screen.Click(Screen.Until("MapViewPage/TS_MainButtomView/LeftView/QuickQueueView/QuikQueuePanel/Grid/2", "2"));
+            Transform spies = Screen.Until("MapCrossServerSpyWindow/Window#", "Window#");
+            int forage = WorldMapTests.Have(ResType.Res_Forage);
+            Screen.Input(spies.Find("Before/Slider"), "1000");
+            Screen.Click(spies.Find("Before/rightBtn"));
+            Screen.Click(Screen.Until("After/Btn_Cancel", "Btn_Cancel"));
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => spies.Find("Before").gameObject.activeSelf && WorldMapTests.Have(ResType.Res_Forage) == forage);
+
+            // recruited, they count once the recruiting is over; the forage is spent
+            Screen.Click(spies.Find("Before/rightBtn"));
+            Text count = spies.Find("infoPanel/InfoGrid/Text1").GetComponent<Text>();
+            Screen.Wait(() => count.text == Lang.get("SpyWindow_Info_1", 1000, 4000), 30);
+            Assert.Equal(forage - 1000, WorldMapTests.Have(ResType.Res_Forage));
+
+            // sent to spy on an empty point of the war's map (its menu's 侦查), they march there: a spy point, the fog lifted around it
+            Screen.Click(spies.Find("closeBtn"));
+            WorldMapTests.TapTile(5, 5);
+            Play.Do("click " + WorldMapTests.Menu + "0");
+            Screen.Click(Screen.Until("PopWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+            Screen.Wait(() => MapCrossServerSpyModel.Inst.SpyStationgDic.ContainsKey(5005), 20);
+            Assert.Equal(0, MapCrossServerSpyModel.Inst.TotalSpyNum);
+            Assert.True(MapModel.Inst.IsNotFogPoint(5006));
+        }
+
+        [Fact]
+        public void TheRoundsEndTakesTheRoleHomeToItsResult()
+        {
+            InTheWar("round_ender", "RoundEnder", "RoundEnders");
+
+            // the server's clock moves to the end of the round's war: the end's effect, the way home, the round's result
+            long end = CrossBattleModel.Inst.CurOpenTime + CrossBattleModel.Inst.CurDurationTime;
+            Play.Settings["clock"] = (end - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()).ToString();
+            try
+            {
+                Screen.Until("CrossBattleEndWindow", "CrossBattleEndWindow");
+                Transform info = Screen.Until("CrossBattleResultWindow/Panel/Info", "Info", 20);
+                Screen.Wait(() => info.Find("Txt_PersonalScore/Rank").GetComponent<Text>().text != "");
+                Assert.False(CrossBattleModel.Inst.IsInServer);
+                Assert.Equal(new[] { "第一轮" }, Screen.Texts("CrossBattleResultWindow/Panel/TopPageTagPref", "Select/Text"));
+                Assert.Equal("0", info.Find("Txt_PersonalScore/Rank").GetComponent<Text>().text);
+                Assert.True(int.Parse(info.Find("Txt_UnionRank/Rank").GetComponent<Text>().text) >= 1);
+                Assert.True(int.Parse(info.Find("Txt_PersonalRank/Rank").GetComponent<Text>().text) >= 1);
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+        }
     }
 }
