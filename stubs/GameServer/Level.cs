@@ -389,9 +389,15 @@ public partial class GameWorld
 
     /// <summary>
     /// 战后各武将只剩血量还够的兵（剩下的血量除以兵种的每兵血量），损失的兵按城里的规矩（City.LoseSoldiers）成为伤兵或阵亡；
-    /// 推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]
+    /// 推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]；回各武将损失的兵与其中成为伤兵的总数
     /// </summary>
-    void TakeSoldiersLost(Session s, Account a, int gid, List<BattleRole> attackers)
+    Dictionary<long, int> TakeSoldiersLost(Session s, Account a, int gid, List<BattleRole> attackers)
+    {
+        int wounded;
+        return TakeSoldiersLost(a, gid, attackers, out wounded);
+    }
+
+    static Dictionary<long, int> TakeSoldiersLost(Account a, int gid, List<BattleRole> attackers, out int wounded)
     {
         Garray garray = Garray(a, gid);
         Dictionary<long, int> lost = new Dictionary<long, int>();
@@ -403,10 +409,11 @@ public partial class GameWorld
                 lost[position[0]] = (int)Math.Max(0, position[1] - (long)Math.Floor(Math.Max(0, role.Data[ERoleProperty.Hp]) / SoldierHp(role.Data.ArmsType)));
             }
         }
-        LoseSoldiers(a, gid, lost);
+        wounded = LoseSoldiers(a, gid, lost);
         ErlArray soldiers = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(Str(p[0]), new ErlInt((int)p[1]))));
         ErlArray weapons = new ErlArray(System.Array.ConvertAll(garray.Positions, p => (ErlType)Array(new ErlInt(0), new ErlInt(0))));
-        s.Push("garray_change", Array(Array(Array(new ErlInt(gid), Array(soldiers, weapons))), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), Array(), Array()));
+        PushTo(a, "garray_change", Array(Array(Array(new ErlInt(gid), Array(soldiers, weapons))), new ErlInt(a.Soldiers), new ErlInt(SoldiersInGarrays(a)), Array(), Array()));
+        return lost;
     }
 
     /// <summary>
@@ -496,7 +503,7 @@ public partial class GameWorld
     /// 角色的编队：各阵位（0 到 5 号位）上的武将，带着他的兵，兵种为武将表的 commanderType，属性同客户端（Stats）；编队带的锦囊
     /// [战斗行为, 锦囊 sid, 等级]：StrategyConfig 的锦囊，行为为战斗表里同 id 的 BattleBehaviorConfig，等级为谋略府（32801）研究到的
     /// </summary>
-    static ErlArray FormationSide(Account a, Garray garray)
+    static ErlArray FormationSide(Account a, Garray garray, int camp = 0)
     {
         List<ErlType> fighters = new List<ErlType>();
         int power = 0;
@@ -522,7 +529,7 @@ public partial class GameWorld
                 stratagems.Add(Array(new ErlInt((int)sid), new ErlInt((int)sid), new ErlInt(Math.Max(lv, 1))));
             }
         }
-        return Side(0, fighters, power, a.Name, 1, stratagems.ToArray());
+        return Side(camp, fighters, power, a.Name, 1, stratagems.ToArray());
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ public class Bookmark
     public string Info;
 }
 
-public class Army
+public partial class Army
 {
     public int Gid;
     public FormationServerState State;
@@ -174,6 +174,9 @@ public partial class GameWorld
         int amount;
         switch (army.State)
         {
+            case FormationServerState.March when army.EndType == MapInfoType.role_show:
+                AttackCity(s, a, army);
+                break;
             case FormationServerState.March when army.EndType != MapInfoType.resource:
                 FightMonster(s, a, army);
                 break;
@@ -217,6 +220,7 @@ public partial class GameWorld
                 {
                     award.Add(AddResource(a, army.Carries, army.Bear));
                 }
+                award.AddRange(BringPlunder(a, army).Value);
                 s.Push("army_goback", Array(Array(ArmyInfo(a, army)), new ErlArray(award.ToArray())));
                 break;
         }
