@@ -193,13 +193,14 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 跨服地图上的视野：还在的侦查点四周，[[点, 半径]]
+    /// 跨服地图上的视野：主城四周（君主府等级的 MapPlayerCityConfig 行的 CrossServerViewSize）、还在的侦查点四周，[[点, 半径]]
     /// </summary>
     [Request("/game/cross_battle_area_port/get_horizon")]
     ErlType CrossHorizon(Session s, ErlKVMessage req)
     {
         Account a = Member(s);
         List<ErlType> horizon = new List<ErlType>();
+        horizon.Add(Array(Str(a.CastlePoint), new ErlInt(int.Parse(Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString())["CrossServerViewSize"]))));
         foreach (KeyValuePair<int, int> station in a.SpyStations)
         {
             if (station.Value > Now())

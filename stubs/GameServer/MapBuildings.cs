@@ -24,6 +24,19 @@ public class MapBuilding
     /// An armament's uses (MapBuildingAttributeType.Times a level) and its last use (then its CD)
     /// </summary>
     public int Uses, LastUse;
+    /// <summary>
+    /// A role building's (MapInfoType.RoleResBuilding, in the war) role, and when its output was last gained
+    /// </summary>
+    public Account Owner;
+    public int Gained;
+}
+
+public partial class Account
+{
+    /// <summary>
+    /// The war's resources that the role's buildings have yielded: resource id (MapBuildingConfig effect) -> count
+    /// </summary>
+    public readonly Dictionary<long, int> CrossYield = new Dictionary<long, int>();
 }
 
 public partial class GameWorld
@@ -91,7 +104,7 @@ public partial class GameWorld
     {
         Account a = Officer(s, maxPosition);
         MapBuilding b = BuildingAt(Int(req, "puid"));
-        if (b == null || b.Guild != a.Guild)
+        if (b == null || b.Guild != a.Guild || (b.Owner != null && b.Owner != a))
         {
             throw new RefusedException("map_build_not_exist");
         }
@@ -99,18 +112,20 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// A building as MapTileSocBuildingData / MapTileTownBuildingData read it: [point, {type, guild uid or town sid, sid, hp, level, speed, start,
-    /// {state, since}, {state before, since}, {uses, last use, ...}, {guild uid, guild name, country}, defenders}]
+    /// A building as MapTileSocBuildingData / MapTileTownBuildingData / MapTileRoleResBuildingData read it: [point, {type, guild uid, town sid or
+    /// role uid, sid, hp, level, speed, start, {state, since}, {state before, since}, {uses, last use, ...}, {guild uid, guild name, country,
+    /// role name}, defenders}]
     /// </summary>
     static ErlArray BuildingInfo(MapBuilding b)
     {
         Dictionary<string, string> row = BuildingRow(b.Sid);
         Guild g = b.Guild;
-        return Array(Str(b.Point), Array(new ErlInt(int.Parse(row["type"])), Str(b.Town == 0 ? g.Uid : b.Town.ToString()), Str(b.Sid),
+        return Array(Str(b.Point), Array(new ErlInt(int.Parse(row["type"])), Str(b.Owner != null ? b.Owner.Uid.ToString() : b.Town == 0 ? g.Uid : b.Town.ToString()), Str(b.Sid),
             new ErlInt(b.Level == 0 ? 0 : Item(row, "hpValue", b.Level - 1)), new ErlInt(b.Level), new ErlInt(0), new ErlInt(b.Since),
             Array(new ErlInt((int)b.State), new ErlInt(b.Since)), Array(new ErlInt((int)b.StateBefore), new ErlInt(b.SinceBefore)),
             Array(new ErlInt(b.Uses), new ErlInt(b.LastUse), new ErlInt(0), new ErlInt(0), new ErlInt(0)),
-            Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President == null ? 0 : g.President.Country)), new ErlInt(0)));
+            Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President == null ? 0 : g.President.Country), Str(b.Owner == null ? "" : b.Owner.Name)),
+            new ErlInt(0)));
     }
 
     /// <summary>
@@ -233,16 +248,21 @@ public partial class GameWorld
     [Request("/game/map_build_port/create")]
     ErlType CreateBuilding(Session s, ErlKVMessage req)
     {
-        Account a = Officer(s, 1);
-        Guild g = a.Guild;
         int point = Int(req, "puid");
-        long bsid = Number(req, "bsid"), tsid = BuildingTown(a, Number(req, "tsid"));
+        long bsid = Number(req, "bsid");
         Dictionary<string, string> row = BuildingRow(bsid);
         if (BuildingAt(point) != null || resourcePoints.ContainsKey(point) || TownAt(point) != null
             || new List<Account>(accounts.Values).Exists(other => other.CastlePoint != 0 && System.Array.IndexOf(CityTiles(other.CastlePoint), point) >= 0))
         {
             throw new RefusedException("point_error");
         }
+        if (row["type"] == ((int)MapInfoType.RoleResBuilding).ToString())
+        {
+            return CreateRoleBuilding(Member(s), point, bsid, row);
+        }
+        Account a = Officer(s, 1);
+        Guild g = a.Guild;
+        long tsid = BuildingTown(a, Number(req, "tsid"));
         int built = 0;
         foreach (MapBuilding other in mapBuildings.Values)
         {
@@ -396,6 +416,78 @@ public partial class GameWorld
             PushTo(other, "map_change", Array(Array(Str(target), Array(new ErlInt((int)MapInfoType.None))), CityInfo(city)));
         }
         PushBuilding(b);
+        return Array();
+    }
+
+    /// <summary>
+    /// The most role buildings of a sid that the role may have: its lord mansion's MapPlayerCityConfig row's RoleBuildingMaxNum
+    /// </summary>
+    static int MostRoleBuildings(Account a)
+    {
+        return int.Parse(Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString())["RoleBuildingMaxNum"]);
+    }
+
+    /// <summary>
+    /// A role builds its own building (MapInfoType.RoleResBuilding, in the war) within its most, paid from its resources (the row's first
+    /// repairOrUpLvUseId, upLvCost); it stands at level 0 while it is built
+    /// </summary>
+    ErlType CreateRoleBuilding(Account a, int point, long bsid, Dictionary<string, string> row)
+    {
+        MyGuild(a.Session);
+        if (new List<MapBuilding>(mapBuildings.Values).FindAll(b => b.Owner == a && b.Sid == bsid).Count >= MostRoleBuildings(a))
+        {
+            throw new RefusedException("map_build_max");
+        }
+        Pay(a, new List<long[]> { new long[] { Item(row, "repairOrUpLvUseId", 0), Item(row, "upLvCost", 0) } });
+        MapBuilding built = new MapBuilding { Point = point, Sid = bsid, Guild = a.Guild, Owner = a, State = MapBuildingState.Building, Since = (int)Now() };
+        built.Gained = built.Since;
+        mapBuildings[point] = built;
+        PushBuilding(built);
+        return Array();
+    }
+
+    /// <summary>
+    /// The role's buildings, as MapRoleBuildingModel.InitData reads them: [[point, sid, level, {state, since}]]
+    /// </summary>
+    [UserSection("map_build")]
+    ErlType RoleBuildings(Account a)
+    {
+        List<ErlType> list = new List<ErlType>();
+        foreach (int at in new List<int>(mapBuildings.Keys))
+        {
+            MapBuilding b = BuildingAt(at);
+            if (b != null && b.Owner == a)
+            {
+                list.Add(Array(Str(b.Point), Str(b.Sid), new ErlInt(b.Level), Array(new ErlInt((int)b.State), new ErlInt(b.Since))));
+            }
+        }
+        return new ErlArray(list.ToArray());
+    }
+
+    /// <summary>
+    /// The role's standing buildings yield their level's ResOut a day (the row's effect: the war's resource) since their last gain, up to their
+    /// level's CurCapacity; the client asks it every minute in the war
+    /// </summary>
+    [Request("/game/point_port/role_building_gain")]
+    ErlType GainRoleBuildings(Session s, ErlKVMessage req)
+    {
+        Account a = Member(s);
+        int now = (int)Now();
+        foreach (int at in new List<int>(mapBuildings.Keys))
+        {
+            MapBuilding b = BuildingAt(at);
+            if (b == null || b.Owner != a || b.Level == 0)
+            {
+                continue;
+            }
+            Dictionary<string, string> row = BuildingRow(b.Sid);
+            long res = long.Parse(row["effect"]);
+            int had;
+            a.CrossYield.TryGetValue(res, out had);
+            long yielded = (long)Attribute(row, b.Level, MapBuildingAttributeType.ResOut) * (now - b.Gained) / 86400;
+            a.CrossYield[res] = (int)Math.Min(had + yielded, Math.Max(had, Attribute(row, b.Level, MapBuildingAttributeType.CurCapacity)));
+            b.Gained += yielded == 0 ? 0 : now - b.Gained;
+        }
         return Array();
     }
 }
