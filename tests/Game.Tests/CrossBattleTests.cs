@@ -136,5 +136,53 @@ namespace Game.Tests
                 Play.Settings["clock"] = "";
             }
         }
+
+        /// <summary>
+        /// In the war, on an empty tile in the city's horizon, 选择建筑 (MapBuildingCrossServerView's personal page) 建造 and the placing build
+        /// the role's 军屯 (MapBuildingConfig 1301) for 100 wood; the role's building once finished, else null
+        /// </summary>
+        static MapTileRoleResBuildingData TheRoleBuilds(string user, string name, string guild)
+        {
+            InTheWar(user, name, guild);
+            int u = MapModel.Inst.MyCityPosX + 1, v = MapModel.Inst.MyCityPosY + 4;
+            WorldMapTests.TapTile(u, v);
+            Assert.Equal("选择建筑", Play.Text(WorldMapTests.Menu + "1/Writing"));
+            Play.Do("click " + WorldMapTests.Menu + "1");
+            Play.Until(() => Play.Text("MapBuildingCrossServerView/PersonalPanel/InfoPanel/InfoPanel/Tip1") == "已建造：0/1", "the role's buildings are not counted");
+            int wood = WorldMapTests.Have(ResType.Res_Wood);
+            Play.Do("click MapBuildingCrossServerView/PersonalPanel/InfoPanel/InfoPanel/Part3/btnGrid/Btn1", "wait 30", "click MapBuildAndMoveView/moveNode/SureButton");
+            Play.Until(() => MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true) is MapTileRoleResBuildingData, "the building does not stand on the map");
+            MapTileRoleResBuildingData building = (MapTileRoleResBuildingData)MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true);
+            Play.Until(() => building.Lv == 1, "the building is not finished", 15);
+            Assert.Equal(wood - 100, WorldMapTests.Have(ResType.Res_Wood));
+            // the client's clock may run a second ahead of the server's
+            Play.Do("wait 60");
+            return building;
+        }
+
+        [Fact]
+        public void TheRoleBuildsItsOwnBuildingInTheWar()
+        {
+            MapTileRoleResBuildingData building = TheRoleBuilds("war_farmer", "WarFarmer", "Farmers");
+            Assert.True(building.IsMineBuilding);
+            Assert.Equal(1301, building.InfoSid);
+        }
+
+        /// <summary>
+        /// The role building's menu 升级: RoleBuildingLvUpWindow's BtnLvUp pays the next level's 200 wood, and the building reaches level 2
+        /// </summary>
+        [Fact]
+        public void TheRolesBuildingIsUpgradedInTheWar()
+        {
+            MapTileRoleResBuildingData building = TheRoleBuilds("war_grower", "WarGrower", "Growers");
+            WorldMapTests.TapTile(building.u, building.v, "BtnS2/");
+            MapTownTests.ClickMenuItem(PlayerMapFunc.Shengji_DiTuJianZhu);
+            Assert.Equal("2000/天", Play.Text("RoleBuildingLvUpWindow/LvUpPanel/OutputCount"));
+            int wood = WorldMapTests.Have(ResType.Res_Wood);
+            Play.Do("click RoleBuildingLvUpWindow/BtnLvUp");
+            Play.Until(() => WorldMapTests.Have(ResType.Res_Wood) == wood - 200, "the upgrade is not paid");
+            Play.Until(() => ((MapTileBuildingData)MapModel.Inst.GetMapTileData(building.GetPosInt, true)).Lv == 2, "the upgrade does not end at level 2", 15);
+            Assert.Equal("", Play.Errors());
+        }
     }
 }
