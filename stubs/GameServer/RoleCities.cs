@@ -86,7 +86,7 @@ public partial class GameWorld
         Account d = RoleByUid(army.ResSid.ToString());
         int dgid = DefendingGarray(d), seed;
         Garray garray = Garray(a, army.Gid);
-        ErlArray data = FightData(a, garray, dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1), 1, out seed,
+        ErlArray data = FightData(FormationSide(a, garray), dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1), 1, BattleSystem.EBattleType.Level, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(CityBattlefield)));
         bool won = dgid == 0;
         ErlArray damage = Array(Array(Array(), Array()));
