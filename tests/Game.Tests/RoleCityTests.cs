@@ -121,6 +121,7 @@ namespace Game.Tests
         {
             OtherPlayer enemy = null;
             string name = null;
+            Play.Settings["goods"] += "+5243*1";
             OnTheMap(() => enemy = Neighbour(out name));
             int home = MapModel.Inst.MyCityPosInt;
             enemy.Send("/game/role/move_castle", "point", (home % 1000 + 10 * 1000).ToString());
