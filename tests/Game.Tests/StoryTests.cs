@@ -221,7 +221,7 @@ namespace Game.Tests
             Play.Until(Over + "BtnRoot/closeBtn", 60);
             winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
             // the result's animations have run (level 2's story after the result keeps the battle's page a while)
-            Play.Do("wait 60", "click " + Over + "BtnRoot/closeBtn");
+            Play.Do("wait 150", "click " + Over + "BtnRoot/closeBtn");
             Play.Until("LevelView/TopRight/closeBtn", 20);
             Play.Do("click LevelView/TopRight/closeBtn");
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
