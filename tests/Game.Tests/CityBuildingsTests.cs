@@ -102,6 +102,8 @@ namespace Game.Tests
             Play.Until(() => !MainSceneView.IsInCameraMove, "the city's camera still moves");
             Play.Do("tap devel/10011");
             Play.Until("WorshipWindow/Info/Btn_Worship/Free");
+            // the window's nodes show before the server's answer fills them
+            Play.Until(() => Play.Text("WorshipWindow/Info/Times") != "", "the worship's times were not shown");
             Assert.Equal(Lang.get("Common_TodayRemainTime") + "5/5", Play.Text("WorshipWindow/Info/Times"));
             Play.Do("click WorshipWindow/Info/Btn_Worship");
             Play.Until("WorshipWindow/Info/Btn_Worship/Cost");
