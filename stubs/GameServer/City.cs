@@ -14,7 +14,7 @@ public class CityQueue
     public long Area;
     public int Pos;
     /// <summary>
-    /// 兵器队列：兵器数与制造（0）或进阶（1）；铸币队列：铜钱数与所用资源（MintageType）
+    /// 兵器队列：兵器数与制造（0）或进阶（1）；铸币队列：铜钱数与所用资源（MintageType）；坐骑锻造队列：件数
     /// </summary>
     public int Count;
     public int Kind;
@@ -180,6 +180,8 @@ public partial class GameWorld
                 ? Array(new ErlInt(q.Kind), Str(q.Sid), new ErlInt(q.Count), new ErlInt(q.Need), new ErlInt(q.Start))
                 : q.Type == MintageQueue
                 ? Array(Str(q.Sid), new ErlInt(q.Kind), new ErlInt(q.Count), new ErlInt(q.Start), new ErlInt(q.Need))
+                : q.Type == MountForgeQueue
+                ? Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need), new ErlInt(q.Count))
                 : Array(Str(q.Sid), new ErlInt(q.Start), new ErlInt(q.Need)));
         }
         List<ErlType> queueList = new List<ErlType>();

@@ -627,36 +627,68 @@ public partial class GameWorld
     const int MountForgeQueue = 33601;
 
     /// <summary>
-    /// 锻造坐骑装备 sid：花它合成表(CompoundConfig)的 CostPropArray，进锻造队列 CostTime 秒（一次只一件）；回复 [开始时间, 需时]
+    /// 锻造 num 件坐骑装备或坐骑材料 sid（装备页一次一件，材料页按滑条）：花它合成表(CompoundConfig)的 CostPropArray 的 num 倍（num 不过 onceNumLimit），
+    /// 进锻造队列 CostTime 秒（同客户端的倒计时，一次只一个队列）；回复 [开始时间, 需时]
     /// </summary>
     [Request("/game/mount_port/forging")]
     ErlType ForgeMountEquipment(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
+        Dictionary<string, string> row = Tables.Row("Game/CompoundConfig", Text(req, "sid"));
+        int num = Int(req, "num");
+        if (row == null || num <= 0 || num > int.Parse(row["onceNumLimit"]))
+        {
+            throw new RefusedException("sid_error");
+        }
         if (QueueOf(a, MountForgeQueue, -1) != null)
         {
             throw new RefusedException("queue_full");
         }
-        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error");
-        CityQueue queue = new CityQueue { Type = MountForgeQueue, Sid = long.Parse(config["id"]), Start = NowSeconds(), Need = int.Parse(config["CostTime"]) };
+        Dictionary<string, string> config = SpendCompound(a, Text(req, "sid"), "sid_error", num);
+        CityQueue queue = new CityQueue { Type = MountForgeQueue, Sid = long.Parse(config["id"]), Start = NowSeconds(), Need = int.Parse(config["CostTime"]), Count = num };
         a.CityQueues.Add(queue);
         return Array(new ErlInt(queue.Start), new ErlInt(queue.Need));
     }
 
     /// <summary>
-    /// 锻造结束：type 0 到时，1 按剩余时间花元宝；得到那件坐骑装备。回复 [[奖励], 花的元宝]
+    /// 锻造队列里的 sid，没有时拒绝
     /// </summary>
-    [Request("/game/mount_port/forging_over")]
-    ErlType MountForgingOver(Session s, ErlKVMessage req)
+    static CityQueue MountForging(Account a, ErlKVMessage req)
     {
-        Account a = Role(s);
         CityQueue queue = QueueOf(a, MountForgeQueue, long.Parse(Text(req, "sid")));
         if (queue == null)
         {
             throw new RefusedException("queue_error");
         }
+        return queue;
+    }
+
+    /// <summary>
+    /// 锻造结束：type 0 到时，1 按剩余时间花元宝；得到那 num 件坐骑装备（坐骑装备表里的 sid）或坐骑材料。回复 [[奖励], 花的元宝]
+    /// </summary>
+    [Request("/game/mount_port/forging_over")]
+    ErlType MountForgingOver(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = MountForging(a, req);
         int gold = FinishQueue(a, queue, Int(req, "type") == UseGold);
-        return Array(Array(GiveMountEquipment(a, new List<long> { queue.Sid })), new ErlInt(gold));
+        if (Tables.Row("Game/MountEquiptment/MountEquipConfig", queue.Sid.ToString()) == null)
+        {
+            return Array(Array(Award(a, queue.Sid, queue.Count)), new ErlInt(gold));
+        }
+        return Array(Array(GiveMountEquipment(a, new List<long>(System.Linq.Enumerable.Repeat(queue.Sid, queue.Count)))), new ErlInt(gold));
+    }
+
+    /// <summary>
+    /// 取消锻造：队列撤掉，花的 CostPropArray（num 倍）全数退回。回复奖励格式2的列表
+    /// </summary>
+    [Request("/game/mount_port/cancel_forging")]
+    ErlType CancelMountForging(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        CityQueue queue = MountForging(a, req);
+        a.CityQueues.Remove(queue);
+        return new ErlArray(CompoundCost(Tables.Row("Game/CompoundConfig", queue.Sid.ToString()), queue.Count).ConvertAll(cost => Award(a, cost[0], (int)cost[1])).ToArray());
     }
 
     /// <summary>
@@ -712,13 +744,7 @@ public partial class GameWorld
             Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Rmb, GoldFor(queue.Need) } });
             return Array(new ErlInt(queue.Start), new ErlInt(0), Array(Award(a, queue.Area, num)));
         }
-        List<long[]> cost = new List<long[]>();
-        foreach (string row in config["CostPropArray"].Split('|'))
-        {
-            string[] sidCount = row.Split('+');
-            cost.Add(new long[] { long.Parse(sidCount[0]), long.Parse(sidCount[1]) * num });
-        }
-        Pay(a, cost);
+        Pay(a, CompoundCost(config, num));
         a.TreasureMaterialQueues.Add(queue);
         return Array(new ErlInt(queue.Start), new ErlInt(queue.Need), Array());
     }

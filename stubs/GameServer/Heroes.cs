@@ -250,31 +250,37 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 合成表(CompoundConfig)的 sid 行：花掉它 CostPropArray 的道具（不够时拒绝，一样不花），返回该行；没有该行时拒绝 missingCode
+    /// 合成表(CompoundConfig)的 sid 行：花掉它 CostPropArray 的道具与资源各 times 倍（不够时拒绝，一样不花），返回该行；没有该行时拒绝 missingCode
     /// </summary>
-    Dictionary<string, string> SpendCompound(Account a, string sid, string missingCode)
+    Dictionary<string, string> SpendCompound(Account a, string sid, string missingCode, int times = 1)
     {
         Dictionary<string, string> compound = Tables.Row("Game/CompoundConfig", sid);
         if (compound == null)
         {
             throw new RefusedException(missingCode);
         }
-        string[] costs = compound["CostPropArray"].Split('|');
-        foreach (string cost in costs)
+        List<long[]> costs = CompoundCost(compound, times);
+        List<long[]> resources = costs.FindAll(cost => ResName(cost[0]) != null);
+        List<long[]> goods = costs.FindAll(cost => ResName(cost[0]) == null);
+        foreach (long[] cost in goods)
         {
-            string[] sidCount = cost.Split('+');
             int have;
-            if (!GoodsOf(a).TryGetValue(long.Parse(sidCount[0]), out have) || have < int.Parse(sidCount[1]))
+            if (!GoodsOf(a).TryGetValue(cost[0], out have) || have < cost[1])
             {
                 throw new RefusedException("prop_not_enough");
             }
         }
-        foreach (string cost in costs)
-        {
-            string[] sidCount = cost.Split('+');
-            TakeGoods(a, long.Parse(sidCount[0]), int.Parse(sidCount[1]));
-        }
+        Pay(a, resources);
+        goods.ForEach(cost => TakeGoods(a, cost[0], (int)cost[1]));
         return compound;
+    }
+
+    /// <summary>
+    /// 合成表一行的 CostPropArray 乘以 times：[[道具或资源 id, 数量]]
+    /// </summary>
+    static List<long[]> CompoundCost(Dictionary<string, string> compound, int times)
+    {
+        return new List<string>(compound["CostPropArray"].Split('|')).ConvertAll(cost => new long[] { long.Parse(cost.Split('+')[0]), long.Parse(cost.Split('+')[1]) * times });
     }
 
     /// <summary>

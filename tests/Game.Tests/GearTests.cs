@@ -244,6 +244,31 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The forge's material page (LeftBtn): 马铁 (purple tab) is forged from 熟铁, three each (CompoundConfig 31101); two
+        /// take a new role's six 熟铁, and cancelling gives the six back; forged again and sped up, the two 马铁 come
+        /// </summary>
+        [Fact]
+        public void MountMaterialsAreForgedFromLowerOnesAndACancelGivesThemBack()
+        {
+            const string Data = "MountForgeWindow/MountDataNode/";
+            Play.NewRole("gear-mount-material", "炼铁者");
+            Click("UpMoveNode/RightTopView/Mask/activeBtns/Btn_MountShop");
+            Click(Forge + "LeftBtn");
+            Click(Data + "RightPanel/RightPageTagPref/2/UnSelect");
+            Play.Do("input " + Data + "LeftPanel/Slider 2");
+            Assert.Equal("<color=#dbdbdb>熟铁:6/6</color>", Play.Text(Data + "LeftPanel/DescRoot/DisplayPanel/Grid/1/ResName"));
+            Click(Data + "LeftPanel/ForgeBtn");
+            Click(Data + "LeftPanel/Forge/AccelerateBtn");
+            Assert.Equal("6", Play.Text("GetAwardWindow/Window#/Sv/grid/31103/bottonRightTextBG/Text"));
+
+            Click("GetAwardWindow/Window#/sureBtn");
+            Click(Data + "LeftPanel/ForgeBtn");
+            Click(Data + "LeftPanel/Forge/MoneyAccelerateBtn");
+            Assert.Equal("2", Play.Text("GetAwardWindow/Window#/Sv/grid/31101/bottonRightTextBG/Text"));
+            Assert.Equal(12, BagManager.Inst.GetItemDataCountBySid(31101));
+        }
+
+        /// <summary>
         /// The main page's Btn_MountExchange opens the mount gear exchange: a new role's ten 马鞍 (MountExchangeModel.SELECT_NUM)
         /// go for one 雕鞍, the 马鞍's part a quality higher, which the window then lists alone
         /// </summary>
