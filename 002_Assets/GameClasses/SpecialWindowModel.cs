@@ -86,6 +86,11 @@ public class SpecialWindowModel : ModelBase
                     TimerManager.AddTimer(protect.LeftTime, UseSheildTokenTimer, true);
                 }
             }
+            if (first && PlayerPrefsManager.Instance.HasCityExlieInfo())
+            {
+                // 登录数据带来了主城被迁的记录（UserInfoNet 的 castle）：主城页（MainGameController.OnCityExlie）把它排进来
+                YKApplication.Instance.GlobalEvent.DispatchEvent(eName.CityExlie);
+            }
             ShowNext();
         }
     }

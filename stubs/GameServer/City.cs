@@ -155,7 +155,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// get_user 的 castle：[[建筑[区域,sid,等级,派驻武将], 主城坐标, [], 保护状态, 同盟sid, 同盟功勋], 队列[[类型,[项]]], 研究[[建筑sid,[[sid,等级]]]], [空闲兵,伤兵,上阵兵,兵器,驻防], 资源建筑, 君主府官职, 编队]
+    /// get_user 的 castle：[[建筑[区域,sid,等级,派驻武将], 主城坐标, [], 保护状态, 被迁城后的坐标, 迁城记录（RoleCities.cs 的 TakeExile）], 队列[[类型,[项]]], 研究[[建筑sid,[[sid,等级]]]], [空闲兵,伤兵,上阵兵,兵器,驻防], 资源建筑, 君主府官职, 编队]
     /// </summary>
     [UserSection("castle")]
     static ErlType Castle(Account a)
@@ -197,7 +197,8 @@ public partial class GameWorld
             }
             studies.Add(Array(Str(building.Key), new ErlArray(levels.ToArray())));
         }
-        ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), Str(0), Array());
+        ErlType[] exile = TakeExile(a);
+        ErlType city = Array(new ErlArray(buildings.ToArray()), Str(a.CastlePoint), Array(), Array(new ErlInt(0)), exile[0], exile[1]);
         ErlType soldiers = Array(new ErlInt(a.Soldiers), new ErlInt(a.Wounded), new ErlInt(SoldiersInGarrays(a)), Pairs(a.Weapons), Array());
         return Array(city, new ErlArray(queueList.ToArray()), new ErlArray(studies.ToArray()), soldiers, OutputBuildings(a), Offices(a), Array());
     }

@@ -383,7 +383,7 @@ public partial class GameWorld
 
     /// <summary>
     /// The guild's armament (MapBuildingEffectType.SocArmament, mb_puid), standing, with a use left and its CD over, knocks away the city of
-    /// another guild's role (puid) within its area: that city moves to the next founding point (castle_point to its role, map_change to all)
+    /// another guild's role (puid) within its area: that city is exiled (RoleCities.cs's ExileCity), by the guild
     /// </summary>
     [Request("/game/map_build_port/fly")]
     ErlType KnockAwayCity(Session s, ErlKVMessage req)
@@ -409,12 +409,7 @@ public partial class GameWorld
         }
         b.Uses++;
         b.LastUse = now;
-        city.CastlePoint = ++lastCastlePoint;
-        PushTo(city, "castle_point", Array(Str(city.CastlePoint)));
-        foreach (Account other in accounts.Values)
-        {
-            PushTo(other, "map_change", Array(Array(Str(target), Array(new ErlInt((int)MapInfoType.None))), CityInfo(city)));
-        }
+        ExileCity(city, b.Point, a.Guild.Name, a.Guild.Uid, (int)CityExlieModel.CityExlieType.Sociaty);
         PushBuilding(b);
         return Array();
     }

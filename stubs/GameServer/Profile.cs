@@ -81,7 +81,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 另一角色主城的繁荣度（地图上点到其城时）：[当前, 上限]，总在上限
+    /// 另一角色主城的繁荣度（地图上点到其城时）：[当前, 上限]
     /// </summary>
     [Request("/game/point_port/get_flourish")]
     ErlType CityFlourish(Session s, ErlKVMessage req)
@@ -92,11 +92,11 @@ public partial class GameWorld
         {
             throw new RefusedException("role_not_exist");
         }
-        return Array(new ErlInt(Flourish(a)), new ErlInt(Flourish(a)));
+        return Array(new ErlInt(FlourishNow(a)), new ErlInt(Flourish(a)));
     }
 
     /// <summary>
-    /// 繁荣度：FlourishConfig 的初始值加各建筑已升到的各级的 Awardcasfactor；没有什么使它损失，所以总在上限
+    /// 繁荣度上限：FlourishConfig 的初始值加各建筑已升到的各级的 Awardcasfactor；城池被攻破时损失（RoleCities.cs 的 LoseFlourish）
     /// </summary>
     static int Flourish(Account a)
     {

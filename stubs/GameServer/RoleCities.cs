@@ -1,4 +1,4 @@
-// Stand-in for the game's server: another role's city on the map: the attack on it (the march, the fight of the armies, both roles' reports, soldiers lost, resources plundered), the spy's report, the defender's warning of the armies coming, revenge.
+// Stand-in for the game's server: another role's city on the map: the attack on it (the march, the fight of the armies, both roles' reports, soldiers lost, resources plundered, prosperity lost, the city exiled), the spy's report, the defender's warning of the armies coming, revenge.
 using System;
 using System.Collections.Generic;
 using BattleSystem;
@@ -9,6 +9,19 @@ public partial class Army
     /// What an army that beat a city plundered there, brought home
     /// </summary>
     public readonly Dictionary<ResType, int> Plunder = new Dictionary<ResType, int>();
+}
+
+public partial class Account
+{
+    /// <summary>
+    /// Prosperity that defeats took from the city and that has not come back by FlourishAt (a point each UserConfig FlourishRecoveryInterval)
+    /// </summary>
+    public int FlourishLost, FlourishAt;
+
+    /// <summary>
+    /// The city's last exile, for the next login's castle data: [attacker's point, name, uid, CityExlieModel.CityExlieType]; null when none
+    /// </summary>
+    public ErlArray Exile;
 }
 
 public partial class GameWorld
@@ -107,15 +120,75 @@ public partial class GameWorld
             gained.Add(Array(new ErlString(awardNames[type]), new ErlInt(n), new ErlInt(ResourceOf(a, (long)type) + n)));
         }
         ErlArray roles = Array(ReportRole(a, false), ReportRole(d, false)), attacker = ReportRole(a, true), defender = ReportRole(d, true);
-        ErlType point = Str(d.CastlePoint), time = Str(Now()), flourish = Str(Flourish(d)), result = new ErlInt(won ? 0 : 1), defence = new ErlInt(won ? 1 : 0);
+        ErlType lostFlourish = Str(won ? LoseFlourish(d) : 0);
+        ErlType point = Str(d.CastlePoint), time = Str(Now()), flourish = Str(FlourishNow(d)), result = new ErlInt(won ? 0 : 1), defence = new ErlInt(won ? 1 : 0);
         ErlType attack = new ErlInt((int)GameBattleType.AttackPlayer), defend = new ErlInt((int)GameBattleType.PlayerDefense);
-        AddBattleReport(s, a, a.Name, Array(attack, result, roles, Str(0), flourish),
+        AddBattleReport(s, a, a.Name, Array(attack, result, roles, lostFlourish, flourish),
             Array(attack, data, Array(attacker, Array(defender), result, damage, point, time, new ErlArray(gained.ToArray()))));
-        AddBattleReport(null, d, a.Name, Array(defend, defence, roles, Str(0), flourish),
+        AddBattleReport(null, d, a.Name, Array(defend, defence, roles, lostFlourish, flourish),
             Array(defend, data, Array(attacker, Array(defender), defence, damage, point, time, new ErlArray(lost.ToArray()))));
+        if (won && FlourishNow(d) == 0)
+        {
+            ExileCity(d, a.CastlePoint, a.Name, a.Uid.ToString(), (int)CityExlieModel.CityExlieType.Role);
+        }
         army.State = FormationServerState.March_GoBack;
         Leg(s, a, army, army.End, MarchSeconds(army.From, army.To));
         PushTo(d, "army_state", Array(ArmyInfo(a, army)));
+    }
+
+    /// <summary>
+    /// The city's prosperity now: its most (Flourish) less what defeats took and has not come back, a point each UserConfig FlourishRecoveryInterval
+    /// of the role's level since (as the client's FlourishModel recovers it)
+    /// </summary>
+    static int FlourishNow(Account a)
+    {
+        int interval = int.Parse(LordLevelRow(a)["FlourishRecoveryInterval"]), back = (NowSeconds() - a.FlourishAt) / interval;
+        back = Math.Min(back, a.FlourishLost);
+        a.FlourishLost -= back;
+        a.FlourishAt += back * interval;
+        return Math.Max(0, Flourish(a) - a.FlourishLost);
+    }
+
+    /// <summary>
+    /// A beaten city loses GlobalConfig Flourish_DeductionAfterFail ten-thousandths of its most prosperity (rounded up, no more than it has): the points lost
+    /// </summary>
+    static int LoseFlourish(Account a)
+    {
+        int now = FlourishNow(a), share = int.Parse(Tables.Row("Game/GlobalConfig", ((int)GlobalDef.Flourish_DeductionAfterFail).ToString())["value"]);
+        int lost = Math.Min(now, (Flourish(a) * share + 9999) / 10000);
+        if (a.FlourishLost == 0)
+        {
+            a.FlourishAt = NowSeconds();
+        }
+        a.FlourishLost += lost;
+        return lost;
+    }
+
+    /// <summary>
+    /// The city is exiled (beaten with its prosperity gone, or knocked away by a guild's armament): it moves to the next founding point (castle_point
+    /// to its role, map_change to all), and the record of who did it, from where, waits for its role's next login
+    /// </summary>
+    void ExileCity(Account city, int point, string name, string uid, int type)
+    {
+        int old = city.CastlePoint;
+        city.CastlePoint = ++lastCastlePoint;
+        city.Exile = Array(Str(point), Str(name), Str(uid), Str(type));
+        PushTo(city, "castle_point", Array(Str(city.CastlePoint)));
+        foreach (Account other in accounts.Values)
+        {
+            PushTo(other, "map_change", Array(Array(Str(old), Array(new ErlInt((int)MapInfoType.None))), CityInfo(city)));
+        }
+    }
+
+    /// <summary>
+    /// The castle data's exile record, as UserInfoNet reads it at login (SetCityExlieInfo): [the city's point, [attacker's point, name, uid, type]],
+    /// or ["0", []] when none; sent once
+    /// </summary>
+    static ErlType[] TakeExile(Account a)
+    {
+        ErlType[] record = a.Exile == null ? new ErlType[] { Str(0), Array() } : new ErlType[] { Str(a.CastlePoint), a.Exile };
+        a.Exile = null;
+        return record;
     }
 
     /// <summary>

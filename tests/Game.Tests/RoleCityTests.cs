@@ -140,5 +140,53 @@ namespace Game.Tests
             Play.Until(() => BagManager.Inst.GetItemDataCountBySid(5243) == 0, "the revenge item is not used");
             Assert.Equal("", Play.Errors());
         }
+
+        /// <summary>
+        /// A city beaten until its prosperity is gone (each defeat takes GlobalConfig Flourish_DeductionAfterFail of it) is exiled to another point; at
+        /// its role's next login MapExlieWindow names the attacker and its point, and its 复仇, once the enemy's city has moved, finds it for a 复仇令
+        /// </summary>
+        [Fact]
+        public void ACityBeatenUntilItsProsperityIsGoneIsExiledAndTheNextLoginShowsWhoDidIt()
+        {
+            OtherPlayer enemy = null;
+            string name = null;
+            Play.Settings["goods"] += "+5243*1";
+            string user = NewRole();
+            enemy = Neighbour(out name);
+            int home = MapModel.Inst.MyCityPosInt, steps = 0;
+            // both of the enemy's formations march on the city again and again (refused while out) until it moves
+            Play.Until(() =>
+            {
+                if (steps++ % 20 == 0)
+                {
+                    enemy.Send("/game/fight/marching_role", "gid", 1, "point", home.ToString());
+                    enemy.Send("/game/fight/marching_role", "gid", 2, "point", home.ToString());
+                }
+                return MapModel.Inst.MyCityPosInt != home;
+            }, "the city is not exiled", 60);
+
+            // the login's windows (SpecialWindowModel) come once the tutorial is over: the role has ended it (its step saved as its end saves it), and
+            // comes back with the scene's teaching switch on
+            GameNetBase.getNet<GuideNet>().SetStep(-1);
+            try
+            {
+                StoryTests.ComeBackTaught(user);
+                Assert.Equal(0, Have(ResType.Res_Flourish));
+                string window = "MapExlieWindow/Panel/";
+                Play.Until(window + "Btn2", 20);
+                Assert.Equal(name, Play.Text(window + "Tip/name"));
+                Assert.Equal("(" + Lang.get("Common_PositionShow", enemy.CastlePoint % 1000, enemy.CastlePoint / 1000) + ")", Play.Text(window + "Tip/pos"));
+                enemy.Send("/game/role/move_castle", "point", (home % 1000 + 20 * 1000).ToString());
+                Play.Do("click " + window + "Btn2");
+                Play.Until(PopSure, 20);
+                Play.Do("click " + PopSure);
+                Play.Until(() => BagManager.Inst.GetItemDataCountBySid(5243) == 0, "the revenge item is not used");
+                Assert.Equal("", Play.Errors());
+            }
+            finally
+            {
+                Main.Inst.IsShowTeach = false;
+            }
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace Game.Tests
         /// <summary>
         /// The player comes back with the scene's teaching switch (Main.IsShowTeach) on, as the launcher started with "teach" sets it: logs out, then in again
         /// </summary>
-        static void ComeBackTaught(string account)
+        internal static void ComeBackTaught(string account)
         {
             Play.Start();
             Main.Inst.IsShowTeach = true;
