@@ -165,9 +165,9 @@ namespace Game.Tests
                 return MapModel.Inst.MyCityPosInt != home;
             }, "the city is not exiled", 60);
 
-            // the login's windows (SpecialWindowModel) come once the tutorial is over: the role has ended it (its step saved as its end saves it), and
-            // comes back with the scene's teaching switch on
-            GameNetBase.getNet<GuideNet>().SetStep(-1);
+            // the login's windows (SpecialWindowModel) come once the tutorial is over: the role has gone through it (the server keeps its last step,
+            // the map's introduction, which ends it again at each login), and comes back with the scene's teaching switch on
+            GameNetBase.getNet<GuideNet>().SetStep(10012);
             try
             {
                 StoryTests.ComeBackTaught(user);
