@@ -249,7 +249,7 @@ public partial class GameWorld
             }
         }
         ErlType type39 = new ErlInt((int)GameBattleType.Investigation);
-        AddBattleReport(s, a, a.Name, Array(type39, Array(ReportRole(d, false)), Str(Flourish(d))),
+        AddBattleReport(s, a, a.Name, Array(type39, Array(ReportRole(d, false)), Str(FlourishNow(d))),
             Array(type39, ReportRole(a, true), Array(ReportRole(d, true)), new ErlArray(seen.ToArray()), data, new ErlArray(walls.ToArray()), Str(d.CastlePoint), Str(Now())),
             (int)MailSourceType.Investigation);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
