@@ -252,6 +252,7 @@ namespace UnityEngine
 
         static void RunStarts()
         {
+            s_Starting = true;
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
                 if (!mb.m_Started && mb.m_Awoken && !mb.m_Destroyed && mb.isActiveAndEnabled)
@@ -264,7 +265,11 @@ namespace UnityEngine
                     }
                 }
             }
+            s_Starting = false;
         }
+
+        /// <summary>Start runs before the frame's Update: a coroutine that yields there goes on after this frame's Update, as in Unity</summary>
+        static bool s_Starting;
 
         static void Call(string method)
         {
@@ -360,7 +365,7 @@ namespace UnityEngine
             }
             object y = c.m_Routine.Current;
             c.m_Wait = y;
-            c.m_WaitFrame = Time.frameCount;
+            c.m_WaitFrame = s_Starting ? Time.frameCount - 1 : Time.frameCount;
             if (y is WaitForSeconds w)
             {
                 c.m_ResumeAt = Time.time + w.m_Seconds;

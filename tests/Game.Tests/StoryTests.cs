@@ -122,6 +122,7 @@ namespace Game.Tests
             Play.Until("MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn", 20);
             Play.Do("click MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
             Assert.Equal("主公，欢迎来到城中！", Play.Until(Talk + "/context/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
+            Assert.DoesNotContain("Exception", Play.Errors());
             Play.Do("wait 5", "click " + Talk);
             UntilTalk(HeroTalk);
             ComeBackTaught("guide21n");
