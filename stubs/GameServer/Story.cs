@@ -4,10 +4,15 @@ using System.Collections.Generic;
 public partial class Account
 {
     /// <summary>
-    /// The tutorial step the server keeps; the steps below 10000 run before a role exists and are never sent
-    /// (GuideView.OnGuideComplete), so a role starts at 10000
+    /// The tutorial step the server keeps; the client sends only the steps from 10000 on (GuideView.OnGuideComplete), so a new role starts
+    /// at the step after the role's creation (the nextId of GuideConfig's showCreateRole row), which the client reads with the role's data
+    /// and runs on the map that it shows a new role with the teaching switch (RoleCreateController, MapModel.SetDummyMapParam)
     /// </summary>
-    public long GuideStep = 10000;
+    public long GuideStep = long.Parse(Tables.Rows("Game/GuideConfig").Find(r => r["action"] == "showCreateRole")["nextId"]);
+    /// <summary>
+    /// The tutorial's dummy monster (GuideView.AttackDummyMonstor) was beaten
+    /// </summary>
+    public bool DummyMonsterBeaten;
     /// <summary>
     /// The tutorial's award steps whose award was taken
     /// </summary>
@@ -54,6 +59,22 @@ public partial class GameWorld
         }
         account.GuideStep = step;
         return Array();
+    }
+
+    /// <summary>
+    /// The tutorial's march on the dummy monster of the map before the city (GuideView.AttackDummyMonstor; the march and the fight are the
+    /// client's show): ok once, while the role's step is still one of those map steps (below 10000, which the client never sends)
+    /// </summary>
+    [Request("/game/fight/dummy_monster")]
+    ErlType DummyMonster(Session s, ErlKVMessage req)
+    {
+        Account a = Role(s);
+        if (a.GuideStep >= 10000 || a.DummyMonsterBeaten)
+        {
+            throw new RefusedException("guide_over");
+        }
+        a.DummyMonsterBeaten = true;
+        return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 
     /// <summary>

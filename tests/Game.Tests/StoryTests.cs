@@ -118,9 +118,13 @@ namespace Game.Tests
             Play.Until(() => GameObject.Find("RoleCreatePage/Country1/Content") != null || GameObject.Find("RoleCreatePage/Country2/Content") != null || GameObject.Find("RoleCreatePage/Country3/Content") != null, "no country recommended");
             Play.Do("click RoleCreatePage/Country2", "click RoleCreatePage/okBtn");
 
-            // the new role comes to the world map; its city goes on with the server's step
-            Play.Until("MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn", 20);
-            Play.Do("click MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
+            // the new role comes to the opening map: its army beats the dummy monster (the server's ok takes the map back to the city's point)
+            UntilTalk("城外有黄巾贼劫掠百姓，主公速派兵击退！", 30);
+            Play.Do("click " + Talk);
+            UntilTalk("贼兵已退，主公回城看看吧。", 20);
+            Assert.False(MapModel.Inst.DummyMap);
+            // its city goes on with the server's step
+            Play.Do("click " + Talk, "wait 5", "click MapViewPage/TS_MainButtomView/DownMoveNode/mapViewBtn");
             Assert.Equal("主公，欢迎来到城中！", Play.Until(Talk + "/context/Text", 30).GetComponent<UnityEngine.UI.Text>().text);
             Assert.DoesNotContain("Exception", Play.Errors());
             Play.Do("wait 5", "click " + Talk);

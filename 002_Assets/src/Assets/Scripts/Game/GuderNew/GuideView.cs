@@ -1478,11 +1478,11 @@ public class GuideView : MonoSwitch
                 TimerManager.AddTimer(2, () =>
                 {
                     mapView.UpdateMapArmyDataList(arr);
-                });
+                }, true);
                 TimerManager.AddTimer(useTime + 2, () =>
                 {
                     OnGuideComplete();
-                });
+                }, true);
 
             }
             else if (type == 2)//收集资源
@@ -1494,7 +1494,7 @@ public class GuideView : MonoSwitch
             {
                 OnGuideComplete();
             }
-        });
+        }, true);
 
     }
 
