@@ -123,6 +123,9 @@ namespace Launcher
                 case "input":
                     WithNode(parts, 2, go => TypeInto(go, parts.Length > 2 ? parts[2] : ""));
                     break;
+                case "drag":
+                    WithNode(parts, 2, go => Drag(go, parts.Length > 2 ? parts[2] : ""));
+                    break;
                 case "wait":
                     int n;
                     for (int i = parts.Length > 1 && int.TryParse(parts[1], out n) ? n : 1; i > 0; i--)
@@ -287,6 +290,46 @@ namespace Launcher
             }
             PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = target, pointerPress = target };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+        }
+
+        /// <summary>
+        /// A touch pressed on the node and moved by DX DY screen pixels ("DX DY"), a step a frame, as the input module hands it on to the
+        /// nearest node (itself or a parent) that handles drags: begin-drag and drag at the first move, a drag at each move after (its step
+        /// as delta), end-drag at the release
+        /// </summary>
+        static void Drag(GameObject go, string by)
+        {
+            string[] xy = by.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            float dx, dy;
+            if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+            {
+                Console.WriteLine("drag PATH DX DY");
+                return;
+            }
+            Transform t = go.transform;
+            while (t != null && t.GetComponent<IDragHandler>() == null)
+            {
+                t = t.parent;
+            }
+            GameObject target = t != null ? t.gameObject : go;
+            const int steps = 10;
+            Vector2 p = target.transform.position, step = new Vector2(dx / steps, dy / steps);
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, pointerEnter = go, pointerPress = target };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            for (int i = 0; i < steps; i++)
+            {
+                data.delta = step;
+                data.position += step;
+                if (i == 0)
+                {
+                    ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+                }
+                ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
+                EngineLoop.Step();
+            }
+            data.delta = Vector2.zero;
+            ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         }
 

@@ -109,11 +109,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The guild's town: its menu's 选择建筑 lists the town's buildings (城池箭塔, TownBuildingUnlockConfig), and a donation to it is counted
-        /// for the town (placing it takes a drag of MapBuildAndMoveView into the town's area, which the launcher has not)
+        /// The guild's town: its menu's 选择建筑 lists the town's buildings (城池箭塔, TownBuildingUnlockConfig), a donation to it is counted
+        /// for the town, and 建造 places it where MapBuildAndMoveView is dragged within the town's area
         /// </summary>
         [Fact]
-        public void TheGuildsTownTakesDonationsForItsBuilding()
+        public void TheGuildsTownBuildsInItsAreaFromItsDonations()
         {
             MapTownTests.TheGuildTakesTheTown("Burghers");
             TapTile(6, 2, "BtnS2/");
@@ -123,6 +123,12 @@ namespace Game.Tests
             Play.Do("input " + Panel + "Grid/resSlider3/Slider 100", "click " + Panel + "btnGrid/Btn1");
             Play.Until(() => Play.Text(Panel + "tip1") == "可建造：0/1", "the donation does not pay for the town's building");
             Assert.Equal(100, MapBuildingModel.Inst.GetBuildData(MapTownTests.Town, 1201).currDonateValue);
+            // 建造 opens the placing at the town's tile; a drag a tile right and up (a tile is 146 by 72 pixels on the map's screen) puts it
+            // on (6,3), in the town's build area (MapTownLvConfig canBuildAreaSize) and clear of the town
+            Play.Do("click " + Panel + "btnGrid/Btn2", "drag " + Map + "MapBuildAndMoveView/moveNode/image 140 -70", "click " + Map + "MapBuildAndMoveView/moveNode/SureButton");
+            Play.Until(() => MapModel.Inst.GetMapTileData(MapUtils.UVToInt(6, 3), true) is MapTileTownBuildingData, "the town's building does not stand in its area");
+            Assert.Equal(1201, MapModel.Inst.GetMapTileData(MapUtils.UVToInt(6, 3), true).InfoSid);
+            Assert.Equal("", Play.Errors());
         }
     }
 }

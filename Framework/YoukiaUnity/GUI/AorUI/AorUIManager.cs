@@ -78,6 +78,9 @@ namespace YoukiaUnity.GUI.AorUI
             UICamera = new GameObject("AorUICamera#").AddComponent<Camera>();
             UICamera.transform.SetParent(transform, false);
             UICamera.orthographic = true;
+            // the stand-in lays the UI out in screen pixels: the camera shows them where they stand on the screen
+            UICamera.orthographicSize = Screen.height / 2f;
+            UICamera.transform.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, -100f);
             UICamera.clearFlags = CameraClearFlags.Depth;
 
             FloatUIBackLayer = NewRect("FloatUIBackLayer#", NewCanvas("AorFloatBackUICanvas#"));
