@@ -296,9 +296,12 @@ public class MapNet : GameNetBase
         Send("/game/point_port/get_flourish", callBack, "uid", roleUid);
     }
 
+    /// <summary>
+    /// 军镇建筑产出：收取 [奖励格式2]（ParseAward 即入账，资源栏随之更新）
+    /// </summary>
     public void MapRoleBuildingGain()
     {
-        Send("/game/point_port/role_building_gain", null);
+        Send("/game/point_port/role_building_gain", (object msg) => PlayerModel.Inst.ParseAward(msg as ErlArray, 2));
     }
 
     public void GetOtherServerMapData(CallBack callBack)

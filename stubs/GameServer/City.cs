@@ -361,6 +361,10 @@ public partial class GameWorld
             case 90004: return ref a.Iron;
             case 90005: return ref a.Money;
             case 90101: return ref a.Rmb;
+            case 90011: return ref a.CrossForage;
+            case 90012: return ref a.CrossWood;
+            case 90013: return ref a.CrossMineral;
+            case 90014: return ref a.CrossIron;
         }
         throw new RefusedException("item_error");
     }

@@ -239,7 +239,7 @@ public partial class GameWorld
         int[] numbers =
         {
             a.Country, a.Style, a.Exp, a.VipExp, a.Money, a.Rmb, a.Wood, a.Forage, a.Mineral, a.Iron,
-            0, 0, a.CardSoul, a.CorpsMoney, a.TreasureMoney, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
+            0, 0, a.CardSoul, a.CorpsMoney, a.TreasureMoney, 0, 0, 0, 0, 0, a.CrossForage, a.CrossWood, a.CrossMineral, a.CrossIron, 0,
         };
         List<ErlType> values = new List<ErlType> { new ErlString(a.Uid.ToString()), new ErlString(a.Name), new ErlInt(a.Sex) };
         foreach (int n in numbers)

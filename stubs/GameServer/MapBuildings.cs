@@ -34,9 +34,9 @@ public class MapBuilding
 public partial class Account
 {
     /// <summary>
-    /// The war's resources that the role's buildings have yielded: resource id (MapBuildingConfig effect) -> count
+    /// The war's resources (Res_cb_forage, Res_cb_wood, Res_cb_mineral, Res_cb_iron): what the role's buildings have yielded
     /// </summary>
-    public readonly Dictionary<long, int> CrossYield = new Dictionary<long, int>();
+    public int CrossForage, CrossWood, CrossMineral, CrossIron;
 }
 
 public partial class GameWorld
@@ -466,13 +466,14 @@ public partial class GameWorld
 
     /// <summary>
     /// The role's standing buildings yield their level's ResOut a day (the row's effect: the war's resource) since their last gain, up to their
-    /// level's CurCapacity; the client asks it every minute in the war
+    /// level's CurCapacity; the client asks it every minute in the war: what each yielded, as awards (format 2) that enter the role's count
     /// </summary>
     [Request("/game/point_port/role_building_gain")]
     ErlType GainRoleBuildings(Session s, ErlKVMessage req)
     {
         Account a = Member(s);
         int now = (int)Now();
+        List<ErlType> award = new List<ErlType>();
         foreach (int at in new List<int>(mapBuildings.Keys))
         {
             MapBuilding b = BuildingAt(at);
@@ -481,13 +482,17 @@ public partial class GameWorld
                 continue;
             }
             Dictionary<string, string> row = BuildingRow(b.Sid);
-            long res = long.Parse(row["effect"]);
-            int had;
-            a.CrossYield.TryGetValue(res, out had);
-            long yielded = (long)Attribute(row, b.Level, MapBuildingAttributeType.ResOut) * (now - b.Gained) / 86400;
-            a.CrossYield[res] = (int)Math.Min(had + yielded, Math.Max(had, Attribute(row, b.Level, MapBuildingAttributeType.CurCapacity)));
-            b.Gained += yielded == 0 ? 0 : now - b.Gained;
+            ResType res = (ResType)int.Parse(row["effect"]);
+            int had = ResourceOf(a, (long)res);
+            long perDay = Attribute(row, b.Level, MapBuildingAttributeType.ResOut), yielded = perDay * (now - b.Gained) / 86400;
+            int gained = (int)Math.Min(had + yielded, Math.Max(had, Attribute(row, b.Level, MapBuildingAttributeType.CurCapacity))) - had;
+            // the time of a part yield stays for the next gain, unless the capacity stopped the yield
+            b.Gained = gained < yielded ? now : b.Gained + (int)(yielded * 86400 / Math.Max(1, perDay));
+            if (gained > 0)
+            {
+                award.Add(AddResource(a, res, gained));
+            }
         }
-        return Array();
+        return new ErlArray(award.ToArray());
     }
 }

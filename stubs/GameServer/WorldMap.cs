@@ -273,6 +273,7 @@ public partial class GameWorld
     static readonly Dictionary<ResType, string> awardNames = new Dictionary<ResType, string>
     {
         { ResType.Res_Forage, "forage" }, { ResType.Res_Wood, "wood" }, { ResType.Res_Mineral, "mineral" }, { ResType.Res_Iron, "iron" }, { ResType.Res_Money, "money" },
+        { ResType.Res_cb_forage, "cb_forage" }, { ResType.Res_cb_wood, "cb_wood" }, { ResType.Res_cb_mineral, "cb_mineral" }, { ResType.Res_cb_iron, "cb_iron" },
     };
 
     /// <summary>

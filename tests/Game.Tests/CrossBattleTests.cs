@@ -162,7 +162,7 @@ namespace Game.Tests
         /// In the war, on an empty tile in the city's horizon, 选择建筑 (MapBuildingCrossServerView's personal page) 建造 and the placing build
         /// the role's 军屯 (MapBuildingConfig 1301) for 100 wood; the role's building once finished, else null
         /// </summary>
-        static MapTileRoleResBuildingData TheRoleBuilds(string user, string name, string guild)
+        internal static MapTileRoleResBuildingData TheRoleBuilds(string user, string name, string guild)
         {
             InTheWar(user, name, guild);
             int u = MapModel.Inst.MyCityPosX + 1, v = MapModel.Inst.MyCityPosY + 4;

@@ -130,5 +130,26 @@ namespace Game.Tests
             Assert.Equal(1201, MapModel.Inst.GetMapTileData(MapUtils.UVToInt(6, 3), true).InfoSid);
             Assert.Equal("", Play.Errors());
         }
+
+        /// <summary>
+        /// In the war, the role's 军屯 yields its 1000 a day: an hour on (the server's clock), the minute's gain (role_building_gain) brings the
+        /// yield to the war's resource bar (跨服粮草)
+        /// </summary>
+        [Fact]
+        public void TheWarsBuildingYieldsToTheResourceBar()
+        {
+            CrossBattleTests.TheRoleBuilds("war_reaper", "WarReaper", "Reapers");
+            Play.Settings["clock"] = "3600";
+            try
+            {
+                Play.Until(() => int.Parse(System.Text.RegularExpressions.Regex.Match(Play.Text(Map + "ResTitle/CrossResTitleN/Res1"), ">(\\d+)<").Groups[1].Value) >= 41,
+                    "the yield does not reach the resource bar", 40);
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+            Assert.Equal("", Play.Errors());
+        }
     }
 }
