@@ -29,6 +29,15 @@ public class MapBuilding
     /// </summary>
     public Account Owner;
     public int Gained;
+    /// <summary>
+    /// The durability that attacks took (hpValue of its level less it stands), what has been donated to repair it, and a repair's
+    /// seconds and the durability it gives back
+    /// </summary>
+    public int Lost, RepairDonated, RepairSeconds, RepairHp;
+    /// <summary>
+    /// Built in the cross-server war's map (else the home map): the building is drawn on that map only
+    /// </summary>
+    public bool InWar;
 }
 
 public partial class Account
@@ -89,6 +98,13 @@ public partial class GameWorld
             b.Level++;
             b.State = MapBuildingState.Idle;
         }
+        if (b.State == MapBuildingState.Repairing && now >= b.Since + b.RepairSeconds)
+        {
+            b.Since += b.RepairSeconds;
+            b.Lost = Math.Max(0, b.Lost - b.RepairHp);
+            b.RepairSeconds = b.RepairHp = 0;
+            b.State = MapBuildingState.Idle;
+        }
         if (b.State == MapBuildingState.Destory && now >= b.Since + Item(row, "destoryTimeCost", b.Level))
         {
             mapBuildings.Remove(point);
@@ -113,30 +129,30 @@ public partial class GameWorld
 
     /// <summary>
     /// A building as MapTileSocBuildingData / MapTileTownBuildingData / MapTileRoleResBuildingData read it: [point, {type, guild uid, town sid or
-    /// role uid, sid, hp, level, speed, start, {state, since}, {state before, since}, {uses, last use, ...}, {guild uid, guild name, country,
-    /// role name}, defenders}]
+    /// role uid, sid, hp, level, speed, start, {state, since}, {state before, since}, {uses, last use, repair's seconds, its durability, 0},
+    /// {guild uid, guild name, country, role name}, defenders}]
     /// </summary>
     static ErlArray BuildingInfo(MapBuilding b)
     {
         Dictionary<string, string> row = BuildingRow(b.Sid);
         Guild g = b.Guild;
         return Array(Str(b.Point), Array(new ErlInt(int.Parse(row["type"])), Str(b.Owner != null ? b.Owner.Uid.ToString() : b.Town == 0 ? g.Uid : b.Town.ToString()), Str(b.Sid),
-            new ErlInt(b.Level == 0 ? 0 : Item(row, "hpValue", b.Level - 1)), new ErlInt(b.Level), new ErlInt(0), new ErlInt(b.Since),
+            new ErlInt(b.Level == 0 ? 0 : Item(row, "hpValue", b.Level - 1) - b.Lost), new ErlInt(b.Level), new ErlInt(0), new ErlInt(b.Since),
             Array(new ErlInt((int)b.State), new ErlInt(b.Since)), Array(new ErlInt((int)b.StateBefore), new ErlInt(b.SinceBefore)),
-            Array(new ErlInt(b.Uses), new ErlInt(b.LastUse), new ErlInt(0), new ErlInt(0), new ErlInt(0)),
+            Array(new ErlInt(b.Uses), new ErlInt(b.LastUse), new ErlInt(b.RepairSeconds), new ErlInt(b.RepairHp), new ErlInt(0)),
             Array(Str(g.Uid), Str(g.Name), new ErlInt(g.President == null ? 0 : g.President.Country), Str(b.Owner == null ? "" : b.Owner.Name)),
             new ErlInt(0)));
     }
 
     /// <summary>
-    /// The buildings near a point (within NearTiles tiles), for the map's near list (get_extra)
+    /// The buildings of the map that the connection is on near a point (within NearTiles tiles), for the map's near list (get_extra)
     /// </summary>
-    void BuildingsNear(int point, List<ErlType> list)
+    void BuildingsNear(Session s, int point, List<ErlType> list)
     {
         foreach (int at in new List<int>(mapBuildings.Keys))
         {
             MapBuilding b = BuildingAt(at);
-            if (b != null && Distance(at, point) <= NearTiles)
+            if (b != null && b.InWar == s.InWar && Distance(at, point) <= NearTiles)
             {
                 list.Add(BuildingInfo(b));
             }
@@ -144,13 +160,16 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// A building's change is pushed to every role (map_change), whose map draws it
+    /// A building's change is pushed to every role on its map (map_change), whose map draws it
     /// </summary>
     void PushBuilding(MapBuilding b)
     {
         foreach (Account a in accounts.Values)
         {
-            PushTo(a, "map_change", Array(BuildingInfo(b)));
+            if (a.Session != null && a.Session.InWar == b.InWar)
+            {
+                PushTo(a, "map_change", Array(BuildingInfo(b)));
+            }
         }
     }
 
@@ -193,16 +212,17 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// Takes the wood, mineral and iron donated (wnum, mnum, inum) from the role; their sum
+    /// Takes the wood, mineral and iron donated (wnum, mnum, inum) from the role (the war's, the repair's: 修复 is offered in the war only); their sum
     /// </summary>
-    static int TakeDonation(Account a, ErlKVMessage req)
+    static int TakeDonation(Account a, ErlKVMessage req, bool war = false)
     {
         int w = req.getValue("wnum") == null ? 0 : Int(req, "wnum"), m = req.getValue("mnum") == null ? 0 : Int(req, "mnum"), i = Int(req, "inum");
         if (w < 0 || m < 0 || i < 0 || w + m + i == 0)
         {
             throw new RefusedException("input_error");
         }
-        Pay(a, new List<long[]> { new long[] { (long)ResType.Res_Wood, w }, new long[] { (long)ResType.Res_Mineral, m }, new long[] { (long)ResType.Res_Iron, i } });
+        Pay(a, new List<long[]> { new long[] { (long)(war ? ResType.Res_cb_wood : ResType.Res_Wood), w }, new long[] { (long)(war ? ResType.Res_cb_mineral : ResType.Res_Mineral), m },
+            new long[] { (long)(war ? ResType.Res_cb_iron : ResType.Res_Iron), i } });
         return w + m + i;
     }
 
@@ -280,7 +300,7 @@ public partial class GameWorld
             throw new RefusedException("map_build_donate_lack");
         }
         buildingDonations[key] = donated - cost;
-        MapBuilding b = new MapBuilding { Point = point, Sid = bsid, Town = tsid, Guild = g, State = MapBuildingState.Building, Since = (int)Now() };
+        MapBuilding b = new MapBuilding { Point = point, Sid = bsid, Town = tsid, Guild = g, State = MapBuildingState.Building, Since = (int)Now(), InWar = s.InWar };
         mapBuildings[point] = b;
         PushBuilding(b);
         return Array();
@@ -299,7 +319,7 @@ public partial class GameWorld
         {
             throw new RefusedException("map_build_not_exist");
         }
-        return Array(Array(), new ErlInt(b.DestroyerPosition), new ErlInt(0), new ErlInt(0), new ErlInt(b.Donated), new ErlInt(0));
+        return Array(Array(), new ErlInt(b.DestroyerPosition), new ErlInt(0), new ErlInt(0), new ErlInt(b.Donated), new ErlInt(b.RepairDonated));
     }
 
     /// <summary>
@@ -323,6 +343,47 @@ public partial class GameWorld
             PushBuilding(b);
         }
         return Array(new ErlInt(b.Donated), Array(new ErlInt((int)b.State), new ErlInt(b.Since)));
+    }
+
+    /// <summary>
+    /// A member's donation to repair an idle building that attacks damaged (the war's wood, mineral and iron): what its lost durability costs
+    /// (H_resource a hundredth of a resource a point) once paid, the repair begins, giving the durability back at repair_coefficient (ten-thousandths
+    /// of its durability a second); [donated, {state, since}, the repair's seconds, its durability]
+    /// </summary>
+    [Request("/game/map_build_port/repair_bvalue")]
+    ErlType DonateToRepair(Session s, ErlKVMessage req)
+    {
+        MapBuilding b = OwnBuilding(s, req, NormalPosition);
+        Dictionary<string, string> row = BuildingRow(b.Sid);
+        if (b.State != MapBuildingState.Idle || b.Lost == 0)
+        {
+            throw new RefusedException("map_build_busy");
+        }
+        b.RepairDonated += TakeDonation(Role(s), req, true);
+        if (b.RepairDonated >= b.Lost * int.Parse(row["H_resource"]) / 100)
+        {
+            int perSecond = Math.Max(1, Item(row, "hpValue", b.Level - 1) * int.Parse(row["repair_coefficient"]) / 10000);
+            b.RepairDonated = 0;
+            b.State = MapBuildingState.Repairing;
+            b.Since = (int)Now();
+            b.RepairHp = b.Lost;
+            b.RepairSeconds = (b.Lost + perSecond - 1) / perSecond;
+            PushBuilding(b);
+        }
+        return Array(new ErlInt(b.RepairDonated), Array(new ErlInt((int)b.State), new ErlInt(b.Since)), new ErlInt(b.RepairSeconds), new ErlInt(b.RepairHp));
+    }
+
+    /// <summary>
+    /// An attack won at a building takes as much of its durability as the garrison's soldiers killed (down to none); its change is pushed
+    /// </summary>
+    void BuildingAttacked(int point, int killed)
+    {
+        MapBuilding b = BuildingAt(point);
+        if (b != null && b.Level > 0)
+        {
+            b.Lost = Math.Min(Item(BuildingRow(b.Sid), "hpValue", b.Level - 1), b.Lost + killed);
+            PushBuilding(b);
+        }
     }
 
     /// <summary>
@@ -439,7 +500,7 @@ public partial class GameWorld
             throw new RefusedException("map_build_max");
         }
         Pay(a, new List<long[]> { new long[] { Item(row, "repairOrUpLvUseId", 0), Item(row, "upLvCost", 0) } });
-        MapBuilding built = new MapBuilding { Point = point, Sid = bsid, Guild = a.Guild, Owner = a, State = MapBuildingState.Building, Since = (int)Now() };
+        MapBuilding built = new MapBuilding { Point = point, Sid = bsid, Guild = a.Guild, Owner = a, State = MapBuildingState.Building, Since = (int)Now(), InWar = a.Session.InWar };
         built.Gained = built.Since;
         mapBuildings[point] = built;
         PushBuilding(built);

@@ -152,18 +152,21 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An army (formation gid) marches on an event station to attack it (attack 1), for a marching order; it fights the station's garrison there (FightMonster)
+    /// An army (formation gid) marches on an event station, or on another guild's map building, to attack it (attack 1), for a marching order;
+    /// it fights the garrison there (FightMonster)
     /// </summary>
     [Request("/game/fight/marching_build")]
     ErlType MarchToStation(Session s, ErlKVMessage req)
     {
         Account a = Role(s);
         int point = Int(req, "point");
-        if (MapPointAt(point) != MapInfoType.CrossServerYuanshaoStation || Int(req, "attack") != 1)
+        MapBuilding b = BuildingAt(point);
+        MapInfoType target = b == null ? MapPointAt(point) : (MapInfoType)int.Parse(BuildingRow(b.Sid)["type"]);
+        if ((b == null ? target != MapInfoType.CrossServerYuanshaoStation : b.Guild == a.Guild) || Int(req, "attack") != 1)
         {
             throw new RefusedException("point_error");
         }
-        March(s, a, Int(req, "gid"), point, FormationServerState.March, MapInfoType.CrossServerYuanshaoStation, 0);
+        March(s, a, Int(req, "gid"), point, FormationServerState.March, target, 0);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
 
@@ -172,14 +175,16 @@ public partial class GameWorld
     /// monster's battle role, the BattleRoleConfig row of the monster's id, at its level), loses its soldiers (Level.cs), and turns home. A monster beaten, or a
     /// boss that lost soldiers, gives its drops (the AwardConfig type 1 row of dropItemRes, one of each) when the army is home; a boss keeps the
     /// soldiers each role killed, and stands again whole once it has none left. A report (AttackWildMonster) and army_fight [point, time].
-    /// An event station's garrison is the common monster's battle role, named after the station (StationFought)
+    /// An event station's or a map building's garrison is the common monster's battle role, named after the station or building (StationFought)
     /// </summary>
     void FightMonster(Session s, Account a, Army army)
     {
         Dictionary<string, string> monster = MonsterOf(army.EndType);
         int seed, killed = 0, now = (int)Now();
-        bool station = army.EndType == MapInfoType.CrossServerYuanshaoStation;
-        ErlArray data = FightData(FormationSide(a, Garray(a, army.Gid)), Side(1, monster["id"], int.Parse(monster["Lv"]), station ? Station()["name"] : monster["name"]), 1, EBattleType.Level, out seed,
+        bool station = army.EndType != MapInfoType.monster && army.EndType != MapInfoType.monster2;
+        MapBuilding building = army.EndType == MapInfoType.CrossServerYuanshaoStation ? null : BuildingAt(army.To);
+        string name = building != null ? BuildingRow(building.Sid)["name"] : station ? Station()["name"] : monster["name"];
+        ErlArray data = FightData(FormationSide(a, Garray(a, army.Gid)), Side(1, monster["id"], int.Parse(monster["Lv"]), name), 1, EBattleType.Level, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(MapBattlefield)));
         ThreeKingdomsBattle battle = Simulate(data, new List<string>());
         TakeSoldiersLost(s, a, army.Gid, battle.Attackers);
@@ -225,12 +230,21 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An event station fought: won, it loses as much of its value as the garrison's soldiers killed, and stands again whole once it has none left
-    /// (report AttackMapEventValue: theme [type, result, [[attacker]], level, value lost]); lost, the garrison holds (AttackMapEventNpc: theme [type, result,
+    /// An event station fought: won, it loses as much of its value as the garrison's soldiers killed, and stands again whole once it has none left;
+    /// a map building loses as much durability (BuildingAttacked) and leaves no report (AttackBuildingValue's theme is read with a resource point's
+    /// row, MailData.lua.cs:410) (report AttackMapEventValue: theme [type, result, [[attacker]], level, value lost]); lost, the garrison holds (AttackMapEventNpc: theme [type, result,
     /// [[attacker]], level, waves beaten 0]); detail [type, battle data, [attacker, [], result, [], point, time, award]]. No drops: MapBuildingConfig names none
     /// </summary>
     void StationFought(Session s, Account a, Army army, ErlArray data, bool won, int killed, int now)
     {
+        if (army.EndType != MapInfoType.CrossServerYuanshaoStation)
+        {
+            if (won)
+            {
+                BuildingAttacked(army.To, killed);
+            }
+            return;
+        }
         if (won)
         {
             int left = StationValue(army.To) - killed;

@@ -78,18 +78,20 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// get_extra_user 的 map_info：持有城池的军团 [[军团 uid, 军团名, 国家, [[城池, 经验]], [[州的首城, 经验]]], ...]
+    /// get_extra_user 的 map_info：持有城池的军团 [[军团 uid, 军团名, 国家, [[城池, 经验]], [[州的首城, 经验]]], ...]，只有角色所在地图（本服或跨服战，
+    /// MapAreaTownConfig 的 mapType）的城池
     /// </summary>
     [UserSection("map_info", "/game/role/get_extra_user")]
     ErlType TownHolders(Account a)
     {
+        string mapType = ((int)(a.Session != null && a.Session.InWar ? MapType.CrossServer : MapType.Local)).ToString();
         List<ErlType> items = new List<ErlType>();
         foreach (Guild g in guilds)
         {
             List<ErlType> towns = new List<ErlType>();
             foreach (KeyValuePair<long, Guild> t in townHolders)
             {
-                if (t.Value == g)
+                if (t.Value == g && Tables.Row("Game/Map/MapAreaTownConfig", t.Key.ToString())["mapType"] == mapType)
                 {
                     towns.Add(Array(Str(t.Key), new ErlInt(0)));
                 }

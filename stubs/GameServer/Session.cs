@@ -8,14 +8,24 @@ public class Session
     readonly GameWorld world;
     readonly TcpClient client;
     readonly Stream stream;
+    readonly int port;
 
     public Account Account;
+
+    /// <summary>
+    /// Whether the connection came to the cross-server war's address
+    /// </summary>
+    public bool InWar
+    {
+        get { return port == world.CrossPort; }
+    }
 
     public Session(GameWorld world, TcpClient client)
     {
         this.world = world;
         this.client = client;
         stream = client.GetStream();
+        port = ((System.Net.IPEndPoint)client.Client.LocalEndPoint).Port;
     }
 
     public void Run()

@@ -554,7 +554,7 @@ public partial class GameWorld
             }
         }
         list.AddRange(MapPointsNear(point));
-        BuildingsNear(point, list);
+        BuildingsNear(s, point, list);
         return new ErlArray(list.ToArray());
     }
 

@@ -165,10 +165,20 @@ namespace Game.Tests
         internal static MapTileRoleResBuildingData TheRoleBuilds(string user, string name, string guild)
         {
             InTheWar(user, name, guild);
-            int u = MapModel.Inst.MyCityPosX + 1, v = MapModel.Inst.MyCityPosY + 4;
+            return TheRoleBuildsAt(MapModel.Inst.MyCityPosX + 1, MapModel.Inst.MyCityPosY + 4);
+        }
+
+        /// <summary>
+        /// The role in the war builds at (u, v) the personal page's building of the list's place given (0: 军屯, 1: 矿场) for 100 wood
+        /// </summary>
+        internal static MapTileRoleResBuildingData TheRoleBuildsAt(int u, int v, int listed = 0)
+        {
             WorldMapTests.TapTile(u, v);
             Assert.Equal("选择建筑", Play.Text(WorldMapTests.Menu + "1/Writing"));
             Play.Do("click " + WorldMapTests.Menu + "1");
+            string item = "MapBuildingCrossServerView/PersonalPanel/InfoPanel/InfoList/scrollList/Grid/" + listed;
+            Play.Until(item);
+            Play.Do("click " + item);
             Play.Until(() => Play.Text("MapBuildingCrossServerView/PersonalPanel/InfoPanel/InfoPanel/Tip1") == "已建造：0/1", "the role's buildings are not counted");
             int wood = WorldMapTests.Have(ResType.Res_Wood);
             Play.Do("click MapBuildingCrossServerView/PersonalPanel/InfoPanel/InfoPanel/Part3/btnGrid/Btn1", "wait 30", "click MapBuildAndMoveView/moveNode/SureButton");

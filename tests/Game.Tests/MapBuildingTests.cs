@@ -151,5 +151,64 @@ namespace Game.Tests
             }
             Assert.Equal("", Play.Errors());
         }
+
+        /// <summary>
+        /// In the war, a role's 军屯 attacked by another guild's army (whose march the war's forage pays) loses the durability of the garrison's
+        /// soldiers killed; its owner's 修复 (MapBuildingRepairView) pays the repair with the war's mineral (from the role's 矿场), and the
+        /// durability comes back
+        /// </summary>
+        [Fact]
+        public void AnAttackedBuildingIsRepairedWithTheWarsMineral()
+        {
+            MapTileRoleResBuildingData kept = CrossBattleTests.TheRoleBuilds("war_keeper", "WarKeeper", "Keepers");
+            int u = kept.u, v = kept.v;
+            CrossBattleTests.TheRoleBuildsAt(u + 1, v, 1);
+
+            OnTheMapWithAnArmy(() => Screen.GuildCreated("Raiders"), 10);
+            Screen.LoginAgain(LastAccount);
+            Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
+            Screen.Entered();
+            // (the raider's city stands beside the keeper's: its 军屯 goes left of the keeper's)
+            CrossBattleTests.TheRoleBuildsAt(u - 1, v);
+            Play.Settings["clock"] = "3600";
+            try
+            {
+                Play.Until(() => Have(ResType.Res_cb_forage) > 0, "no forage for the march", 40);
+                TapTile(u, v, "BtnS2/");
+                MapTownTests.ClickMenuItem(PlayerMapFunc.JingGong_DiTuJianZhu);
+                Play.Until(Go);
+                Play.Do("click " + Go);
+                Play.Until(() => BuildingOnTheMap(u, v).GetCurrentHP() < 1000, "the attack does not damage the building", 30);
+
+                Screen.LoginAgain("war_keeper");
+                Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
+                Screen.Entered();
+                Play.Until(() => Have(ResType.Res_cb_mineral) > 0, "the 矿场 yields no mineral", 40);
+                TapTile(u, v, "BtnS2/");
+                int hp = BuildingOnTheMap(u, v).GetCurrentHP();
+                MapTownTests.ClickMenuItem(PlayerMapFunc.MapBuildXiuFu);
+                const string Repair = Map + "MapBuildingRepairView/";
+                Play.Until(() => Play.Text(Repair + "Part1/AttrInfo/Attr0/aValue").EndsWith(hp + "</color>/1000"), "the window does not show the damage");
+                int cost = (1000 - hp) * 10 / 100;
+                Assert.Equal("0/" + cost, Play.Text(Repair + "Part2/Slider/Text"));
+                Play.Do("input " + Repair + "Part2/Grid/resSlider2/Slider " + cost, "click " + Repair + "Part2/SureBtn");
+                Play.Until(() => BuildingOnTheMap(u, v).GetBuildingState() == MapBuildingState.Repairing, "the repair does not start");
+                MapTileRoleResBuildingData repairing = BuildingOnTheMap(u, v);
+                // the repair's seconds by the server's clock (its durability back at repair_coefficient; the client's may run ahead)
+                Play.Until(() => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600 > repairing.buildingServceStateTime + repairing.RepairNeedTimes, "the repair does not end", 30);
+                TapTile(u, v, "BtnS2/");
+                Assert.Equal("耐久度1000/1000", Play.Text("FunctionCircle/ProgressInfoPanel/ProgressValue"));
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+            Assert.Equal("", Play.Errors());
+        }
+
+        static MapTileRoleResBuildingData BuildingOnTheMap(int u, int v)
+        {
+            return (MapTileRoleResBuildingData)MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true);
+        }
     }
 }

@@ -65,6 +65,11 @@ namespace Game.Tests
         internal static string RoleName;
 
         /// <summary>
+        /// The account of the last role that NewRole made
+        /// </summary>
+        internal static string LastAccount;
+
+        /// <summary>
         /// A new account's role (in the country given) on the main page: its account's name
         /// </summary>
         internal static string NewRole(int country = 2)
@@ -76,7 +81,7 @@ namespace Game.Tests
             }
             Play.NewRole("map" + id, name, country);
             RoleName = name;
-            return "map" + id;
+            return LastAccount = "map" + id;
         }
 
         /// <summary>
