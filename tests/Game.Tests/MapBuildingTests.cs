@@ -40,8 +40,9 @@ namespace Game.Tests
             Play.Do("click " + Map + "MapBuildAndMoveView/moveNode/SureButton");
             Play.Until(() => BuildingAt(u, v) != null, "the building does not stand on the map");
             Play.Until(() => BuildingAt(u, v).Lv == 1, "the building is not finished", 15);
-            // the client's clock may run a second ahead of the server's
-            Play.Do("wait 60");
+            // finished by the server's clock too (the client's may run ahead)
+            MapTileSocBuildingData built = BuildingAt(u, v);
+            Play.Until(() => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() > built.buildingServceStateTime + built.GetUpgradeCostTime(0), "the building is not finished", 15);
         }
 
         [Fact]
