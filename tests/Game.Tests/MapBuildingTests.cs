@@ -40,8 +40,9 @@ namespace Game.Tests
             Play.Do("click " + Map + "MapBuildAndMoveView/moveNode/SureButton");
             Play.Until(() => BuildingAt(u, v) != null, "the building does not stand on the map");
             Play.Until(() => BuildingAt(u, v).Lv == 1, "the building is not finished", 15);
-            // the client's clock may run a second ahead of the server's
-            Play.Do("wait 60");
+            // finished by the server's clock too (the client's may run ahead)
+            MapTileSocBuildingData built = BuildingAt(u, v);
+            Play.Until(() => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() > built.buildingServceStateTime + built.GetUpgradeCostTime(0), "the building is not finished", 15);
         }
 
         [Fact]
@@ -109,11 +110,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The guild's town: its menu's 选择建筑 lists the town's buildings (城池箭塔, TownBuildingUnlockConfig), and a donation to it is counted
-        /// for the town (placing it takes a drag of MapBuildAndMoveView into the town's area, which the launcher has not)
+        /// The guild's town: its menu's 选择建筑 lists the town's buildings (城池箭塔, TownBuildingUnlockConfig), a donation to it is counted
+        /// for the town, and 建造 places it where MapBuildAndMoveView is dragged within the town's area
         /// </summary>
         [Fact]
-        public void TheGuildsTownTakesDonationsForItsBuilding()
+        public void TheGuildsTownBuildsInItsAreaFromItsDonations()
         {
             MapTownTests.TheGuildTakesTheTown("Burghers");
             TapTile(6, 2, "BtnS2/");
@@ -123,6 +124,92 @@ namespace Game.Tests
             Play.Do("input " + Panel + "Grid/resSlider3/Slider 100", "click " + Panel + "btnGrid/Btn1");
             Play.Until(() => Play.Text(Panel + "tip1") == "可建造：0/1", "the donation does not pay for the town's building");
             Assert.Equal(100, MapBuildingModel.Inst.GetBuildData(MapTownTests.Town, 1201).currDonateValue);
+            // 建造 opens the placing at the town's tile; a drag a tile right and up (a tile is 146 by 72 pixels on the map's screen) puts it
+            // on (6,3), in the town's build area (MapTownLvConfig canBuildAreaSize) and clear of the town
+            Play.Do("click " + Panel + "btnGrid/Btn2", "drag " + Map + "MapBuildAndMoveView/moveNode/image 140 -70", "click " + Map + "MapBuildAndMoveView/moveNode/SureButton");
+            Play.Until(() => MapModel.Inst.GetMapTileData(MapUtils.UVToInt(6, 3), true) is MapTileTownBuildingData, "the town's building does not stand in its area");
+            Assert.Equal(1201, MapModel.Inst.GetMapTileData(MapUtils.UVToInt(6, 3), true).InfoSid);
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// In the war, the role's 军屯 yields its 1000 a day: an hour on (the server's clock), the minute's gain (role_building_gain) brings the
+        /// yield to the war's resource bar (跨服粮草)
+        /// </summary>
+        [Fact]
+        public void TheWarsBuildingYieldsToTheResourceBar()
+        {
+            CrossBattleTests.TheRoleBuilds("war_reaper", "WarReaper", "Reapers");
+            Play.Settings["clock"] = "3600";
+            try
+            {
+                Play.Until(() => int.Parse(System.Text.RegularExpressions.Regex.Match(Play.Text(Map + "ResTitle/CrossResTitleN/Res1"), ">(\\d+)<").Groups[1].Value) >= 41,
+                    "the yield does not reach the resource bar", 40);
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+            Assert.Equal("", Play.Errors());
+        }
+
+        /// <summary>
+        /// In the war, a role's 军屯 attacked by another guild's army (whose march the war's forage pays) loses the durability of the garrison's
+        /// soldiers killed; its owner's 修复 (MapBuildingRepairView) pays the repair with the war's mineral (from the role's 矿场), and the
+        /// durability comes back
+        /// </summary>
+        [Fact]
+        public void AnAttackedBuildingIsRepairedWithTheWarsMineral()
+        {
+            MapTileRoleResBuildingData kept = CrossBattleTests.TheRoleBuilds("war_keeper", "WarKeeper", "Keepers");
+            int u = kept.u, v = kept.v;
+            CrossBattleTests.TheRoleBuildsAt(u + 1, v, 1);
+
+            OnTheMapWithAnArmy(() => Screen.GuildCreated("Raiders"), 10);
+            Screen.LoginAgain(LastAccount);
+            Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
+            Screen.Entered();
+            // (the raider's city stands beside the keeper's: its 军屯 goes left of the keeper's)
+            CrossBattleTests.TheRoleBuildsAt(u - 1, v);
+            Play.Settings["clock"] = "3600";
+            try
+            {
+                Play.Until(() => Have(ResType.Res_cb_forage) > 0, "no forage for the march", 40);
+                TapTile(u, v, "BtnS2/");
+                MapTownTests.ClickMenuItem(PlayerMapFunc.JingGong_DiTuJianZhu);
+                Play.Until(Go);
+                Play.Do("click " + Go);
+                Play.Until(() => BuildingOnTheMap(u, v).GetCurrentHP() < 1000, "the attack does not damage the building", 30);
+
+                Screen.LoginAgain("war_keeper");
+                Screen.ClickOnMap("activeBtns/Btn_CrossBattle");
+                Screen.Entered();
+                Play.Until(() => Have(ResType.Res_cb_mineral) > 0, "the 矿场 yields no mineral", 40);
+                TapTile(u, v, "BtnS2/");
+                int hp = BuildingOnTheMap(u, v).GetCurrentHP();
+                MapTownTests.ClickMenuItem(PlayerMapFunc.MapBuildXiuFu);
+                const string Repair = Map + "MapBuildingRepairView/";
+                Play.Until(() => Play.Text(Repair + "Part1/AttrInfo/Attr0/aValue").EndsWith(hp + "</color>/1000"), "the window does not show the damage");
+                int cost = (1000 - hp) * 10 / 100;
+                Assert.Equal("0/" + cost, Play.Text(Repair + "Part2/Slider/Text"));
+                Play.Do("input " + Repair + "Part2/Grid/resSlider2/Slider " + cost, "click " + Repair + "Part2/SureBtn");
+                Play.Until(() => BuildingOnTheMap(u, v).GetBuildingState() == MapBuildingState.Repairing, "the repair does not start");
+                MapTileRoleResBuildingData repairing = BuildingOnTheMap(u, v);
+                // the repair's seconds by the server's clock (its durability back at repair_coefficient; the client's may run ahead)
+                Play.Until(() => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600 > repairing.buildingServceStateTime + repairing.RepairNeedTimes, "the repair does not end", 30);
+                TapTile(u, v, "BtnS2/");
+                Assert.Equal("耐久度1000/1000", Play.Text("FunctionCircle/ProgressInfoPanel/ProgressValue"));
+            }
+            finally
+            {
+                Play.Settings["clock"] = "";
+            }
+            Assert.Equal("", Play.Errors());
+        }
+
+        static MapTileRoleResBuildingData BuildingOnTheMap(int u, int v)
+        {
+            return (MapTileRoleResBuildingData)MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true);
         }
     }
 }
