@@ -98,7 +98,7 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Copies what Unity serializes: every stored field of engine types, public or [SerializeField] fields of others.</summary>
+        /// <summary>Copies what Unity serializes: every stored field of engine types, public or [SerializeField] fields of others (a null List<> as an empty one).</summary>
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool allEngineFields, int depth)
         {
             for (Type t = src.GetType(); t != null && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
@@ -114,7 +114,13 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
+                    object value = f.GetValue(src);
+                    if (value == null && !engine && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        // Unity's serializer hands back an empty list, never null, for a serialized List<> field
+                        value = Activator.CreateInstance(f.FieldType);
+                    }
+                    f.SetValue(dst, CopyValue(value, map, depth));
                 }
             }
         }
