@@ -200,7 +200,7 @@ public partial class GameWorld
     {
         Account a = Member(s);
         List<ErlType> horizon = new List<ErlType>();
-        horizon.Add(Array(Str(a.CastlePoint), new ErlInt(int.Parse(Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString())["CrossServerViewSize"]))));
+        horizon.Add(Array(Str(a.CastlePoint), new ErlInt(int.Parse(CityConfig(a)["CrossServerViewSize"]))));
         foreach (KeyValuePair<int, int> station in a.SpyStations)
         {
             if (station.Value > Now())

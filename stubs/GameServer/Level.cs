@@ -348,8 +348,8 @@ public partial class GameWorld
         bool guide = fight.Sid == GuideLevel;
         if (!guide)
         {
-            TakeSoldiersLost(s, a, fight.Gid, battle.Attackers);
-            ReportFight(s, a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
+            TakeSoldiersLost(a, fight.Gid, battle.Attackers, out _);
+            ReportFight(a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
         }
         if (battle.VictorCamp != 0)
         {
@@ -391,12 +391,6 @@ public partial class GameWorld
     /// 战后各武将只剩血量还够的兵（剩下的血量除以兵种的每兵血量），损失的兵按城里的规矩（City.LoseSoldiers）成为伤兵或阵亡；
     /// 推送 garray_change：[[[gid, [[[武将 uid, 兵数]...], [[兵器 sid, 兵器数]...]]]], 空闲兵, 上阵兵, [驻扎], [兵器]]；回各武将损失的兵与其中成为伤兵的总数
     /// </summary>
-    Dictionary<long, int> TakeSoldiersLost(Session s, Account a, int gid, List<BattleRole> attackers)
-    {
-        int wounded;
-        return TakeSoldiersLost(a, gid, attackers, out wounded);
-    }
-
     static Dictionary<long, int> TakeSoldiersLost(Account a, int gid, List<BattleRole> attackers, out int wounded)
     {
         Garray garray = Garray(a, gid);

@@ -480,7 +480,7 @@ public partial class GameWorld
     /// </summary>
     static int MostRoleBuildings(Account a)
     {
-        return int.Parse(Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString())["RoleBuildingMaxNum"]);
+        return int.Parse(CityConfig(a)["RoleBuildingMaxNum"]);
     }
 
     /// <summary>

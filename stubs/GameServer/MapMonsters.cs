@@ -187,7 +187,7 @@ public partial class GameWorld
         ErlArray data = FightData(FormationSide(a, Garray(a, army.Gid)), Side(1, monster["id"], int.Parse(monster["Lv"]), name), 1, EBattleType.Level, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(MapBattlefield)));
         ThreeKingdomsBattle battle = Simulate(data, new List<string>());
-        TakeSoldiersLost(s, a, army.Gid, battle.Attackers);
+        TakeSoldiersLost(a, army.Gid, battle.Attackers, out _);
         foreach (BattleRole role in battle.Defensers[0])
         {
             killed += (int)role.Data[ERoleProperty.MaxTroops] - (int)Math.Floor(Math.Max(0, role.Data[ERoleProperty.Hp]) / SoldierHp(role.Data.ArmsType));
@@ -207,7 +207,7 @@ public partial class GameWorld
         bool won = battle.VictorCamp == 0;
         if (station)
         {
-            StationFought(s, a, army, data, won, killed, now);
+            StationFought(a, army, data, won, killed, now);
         }
         else
         {
@@ -221,7 +221,7 @@ public partial class GameWorld
                 }
             }
             ErlType type = new ErlInt((int)GameBattleType.AttackWildMonster), result = new ErlInt(won ? 0 : 1), sid = Str(monster["id"]);
-            AddBattleReport(s, a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), sid),
+            AddBattleReport(a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), sid),
                 Array(type, data, Array(ReportSide(a), Array(), result, Array(), Str(army.To), Str(now), Array(Array(), new ErlArray(shown.ToArray())), sid)));
         }
         s.Push("army_fight", Array(Str(army.To), new ErlInt(now)));
@@ -230,12 +230,13 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// An event station fought: won, it loses as much of its value as the garrison's soldiers killed, and stands again whole once it has none left;
-    /// a map building loses as much durability (BuildingAttacked) and leaves no report (AttackBuildingValue's theme is read with a resource point's
-    /// row, MailData.lua.cs:410) (report AttackMapEventValue: theme [type, result, [[attacker]], level, value lost]); lost, the garrison holds (AttackMapEventNpc: theme [type, result,
-    /// [[attacker]], level, waves beaten 0]); detail [type, battle data, [attacker, [], result, [], point, time, award]]. No drops: MapBuildingConfig names none
+    /// An event station fought: won, it loses as much of its value as the garrison's soldiers killed, and stands again whole once it has none left
+    /// (report AttackMapEventValue: theme [type, result, [[attacker]], level, value lost]); lost, the garrison holds (AttackMapEventNpc: theme [type, result,
+    /// [[attacker]], level, waves beaten 0]); detail [type, battle data, [attacker, [], result, [], point, time, award]]. No drops: MapBuildingConfig names none.
+    /// A map building won loses as much durability (BuildingAttacked) and leaves no report (AttackBuildingValue's theme is read with a resource point's
+    /// row, MailData.lua.cs:410)
     /// </summary>
-    void StationFought(Session s, Account a, Army army, ErlArray data, bool won, int killed, int now)
+    void StationFought(Account a, Army army, ErlArray data, bool won, int killed, int now)
     {
         if (army.EndType != MapInfoType.CrossServerYuanshaoStation)
         {
@@ -258,7 +259,7 @@ public partial class GameWorld
             }
         }
         ErlType type = new ErlInt((int)(won ? GameBattleType.AttackMapEventValue : GameBattleType.AttackMapEventNpc)), result = new ErlInt(won ? 0 : 1);
-        AddBattleReport(s, a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), Str(1), Str(won ? killed : 0)),
+        AddBattleReport(a, a.Name, Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), Str(1), Str(won ? killed : 0)),
             Array(type, data, Array(ReportSide(a), Array(), result, Array(), Str(army.To), Str(now), Array(Array(), Array()))));
     }
 

@@ -61,6 +61,14 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// The side that holds the city in a fight or a spy's report: the formation dgid (DefendingGarray), or none (0): no fighters, under the role's name
+    /// </summary>
+    static ErlArray CitySide(Account d, int dgid)
+    {
+        return dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1);
+    }
+
+    /// <summary>
     /// A role in a report's list: [uid, name, group, city level, country, guild uid, guild, guild banner, point]; in the mail's theme: [name, guild, city level]
     /// </summary>
     static ErlArray ReportRole(Account a, bool full)
@@ -99,7 +107,7 @@ public partial class GameWorld
         Account d = RoleByUid(army.ResSid.ToString());
         int dgid = DefendingGarray(d), seed;
         Garray garray = Garray(a, army.Gid);
-        ErlArray data = FightData(FormationSide(a, garray), dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1), 1, BattleSystem.EBattleType.Level, out seed,
+        ErlArray data = FightData(FormationSide(a, garray), CitySide(d, dgid), 1, BattleSystem.EBattleType.Level, out seed,
             Array(new ErlAtom("duplicate_sid"), new ErlInt(CityBattlefield)));
         bool won = dgid == 0;
         ErlArray damage = Array(Array(Array(), Array()));
@@ -123,9 +131,9 @@ public partial class GameWorld
         ErlType lostFlourish = Str(won ? LoseFlourish(d) : 0);
         ErlType point = Str(d.CastlePoint), time = Str(Now()), flourish = Str(FlourishNow(d)), result = new ErlInt(won ? 0 : 1), defence = new ErlInt(won ? 1 : 0);
         ErlType attack = new ErlInt((int)GameBattleType.AttackPlayer), defend = new ErlInt((int)GameBattleType.PlayerDefense);
-        AddBattleReport(s, a, a.Name, Array(attack, result, roles, lostFlourish, flourish),
+        AddBattleReport(a, a.Name, Array(attack, result, roles, lostFlourish, flourish),
             Array(attack, data, Array(attacker, Array(defender), result, damage, point, time, new ErlArray(gained.ToArray()))));
-        AddBattleReport(null, d, a.Name, Array(defend, defence, roles, lostFlourish, flourish),
+        AddBattleReport(d, a.Name, Array(defend, defence, roles, lostFlourish, flourish),
             Array(defend, data, Array(attacker, Array(defender), defence, damage, point, time, new ErlArray(lost.ToArray()))));
         if (won && FlourishNow(d) == 0)
         {
@@ -234,7 +242,7 @@ public partial class GameWorld
         Pay(a, new List<long[]> { new[] { long.Parse(cost[0]), long.Parse(cost[1]) } });
         int dgid = DefendingGarray(d);
         ErlArray data = Array(Array(new ErlAtom("seed"), new ErlInt(1)),
-            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { dgid == 0 ? Side(1, new List<ErlType>(), 0, d.Name, 1) : FormationSide(d, Garray(d, dgid), 1) })));
+            Array(new ErlAtom("fight_enemy"), new ErlList(new ErlType[] { CitySide(d, dgid) })));
         List<ErlType> seen = new List<ErlType>(), walls = new List<ErlType>();
         foreach (ResType type in plunderable)
         {
@@ -249,7 +257,7 @@ public partial class GameWorld
             }
         }
         ErlType type39 = new ErlInt((int)GameBattleType.Investigation);
-        AddBattleReport(s, a, a.Name, Array(type39, Array(ReportRole(d, false)), Str(FlourishNow(d))),
+        AddBattleReport(a, a.Name, Array(type39, Array(ReportRole(d, false)), Str(FlourishNow(d))),
             Array(type39, ReportRole(a, true), Array(ReportRole(d, true)), new ErlArray(seen.ToArray()), data, new ErlArray(walls.ToArray()), Str(d.CastlePoint), Str(Now())),
             (int)MailSourceType.Investigation);
         return new ErlAtom(ErlKVMessage.REPLY_OK);

@@ -173,7 +173,7 @@ public partial class GameWorld
     /// A fight's report for the role (from the module whose fight it was): the mail [uid, sender, source 10 (fight),
     /// theme, content, state, flag, start time, end time, attachment state] and the detail, with the push battle_report (source: MailSourceType, 12 a spy's report)
     /// </summary>
-    public void AddBattleReport(Session s, Account a, string sender, ErlArray theme, ErlArray detail, int source = 10)
+    public void AddBattleReport(Account a, string sender, ErlArray theme, ErlArray detail, int source = 10)
     {
         long now = Now();
         BattleReport report = new BattleReport { Uid = ++lastReportUid, Detail = detail };
@@ -189,12 +189,12 @@ public partial class GameWorld
     /// Theme [type, result, [[name, guild, level], [enemy, guild, level]], flourish lost, flourish now]; detail [type, battle data,
     /// [attacker, [defender], result, [], point, time, []]], a side [uid, name, group, level, country, guild uid, guild, guild icon, point]
     /// </summary>
-    void ReportFight(Session s, Account a, ErlArray data, string enemy, int victorCamp)
+    void ReportFight(Account a, ErlArray data, string enemy, int victorCamp)
     {
         ErlType type = new ErlInt((int)GameBattleType.AttackPlayer), result = new ErlInt(victorCamp == 0 ? 0 : 1);
         ErlArray theme = Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1)), Array(Str(enemy), Str(""), new ErlInt(0))), Str(0), Str(0));
         ErlArray defender = Array(Str(0), Str(enemy), Str(0), Str(0), Str(0), Str(0), Str(""), Str(0), Str(0));
-        AddBattleReport(s, a, a.Name, theme, Array(type, data, Array(ReportSide(a), Array(defender), result, Array(), Str(a.CastlePoint), Str(Now()), Array())));
+        AddBattleReport(a, a.Name, theme, Array(type, data, Array(ReportSide(a), Array(defender), result, Array(), Str(a.CastlePoint), Str(Now()), Array())));
     }
 
     /// <summary>

@@ -132,9 +132,17 @@ namespace Game.Tests
             Play.Do("click " + Map + "CityEarlyWarningWindow/closeBtn");
 
             Play.Until(() => ((ErlArray)enemy.Send("/game/battle_report/get_reports", "max", "0").getValue("msg")).Value.Length > 0, "the army does not fight", 20);
-            enemy.Send("/game/role/move_castle", "point", (home % 1000 + 20 * 1000).ToString());
             Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5243));
-            Play.Do("click " + NewestReport() + "BattleReport/BtnGrid/BtnRevenge");
+            RevengeFindsTheMovedCity(enemy, home, NewestReport() + "BattleReport/BtnGrid/BtnRevenge");
+        }
+
+        /// <summary>
+        /// The enemy's city moves away from home; the 复仇 button, confirmed, uses the role's 复仇令 to find it
+        /// </summary>
+        static void RevengeFindsTheMovedCity(OtherPlayer enemy, int home, string revenge)
+        {
+            enemy.Send("/game/role/move_castle", "point", (home % 1000 + 20 * 1000).ToString());
+            Play.Do("click " + revenge);
             Play.Until(PopSure, 20);
             Play.Do("click " + PopSure);
             Play.Until(() => BagManager.Inst.GetItemDataCountBySid(5243) == 0, "the revenge item is not used");
@@ -176,12 +184,7 @@ namespace Game.Tests
                 Play.Until(window + "Btn2", 20);
                 Assert.Equal(name, Play.Text(window + "Tip/name"));
                 Assert.Equal("(" + Lang.get("Common_PositionShow", enemy.CastlePoint % 1000, enemy.CastlePoint / 1000) + ")", Play.Text(window + "Tip/pos"));
-                enemy.Send("/game/role/move_castle", "point", (home % 1000 + 20 * 1000).ToString());
-                Play.Do("click " + window + "Btn2");
-                Play.Until(PopSure, 20);
-                Play.Do("click " + PopSure);
-                Play.Until(() => BagManager.Inst.GetItemDataCountBySid(5243) == 0, "the revenge item is not used");
-                Assert.Equal("", Play.Errors());
+                RevengeFindsTheMovedCity(enemy, home, window + "Btn2");
             }
             finally
             {
