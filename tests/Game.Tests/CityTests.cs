@@ -305,13 +305,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Heroes given city posts: an office of the lord's mansion (its ring's function; the empty seat opens the hero choice) and a
-        /// building's post (any ring's first button), each then showing the hero; the server keeps both for the next login
+        /// Heroes given city posts: an office of the lord's mansion (its ring's function; the empty seat opens the hero choice; the hero
+        /// dragged to the next seat moves there) and a building's post (any ring's first button), each then showing the hero; the server
+        /// keeps both for the next login
         /// </summary>
         [Fact]
         public void HeroesTakeOfficesAndBuildingPosts()
         {
             const string Seat = "LordMansionView/ListPanel/ScrollList/Panel/1/Grid/0/Root/ItemPref";
+            const string Seat2 = "LordMansionView/ListPanel/ScrollList/Panel/1/Grid/1/Root/ItemPref";
             const string Post = "BuildingLinkRoleView/ScrollList/Grid/0/";
             string name = "posts" + DateTime.Now.Ticks % 1000000;
             Play.NewRole(name, name);
@@ -324,6 +326,9 @@ namespace Game.Tests
             string hero = Play.Text("LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/RoleItemNew/nameBG/Text");
             Play.Do("click LordMansionSelectView/ListPanelForHero/ScrollList/Grid/0/BtnAssign");
             Play.Until(() => Play.Text(Seat + "/Txt_Name") == hero, "no hero in office");
+            Play.Do("drag " + Seat + " 300 0");
+            Play.Until(() => Play.Text(Seat2 + "/Txt_Name") == hero, "the hero did not move to the next office");
+            Assert.Equal("", Play.Text(Seat + "/Txt_Name"));
             Play.Do("click LordMansionView/Btn_Close");
 
             Tap(10002);
@@ -339,7 +344,7 @@ namespace Game.Tests
             Play.Start();
             Play.Do("input TS_LoginPage/InputID " + name, "click TS_LoginPage/LoginnButton");
             Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
-            Assert.Equal(hero, BagManager.Inst.GetRoleDataByUid(LordMansionModel.Instance.GetHero(1).m_nUid).baseConfig.name);
+            Assert.Equal(hero, BagManager.Inst.GetRoleDataByUid(LordMansionModel.Instance.GetHero(2).m_nUid).baseConfig.name);
             Assert.Equal(posted, BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.Barrack).LinkRole.name);
         }
 
