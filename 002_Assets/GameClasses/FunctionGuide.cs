@@ -370,10 +370,11 @@ public class FunctionGuide
     }
 
     /// <summary>
-    /// 关卡界面；给出关卡 id 时定位到该关
+    /// 关卡界面；给出关卡 id 时定位到该关。从获取途径（顶层窗口 DropSourceWindow）前往时先关掉它，关卡页在最前
     /// </summary>
     public void GuideFightFB(long levelId = -1)
     {
+        ShowWindowManager.Instance.CloseUI(Def.eWindowType.DropSourceWindow);
         LevelModel.Instance.OnShowLevelPage(levelId);
     }
 

@@ -51,6 +51,7 @@ namespace Game.Tests
             Play.Do("click " + row + "Btn_Go");
 
             Play.Until(SocialPlay.Stage + "MainLayer/LevelView");
+            Play.Until(() => UnityEngine.GameObject.Find("DropSourceWindow") == null, "the drop sources stay over the level page");
         }
 
         [Fact]
