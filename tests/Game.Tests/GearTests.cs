@@ -187,7 +187,8 @@ namespace Game.Tests
 
         /// <summary>
         /// A new role's ten 马鞍 (settings mountEquipment): after logging in again (the client learns a mount's rider from the
-        /// login data), one goes on the 赤兔马's first gear slot and comes off again
+        /// login data), one goes on the 赤兔马's first gear slot and comes off again; the bag's others keep the quality that the server
+        /// sent (0, the third field after sid and uid)
         /// </summary>
         [Fact]
         public void MountGearGoesOnAndOffTheMount()
@@ -204,6 +205,7 @@ namespace Game.Tests
             Click("MountEquipWindow/Panel/ReplaceEquip/Btn_replace");
             Play.Until(() => Launcher.Program.Node(MountGear + "1/TypeBack") == null, "the gear is not on");
             Assert.Equal(9, BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment).Count);
+            Assert.Equal(0, ((MountEquipData)BagManager.Inst.GetItemListWithBagType(ItemBagType.mount_equipment)[0]).CurrentQuality);
 
             Click(MountGear + "1");
             Click("MountEquipWindow/Panel/CurEquip/Btn_Putoff");

@@ -77,7 +77,7 @@ public class MountEquipData : ItemData
 
     public MountEquipData(ErlArray array)
     {
-        int index = 0;
+        int index = 2;
         count = 1;
 
         baseData = NewBasdData(long.Parse(array.Value[0].getValueString()));
