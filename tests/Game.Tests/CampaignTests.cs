@@ -42,6 +42,15 @@ namespace Game.Tests
         /// </summary>
         static void LevelPage(string account, int soldiers)
         {
+            Recruit(account, soldiers);
+            Click("TS_MainButtomView/RightView/FbButton");
+        }
+
+        /// <summary>
+        /// A new role recruits soldiers at once in the barracks (the bubble over the idle barracks)
+        /// </summary>
+        internal static void Recruit(string account, int soldiers)
+        {
             Play.NewRole(account, account);
             Play.Until(() => !LoadingController.IsShowLoading, "the loading window over the main page", 20);
             Click("FloatUIBackLayer#/10002/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
@@ -50,7 +59,6 @@ namespace Game.Tests
             Click(Pop + "Op/Btn_Sure");
             Play.Until(() => BarracksModel.Inst.Data.IdleSoldierCount == soldiers, "no soldiers recruited");
             Click("BarracksWindow/Window#/closeBtn");
-            Click("TS_MainButtomView/RightView/FbButton");
         }
 
         /// <summary>

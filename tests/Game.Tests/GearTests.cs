@@ -92,12 +92,13 @@ namespace Game.Tests
 
         /// <summary>
         /// 冲车 built and 伏兵 researched at once with gold (the armoury's and the strategy house's idle bubbles), then worn by
-        /// formation 1 from its armament slot and its first strategy slot
+        /// formation 1 from its armament slot and its first strategy slot; formation 1 fights level 2, where the battle page's
+        /// stratagem is cast once ready, and the fight ends in the result of the battle
         /// </summary>
         [Fact]
         public void AnArmamentAndAStrategyGoIntoAFormation()
         {
-            Play.NewRole("gear-armament", "器械者");
+            CampaignTests.Recruit("armament", 10);
             Click("FloatUIBackLayer#/10005/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint");
             Click("ArmamentView/Window#/Free/Btn_UpgradeImmediate");
             Click("PopWindow/Confirm/Op/Btn_Sure");
@@ -120,6 +121,23 @@ namespace Game.Tests
             Click("FormationView/PanelSkill36/0/icon");
             Assert.Equal("伤害提升<color=#7fb05e>5%</color>", Play.Text("FormationSkill36Window/ShowNowInfoBg/info/goodsInfo"));
             Assert.Equal("编队一", Play.Text("FormationSkill36Window/ShowNowInfoBg/itemPos/StrategyItem/Tip/Text"));
+
+            Click("FormationSkill36Window/Background/closeBtn");
+            Click("FormationView/closeBtn");
+            Click("TS_MainButtomView/RightView/FbButton");
+            Click("LevelView/fbdi/lastRoot/levelRoot/2/icon");
+            Click(CampaignTests.Detail + "FightBtn");
+            Click(CampaignTests.Choice + "Btn_Go");
+            // the battle page's stratagem waits out its cooldown in the started battle, then glows and is cast from its icon
+            string strategy = "TS_BattlePage/Content/MoveDownNode/LeftDown/StrategyGrid/0/";
+            BattleSystem.ThreeKingdomsBattle battle = null;
+            Play.Until(() => (battle = YoukiaUnity.App.YKApplication.Instance.GetManager<BattleManager>().Battle) != null && battle.IsStart
+                && Launcher.Program.Node(strategy + "full_effect") == null, "the stratagem is not cooling down", 20);
+            Play.Until(strategy + "full_effect", 30);
+            Click(strategy + "procress/Mask/icon");
+            Assert.Equal(1, battle.ThirtySixStratagems.Infos[0].CastCount);
+            Play.Until("GameOverView/Window#/BtnRoot/closeBtn", 60);
+            Play.Until("GameOverView/Window#/" + (battle.VictorCamp == 0 ? "WinRoot" : "LoseRoot"));
         }
 
         /// <summary>
