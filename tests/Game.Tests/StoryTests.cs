@@ -196,7 +196,11 @@ namespace Game.Tests
         [Fact]
         public void AFightWithADuelIsReplayedFromItsResultToTheSameEnd()
         {
-            CampaignTests.FightFromTheMainPage("story29d", 4);
+            // after level 2 in the same session (its stories seen): the story after the duel starts inside the battle's frame
+            FightLevelTwo("story29d");
+            CampaignTests.Click("LevelView/fbdi/lastRoot/levelRoot/4/icon");
+            CampaignTests.Click(CampaignTests.Detail + "FightBtn");
+            CampaignTests.Click(CampaignTests.Choice + "Btn_Go");
             Play.Until(Solo + "/Top", 60);
             Play.Do("click " + Solo + "/Pass");
             Play.Until(Over + "BtnRoot/BtnReview", 60);
@@ -217,17 +221,26 @@ namespace Game.Tests
         const string Over = "TS_BattlePage/GameOverView/Window#/";
 
         /// <summary>
+        /// A role fights level 2 from the main page and closes the result, back to the level page; the winner of the fight
+        /// </summary>
+        static int FightLevelTwo(string account)
+        {
+            CampaignTests.FightFromTheMainPage(account, 2);
+            Play.Until(Over + "BtnRoot/closeBtn", 60);
+            int winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
+            // the result's animations have run (level 2's story after the result keeps the battle's page a while)
+            Play.Do("wait 150", "click " + Over + "BtnRoot/closeBtn");
+            Play.Until("LevelView/TopRight/closeBtn", 20);
+            return winner;
+        }
+
+        /// <summary>
         /// A role fights level 2 from the main page, goes back to the main page and opens the fight's report from the mail's report list;
         /// the winner of the fight and the path of the report window
         /// </summary>
         static string FightAndOpenItsReport(string account, out int winner)
         {
-            CampaignTests.FightFromTheMainPage(account, 2);
-            Play.Until(Over + "BtnRoot/closeBtn", 60);
-            winner = YKApplication.Instance.GetManager<BattleManager>().Battle.VictorCamp;
-            // the result's animations have run (level 2's story after the result keeps the battle's page a while)
-            Play.Do("wait 150", "click " + Over + "BtnRoot/closeBtn");
-            Play.Until("LevelView/TopRight/closeBtn", 20);
+            winner = FightLevelTwo(account);
             Play.Do("click LevelView/TopRight/closeBtn");
             string mail = SocialPlay.Open("TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView") + "Window#/";
             Play.Do("click " + mail + "Tab/RightPageTagPref/0/UnSelect");
