@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BattleSystem;
 using YoukiaCore;
 
@@ -313,8 +314,15 @@ public partial class GameWorld
         ImportBattleTables();
         BattleData data = new BattleData();
         data.Init(fightData);
+        // no orders (null): the fight as a report's statistics play it again, automatic (GameUtils.GenerateBattleRecord)
+        data.IsCanManual = data.IsCanManual && cmds != null;
         ThreeKingdomsBattle battle = (ThreeKingdomsBattle)BattleAPI.Create(new BattleScene(), data);
-        battle.GetExternalAction(cmds);
+        battle.GetExternalAction(cmds ?? new List<string>());
+        // each role's hp and soldiers at the start, which a report's damage counts from (Story.cs)
+        foreach (BattleRole role in battle.Attackers.Concat(battle.Defensers.SelectMany(wave => wave)))
+        {
+            battle.BattleRecord[role] = new ThreeKingdomsBattle.RoleBattleRecord(role);
+        }
         battle.Start();
         while (!battle.IsEnd)
         {
@@ -349,7 +357,7 @@ public partial class GameWorld
         if (!guide)
         {
             TakeSoldiersLost(a, fight.Gid, battle.Attackers, out _);
-            ReportFight(a, fight.Data, Level((int)fight.Sid)["name"], battle.VictorCamp);
+            ReportFight(a, fight.Data, fight.Sid, battle.VictorCamp, Simulate(fight.Data, null));
         }
         if (battle.VictorCamp != 0)
         {

@@ -1,5 +1,7 @@
 // Stand-in for the game's server: the tutorial step (drama), the story scenes seen, the battle reports and sharing of a role.
+using System;
 using System.Collections.Generic;
+using BattleSystem;
 
 public partial class Account
 {
@@ -184,17 +186,34 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// A campaign fight's report, recorded when its result is answered (Level.cs): the role attacks the level's army, the
-    /// report type whose detail is the fight alone (GameBattleType.AttackPlayer, BattleReportData.UnilInitData); result 0 won, 1 lost.
-    /// Theme [type, result, [[name, guild, level], [enemy, guild, level]], flourish lost, flourish now]; detail [type, battle data,
-    /// [attacker, [defender], result, [], point, time, []]], a side [uid, name, group, level, country, guild uid, guild, guild icon, point]
+    /// A campaign fight's report, recorded when its result is answered (Level.cs), its damage from the fight played again as its statistics
+    /// play it: the client reads no report type of a level, so the level's army is filed as the fight against an army of a name and a level
+    /// that the client reads (GameBattleType.AttackWildMonster: the MapMonsterConfig row of the level's sid, its name and monsterLv); result
+    /// 0 won, 1 lost. Theme [type, result, [[name, guild, level]], sid];
+    /// detail [type, battle data, [attacker, [], result, damage, point, time, [[], []], sid]], a side [uid, name, group, level, country, guild uid, guild, guild icon, point]
     /// </summary>
-    void ReportFight(Account a, ErlArray data, string enemy, int victorCamp)
+    void ReportFight(Account a, ErlArray data, long sid, int victorCamp, ThreeKingdomsBattle played)
     {
-        ErlType type = new ErlInt((int)GameBattleType.AttackPlayer), result = new ErlInt(victorCamp == 0 ? 0 : 1);
-        ErlArray theme = Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1)), Array(Str(enemy), Str(""), new ErlInt(0))), Str(0), Str(0));
-        ErlArray defender = Array(Str(0), Str(enemy), Str(0), Str(0), Str(0), Str(0), Str(""), Str(0), Str(0));
-        AddBattleReport(a, a.Name, theme, Array(type, data, Array(ReportSide(a), Array(defender), result, Array(), Str(a.CastlePoint), Str(Now()), Array())));
+        ErlType type = new ErlInt((int)GameBattleType.AttackWildMonster), result = new ErlInt(victorCamp == 0 ? 0 : 1);
+        ErlArray theme = Array(type, result, Array(Array(Str(a.Name), Str(""), new ErlInt(1))), Str(sid));
+        AddBattleReport(a, a.Name, theme, Array(type, data, Array(ReportSide(a), Array(), result, FightDamage(played), Str(a.CastlePoint), Str(Now()), Array(Array(), Array()), Str(sid))));
+    }
+
+    /// <summary>
+    /// A report's damage, wave by wave: [[attackers' [uid, dead, wounded]], [the wave's defenders' ...]], as the battle counts them for its
+    /// statistics (GameUtils.GenerateBattleRecord: dead the soldiers of the maximum hp lost, wounded the rest of the soldiers of the hp lost);
+    /// the attackers' whole fight in each wave
+    /// </summary>
+    static ErlArray FightDamage(ThreeKingdomsBattle battle)
+    {
+        Func<List<BattleRole>, ErlArray> side = roles => new ErlArray(roles.FindAll(battle.BattleRecord.ContainsKey).ConvertAll(role =>
+        {
+            ThreeKingdomsBattle.RoleBattleRecord start = battle.BattleRecord[role];
+            int dead = (start.OriginMaxHp - (int)role.Data[ERoleProperty.MaxHp] / start.OriginTroopHp * start.OriginTroopHp) / start.OriginTroopHp;
+            int lost = (start.OriginHp - (int)role.Data[ERoleProperty.Hp] / start.OriginTroopHp * start.OriginTroopHp) / start.OriginTroopHp;
+            return (ErlType)Array(Str(role.Data.Uid), new ErlInt(dead), new ErlInt(lost - dead));
+        }).ToArray());
+        return new ErlArray(battle.Defensers.ConvertAll(wave => (ErlType)Array(side(battle.Attackers), side(wave))).ToArray());
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using BattleSystem;
 using UnityEngine;
 using Xunit;
@@ -242,6 +243,8 @@ namespace Game.Tests
             int winner;
             string report = FightAndOpenItsReport("story19r", out winner) + "Panel/BattleReport/";
             Assert.Equal("广宗之战", Play.Text(report + "root/Right/Role/name"));
+            // filed as a fight against the level's army, not a player's city: the report type that reads its name and level from a row
+            Assert.Equal(GameBattleType.AttackWildMonster, BattleReportView.CurrentMailData.m_battleType);
 
             // its replay: the battle page plays the report's battle again, to the same end
             Play.Do("click " + report + "BtnGrid/BtnReview");
@@ -272,8 +275,16 @@ namespace Game.Tests
         [Fact]
         public void AReportsStatisticsListTheHeroesDamageAndItIsSharedPrivatelyWithARoleFound()
         {
-            OtherPlayer other = new OtherPlayer("story29p2", "Otto29", 2);
             string report = FightAndOpenItsReport("story29p", out _);
+            OtherPlayer other = new OtherPlayer("story29p2", "Otto29", 2);
+            // the report's totals of the soldiers each side lost are the ones its statistics count
+            BattleReportData data = new BattleReportData();
+            data.InitBattleData(BattleReportView.CurrentMailData.Uid, (ErlArray)BattleReportView.CurrentMailData.Attachment, BattleReportView.CurrentMailData);
+            var counted = GameUtils.GenerateBattleRecord(data.BattleData).Values;
+            Assert.Equal((counted.Where(r => r.Camp == 0).Sum(r => r.LossTroopNum), counted.Where(r => r.Camp == 0).Sum(r => r.InjuredTroopNum)),
+                (data.AttackerBattleDamageList.Sum(d => d.DeadCount), data.AttackerBattleDamageList.Sum(d => d.HurtCount)));
+            Assert.Equal((counted.Where(r => r.Camp == 1).Sum(r => r.LossTroopNum), counted.Where(r => r.Camp == 1).Sum(r => r.InjuredTroopNum)),
+                (data.DefenderBattleDamageList.Sum(d => d.DeadCount), data.DefenderBattleDamageList.Sum(d => d.HurtCount)));
             Play.Do("click " + report + "Panel/BattleReport/BtnGrid/BtnStatistics");
             string statistics = SocialPlay.Window("BattleReportStatisticsWindow") + "Window#/";
             Play.Until(statistics + "MyPanel/ScrollList/Grid/0/Content/name");
