@@ -192,6 +192,8 @@ namespace Game.Tests
             Assert.Equal(simulated.Value, GameObject.Find(Solo + "/Result/Top/win") != null);
             Assert.Equal(!simulated.Value, GameObject.Find(Solo + "/Result/Top/lose") != null);
             Assert.False(bm.Pause);
+            // the fight goes on to its end, before which no player leaves it: the next test's logout clears no battle with bullets in flight
+            Play.Until(() => bm.Battle.IsEnd, "the battle did not end", 60);
         }
 
         [Fact]
