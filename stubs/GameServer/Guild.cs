@@ -909,7 +909,7 @@ public partial class GameWorld
 
     /// <summary>
     /// 科技捐献 (type 0-3 粮草、木材、矿石、精铁, 4 元宝)：花本级的 CostResource/CostRMB，科技得经验，自己得贡献、军团币；
-    /// 科技升级时军团得经验，其他成员收到 corps_skill_up [sid, 经验]、corps_exp。回 [sid, 经验]
+    /// 科技升级时军团得经验，其他成员收到 corps_skill_up [sid, 经验]、corps_exp；推送 achieve 为势力科技的任务。回 [sid, 经验]
     /// </summary>
     [Request("/game/corps/skill_up")]
     ErlType GuildSkillUp(Session s, ErlKVMessage req)
@@ -937,6 +937,7 @@ public partial class GameWorld
         a.GuildContribution += Column(row[rmb ? "getContributionByRMB" : "getContributionByResource"], level);
         a.CorpsMoney += Column(row[rmb ? "getCoinByRMB" : "getCoinByResource"], level);
         a.GuildTechTimes++;
+        s.Push("achieve", Each(Tables.Rows("Game/TaskSystemConfig").FindAll(IsTechTask), row => TaskData(a, row)));
         int newLevel = TechLevel(row, exp);
         if (newLevel != level)
         {

@@ -47,7 +47,7 @@ public partial class GameWorld
     static ErlType TaskData(Account a, Dictionary<string, string> row)
     {
         TaskState state = a.ClaimedTasks.Contains(long.Parse(row["id"])) ? TaskState.FinishAndGetAward : TaskFinished(a, row) ? TaskState.FinishButNotAward : TaskState.UnFinish;
-        ErlType progress = IsDailyTask(row) ? Array(new ErlInt(DailyCount(a, row))) : Array();
+        ErlType progress = IsDailyTask(row) ? Array(new ErlInt(DailyCount(a, row))) : IsTechTask(row) ? Array(new ErlInt(a.GuildTechTimes)) : Array();
         ErlArray task = Array(Str(row["id"]), new ErlInt(int.Parse(row["TaskType"])), new ErlInt(0), progress, new ErlInt((int)state));
         return IsTownTask(row) ? TownTaskData(a, task) : task;
     }
@@ -58,7 +58,15 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 任务条件是否达成：主公等级，建筑等级，达到等级的武将数；日常任务为当天的次数
+    /// 势力科技捐献次数的任务：进度为科技捐献的次数（客户端读服务器的进度）
+    /// </summary>
+    static bool IsTechTask(Dictionary<string, string> row)
+    {
+        return row["TaskCondition"].Split('+')[0] == ((int)TaskSubType.SociatyDonateTime).ToString();
+    }
+
+    /// <summary>
+    /// 任务条件是否达成：主公等级，建筑等级，达到等级的武将数，势力科技捐献次数；日常任务为当天的次数
     /// </summary>
     static bool TaskFinished(Account a, Dictionary<string, string> row)
     {
@@ -75,6 +83,8 @@ public partial class GameWorld
                 return BuildingLevel(a, condition[1]) >= condition[2];
             case TaskSubType.HeroLVAchieveNum:
                 return a.Cards.FindAll(card => LevelOf(card.Exp, "Game/Role/RoleExpConfig") >= condition[1]).Count >= condition[2];
+            case TaskSubType.SociatyDonateTime:
+                return a.GuildTechTimes >= condition[1];
         }
         return false;
     }
