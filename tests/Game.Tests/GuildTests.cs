@@ -78,6 +78,8 @@ namespace Game.Tests
         {
             Screen.Login("guild_scholar", "Scholar");
             Screen.GuildCreated("Owls");
+            new OtherPlayer("guild_pupil", "Pupil", 1).Send("/game/corps/request", "cuid", SociatySystemModel.Inst.GetMySociatyUid());
+            Screen.AgreeToTheApplication("Pupil");
             Screen.Click(Screen.Until("SociatySystemView/closeBtn", "closeBtn"));
 
             // forage ticked and given twice: the first tech (level 0 of 2, 20 exp to level 1) reaches level 1
@@ -87,14 +89,16 @@ namespace Game.Tests
             Screen.Click(info.Find("BtnResource"));
             Screen.Wait(() => info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text == "10/20");
             Play.UntilFloat(Lang.get("SociatyTech_Tip2", "攻击强化", 10));
+            // the task 势力科技 (TaskSystemConfig 103: one tech donation) is done
+            Screen.Wait(() => TaskSystemModel.Inst.IsTaskFinishByTaskId(103));
             Screen.Click(info.Find("BtnResource"));
             Screen.Wait(() => info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text == "0/40");
             // the level reached gives the guild the tech's experience (sociatyExp 50)
             Play.UntilFloat(Lang.get("SociatyTecWindow_9") + 50);
             Assert.Equal(50, SociatySystemModel.Inst.MySociatyData.Exp);
 
-            // the guild keeps it: logged in again, the tech shows its level and exp
-            Screen.LoginAgain("guild_scholar");
+            // the guild keeps it: its other member (whose task is not done) logs in, the tech shows its level and exp
+            Screen.LoginAgain("guild_pupil");
             info = OpenTech();
             Assert.Equal("0/40", info.Find("Sld_Exp/Lbl_Exp").GetComponent<Text>().text);
             Assert.Equal(new[] { "1/2", "0/2", "0/2", "0/2", "0/2" }, Screen.Texts("SociatyTecWindow/Window#/Panel/ScrollRect/Grid", "btn/num"));
