@@ -184,7 +184,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 查找角色（名字或 uid）：[uid, 名字, 头像, 国家, 军团uid, 军团名, 军团旗帜, 官职, 战力, vip, 等级]；这里的角色没有官职，等级记为 1
+    /// 查找角色（名字或 uid）：[uid, 名字, 头像, 国家, 军团uid, 军团名, 军团旗帜, 官职, 战力（Rank.cs 的 Power）, vip, 等级]；这里的角色没有官职，等级记为 1
     /// </summary>
     [Request("/game/role/get_role_by_name")]
     [Request("/game/role/get_role_by_id")]
@@ -193,7 +193,7 @@ public partial class GameWorld
         Role(s);
         Account a = req.Cmd.EndsWith("by_id") ? RoleByUid(Number(req, "uid")) : RoleWhere(o => o.Name == Text(req, "name"));
         return Array(new ErlString(a.Uid.ToString()), new ErlString(a.Name), new ErlInt(a.Style), new ErlInt(a.Country), new ErlString(a.Guild == null ? "0" : a.Guild.Uid),
-            new ErlString(a.Guild == null ? "" : a.Guild.Name), new ErlInt(a.Guild == null ? 0 : a.Guild.Banner), new ErlInt(0), new ErlInt(0), new ErlInt(0), new ErlInt(1));
+            new ErlString(a.Guild == null ? "" : a.Guild.Name), new ErlInt(a.Guild == null ? 0 : a.Guild.Banner), new ErlInt(0), new ErlInt(Power(a)), new ErlInt(0), new ErlInt(1));
     }
 
     static void AddPrivateLine(Account a, long with, ChatLine line)

@@ -106,17 +106,21 @@ public partial class GameWorld
                 int wave = StationAttr(MapBuildingAttributeType.Yusnshao_WheelTime), now = (int)Now();
                 info = Array(new ErlInt((int)type), Str(0), Str(5), Str(StationValue(at)), Str(now), Str(0), Str(0), Str(now - (now - (int)startTime) % Math.Max(1, wave)));
             }
-            else if (type == MapInfoType.monster2)
-            {
-                info = Array(new ErlInt((int)type), Str(MonsterUid(at, type)), Array(Str(MonsterOf(type)["RecommendSoliderNum"]), Str(BossAt(at).Left), Str(BossActive()["id"])));
-            }
             else
             {
-                info = Array(new ErlInt((int)type), Str(MonsterUid(at, type)));
+                info = type == MapInfoType.monster2 ? BossInfo(at) : Array(new ErlInt((int)type), Str(MonsterUid(at, type)));
             }
             list.Add(Array(Str(at), info));
         }
         return list;
+    }
+
+    /// <summary>
+    /// A boss's point as MapTileMonster2Data reads it: {monster2, uid, {soldiers, soldiers left, activity sid}}
+    /// </summary>
+    ErlArray BossInfo(int at)
+    {
+        return Array(new ErlInt((int)MapInfoType.monster2), Str(MonsterUid(at, MapInfoType.monster2)), Array(Str(MonsterOf(MapInfoType.monster2)["RecommendSoliderNum"]), Str(BossAt(at).Left), Str(BossActive()["id"])));
     }
 
     /// <summary>
@@ -202,6 +206,14 @@ public partial class GameWorld
             if (boss.Left <= 0)
             {
                 bosses.Remove(army.To);
+            }
+            // the soldiers it has left, on the map of every role at home (map_change), whose boss page's slider reads them
+            foreach (Account other in accounts.Values)
+            {
+                if (other.Session != null && !other.Session.InWar)
+                {
+                    PushTo(other, "map_change", Array(Array(Str(army.To), BossInfo(army.To))));
+                }
             }
         }
         bool won = battle.VictorCamp == 0;

@@ -300,6 +300,24 @@ public partial class GameWorld
     }
 
     /// <summary>
+    /// Each event of an exploring army is pushed to its role (army_state), whose client then asks for the events' count (explore_event) that
+    /// the explore's recall page shows
+    /// </summary>
+    void ExploreEventsPushed(Session s, Account a, Army army)
+    {
+        for (int at = army.Start + ExploreEventSeconds; at < army.End; at += ExploreEventSeconds)
+        {
+            At(at, () =>
+            {
+                if (army.State == FormationServerState.Map_Explore1 && a.Armies.ContainsValue(army))
+                {
+                    s.Push("army_state", Array(ArmyInfo(a, army)));
+                }
+            });
+        }
+    }
+
+    /// <summary>
     /// An exploring army turns home at the time given with what its events found
     /// </summary>
     void ExploreGoBack(Session s, Account a, Army army, int at)

@@ -99,6 +99,14 @@ public partial class GameWorld
     /// </summary>
     void WhenLegEnds(Session s, Account a, Army army)
     {
+        At(army.End, () => AdvanceArmies(s, a));
+    }
+
+    /// <summary>
+    /// Does what is given (under the accounts' lock) at the time given
+    /// </summary>
+    void At(long time, Action action)
+    {
         Timer timer = null;
         timer = new Timer(_ =>
         {
@@ -107,14 +115,14 @@ public partial class GameWorld
                 armyTimers.Remove(timer);
                 try
                 {
-                    AdvanceArmies(s, a);
+                    action();
                 }
                 catch (Exception)
                 {
                     // the session has gone: the armies move on at its next request
                 }
             }
-        }, null, Math.Max(0, army.End - Now()) * 1000 + 100, Timeout.Infinite);
+        }, null, Math.Max(0, time - Now()) * 1000 + 100, Timeout.Infinite);
         armyTimers.Add(timer);
     }
 
@@ -201,6 +209,7 @@ public partial class GameWorld
             case FormationServerState.Map_Explore_March:
                 army.State = FormationServerState.Map_Explore1;
                 Leg(s, a, army, army.End, int.Parse(Tables.Row("Game/Map/MapAreaTownConfig", army.ResSid.ToString())["exploreMaxTime"]));
+                ExploreEventsPushed(s, a, army);
                 break;
             case FormationServerState.Map_Explore1:
                 ExploreGoBack(s, a, army, army.End);
