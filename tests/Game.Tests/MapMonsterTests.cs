@@ -87,6 +87,8 @@ namespace Game.Tests
             Assert.InRange(killed, 1, boss.Config.RecommendSoliderNum);
             Assert.Equal("1", Play.Text(page + "Part3/MyOrder/Text"));
             Assert.Equal(Lang.get("Activity_NanManRuQin_Tip3", boss.Config.RecommendSoliderNum - killed, boss.Config.RecommendSoliderNum), Play.Text(page + "Part1/Num1"));
+            // the slider reads the map's point, which the fight's map_change brought up to date
+            Assert.Equal(boss.Config.RecommendSoliderNum - killed, Play.Until(page + "Part1/Slider").GetComponent<UnityEngine.UI.Slider>().value);
             Play.Do("click " + page + "Part3/ShowAwardBtn");
             // its two RankAward rows (first place; second to third), each with its place's image
             Play.Until(Map + "MapMonsterBossRankAwardWindow/AwardList/Grid/1/RankImage");

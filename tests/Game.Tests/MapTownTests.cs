@@ -145,6 +145,8 @@ namespace Game.Tests
 
             int forage = WorldMapTests.Have(ResType.Res_Forage);
             Play.Do("click " + Map + "XunFangInfoWindow/Background/closeBtn", "click " + Map + "MapTownView/LeftPanel/BtnPanel/Button3");
+            // each find is pushed (army_state), and the recall page counts it (explore_event)
+            Play.Until(() => ((MapArmyData)MSGQuequeManager.Inst.GetMSGQueue(1, MSGQueueType.Formation).Arg).ExploreAwardCount > 0, "the finds are not counted");
             Play.Do("click " + Map + "VisitRecallView/Garrison/Op/Self/Btn_Recall", "click " + PopSure);
             Play.Until(() => army.CurrentState == FormationState.Idle, "the explorers do not come home", 20);
             Assert.True(WorldMapTests.Have(ResType.Res_Forage) >= forage + 100, "nothing found is brought home");

@@ -279,6 +279,8 @@ namespace Game.Tests
             Play.Until("armyObj");
             Play.Do("tap armyObj");
             Assert.Equal(Lang.get("Map_Func_Name_" + (int)PlayerMapFunc.BuDuiChaKan), Play.Text(Menu + "0/Writing"));
+            // its float's power: the role's (get_role_by_id), its heroes' in formation
+            Play.Until(() => Play.Text("FunctionCircle/MarchInfoPanel/Txt_power") == Lang.get("MarchInfoPanel_1", FormationManager.Instance.GetAllFightingInFormation()), "the march's power is not the role's");
 
             Play.Do("click " + Menu + "0");
             Assert.Contains(formation.PositionDataArray[0].roleData.baseConfig.name, Play.Text(Map + "CheckFormationWindow/Army/0/Army/down/name"));
