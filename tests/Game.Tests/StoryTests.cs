@@ -90,6 +90,11 @@ namespace Game.Tests
             Assert.Equal(Lang.get("GuideMapView_1"), Play.Text("GuideMapView/left/Text"));
             Play.Until(() => !GuideView.Inst.IsInGuide(), "the tutorial did not end");
             ComeBackTaught("guide29");
+            // the tutorial ended once: the guide's check on the main page finds it over, with no map's introduction again
+            bool over = false;
+            Main.Inst.GlobalEvent.AddEvent(eNameUI.RookieGuideFinish, args => over = true, true);
+            Play.Until(() => over, "the tutorial came back");
+            Assert.Null(GameObject.Find("GuideMapView"));
             Play.Until(() => !AorButton.IsDisableAllBtn, "the main page's opening");
             Play.Do("wait 10");
             Assert.Null(GameObject.Find(Talk));
