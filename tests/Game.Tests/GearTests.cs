@@ -128,14 +128,15 @@ namespace Game.Tests
             Click("LevelView/fbdi/lastRoot/levelRoot/2/icon");
             Click(CampaignTests.Detail + "FightBtn");
             Click(CampaignTests.Choice + "Btn_Go");
-            // the battle page's stratagem waits out its cooldown in the started battle, then glows and is cast from its icon
+            // the battle page's stratagem waits out its cooldown in the started battle, then glows; on Automatic the side casts it itself, in
+            // the battle's frames, and the cast's show pauses the battle
             string strategy = "TS_BattlePage/Content/MoveDownNode/LeftDown/StrategyGrid/0/";
             BattleSystem.ThreeKingdomsBattle battle = null;
             Play.Until(() => (battle = YoukiaUnity.App.YKApplication.Instance.GetManager<BattleManager>().Battle) != null && battle.IsStart
                 && Launcher.Program.Node(strategy + "full_effect") == null, "the stratagem is not cooling down", 20);
             Play.Until(strategy + "full_effect", 30);
-            Click(strategy + "procress/Mask/icon");
-            Assert.Equal(1, battle.ThirtySixStratagems.Infos[0].CastCount);
+            Click("TS_BattlePage/Content/MoveUpNode/RightUpBtnS/Automatic");
+            Play.Until(() => battle.ThirtySixStratagems.Infos[0].CastCount == 1, "the stratagem is not cast", 10);
             Play.Until("GameOverView/Window#/BtnRoot/closeBtn", 60);
             Play.Until("GameOverView/Window#/" + (battle.VictorCamp == 0 ? "WinRoot" : "LoseRoot"));
         }

@@ -81,14 +81,15 @@ namespace YoukiaCore
         }
 
         /// <summary>
-        /// An event of the scene; a duel's start and end run their listeners on the game's time: the battle page's show and the
-        /// story after the duel (GameStoryManager.AfterSolo) pause the battle's frames and wait on the timers they add
-        /// (BattleManager._onDuelStart, the story's window loads), which the frames would never count
+        /// An event of the scene; a duel's start and end and a stratagem's cast run their listeners on the game's time: the battle
+        /// page's shows and the story after the duel (GameStoryManager.AfterSolo) pause the battle's frames and wait on the timers
+        /// they add (BattleManager._onDuelStart, BattleInfoUIComponent._onThirtySixCast, the story's window loads), which the frames
+        /// would never count
         /// </summary>
         public new void DispatchEvent(object type, params object[] args)
         {
             Action<float, Action, int> frameTimer = TimerManager.FrameTimer;
-            if (EBattleEvent.DuelStart.Equals(type) || EBattleEvent.DuelEnd.Equals(type))
+            if (EBattleEvent.DuelStart.Equals(type) || EBattleEvent.DuelEnd.Equals(type) || EBattleEvent.ThirtySixSkillCast.Equals(type))
                 TimerManager.FrameTimer = null;
             try
             {
