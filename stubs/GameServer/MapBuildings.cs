@@ -160,15 +160,23 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// A building's change is pushed to every role on its map (map_change), whose map draws it
+    /// A building's change is pushed to every role on its map, whose map draws it
     /// </summary>
     void PushBuilding(MapBuilding b)
     {
+        PushMapChange(b.InWar, Array(BuildingInfo(b)));
+    }
+
+    /// <summary>
+    /// Points' changes ([[point, info]...]) pushed to every role on that map (home or war) as map_change
+    /// </summary>
+    void PushMapChange(bool inWar, ErlArray points)
+    {
         foreach (Account a in accounts.Values)
         {
-            if (a.Session != null && a.Session.InWar == b.InWar)
+            if (a.Session != null && a.Session.InWar == inWar)
             {
-                PushTo(a, "map_change", Array(BuildingInfo(b)));
+                PushTo(a, "map_change", points);
             }
         }
     }

@@ -207,14 +207,8 @@ public partial class GameWorld
             {
                 bosses.Remove(army.To);
             }
-            // the soldiers it has left, on the map of every role at home (map_change), whose boss page's slider reads them
-            foreach (Account other in accounts.Values)
-            {
-                if (other.Session != null && !other.Session.InWar)
-                {
-                    PushTo(other, "map_change", Array(Array(Str(army.To), BossInfo(army.To))));
-                }
-            }
+            // the soldiers it has left, on the map of every role at home, whose boss page's slider reads them
+            PushMapChange(false, Array(Array(Str(army.To), BossInfo(army.To))));
         }
         bool won = battle.VictorCamp == 0;
         if (station)
