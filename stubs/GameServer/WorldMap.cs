@@ -316,13 +316,14 @@ public partial class GameWorld
 
     /// <summary>
     /// The role's marching orders and prosperity as UserInfoNet.HanlderPvpSomeInfo reads them: [["pvp", orders, time of the last change],
-    /// ["flourish", points (RoleCities.cs's FlourishNow), time of the last recovery (0: at its most)]]; a role has its VIP level's TokenLimit, less one a march
+    /// ["flourish", points (RoleCities.cs's FlourishNow), time of the last recovery (0: at its most)], ["pve", 体力, time of the last recovery]]; a role has its VIP level's TokenLimit,
+    /// less one a march, and its VIP level's StaminaLimit of 体力 (nothing costs it: LevelConfig's strength and costPve are 0)
     /// </summary>
     [UserSection("restore")]
     static ErlType Restore(Account a)
     {
         int most = int.Parse(Tables.Row("Game/VipConfig", "0")["TokenLimit"]);
-        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)), Array(new ErlString("flourish"), new ErlInt(FlourishNow(a)), new ErlInt(a.FlourishLost == 0 ? 0 : a.FlourishAt)));
+        return Array(Array(new ErlString("pvp"), new ErlInt(most - a.PvpSpent), new ErlInt(a.PvpSpentAt)), Array(new ErlString("flourish"), new ErlInt(FlourishNow(a)), new ErlInt(a.FlourishLost == 0 ? 0 : a.FlourishAt)), Array(new ErlString("pve"), new ErlInt(int.Parse(Vip(a)["StaminaLimit"])), new ErlInt(0)));
     }
 
     /// <summary>

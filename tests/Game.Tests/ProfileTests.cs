@@ -52,6 +52,9 @@ namespace Game.Tests
             Play.Until("TS_MainPage/UpMoveNode/RoleView/head/lv");
             info = SocialPlay.Open("UpMoveNode/RoleView/head", "PlayerInfoView") + "Window#/Lord/Info/";
             Assert.Equal("Waited", Play.Text(info + "Txt_Name"));
+            // the login brings the role's 体力 at its most (VipConfig's StaminaLimit), so no recovery is counted from time 0
+            int pve = WorldMapTests.Have(ResType.Res_Pve);
+            Assert.Equal(pve + "/" + pve, Play.Text(info + "Txt_Tili"));
             Play.Do("click " + info + "Btn_ChangeName");
             string window = SocialPlay.Window("ChangeNickNameWindow") + "Confirm/";
             Assert.StartsWith("23:59:", Play.Text(window + "InputField/Placeholder").Replace(Lang.get("ChangeNickName_Tip8", ""), ""));
