@@ -113,7 +113,7 @@ namespace Game.Tests
             int left = (int)System.Math.Floor(hero.Data[ERoleProperty.Hp] / 100); // a rider's hp (SoldierConfig)
             Assert.InRange(left, 1, 9);
             Play.Until(() => FormationManager.Instance.FormationDic[1].GetRoleList()[0].CurrentSoldierCount == left, "the soldiers lost stay in the formation");
-            Assert.True(GameObject.Find(over + "WinRoot").activeInHierarchy);
+            Play.Until(over + "WinRoot");
             Assert.Null(GameObject.Find(over + "LoseRoot"));
             // the win shows the stars (no hero fell: three) and the hero's share of the level's experience (LevelConfig.Exp)
             Play.Until(over + "WinRoot/panelDown/grid/ItemPrefab(Clone)/exp_add_info", 20);
@@ -209,7 +209,7 @@ namespace Game.Tests
             Play.Until(() => (battle = YKApplication.Instance.GetManager<BattleManager>().Battle) != null && battle.IsStart, "the battle does not start", 20);
             Click(buttons + "Pass");
             Assert.True(battle.IsEnd);
-            Play.Until(over + "BtnRoot/closeBtn", 10);
+            Play.Until(over + (battle.VictorCamp == 0 ? "WinRoot" : "LoseRoot"), 10);
             Assert.Equal(battle.VictorCamp == 0, GameObject.Find(over + "WinRoot") != null);
             Play.Do("click " + over + "BtnRoot/closeBtn");
             Click(Level + "fbdi/lastRoot/levelRoot/2/icon");

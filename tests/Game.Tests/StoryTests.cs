@@ -82,6 +82,7 @@ namespace Game.Tests
             BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
             Assert.Equal(EBattleType.TUTORIAL, bm.Battle.BattleType);
             Assert.Equal(new[] { "刘备", "关羽", "张飞" }, bm.Battle.Attackers.ConvertAll(r => r.Name).ToArray());
+            Play.Until(Over + (bm.Battle.VictorCamp == 0 ? "WinRoot" : "LoseRoot"));
             Assert.Equal(bm.Battle.VictorCamp == 0, GameObject.Find(Over + "WinRoot") != null);
             Play.Do("click " + Over + "BtnRoot/closeBtn");
 
