@@ -438,9 +438,9 @@ public partial class GameWorld
 
     static void NewSeekDay(Account a)
     {
-        if (a.SeekDay != DateTime.Today)
+        if (a.SeekDay != Day(Now()))
         {
-            a.SeekDay = DateTime.Today;
+            a.SeekDay = Day(Now());
             a.SeekToday = 0;
         }
     }
@@ -595,8 +595,8 @@ public partial class GameWorld
         List<string[]> days = TimeSignAwards(row);
         ErlArray list = new ErlArray(days.ConvertAll(day => (ErlType)Array(new ErlInt(days.IndexOf(day) + 1),
             new ErlArray(System.Array.ConvertAll(day, item => AwardPreview(long.Parse(item.Split('+')[0]), long.Parse(item.Split('+')[1])))))).ToArray());
-        bool canSign = a.TimeSignedOn != DateTime.Today && a.TimeSignDays < days.Count;
-        return Array(Array(ActiveInfo(row), list), Array(new ErlInt(a.TimeSignDays), new ErlInt(canSign ? DateTime.Today.DayOfYear : 0)));
+        bool canSign = a.TimeSignedOn != Day(Now()) && a.TimeSignDays < days.Count;
+        return Array(Array(ActiveInfo(row), list), Array(new ErlInt(a.TimeSignDays), new ErlInt(canSign ? Day(Now()).DayOfYear : 0)));
     }
 
     /// <summary>
@@ -605,7 +605,7 @@ public partial class GameWorld
     ErlType TimeSign(Account a, Dictionary<string, string> row, ErlKVMessage req)
     {
         List<string[]> days = TimeSignAwards(row);
-        if (!ActiveRunning(row) || a.TimeSignedOn == DateTime.Today || Int(req, "sid") != a.TimeSignDays + 1 || a.TimeSignDays >= days.Count)
+        if (!ActiveRunning(row) || a.TimeSignedOn == Day(Now()) || Int(req, "sid") != a.TimeSignDays + 1 || a.TimeSignDays >= days.Count)
         {
             throw new RefusedException("active_not_award");
         }
@@ -615,7 +615,7 @@ public partial class GameWorld
             awards.Add(Award(a, long.Parse(item.Split('+')[0]), int.Parse(item.Split('+')[1])));
         }
         a.TimeSignDays++;
-        a.TimeSignedOn = DateTime.Today;
+        a.TimeSignedOn = Day(Now());
         return new ErlArray(awards.ToArray());
     }
 

@@ -293,4 +293,12 @@ public partial class GameWorld
         string ahead;
         return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (clockSettings != null && clockSettings.TryGetValue("clock", out ahead) && ahead != "" ? long.Parse(ahead) : 0);
     }
+
+    /// <summary>
+    /// The day of a server time (seconds) in the server's time zone, UTC-5, the one that the client's TimeKit reads its days in (Main.cs)
+    /// </summary>
+    static DateTime Day(long time)
+    {
+        return DateTimeOffset.FromUnixTimeSeconds(time - 18000).UtcDateTime.Date;
+    }
 }

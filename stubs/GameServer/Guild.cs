@@ -21,7 +21,7 @@ public partial class Account
     /// </summary>
     public int GuildJoinAward;
     /// <summary>
-    /// 领职位奖励的日子（DateTime.Today.Ticks），一天一次
+    /// 领职位奖励的日子（Day(Now()).Ticks），一天一次
     /// </summary>
     public long GuildPositionAwardDay;
     /// <summary>
@@ -77,7 +77,7 @@ public partial class Guild
     /// </summary>
     public readonly Dictionary<long, int[]> Abandoning = new Dictionary<long, int[]>();
     /// <summary>
-    /// 放弃城池的日子 (DateTime.Today.Ticks) 与当日放弃的个数
+    /// 放弃城池的日子 (Day(Now()).Ticks) 与当日放弃的个数
     /// </summary>
     public long AbandonDay;
     public int AbandonedToday;
@@ -201,7 +201,7 @@ public partial class GameWorld
     {
         Guild g = a.Guild;
         return Array(Str(g == null ? "0" : g.Uid), Str(g == null ? "" : g.Name), Str(a.GuildQuitTime),
-            Array(Array(), Array()), new ErlInt(g == null ? 0 : g.AbandonedOn(DateTime.Today.Ticks)), new ErlInt(a.GuildJoinAward));
+            Array(Array(), Array()), new ErlInt(g == null ? 0 : g.AbandonedOn(Day(Now()).Ticks)), new ErlInt(a.GuildJoinAward));
     }
 
     /// <summary>
@@ -280,7 +280,7 @@ public partial class GameWorld
         }
         return Array(Str(g.Name), Str(g.President.Uid), Str(g.President.Name), new ErlInt(g.Exp), new ErlInt(g.Banner),
             new ErlInt(g.Members.Count), new ErlInt(0), Str(g.PrivateNotice), Str(g.PublicNotice), new ErlInt(guilds.IndexOf(g) + 1),
-            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(a.GuildPositionAwardDay == DateTime.Today.Ticks ? 1 : 0));
+            new ErlInt(0), new ErlInt(0), new ErlArray(times.ToArray()), new ErlInt(a.GuildPositionAwardDay == Day(Now()).Ticks ? 1 : 0));
     }
 
     /// <summary>
@@ -813,11 +813,11 @@ public partial class GameWorld
     {
         Account a = Member(s);
         MyGuild(s);
-        if (a.GuildPositionAwardDay == DateTime.Today.Ticks)
+        if (a.GuildPositionAwardDay == Day(Now()).Ticks)
         {
             throw new RefusedException("award_have_get");
         }
-        a.GuildPositionAwardDay = DateTime.Today.Ticks;
+        a.GuildPositionAwardDay = Day(Now()).Ticks;
         return Awards(a, Tables.Row("Game/SociatySystem/SociatySystemPositionConfig", a.GuildPosition.ToString())["AwardArray"]);
     }
 
@@ -1085,7 +1085,7 @@ public partial class GameWorld
         long sid = HeldTown(s, req, false);
         Account a = Member(s);
         Guild g = a.Guild;
-        if (g.AbandonedOn(DateTime.Today.Ticks) + g.Abandoning.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["DayGiveUpCityCount"]))
+        if (g.AbandonedOn(Day(Now()).Ticks) + g.Abandoning.Count >= int.Parse(Tables.Row("Game/SociatySystem/SociatySystemConfig", g.Level.ToString())["DayGiveUpCityCount"]))
         {
             throw new RefusedException("corps_abandon_limit");
         }
@@ -1126,8 +1126,8 @@ public partial class GameWorld
         }
         g.Abandoning.Remove(sid);
         townHolders.Remove(sid);
-        g.AbandonedToday = g.AbandonedOn(DateTime.Today.Ticks) + 1;
-        g.AbandonDay = DateTime.Today.Ticks;
+        g.AbandonedToday = g.AbandonedOn(Day(Now()).Ticks) + 1;
+        g.AbandonDay = Day(Now()).Ticks;
         foreach (Account other in accounts.Values)
         {
             if (g.Members.Contains(other))

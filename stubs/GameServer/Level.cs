@@ -132,9 +132,9 @@ public partial class GameWorld
     /// </summary>
     static Dictionary<long, int[]> Famous(Account a)
     {
-        if (a.FamousDay != DateTime.Today)
+        if (a.FamousDay != Day(Now()))
         {
-            a.FamousDay = DateTime.Today;
+            a.FamousDay = Day(Now());
             a.FamousWon = 0;
             a.Famous.Clear();
             foreach (Dictionary<string, string> level in Tables.Rows("Game/Level/LevelConfig"))

@@ -114,9 +114,9 @@ public partial class GameWorld
 
     static void NewTaskDay(Account a)
     {
-        if (a.TaskDay != DateTime.Today)
+        if (a.TaskDay != Day(Now()))
         {
-            a.TaskDay = DateTime.Today;
+            a.TaskDay = Day(Now());
             a.DailyCounts.Clear();
             a.ClaimedBoxes.Clear();
             a.ClaimedTasks.RemoveWhere(id => IsDailyTask(Tables.Row("Game/TaskSystemConfig", id.ToString())));

@@ -58,7 +58,7 @@ public partial class GameWorld
             throw new RefusedException("sign_in_already");
         }
         a.SignInDays = day;
-        a.SignInDate = DateTime.Now.Date;
+        a.SignInDate = Day(Now());
         a.SignInTimes = times + 1;
         int item = row["IsRelatedToCountry"] == "1" ? a.Country - 1 : 0;
         return Array(Award(a, long.Parse(row["propId"].Split('+')[item]), int.Parse(row["Count"].Split('+')[item])));
@@ -66,7 +66,7 @@ public partial class GameWorld
 
     static int SignedToday(Account a)
     {
-        return a.SignInDate == DateTime.Now.Date ? a.SignInTimes : 0;
+        return a.SignInDate == Day(Now()) ? a.SignInTimes : 0;
     }
 
     /// <summary>
@@ -130,7 +130,7 @@ public partial class GameWorld
     /// </summary>
     static int PassDays(Account a)
     {
-        return (DateTime.Today - DateTimeOffset.FromUnixTimeSeconds(a.CreatedAt).LocalDateTime.Date).Days + 1;
+        return (Day(Now()) - Day(a.CreatedAt)).Days + 1;
     }
 
     static TaskState FirstWeekState(Account a, Dictionary<string, string> row)
