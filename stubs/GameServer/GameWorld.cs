@@ -295,10 +295,15 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// The day of a server time (seconds) in the server's time zone, UTC-5, the one that the client's TimeKit reads its days in (Main.cs)
+    /// The server's time zone (seconds from UTC): UTC-5, the one that the client's TimeKit reads its days in (Main.cs)
+    /// </summary>
+    const long TimeZoneOffset = -18000;
+
+    /// <summary>
+    /// The day of a server time (seconds) in the server's time zone
     /// </summary>
     static DateTime Day(long time)
     {
-        return DateTimeOffset.FromUnixTimeSeconds(time - 18000).UtcDateTime.Date;
+        return DateTimeOffset.FromUnixTimeSeconds(time + TimeZoneOffset).UtcDateTime.Date;
     }
 }

@@ -233,7 +233,7 @@ public partial class GameWorld
             throw new RefusedException("achieve_max");
         }
         long now = Now();
-        a.TownTasks.Add(long.Parse(row["id"]), new[] { town, now - now % 86400 + 86400 });
+        a.TownTasks.Add(long.Parse(row["id"]), new[] { town, now - (now + TimeZoneOffset) % 86400 + 86400 });
         return Array();
     }
 
