@@ -342,7 +342,7 @@ namespace BattleSystem
         {
             aggroCache.Clear();
             collisionCache.Clear();
-            if (Data[ERoleProperty.MoveSpeed] != 0 && (AI.Decision == "ABD_Attack" || AI.Decision == "ABD_GetClose"))
+            if (Data[ERoleProperty.MoveSpeed] != 0 && AI != null && (AI.Decision == "ABD_Attack" || AI.Decision == "ABD_GetClose"))
             {
                 if(StatusCheck(0x4000))
                 {
