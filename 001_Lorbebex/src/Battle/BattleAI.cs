@@ -117,6 +117,7 @@ namespace BattleSystem
             dInfo.weight = weight;
             dInfo.skew = skew;
             decisions.Add(decision, dInfo);
+            statusChanged = true;
         }
 
         public void removeDecisions(string decision)
