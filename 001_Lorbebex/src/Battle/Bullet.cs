@@ -175,7 +175,7 @@ namespace BattleSystem
                 BattleUtils.BattleTargetFliter(this, CheckingObjects, collisionRadiusSquared, PosLimitMask, HitObjectMask);
                 foreach (BattleRole AvailableTarget in CheckingObjects)
                 {
-                    if (hitChecker.Contains(AvailableTarget.UUID) == false && MaxHitCount > hitCount)
+                    if (hitChecker.Contains(AvailableTarget.UUID) == false && (MaxHitCount == 0 || MaxHitCount > hitCount))
                     {
                         ++hitCount;
                         hitChecker.Add(AvailableTarget.UUID);
