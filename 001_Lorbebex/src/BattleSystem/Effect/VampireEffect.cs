@@ -59,7 +59,7 @@ namespace BattleSystem
             {
                 _event = EActionEvent.SkillBeCrit;
             }
-			target.RemoveEvent(_event, OnEffect);
+			target.AddEvent(_event, OnEffect);
         }
 
         public override void OnEffectEnd(Avatar target)
