@@ -257,6 +257,10 @@ namespace BattleSystem
                 {
                     parent.AddNode(node);
                 }
+                else
+                {
+                    AddItem(node);
+                }
             }
         }
 
