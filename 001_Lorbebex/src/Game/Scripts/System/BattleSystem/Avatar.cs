@@ -284,7 +284,7 @@ namespace BattleSystem
             {
                 currentBehavior.OnBehaviorEnd(this);
                 DispatchEvent(EAvatarEvent.BehaviorEnd, this, currentBehavior);
-                defaultBehavior.TimePassed = currentBehavior.TimePassed - currentBehavior.Duration;
+                defaultBehavior.TimePassed = currentBehavior.Duration != 0 && currentBehavior.TimePassed >= currentBehavior.Duration ? currentBehavior.TimePassed - currentBehavior.Duration : 0;
                 defaultBehavior.LastTriggerPassed = 0;
                 currentBehavior = defaultBehavior;
                 currentBehavior.OnBehaviorStart(this);
