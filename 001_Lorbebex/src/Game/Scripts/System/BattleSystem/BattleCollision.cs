@@ -47,7 +47,7 @@ namespace BattleSystem
         {
             if (nearby != null && CollisionWeight <= nearby.Data.CollisionWeight)
             {
-                forceDis = nearby.Data.CollisionRadius + role.Data.CollisionRadius - role.Position.Distance(nearby.Position);
+                forceDis = nearby.Data.CollisionRadius + CollisionRadius - role.Position.Distance(nearby.Position);
                 if (forceDis > 0)
                 {
                     if (nearby == role.Aggro.Target)
