@@ -218,7 +218,10 @@ namespace BattleSystem
             {
                 SpecialFactor[index] += value;
             }
-            SpecialProps[index] += value;
+            else
+            {
+                SpecialProps[index] += value;
+            }
         }
 
         public void SetSpecialPropsFactor(int index, double value)
