@@ -91,6 +91,10 @@ namespace BattleSystem
                         _lockedTarget = (BattleRole)avatarCache[0];
                         _lockedTarget.DispatchEvent(EBattleRoleEvent.RoleSkillHit, (float)(Position.Distance(_lockedTarget.Position) / Speed + 1f));
                     }
+                    else
+                    {
+                        _chainCount = (uint)MaxHitCount;
+                    }
                 }
                 else
                 {
