@@ -171,6 +171,8 @@ namespace BattleSystem
                     return role.Data[ERoleProperty.MaxTroops];
                 case ComparerDefine.EComparerProperty.Rage:
                     return role.Data[ERoleProperty.Rage];
+                case ComparerDefine.EComparerProperty.MaxRage:
+                    return role.Data[ERoleProperty.MaxRage];
                 case ComparerDefine.EComparerProperty.MoveSpeed:
                     return role.Data[ERoleProperty.MoveSpeed];
                 case ComparerDefine.EComparerProperty.Aggro:
