@@ -188,7 +188,9 @@ public class MapViewController : MonoBehaviour
                 Vector2 uv = (Vector2)pos;
                 MapModel.Inst.ChangeMyCityMapPos((int)uv.x, (int)uv.y);
                 // 新城址附近的点重新取来画上（城在新址）
-                MapModel.Inst.GetMapViewCotroller().loadedLogicPos = new Vector2(-1, -1);
+                MapViewController controller = MapModel.Inst.GetMapViewCotroller();
+                if (controller != null)
+                    controller.loadedLogicPos = new Vector2(-1, -1);
                 JumpMapPoint((int)uv.x, (int)uv.y);
             });
         });
