@@ -219,9 +219,11 @@ public class SpecialWindowModel : ModelBase
     static long GuideStartStep(long[] endSteps)
     {
         Dictionary<long, long> prev = new Dictionary<long, long>();
+        HashSet<long> ids = new HashSet<long>();
         foreach (GuideConfig config in ConfigManager.Instance.GetConfigDic<GuideConfig>())
         {
             prev[config.nextId] = config.id;
+            ids.Add(config.id);
         }
         for (int i = 0; i < endSteps.Length; i++)
         {
@@ -230,7 +232,7 @@ public class SpecialWindowModel : ModelBase
             {
                 step = prev[step];
             }
-            if (step != endSteps[i])
+            if (step != endSteps[i] || ids.Contains(step))
             {
                 return step;
             }
