@@ -181,7 +181,7 @@ namespace Game.Tests
             Play.Until(Go);
             Play.Do("click " + Go);
             Assert.Equal(Lang.get("Formation_Tip1"), PopMessage());
-            Assert.Equal(FormationState.Idle, FormationManager.Instance.FormationDic[1].CurrentState);
+            Assert.Equal(FormationState.NotEdited, FormationManager.Instance.FormationDic[1].CurrentState);
         }
 
         [Fact]

@@ -92,7 +92,7 @@ public class FormationData
         m_currentState = FormationManager.Instance.ServerStateToFormationState(state);
         HandlerFormationQuequeInfo(ValueArray, updateArmament, true, updateAutoSupply, updateWeapon);
         Log.Info("队伍：" + id + "/" + m_currentState);
-        if (m_currentState == FormationState.Idle)
+        if (m_currentState == FormationState.Idle || m_currentState == FormationState.NotEdited)
             return;
 
         MapArmyData data = new MapArmyData();
@@ -207,8 +207,7 @@ public class FormationData
                 data.FormationID = (int)id;
             }
             ErlArray strategyArray = (ErlArray)array.Value[index++];
-            if (strategyArray == null || strategyArray.Value.Length == 0)
-                return;
+            if (strategyArray != null && strategyArray.Value.Length != 0)
             for (int i = 0; i < strategyArray.Value.Length; i++)
             {
                 SkillArray[i] = GameUtils.Str2Long(strategyArray.Value[i].getValueString());
