@@ -169,13 +169,14 @@ public class InvalidesData : BuildingItemData
 public class InvalidesModel : ModelBase
 {
     static InvalidesModel instance;
+    static YoukiaCore.EventCallBack queueTimerOver;
     public static InvalidesModel Inst
     {
         get {
             if (instance == null)
             {
                 instance = new InvalidesModel();
-                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (arr) =>
+                queueTimerOver = (arr) =>
                 {
                     var _type = (MSGQueueType)arr[0];
                     if (_type == MSGQueueType.Invalides)
@@ -188,7 +189,8 @@ public class InvalidesModel : ModelBase
                             YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Invalides_Update);
                         });
                     }
-                });
+                };
+                YoukiaUnity.App.YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, queueTimerOver);
             }
             return instance;
         }
@@ -397,6 +399,7 @@ public class InvalidesModel : ModelBase
     public override void Dispose()
     {
         base.Dispose();
+        YoukiaUnity.App.YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, queueTimerOver);
         instance = null;
     }
  
