@@ -283,7 +283,10 @@ public class GameAudioManager
             mIsPlayEnvirMusic = false;
             EndRandom3DAudio();
         }
-        mIsPlayEnvirMusic = true;
+        else
+        {
+            mIsPlayEnvirMusic = true;
+        }
 
         if (GameStoryManager.s_instanc.IsPlayStory == true)
         {
