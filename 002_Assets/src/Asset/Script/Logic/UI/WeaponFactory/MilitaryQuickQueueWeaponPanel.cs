@@ -386,7 +386,7 @@ public class MilitaryQuickQueueWeaponPanel : GuiTreeController
 
     private void OnInQueueRmbSpeedBtn()
     {
-        int key = WeaponModel.Inst.ConvertToKey(mCurSelectType, mCurSelectLV);
+        int key = (int)WeaponModel.Inst.CurQueueData.SID;
         MSGQueueItemData itemData = WeaponModel.Inst.CurQueueData;
         object[] queueArgs = (object[])itemData.Arg;
         int nowChangeNum = (int)queueArgs[0];
