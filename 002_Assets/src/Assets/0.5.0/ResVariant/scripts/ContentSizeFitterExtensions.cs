@@ -12,7 +12,9 @@ public static class ContentSizeFitterExtensions
     /// </summary>
     public static void ChangeCallBack(this ContentSizeFitter contentSizeFitter, Action<Vector2> change)
     {
-        var size = contentSizeFitter.GetComponent<ContentSizeFitterEvent>() ?? contentSizeFitter.gameObject.AddComponent<ContentSizeFitterEvent>();
+        var size = contentSizeFitter.GetComponent<ContentSizeFitterEvent>();
+        if (size == null)
+            size = contentSizeFitter.gameObject.AddComponent<ContentSizeFitterEvent>();
         size.change = change;
     }
 
