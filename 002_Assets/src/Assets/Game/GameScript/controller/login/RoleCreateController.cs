@@ -407,7 +407,10 @@ public class RoleCreateController : GuiTreeController
         if (RoleCreateModel.Instance.CountryAward == null)
         {
             if (m_bInit)
+            {
+                m_bInit = false;
                 SetNowChoose((PlayerCountry)UnityEngine.Random.Range(1, 3));
+            }
         }
         else
         {
@@ -418,6 +421,8 @@ public class RoleCreateController : GuiTreeController
                 if (bShowAward)
                 {
                     List<AwardData> cacheList = RoleCreateModel.Instance.CountryAward[m_nNowCountry];
+                    m_nPresented_Vip = 0;
+                    m_nPresented_Gold = 0;
 
                     for (int j = 0; j < cacheList.Count; j++)
                     {
