@@ -93,7 +93,7 @@ public class EquipInfoPanel : MonoSwitch
 		{
 			var treasureInfo = GameUtils.GetChild<TreasureInfoPanel>(m_objItem, "Sv", false);
 
-			m_richGrid.gameObject.SetActive(_data.GetBagType == ItemBagType.equipment || _data.GetBagType == ItemBagType.weapon);
+			m_richGrid.gameObject.SetActive(_data.GetBagType == ItemBagType.equipment || _data.GetBagType == ItemBagType.weapon || _data.GetBagType == ItemBagType.mount || _data.GetBagType == ItemBagType.mount_equipment);
 			if (treasureInfo != null)
 			{
 				treasureInfo.transform.Find("Panel/TreasureGrid").gameObject.SetActive(_data.GetBagType == ItemBagType.treasure);
