@@ -147,7 +147,7 @@ public class MysteriousShopModel : ModelBase
             }
             else if (data1.rank < 4 && data1.rank >= 1)
             {
-                mysteriousShopLevel = 1;
+                mysteriousShopLevel = 3;
             }
         }
         return mysteriousShopLevel;
