@@ -284,13 +284,15 @@ public class LordMansionModel : ModelBase
             if (originLordData != null)
             {
                 OfficeData.Remove(originLordData);
-                originLordData2 = new LordMansionHero(pos2, role_data_1.uid, role_data_1.sid);
+                if (role_data_1 != null)
+                    originLordData2 = new LordMansionHero(pos2, role_data_1.uid, role_data_1.sid);
             }
 
             if (replaceHero != null)
             {
                 OfficeData.Remove(replaceHero);
-                originReplaceLordData = new LordMansionHero(pos, role_data_2.uid, role_data_2.sid);
+                if (role_data_2 != null)
+                    originReplaceLordData = new LordMansionHero(pos, role_data_2.uid, role_data_2.sid);
             }
 
             if (originReplaceLordData != null)
