@@ -97,12 +97,12 @@ public class LordMansionItemData:BuildingItemData
 
 
 
+        m_AttrIdDic.Clear();
+
         if (IncreaseStartTime != 0)
         {
             InitData();
         }
-
-        m_AttrIdDic.Clear();
         YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnRemoveInternalAffair);
     }
 
@@ -148,7 +148,7 @@ public class LordMansionItemData:BuildingItemData
             MSGQuequeManager.Inst.UpdateMSGQueueData(MSGQueueType.InternalAffair, 0, nMSGQueData);
         }
 
-        m_AttrIdDic = GetGainOf(CurrentIncreaseSid);
+        m_AttrIdDic = GetGainOf(CurrentIncreaseSid) ?? new List<KeyValuePair<long, int>>();
 
         bool bAddAttr = false;
         YKApplication.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.InternalAffair, bAddAttr);
