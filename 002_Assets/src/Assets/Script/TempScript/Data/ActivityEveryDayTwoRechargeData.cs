@@ -17,7 +17,7 @@ public class ActivityEveryDayTwoRechargeData
         FixedPreAwardDataList = PlayerModel.Inst.ParseAward(subErlArray2.Value[1] as ErlArray, (int)PlayerBagType.Object);
         subErlArray2 = erlArray.Value[1] as ErlArray;
         Current = GameUtils.Str2Int(subErlArray2.Value[0].getValueString());
-        if (GameUtils.Str2Int(subErlArray2.Value[1].getValueString()) < TimeKit.GetNowDateTime().DayOfYear)
+        if (GameUtils.Str2Int(subErlArray2.Value[1].getValueString()) != TimeKit.GetNowDateTime().DayOfYear)
         {
             if (Current >= AllCount)
             {
