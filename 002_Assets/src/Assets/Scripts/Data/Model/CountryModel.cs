@@ -482,7 +482,7 @@ public class CountryModel : ModelBase
 
     public int GetTownNumByStateOutTotalPower(PlayerCountry _Country, TownState _State,out int _TotalPower)
     {
-        var cityIDList = GetTownsByState(PlayerModel.Inst.Country, _State);
+        var cityIDList = GetTownsByState(_Country, _State);
         MapAreaTownConfig[] configArr = new MapAreaTownConfig[cityIDList.Count];
 
         int power = 0;
