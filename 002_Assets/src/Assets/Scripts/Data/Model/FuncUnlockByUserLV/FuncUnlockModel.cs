@@ -47,6 +47,6 @@ public class FuncUnlockModel
     public static bool IsUnlockWithType(UnlockWithType type, int valuetype)
     {
         var config = GetUnlockConfigWithType(type, valuetype);
-        return config.userlv <= PlayerModel.Inst.Lv;
+        return config == null || config.userlv <= PlayerModel.Inst.Lv;
     }
 }
