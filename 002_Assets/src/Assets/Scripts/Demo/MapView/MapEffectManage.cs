@@ -512,6 +512,7 @@ public class MapEffectManage
             else
             {
                 ClearCitySkinEffect(_data.GetPosInt);
+                citySkinDir[key] = null;
             }
 
             GameObject findRes = citySkinList.Find(v => v.name == _idstr);
