@@ -242,6 +242,7 @@ public class HeroViewItem : MonoBehaviour
         if (CompoundConfig == null)
         {
             Log.Error("CompoundConfig 没有sid为 " + roleConfig.id + " 的合成配置");
+            return;
         }
         int haveCount = BagManager.Inst.GetItemDataCountBySid(config.id);
         int needCount = (int)CompoundConfig.CostPropArray[0][1];
