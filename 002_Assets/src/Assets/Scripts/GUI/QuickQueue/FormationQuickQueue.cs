@@ -459,6 +459,11 @@ public class FormationQuickQueue : GuiTreeController
 			}
 			break;
 		case FormationState.RoleStation:
+			if (mapArmyData == null)
+			{
+				this.DisableAllBtns();
+				break;
+			}
 			this.mAccelerateBtn.gameObject.SetActive(false);
 			this.mReCallBtn.onClick.AddListener(delegate
 			{
@@ -577,9 +582,9 @@ public class FormationQuickQueue : GuiTreeController
 			}
 			else
 			{
-				for (int j = 0; j < roleList.Count; j++)
+				for (int j = 0; j < roleList.Count || j == 0; j++)
 				{
-					if (i == roleList[j].CurrentPositionIndex)
+					if (j < roleList.Count && i == roleList[j].CurrentPositionIndex)
 					{
 						component.SetData(roleList[j], false, false);
 						component.transform.GetComponentInChildren<ItemPrefBase>().SetData(roleList[j].baseConfig.quality, roleList[j].baseConfig.icon + "_Small", null);
