@@ -31,6 +31,7 @@ public class HelpItem : ListItem
 
     HelpItemData mSelectHelpItemData;
     int id_mask;
+    Vector2 mMaskBaseOffsetMin;
 
     protected override void Awake()
     {
@@ -40,6 +41,7 @@ public class HelpItem : ListItem
         mItemBtn = transform.Find("Btn").GetComponent<AorButton>();
 
         mask_tr = transform.Find("OpenHelpPage/OpenView").GetComponent<RectTransform>();
+        mMaskBaseOffsetMin = mask_tr.offsetMin;
         mOpenHelpPage = transform.Find("OpenHelpPage").gameObject;
         mPageItemTitle = mOpenHelpPage.transform.Find("ItemTitle/Title").GetComponent<Text>();
         mPageItemBtn = mOpenHelpPage.transform.Find("ItemTitle/Btn").GetComponent<AorButton>();
@@ -66,7 +68,7 @@ public class HelpItem : ListItem
             mPageItemIcon.gameObject.SetActive(false);
             mPageRightWriting.gameObject.SetActive(false);
             mPageDownWriting.text = String.IsNullOrEmpty(mSelectHelpItemData.ThisHelpItemConfig.Desc1) ? "" : Lang.get(mSelectHelpItemData.ThisHelpItemConfig.Desc1);
-            mask_tr.offsetMin = new Vector2(mask_tr.offsetMin.x, mask_tr.offsetMin.y - mPageDownWriting.preferredHeight-25);
+            mask_tr.offsetMin = new Vector2(mMaskBaseOffsetMin.x, mMaskBaseOffsetMin.y - mPageDownWriting.preferredHeight-25);
         }
         else
         {
@@ -75,7 +77,7 @@ public class HelpItem : ListItem
             mPageRightWriting.gameObject.SetActive(true);
             mPageItemIcon.LoadImage(mSelectHelpItemData.ThisHelpItemConfig.Icon, (AorRawImage _ReturnImage) =>
             {
-                mask_tr.offsetMin = new Vector2(mask_tr.offsetMin.x, mask_tr.offsetMin.y - _ReturnImage.mainTexture.height - 75);
+                mask_tr.offsetMin = new Vector2(mMaskBaseOffsetMin.x, mMaskBaseOffsetMin.y - _ReturnImage.mainTexture.height - 75);
                 mPageItemIcon.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 420);
                 mPageItemIcon.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 225);
             }, "");
