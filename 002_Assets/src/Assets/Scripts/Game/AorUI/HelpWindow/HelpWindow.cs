@@ -113,16 +113,17 @@ public class HelpWindow : GuiTreeController
 
     void ChangeConfig(HelpConfig[] mHelpConfigs, int index)
     {
-        if (mHelpConfigs[index].IsShow == "1")
+        int shown = 0;
+        for (int i = 0; i < mHelpConfigs.Length; i++)
         {
-            mCurrentHelpConfig = mHelpConfigs[index];
-        }
-        else
-        {
-            ChangeConfig(mHelpConfigs, index + 1);
-            for (int i = index; i < mHelpConfigs.Length - 1; i++)
+            if (mHelpConfigs[i].IsShow == "1")
             {
-                mHelpConfigs[i] = mHelpConfigs[i + 1];
+                if (shown == index)
+                {
+                    mCurrentHelpConfig = mHelpConfigs[i];
+                    return;
+                }
+                shown++;
             }
         }
     }
