@@ -32,6 +32,7 @@ public class TaskHintBar : MonoSwitch
         mGoToIcon = mGoToBtn.transform.Find("GoToIcon").gameObject;
         mGetAwardIcon = mGoToBtn.transform.Find("GetAwardIcon").gameObject;
         mRectTransform = this.transform.GetComponent<UnityEngine.RectTransform>();
+        mIsShow = gameObject.activeSelf;
 
         mEffectLayer.gameObject.AddComponent<ParticleHideController>().UseActiveHandle();
 
