@@ -152,7 +152,7 @@ public partial class GameWorld
         Func<string, string, double> grown = (name, growth) => int.Parse(role["original" + name]) * 0.0001 + (lv - 1) * int.Parse(role[growth]) * 0.0001;
         double force = grown("Force", "ForceGrowUpValue"), intelligence = grown("Intelligence", "IntelligenceGrowUpValue"), commander = grown("CommanderValue", "CommanderGrowUpValue");
         double attack = force + int.Parse(role["originalRoleAttack"]) * 0.0001 + added("Force") + int.Parse(role["originalRoleAttack"]) * 0.0001 + added("RoleAttack");
-        double defence = force * 0.12f + int.Parse(role["originalRoleAttack"]) * 0.0001 + added("Force") * 0.12f + int.Parse(role["originalRoleDefence"]) * 0.0001 + added("RoleDefence");
+        double defence = force * 0.12f + int.Parse(role["originalRoleDefence"]) * 0.0001 + added("Force") * 0.12f + int.Parse(role["originalRoleDefence"]) * 0.0001 + added("RoleDefence");
         force += added("Force");
         intelligence += added("Intelligence");
         commander += added("CommanderValue");

@@ -344,8 +344,8 @@ public class RoleData : ItemData
             EquipData treasureData = ItemData.GetNewItemData<EquipData>(GameUtils.Str2Long(arrayTreasureData.Value[0].getValueString()), arrayTreasureData.Value[1].getValueString());
             treasureData.intersify = GameUtils.Str2Int(arrayTreasureData.Value[2].getValueString());
             List<string> attrList = new List<string>();
-            ErlArray attrArray = arrayTreasureData.Value[3] as ErlArray;
-            for (int i = 0; i < attrArray.Value.Length; i++)
+            ErlArray attrArray = arrayTreasureData.Value.Length > 3 ? arrayTreasureData.Value[3] as ErlArray : null;
+            for (int i = 0; attrArray != null && i < attrArray.Value.Length; i++)
             {
                 var temp = attrArray.Value[i].getValueString();
                 temp = (GameUtils.Str2Double(temp) - GameUtils.GetPercentOringinValue(treasureData.baseConfig.Attribute[i][1])).ToString();
@@ -510,6 +510,14 @@ public class RoleData : ItemData
                 PropType propType = (PropType)i;
                 double mountAddValue = mount.AddAttributeValue(PropTypeToString(propType), this);
                 m_propMountDic[propType] = mountAddValue;
+            }
+        }
+        else
+        {
+            int Length = PropType.end.GetHashCode();
+            for (int i = 0; i < Length; i++)
+            {
+                m_propMountDic[(PropType)i] = 0;
             }
         }
     }
@@ -1181,7 +1189,7 @@ public class RoleData : ItemData
         get
         {
             PropType type = PropType.RoleDefence;
-            double addMagnificationProportion = (m_propStage2Dic[PropType.Force] * 0.12f + baseConfig.originalRoleAttack * 0.0001) * (1 + GetAllPercentValue(type));
+            double addMagnificationProportion = (m_propStage2Dic[PropType.Force] * 0.12f + baseConfig.originalRoleDefence * 0.0001) * (1 + GetAllPercentValue(type));
             double addFixedValue = GetFixedPropValue(PropType.Force);
             addFixedValue = addFixedValue * 0.12f + baseConfig.originalRoleDefence * 0.0001;
             double addFinalFixedValue = GetFixedPropValue(PropType.RoleDefence);
@@ -2242,7 +2250,7 @@ public class RoleData : ItemData
         }
         //卸下阶级
         int roleStage = this.Stage - (int)this.baseConfig.originalStage;
-        for (int i = 1; i <= roleStage; i++)
+        for (int i = this.Stage - roleStage + 1; i <= this.Stage; i++)
         {
             RiseStageConfig baseStage = GetRiseStageConfig(i, baseConfig.mainType);
             Money += baseStage.Money;
