@@ -187,7 +187,7 @@ public class GameUtils
         }
         else
         {
-            GameObject newGB = new GameObject("UICameraLayer");
+            GameObject newGB = new GameObject(_Name);
             newGB.transform.SetParent(_Parent, false);
             resultTF = newGB.transform;
         }
@@ -1311,7 +1311,6 @@ public class GameUtils
 
         DateTime lastTimeDateFormat = new DateTime(1969, 12, 31, 19, 0, 0);
         DateTime targetTime = lastTimeDateFormat.AddSeconds(lastTime);
-        targetTime = DateTime.UtcNow.AddHours(-5);
         long secondOfDay = targetTime.Hour * 60 * 60 + targetTime.Minute * 60 + targetTime.Second;
         return secondOfDay;
     }
@@ -5031,7 +5030,7 @@ public class GameUtils
         else
         {
 
-            if (lv == 0)
+            if (lv == 0 && lvDescValuelength > 1)
             {
 
                 for (int i = 0; i < lvDescValue[lv].Length; i++)
@@ -5043,7 +5042,7 @@ public class GameUtils
             else if (lvDescValuelength == lv + 1)
             {
 
-                for (int i = 0; i < lvDescValue[lv - 1].Length; i++)
+                for (int i = 0; i < lvDescValue[lv].Length; i++)
                 {
                     valueList.Add(string.Format("<color=#7fb05e>{0}</color>", lvDescValue[lv][i]));
                     valueList.Add(string.Format("<color=#7fb05e>{0}</color>", Lang.get("Common_ReachMaxLevel")));
@@ -5204,8 +5203,6 @@ public class GameUtils
 
         yield return new WaitForEndOfFrame();
 
-        callBack(screenShot);
-
         if (null == screenShot)
         {
 
@@ -5217,6 +5214,8 @@ public class GameUtils
         screenShot.ReadPixels(rect, 0, 0);
 
         screenShot.Apply();
+
+        callBack(screenShot);
 
     }
 
