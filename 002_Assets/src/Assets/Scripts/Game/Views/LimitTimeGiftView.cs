@@ -437,6 +437,11 @@ internal class LimitTimeGiftView : MonoSwitch
                 Log.Warning("The ActivityData End!");
                 m_nAllDatas = LimitTimeGiftModel.Instance.GetCurNeedShowDatas();
                 m_nCurData = null;
+                if (m_nAllDatas.Count == 0)
+                {
+                    OnBtnCloseClick();
+                    return;
+                }
                 RefreshAll();
             }
             CheckShowTime();
