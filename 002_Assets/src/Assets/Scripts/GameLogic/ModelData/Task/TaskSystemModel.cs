@@ -578,7 +578,7 @@ public class TaskSystemModel:ModelBase
                 }
             }
             #region 添加完成的任务
-            if(_IsAddBeforeStepTask)
+            if(_IsAddBeforeStepTask&&TaskList[i].TaskType==_Type&&_State==TaskState.FinishAndGetAward)
             {
                 retTaskData.AddRange(GetAllBeforeStepTask(TaskList[i]));
             }
