@@ -428,7 +428,7 @@ public class WineShopModel : ModelBase
                     return 1;
                 }
             }
-            return data.GetOnceCost();
+            return times == 10 ? data.GetTenTimesCost() : data.GetOnceCost();
         }
         else if ((type == LotteryType.Hero_GoldLottery) || 
                  (type == LotteryType.Treasure_GoldLottery) || 
