@@ -551,7 +551,8 @@ public class LevelModel : ModelBase
 	public bool IsThisChapterActived(long chapterId)
 	{
 		bool _is = false;
-		if (DestinationItemData.config.chapterId >= chapterId)
+		LevelItemData destination = DestinationItemData;
+		if (destination != null && destination.config.chapterId >= chapterId)
 		{
 			_is = true;
 		}
