@@ -62,7 +62,7 @@ public class MSGQueueItemData
                         break;
                     case MSGQueueType.DefensiveWall:
                         int studyCityDefence = CityDefenceModel.Instance.GetLevel(SID);
-                        mOriginNeedTime = StrategyModel.Instance.GetUpgradeNeedTime(SID, studyCityDefence);
+                        mOriginNeedTime = CityDefenceModel.Instance.GetUpgradeNeedTime(SID, studyCityDefence);
                         break;
                     case MSGQueueType.MakeTreasure:
                         var treasureConfig = ConfigManager.Instance.GetConfigFromDic<CompoundConfig>(SID);
