@@ -199,6 +199,11 @@ public class CrossBattleModel : ModelBase
     {
         long CurTime = TimeKit.GetNowUnixTime();
 
+        if (CurSeasonData == null)
+        {
+            return false;
+        }
+
         var multiValue = new List<CrossBattleRound>(CurSeasonData.Values);
 
         for (int i = 0; i < multiValue.Count; i++)
