@@ -121,8 +121,7 @@ public class MountShopModel : ModelBase
             }
             else
             {
-                data.GetOnceCost();
-                return 0;
+                return data.GetOnceCost();
             }
         }
     }
