@@ -596,11 +596,11 @@ public class PopViewManager : ModelBase
                                        CallBack<object[]> cancelHandler = null,
                                        object[] cancelArgs = null)
     {
-        ShowIconConfirmView(data, num, tip, title, "", "", ResType.Null, 0, "", okHandler, okArgs, cancelHandler, cancelArgs);
+        ShowIconConfirmView(data, num, title, tip, "", "", ResType.Null, 0, "", okHandler, okArgs, cancelHandler, cancelArgs);
     }
     public void ShowIconConfirmView(object data, int num, string tip, string title, string okText, string cancelText, CallBack<object[]> okHandler = null, object[] okArgs = null, CallBack<object[]> cancelHandler = null, object[] cancelArgs = null)
     {
-        ShowIconConfirmView(data, num, tip, title, okText, cancelText, ResType.Null, 0, "", okHandler, okArgs, cancelHandler, cancelArgs);
+        ShowIconConfirmView(data, num, title, tip, okText, cancelText, ResType.Null, 0, "", okHandler, okArgs, cancelHandler, cancelArgs);
     }
     public void ShowIconConfirmView(object data, int num, string title = "", string tip = "", string okText = "", string cancelText = "",ResType  costType = ResType.Null,long  costNum = 0, string costStr = "", CallBack<object[]> okHandler = null, object[] okArgs = null, CallBack<object[]> cancelHandler = null, object[] cancelArgs = null)
     {
