@@ -379,7 +379,7 @@ public class MapFloatingItem : MonoSwitch
         }
 
         // 圣旨
-        ImperialEdictData dd = ImperialEdictModel.Inst.GetImperialEdictDataBySociatyUid(_data.OtherplayerInfo.armyGroupUid.ToString());
+        ImperialEdictData dd = _data.OtherplayerInfo.armyGroupUid != null ? ImperialEdictModel.Inst.GetImperialEdictDataBySociatyUid(_data.OtherplayerInfo.armyGroupUid.ToString()) : null;
         bool ddVaild = (dd != null) && (dd.state == MonarchQueueState.Valid);
         imperialEdict.gameObject.SetActive(ddVaild);
         if (ddVaild)
