@@ -137,19 +137,20 @@ public class MountEquipNodeView : YoukiaUnity.GUI.GuiTreeController
 
     private void OnForgeBtn()
     {
-        if (MountForgeModel.Inst.MakeTreasureMSGQueue == null)
-            GameNetBase.getNet<MountForgeNet>().MountForgeEquipCmd(33601.ToString(), mSelectItemData.sid.ToString(), "1", delegate
+        ItemData forgeItem = mSelectItemData;
+        if (MountForgeModel.Inst.MakeTreasureMSGQueue == null && forgeItem != null)
+            GameNetBase.getNet<MountForgeNet>().MountForgeEquipCmd(33601.ToString(), forgeItem.sid.ToString(), "1", delegate
             {
                 MountForgeModel.Inst.ForgeType = MountForgeModel.EForgeType.Equip;
                 MSGQueueItemData data = new MSGQueueItemData();
                 data.QueueType = MSGQueueType.MountForge;
-                data.SID = mSelectItemData.sid;
+                data.SID = forgeItem.sid;
                 data.StartTime = TimeKit.GetSecondTime();
                 data.NeedTime = mCommpoundConfig.CostTime;
                 data.TimeOverDo = delegate
                 {
                     int act = 0;
-                    GameNetBase.getNet<MountForgeNet>().MountForgeEnd(33601.ToString(), mSelectItemData.sid.ToString(), act.ToString(), delegate(object erlArray)
+                    GameNetBase.getNet<MountForgeNet>().MountForgeEnd(33601.ToString(), forgeItem.sid.ToString(), act.ToString(), delegate(object erlArray)
                     {
                     });
                 };
@@ -424,9 +425,13 @@ public class MountEquipNodeView : YoukiaUnity.GUI.GuiTreeController
     private void CountDown()
     {
         MSGQueueItemData msgQueue = MountForgeModel.Inst.EquipMSGQueue;
-        if (msgQueue == null || (msgQueue != null && msgQueue.NeedTime == 0))
+        if (msgQueue == null)
         {
             RefreshForge();
+            return;
+        }
+        if (msgQueue.NeedTime == 0)
+        {
             return;
         }
         mCountDownSlider.value = (float)msgQueue.SpendTime / (float)msgQueue.NeedTime;
