@@ -36,6 +36,7 @@ public class WeaponPromoteWindow : GuiTreeController
     int mLoadCount = 0;
     private bool InLoadModel = false;
     CallBack mCallBack;
+    List<RenderTexture> mRenderTextures = new List<RenderTexture>();
 
     public override void OnAwake()
     {
@@ -88,6 +89,7 @@ public class WeaponPromoteWindow : GuiTreeController
         RenderTexture mRenderTexture = new RenderTexture(1024, 1024, 24, RenderTextureFormat.ARGB32);
         mRenderTexture.filterMode = FilterMode.Point;
         mRenderTexture.antiAliasing = 1;
+        mRenderTextures.Add(mRenderTexture);
         RawImage InnerIcon = _Transform.Find("BG/InnerIcon").GetComponent<RawImage>();
         Camera mCamera_UI = _Transform.Find("BG/Model/LookAt/Camera").GetComponent<Camera>();
         mCamera_UI.targetTexture = mRenderTexture;
@@ -119,6 +121,7 @@ public class WeaponPromoteWindow : GuiTreeController
         Vector3 ModelRotation = new Vector3(curWeaponConfig.ModelOffset[0], curWeaponConfig.ModelOffset[1], curWeaponConfig.ModelOffset[2]);
         InitRoleModel(Model, ModelRotation, ModelRoot, delegate ()
         {
+            if (_Transform == null) return;
             _Transform.Find("BG/InnerIcon").GetComponent<RawImage>().color = new Color(1, 1, 1, 1);
         });
 
@@ -277,5 +280,14 @@ public class WeaponPromoteWindow : GuiTreeController
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        for (int i = 0; i < mRenderTextures.Count; i++)
+        {
+            if (mRenderTextures[i] != null)
+            {
+                mRenderTextures[i].Release();
+                UnityEngine.Object.Destroy(mRenderTextures[i]);
+            }
+        }
+        mRenderTextures.Clear();
     }
 }
