@@ -58,6 +58,7 @@ public class StrategyModel : ModelBase
 	public Dictionary<long, StrategyConfig> BaseDataDic { get { return m_BaseDataDic; } }
 	
 	private float m_nCancelReturnRation;
+	private bool m_bDisposed;
 	private long m_nPreSelectId;
 	public long PreSelectID
 	{
@@ -104,7 +105,7 @@ public class StrategyModel : ModelBase
 		(YKApplication.Instance.GlobalEvent as YKEvent).AddEvent(MSGQueueState.QueueTimerOver, (args) =>
 		{
 			MSGQueueType type = (MSGQueueType)args[0];
-			if (type == MSGQueueType.StrategyAcademy)
+			if (!m_bDisposed && type == MSGQueueType.StrategyAcademy)
 			{
 				SendNormalUpgradeFinish();			
 			}
@@ -165,6 +166,7 @@ public class StrategyModel : ModelBase
         base.Dispose();
 
 		m_strategyList.Clear();
+		m_bDisposed = true;
 		
         m_instance = null;        
     }
