@@ -235,7 +235,7 @@ public class MapFuncMenuManage
 		if (isMapTown)
 		{
 			MapTileTownData _townData = _data as MapTileTownData;
-			if (_townData.State == MapCityState.Fighting)
+			if (_townData != null && _townData.State == MapCityState.Fighting)
 			{
 				string _pos = _dataTile.GetPosInt.ToString();
 				if (_townData.CityPiontInfo.ContainsKey(_pos))
@@ -358,7 +358,7 @@ public class MapFuncMenuManage
 		floatingFuncUI.transform.Find("CrossBattleInfoPanel/Down").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("CrossBattleInfoPanel/Right").gameObject.SetActive(false);
 		floatingFuncUI.transform.Find("MapEventInfoPanel").gameObject.SetActive(false);
-		lastSelectData = (lastSelectData as TileMapData45R).GetPosInt;
+		if (lastSelectData is TileMapData45R) lastSelectData = (lastSelectData as TileMapData45R).GetPosInt;
 		TimerManager.RemoveTimer(JustShowTimer);
 		TimerManager.AddTimer(2.4f, JustShowTimer);
 	}
@@ -389,6 +389,7 @@ public class MapFuncMenuManage
 		armyfloatingFuncUI.gameObject.name = "FunctionCircle";
 		armyfloatingFuncUI.SetSelectSize(Vector3.zero);
 		armyfloatingFuncUI.text1.GetComponent<Text>().text = Lang.get("Map_Army_Taget") + ColorTools.HandlerTextAddColor(new Color32(115, 251, 62, 255), Lang.get("Common_PositionShow", (int)_ArmyData.endPos.x, (int)_ArmyData.endPos.y));
+		armyfloatingFuncUI.posBtn.onClick = new Button.ButtonClickedEvent();
 		armyfloatingFuncUI.posBtn.onClick.AddListener(delegate
 		{
 			FunctionGuide.Instance.GuideMapView_Pos((int)_ArmyData.endPos.x, (int)_ArmyData.endPos.y, null, MapJumpType.JustShowSelect);
