@@ -799,14 +799,15 @@ public class GameStoryManager
 
     private void ExcuteCallBack()
     {
-        for (int i = m_callBackList.Count, j = 0; j < i; j++)
+        CallBack[] callBacks = m_callBackList.ToArray();
+        m_callBackList.Clear();
+        for (int i = callBacks.Length, j = 0; j < i; j++)
         {
-            if (m_callBackList[j] != null)
+            if (callBacks[j] != null)
             {
-                m_callBackList[j]();
+                callBacks[j]();
             }
         }
-        m_callBackList.Clear();
     }
 
     public void AddCallBack(CallBack callBack)
@@ -839,11 +840,11 @@ public class GameStoryManager
         m_CurrentGameStoryConfig = config;
         m_currentStoryTriggerCondition = StoryTriggerCondition.Handle;
         ManualHandle = true;
-        StartGameStory();
         if (callBack != null)
         {
             AddCallBack(callBack);
         }
+        StartGameStory();
     }
 
     bool m_battleStart;
