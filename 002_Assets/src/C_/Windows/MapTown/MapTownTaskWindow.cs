@@ -169,6 +169,7 @@ public class MapTownTaskWindow : MonoSwitch
     //刷新科技树
     void RefreshTechList()
     {
+        tempItemPos = Vector3.zero;
         List<int> keys = new List<int>(showData.TownTechDic.Keys);
         for (int i = keys.Count * 2 - 1, _i = 0; _i < i; _i++)
         {
