@@ -193,6 +193,7 @@ public class JoinSociatyWindow : MonoSwitch
             }
             else
             {
+                nowDataList = SociatySystemModel.Inst.SociatyRecommendList;
                 _callBack();
             }
         }
