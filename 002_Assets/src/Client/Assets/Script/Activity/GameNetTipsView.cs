@@ -224,7 +224,7 @@ public class GameNetTipsView : GuiTreeController
 	{
         string code = args[0] as string;
         code = Lang.get("Receive_error_" + code);
-        if (code == "no_login")
+        if ((args[0] as string) == "no_login")
         {
             GameNetBase.isReCounecting = true;
             PopViewManager.Instance.ShowPopView(code, "", "", "", (args1) =>
