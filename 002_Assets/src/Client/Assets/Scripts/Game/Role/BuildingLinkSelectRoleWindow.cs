@@ -70,6 +70,8 @@ public class BuildingLinkSelectRoleWindow : GuiTreeController
 
     void OnSureBtn()
     {
+        if (mSelectData == null)
+            return;
         if(mBuildingAreaItemData.BuildingItemData.LinkRole!=null&&mSelectData.uid==mBuildingAreaItemData.BuildingItemData.LinkRole.uid&&mBuildingAreaItemData.BuildingItemData.LinkRole.sid==mSelectData.sid)
         {
             OnCloseBtn();
