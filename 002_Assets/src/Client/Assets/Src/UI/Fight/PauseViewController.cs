@@ -46,6 +46,7 @@ public class PauseViewController : GuiTreeController
 
     protected override void OnDestroy()
     {
+        Main.Inst.GlobalEvent.RemoveEvent(eName.OnEscClicked, OnEscClicked);
         base.OnDestroy();
     }
 
@@ -63,6 +64,7 @@ public class PauseViewController : GuiTreeController
         }
         GameUtils.DelayFrameExcute(1, () =>
         {
+            Main.Inst.GlobalEvent.RemoveEvent(eName.OnEscClicked, OnEscClicked);
             Main.Inst.GlobalEvent.AddEvent(eName.OnEscClicked, OnEscClicked);
         });
     }
@@ -105,6 +107,7 @@ public class PauseViewController : GuiTreeController
         GameNetBase.getNet<FightNet>().PveFight(LevelModel.Instance.CurrentLevelFormationIndex,(int)LevelModel.Instance.CurrentLevelItemData.config.id, array =>
         {
             // 重新启动战斗
+            Main.Inst.GlobalEvent.RemoveEvent(eName.OnEscClicked, OnEscClicked);
             gameObject.SetActive(false);
             CloseCallBack.Invoke();
             SGGame.BattleDataErlArray = array;
@@ -119,6 +122,7 @@ public class PauseViewController : GuiTreeController
 
     private void OnContinue()
     {
+        Main.Inst.GlobalEvent.RemoveEvent(eName.OnEscClicked, OnEscClicked);
         gameObject.SetActive(false);
         CloseCallBack.Invoke();
     }
@@ -136,7 +140,7 @@ public class PauseViewController : GuiTreeController
                 {
                     LevelModel.Instance.IsFromDropMode = false;
                 }
-                else if (LevelModel.Instance.CurrentLevelItemData != null)
+                else if (!SGGame.IsBattleReport && LevelModel.Instance.CurrentLevelItemData != null)
                 {
                     FunctionGuide.Instance.GuideFightFB(LevelModel.Instance.CurrentLevelItemData.config.id);
                 }
