@@ -142,6 +142,7 @@ public class CrossBattleResBuyUseView : GuiTreeController
             if (m_mapTileResourceData != null)
             {
                 m_kIcon.SetData(m_mapTileResourceData, true, false);
+                m_objItem.SetActive(true);
                 m_kIcon.GetComponent<YoukiaUnity.GUI.AorUI.events.AorUIEventListener>().Click = false;
                 m_root.gameObject.SetActive(false);
                 m_rootResBuilding.SetActive(true);
@@ -160,6 +161,7 @@ public class CrossBattleResBuyUseView : GuiTreeController
             if (m_mapRoleBuildingData != null)
             {
                 m_kIcon.SetData(m_mapRoleBuildingData, true, false);
+                m_objItem.SetActive(true);
                 m_kIcon.GetComponent<YoukiaUnity.GUI.AorUI.events.AorUIEventListener>().Click = false;
                 m_root.gameObject.SetActive(false);
                 m_rootResBuilding.SetActive(true);
@@ -708,7 +710,7 @@ public class CrossBattleResBuyUseView : GuiTreeController
         int index = 0;
         if (param != null && param.Length > 0)
         {
-            index = m_nShowType.IndexOf((MapBuildingEffectType)param[0]);
+            index = m_nShowType.IndexOf((MapBuildingEffectType)param[0]) + 1;
         }
         if (index < 0)
             index = 0;
