@@ -300,6 +300,6 @@ public class MapBuildingUpgradeView : MonoSwitch
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        Main.Inst.GlobalEvent.AddEvent(eNameUI.OnMapPointUpdate, OnMapTileUpdata);
+        Main.Inst.GlobalEvent.RemoveEvent(eNameUI.OnMapPointUpdate, OnMapTileUpdata);
     }
 }
