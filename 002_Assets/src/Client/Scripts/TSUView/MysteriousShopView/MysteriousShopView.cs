@@ -205,8 +205,9 @@ public class MysteriousShopView:GuiTreeController {
     /// </summary>
     private void OnTimer()
     {
+        bool wasCounting = m_nRemainRefreshTime > 0;
         m_nRemainRefreshTime = (m_nRemainRefreshTime - 1) > 0 ? (m_nRemainRefreshTime - 1) : 0;
-        if (m_nRemainRefreshTime < 0)
+        if (wasCounting && m_nRemainRefreshTime == 0)
         {
             //通知商店数据需要更新
             ShopModel.Instance.ShopDic[m_nShopType].OnAllowRefresh(true);
@@ -262,6 +263,7 @@ public class MysteriousShopView:GuiTreeController {
         {
             m_nData = goodData;
             m_nShopData = shopData;
+            m_objItem.SetActive(true);
             m_kItem.SetData(m_nData, false, false);
         }
 
@@ -392,6 +394,7 @@ public class MysteriousShopView_Exchange                      //神秘商店专�
         m_txtHalfNoCost = GameUtils.GetChild<Text>(m_objWgt, "Half/BG/Txt_Num", true);
         m_txtHalfCost = GameUtils.GetChild<Text>(m_objWgt, "Half/BGhalf/Txt_Num", true);
         m_btnExchangeHalf = GameUtils.GetChild<AorButton>(m_objWgt, "Half/Btn_Use", true);
+        m_btnExchangeHalf.onClick.AddListener(OnBtnExchangeHalfClick);
 
 
         m_imgResType_Once = GameUtils.GetChild<AorRawImage>(m_objWgt, "Once/BG/Img_ResIcon", true);
