@@ -255,7 +255,7 @@ public class CityDefenceController : GuiTreeController
 
     public void ShowGarrisonTag()
     {
-        m_PageTagManager.TagClick(1);
+        m_PageTagManager.TagClick(m_nTagType.IndexOf(CityDefenceTag.Garrison));
     }
 
     // 点击队伍标签
