@@ -67,6 +67,7 @@ public class TownTaskCheckWindow : MonoSwitch
     private void RefreshTaskList()
     {
         List<TaskItemData> taskTownList = MapTownTaskModel.Inst.GetTaskList();
+        taskList.gameObject.SetActive(taskTownList.Count > 0);
         if (taskTownList.Count == 0) { return; }
         taskList.StartUpdataDragInfo(taskTownList.Count, (Transform item, int index) =>
        {
