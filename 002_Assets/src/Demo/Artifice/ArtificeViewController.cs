@@ -114,8 +114,10 @@ public class ArtificeViewController : MonoSwitch
 		{
 			//没有现实过则加载
 			ShowPanelDic.Add(_nowType, null);
+			IsInLoad = true;
 			AorUIAssetLoader.LoadPrefabFromPool(GetPanelPath(m_nPreShowIndex), (_panel) =>
 			{
+				IsInLoad = false;
 				if(this == null || gameObject == null)
 				{
 					return;
