@@ -999,6 +999,7 @@ public class SociatyData
     public void InitCityData(ErlArray array)
     {
         m_OccupatedCitySidList.Clear();
+        m_BelligerencyCitySidList.Clear();
         InitMySociatyTown();
         ErlArray subArray1 = (ErlArray)array.Value[0];
         for (int i = 0; i < subArray1.Value.Length; i++)
