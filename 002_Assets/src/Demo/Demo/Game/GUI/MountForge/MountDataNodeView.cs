@@ -139,7 +139,7 @@ public class MountDataNodeView : GuiTreeController {
 	}
 
 	void OnForgeBtn(){
-		if (MountForgeModel.Inst.MakeTreasureMSGQueue == null) {
+		if (MountForgeModel.Inst.MakeTreasureMSGQueue == null && mSelectItemData != null) {
 			GameNetBase.getNet<MountForgeNet>().MountForgeEquipCmd (((int)MultNumberCode.DataForge).ToString(),mSelectItemData.sid.ToString(),m_ForgeNum.ToString(),()=>{
 				MountForgeModel.Inst.ForgeType = MountForgeModel.EForgeType.Data;
 				MSGQueueItemData _QueueItem = new MSGQueueItemData ();
@@ -149,7 +149,7 @@ public class MountDataNodeView : GuiTreeController {
 				_QueueItem.NeedTime = mCommpoundConfig.CostTime;
 				_QueueItem.TimeOverDo =new System.Action (()=>{
 					int _Type = 0;
-					GameNetBase.getNet<MountForgeNet>().MountForgeEnd (((int)MultNumberCode.DataForge).ToString(),mSelectItemData.sid.ToString(),_Type.ToString(),(erlArray)=>{
+					GameNetBase.getNet<MountForgeNet>().MountForgeEnd (((int)MultNumberCode.DataForge).ToString(),_QueueItem.SID.ToString(),_Type.ToString(),(erlArray)=>{
 					});
 				});
 				MSGQuequeManager.Inst.AddToMSGQueue (_QueueItem);
