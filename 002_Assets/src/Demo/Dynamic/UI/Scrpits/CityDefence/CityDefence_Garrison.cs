@@ -258,7 +258,7 @@ public class CityDefence_Garrison
             m_fighting.text = total.ToString();
             UpdateArmy(teamIndex);
             mAutoSupplyCheck.SetActive(FormationManager.Instance.GetIsAutoSupply(m_nCurTeamIndex));
-            m_togSelfAutoSupply.gameObject.SetActive(true);
+            m_togSelfAutoSupply.gameObject.SetActive(PlayerModel.Inst.Lv >= GameUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.AutoSupplyLv)));
         }
 
         for (int i = 0; i < m_kTeamList.Count; i++)
