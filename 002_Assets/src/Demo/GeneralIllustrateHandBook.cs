@@ -350,6 +350,11 @@ public class GeneralIllustrateHandBook : GuiTreeController
     {
         int ret = 0;
 
+        if (mCurrentSortType == RoleSortOrder.SoldierType && a.commanderType != b.commanderType)
+        {
+            return a.commanderType.CompareTo(b.commanderType);
+        }
+
         if (a.aptitude > b.aptitude)
         {
             ret = -1;
