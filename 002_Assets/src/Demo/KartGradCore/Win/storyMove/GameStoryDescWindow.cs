@@ -229,7 +229,7 @@ public class GameStoryDescWindow : MonoSwitch
         {
             _duration -= Time.deltaTime;
             image.Alpha += Time.deltaTime * _speed;
-            if (Math.Abs(image.Alpha * 255 - end) < 1)
+            if (_duration <= 0 || Math.Abs(image.Alpha * 255 - end) < 1)
             {
                 break;
             }
@@ -247,7 +247,7 @@ public class GameStoryDescWindow : MonoSwitch
             Color color = image.color;
             color.a += Time.deltaTime * _speed;
             image.color = color;
-            if (Math.Abs(color.a * 255 - end) < 1)
+            if (duration <= 0 || Math.Abs(color.a * 255 - end) < 1)
             {
                 break;
             }
