@@ -285,13 +285,18 @@ public class RankModel
 
             if (_StartIndex == 1)
             {
-                mRankListData.Add(_Type, getRankData);
+                mRankListData[_Type] = getRankData;
             }
             else
             {
                 getRankData.RemoveAt(0);                //剔除自己
-                mRankListData[_Type].AddRange(getRankData);
+                List<RankData> cachedList;
+                if (mRankListData.TryGetValue(_Type, out cachedList))
+                {
+                    cachedList.AddRange(getRankData);
+                }
             }
+            IsCanReFresh = false;
             if (_CallBack != null)
             {
                 _CallBack();
