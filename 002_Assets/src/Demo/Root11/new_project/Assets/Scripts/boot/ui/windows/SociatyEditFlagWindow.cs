@@ -194,6 +194,7 @@ public class SociatyEditFlagWindow : MonoSwitch
 		{
 			T[] configs = ConfigManager.Instance.GetConfigDic<T>();
 
+			_type = type == 0 ? m_qidi : 1 == type ? m_bianwen : 2 == type ? m_shouwen : _type;
 			_type = _type + 1;
 			_type = _type >= configs.Length ? 1 : _type;
 			if(type == 0)
@@ -218,6 +219,7 @@ public class SociatyEditFlagWindow : MonoSwitch
 		{
 			T[] configs = ConfigManager.Instance.GetConfigDic<T>();
 
+			_type = type == 0 ? m_qidi : 1 == type ? m_bianwen : 2 == type ? m_shouwen : _type;
 			_type = _type - 1;
 			_type = _type < 1 ? configs.Length - 1 : _type;
 
@@ -267,6 +269,7 @@ public class SociatyEditFlagWindow : MonoSwitch
 			float offset = 50;
 
 			m_endPosition = pd.position;
+			_type = type == 0 ? m_qidi : 1 == type ? m_bianwen : 2 == type ? m_shouwen : _type;
 			float xOffset = m_endPosition.y - m_startPosition.y;
 
 			if(Mathf.Abs(xOffset) > offset)
