@@ -71,6 +71,7 @@ public class SGGame : Game
 
 	Queue<string> m_pathQueue = new Queue<string> ();
 	Queue<CallBack> m_switchCallBack = new Queue<CallBack> ();
+	Queue<CallBack> m_pendingCallBack = new Queue<CallBack> ();
 
 	private List<object> commonResRef = new List<object>();
 
@@ -92,7 +93,7 @@ public class SGGame : Game
 		}
 		m_bIsGoing = false;
 		if (m_pathQueue.Count > 0) {
-			Goto (m_pathQueue.Dequeue (), false);
+			Goto (m_pathQueue.Dequeue (), false, m_pendingCallBack.Dequeue ());
 		}
 	}
 	
@@ -117,10 +118,7 @@ public class SGGame : Game
 		GUITreeComponent temp = GuiStackManager.CurrentComponent.CurrentParent;
 		if(temp == null)
 			return;	
-		Goto(temp.Name);
-		if (callBack != null) {
-			callBack();
-		}
+		Goto(temp.Name, false, callBack);
 	}
 
 	private string[] getSamePath(ref string[] newPaths, ref string[] currentPaths)
@@ -191,12 +189,13 @@ public class SGGame : Game
 		if(m_bIsGoing)
 		{
 			m_pathQueue.Enqueue ( path);
-			m_switchCallBack.Enqueue (back);
+			m_pendingCallBack.Enqueue (back);
 			return;	
 		}
 
 		if (GotoLastPath == path) {
 			//跳转到相同界面时
+			m_switchCallBack.Enqueue (back);
 			OnRecieveStageSwitch();
 			return;
 		}
