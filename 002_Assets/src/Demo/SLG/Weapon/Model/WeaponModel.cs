@@ -267,6 +267,7 @@ public class WeaponModel
                     else if (_CreateType == (int)PromoteType.ByWeaponItem)    //进阶
                     {
                         int nextKey = ConvertToKey(_SoildierType, _CurLv + 1);
+                        RemoveKeyWeapons(key, _Count);
                         AddKeyWeapons(nextKey, _Count);
                         txt = Lang.get("WeaponFactory_Tip12", GetWeaponConfig(_SoildierType, _CurLv + 1).name, _Count);
                     }
@@ -703,7 +704,7 @@ public class WeaponModel
         for (int i = 0; i < 100; i++)
         {
             int key = firstKey + i;
-            if (stateDic.ContainsKey(key))
+            if (stateDic.ContainsKey(key) && (isOut || stateDic[key] > 0))
             {
                 if (key >= maxKey)
                     maxKey = key;
@@ -726,7 +727,10 @@ public class WeaponModel
             int CommanderType = _list[i].baseConfig.commanderType;
             int maxKey = GetMaxWeaponNum((SoldierType)CommanderType);
             if (maxKey == 0)
-                break;
+            {
+                list.Add(new RoleWeaponInfo(0, 0, 0));
+                continue;
+            }
 
             int lv = maxKey % 1000;
             int count = CopyAllWeapons[maxKey];
