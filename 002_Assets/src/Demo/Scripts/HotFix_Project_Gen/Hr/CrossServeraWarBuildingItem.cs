@@ -294,7 +294,7 @@ public class CrossServeraWarBuildingItem:MonoSwitch
          {
              YKApplication.Instance.GlobalEvent.AddEvent(eNameUI.CrossBattleBuildView_Update, ShowSelect);
          }
-        SelectIcon.gameObject.SetActive(curData.u == _DataP.u && curData.v == _DataP.v);
+        SelectIcon.gameObject.SetActive(curData != null && curData.u == _DataP.u && curData.v == _DataP.v);
         //===个人
         P_panel.SetActive(false);
         //===军团
