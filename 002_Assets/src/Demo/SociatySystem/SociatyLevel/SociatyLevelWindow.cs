@@ -92,7 +92,7 @@ class SociatyLevelWindow : GuiTreeController
                 if (remainResetTimes > 0)
                 {
                     int num = currentResetTimes++;
-                    Mathf.Clamp(currentResetTimes, 1, LevelModel.Instance.CurrentLevelItemData.config.cost.Length);
+                    currentResetTimes = Mathf.Clamp(currentResetTimes, 1, LevelModel.Instance.CurrentLevelItemData.config.cost.Length - 1);
                     if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, (LevelModel.Instance.CurrentLevelItemData.config.cost[currentResetTimes]), false, ""))
                     {
                         PopViewManager.Instance.ShowPopView(Lang.get("SociatyLevelWindow_4"), "", "", "", 0L, new object[0]);
