@@ -141,7 +141,7 @@ public class ItemInfoViewController : GuiTreeController
             else if (item.redpackActivityUid != 0)
             {
                 var activity = ActivityModel.Inst.GetActivityByScriptName("active_spring_red_packet") as RedPackActivityData;
-                var config = activity.GetBaseDataForUid(item.redpackActivityUid);
+                var config = activity != null ? activity.GetBaseDataForUid(item.redpackActivityUid) : null;
                 if (config != null)
                 {
                     showData.desc = Lang.get("RedPack_Desc_Bag_Title") + "\n";
