@@ -114,6 +114,7 @@ public class NpcAnimSprite : MonoBehaviour
         Vector3 target = new Vector3(x, y, z);
         if (target.Equals(transform.localPosition))
         {
+            DoDelay(1 / 60f);
             return;
         }
         float dis = Vector3.Distance(target, transform.localPosition);
