@@ -90,6 +90,10 @@ public class NpcController: MonoBehaviour
              npcs.Add((int)conf.id, p);
          });
     }    
+    void OnDestroy()
+    {
+        Destroy();
+    }
     void Destroy()
     {
         YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange,RefreshNPCEvent);
