@@ -229,13 +229,14 @@ public class MainView_Chat : GuiTreeController
 
     private void OnRecieveUnionUpdate(params object[] args)
     {
+        int unionIndex = m_nChannelList.IndexOf(ChatChannel.Union);
         if (SociatySystemModel.Inst.MySociatyData.Uid != "0")
         {
-            m_ChannelList[2].UpdateData();
+            m_ChannelList[unionIndex].UpdateData();
         }
         else
         {
-            m_ChannelList[2].UpdateTip(Lang.get("Tips_HaveNotJoinUnion"));
+            m_ChannelList[unionIndex].UpdateTip(Lang.get("Tips_HaveNotJoinUnion"));
         }
     }
 
