@@ -351,7 +351,7 @@ internal class HeroSummonWindowController : YoukiaUnity.GUI.GuiTreeController
             }
             else if (m_bModelType == "mount")
             {
-                m_objAttrMount.SetActive(false);
+                m_objAttrMount.SetActive(true);
             }
         }
     }
