@@ -234,7 +234,7 @@ public class PlayerInfoView_Lord
 					long buffId = goodItem.baseData.buffId;
 					MSGQueueItemData temp = GetItemByBuffId(buffId, RunBuffList);
 					if(temp == null){
-							break;
+							continue;
 					}
 					else{
 						moneyOutStr +="  "; 
