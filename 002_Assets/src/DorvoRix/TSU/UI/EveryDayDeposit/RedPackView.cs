@@ -49,7 +49,7 @@ public class RedPackView : GuiTreeController
         //iOS 平台使用另一组奖励
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            if (shopConfig[1] != null)
+            if (shopConfig.Length > 1 && shopConfig[1] != null)
                 show_award = shopConfig[1];
         }
 
