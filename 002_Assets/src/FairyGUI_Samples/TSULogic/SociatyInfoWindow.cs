@@ -120,7 +120,7 @@ public class SociatyInfoWindow : MonoSwitch
         rt.offsetMax = Vector2.zero;
     }
     private void SociatyContributionUpdate(params object[] _Args) {
-        if (m_currentIndex.Equals(0))
+        if (m_currentIndex.Equals(0) && null != m_panelList[0])
         {
             InitPanel0(m_panelList[0]);
         }
@@ -702,6 +702,8 @@ public class SociatyInfoWindow : MonoSwitch
     /// </summary>
     private void OnSociatyAllyAgree(params object[] args)
     {
+        if (null == m_panelList[0])
+            return;
         InitSociatyAlly(m_panelList[0]);
     }
     private void OnSociatyNameChange(params object[] args) {
@@ -711,7 +713,8 @@ public class SociatyInfoWindow : MonoSwitch
             && SociatyAllyModel.Instance.AllyData.Uid == uid)
         {
             SociatyAllyModel.Instance.AllyData.Name = newName;
-            InitSociatyAlly(m_panelList[0]);
+            if (null != m_panelList[0])
+                InitSociatyAlly(m_panelList[0]);
         }
     }
     /// <summary>
