@@ -678,7 +678,8 @@ public class MyScrollList : AorUIComponent
     {
         Grid.enabled = false;
         jumpIndex = ind;
-        StartCoroutine(InitItemGameObjectList());
+        StopCoroutine("InitItemGameObjectList");
+        StartCoroutine("InitItemGameObjectList");
 
         if (offectTime == 0)
             return;
