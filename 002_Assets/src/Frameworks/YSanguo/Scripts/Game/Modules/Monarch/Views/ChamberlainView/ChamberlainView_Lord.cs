@@ -216,7 +216,7 @@ public class ChamberlainView_Lord
         m_txtPolicy.text = MonarchModel.Instance.GetNationalPolicyName(m_nPolicyQueueData.Sid);
         m_txtPolicyTime.text = MonarchModel.Instance.GetMonarchTimeDesc(m_nPolicyQueueData, true);
 
-        if (m_nPolicyQueueData.EndTime >= TimeKit.GetNowUnixTime())
+        if (m_nPolicyQueueData.EndTime < TimeKit.GetNowUnixTime())
         {
             m_nPolicyQueueData = MonarchModel.Instance.GetCurNationPolicy();
         }
