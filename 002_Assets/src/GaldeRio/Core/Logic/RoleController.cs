@@ -238,7 +238,7 @@ public class RoleController : MonoBehaviour
             {
                 MoveBehavior moveBehavior = new MoveBehavior();
                 var cameraController = YKApplication.Instance.GetManager<GraphicsManager>().MainCamera.GetComponent<Camera>();
-                var viewMatrix = cameraController.cameraToWorldMatrix * cameraController.projectionMatrix;
+                var viewMatrix = cameraController.cameraToWorldMatrix;
                 Vector4 dir4 = viewMatrix * new Vector4(moveDir.x, moveDir.y, 0, 0);
                 moveBehavior.Dir = new YKVector2d(dir4.x,dir4.z).Normalized;
                 moveBehavior.Speed = dash ?  16 : 8;
