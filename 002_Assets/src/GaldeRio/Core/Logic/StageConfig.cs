@@ -125,7 +125,7 @@ public class TileMapData
     public byte GetTileBackSprite(int u, int v)
     {
         int id = (u << 16) | v;
-        if (tilebackSprite.ContainsKey(id))
+        if (tilebackSprite != null && tilebackSprite.ContainsKey(id))
         {
             return tilebackSprite[id];
         }
