@@ -129,13 +129,13 @@ public class BagViewModel
         //背包道具分类-1下标类型可能会引起屏幕下标的错位 所以 0为商城分类
         if (screenIndex == 0)
         {
-            if (BagViewType.goods == type || BagViewType.mount == type)
+            if (BagViewType.goods == type)
             {
                 return GetItemDataList(type);
             }
         }
 
-        if (BagViewType.goods == type || BagViewType.mount == type)
+        if (BagViewType.goods == type)
         {
             screenIndex--;
         }
