@@ -646,7 +646,7 @@ public class ItemData : ICloneable
     public List<NeedItem> UseItems()
     {
         var _items = new List<NeedItem>();
-        if (baseData.useResult != null && baseData.useResult.Length > 1)
+        if (baseData.useResult != null && baseData.useResult.Length > 0)
         {
             for (int i = 0; i < baseData.useResult.Length; i++)
             {
