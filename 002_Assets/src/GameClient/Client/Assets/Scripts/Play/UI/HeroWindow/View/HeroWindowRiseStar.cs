@@ -343,7 +343,7 @@ public class HeroWindowRiseStar : HeroChildPanel
     {
         int star = m_RoleData.Star;
         star = Mathf.Clamp(star, 1, m_RoleData.MaxStar);
-        RiseStarConfig _RiseStarConfig = RoleData.GetRiseStarConfig(star, m_RoleData.baseConfig.quality);
+        RiseStarConfig _RiseStarConfig = m_RiseStarConfig;
         int gold = 0;
         //如果有消耗卡片。
         if (_RiseStarConfig.NeedCard > 0)
