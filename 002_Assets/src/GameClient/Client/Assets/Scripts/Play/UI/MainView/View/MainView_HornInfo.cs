@@ -77,6 +77,10 @@ public class MainView_HornInfo : MonoSwitch
 
     void ParseNextMsg()
     {
+        if (m_bIsPlaying)
+        {
+            return;
+        }
         m_HornInfo = HornModel.Instance.GetNextHorn();
         if (m_HornInfo == null)
         {
