@@ -120,7 +120,8 @@ public class ItemInfoPanel : MonoSwitch
             int now = TimeKit.GetSecondTime();
             limitTime = _data.limitTime - now;
             LimitTimeCountDown();
-            TimerManager.AddTimer(1, LimitTimeCountDown);
+            if (limitTime >= 0)
+                TimerManager.AddTimer(1, LimitTimeCountDown);
         }
     }
 
