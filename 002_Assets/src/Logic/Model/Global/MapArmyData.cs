@@ -271,7 +271,7 @@ public class MapArmyData
 
     public override int GetHashCode()
     {
-        return startPos.GetHashCode() + endPos.GetHashCode();
+        return (userUid == null ? 0 : userUid.GetHashCode()) ^ armySid.GetHashCode();
     }
 
     public  int startPosInt
@@ -852,7 +852,7 @@ public class MapArmyData
                     {
                         ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapArmyFuncWindow, MapArmyFuncWindow.State.SpeedUp, this, _btnName, new CallBack<ItemData>((ItemData costData) =>
                         {
-                            if (UseSpeedItemCount >= vipcfg.ArmySpeedTime)
+                            if (vipcfg.ArmySpeedTime > 0 && UseSpeedItemCount >= vipcfg.ArmySpeedTime)
                             {
                                 PopViewManager.Instance.ShowFloatView(Lang.get("Vip_Speed_Item_Limit", vipcfg.ArmySpeedTime), 0.5f, 0, false);
                                 return;
