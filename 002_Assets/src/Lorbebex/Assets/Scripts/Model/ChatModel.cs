@@ -1406,7 +1406,7 @@ public class ChatModel : ModelBase
     
     string DecodeFaceText(string text)
     {
-        System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("{face:[0-9]+?}$");
+        System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("{face:[0-9]+?}");
         if (reg.IsMatch(text))
         {
             List<string> contents = GameUtils.ReplaceRegax(text, "{face:", "}");
