@@ -91,6 +91,11 @@ public class FormationQuickQueueItem : MonoSwitch
                 break;
             case FormationState.Collect_Def:
                 {
+                    if(mMapArmyData == null)
+                    {
+                        SetIdleState();
+                        break;
+                    }
                     mFormationStateIcon.LoadImage("Ui/FormationAtlas/FormationAtlas_RGB", GameUtils.GetFormationStateIcon(FormationState.Garrison, null));
                     MapResourseConfig vFormationConfig =TileMapData.GetResConfig((int)mMapArmyData.endPosInfo);
                     mInfoTitle.text = Lang.get("CityEarlyWarning_Title1",vFormationConfig.Lv,vFormationConfig.name);
