@@ -947,10 +947,10 @@ public class AddAttrModel : ModelBase
             AttackDistance dist = GameUtils.GetAttackDistance(config);
             if(dist == AttackDistance.Near)
             {
-                num = GetSumAttrByType_Constant(AddAttrType.HeroAttr_Attack_FrontRow);
+                num += GetSumAttrByType_Constant(AddAttrType.HeroAttr_Attack_FrontRow);
             }
             else if(dist == AttackDistance.Far){
-                num = GetSumAttrByType_Constant(AddAttrType.HeroAttr_Attack_BackRow);
+                num += GetSumAttrByType_Constant(AddAttrType.HeroAttr_Attack_BackRow);
             }
         }
         else if (type == PropType.RoleDefence)
@@ -959,12 +959,12 @@ public class AddAttrModel : ModelBase
             AttackDistance dist = GameUtils.GetAttackDistance(config);
             if (dist == AttackDistance.Near)
             {
-                num = GetSumAttrByType_Constant(AddAttrType.HeroAttr_Defence_FrontRow);
+                num += GetSumAttrByType_Constant(AddAttrType.HeroAttr_Defence_FrontRow);
             }
             else if (dist == AttackDistance.Far)
             {
 
-                num = GetSumAttrByType_Constant(AddAttrType.HeroAttr_Defence_BackRow);
+                num += GetSumAttrByType_Constant(AddAttrType.HeroAttr_Defence_BackRow);
             }
         }
         else if (type == PropType.Crit)
@@ -1933,6 +1933,13 @@ public class AddAttrModel : ModelBase
                 double newValue = 0;
                 double oldValue = 0;
                 AttrData data = oldAttr.Find((AttrData old) => { return old.m_nType == newAttrList[i].m_nType; });
+                if (data == null)
+                {
+                    data = new AttrData(newAttrList[i].m_nType);
+                    data.m_bShowPercent_Constant = newAttrList[i].m_bShowPercent_Constant;
+                    data.m_bShowPercent_Percent = newAttrList[i].m_bShowPercent_Percent;
+                    data.m_bShowPercent_FinalConstant = newAttrList[i].m_bShowPercent_FinalConstant;
+                }
                 newValue = newAttrList[i].m_nConstant;
                 oldValue = data.m_nConstant;
                 if (newValue != oldValue)
