@@ -205,6 +205,7 @@ public class ExchangeActivityWindow : GuiTreeController
                PlayerPrefsManager.Instance.SetNotPopState(POP_TYPE.ExchangeActivity);
            }
            m_BuyWindowObj.SetActive(false);
+           ActivityEndBuy();
        });
         GameUtils.JustAddOneButtonEvent(m_CloseBtn, () =>
        {
