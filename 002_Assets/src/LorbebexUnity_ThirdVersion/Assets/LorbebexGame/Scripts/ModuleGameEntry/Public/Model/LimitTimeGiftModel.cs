@@ -315,8 +315,12 @@ public class LimitTimeGiftModelBase : ModelBase
             int curTime = GameUtils.Str2Int(kValue.Value[index++].getValueString());
 
             LimitTimeGiftDataBase data = GetData(activeId);
+            if (data == null)
+                continue;
 
             Json_Goods good = GetData(data.GoodId);
+            if (good == null)
+                continue;
             LimitTimeGiftDataBase dataGift = GetGiftData(good.ID);
 
             if (dataGift != null)
