@@ -48,7 +48,7 @@ public class UISortModel:ModelBase
 
             if (i == 0 || i == 1)//靠近部分是缓存在本地，读取本地存储
             {
-                data = PlayerPrefsManager.Instance.GetThingsAround(UISortType.NearMapArmy);
+                data = PlayerPrefsManager.Instance.GetThingsAround((UISortType)i);
             }
 
             if (data == null)
