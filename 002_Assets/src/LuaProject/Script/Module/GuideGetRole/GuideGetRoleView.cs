@@ -48,6 +48,10 @@ public class GuideGetRoleView : MonoSwitch
         {
             if (ma == null)
             {
+                if (OnCallBackFailed != null)
+                {
+                    OnCallBackFailed();
+                }
                 return;
             }
             // 如果角色选定以后，退出引导（很可能是网络断线），这个模型加载完成以后再添加，
@@ -140,7 +144,6 @@ public class GuideGetRoleView : MonoSwitch
 
             m_kNewAnimator = (ani as FResourceRef).Asset as RuntimeAnimatorController;
             m_kAnimator_LookAt = lookat.GetComponent<Animator>();
-            m_kOriginAnimator = lookatAnimatorck.runtimeAnimatorController;
             m_kAnimator_LookAt.runtimeAnimatorController = m_kNewAnimator;
             m_kAnimator_LookAt.enabled = true;
             m_kAnimator_LookAt.applyRootMotion = false;
