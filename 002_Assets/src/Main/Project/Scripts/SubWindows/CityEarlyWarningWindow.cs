@@ -314,11 +314,14 @@ public class CityEarlyWarningWindow : GuiTreeController
         });
         countryImg.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName(otherData.Country));
 
-        ProgressBarHandler pbh = trans.Find("ProgressBar").GetComponent<ProgressBarHandler>();
-        pbh.TotalBytes = dUnit.NeedTime;
-        pbh.LoadedBytes = dUnit.SpendTime;
-        Text time = trans.Find("root/Txt_5/Text").GetComponent<Text>();
-        time.text = GameUtils.GetTimeDesc(dUnit.LeftTime, 3);
+        if (dUnit != null)
+        {
+            ProgressBarHandler pbh = trans.Find("ProgressBar").GetComponent<ProgressBarHandler>();
+            pbh.TotalBytes = dUnit.NeedTime;
+            pbh.LoadedBytes = dUnit.SpendTime;
+            Text time = trans.Find("root/Txt_5/Text").GetComponent<Text>();
+            time.text = GameUtils.GetTimeDesc(dUnit.LeftTime, 3);
+        }
         if (effectDic.ContainsKey(trans)) return;
         effectDic.Add(trans, null);
         AorUIAssetLoader.LoadPrefabFromPool("Effect/Ui_effect/chengchixinxitiao_effect/chengchixinxitiao_effect", (GameObject go) =>
