@@ -57,8 +57,8 @@ public class SociatyRankItem : YoukiaUnity.App.MonoSwitch
 
         var maxMemberCount = SociatySystemModel.GetMaxMemberCount(CurrentData.Level);
         m_memberCount.text = CurrentData.MemberCount + "/" + maxMemberCount;
-        m_cityCount.text = CurrentData.Power.ToString();
-        m_Power.text = CurrentData.CityCount.ToString();
+        m_cityCount.text = CurrentData.CityCount.ToString();
+        m_Power.text = CurrentData.Power.ToString();
     }
 
     private void Handle123Hint()
