@@ -56,6 +56,7 @@ public class WeaponFactoryWindow : GuiTreeController
     private RawImage mInnerIcon;
     private GameObject mModelLockHint;
     private bool InLoadModel = false;
+    private RenderTexture mRenderTexture;
     /// <summary>
     /// 每个类型分类好之后的数据存放地
     /// </summary>
@@ -178,6 +179,7 @@ public class WeaponFactoryWindow : GuiTreeController
         Camera pCamera = UpLeftPanel.Find("Show/Model/LookAt/Camera").GetComponent<Camera>();
         pCamera.targetTexture = pRenderTexture;
         mInnerIcon.texture = pRenderTexture;
+        mRenderTexture = pRenderTexture;
     }
     private void OnCloseBtn()
     {
@@ -374,8 +376,8 @@ public class WeaponFactoryWindow : GuiTreeController
             }
             if (this == null)
             {
-                if (callBack != null) { callBack(); }
                 UnityEngine.Object.Destroy((obj as FResourceRefKeeper).gameObject);
+                if (callBack != null) { callBack(); }
                 return;
             }
             FResourceRefKeeper _fObj = (obj as FResourceRefKeeper);
@@ -493,8 +495,8 @@ public class WeaponFactoryWindow : GuiTreeController
     //立即完成
     private void OnInQueueRmbSpeedBtn()
     {
-        int pKey = WeaponModel.Inst.ConvertToKey(mCurSelectedType, mCurSelectLV);
         MSGQueueItemData pItemData = WeaponModel.Inst.CurQueueData;
+        int pKey = (int)pItemData.SID;
         object[] pObjs = (object[])pItemData.Arg;
         int pNum = (int)pObjs[0];
         int pState = (int)pObjs[1];
@@ -600,6 +602,12 @@ public class WeaponFactoryWindow : GuiTreeController
         Main.Inst.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, RefreshView);//队列状态改变
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.WeaponQueueFinish, RefreshView);//任务完成
         Main.Inst.GlobalEvent.RemoveEvent(eName.OnResUpdate, RefreshView);
+        if (mRenderTexture != null)
+        {
+            mRenderTexture.Release();
+            UnityEngine.Object.Destroy(mRenderTexture);
+            mRenderTexture = null;
+        }
     }
     #endregion
 }
