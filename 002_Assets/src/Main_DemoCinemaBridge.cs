@@ -402,7 +402,10 @@ public class DemoCinemaBridge : BaseCineamBridge {
                     Log.Error("未能获取对阵双方信息，对阵失败！");
                     return;
                 }
-                _bm.Battle.Scene.AddEvent(EBattleEvent.DuelPass, _onPass);
+                if (!_isDuel)
+                {
+                    _bm.Battle.Scene.AddEvent(EBattleEvent.DuelPass, _onPass);
+                }
                 _isDuel = true;
                 if (actor.gameObject.name == "Actor_dantiao_b")
                 {
@@ -422,6 +425,11 @@ public class DemoCinemaBridge : BaseCineamBridge {
     protected override void OnDestroy()
     {
         base.OnDestroy();
+
+        if (_isDuel && _bm != null && _bm.Battle != null && _bm.Battle.Scene != null)
+        {
+            _bm.Battle.Scene.RemoveEvent(EBattleEvent.DuelPass, _onPass);
+        }
 
         _audioRefs.Clear();
     }
