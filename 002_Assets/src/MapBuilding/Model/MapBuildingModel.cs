@@ -90,7 +90,7 @@ public class MapBuildingModel
             //建筑处理时间
             tileData.buildingServceStateTime = GameUtils.Str2Int(sArr2.Value[1].getValueString());
 
-            if (CrossBattleModel.Inst.IsInServer && sArr2.Value.Length > 2)
+            if (CrossBattleModel.Inst.IsInServer && sArr2.Value.Length > 3)
             {
                 //总共所需修复次数
                 tileData.RepairNeedTimes = GameUtils.Str2Int(sArr2.Value[2].getValueString());
@@ -157,7 +157,10 @@ public class MapBuildingModel
 
             data.mapBuildList.Add(tileData);
         }
-        MyTownBuildDic[tsid] = new Dictionary<long, MapBuildingData>();
+        if (!MyTownBuildDic.ContainsKey(tsid))
+        {
+            MyTownBuildDic[tsid] = new Dictionary<long, MapBuildingData>();
+        }
         MyTownBuildDic[tsid][data.sid] = data;
     }
 
@@ -394,11 +397,11 @@ public class MapBuildingModel
         for (int i = 0; i < config.ContainTown.Length; i++)
         {
             MiniMapTownData data = MapTownModel.Inst.TownDataS[config.ContainTown[i]];
-            if (data.SociatyUid == SociatySystemModel.Inst.GetMySociatyUid())
+            if (data.SociatyUid != SociatySystemModel.Inst.GetMySociatyUid())
             {
                 continue;
             }
-            if (CanBuildMapBuilding(mapView, data, u, v, false))
+            if (CanBuildMapBuilding(mapView, data, u, v, true))
             {
                 return true;
             }
