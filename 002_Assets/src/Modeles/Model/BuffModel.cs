@@ -215,6 +215,11 @@ public class BuffModel : ModelBase
     public void AddAcitivityBuff(long activitySid, string type, double value, long startTime, long duration)
     {
         var attrdata = AddAttrModel.Instance.GetAttrDataByActivityBuff(type, value);
+        if (attrdata == null)
+        {
+            Log.Error("未配置的后台属性翻译类型！ type:" + type);
+            return;
+        }
 
         MSGQueueItemData itemData = new MSGQueueItemData(MSGQueueType.Buff, activitySid, (int)startTime, (int)duration);
         if (!MSGQuequeManager.Inst.IsInMSGQueue(activitySid, MSGQueueType.Buff))
