@@ -79,7 +79,7 @@ internal class HeroWindowMount : HeroChildPanel
 
     public void UpdateView(params object[] args)
     {
-        if (args != null && args.Length > 1 && (args[1] as string).Equals(this.m_MountData.uid))
+        if (args != null && args.Length > 1 && this.m_MountData != null && (args[1] as string).Equals(this.m_MountData.uid))
         {
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.FightingTipWindow, new object[]
             {
@@ -401,6 +401,15 @@ internal class HeroWindowMount : HeroChildPanel
         if (this.m_MountData == null)
         {
             GameUtils.JustAddOneButtonEvent(this._btnAdd, new UnityAction(this.btnAdd));
+            for (int i = 0; i < this.m_ItemPrefList.Count; i++)
+            {
+                MountEquipData data = null;
+                this.m_ItemPrefList[i].SetData(data, false, false);
+                this.m_ItemPrefList[i].transform.Find("TypeBack").gameObject.SetActive(true);
+                this.m_ItemPrefList[i].SetClick(delegate(GameObject go)
+                {
+                }, true);
+            }
             if (null != this.m_ObjectModelView)
             {
                 UnityEngine.Object.DestroyImmediate(this.m_ObjectModelView.gameObject);
