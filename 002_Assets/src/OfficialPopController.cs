@@ -156,6 +156,25 @@ class OfficialPopController: GuiTreeController
                         UpdateItem(go);
 					});
 				}
+				else
+				{
+					ItemPref pref = m_kItemList[i];
+					if (data.award[i].Length >= 2)
+					{
+						pref.gameObject.SetActive(true);
+						pref.SetData(ItemData.GetNewItemData(data.award[i][0], null, (int)(data.award[i][1])));
+						pref.SetCount(data.award[i][1].ToString());
+						pref.ShowCount(true);
+					}
+					else
+					{
+						pref.gameObject.SetActive(false);
+					}
+				}
+			}
+			for (int i = count; i < m_kItemList.Count; i ++)
+			{
+				m_kItemList[i].gameObject.SetActive(false);
 			}
 			m_objGetSalary.SetActive(false);
 			m_txtAttr.text = AddAttrModel.Instance.GetAllAttrDesc(data.attr);
