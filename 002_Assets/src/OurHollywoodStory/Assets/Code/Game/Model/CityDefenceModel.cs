@@ -107,14 +107,7 @@ public class CityDefenceModel: ModelBase
             m_BaseDataDic[mConfigs[i].id] = mConfigs[i];
         }
 
-        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (args) =>
-        {
-            MSGQueueType QueueType = (MSGQueueType)args[0];
-            if (QueueType == MSGQueueType.DefensiveWall)
-            {
-                SendNormalUpgradeFinish();                // 城墙升级结束
-            }
-        });
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
     }
 
     /// <summary>
@@ -177,6 +170,7 @@ public class CityDefenceModel: ModelBase
     public override void Dispose()
     {
         base.Dispose();
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
         m_CityDefenceList.Clear();
         m_instance = null;
     }
@@ -1028,7 +1022,7 @@ public class CityDefenceModel: ModelBase
 
     public List<CityDefenceConfig> GetUnlockDatByNextBuildingLv()
     {
-        int mNextBuildingLv = BuildingManager.Inst.GetBuildingLv(BuildingSID.Armoury) + 1;
+        int mNextBuildingLv = BuildingManager.Inst.GetBuildingLv(BuildingSID.DefensiveWall) + 1;
         List<CityDefenceConfig> mReturnList = new List<CityDefenceConfig>();
         List<CityDefenceConfig> mCityDefenceConfigs = new List<CityDefenceConfig>(m_BaseDataDic.Values);
         for (int i = 0; i < mCityDefenceConfigs.Count; i++)
