@@ -452,7 +452,7 @@ public class HeroWindowController : GuiTreeController
             tagIndex = 3;
         }
 
-        if (!useFetter && m_currentBtnIndex.Equals(tagIndex))
+        if (!useFetter && m_currentBtnIndex.Equals(m_TagList.IndexOf(TagIconType.Fetter)))
         {
             m_currentBtnIndex = 0;
         }
