@@ -72,7 +72,7 @@ public class SelectRedIfItem
             {
                 _slider.maxValue = maxCount;
                 _slider.value = _data.CurrentEquipInfo.equip_count;
-                _count.text = _data.CurrentEquipInfo.equip_count.ToString();
+                _count.text = ((int)_slider.value).ToString();
             }
 
             _slider.onValueChanged.AddListener((float value) =>
@@ -141,7 +141,7 @@ public class SelectRedIfCountWindow : GuiTreeController
         {
             _troopSlider.maxValue = maxCount;
             _troopSlider.value = _data.GetMaxSoilderCount();
-            _troopCount.text = _data.GetMaxSoilderCount().ToString();
+            _troopCount.text = ((int)_troopSlider.value).ToString();
         }
 
         _troopSlider.onValueChanged.AddListener((float value) =>
