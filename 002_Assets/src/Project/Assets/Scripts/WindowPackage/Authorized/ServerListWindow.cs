@@ -126,6 +126,11 @@ public class ServerListWindow : MonoSwitch
             current_SelectedIndex = _Index;
         });
 
+        if (_Index == current_SelectedIndex)
+        {
+            mSelectEffect.SetParent(_Transform);
+            mSelectEffect.localPosition = Vector3.zero;
+        }
         mSelectEffect.gameObject.SetActive((_Index == current_SelectedIndex) || ((mSelectEffect.parent != _Transform) && mSelectEffect.gameObject.activeSelf));
 
         if (mDefaultChoose == null)
