@@ -401,7 +401,7 @@ public class WineShopController : GuiTreeController
 
     public void OnRecieveRaffleFail()
     {
-        this.m_rectTop.DOLocalMoveY(this.m_nTop_y_1, this.m_nDuration).OnComplete(() =>
+        this.m_rectTop.DOAnchorPosY(this.m_nTop_y_1, this.m_nDuration).OnComplete(() =>
         {
             this.m_bIsShowAnimation = false;
             m_objMask.SetActive(false);
