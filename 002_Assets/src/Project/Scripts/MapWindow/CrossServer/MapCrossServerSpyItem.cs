@@ -64,6 +64,7 @@ public class MapCrossServerSpyItem : MonoSwitch
             });
 
             gotoBtn.onClick = new Button.ButtonClickedEvent();
+            gotoBtn.gameObject.SetActive(true);
             gotoBtn.onClick.AddListener(() =>
             {
                 _armydata.UseArmyFunction(PlayerMapFunc.DingWeiQianWang);
@@ -103,6 +104,7 @@ public class MapCrossServerSpyItem : MonoSwitch
             });
 
             gotoBtn.onClick = new Button.ButtonClickedEvent();
+            gotoBtn.gameObject.SetActive(true);
             gotoBtn.onClick.AddListener(() =>
             {
                 MapViewController.JumpMapPoint((int)pos.x, (int)pos.y, MapJumpType.OpenMenu);
