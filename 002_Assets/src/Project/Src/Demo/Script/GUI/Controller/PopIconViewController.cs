@@ -61,6 +61,7 @@ public class PopIconViewController : GuiTreeController
     private int m_nCurCostNum;         //当前需要消耗的花费
     private bool m_bNumNoLimit;     //次数没有限制
     private float m_nPressTime;     //计时器
+    private bool m_bSureEnable = true;  //确定按钮原本是否可用
 
     private CallBack m_nCloseDoFunc;
 
@@ -236,6 +237,7 @@ public class PopIconViewController : GuiTreeController
 
         UpdateItem();
 
+        m_bSureEnable = m_btnSure.interactable;
         UpdateNumSlider();
 
         UpdateWidgetSize();
@@ -679,8 +681,8 @@ public class PopIconViewController : GuiTreeController
 		}
 		else
 		{
-			m_btnSure.SetGray(false);
-			m_btnSure.interactable = true;
+			m_btnSure.SetGray(!m_bSureEnable);
+			m_btnSure.interactable = m_bSureEnable;
 		}
 	}
 
