@@ -314,6 +314,7 @@ public class GameStoryPrefaceWindow : MonoSwitch
         }
 
         m_currentIndex = 0;
+        index = 0;
 
         int line = _array.Length;
         Vector3 gridPosition = m_GridLayoutGroup.transform.localPosition;
