@@ -222,7 +222,7 @@ public class MapRoleBuildingInfoPanel : MonoSwitch {
 
 		// 建造所需
 		long[] costResIds = CurrSelectConfig.repairOrUpLvUseId;
-		bool checkNoNeed = CurrSelectConfig.upLvCost[0] > PlayerModel.Inst.GetCoinCount((ResType)CurrSelectConfig.repairOrUpLvUseId[0]);
+		bool checkNoNeed = costResIds.Length > 0 && CurrSelectConfig.upLvCost[0] > PlayerModel.Inst.GetCoinCount((ResType)costResIds[0]);
 		if (costResIds.Length > 0) {
 			var _type = (ResType)costResIds[0];
 			var _color = checkNoNeed ? ColorTools.Qulity_red : ColorTools.GemColor_Green;
