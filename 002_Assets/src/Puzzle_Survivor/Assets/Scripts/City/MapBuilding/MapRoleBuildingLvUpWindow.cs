@@ -83,7 +83,7 @@ public class MapRoleBuildingLvUpWindow : YoukiaUnity.GUI.GuiTreeController
 				_preOutputText.text = _preOutput + Lang.get("RoleBuildingLvUp4");
 				_outputText.text = _output + Lang.get("RoleBuildingLvUp4");
 				_useTimeText.text = Lang.get("RoleBuildingLvUp5", GameUtils.ConvertSecondSTo_h_m_s(_useTime));
-				bool checkNoNeed = _costCount > PlayerModel.Inst.GetCoinCount((ResType)roleData.Config.repairOrUpLvUseId[0]);
+				bool checkNoNeed = roleData.Config.repairOrUpLvUseId.Length > 0 && _costCount > PlayerModel.Inst.GetCoinCount((ResType)roleData.Config.repairOrUpLvUseId[0]);
 				var _cc = checkNoNeed ? ColorTools.Qulity_red : ColorTools.GemColor_Green;
 				_costCounText.text = ColorTools.HandlerTextAddColor(_cc, _costCount.ToString());
 				_preResIcon.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetResSpriteNameByType_2((ResType)roleData.Config.effect));
