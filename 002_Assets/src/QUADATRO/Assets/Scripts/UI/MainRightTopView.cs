@@ -476,7 +476,7 @@ public class MainRightTopView : MonoSwitch
             {
                 _image.SetNativeSize();
             });
-            _Button2.onClick.AddListener(() =>
+            _Button2.JustAddOneButtonEvent(() =>
             {
                 MSGQueueItemData nowMsgData = MSGQuequeManager.Inst.GetMSGQueue(OnlineGiftModel.Inst.NowGiftInfo.id, MSGQueueType.OnlineGift);
                 if (null == nowMsgData)
