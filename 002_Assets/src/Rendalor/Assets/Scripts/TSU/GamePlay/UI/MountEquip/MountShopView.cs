@@ -212,6 +212,10 @@ public class MountShopView : GuiTreeController{
 					MountShopModel.Instance.SendLottery(type, awardList.Count, (bool bSucceed)=>{
 						if (!bSucceed)
 						{
+							m_rectTop.DOAnchorPosY(m_nTop_y_1, m_nDuration).OnComplete(delegate() {
+								m_bIsShowAnimation = false;
+								m_objMask.SetActive(false);
+							});
 							m_rectLeft.DOLocalMoveX(m_nLeft_x_1,m_nDuration).OnComplete(delegate() {
 							});
 							m_rectRight.DOLocalMoveX(m_nRight_x_1,m_nDuration);
