@@ -174,7 +174,7 @@ public class MountWindow : GuiTreeController
 		m_oldFighting = m_roleData.Fighting;
 		BagManager.Inst.PutMountOff (m_roleData.uid, m_wearMountData.uid, delegate() {
 
-			m_roleData.OnUpdateProp( RoleData.PropModelType.Equipment );
+			m_roleData.OnUpdateProp( RoleData.PropModelType.Mount );
 
 			GameAudioManager.Inst.PlaySoundWithConfigID(22);
 			
