@@ -126,7 +126,7 @@ public class TechnologyModel: ModelBase
         YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, args =>
         {
             MSGQueueType type = (MSGQueueType)args[0];
-            if (type == MSGQueueType.Technology)
+            if (type == MSGQueueType.Technology && m_instance == this)
             {
                 this.SendNormalUpgradeFinish();
             }
