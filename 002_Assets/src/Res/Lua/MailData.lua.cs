@@ -98,7 +98,7 @@ public class MailData : System.ICloneable
         ErlType contentArray = erlArray.Value[index++];
         if (contentArray is ErlString)
         {
-            Content = themeArray.getValueString();
+            Content = contentArray.getValueString();
         }
         else if (contentArray is ErlArray)
         {
@@ -734,7 +734,7 @@ public class MailData : System.ICloneable
         }
         else
         {
-            themeFormat = Content.ToString();
+            themeFormat = Theme.ToString();
         }
         return themeFormat;
     }
