@@ -176,7 +176,11 @@ public class SociatyDonateWindow : GuiTreeController {
             InitRightInfoView(this.m_RightInfo);
 
             PopViewManager.Instance.ShowFloatView(Lang.get("SociatyDonateWindow_4"));
-        }, init);
+        }, () =>
+        {
+            m_isDonating = false;
+            init();
+        });
     }
 
     void RefreshLeftItem(Transform t, int index)
