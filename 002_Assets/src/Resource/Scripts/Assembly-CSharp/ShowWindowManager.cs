@@ -756,6 +756,7 @@ public class ShowWindowManager
                         HideWindowList.Remove(window);
                         YKApplication.Instance.GlobalEvent.DispatchEvent(GameEvent.UIOpened, window.GetHashCode(), window.name, window);
                     }
+                    m_openningList.Remove(config.ParentComponent);
                     IsInOpenWindow = false;
                     return;
                 }
