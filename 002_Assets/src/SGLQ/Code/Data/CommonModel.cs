@@ -212,7 +212,7 @@ public class CommonModel
         int openServerTimeInt = Inst.ServerStartTime;
         DateTime openServerTime = TimeKit.GetDateTime(openServerTimeInt);
         DateTime nowTime = TimeKit.GetNowDateTime();
-        TimeSpan twoTimeSpan = openServerTime.Subtract(nowTime).Duration();
+        TimeSpan twoTimeSpan = openServerTime.Date.Subtract(nowTime.Date).Duration();
         int nPassDay = twoTimeSpan.Days;
         nPassDay++;
         return nPassDay;
