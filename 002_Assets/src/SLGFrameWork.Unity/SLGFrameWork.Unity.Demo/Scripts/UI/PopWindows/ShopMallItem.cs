@@ -125,7 +125,7 @@ public class ShopMallItem : MonoSwitch
         if (levelLimit != null)
             levelLimit.gameObject.SetActive(false);
         //МЖБ№ЯожЦ
-        if (goodData.VipLevelLimitBuy > 0)
+        if (levelLimit != null && goodData.VipLevelLimitBuy > 0)
         {
             if (PlayerModel.Inst.VipLv < goodData.VipLevelLimitBuy)
             {
