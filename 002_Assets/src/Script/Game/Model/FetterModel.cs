@@ -182,6 +182,10 @@ public class FetterModel : ModelBase
 
         //获取羁绊配置
         FetterConfig fetterConfig = ConfigManager.Instance.GetConfigFromDic<FetterConfig>(role.baseConfig.id);
+        if (fetterConfig == null)
+        {
+            return false;
+        }
        
         for (int i = 0; i < fetterConfig.fetterItemArray.Length; i++)
         {
@@ -212,6 +216,10 @@ public class FetterModel : ModelBase
 
         //获取羁绊配置
         FetterConfig fetterConfig = ConfigManager.Instance.GetConfigFromDic<FetterConfig>(role.baseConfig.id);
+        if (fetterConfig == null)
+        {
+            return list;
+        }
 
         for (int i = 0; i < fetterConfig.fetterItemArray.Length; i++)
         {
