@@ -242,6 +242,7 @@ public class MapCityFightFloatPanel : MonoSwitch
             Vector3 pos = Vector3.zero;
             pos.x = space * -1f * i * spacef + 5f;
             refreshFlags[i - 1].transform.localPosition = pos;
+            refreshFlags[i - 1].gameObject.SetActive(true);
             refreshFlags[i - 1].LoadImage("Ui/MapView/MapView_RGB", "CityFight_Flag_Red");
             refreshFlags[i - 1].SetGray(i <= flagNum - shownum);
         }
