@@ -96,6 +96,7 @@ public class ServerNoticeWindow : MonoSwitch
         }
             
         //图片
+        m_currentUrl = string.Empty;
         if (!string.IsNullOrEmpty(notice.url_Texture))
         {
             m_currentUrl = notice.url_Texture;
