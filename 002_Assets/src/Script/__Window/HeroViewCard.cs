@@ -72,7 +72,7 @@ class HeroViewCard
 
     public void UpdateFighting(params object[] args)
     {
-        if (null == m_objWgt)
+        if (null == m_objWgt || m_RoleData == null)
         {
             return;
         }
@@ -158,7 +158,7 @@ class HeroViewCard
                     return;
                 }
 
-                if (this == null)
+                if (null == m_objWgt)
                 {
                     GameObject.Destroy((obj as FResourceRefKeeper).gameObject);
                     return;
@@ -184,7 +184,7 @@ class HeroViewCard
         }
         YKApplication.Instance.GlobalEvent.DispatchEvent(eName.RoleUpdateStageOrStar, 0);
         YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.LoadPrefabFromPool("Effect/Ui_effect/wujiang_effect/wujiangxing_effect",(effect)=>{
-            if (this == null)
+            if (null == m_objWgt)
             {
                 if (null != effect)
                 {
