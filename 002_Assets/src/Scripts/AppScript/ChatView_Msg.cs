@@ -223,13 +223,18 @@ public class ChatView_Msg : MonoSwitch
         m_nUseItemNum = 0;
         for (int i = 0; i < m_nChatMsgList.Count; i++)
         {
+            ChatView_SpecMsgItem item;
             if (m_kMsgList.Count <= i)
             {
-                ChatView_SpecMsgItem item = CreateNewMsg();
+                item = CreateNewMsg();
                 item.Id_Item = m_kMsgList.Count;
                 m_kMsgList.Add(item);
             }
-            GenerateMsgItem(m_kMsgList[i], m_nChatMsgList[i], false);
+            else
+            {
+                item = m_kMsgList[i];
+            }
+            GenerateMsgItem(item, m_nChatMsgList[i], false);
             m_nUseItemNum++;
         }
         for (int i = m_nChatMsgList.Count; i < m_kMsgList.Count; i++)
