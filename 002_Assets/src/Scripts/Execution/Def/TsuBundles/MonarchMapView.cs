@@ -149,7 +149,7 @@ public class MonarchMapView : MonoSwitch
         {
             timer1Tip.text = "";
         }
-        else if (endTime <= 0)
+        else if (endTime - TimeKit.GetSecondTime() <= 0)
         {
             timer1Tip.text = Lang.get("Monarch_Time_LordEnd");
         }
