@@ -66,22 +66,22 @@ public class TreasureBluePrintSelectView : WindowBase
     {
         base.init(_params);
 
-        if (!_params[0].Equals(null))
+        if (_params[0] != null)
         {
             m_callBack_screen = _params[0] as YoukiaCore.CallBack<List<ItemQuality>>;
         }
 
-        if (!_params[1].Equals(null))
+        if (_params[1] != null)
         {
             m_nNowList = _params[1] as List<KeyValuePair<int, ItemData>>;
         }
 
-        if (!_params[2].Equals(null))
+        if (_params[2] != null)
         {
             m_allItem = _params[2] as List<ItemData>;
         }
 
-        if (!_params[3].Equals(null))
+        if (_params[3] != null)
         {
             m_nNowIndex = (int)_params[3];
 
@@ -95,7 +95,7 @@ public class TreasureBluePrintSelectView : WindowBase
             }
         }
 
-        if (!_params[4].Equals(null))
+        if (_params[4] != null)
         {
             List<ItemQuality> qualityList = _params[4] as List<ItemQuality>;
             for (int i = 0; i < qualityList.Count; i++)
@@ -104,20 +104,21 @@ public class TreasureBluePrintSelectView : WindowBase
                 {
                     case ItemQuality.gray:
 
-                        m_toggleWhite.isOn = false;
+                        m_toggleWhite.isOn = true;
                         break;
                     case ItemQuality.green:
-                        m_toggleGreen.isOn = false;
+                        m_toggleGreen.isOn = true;
                         break;
                     case ItemQuality.blue:
-                        m_toggleBlue.isOn = false;
+                        m_toggleBlue.isOn = true;
                         break;
                     case ItemQuality.purple:
-                        m_togglePurple.isOn = false;
+                        m_togglePurple.isOn = true;
                         break;
                 }
 
-                m_nQualities.Add(qualityList[i]);
+                if (!m_nQualities.Contains(qualityList[i]))
+                    m_nQualities.Add(qualityList[i]);
             }
         }
 
@@ -270,6 +271,10 @@ public class TreasureBluePrintSelectView : WindowBase
                 if (refreshRow % columnCount > 0)
                 {
                     refreshRow = refreshRow / columnCount + 1;
+                }
+                else
+                {
+                    refreshRow = refreshRow / columnCount;
                 }
 
                 moveValue -= Mathf.FloorToInt(refreshRow) * (rowHeight + subHeight);
