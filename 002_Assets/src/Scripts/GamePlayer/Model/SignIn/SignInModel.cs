@@ -92,6 +92,7 @@ public class SignInModel : ModelBase
 
         var index = m_firstLoop ? 1 : LoopCount + 1;
         var scope = m_firstLoop ? LoopCount : LoopCount * 2;
+        SignInDataList.Clear();
         for (int i = index; i <= scope; ++i)
         {
             SignInData temp = new SignInData();
