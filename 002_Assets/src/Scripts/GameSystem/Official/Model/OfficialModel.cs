@@ -73,7 +73,7 @@ public class OfficialModel : ModelBase
         DateTime time = TimeKit.GetNowDateTime();
         int day = (int)time.DayOfWeek;
 
-        int addtime = GameUtils.GetSecondsToSpecDay(0, 0, 7 + weekTime - day);
+        int addtime = GameUtils.GetSecondsToSpecDay(0, 0, (weekTime - day + 6) % 7 + 1);
         TimerManager.AddTimer(addtime, SetGetInfoMark, true);
     }
 
