@@ -113,6 +113,7 @@ using YoukiaUnity.App;
             m_nFightValue = GameUtils.Str2Int(data.Value[nIndex++].getValueString());
 
             ErlArray roles = (ErlArray)data.Value[nIndex++];
+            m_nRoleList.Clear();
             for (int roleIdx = 0; roleIdx < roles.Value.Length; roleIdx++)
             {
                 ErlArray hero = (ErlArray)roles.Value[roleIdx];
