@@ -285,7 +285,7 @@ internal class LevelDetailWindow : GuiTreeController
 
 			//重置次数
 			int _resetTimes = LevelModel.Instance.CurrentLevelItemData.resetTimes;
-			Mathf.Clamp(_resetTimes, 1, LevelModel.Instance.CurrentLevelItemData.config.cost.Length);
+			_resetTimes = Mathf.Clamp(_resetTimes, 0, LevelModel.Instance.CurrentLevelItemData.config.cost.Length - 1);
 
 			// 消耗图标
 			AorImage icon = transform.Find("Window#/DownNode/CostPve/Icon").GetComponent<AorImage>();
@@ -562,7 +562,7 @@ internal class LevelDetailWindow : GuiTreeController
 		int _resetTimes = LevelModel.Instance.CurrentLevelItemData.resetTimes;
 		int leftTimes = vipConfig.levelReset - _resetTimes;
 		//消耗的rmb
-		int cost = LevelModel.Instance.CurrentLevelItemData.config.cost[_resetTimes];
+		int cost = LevelModel.Instance.CurrentLevelItemData.config.cost[Mathf.Clamp(_resetTimes, 0, LevelModel.Instance.CurrentLevelItemData.config.cost.Length - 1)];
 		Mathf.Clamp(leftTimes, 0, vipConfig.levelReset);
 		if (leftTimes > 0)
 		{
