@@ -111,7 +111,7 @@ public class ResBuyUseView : GuiTreeController
         object[] args = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.ResBuyUseView);
         if (args != null)
         {
-            index = m_nShowType.IndexOf((ResType)args[0]);
+            index = m_nShowType.IndexOf((ResType)args[0]) + 1;
             m_bShowResTitle = (bool)args[1];
 
             if (args.Length > 2)
@@ -203,7 +203,7 @@ public class ResBuyUseView : GuiTreeController
         int index = 0;
         if (param != null && param.Length > 0)
         {
-            index = m_nShowType.IndexOf((ResType)param[0]);
+            index = m_nShowType.IndexOf((ResType)param[0]) + 1;
         }
 
         if (index < 0)
