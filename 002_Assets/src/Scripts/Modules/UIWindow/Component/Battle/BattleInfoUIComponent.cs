@@ -177,7 +177,7 @@ public class BattleInfoUIComponent : AorUIComponent
             {
                 var info = _bm.Battle.ThirtySixStratagems2.Infos[1];
                 StrategyTextConfig preEnemyStc = ConfigManager.Instance.GetConfigFromDic<StrategyTextConfig>((long)info.Id);
-                if (preEnemyStc.describe.Length != enemyStc.describe.Length)
+                if (enemyStc == null || preEnemyStc.describe.Length != enemyStc.describe.Length)
                 {
                     if (preEnemyStc.describe.Length == 3)
                     {
@@ -188,7 +188,7 @@ public class BattleInfoUIComponent : AorUIComponent
                         resourceManager.PoolMg.CacheObjToPool("Effect/Ui_effect/juanzhou_effect/xiaojuanzhou_effect");
                     }
                 }
-                if (!enemyStc.IsReleaseTroop && preEnemyStc.IsReleaseTroop)
+                if ((enemyStc == null || !enemyStc.IsReleaseTroop) && preEnemyStc.IsReleaseTroop)
                 {
                     resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Rider, 1));
                     resourceManager.PoolMg.CacheObjToPool(_GetTroopPath(EArmsType.Lancer, 1));
@@ -285,7 +285,7 @@ public class BattleInfoUIComponent : AorUIComponent
             var info = _bm.Battle.ThirtySixStratagems.Infos[1];
             var preStc = ConfigManager.Instance.GetConfigFromDic<StrategyTextConfig>((long)info.Id);
             _strategy2 = new FrameWork.FResourceRef[4];
-            if (preStc.describe.Length != stc.describe.Length)
+            if (stc == null || preStc.describe.Length != stc.describe.Length)
             {
                 if (preStc.describe.Length == 3)
                 {
@@ -296,11 +296,11 @@ public class BattleInfoUIComponent : AorUIComponent
                     resourceManager.PoolMg.CacheObjToPool("Effect/Ui_effect/juanzhou_effect/juanzhou_effect");
                 }
             }
-            if (preStc.CameraPath != stc.CameraPath && !string.IsNullOrEmpty(preStc.CameraPath))
+            if ((stc == null || preStc.CameraPath != stc.CameraPath) && !string.IsNullOrEmpty(preStc.CameraPath))
             {
                 resourceManager.PoolMg.CacheObjToPool(preStc.CameraPath);
             }
-            if (preStc.ShowMethodType != stc.ShowMethodType)
+            if (stc == null || preStc.ShowMethodType != stc.ShowMethodType)
             {
                 if (preStc.ShowMethodType == "LeaseArcher1Effect" || preStc.ShowMethodType == "LeaseArcher2Effect")
                 {
