@@ -62,7 +62,7 @@ public class SociatyTownInfoPanel : MonoSwitch
                     {
                         if (index1 == -1)
                         {
-                            return 1;
+                            return data1.id.CompareTo(data2.id);
                         }
                         if (index2 == -1)
                         {
