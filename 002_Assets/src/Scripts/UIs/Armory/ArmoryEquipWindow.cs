@@ -113,6 +113,7 @@ public class ArmoryEquipWindow : YoukiaUnity.GUI.GuiTreeController
         }
 
         int last_count = 0;
+        int last_sid = _roleSaveInfo[_index].equip_sid;
         if (sid <= 0)
         {
             _slider.interactable = false;
@@ -150,6 +151,11 @@ public class ArmoryEquipWindow : YoukiaUnity.GUI.GuiTreeController
         _slider.onValueChanged.AddListener(delegate (float value)
         {
             int cur_sid = _roleSaveInfo[_index].equip_sid;
+            if (cur_sid != last_sid)
+            {
+                last_sid = cur_sid;
+                last_count = _roleSaveInfo[_index].equip_count;
+            }
            
             int temp_count = (int)value - last_count;
             
