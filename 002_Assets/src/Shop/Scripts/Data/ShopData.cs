@@ -92,7 +92,10 @@ public class ShopData
 				boughtDic[limitId].id = limitId;
 			}
 			boughtDic[limitId].times_Service_Limit = GameUtils.Str2Int(limitInfo.Value[1].getValueString());
-			goodsDic[limitId].times_Service_Limit = boughtDic[limitId].times_Service_Limit;
+			if (goodsDic.ContainsKey(limitId))
+			{
+				goodsDic[limitId].times_Service_Limit = boughtDic[limitId].times_Service_Limit;
+			}
 			boughtDic[limitId].timesDic[ShopBoughtGoodsData.BuyTimesType.service] = GameUtils.Str2Int(limitInfo.Value[2].getValueString());
 		}
 		this.BoughtGoodsList = new System.Collections.Generic.List<ShopBoughtGoodsData>(boughtDic.Values);
