@@ -233,8 +233,8 @@ public class BattleManager : MonoBehaviour
                     battleTablets.transform.localEulerAngles = Vector3.zero;
                 });
             }
-            _sceneHandle.Finish();
             InitBattleCamera();
+            _sceneHandle.Finish();
         }, !isTutorial);
 
         foreach (var role in _battleViews.Values)
@@ -443,7 +443,7 @@ public class BattleManager : MonoBehaviour
         {
             if (sid == 23301)
             {
-                while (true)
+                for (int n = roleViewCache.Count; n > 0; n--)
                 {
                     roleView = roleViewCache.Dequeue();
                     //检查选择对了阵营
@@ -455,23 +455,25 @@ public class BattleManager : MonoBehaviour
                     roleViewCache.Enqueue(roleView);
                 }
             }
+            else
+            {
+                roleView = roleViewCache.Dequeue();
+                if (roleView is AnimSpriteView)
+                {
+                    ((AnimSpriteView)roleView).Camp = camp;
+                }
+                if (roleView is FortressView)
+                {
+                    ((FortressView)roleView).Camp = camp;
+                    ((FortressView)roleView).SetStatus(0);
+                }
+                if (roleView is OrdnanceView)
+                {
+                    ((OrdnanceView)roleView).SetComplete(true);
+                }
 
-            roleView = roleViewCache.Dequeue();
-            if (roleView is AnimSpriteView)
-            {
-                ((AnimSpriteView)roleView).Camp = camp;
+                return roleView;
             }
-            if (roleView is FortressView)
-            {
-                ((FortressView)roleView).Camp = camp;
-                ((FortressView)roleView).SetStatus(0);
-            }
-            if (roleView is OrdnanceView)
-            {
-                ((OrdnanceView)roleView).SetComplete(true);
-            }
-
-            return roleView;
         }
         MountViewConfig mountViewConfig = ConfigManager.Instance.GetConfigFromDic<MountViewConfig>(roleViewConfig.mountId);
         switch (roleViewConfig.modelType)
