@@ -494,7 +494,7 @@ public class WineShopAwardWindow : GuiTreeController
                     {
                         m_objWgt.SetActive(false);
 
-                        if (m_nType == LotteryType.GuideLottery)
+                        if (m_mountType == MountShopType.GuideLottery)
                         {
                             CommonModel.Inst.ShowHeroSummonWindow(data, false, true, true,true, "hero");
                         }
@@ -606,7 +606,7 @@ public class WineShopAwardWindow : GuiTreeController
         m_btnHide.gameObject.SetActive(false);
         m_btnJump.gameObject.SetActive(false);
 
-        if (m_nType == LotteryType.GuideLottery)
+        if (MountShopModel.Instance.ChooseType == 0 ? m_nType == LotteryType.GuideLottery : m_mountType == MountShopType.GuideLottery)
         {
             m_objOnce.SetActive(false);
             m_objTenTimes.SetActive(false);
