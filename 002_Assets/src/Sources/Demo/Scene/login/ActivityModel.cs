@@ -279,6 +279,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
         {
             ActivityDataBase activityData = ActivityDataList.Find(v => v.sid == _data.sid);
             activityData.InitActivityInfo(erlArray);
+            _data = activityData;
         }
         Main.Inst.GlobalEvent.DispatchEvent(eName.ModifyActivity, _shortData);
         if (_data is ActivityDataBuff)
@@ -724,7 +725,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
             //0龙窗之印不能显示红点
             if (shortInfo.scriptName.Equals("active_spring_red_packet"))
             {
-                break;
+                continue;
             }
 
             //0增益只取一次
