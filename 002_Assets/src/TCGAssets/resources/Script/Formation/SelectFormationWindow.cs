@@ -864,7 +864,7 @@ public class SelectFormationWindow : GuiTreeController
             }
 			if (m_parent.m_bShowCost==false) {
 				GameUtils.DelayFrameExcute (1, () => {
-					if (null != m_parent)
+					if (null != m_parent && m_parent.m_closeUI)
 					{
 						m_parent.CloseView();
 					}
