@@ -67,6 +67,8 @@ public class LevelView : GuiTreeController
 
     private Transform miniMap;
 
+    private Transform m_lastMiniMap;
+
     private Transform m_Transform;
 
     #endregion
@@ -368,12 +370,12 @@ public class LevelView : GuiTreeController
             m_lastChapterBtn.gameObject.SetActive(!LevelModel.Instance.IsTheFirstChapter(LevelModel.Instance.CurrentChapter.id, LevelModel.Instance.CurrentDiffcultyType));
             m_nextChapterBtn.gameObject.SetActive(!LevelModel.Instance.IsTheLastChapter(LevelModel.Instance.CurrentChapter.id, LevelModel.Instance.CurrentDiffcultyType));
 
-            if (miniMap != null) miniMap.gameObject.SetActive(false);
+            if (m_lastMiniMap != null) m_lastMiniMap.gameObject.SetActive(false);
             //显示小地图
             if (!string.IsNullOrEmpty(LevelModel.Instance.CurrentChapter.miniMap))
             {
                 miniMap = transform.Find("DownLeft/" + LevelModel.Instance.CurrentChapter.miniMap);
-                if (miniMap != null) miniMap.gameObject.SetActive(true);
+                if (miniMap != null) { miniMap.gameObject.SetActive(true); m_lastMiniMap = miniMap; }
             }
 
 
