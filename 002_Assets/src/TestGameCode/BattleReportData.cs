@@ -146,11 +146,12 @@ public class BattleReportData:ICloneable
             for (int i = 0; i < m_BattleData.AttackRoles.Count; i++)
             {
                 BattleSystem.FightRoleData fightRolseData = m_BattleData.AttackRoles[i];
+                solderCount += fightRolseData.SoldierNum;
                 for (int j = 0; j < battleDamageList.Count; j++)
                 {
                     if (fightRolseData.Uid == battleDamageList[j].Uid)
                     {
-                        solderCount += fightRolseData.SoldierNum - battleDamageList[j].HurtCount - battleDamageList[j].DeadCount;
+                        solderCount -= battleDamageList[j].HurtCount + battleDamageList[j].DeadCount;
                     }
                 }
             }
@@ -365,11 +366,12 @@ public class BattleReportData:ICloneable
             for (int i = 0; i < m_BattleData.DefenseRoles[m_currentIndex].Count; i++)
             {
                 BattleSystem.FightRoleData fightRolseData = m_BattleData.DefenseRoles[m_currentIndex][i];
+                solderCount += fightRolseData.SoldierNum;
                 for (int j = 0; j < battleDamageList.Count; j++)
                 {
                     if (fightRolseData.Uid == battleDamageList[j].Uid)
                     {
-                        solderCount += fightRolseData.SoldierNum - battleDamageList[j].HurtCount - battleDamageList[j].DeadCount;
+                        solderCount -= battleDamageList[j].HurtCount + battleDamageList[j].DeadCount;
                     }
                 }
             }
