@@ -214,6 +214,9 @@ public class EquipRecycleSelectView : GuiTreeController
                     }
                 }
                 PopViewManager.Instance.ShowFloatView(Lang.get("EquipSelect_Tip_1", qualityName));
+                m_kMyScrollList.RefreshAllShowItem();
+                mHasSelectNum.text = m_nSelectedList.Count + "/" + m_nMaxCount;
+                SetSureBtnState();
                 return;
             }
             m_kMyScrollList.RefreshAllShowItem();
