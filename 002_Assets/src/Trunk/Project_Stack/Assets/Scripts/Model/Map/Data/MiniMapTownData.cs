@@ -379,7 +379,7 @@ public class MiniMapTownData
             {
                 unlocks = curLvCanBuild.crossServerUnlockBuilding;
             }
-            for (int i = 0; i < unlocks.Length; i++)
+            for (int i = 0; unlocks != null && i < unlocks.Length; i++)
             {
                 long bsid = unlocks[i][0];
                 int num = (int)unlocks[i][1];
