@@ -28,19 +28,22 @@ public class MintageModel : ModelBase
             m_BaseDataDic[items[i].level] = items[i];
         }
 
-        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (args) =>
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
+    }
+
+    void OnQueueTimerOver(params object[] args)
+    {
+        var type = (MSGQueueType)args[0];
+        if(type == MSGQueueType.Mintage)
         {
-            var type = (MSGQueueType)args[0];
-            if(type == MSGQueueType.Mintage)
-            {
-                OnReceiveMintageQueueOver();
-            }
-        });
+            OnReceiveMintageQueueOver();
+        }
     }
 
     public override void Dispose()
     {
         base.Dispose();
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
         m_BaseDataDic.Clear();
         m_Instance = null;
     }

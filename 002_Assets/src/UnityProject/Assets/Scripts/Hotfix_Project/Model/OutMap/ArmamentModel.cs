@@ -98,14 +98,16 @@ public class ArmamentModel : ModelBase
             m_BaseDataDic[tempList[i].id] = tempList[i];
         }
 
-        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (args) =>
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
+    }
+
+    void OnQueueTimerOver(params object[] args)
+    {
+        MSGQueueType queueType = (MSGQueueType)args[0];
+        if (queueType == MSGQueueType.Armoury)
         {
-            MSGQueueType queueType = (MSGQueueType)args[0];
-            if (queueType == MSGQueueType.Armoury)
-            {
-                SendNormalUpgradeFinish();
-            }
-        });
+            SendNormalUpgradeFinish();
+        }
     }
 
     public void InitQueue()
@@ -153,6 +155,7 @@ public class ArmamentModel : ModelBase
     public override void Dispose()
     {
         base.Dispose();
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
 
         m_ArmamentList.Clear();
         m_instance = null;
