@@ -14,6 +14,7 @@ using YoukiaCore;
 public class BarracksModel : ModelBase
 {
     static BarracksModel instance;
+    static EventCallBack queueTimerOver;
     public static BarracksModel Inst
     {
         get
@@ -21,7 +22,7 @@ public class BarracksModel : ModelBase
             if (instance == null)
             {
                 instance = new BarracksModel();
-                YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (obj) =>
+                queueTimerOver = (obj) =>
                 {
                     MSGQueueType queueType = (MSGQueueType)obj[0];
                     if (queueType == MSGQueueType.Barrack)
@@ -32,7 +33,8 @@ public class BarracksModel : ModelBase
                             YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.Barracks_Update);
                         });
                     }
-                });
+                };
+                YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, queueTimerOver);
             }
             return instance;
         }
@@ -228,6 +230,7 @@ public class BarracksModel : ModelBase
     public override void Dispose()
     {
         base.Dispose();
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, queueTimerOver);
         instance = null;
     }
 }
