@@ -134,6 +134,9 @@ public class TreasureBluePrintSelectView : GuiTreeController
                     }
                 }
                 PopViewManager.Instance.ShowFloatView(Lang.get("EquipSelect_Tip_3", str), 0.5f);
+                m_kMyScrollList.RefreshAllShowItem();
+                mHasSelectNum.text = m_nSelectedList.Count + "/" + m_nMaxCount;
+                SetSureBtnState();
                 return;
             }
 
