@@ -356,8 +356,11 @@ public class MountDataNodeView : GuiTreeController {
 
 	void CountDown(){
 		MSGQueueItemData _SkillData = MountForgeModel.Inst.DataMSGQueue;
-		if (_SkillData == null || _SkillData.NeedTime == 0) {
+		if (_SkillData == null) {
 			RefreshForge ();
+			return;
+		}
+		if (_SkillData.NeedTime == 0) {
 			return;
 		}
 		mCountDownSlider.value = _SkillData.SpendTime / (float)_SkillData.NeedTime;
