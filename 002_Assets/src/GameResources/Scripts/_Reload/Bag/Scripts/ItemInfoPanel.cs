@@ -112,10 +112,13 @@ public class ItemInfoPanel : MonoSwitch
         if(_data.limitTime > 0 && _data.redpackUid != 0)
         {
             RedPackActivityData act = ActivityModel.Inst.GetActivityByScriptName("active_spring_red_packet") as RedPackActivityData;
-            RedPackBaseData rpd = act.GetBaseDataForUid(_data.redpackActivityUid);
-            goodsInfo.GetComponent<Text>().text = Lang.get("RedPack_Desc_Bag_Title") + "\n";
-            goodsInfo.GetComponent<Text>().text += Lang.get("RedPack_Desc_Bag_1", rpd.maxCount) + "\n";
-            goodsInfo.GetComponent<Text>().text += Lang.get("RedPack_Desc_Bag_2", rpd.count) + "\n";
+            RedPackBaseData rpd = act != null ? act.GetBaseDataForUid(_data.redpackActivityUid) : null;
+            if (rpd != null)
+            {
+                goodsInfo.GetComponent<Text>().text = Lang.get("RedPack_Desc_Bag_Title") + "\n";
+                goodsInfo.GetComponent<Text>().text += Lang.get("RedPack_Desc_Bag_1", rpd.maxCount) + "\n";
+                goodsInfo.GetComponent<Text>().text += Lang.get("RedPack_Desc_Bag_2", rpd.count) + "\n";
+            }
             limitTimeRoot.gameObject.SetActive(true);
             int now = TimeKit.GetSecondTime();
             limitTime = _data.limitTime - now;
