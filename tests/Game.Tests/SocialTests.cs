@@ -23,6 +23,26 @@ namespace Game.Tests
             SocialPlay.Wait(() => other.Pushes().Contains("hi Otto"));
         }
 
+        /// <summary>
+        /// More world lines than the chat keeps items for (40) arrive while it is closed; opened, it shows them up to the newest, a face code in it drawn as the face
+        /// </summary>
+        [Fact]
+        public void ManyLinesReceivedWhileTheChatIsClosedShowWhenItOpens()
+        {
+            SocialPlay.Enter("Chatter4");
+            OtherPlayer other = new OtherPlayer("otto" + System.DateTime.Now.Ticks, "Otto12", 1);
+            for (int i = 1; i <= 41; i++)
+            {
+                other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "line " + i, "uid", "");
+            }
+            other.Send("/game/chat", "channel", (int)ChatChannel.World, "str", "{face:1} bye", "uid", "");
+            SocialPlay.Wait(() => System.Array.Exists(GameObject.Find(SocialPlay.MainPage + "MainGameChat").GetComponentsInChildren<Text>(), t => t.text.Contains(" bye")));
+
+            string chat = SocialPlay.Open("MainGameChat/spr", "ChatView");
+
+            Assert.EndsWith("line 41\n<quad name=emoji (1) size=32 /> bye\n", Lines(chat, "Other"));
+        }
+
         [Fact]
         public void BlackListedRolesLinesAreHidden()
         {
