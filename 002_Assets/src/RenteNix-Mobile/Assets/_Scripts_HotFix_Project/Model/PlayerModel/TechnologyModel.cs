@@ -123,14 +123,16 @@ public class TechnologyModel: ModelBase
             }
             m_LvDic[needLv].Add(baseDataList[i].id);
         }
-        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, args =>
+        YKApplication.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
+    }
+
+    void OnQueueTimerOver(params object[] args)
+    {
+        MSGQueueType type = (MSGQueueType)args[0];
+        if (type == MSGQueueType.Technology)
         {
-            MSGQueueType type = (MSGQueueType)args[0];
-            if (type == MSGQueueType.Technology && m_instance == this)
-            {
-                this.SendNormalUpgradeFinish();
-            }
-        });
+            this.SendNormalUpgradeFinish();
+        }
     }
 
 
@@ -175,6 +177,7 @@ public class TechnologyModel: ModelBase
     public override void Dispose()
     {
         base.Dispose();
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
 
         m_technologyList.Clear();         //已研究科技
         m_AttrIdDic.Clear();

@@ -58,7 +58,6 @@ public class StrategyModel : ModelBase
 	public Dictionary<long, StrategyConfig> BaseDataDic { get { return m_BaseDataDic; } }
 	
 	private float m_nCancelReturnRation;
-	private bool m_bDisposed;
 	private long m_nPreSelectId;
 	public long PreSelectID
 	{
@@ -102,14 +101,16 @@ public class StrategyModel : ModelBase
 			m_BaseDataDic[tempList[i].id] = tempList[i];
 		}
 		
-		(YKApplication.Instance.GlobalEvent as YKEvent).AddEvent(MSGQueueState.QueueTimerOver, (args) =>
+		(YKApplication.Instance.GlobalEvent as YKEvent).AddEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
+	}
+
+	void OnQueueTimerOver(params object[] args)
+	{
+		MSGQueueType type = (MSGQueueType)args[0];
+		if (type == MSGQueueType.StrategyAcademy)
 		{
-			MSGQueueType type = (MSGQueueType)args[0];
-			if (!m_bDisposed && type == MSGQueueType.StrategyAcademy)
-			{
-				SendNormalUpgradeFinish();			
-			}
-		});
+			SendNormalUpgradeFinish();			
+		}
 	}
 	
 	public void InitQueue()
@@ -165,8 +166,8 @@ public class StrategyModel : ModelBase
     {
         base.Dispose();
 
+		(YKApplication.Instance.GlobalEvent as YKEvent).RemoveEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
 		m_strategyList.Clear();
-		m_bDisposed = true;
 		
         m_instance = null;        
     }
