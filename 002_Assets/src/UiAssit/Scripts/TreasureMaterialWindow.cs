@@ -387,7 +387,7 @@ public class TreasureMaterialWindow : GuiTreeController
         {
             if (type == 0)
             {
-                BagManager.Inst.RemoveItemDataForConfig(costArr, chooseCount);
+                BagManager.Inst.RemoveItemDataForConfig(costArr, curChooseCount);
             }
             else
             {
