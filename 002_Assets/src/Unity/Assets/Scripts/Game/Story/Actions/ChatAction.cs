@@ -61,6 +61,10 @@ public class ChatAction
                 if (GameStoryManager.s_instanc.IsSolo && showPos == 1)
                 {
                     targetView = bm.GetRoleView((ulong)roleId);
+                    if (null == targetView)
+                    {
+                        return;
+                    }
                     roleId = targetView.Config.id;
                 }
                 else
@@ -69,6 +73,7 @@ public class ChatAction
                     if (null == targetView)
                     {
                         YoukiaCore.Log.Error("警告：服务器没有提供sid为 " + roleId + " 的角色，找配置！！！");
+                        return;
                     }
                 }
 
