@@ -1834,7 +1834,7 @@ public class RedPointModel : ModelBase
             {
                 return 7;
             }
-            if (mQueueData1 != null && BuildingManager.Inst.IsCanAskSociatyHelpBuildingFunction(BuildingSID.WeaponFactory) && !SociatySupportModel.Inst.MySelfHasAskedSupport(33501))
+            if (mQueueData1.Count > 0 && BuildingManager.Inst.IsCanAskSociatyHelpBuildingFunction(BuildingSID.WeaponFactory) && !SociatySupportModel.Inst.MySelfHasAskedSupport(33501))
             {
                 return 7;
             }
