@@ -119,6 +119,10 @@ public class MapBuildingInfoPanel : MonoSwitch
         InitConfigList();
 
         buildingConfigList.StartUpdataDragInfo(configList.Count, RefreshConfigItem, null);
+        if (configList.Count == 0)
+        {
+            return;
+        }
         int _index = currSelectIndex;
         MapBuildingModel.Inst.GetInfoDataForServce(configList[_index], 0, delegate
         {
@@ -141,6 +145,10 @@ public class MapBuildingInfoPanel : MonoSwitch
         InitConfigList();
         buildingClick = _buildingClick;
         buildingConfigList.StartUpdataDragInfo(configList.Count, RefreshConfigItem, null);
+        if (configList.Count == 0)
+        {
+            return;
+        }
         int _index = currSelectIndex;
         MapBuildingModel.Inst.GetInfoDataForServce(configList[_index], townData != null ? (int)townData.Config.id : 0, delegate
         {
