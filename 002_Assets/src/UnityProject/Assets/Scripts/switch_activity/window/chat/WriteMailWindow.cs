@@ -131,7 +131,10 @@ public class WriteMailWindow:GuiTreeController {
             return;
         }
 
-        mTitleInputField.text = "null";
+        if (string.IsNullOrEmpty(mTitleInputField.text))
+        {
+            mTitleInputField.text = "null";
+        }
 
         GameNetBase.getNet<MailNet>().SendMail(m_type, mTitleInputField.text, mContentInputField.text, "0",
            delegate { GameAudioManager.Inst.PlaySoundWithConfigID(5);  
