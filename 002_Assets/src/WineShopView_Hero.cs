@@ -162,8 +162,11 @@ public class WineShopView_Hero_HighQuality
         this.m_right_TextTop.text = Lang.get("WineShop_right_TextTop", new object[0]);
         this.m_right_TextTops.text = Lang.get("WineShop_left_TextTop2", new object[0]);
         this.m_right_TextTop_2.text = Lang.get("WineShop_right_TextTop_2", new object[0]);
-        this.m_right_TextTop_2s.text = this.m_nActivityData.GetLotteryGetItemDesc_1();
-        this.m_right_TextDown_2.text = this.m_nActivityData.GetLotteryGetItemDesc_2();
+        if (this.m_nActivityData != null)
+        {
+            this.m_right_TextTop_2s.text = this.m_nActivityData.GetLotteryGetItemDesc_1();
+            this.m_right_TextDown_2.text = this.m_nActivityData.GetLotteryGetItemDesc_2();
+        }
         this.m_objCoinOnceCost = GameUtils.GetChild(child, "1/Once/Cost", true);
         this.m_objCoinOnceCostIcon = GameUtils.GetChild(child, "1/Once/Cost/TypeIcon", true);
         this.m_txtCoinOnceCost = GameUtils.GetChild<Text>(child, "1/Once/Cost/Text", true);
@@ -370,11 +373,19 @@ public class WineShopView_Hero_HighQuality
 
     public void UpdateGoldOnce_HighQuality()
     {
+        if (this.m_nActivityData == null)
+        {
+            return;
+        }
         this.m_txtGoldOnceCost_2.text = GameUtils.GetChineseNum((long)this.m_nActivityData.m_nLotteryOnceCost);
     }
 
     public void UpdateGoldTenTimes_HighQuality()
     {
+        if (this.m_nActivityData == null)
+        {
+            return;
+        }
         this.m_txtGoldTenTimeCost_2.text = GameUtils.GetChineseNum((long)this.m_nActivityData.m_nLotteryTenTimesCost);
     }
 
