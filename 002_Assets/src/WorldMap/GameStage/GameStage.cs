@@ -258,11 +258,19 @@ namespace Demo.Stage
                                     });
                                 }
                             }
+                            else
+                            {
+                                this.UILoadedCall(finish);
+                            }
 
 
                         }
                     });
                 }
+            }
+            else
+            {
+                this.UILoadedCall(finish);
             }
 
         }
