@@ -383,6 +383,7 @@ class RichGrid : MonoSwitch
             {
                 x = 0;
                 ++y;
+                sumSize = Vector2.zero;
             }
         }
     }
