@@ -50,7 +50,7 @@ public class ChatResSkinView : YoukiaUnity.GUI.GuiTreeController
             ChatResSkinItem _item = _trans.GetComponent<ChatResSkinItem>();
             _item.SetSelect(_index == currItemIndex);
             _item.InitItem(_data, () => {
-                if (currItem.Equals(_item))
+                if (currItemIndex == _index)
                 {
                     return;
                 }
