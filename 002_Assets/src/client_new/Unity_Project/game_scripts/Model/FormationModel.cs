@@ -379,7 +379,7 @@ public class FormationManager : ModelBase
             }
         }
 
-        if (data.FormationFighting < 0)
+        if (data != null && data.FormationFighting < 0)
         {
             data.OnUpdateProp(RoleData.PropModelType.All, true);
         }
