@@ -420,7 +420,7 @@ public class WisdomModel : ModelBase
         List<long> wisdomIdList = new List<long>(m_BaseDataDic.Keys);
         for (int i = 0; i < wisdomIdList.Count; i++)
         {
-            result |= CheckEnableLevelUp(wisdomIdList[i]);
+            result |= CheckEnableLevelUp(wisdomIdList[i], false);
         }
 
         return result;
