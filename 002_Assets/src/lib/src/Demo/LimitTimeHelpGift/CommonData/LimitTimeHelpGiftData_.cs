@@ -173,7 +173,7 @@ public class LimitTimeHelpGiftData
         }
 
         tempElement = _erl.Value[1] as ErlArray;
-        m_AwardDataList = PlayerModel.Inst.ParseAward( tempElement, 2 );
-        GetAwardManager.Instance.ShowGetAwardWindow( m_AwardDataList );
+        List<AwardData> getAwardList = PlayerModel.Inst.ParseAward( tempElement, 2 );
+        GetAwardManager.Instance.ShowGetAwardWindow( getAwardList );
     }
 }
