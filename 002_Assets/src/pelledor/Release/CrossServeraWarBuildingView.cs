@@ -579,7 +579,7 @@ public class CrossServeraWarBuildingView : GuiTreeController
 			}
 			else
 			{
-				if (CheckListCount(manageId, 1))
+				if (CheckListCount(manageId, 1) || A_data == null)
 				{
 					A_data = P_listdata[0];
 				}
@@ -602,7 +602,7 @@ public class CrossServeraWarBuildingView : GuiTreeController
 			}
 			else
 			{
-				if (CheckListCount(manageId, 2))
+				if (CheckListCount(manageId, 2) || A_data == null)
 				{
 					A_data = A_listdata[0];
 				}
@@ -625,7 +625,7 @@ public class CrossServeraWarBuildingView : GuiTreeController
 			}
 			else
 			{
-				if (CheckListCount(manageId, 3))
+				if (CheckListCount(manageId, 3) || A_data == null)
 				{
 					A_data = C_listdata[0];
 				}
