@@ -99,7 +99,7 @@ public class ImperialCapitalShopView : GuiTreeController
                         PopViewManager.Instance.ShowFloatView(Lang.get("Shop_Buy_Over"));
                         return;
                     }
-                    ShopModel.Instance.OnShopBuy(m_parent.m_nShopType, (int)m_nData.id, 1, () =>
+                    ShopModel.Instance.OnShopBuy(m_parent.m_nShopType, (int)m_nData.id, num, () =>
                      {
                          GameAudioManager.Inst.PlaySoundWithConfigID(30);
                          PlayerModel.Inst.UseCoinResource(type, priceCount);
@@ -261,10 +261,11 @@ public class ImperialCapitalShopView : GuiTreeController
 
     private void OnTimer()
     {
+        bool wasCounting = m_nRemainRefreshTime > 0;
         m_nRemainRefreshTime = m_nRemainRefreshTime - 1 > 0 ? m_nRemainRefreshTime - 1 : 0;
         m_txtRefreshTime.text = Lang.get("ImperialCapitalShopWindow_RefreshTime", GameUtils.ConvertSecondSTo_h_m_s(m_nRemainRefreshTime));
 
-        if (m_nRemainRefreshTime < 0)
+        if (wasCounting && m_nRemainRefreshTime == 0)
         {
             ShopModel.Instance.ShopDic[m_nShopType].OnAllowRefresh(true);
             ShopModel.Instance.CheckAndGetShopInfo(m_nShopType, RefreshView);
