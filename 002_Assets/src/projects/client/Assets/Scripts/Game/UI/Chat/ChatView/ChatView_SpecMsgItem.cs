@@ -258,6 +258,7 @@ public class ChatView_SpecMsgItem
     {
         m_objItem.SetActive(true);
         m_ChatBaseData = data;
+        m_bIsJump = false;
 
 
         if (m_ChatBaseData.IsRedPackRecord)
@@ -303,6 +304,8 @@ public class ChatView_SpecMsgItem
         m_objSystem.SetActive(false);
 
         m_RedPackRecordRoot.SetActive(false);
+        m_SelfRedPackRoot.gameObject.SetActive(false);
+        m_rectSelfContent.transform.parent.gameObject.SetActive(true);
 
         UserIconConfig c = UserIconModel.Instance.GetConfig(m_ChatBaseData.UserInfo.Style);
         m_kSelfIcon.SetData(c, false, false);
@@ -433,6 +436,8 @@ public class ChatView_SpecMsgItem
         m_objSystem.SetActive(false);
 
         m_RedPackRecordRoot.SetActive(false);
+        m_OtherRedPackRoot.gameObject.SetActive(false);
+        m_rectOtherContent.transform.parent.gameObject.SetActive(true);
 
         UserIconConfig c = UserIconModel.Instance.GetConfig(m_ChatBaseData.UserInfo.Style);
         m_kOtherIcon.SetData(c, false, false);
@@ -635,6 +640,7 @@ public class ChatView_SpecMsgItem
     {
         if (m_bIsJump)
         {
+            m_bIsJump = false;
             return;
         }
         if (m_ChatBaseData.Type == ChatMsgType.Audio)
