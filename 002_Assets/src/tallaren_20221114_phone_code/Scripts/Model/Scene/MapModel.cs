@@ -333,7 +333,7 @@ public class MapModel  : ModelBase
 			return list[0].GetPosInt.ToString();
 		}else{
 			listMap = listMap.OrderBy( c => c.spriteId).ToList();
-			return listMap[0].GetPosInt.ToString();
+			return listMap.Count > 0 ? listMap[0].GetPosInt.ToString() : "0";
 		}
 	}
 
