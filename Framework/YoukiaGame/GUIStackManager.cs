@@ -96,6 +96,20 @@ namespace YoukiaGame
         /// </summary>
         public void ResetRoot(GUITreeComponent root)
         {
+            string[] names = CurrentPath.Split('/');
+            GUITreeComponent node = _root;
+            for (int i = 0; i < names.Length && node != null; i++)
+            {
+                if (i > 0)
+                {
+                    node = node.GetChild(names[i]);
+                }
+                if (node == root)
+                {
+                    CurrentPath = string.Join("/", names, i, names.Length - i);
+                    break;
+                }
+            }
             root.DetachFromParent();
             _root = root;
             if (CurrentComponent == root)
