@@ -89,7 +89,7 @@ namespace YoukiaUnity.Audio
             {
                 _musicPath = path;
                 Music.clip = clip;
-                Music.volume = _musicVolume;
+                Music.volume = _fadeSpeed > 0 ? 0 : _musicVolume;
                 if (clip != null)
                 {
                     Music.Play();
