@@ -44,7 +44,7 @@ public static class BriefTextPicHandler
     /// <summary>The sprite spriteName of an atlas, drawn with the atlas' material.</summary>
     public static string GetImgString(string atlasPath, string materialPath, string spriteName)
     {
-        return "<quad name=" + atlasPath + "/" + spriteName + " material=" + materialPath + " size=0 />";
+        return "<quad name=" + atlasPath + "/" + spriteName + (string.IsNullOrEmpty(materialPath) ? "" : " material=" + materialPath) + " size=0 />";
     }
 
     /// <summary>
