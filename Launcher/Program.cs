@@ -340,7 +340,13 @@ namespace Launcher
             if (field == null && slider != null)
             {
                 // a slider dragged to the number
-                slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+                float value;
+                if (!float.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
+                {
+                    Console.WriteLine("input PATH NUMBER");
+                    return;
+                }
+                slider.value = value;
                 return;
             }
             if (field == null)
