@@ -365,6 +365,7 @@ public class BuffModel : ModelBase
     public override void Dispose()
     {
         base.Dispose();
+        YKApplication.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, OnReceiveBuffOver);
         m_nCurBuffIdList.Clear();
         m_AttrIdDic.Clear();
         m_Instance = null;

@@ -1169,6 +1169,7 @@ public class MapModel  : ModelBase
 	public override void Dispose()
 	{
 		base.Dispose();
+		Main.Inst.GlobalEvent.RemoveEvent( MSGQueueState.QueueTimerOver, OnFormationQuequeOver );
 		if( TileDataMap != null )
 		{
 			TileDataMap.Clear();
