@@ -209,6 +209,16 @@ namespace Game.Tests
                 Assert.Equal("喇叭", Screen.Until("GetAwardWindow/Window#/Sv/grid/5002/nameBG/Text", "Text").GetComponent<Text>().text);
                 Assert.Equal(rmb - 10, WorldMapTests.Have(ResType.Res_Rmb));
                 Assert.Equal(1, BagManager.Inst.GetItemDataCountBySid(5002));
+
+                // the grid's first good (木箱), two at once (the pop's +): two come, and two are paid for
+                Transform grid = Screen.Until("ImperialCapitalShopWindow/Scroll/Grid", "Grid");
+                Screen.Wait(() => grid.childCount > 1);
+                Screen.Click(grid.GetChild(1));
+                Screen.Click(Screen.Until("PopIconWindow/Confirm/Buy_Sld/Btn_Add", "Btn_Add"));
+                Screen.Click(Screen.Until("PopIconWindow/Confirm/Op/Btn_Sure", "Btn_Sure"));
+                Screen.Wait(() => BagManager.Inst.GetItemDataCountBySid(5001) > 0);
+                Assert.Equal(2, BagManager.Inst.GetItemDataCountBySid(5001));
+                Assert.Equal(rmb - 30, WorldMapTests.Have(ResType.Res_Rmb));
             }
             finally
             {

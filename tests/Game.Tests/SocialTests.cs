@@ -208,10 +208,10 @@ namespace Game.Tests
             Play.UntilFloat(Lang.Get("WriteMailWindow_3"));
             Assert.DoesNotContain("mail", other.Pushes());
 
-            Play.Do("input " + write + "Content/InputField to arms", "click " + write + "BtnSend");
+            Play.Do("input " + write + "Theme/InputField muster", "input " + write + "Content/InputField to arms", "click " + write + "BtnSend");
             SocialPlay.Wait(() => other.Pushes().Contains("mail"));
             ErlArray mails = (ErlArray)other.Send("/game/mail/get_mails", "max", "0").getValue("msg");
-            Assert.Contains(System.Array.ConvertAll(mails.Value, m => ((ErlArray)m).Value[1].getValueString() + ": " + ((ErlArray)((ErlArray)m).Value[4]).Value[1].getValueString()), m => m == "Head1: to arms");
+            Assert.Contains(System.Array.ConvertAll(mails.Value, m => ((ErlArray)m).Value[1].getValueString() + ": " + ((ErlArray)((ErlArray)m).Value[3]).Value[1].getValueString() + ": " + ((ErlArray)((ErlArray)m).Value[4]).Value[1].getValueString()), m => m == "Head1: muster: to arms");
         }
 
         [Fact]
