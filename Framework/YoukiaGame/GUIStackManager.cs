@@ -112,10 +112,6 @@ namespace YoukiaGame
             }
             root.DetachFromParent();
             _root = root;
-            if (CurrentComponent == root)
-            {
-                CurrentPath = root.Name;
-            }
         }
 
         /// <summary>

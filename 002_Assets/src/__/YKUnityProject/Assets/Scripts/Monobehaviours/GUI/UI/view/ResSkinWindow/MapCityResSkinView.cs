@@ -58,7 +58,7 @@ public class MapCityResSkinView : YoukiaUnity.GUI.GuiTreeController
             MapCityResSkinItem _item = _trans.GetComponent<MapCityResSkinItem>();
             _item.SetSelect(_index == currItemIndex);
             _item.InitItem(_data, () => {
-                if (_index == currItemIndex && _item.Equals(currItem))
+                if (currItemIndex == _index)
                 {
                     return;
                 }
