@@ -20,6 +20,11 @@ namespace Game.Tests
             return MapModel.Inst.GetMapTileData(MapUtils.UVToInt(u, v), true) as MapTileSocBuildingData;
         }
 
+        static MapBuildingData BuildData(int listed)
+        {
+            return MapBuildingModel.Inst.GetBuildData((int)SociatySystemModel.Inst.MySociatyData.GetOpenBuildingList()[listed].id);
+        }
+
         /// <summary>
         /// A new role makes a guild and, on the empty tile (u, v), its 选择建筑 opens the guild's buildings: 100 wood donated (the building's
         /// cost) let 建造 place 军团箭塔 there
@@ -29,8 +34,14 @@ namespace Game.Tests
             OnTheMap(() => Screen.GuildCreated(guild));
             TapTile(u, v);
             Assert.Equal("选择建筑", Play.Text(Menu + "0/Writing"));
+            // the window asks for the first building's data and the list's click for the listed one's: the donation waits for both replies, as each
+            // fills the panel again and sets its sliders back to 0
+            MapBuildingData first = BuildData(0);
             Play.Do("click " + Menu + "0");
+            Play.Until(() => BuildData(0) != first, "the guild's buildings are not listed");
+            MapBuildingData shown = BuildData(listed);
             Play.Do("click " + Map + "MapBuildingSelectBuildWindow/InfoPanel/InfoList/scrollList/Grid/" + listed);
+            Play.Until(() => BuildData(listed) != shown, "the listed building's data does not come");
             Play.Until(() => Play.Text(Panel + "tip2") == "已建造：0/1", "the guild's buildings are not listed");
             int wood = Have(ResType.Res_Wood);
             Play.Do("input " + Panel + "Grid/resSlider1/Slider 100", "click " + Panel + "btnGrid/Btn1");
