@@ -58,12 +58,11 @@ public class WarehouseData : BuildingItemData
         {
             if (config.protectedLimit[i][0] == (int)type)
             {
-                long num = config.protectedLimit[i][1];
+                long limit = config.protectedLimit[i][1];
                 BuildingItemData MatchBuildingModel = BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.WareHouse);
                 double linkRoleAddSpeedPercent = MatchBuildingModel.GetLinkRoleAddSpeedPercent();
-                double finalValueAfterAttrInfluence = AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)num, AddAttrType.WareHorse_Protect) + (double)num * linkRoleAddSpeedPercent;
-                double num2 = (!_IsAddPromotion) ? ((double)num) : finalValueAfterAttrInfluence;
-                return (long)num2;
+                double finalValueAfterAttrInfluence = AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(limit, AddAttrType.WareHorse_Protect) + limit * linkRoleAddSpeedPercent;
+                return (long)((!_IsAddPromotion) ? limit : finalValueAfterAttrInfluence);
             }
         }
         return 0L;
@@ -80,9 +79,8 @@ public class WarehouseData : BuildingItemData
         {
             if (config.storageLimit[i][0] == (int)type)
             {
-                long num = config.storageLimit[i][1];
-                double num2 = ((!_IsAddPromotion) ? ((double)num) : AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)num, AddAttrType.WareHorse_Storage));
-                return (long)num2;
+                long limit = config.storageLimit[i][1];
+                return (long)((!_IsAddPromotion) ? limit : AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(limit, AddAttrType.WareHorse_Storage));
             }
         }
         return 0L;
@@ -100,9 +98,8 @@ public class WarehouseData : BuildingItemData
         {
             if (config.overFlow[i][0] == (int)type)
             {
-                long num = config.overFlow[i][1];
-                double num2 = ((!_IsAddPromotion) ? ((double)num) : AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)num, AddAttrType.WareHorse_Storage));
-                return (long)num2;
+                long overflow = config.overFlow[i][1];
+                return (long)((!_IsAddPromotion) ? overflow : AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(overflow, AddAttrType.WareHorse_Storage));
             }
         }
         return 0L;
@@ -116,9 +113,9 @@ public class WarehouseData : BuildingItemData
     
     public long GetOutProtectedRes(ResType type)
     {
-        long num = PlayerModel.Inst.GetCoinCount(type) - this.GetProtectedLimit(type, -1, true);
-        num = ((num >= 0L) ? num : 0L);
-        return num;
+        long outProtectedRes = PlayerModel.Inst.GetCoinCount(type) - this.GetProtectedLimit(type, -1, true);
+        outProtectedRes = ((outProtectedRes >= 0L) ? outProtectedRes : 0L);
+        return outProtectedRes;
     }
     
     public bool IsNeedOverflowCheck(ResType type)
@@ -130,8 +127,8 @@ public class WarehouseData : BuildingItemData
             {
                 if (config.overFlow[i][0] == (int)type)
                 {
-                    long num = config.overFlow[i][1];
-                    return num >= config.storageLimit[i][1];
+                    long overflow = config.overFlow[i][1];
+                    return overflow >= config.storageLimit[i][1];
                 }
             }
         }
