@@ -56,7 +56,7 @@ public class ShopBoughtGoodsData
 		{
 			if (this._config == null)
 			{
-				this._config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>((long)this.id, null);
+				this._config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>(this.id, null);
 			}
 			return this._config;
 		}
@@ -68,7 +68,7 @@ public class ShopBoughtGoodsData
 		{
 			if (this._goodsconfig == null)
 			{
-				this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>((long)this.goodsId, null);
+				this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.goodsId, null);
 			}
 			return this._goodsconfig;
 		}

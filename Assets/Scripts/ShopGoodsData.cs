@@ -65,7 +65,7 @@ public class ShopGoodsData
 		{
 			if (this._config == null)
 			{
-				this._config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>((long)this.id, null);
+				this._config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>(this.id, null);
 			}
 			return this._config;
 		}
@@ -79,15 +79,15 @@ public class ShopGoodsData
 				YoukiaCore.ConfigManager.IsDebug = false;
 				if (YoukiaCore.ConfigManager.Instance.Contains<ItemConfig>(this.goodsId))
 				{
-					this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>((long)this.goodsId, null);
+					this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.goodsId, null);
 				}
 				else if (YoukiaCore.ConfigManager.Instance.Contains<RoleConfig>(this.goodsId))
 				{
-					this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<RoleConfig>((long)this.goodsId, null);
+					this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<RoleConfig>(this.goodsId, null);
 				}
 				else if (YoukiaCore.ConfigManager.Instance.Contains<EquipConfig>(this.goodsId))
 				{
-					this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<EquipConfig>((long)this.goodsId, null);
+					this._goodsconfig = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<EquipConfig>(this.goodsId, null);
 					YoukiaCore.ConfigManager.IsDebug = true;
 				}
 			}
