@@ -2249,7 +2249,7 @@ public class RoleData : ItemData
             }
         }
         //卸下阶级
-        int roleStage = this.Stage - (int)this.baseConfig.originalStage;
+        int roleStage = this.Stage - this.baseConfig.originalStage;
         for (int i = this.Stage - roleStage + 1; i <= this.Stage; i++)
         {
             RiseStageConfig baseStage = GetRiseStageConfig(i, baseConfig.mainType);

@@ -728,19 +728,19 @@ public class SelectFormationWindow : GuiTreeController
 							GameUtils.GetXYShowString (vector2Destination), targetData.Name, targetData.Lv);
 					}
 					inNeedTime = MapModel.Inst.ArmyMoveToPiontCostTime (m_nCurTeamIndex, vector2Destination);
-					needTime = Lang.get ("SelectFormtionView_NeedTime", GameUtils.GetTimeChineseDescWithDay((int)inNeedTime));
+					needTime = Lang.get ("SelectFormtionView_NeedTime", GameUtils.GetTimeChineseDescWithDay(inNeedTime));
 				} else if(TileMapData.IsConfigResPoint(m_parent.mMapTileData45R.spriteId)) 
                 {
                     MapResourseConfig config = TileMapData.GetResConfig(m_parent.mMapTileData45R.spriteId);
                     destination = Lang.get("SelectFormtionView_Destination", GameUtils.GetXYShowString(vector2Destination), config.name, config.Lv);
                     inNeedTime = MapModel.Inst.ArmyMoveToPiontCostTime(m_nCurTeamIndex, vector2Destination);
-                    needTime = Lang.get("SelectFormtionView_NeedTime", GameUtils.GetTimeChineseDescWithDay((int)inNeedTime));
+                    needTime = Lang.get("SelectFormtionView_NeedTime", GameUtils.GetTimeChineseDescWithDay(inNeedTime));
                 }
                 else {
 					destination = Lang.get ("SelectFormtionView_Destination1",
 						GameUtils.GetXYShowString (vector2Destination),  Lang.get ("SelectFormtionView_Destination2"));
 					inNeedTime = MapModel.Inst.ArmyMoveToPiontCostTime (m_nCurTeamIndex, vector2Destination);
-					needTime = Lang.get ("SelectFormtionView_NeedTime", GameUtils.GetTimeChineseDescWithDay((int)inNeedTime));
+					needTime = Lang.get ("SelectFormtionView_NeedTime", GameUtils.GetTimeChineseDescWithDay(inNeedTime));
 				}
 				mPosBtn.transform.Find ("Text").GetComponent<Text> ().text = GameUtils.GetXYShowString (vector2Destination);
 				mPosPropDes.text =destination.Substring(destination.IndexOf('('));

@@ -63,8 +63,8 @@ public class SociatyInvitationItem : MonoSwitch
                         for (int i = 0; i < tmpArray.Value.Length; i++)
                         {
                             ErlArray cityarr = tmpArray.Value[i] as ErlArray;
-                            id = (int)(GameUtils.Str2Int(cityarr.Value[0].getValueString()));
-                            value = (int)GameUtils.Str2Int(cityarr.Value[1].getValueString());
+                            id = GameUtils.Str2Int(cityarr.Value[0].getValueString());
+                            value = GameUtils.Str2Int(cityarr.Value[1].getValueString());
                             SociatySystemModel.Inst.MySociatyData.AddFightingCityData(id, value);
                         }
 

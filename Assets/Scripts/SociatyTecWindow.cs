@@ -249,8 +249,8 @@ public class SociatyTecWindow : GuiTreeController
                                 PlayerModel.Inst.UseCoinResource(m_ResType, m_SociatyTecData.config.CostRMB[m_SociatyTecData.CurrentLevel]);
                                 currentExp = data.config.getExpByRMB[_currentLv];
                                 data.Exp += data.config.getExpByRMB[_currentLv];
-                                getContribution = (int)data.config.getContributionByRMB[_currentLv];
-                                getCoin = (int)data.config.getCoinByRMB[_currentLv];
+                                getContribution = data.config.getContributionByRMB[_currentLv];
+                                getCoin = data.config.getCoinByRMB[_currentLv];
                                 PlayerModel.Inst.AddCoinResource(ResType.Res_SociatyContribute, getContribution, true);
                                 PlayerModel.Inst.AddCoinResource(ResType.Res_SociatyCoin, getCoin, true);
                             }
@@ -259,8 +259,8 @@ public class SociatyTecWindow : GuiTreeController
                                 PlayerModel.Inst.UseCoinResource(m_ResType, m_SociatyTecData.config.CostResource[m_SociatyTecData.CurrentLevel]);
                                 currentExp = data.config.getExpByResource[_currentLv];
                                 data.Exp += data.config.getExpByResource[_currentLv];
-                                getContribution = (int)data.config.getContributionByResource[_currentLv];
-                                getCoin = (int)data.config.getCoinByResource[_currentLv];
+                                getContribution = data.config.getContributionByResource[_currentLv];
+                                getCoin = data.config.getCoinByResource[_currentLv];
                                 PlayerModel.Inst.AddCoinResource(ResType.Res_SociatyContribute, getContribution, true);
                                 PlayerModel.Inst.AddCoinResource(ResType.Res_SociatyCoin, getCoin, true);
                             }

@@ -636,7 +636,7 @@ public class TechnologyModel: ModelBase
         }
 
         cost = GameUtils.GetTimeAndResChangeRmb(time, materialCost);
-        return (int)cost;
+        return cost;
     }
 
     /// <summary>

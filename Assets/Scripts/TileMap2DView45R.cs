@@ -1269,7 +1269,7 @@ public class TileMap2DView45R : MonoBehaviour
             }
             spGo.transform.localPosition = offsetPos;
 
-            _tileSprite.sortingOrder = v + (int)areaSize;
+            _tileSprite.sortingOrder = v + areaSize;
             _tileSprite.sortingOrder += TileMapData.GetTileSortingOrder(type);
 
             if (type == 249 && v < MapEnlargeSize && u > 8 && u < 1010)//公会格子 特殊处理
@@ -1329,7 +1329,7 @@ public class TileMap2DView45R : MonoBehaviour
         }
         spGo.transform.localPosition = offsetPos;
 
-        _tileSprite.sortingOrder = order + v + (int)areaSize;
+        _tileSprite.sortingOrder = order + v + areaSize;
         _tileSprite.sprite = getSpriteInCache(spName);
         _tileSprite.material = getSpriteMatInCache(spName);
         _tileSprite.color = new Color(1, 1, 1, 1);

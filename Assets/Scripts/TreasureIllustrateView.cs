@@ -144,7 +144,7 @@ public class TreasureIllustrateView:GuiTreeController
     {
         List<EquipConfig> generalShowData = GetSelectData();
         ClearAllItemShow();
-        m_kMyScrollList.StartUpdataDragInfo((int)generalShowData.Count, (_GetTransform, _Index) =>
+        m_kMyScrollList.StartUpdataDragInfo(generalShowData.Count, (_GetTransform, _Index) =>
         {
             IllustrateViewItem value = _GetTransform.GetComponent<IllustrateViewItem>();
             if (null == value)

@@ -266,7 +266,7 @@ public class UseExperienceBookView : GuiTreeController
         }
         else if (!m_bNumNoLimit)
         {
-            m_nCurBuyNum = m_nCurBuyNum + (int)(m_nMaxNum - m_nCurBuyNum) / 10;
+            m_nCurBuyNum = m_nCurBuyNum + (m_nMaxNum - m_nCurBuyNum) / 10;
             m_nCurBuyNum = Mathf.Max(0, Mathf.Min(m_nCurBuyNum, m_nMaxNum));
         }
         else
@@ -302,7 +302,7 @@ public class UseExperienceBookView : GuiTreeController
         UpdateBuyNum(m_nCurBuyNum);
         CheckRoleExp();
 
-        m_sldNum.value = (int)m_nCurBuyNum;
+        m_sldNum.value = m_nCurBuyNum;
     }
 
     private void OnSliderValueChange(float value)
