@@ -65,11 +65,11 @@ public class PlayerNetController
     }
     void GetStore()
     {
-        ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.Mall, (ShopData obj) =>
+        ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.Mall, (ShopData mallShop) =>
         {
-            ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.VIP, (ShopData obj2) =>
+            ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.VIP, (ShopData vipShop) =>
             {
-                ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.CrossBattleMall, (ShopData obj3) =>
+                ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.CrossBattleMall, (ShopData crossBattleShop) =>
                 {
                     GetSociatyCity();
                 });
