@@ -321,7 +321,7 @@ public class WineShopView_Hero_HighQuality
         else
         {
             this.m_objCoinOnceCostIcon.SetActive(true);
-            this.m_txtCoinOnceCost.text = GameUtils.GetChineseNum((long)this.m_nCoinData.GetOnceCost());
+            this.m_txtCoinOnceCost.text = GameUtils.GetChineseNum(this.m_nCoinData.GetOnceCost());
         }
     }
 
@@ -343,7 +343,7 @@ public class WineShopView_Hero_HighQuality
             else
             {
                 this.m_objGoldOnceCostIcon.SetActive(true);
-                this.m_txtGoldOnceCost.text = GameUtils.GetChineseNum((long)this.m_nGoldData.GetOnceCost());
+                this.m_txtGoldOnceCost.text = GameUtils.GetChineseNum(this.m_nGoldData.GetOnceCost());
             }
             this.m_objGoldOnce_CountDown.SetActive(true);
             this.m_txtGoldOnce_CountDown.text = Lang.get("WineShop_FreeNextTime", new object[]
@@ -355,8 +355,8 @@ public class WineShopView_Hero_HighQuality
 
     public void UpdateGoldTenTimes()
     {
-        this.m_txtGoldTenTimeCost.text = GameUtils.GetChineseNum((long)this.m_nGoldData.GetTenTimesCost());
-        this.m_txtGoldTenTimeCost_Origin.text = GameUtils.GetChineseNum((long)this.m_nGoldData.GetTenTimesCost_Origin());
+        this.m_txtGoldTenTimeCost.text = GameUtils.GetChineseNum(this.m_nGoldData.GetTenTimesCost());
+        this.m_txtGoldTenTimeCost_Origin.text = GameUtils.GetChineseNum(this.m_nGoldData.GetTenTimesCost_Origin());
         int goldLotteryGetAwardRemainTimes = WineShopModel.Instance.GetGoldLotteryGetAwardRemainTimes();
         if (goldLotteryGetAwardRemainTimes > 1)
         {
@@ -377,7 +377,7 @@ public class WineShopView_Hero_HighQuality
         {
             return;
         }
-        this.m_txtGoldOnceCost_2.text = GameUtils.GetChineseNum((long)this.m_nActivityData.m_nLotteryOnceCost);
+        this.m_txtGoldOnceCost_2.text = GameUtils.GetChineseNum(this.m_nActivityData.m_nLotteryOnceCost);
     }
 
     public void UpdateGoldTenTimes_HighQuality()
@@ -386,7 +386,7 @@ public class WineShopView_Hero_HighQuality
         {
             return;
         }
-        this.m_txtGoldTenTimeCost_2.text = GameUtils.GetChineseNum((long)this.m_nActivityData.m_nLotteryTenTimesCost);
+        this.m_txtGoldTenTimeCost_2.text = GameUtils.GetChineseNum(this.m_nActivityData.m_nLotteryTenTimesCost);
     }
 
     public void HideWgt()
