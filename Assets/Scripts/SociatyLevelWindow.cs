@@ -91,7 +91,7 @@ class SociatyLevelWindow : GuiTreeController
             {
                 if (remainResetTimes > 0)
                 {
-                    int num = currentResetTimes++;
+                    currentResetTimes++;
                     currentResetTimes = Mathf.Clamp(currentResetTimes, 1, LevelModel.Instance.CurrentLevelItemData.config.cost.Length - 1);
                     if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, (LevelModel.Instance.CurrentLevelItemData.config.cost[currentResetTimes]), false, ""))
                     {
