@@ -176,10 +176,10 @@ public class ResTitleView : MonoSwitch
 		List<ShopGoodsData> shopItemList = ShopModel.Instance.GetGoodsList(Def.ShopType.Mall, ShopGoodsType.Buff);
 		List<MSGQueueItemData> stuffList = MSGQuequeManager.Inst.GetMSGQueueListByType (MSGQueueType.Buff);
 		for (int i=0; i<shopItemList.Count; ++i) {
-			ItemConfig item = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(shopItemList[i].Config.goodsId) as ItemConfig;
+			ItemConfig item = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(shopItemList[i].Config.goodsId);
 			if(item.childType==100 && item.useResult[0].Length>0){
 				if(item.useResult[0][0]==((int)type).ToString()){
-					ItemData itemData = ItemData.GetNewItemData((long)shopItemList[i].Config.goodsId);
+					ItemData itemData = ItemData.GetNewItemData(shopItemList[i].Config.goodsId);
 					long buffId=itemData.baseData.buffId;
 					MSGQueueItemData targetData = GetItemByBuffId(buffId,stuffList);
 					if(targetData !=null){

@@ -78,7 +78,7 @@ class RewardTheTroopsActivityWindow : MonoBehaviour
         GameObject m_state = m_Transform.Find("state").gameObject;
         GameObject m_price = m_Transform.Find("priceBack").gameObject;
         Text m_priceText = m_Transform.Find("priceBack/Text").GetComponent<Text>();
-        AorButton m_btn = (AorButton)m_Transform.Find("Btn").GetComponent<AorButton>();
+        AorButton m_btn = m_Transform.Find("Btn").GetComponent<AorButton>();
         if (!m_inited)
         {
             m_TextItem1.text = GameUtils.ConvertSecondSTo_h_m(m_ActivityConfig.FinalOpenTime[0][0]) + "-" + GameUtils.ConvertSecondSTo_h_m(m_ActivityConfig.FinalOpenTime[0][1]);

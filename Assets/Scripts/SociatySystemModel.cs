@@ -111,7 +111,7 @@ public class SociatySystemModel : ModelBase ,IShowRedPoint
 	
 	public static int GetMaxMemberCount(int level)
 	{
-		var _levelCfg = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<SociatySystemConfig>(level) as SociatySystemConfig;
+		var _levelCfg = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<SociatySystemConfig>(level);
 		return _levelCfg.maxMember;
 	}
 	

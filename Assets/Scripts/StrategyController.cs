@@ -309,7 +309,7 @@ public class StrategyController : GuiTreeController
 
         if(m_kModel.StrategyList.ContainsKey(m_nSelectId))
         {
-            StrategyData Data = m_kModel.StrategyList[m_nSelectId] as StrategyData;
+            StrategyData Data = m_kModel.StrategyList[m_nSelectId];
             m_kInfo.UpdateData(Data);
             m_nSelectLv = Data.Lv;
         }

@@ -861,7 +861,7 @@ public class TileMap2DView45R : MonoBehaviour
             Transform tmpCamera = _viewCameraPos.Find("Camera");
             if (tmpCamera != null)
             {
-                _viewCamera = tmpCamera.GetComponent<Camera>() as Camera;
+                _viewCamera = tmpCamera.GetComponent<Camera>();
             }
 
             
