@@ -754,7 +754,7 @@ class PlayerModel : ModelBase
                 SpecialWindowModel.Inst.SetNeedShowWindow(SpecialWindowType.VIPLVUP,true);
             }
             VipLvUpdate = true;
-            Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity, "1004"); // vip等级提升红点刷新
+            Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity, Def.ActivityScriptName_VipGift); // vip等级提升红点刷新
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity_Main); // 活动界面红点刷新
             Main.Inst.GlobalEvent.DispatchEvent(eName.VipLVChange, lastVipLv, VipLv); // 通知vip等级发生变化
         }

@@ -1016,7 +1016,7 @@ public class RedPointModel : ModelBase
 
     private void OnReceiveActivityAwardTroopUpdate(params object[] args)
     {
-        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity, "1003");
+        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity, Def.ActivityScriptName_RewardTheTroops);
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity_Main);
         DispatchRedPointUpdate(RedPointType.RewardTroopAward);
     }

@@ -182,7 +182,7 @@ public class ShopModel : ModelBase
 
               if (Def.ShopType.VIP == type)
               {
-                  Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity, "1004");
+                  Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity, Def.ActivityScriptName_VipGift);
                   Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.Activity_Main);
               }
           }));

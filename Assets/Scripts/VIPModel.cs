@@ -143,7 +143,7 @@ public class VIPModel : ModelBase
     public void SetShowOverForActivity()
     {
         isShowOverForActivity = true;
-        Main.Inst.GlobalEvent.DispatchEvent(eName.ActivityRedPointUpdate, "1004");
+        Main.Inst.GlobalEvent.DispatchEvent(eName.ActivityRedPointUpdate, Def.ActivityScriptName_VipGift);
     }
 
     /// <summary>
