@@ -228,11 +228,11 @@ public class ShopGoodsData
 		{
 			return false;
 		}
-		System.Collections.Generic.List<int> list = new System.Collections.Generic.List<int>(this.GetVipLimitDic.Keys);
+		System.Collections.Generic.List<int> vipLvs = new System.Collections.Generic.List<int>(this.GetVipLimitDic.Keys);
 		int limit = 0;
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < vipLvs.Count; i++)
 		{
-			int key = list[i];
+			int key = vipLvs[i];
 			if (key <= PlayerModel.Inst.VipLv)
 			{
 				limit = this.GetVipLimitDic[key];
