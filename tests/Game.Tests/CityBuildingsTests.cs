@@ -8,7 +8,7 @@ using static Game.Tests.CityTests;
 namespace Game.Tests
 {
     /// <summary>
-    /// The city's other buildings and their own windows (issue 21): a resource building's harvest, the weapon factory, the city
+    /// The city's other buildings and their own windows: a resource building's harvest, the weapon factory, the city
     /// wall's defences, the altar's worship and the mintage, each reached from the main page as in CityTests (its helpers)
     /// </summary>
     public class CityBuildingsTests

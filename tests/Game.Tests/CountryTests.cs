@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Country, monarch court, imperial capital and cross-server war (issue 12), from the main page
+    /// Country, monarch court, imperial capital and cross-server war, from the main page
     /// </summary>
     public class CountryTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The cross-server war's pages (issue 25): its season, buildings, goods moved in and out, spies and end, from inside the war
+    /// The cross-server war's pages: its season, buildings, goods moved in and out, spies and end, from inside the war
     /// </summary>
     public class CrossBattleTests
     {

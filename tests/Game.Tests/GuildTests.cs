@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Guilds (issue 13): from the main page's guild button, a guild is made, a second player applies and is accepted,
+    /// Guilds: from the main page's guild button, a guild is made, a second player applies and is accepted,
     /// members are listed, donations raise the contribution, a tech is researched; refused requests show their message
     /// </summary>
     public class GuildTests

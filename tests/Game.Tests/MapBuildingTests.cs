@@ -5,7 +5,7 @@ using static Game.Tests.WorldMapTests;
 namespace Game.Tests
 {
     /// <summary>
-    /// Map buildings (issue 24 item 10): a guild's building on an empty tile, built and upgraded from its members' donations, destroyed and kept
+    /// Map buildings: a guild's building on an empty tile, built and upgraded from its members' donations, destroyed and kept
     /// </summary>
     public class MapBuildingTests
     {

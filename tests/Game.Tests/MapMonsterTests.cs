@@ -6,7 +6,7 @@ using static Game.Tests.WorldMapTests;
 namespace Game.Tests
 {
     /// <summary>
-    /// The map's monsters, bosses and event stations (issue 24 item 4), on the row above the resource points
+    /// The map's monsters, bosses and event stations, on the row above the resource points
     /// </summary>
     public class MapMonsterTests
     {

@@ -6,7 +6,7 @@ using static Game.Tests.WorldMapTests;
 namespace Game.Tests
 {
     /// <summary>
-    /// The world map's towns (issue 24): a guild's town, its armies, donations and tasks (a class of its own, so that its roles' cities stand
+    /// The world map's towns: a guild's town, its armies, donations and tasks (a class of its own, so that its roles' cities stand
     /// near the town and its marches stay short)
     /// </summary>
     public class MapTownTests

@@ -5,7 +5,7 @@ using static Game.Tests.WorldMapTests;
 namespace Game.Tests
 {
     /// <summary>
-    /// Another role's city on the world map (issue 24): the attack on it, the spy's report, the defender's warning (a class of its own: its two
+    /// Another role's city on the world map: the attack on it, the spy's report, the defender's warning (a class of its own: its two
     /// roles' cities stand side by side, so that the marches stay short)
     /// </summary>
     public class RoleCityTests

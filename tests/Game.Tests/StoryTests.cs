@@ -7,7 +7,7 @@ using YoukiaUnity.App;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 10: the duel show, battle reports, story scenes and the tutorial
+    /// The duel show, battle reports, story scenes and the tutorial
     /// </summary>
     public class StoryTests
     {

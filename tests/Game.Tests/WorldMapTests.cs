@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The world map (issue 11): the map page around the role's city, bookmarks, marches that gather, towns' donations
+    /// The world map: the map page around the role's city, bookmarks, marches that gather, towns' donations
     /// </summary>
     public class WorldMapTests
     {
