@@ -9,7 +9,7 @@ using YoukiaUnity.App;
 namespace Game.Tests
 {
     /// <summary>
-    /// Campaign levels (J15) and the battle's flow (J17): soldiers recruited in the barracks, a hero put in the formation from the
+    /// Campaign levels and the battle's flow: soldiers recruited in the barracks, a hero put in the formation from the
     /// formation choice takes them (a formation marches only with soldiers); the server stand-in builds the level's battle from the
     /// level's rows, the battle page runs it, the server replays the orders for the result. Level 2 has one attempt a day.
     /// </summary>

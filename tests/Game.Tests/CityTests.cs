@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The home city (J05-J08): from the main page a building is tapped, its ring menu opens its upgrade or its function's
+    /// The home city: from the main page a building is tapped, its ring menu opens its upgrade or its function's
     /// window; the server stand-in keeps the city (buildings, queues, soldiers, research) and finishes the queues
     /// </summary>
     public class CityTests

@@ -3,7 +3,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Equipment, mounts and formations (J12-J14): a new role's heroes 关羽 and 黄忠, a 青龙刀, a 玉玺 and a 赤兔马 are
+    /// Equipment, mounts and formations: a new role's heroes 关羽 and 黄忠, a 青龙刀, a 玉玺 and a 赤兔马 are
     /// the server's settings (cards, equipment, treasures, mounts); a strengthening level costs 2000, 3000, 4000 ... money
     /// </summary>
     public class GearTests

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Heroes, recruiting and handbooks (J09-J11): a new role's heroes and experience books are the server's settings
+    /// Heroes, recruiting and handbooks: a new role's heroes and experience books are the server's settings
     /// (cards, goods); the tavern's lotteries and the handbook's rows are the client's tables
     /// </summary>
     public class HeroTests

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Log in, create a role, pick a country and reach the main page, against the server stand-in (J02-J04)
+    /// Log in, create a role, pick a country and reach the main page, against the server stand-in
     /// </summary>
     public class LoginTests
     {

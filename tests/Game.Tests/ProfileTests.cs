@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The player's profile, tasks and rankings, from the main page (J39-J41)
+    /// The player's profile, tasks and rankings, from the main page
     /// </summary>
     public class ProfileTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Shop (J35), bag and rewards (J34), recharge (J36): what is bought costs its price and arrives; what is used has its effect; no payment passes
+    /// Shop, bag and rewards, recharge: what is bought costs its price and arrives; what is used has its effect; no payment passes
     /// </summary>
     public class ShopTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Chat (J32) and mail (J33): what a player sends reaches another role
+    /// Chat and mail: what a player sends reaches another role
     /// </summary>
     public class SocialTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Welfare (J38) and activities (J37): the daily sign-in gives its reward once a day
+    /// Welfare and activities: the daily sign-in gives its reward once a day
     /// </summary>
     public class WelfareTests
     {
