@@ -9,7 +9,7 @@ public class BattleReportNet : GameNetBase
 {
     public void RegisterBattleReportBroadcast()
     {
-        GlobalNet.addEvent("battle_report", (CallBack<ErlKVMessage>)delegate (ErlKVMessage _msg)
+        GlobalNet.addEvent("battle_report", delegate (ErlKVMessage _msg)
         {
             GameUtils.PrintCmdInfo(_msg);
             MailModel.Instance.NeedRequesBattleReport = true;

@@ -8,7 +8,7 @@ namespace YoukiaUnity.CinemaSystem
     {
         public static SimpleCineamView Create(GameObject prefab)
         {
-            GameObject viewObject = (GameObject)Instantiate(prefab);
+            GameObject viewObject = Instantiate(prefab);
             return viewObject.AddComponent<SimpleCineamView>();
         }
     }
