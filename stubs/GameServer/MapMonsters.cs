@@ -240,7 +240,7 @@ public partial class GameWorld
     /// (report AttackMapEventValue: theme [type, result, [[attacker]], level, value lost]); lost, the garrison holds (AttackMapEventNpc: theme [type, result,
     /// [[attacker]], level, waves beaten 0]); detail [type, battle data, [attacker, [], result, [], point, time, award]]. No drops: MapBuildingConfig names none.
     /// A map building won loses as much durability (BuildingAttacked) and leaves no report (AttackBuildingValue's theme is read with a resource point's
-    /// row, MailData.lua.cs:410)
+    /// row, MailData.cs:410)
     /// </summary>
     void StationFought(Account a, Army army, ErlArray data, bool won, int killed, int now)
     {
