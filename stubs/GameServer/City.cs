@@ -61,11 +61,11 @@ public partial class Account
 
 public partial class GameWorld
 {
-    const int BuildingUpgradeQueue = 1;
-    const int BarrackQueue = 32401;
-    const int InvalidesQueue = 32501;
-    const int WeaponFactoryQueue = 33501;
-    const int MintageQueue = 33301;
+    const int BuildingUpgradeQueue = (int)MSGQueueType.BuildingUpgrade;
+    const int BarrackQueue = (int)MSGQueueType.Barrack;
+    const int InvalidesQueue = (int)MSGQueueType.Invalides;
+    const int WeaponFactoryQueue = (int)MSGQueueType.WeaponFactory;
+    const int MintageQueue = (int)MSGQueueType.Mintage;
     const int DirectlyFinish = 0;
     const int UseGold = 1;
 
@@ -74,10 +74,10 @@ public partial class GameWorld
     /// </summary>
     static readonly Dictionary<long, string> studyTables = new Dictionary<long, string>
     {
-        { 32201, "Game/TechnologyConfig" },
-        { 32301, "Game/ArmamentConfig" },
-        { 32801, "Game/StrategyConfig" },
-        { 33001, "Game/CityDefenceConfig" },
+        { (long)BuildingSID.TechnologyAcademy, "Game/TechnologyConfig" },
+        { (long)BuildingSID.Armoury, "Game/ArmamentConfig" },
+        { (long)BuildingSID.StrategyAcademy, "Game/StrategyConfig" },
+        { (long)BuildingSID.DefensiveWall, "Game/CityDefenceConfig" },
     };
 
     public static int NowSeconds()
@@ -263,7 +263,7 @@ public partial class GameWorld
     static void Office(Account a, int pos)
     {
         Dictionary<string, string> office = Tables.Row("Game/LordMansionConfig", pos.ToString());
-        if (office == null || BuildingLevel(a, 30001) < int.Parse(office["unlockLv"]))
+        if (office == null || BuildingLevel(a, (long)BuildingSID.LordMansion) < int.Parse(office["unlockLv"]))
         {
             throw new RefusedException("input_error");
         }
@@ -358,16 +358,16 @@ public partial class GameWorld
     {
         switch (itemId)
         {
-            case 90001: return ref a.Forage;
-            case 90002: return ref a.Wood;
-            case 90003: return ref a.Mineral;
-            case 90004: return ref a.Iron;
-            case 90005: return ref a.Money;
-            case 90101: return ref a.Rmb;
-            case 90011: return ref a.CrossForage;
-            case 90012: return ref a.CrossWood;
-            case 90013: return ref a.CrossMineral;
-            case 90014: return ref a.CrossIron;
+            case (long)ResType.Res_Forage: return ref a.Forage;
+            case (long)ResType.Res_Wood: return ref a.Wood;
+            case (long)ResType.Res_Mineral: return ref a.Mineral;
+            case (long)ResType.Res_Iron: return ref a.Iron;
+            case (long)ResType.Res_Money: return ref a.Money;
+            case (long)ResType.Res_Rmb: return ref a.Rmb;
+            case (long)ResType.Res_cb_forage: return ref a.CrossForage;
+            case (long)ResType.Res_cb_wood: return ref a.CrossWood;
+            case (long)ResType.Res_cb_mineral: return ref a.CrossMineral;
+            case (long)ResType.Res_cb_iron: return ref a.CrossIron;
         }
         throw new RefusedException("item_error");
     }
@@ -712,7 +712,7 @@ public partial class GameWorld
         int num = Int(req, "num");
         int type = int.Parse(Text(req, "type"));
         Dictionary<string, string> config = Tables.Rows("Game/MintageConfig").Find(r => r["level"] == BuildingLevel(a, MintageQueue).ToString());
-        long[] resources = { 90002, 90001, 90003, 90004 };
+        long[] resources = { (long)ResType.Res_Wood, (long)ResType.Res_Forage, (long)ResType.Res_Mineral, (long)ResType.Res_Iron };
         if (config == null || num <= 0 || type < 1 || type > resources.Length)
         {
             throw new RefusedException("input_error");
@@ -736,7 +736,7 @@ public partial class GameWorld
         Account a = Role(s);
         CityQueue queue = Running(a, MintageQueue, -1);
         FinishQueue(a, queue, false);
-        return Array(Award(a, 90005, queue.Count));
+        return Array(Award(a, (long)ResType.Res_Money, queue.Count));
     }
 
     /// <summary>

@@ -232,7 +232,7 @@ public partial class GameWorld
     /// </summary>
     static Dictionary<string, string> CityConfig(Account a)
     {
-        return Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, 30001).ToString());
+        return Tables.Row("Game/Map/MapPlayerCityConfig", BuildingLevel(a, (long)BuildingSID.LordMansion).ToString());
     }
 
     /// <summary>

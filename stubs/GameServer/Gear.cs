@@ -624,7 +624,7 @@ public partial class GameWorld
     /// <summary>
     /// 坐骑建筑（马厩）的锻造队列，队列类型即建筑 sid（同客户端 MSGQueueType.MountForge）
     /// </summary>
-    const int MountForgeQueue = 33601;
+    const int MountForgeQueue = (int)MSGQueueType.MountForge;
 
     /// <summary>
     /// 锻造 num 件坐骑装备或坐骑材料 sid（装备页一次一件，材料页按滑条）：花它合成表(CompoundConfig)的 CostPropArray 的 num 倍（num 不过 onceNumLimit），
@@ -718,7 +718,7 @@ public partial class GameWorld
     /// <summary>
     /// 黑市的珍宝材料队列，队列类型即建筑 sid（同客户端 MSGQueueType.TreasureMaterial）
     /// </summary>
-    const int TreasureMaterialQueue = 33201;
+    const int TreasureMaterialQueue = (int)MSGQueueType.TreasureMaterial;
 
     /// <summary>
     /// 黑市制造珍宝材料 msid num 个：type 0 花它合成表(CompoundConfig)的 CostPropArray（资源）乘以 num，进第 qid 个队列 CostTime×num 秒；

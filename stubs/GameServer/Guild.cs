@@ -153,9 +153,9 @@ public partial class GameWorld
 {
     const int GuildCreateCost = 500;
     const int NormalPosition = 6;
-    const int ResMoney = 90005;
-    const int ResRmb = 90101;
-    const long MansionSid = 30001;
+    const int ResMoney = (int)ResType.Res_Money;
+    const int ResRmb = (int)ResType.Res_Rmb;
+    const long MansionSid = (long)BuildingSID.LordMansion;
     const int FlagCost = 50;
     readonly List<Guild> guilds = new List<Guild>();
     long lastGuildUid = 1000;

@@ -521,7 +521,7 @@ public partial class GameWorld
         }
         List<ErlType> stratagems = new List<ErlType>();
         Dictionary<long, int> studied;
-        a.Studies.TryGetValue(32801, out studied);
+        a.Studies.TryGetValue((long)BuildingSID.StrategyAcademy, out studied);
         foreach (long sid in garray.Skills)
         {
             int lv = 0;

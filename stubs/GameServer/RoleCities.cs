@@ -249,16 +249,16 @@ public partial class GameWorld
             seen.Add(Array(new ErlString(awardNames[type]), new ErlInt(ResourceOf(d, (long)type)), new ErlInt(ResourceOf(a, (long)type))));
         }
         Dictionary<long, int> defences;
-        if (d.Studies.TryGetValue(33001, out defences))
+        if (d.Studies.TryGetValue((long)BuildingSID.DefensiveWall, out defences))
         {
             foreach (KeyValuePair<long, int> defence in defences)
             {
                 walls.Add(Array(Str(defence.Key), new ErlInt(defence.Value)));
             }
         }
-        ErlType type39 = new ErlInt((int)GameBattleType.Investigation);
-        AddBattleReport(a, a.Name, Array(type39, Array(ReportRole(d, false)), Str(FlourishNow(d))),
-            Array(type39, ReportRole(a, true), Array(ReportRole(d, true)), new ErlArray(seen.ToArray()), data, new ErlArray(walls.ToArray()), Str(d.CastlePoint), Str(Now())),
+        ErlType reportType = new ErlInt((int)GameBattleType.Investigation);
+        AddBattleReport(a, a.Name, Array(reportType, Array(ReportRole(d, false)), Str(FlourishNow(d))),
+            Array(reportType, ReportRole(a, true), Array(ReportRole(d, true)), new ErlArray(seen.ToArray()), data, new ErlArray(walls.ToArray()), Str(d.CastlePoint), Str(Now())),
             (int)MailSourceType.Investigation);
         return new ErlAtom(ErlKVMessage.REPLY_OK);
     }
