@@ -116,7 +116,7 @@ namespace Game.Tests
             Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
             Assert.Equal(Lang.get("BuildingUpgrade_LV") + 1, Play.Text("BuildingUpgradeView/TopPanel/Description/LV/Writing"));
             Play.Do("click BuildingUpgradeView/BtnS/UpgradeBtn");
-            Play.Until(() => MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade) != null, "the upgrade did not start");
+            Play.Until(() => MSGQuequeManager.Inst.GetMSGQueue((long)BuildingSID.LordMansion, MSGQueueType.BuildingUpgrade) != null, "the upgrade did not start");
             Wait(() => Shown(Level(10001)) == "2", "the upgrade did not end");
             Tap(10001);
             Play.Do("click BuildingFunctionCircle/BtnS/Btn3");
@@ -175,7 +175,7 @@ namespace Game.Tests
             Assert.Equal("君主府 <color=#90d564>Lv.1</color>", Play.Text("CityQuickQueueLeftPanel/Content/0/Name"));
             Play.Do("click CityQuickQueue/CityQuickQueueBtnS/UpgradeBtn");
             Play.Until("CityQuickQueue/CityQuickQueueBtnS/CancleBtn");
-            Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue(30001, MSGQueueType.BuildingUpgrade));
+            Assert.NotNull(MSGQuequeManager.Inst.GetMSGQueue((long)BuildingSID.LordMansion, MSGQueueType.BuildingUpgrade));
             Play.Do("click CityQuickQueue/CloseBtn");
             Play.Until(() => Play.Text(city + "/Desc") == "1/1", "the quick queue does not count the upgrade");
         }
@@ -377,20 +377,20 @@ namespace Game.Tests
             Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
             Play.Do("click BuildingUpgradeView/BtnS/UpgradeBtn");
             Play.Until(() => Shows(Lang.get("BuildingUpgrade_ResourceCostNotEnough")), "no message");
-            Assert.Null(MSGQuequeManager.Inst.GetMSGQueue(32401, MSGQueueType.BuildingUpgrade));
+            Assert.Null(MSGQuequeManager.Inst.GetMSGQueue((long)BuildingSID.Barrack, MSGQueueType.BuildingUpgrade));
             Play.Do("click BuildingUpgradeView/CloseBtn");
 
             Tap(10004);
             Play.Do("click BuildingFunctionCircle/BtnS/Btn3");
             Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
             Play.Do("click BuildingUpgradeView/BtnS/UpgradeBtn");
-            Play.Until(() => MSGQuequeManager.Inst.GetMSGQueue(32201, MSGQueueType.BuildingUpgrade) != null, "the upgrade did not start");
+            Play.Until(() => MSGQuequeManager.Inst.GetMSGQueue((long)BuildingSID.TechnologyAcademy, MSGQueueType.BuildingUpgrade) != null, "the upgrade did not start");
             Tap(10005);
             Play.Do("click BuildingFunctionCircle/BtnS/Btn3");
             Play.Until("BuildingUpgradeView/BtnS/UpgradeBtn");
             Play.Do("click BuildingUpgradeView/BtnS/UpgradeBtn");
             Play.Until(() => Shows(Lang.get("Vip_Tip16", 1)), "no message");
-            Assert.Null(MSGQuequeManager.Inst.GetMSGQueue(32301, MSGQueueType.BuildingUpgrade));
+            Assert.Null(MSGQuequeManager.Inst.GetMSGQueue((long)BuildingSID.Armoury, MSGQueueType.BuildingUpgrade));
         }
 
         [Fact]
