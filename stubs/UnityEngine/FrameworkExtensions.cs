@@ -1,4 +1,4 @@
-// Stand-in for the maker's framework extensions on Unity types (gaps.md A.4: not Unity's own members), which the files call like Unity's.
+// Stand-in for the maker's framework extensions on Unity types (not Unity's own members), which the files call like Unity's.
 namespace UnityEngine
 {
     public static class FrameworkExtensions
