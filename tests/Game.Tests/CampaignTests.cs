@@ -171,7 +171,7 @@ namespace Game.Tests
             Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn", "click " + Detail + "closeBtn");
             Click("LevelView/TopRight/closeBtn");
             // the gold that the barracks' recruit of 10 took (as CityTests counts it), and the reset's 20
-            int recruit = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            int recruit = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData((long)ResType.Res_Forage, null, 10) });
             Assert.Equal((int.Parse(Play.Settings["rmb"]) - recruit - 20).ToString(), Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
         }
 

@@ -269,7 +269,7 @@ namespace Game.Tests
             ClickIdleBubble(10002);
             Play.Until("BarracksWindow/Window#/Before/leftBtn");
             Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10");
-            int cost = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            int cost = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData((long)ResType.Res_Forage, null, 10) });
             Assert.True(cost > 0);
             Assert.EndsWith(cost.ToString(), Play.Text("BarracksWindow/Window#/Before/leftBtn/Cost"));
             Play.Do("click BarracksWindow/Window#/Before/leftBtn");
