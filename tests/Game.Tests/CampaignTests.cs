@@ -9,7 +9,7 @@ using YoukiaUnity.App;
 namespace Game.Tests
 {
     /// <summary>
-    /// Campaign levels (J15) and the battle's flow (J17): soldiers recruited in the barracks, a hero put in the formation from the
+    /// Campaign levels and the battle's flow: soldiers recruited in the barracks, a hero put in the formation from the
     /// formation choice takes them (a formation marches only with soldiers); the server stand-in builds the level's battle from the
     /// level's rows, the battle page runs it, the server replays the orders for the result. Level 2 has one attempt a day.
     /// </summary>
@@ -171,7 +171,7 @@ namespace Game.Tests
             Play.Do("click " + Stage + "Layer1/GetAwardWindow/Window#/sureBtn", "click " + Detail + "closeBtn");
             Click("LevelView/TopRight/closeBtn");
             // the gold that the barracks' recruit of 10 took (as CityTests counts it), and the reset's 20
-            int recruit = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData(90001, null, 10) });
+            int recruit = GameUtils.GetTimeAndResChangeRmb(10, new List<ItemData> { ItemData.GetNewItemData((long)ResType.Res_Forage, null, 10) });
             Assert.Equal((int.Parse(Play.Settings["rmb"]) - recruit - 20).ToString(), Play.Text("TS_MainPage/UpMoveNode/MoneyTitle/Res1"));
         }
 
