@@ -690,7 +690,7 @@ public class MailData : System.ICloneable
     {
         string themeFormat = "";
 
-        if ((object)Theme is ErlArray)
+        if (Theme is ErlArray)
         {
             ErlArray themeArray = Theme as ErlArray;
             if (Source == MailSourceType.Sociaty)
@@ -705,7 +705,7 @@ public class MailData : System.ICloneable
             {
                 themeFormat = themeArray.Value[1].getValueString();
 
-                if ((object)Content is ErlArray)
+                if (Content is ErlArray)
                 {
                     ErlArray fightinfo = Theme as ErlArray;
                     themeFormat = fightinfo.Value[1].getValueString() + " Lv." + fightinfo.Value[2].getValueString() + " " + Lang.get("AttackCityMail");
@@ -743,7 +743,7 @@ public class MailData : System.ICloneable
     {
         string themeFormat = "";
 
-        if ((object)Theme is ErlArray)
+        if (Theme is ErlArray)
         {
             ErlArray themeArray = Theme as ErlArray;
             ErlArray fightinfo = Content as ErlArray;
@@ -1698,7 +1698,7 @@ public class MailData : System.ICloneable
     public static String GetShareFormat(MailData mailData)
     {
         String shareFormat = "";
-        if ((object)mailData.Content is ErlArray)
+        if (mailData.Content is ErlArray)
         {
             ErlArray themeArray = mailData.Theme as ErlArray;
             ErlArray contentArray = mailData.Content as ErlArray;

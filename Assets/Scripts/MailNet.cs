@@ -12,7 +12,7 @@ public class MailNet : GameNetBase
             ErlKVMessage errlKVMessage = _msg;
             GameUtils.PrintCmdInfo(errlKVMessage, "", default(Color));
             MailModel.Instance.NeedRequesMail = true;
-            ErlType erlType = errlKVMessage.getValue("msg") as ErlType;
+            ErlType erlType = errlKVMessage.getValue("msg");
             string valueString = erlType.getValueString();
             if (valueString.Equals(MailSourceType.Sociaty.GetHashCode().ToString()) || valueString.Equals(MailSourceType.AttackCity.GetHashCode().ToString()))
             {

@@ -871,7 +871,7 @@ public class Main : YoukiaUnity.App.YKApplication
                 }
                 else
                 {
-                    ((YKEvent)Inst.GlobalEvent).AddEvent(eSDKEvent.GetMemory, OnReceiveSDKMemory);
+                    Inst.GlobalEvent.AddEvent(eSDKEvent.GetMemory, OnReceiveSDKMemory);
                     SDKHandler.inst.SendSDKMsg("getMemory");
                 }
             }

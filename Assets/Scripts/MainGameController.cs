@@ -738,7 +738,7 @@ public class MainGameController : GuiTreeController
         {
             return;
         }
-        GameObject item = AorUIAssetLoader.Instantiate(mShowItem) as GameObject;
+        GameObject item = AorUIAssetLoader.Instantiate(mShowItem);
         item.name = _ItemData.BuildingAreaSID.ToString();
         RectTransform trans = item.GetComponent<RectTransform>();
         int[] arr = _ItemData.BuildingAreaItemData.BuildingItemData.GetNameShowOffset();

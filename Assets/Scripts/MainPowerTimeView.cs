@@ -24,7 +24,7 @@ public class MainPowerTimeView : MonoSwitch
         
         
         TimerManager.AddTimer(1, OnTimer, false, true);
-        YKApplication.Instance.GlobalEvent.AddEvent((System.Enum)eSDKEvent.GetBatteryPower, OnSDKGetBattery);
+        YKApplication.Instance.GlobalEvent.AddEvent(eSDKEvent.GetBatteryPower, OnSDKGetBattery);
 
     }
 
@@ -63,7 +63,7 @@ public class MainPowerTimeView : MonoSwitch
 
     protected override void OnDestroy()
     {
-        YKApplication.Instance.GlobalEvent.RemoveEvent((System.Enum)eSDKEvent.GetBatteryPower, OnSDKGetBattery);
+        YKApplication.Instance.GlobalEvent.RemoveEvent(eSDKEvent.GetBatteryPower, OnSDKGetBattery);
         TimerManager.RemoveTimer(OnTimer);
         base.OnDestroy();
     }

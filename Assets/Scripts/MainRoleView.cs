@@ -101,7 +101,7 @@ public class MainRoleView : MonoSwitch
         vipTxt.text = "VIP" + PlayerModel.Inst.VipLv;
         lvTxt.text = PlayerModel.Inst.Lv.ToString();
         expBar.SetPercent(PlayerModel.Inst.GetCurrenBeyondExp);
-        countryImage.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName((PlayerCountry)PlayerModel.Inst.Country), (t) =>
+        countryImage.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName(PlayerModel.Inst.Country), (t) =>
         {
             countryImage.SetNativeSize();
         });
@@ -111,7 +111,7 @@ public class MainRoleView : MonoSwitch
 
     void ChangeCountryIcon(params object[] args)
     {
-        countryImage.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName((PlayerCountry)PlayerModel.Inst.Country), (t) =>
+        countryImage.LoadImage("Ui/Common_New/Common_New_RGB", GameUtils.GetCountryFlagSpriteName(PlayerModel.Inst.Country), (t) =>
         {
             countryImage.SetNativeSize();
         });
@@ -196,7 +196,7 @@ public class MainRoleView : MonoSwitch
             FormationData data = dic[keys[i]];
             if (!data.IsLocked())
             {
-                string FormatString = Lang.get("SoliderInfo_4", ((int)keys[i]).ToString(), data.GetSoldierInFormation());
+                string FormatString = Lang.get("SoliderInfo_4", keys[i].ToString(), data.GetSoldierInFormation());
                 if (MapRoleStationModel.Instance.RoleStationPointDic.ContainsKey((int)data.id))
                 {
                     retList.Add(FormatString);

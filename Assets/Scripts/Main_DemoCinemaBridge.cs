@@ -130,7 +130,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
             return;
         }
         CinemaCharacter descriptor = actor.GetComponent<CinemaCharacter>();
-        RoleView roleView = (descriptor.CinemaActor as BaseCinemaActor).View as RoleView;
+        RoleView roleView = descriptor.CinemaActor.View as RoleView;
         int hp = data.getHpbyUid(roleView.GetController<BattleRoleController>().BattleRole.Data.Uid, per);
         roleView.DecrHPByClip(hp);
     }

@@ -740,7 +740,7 @@ public class MapArmyData
 
 	public int GetPointArmyLineToDist(int u,int v)
 	{
-		return GetPointToArmyLineDist(new Vector2((float)u,(float)v));
+		return GetPointToArmyLineDist(new Vector2(u,v));
 	}
 
     public List<PlayerMapFunc> GetTileFuncList()

@@ -51,7 +51,7 @@ public class MapArmyFuncWindow : MonoSwitch
         base.OnAwake();
         Transform Confirm = transform.Find("Confirm");
         AorButton btn_close = Confirm.Find("btn_close").GetComponent<AorButton>();
-        ((Button)btn_close).onClick.AddListener(Close);
+        btn_close.onClick.AddListener(Close);
         titleText = Confirm.Find("Title/Text").GetComponent<Text>();
         titleIcon = Confirm.Find("Title/Icon").GetComponent<AorImage>();
 

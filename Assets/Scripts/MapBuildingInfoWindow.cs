@@ -271,7 +271,7 @@ public class MapBuildingInfoWindow : GuiTreeController
             {
                 if (i + 1 > funcbtns.Count)
                 {
-                    GameObject go = AorUIAssetLoader.Instantiate(btnPref) as GameObject;
+                    GameObject go = AorUIAssetLoader.Instantiate(btnPref);
                     go.transform.SetParent(btnParent,false);
                     FuncBtn btn = new FuncBtn(go);
                     funcbtns.Add(btn);

@@ -482,7 +482,7 @@ public class MapBuildingModel
         MiniMapTownData townData = (MiniMapTownData)args[3];    //null时为军团建筑
 
         string socUid = SociatySystemModel.Inst.GetMySociatyUid();
-        GameNetBase.getNet<MapBuildingNet>().CreateMapBuilding(MapUtils.UVToInt(U, V), (int)config.id, (townData == null) ? (int)0 : (int)townData.SID,
+        GameNetBase.getNet<MapBuildingNet>().CreateMapBuilding(MapUtils.UVToInt(U, V), (int)config.id, (townData == null) ? 0 : (int)townData.SID,
             delegate(object arr)
             {
             }

@@ -61,7 +61,7 @@ public class MapBuildingNet : GameNetBase
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
-            ErlType args = msg.getValue("msg") as ErlType;
+            ErlType args = msg.getValue("msg");
             if (callBack != null)
                 callBack(args);
         }, NetDef.SendType.block);
@@ -93,7 +93,7 @@ public class MapBuildingNet : GameNetBase
                 return;
             ErlKVMessage msg = obj as ErlKVMessage;
             GameUtils.PrintCmdInfo(msg);
-            ErlType args = msg.getValue("msg") as ErlType;
+            ErlType args = msg.getValue("msg");
             if (callBack != null)
                 callBack(args);
         }, NetDef.SendType.block);
@@ -117,7 +117,7 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("puid", new ErlInt(puid));
         _msg.addValue("wnum", new ErlInt(woodNum));
         _msg.addValue("mnum", new ErlInt(mineralNum));
-        _msg.addValue("inum", new ErlInt((int)(ironNum)));
+        _msg.addValue("inum", new ErlInt(ironNum));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             if (state != NetDef.ReceiveFunState.ok)
@@ -148,7 +148,7 @@ public class MapBuildingNet : GameNetBase
         _msg.addValue("puid", new ErlInt(puid));
         _msg.addValue("wnum", new ErlInt(A_num));
         _msg.addValue("mnum", new ErlInt(B_num));
-        _msg.addValue("inum", new ErlInt((int)(C_num)));
+        _msg.addValue("inum", new ErlInt(C_num));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             if (state != NetDef.ReceiveFunState.ok)
@@ -185,7 +185,7 @@ public class MapBuildingNet : GameNetBase
                 return;
 
             {
-                ErlArray erlData = erlArr as ErlArray;
+                ErlArray erlData = erlArr;
                 List<MapTileData> allMapDatas = MapNet.HandleMapInfo(erlData);
                 if (CrossBattleModel.Inst.ChooseBuildType == ChooseBuildType.personal)
                 {

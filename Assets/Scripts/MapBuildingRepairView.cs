@@ -143,7 +143,7 @@ public class MapBuildingRepairView : YoukiaUnity.App.MonoSwitch
                 var _tempSlider =this.silders[i];
                 var _input = this.numInputs [i];
                 var _showText = this.showTexts[i];
-                var _hasCoin = (long)PlayerModel.Inst.GetCoinCount(_tempType);
+                var _hasCoin = PlayerModel.Inst.GetCoinCount(_tempType);
                 _tempSlider.maxValue = Mathf.Min(_hasCoin, maxCanDonate);
                 _tempSlider.minValue = 0;
                 _tempSlider.value = 0;
@@ -163,7 +163,7 @@ public class MapBuildingRepairView : YoukiaUnity.App.MonoSwitch
                         }
                     }
                     var _tempMax = maxCanDonate - _temp;
-                    var _tempValue = (int)Mathf.Min((int)_value, _tempMax, (int)_tempSlider.maxValue);
+                    var _tempValue = Mathf.Min((int)_value, _tempMax, (int)_tempSlider.maxValue);
 
                     _tempSlider.value = _tempValue;
                     _input.text = _tempValue.ToString();

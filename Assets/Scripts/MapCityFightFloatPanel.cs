@@ -230,7 +230,7 @@ public class MapCityFightFloatPanel : MonoSwitch
         {
             if (i + 1 > RefreshGrid.childCount)
             {
-                GameObject flagGo = GameObject.Instantiate(refreshFlagPref) as GameObject;
+                GameObject flagGo = GameObject.Instantiate(refreshFlagPref);
                 flagGo.SetActive(true);
                 flagGo.name = i.ToString();
                 flagGo.transform.SetParent(RefreshGrid);

@@ -372,7 +372,7 @@ public class MapCityMoveView : MonoSwitch
 
         CanMoveForTownArea = !outSize && !outSizeTop && !outSizeRight && !outSizeLeft;
 
-        CanMove_NearTown = MapModel.Inst.IsCityPosNearTownArea(u, v, (int)MapModel.Inst.m_nMapCityModelLimitSize);
+        CanMove_NearTown = MapModel.Inst.IsCityPosNearTownArea(u, v, MapModel.Inst.m_nMapCityModelLimitSize);
 
         //检测是否在城镇视线内
         CanMoveSight = true;
@@ -458,7 +458,7 @@ public class MapCityMoveView : MonoSwitch
         {
             if (!CrossBattleModel.Inst.IsInServer)
             {
-                if (MapModel.Inst.IsPointNearTownArea(u, v, (int)MapModel.Inst.m_nMapCityModelLimitSize))
+                if (MapModel.Inst.IsPointNearTownArea(u, v, MapModel.Inst.m_nMapCityModelLimitSize))
                 {
                     img.color = yellow;
                 }

@@ -150,8 +150,8 @@ public class MapCrossServerSpyItem : MonoSwitch
             return;
         }
 
-        timeSlider.maxValue = (float)msgQueData.NeedTime;
-        timeSlider.value = (float)msgQueData.SpendTime;
+        timeSlider.maxValue = msgQueData.NeedTime;
+        timeSlider.value = msgQueData.SpendTime;
         timeText.text = GameUtils.ConvertSecondSTo_h_m_s(msgQueData.LeftTime);
 
         TimerManager.AddTimer(1f, SerTimeSlider);

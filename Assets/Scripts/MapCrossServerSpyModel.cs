@@ -59,7 +59,7 @@ public class MapCrossServerSpyModel:ModelBase
 			{
 				SpyStationgDic.Remove(pos);
 			}
-			MSGQuequeManager.Inst.RemoveFromMSGQueue((long)pos, MSGQueueType.MapSpyStationQueue);
+			MSGQuequeManager.Inst.RemoveFromMSGQueue(pos, MSGQueueType.MapSpyStationQueue);
 		} else {
 			SpyStationgDic[pos] = endTime;
 			MSGQueueItemData _queData = new MSGQueueItemData();

@@ -839,7 +839,7 @@ public class MapEffectManage
                 }
                 LineList[i].SetData(mapView, _data, null, MapFuncMenuManage.Inst.IsOpenArmyFuncMenu);
                 var animDirection = LineList[i].GetAnimDirection();
-                ((YKEvent)Main.Inst.GlobalEvent).DispatchEvent(MapLineEventType.UpdateMapArmyData, _data, animDirection);
+                Main.Inst.GlobalEvent.DispatchEvent(MapLineEventType.UpdateMapArmyData, _data, animDirection);
                 return;
             }
         }
@@ -972,7 +972,7 @@ public class MapEffectManage
                 continue;
             }
             var animDirection = LineList[i].GetAnimDirection();
-            ((YKEvent)Main.Inst.GlobalEvent).DispatchEvent(MapLineEventType.UpdateMapArmyData, LineList[i].Data, animDirection);
+            Main.Inst.GlobalEvent.DispatchEvent(MapLineEventType.UpdateMapArmyData, LineList[i].Data, animDirection);
         }
     }
 
@@ -1164,7 +1164,7 @@ public class MapEffectManage
 
         if (FoodEffectList.Count > 0)
         {
-            GameObject objec = (GameObject)FoodEffectList[0];
+            GameObject objec = FoodEffectList[0];
             objec.SetActive(true);
 
             TileDataInfo data = mapView.GetLiveTile(u, v, true);
@@ -1539,7 +1539,7 @@ public class MapEffectManage
         int lookingU = UnityEngine.Random.Range(0, 999);
         int lookingV = UnityEngine.Random.Range(0, 999);
 
-        ((YKEvent)Main.Inst.GlobalEvent).DispatchEvent(eNameUI.MapLocateTo, lookingU, lookingV, MapJumpType.None);
+        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.MapLocateTo, lookingU, lookingV, MapJumpType.None);
 
         YoukiaCore.TimerManager.AddTimer(keepTime, OnTimeLineTest);
     }
@@ -1704,7 +1704,7 @@ public class MapEffectManage
             _move.mapView = mapView;
             _move.movespeed = GameUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.MapCloudMoveSpeed));
 
-            List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>((GameObject)objec.gameObject);
+            List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>(objec.gameObject);
             for (int i = 0; i < _meshList.Count; i++)
             {
                 MeshRenderer _temp = _meshList[i];
@@ -1769,7 +1769,7 @@ public class MapEffectManage
             _move.mapView = mapView;
             _move.movespeed = GameUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.MapCloudMoveSpeed));
 
-            List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>((GameObject)objec.gameObject);
+            List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>(objec.gameObject);
             for (int i = 0; i < _meshList.Count; i++)
             {
                 MeshRenderer _temp = _meshList[i];
@@ -1795,7 +1795,7 @@ public class MapEffectManage
         {
             return;
         }
-        List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>((GameObject)brid);
+        List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>(brid);
         for (int i = 0; i < _meshList.Count; i++)
         {
             Color _color2 = _meshList[i].material.GetColor("_TintColor");
@@ -1842,7 +1842,7 @@ public class MapEffectManage
         {
             return;
         }
-        List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>((GameObject)_cloud);
+        List<MeshRenderer> _meshList = GlobalExtends.FindAllComponentsInChildrenInOrder<MeshRenderer>(_cloud);
         for (int i = 0; i < _meshList.Count; i++)
         {
             string _meshName = _meshList[i].gameObject.name;

@@ -501,7 +501,7 @@ public class MapFloatingItem : MonoSwitch
             staticFire.gameObject.SetActive(false);
             return;
         }
-        int u = (int)_data.u; int v = (int)_data.v;
+        int u = _data.u; int v = _data.v;
         int mapUVToIntegerPos = MapUtils.UVToInt(u, v);
         bool _isGrayTown = miniMapData.IsGranary() && !string.IsNullOrEmpty(miniMapData.SociatyName); 
         if (MapModel.Inst.IsNotFogPoint(mapUVToIntegerPos))

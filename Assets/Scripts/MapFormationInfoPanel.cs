@@ -67,7 +67,7 @@ public class MapFormationInfoPanel : MonoSwitch {
         _scrollList.DelayStartUpdataDragInfo(_list.Count, (Transform tran,
         int index) =>
         {
-            tran.Find("Name").GetComponent<Text>().text = ColorTools.HandlerTextAddColor(GetNameColor(_list[index].RoleUid, (int)data.Country), _list[index].RoleName);
+            tran.Find("Name").GetComponent<Text>().text = ColorTools.HandlerTextAddColor(GetNameColor(_list[index].RoleUid, data.Country), _list[index].RoleName);
             tran.Find("powerRank").GetComponent<Text>().text = Lang.get("FormationInfoPanel_1", _list[index].MaxPower);
         });
     }

@@ -144,12 +144,12 @@ public class MapFormationInfoWindow : GuiTreeController
 
 
                         AorWindowBase _Window = GetComponent<AorWindowBase>();
-                        mCanUseFormationData = ((object[])_Window.StartArgs)[0] as List<object>;
+                        mCanUseFormationData = _Window.StartArgs[0] as List<object>;
 
-                        _maxBuildingValue = (int)((object[])_Window.StartArgs)[1];
-                        _costBuildingValue = (int)((object[])_Window.StartArgs)[2];
+                        _maxBuildingValue = (int)_Window.StartArgs[1];
+                        _costBuildingValue = (int)_Window.StartArgs[2];
 
-                        _opList = ((object[])_Window.StartArgs)[3] as Dictionary<object, List<MapFormationInfoWindow_Op>>;
+                        _opList = _Window.StartArgs[3] as Dictionary<object, List<MapFormationInfoWindow_Op>>;
 
                         _closeBtn.onClick.AddListener(OnCloseWindow);
 

@@ -111,7 +111,7 @@ public class MapMarchFloatingInfoPanel : MonoSwitch
         }
         TimerManager.AddTimer(1f, OnTimerForArmyLine, true);
 
-        var queue = MSGQuequeManager.Inst.GetMSGQueue((long)_armyData.armySid, _armyData.QueueType);
+        var queue = MSGQuequeManager.Inst.GetMSGQueue(_armyData.armySid, _armyData.QueueType);
         if (queue == null)
         {
             return;

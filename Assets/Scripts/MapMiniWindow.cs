@@ -189,7 +189,7 @@ public class MapMiniWindow : MonoSwitch
         mEffectNode.gameObject.AddComponent<ParticleHideController>().UseActiveHandle();
 
 		AorWindowBase switchUI = this.transform.GetComponent<AorWindowBase>();
-		mMapTileView = (switchUI.StartArgs as object[])[0] as MapTileView;
+		mMapTileView = switchUI.StartArgs[0] as MapTileView;
 
         mCountryDetailBtn.onClick.AddListener(OnCountryDetailBtn);
         mShowEventClickBtn.onClick.AddListener(OnShowEventCLick);
@@ -312,7 +312,7 @@ public class MapMiniWindow : MonoSwitch
             Color32 hintColor = mHintColorDic[miniMap.Country].Color;
             //需要刷颜色的区块节点
             Transform hintColorRectTrans = areaPic.Find("State_" + miniMap.MapAreaData.StateBelong + "/" + miniMap.MapAreaData.id);
-            MiniMapTownData mapCapital = mTownDataS[(long)miniMap.MapAreaData.CapitalID];
+            MiniMapTownData mapCapital = mTownDataS[miniMap.MapAreaData.CapitalID];
             Vector2 pos = new Vector2(mapCapital.config.UVCoord[0] - 500, -(mapCapital.config.UVCoord[1] - 500));
             Vector2 diamondPos = dmCore.QuadToDiamond(pos);
             RectTransform rt = GameUtils.addChild(mCityItemPref, mAreaContent, true).GetComponent<RectTransform>();
@@ -664,7 +664,7 @@ public class MapMiniWindow : MonoSwitch
         _NeedHintColorRect.gameObject.SetActive(_MiniMapAreaData.Country != 0);
         if (_MiniMapAreaData.Country != 0)
         {
-            MiniMapTownData mapCapital = mTownDataS[(long)_MiniMapAreaData.MapAreaData.CapitalID];
+            MiniMapTownData mapCapital = mTownDataS[_MiniMapAreaData.MapAreaData.CapitalID];
             string imageName = (_MiniMapAreaData.MapAreaData.id + 1).ToString();
 
             AorImage areaImage = _NeedHintColorRect.GetComponent<AorImage>();

@@ -427,7 +427,7 @@ public class MapModel  : ModelBase
 		{
 			return null;
 		}
-		return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>( (long)index );
+		return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>( index );
 	}
 
 	public int GetAreaIdForUV( int u, int v )
@@ -441,9 +441,9 @@ public class MapModel  : ModelBase
 		index = Mathf.Clamp( index, 0 , AreaData.Length - 1 );
 		if( !CrossBattleModel.Inst.IsInServer )
 		{
-			return (int)AreaData[index];
+			return AreaData[index];
 		}
-		return (int)AreaData[index] + uvLength;
+		return AreaData[index] + uvLength;
 	}
 
 	public String GetAreaNameForUV( int u, int v )
@@ -473,7 +473,7 @@ public class MapModel  : ModelBase
 		int[] townIds = areaConfig.ContainTown;
 		for( int i = 0; i < townIds.Length; i++ )
 		{
-			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)townIds[i]);
+			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(townIds[i]);
 			int mapSize = TileMapData.GetDataSpriteSize( _mct.mapShowType );
 			int MoveU = u - _mct.UVCoord[0] ;
 			int MoveV = _mct.UVCoord[1] - v;
@@ -496,7 +496,7 @@ public class MapModel  : ModelBase
 		int[] townIds = areaConfig.ContainTown;
 		for( int i = 0; i < townIds.Length; i++ )
 		{
-			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)townIds[i]);
+			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(townIds[i]);
 			if( _mct.IsCapital )return _mct;
 		}
 		return null;
@@ -545,9 +545,9 @@ public class MapModel  : ModelBase
 		for( int i = 0 ; i < areaConfig.ContainTown.Length ; i ++)
 		{
 			int tid = areaConfig.ContainTown[i];
-			MapAreaTownConfig _mcts = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)tid);//本体城池
+			MapAreaTownConfig _mcts = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(tid);//本体城池
 			if ( _mcts.IsCapital ) {
-				return (long)tid;
+				return tid;
 			}
 		}
 		return 0 ;

@@ -65,7 +65,7 @@ public class MapMonsterBossRankAwardWindow : MonoSwitch
 			}
 			for (int i = 0; i < activityRankData.PreAwardDataList.Count || i < itemGrid.childCount; i++) {
 				if (i + 1 > itemGrid.childCount) {
-					GameObject newItem = (GameObject)YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.Instantiate (itemGrid.Find ("0").gameObject);
+					GameObject newItem = YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.Instantiate (itemGrid.Find ("0").gameObject);
 					newItem.name = i.ToString ();
 					newItem.SetActive (true);
 					newItem.transform.SetParent (itemGrid, false);

@@ -148,7 +148,7 @@ public class PlayerIconController : YoukiaUnity.GUI.GuiTreeController
         base.Initialization();
 
         m_kWindow = base.GetComponent<AorWindowBase>();
-        back = (m_kWindow.StartArgs as object[])[0] as CallBack;
+        back = m_kWindow.StartArgs[0] as CallBack;
         m_objCost = GameUtils.GetChild(this.gameObject, "Left/Cost", true);
         m_imgCost = GameUtils.GetChild<AorImage>(m_objCost, "Image", true);
         m_txtCost = GameUtils.GetChild<Text>(m_objCost, "Lbl_Name", true);

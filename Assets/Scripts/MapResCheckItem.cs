@@ -69,7 +69,7 @@ public class MapResCheckItem : GuiTreeController
 
 		ItemConfig _newItem = ConfigManager.Instance.GetConfigFromDic<ItemConfig> (_data.Config.output [0]);
         //查询资源产量影响
-        int _num = (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence ((double)((int)_data.Config.output [1]),
+        int _num = (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence ((int)_data.Config.output [1],
             (ResType)((int)_data.Config.output [0]), _data.GetAreaTownSid, needfluenceList, false);
         string _fluence = _num == _data.Config.output [1]
             ? _num.ToString ()

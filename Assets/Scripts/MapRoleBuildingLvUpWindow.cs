@@ -65,7 +65,7 @@ public class MapRoleBuildingLvUpWindow : YoukiaUnity.GUI.GuiTreeController
 				{
 					ShowWindowManager.Instance.CloseUI(Def.eWindowType.RoleBuildingLvUpWindow);
 				});
-				var data = (GetComponent<AorWindowBase>().StartArgs as object[])[0] as MapTileData;
+				var data = GetComponent<AorWindowBase>().StartArgs[0] as MapTileData;
 				if (data == null || data is MapTileRoleResBuildingData == false)
 						return;
 				var roleData = data as MapTileRoleResBuildingData;

@@ -99,7 +99,7 @@ public class MapRoleBuildingModel : ModelBase
 	public int GetRoleBuildingMaxNum()
 	{
 
-		MapPlayerCityConfig defData = ConfigManager.Instance.GetConfigFromDic<MapPlayerCityConfig>((long)BuildingManager.Inst.GetBuildingLv(BuildingSID.LordMansion));
+		MapPlayerCityConfig defData = ConfigManager.Instance.GetConfigFromDic<MapPlayerCityConfig>(BuildingManager.Inst.GetBuildingLv(BuildingSID.LordMansion));
 		return defData.RoleBuildingMaxNum;
 	}
 
@@ -129,7 +129,7 @@ public class MapRoleBuildingModel : ModelBase
 		if (_roleBuildingDic.ContainsKey (sid)) {
 			List<MapRoleBuildingData> roleBuildingDatas = _roleBuildingDic[sid].Values.ToList ();
 			for (int i = 0; i < roleBuildingDatas.Count; i++) {
-				sum += (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence((double)roleBuildingDatas[i].Config.GetAttrValue(roleBuildingDatas[i].Level,MapBuildingAttributeType.ResOut), (ResType)roleBuildingDatas[i].Config.effect);
+				sum += (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(roleBuildingDatas[i].Config.GetAttrValue(roleBuildingDatas[i].Level,MapBuildingAttributeType.ResOut), (ResType)roleBuildingDatas[i].Config.effect);
 			}
 		}
 		return sum;

@@ -34,7 +34,7 @@ public class MapTownEquipShowWindow : GuiTreeController
         mAllCityItem = new List<MapTwonEquipItem>();
         foreach (var kv in YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownEquipConfig>())
         {
-            var mConfig = (MapTownEquipConfig)kv;
+            var mConfig = kv;
             var item = GameUtils.addChild(mItem, mAllCitys);
             item.transform.Find("Title").GetComponent<Text>().text = Lang.get("MapTownEquipShowWindow_ItemTitle", (mConfig.NeedLV >= 10 ? mConfig.NeedLV.ToString() : mConfig.NeedLV + " "));
             mAllCityItem.Add(new MapTwonEquipItem(mConfig, item.transform.Find("Progress").GetComponent<Slider>(), item.transform.Find("Desc").GetComponent<Text>()));

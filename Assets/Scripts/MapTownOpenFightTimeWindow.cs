@@ -35,7 +35,7 @@ public class MapTownOpenFightTimeWindow : GuiTreeController
         m_kAllCityItem = new List<MapTownItem>();
         foreach (var kv in YoukiaCore.ConfigManager.Instance.GetConfigDic<MapTownOpenFightTimeConfig>())
         {
-            var mConfig = (MapTownOpenFightTimeConfig)kv;
+            var mConfig = kv;
             GameObject item = GameUtils.addChild(m_objItem, m_objGrid.transform);
             m_kAllCityItem.Add(new MapTownItem(item, mConfig));
         }

@@ -128,7 +128,7 @@ public class MapTownTaskItem : MonoSwitch
                 string typeStr = Lang.get("Map_Town_Type_" + (int)townData.TownType);
                 taskFrom.text = Lang.get("Map_TownTask_Tip1", townData.config.name, townData.Lv,typeStr);
                 btn1Name.text = Lang.get("Task_Get");
-                if ((int)showdata.State == (int)TaskState.UnFinish)
+                if (showdata.State == (int)TaskState.UnFinish)
                 {
                     taskPross.text = Lang.get("Task_Progress",showdata.CurrentProgressValue,showdata.MaxProgressValue);
                     btn1Name.text = Lang.get("Task_Abandon");

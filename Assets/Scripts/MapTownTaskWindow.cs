@@ -52,7 +52,7 @@ public class MapTownTaskWindow : MonoSwitch
     {
         base.OnAwake();
         var Confirm = transform.Find("Confirm");
-        ((Button)transform.Find("Confirm/btn_close").GetComponent<AorButton>()).onClick.AddListener(Close);
+        transform.Find("Confirm/btn_close").GetComponent<AorButton>().onClick.AddListener(Close);
         mAwardTitle = Confirm.Find("AwardTitle").gameObject;
         var TopPanel = Confirm.Find("TopPanel");
         cityInfo = TopPanel.Find("Name").GetComponent<Text>();

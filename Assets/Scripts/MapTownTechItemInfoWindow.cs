@@ -99,8 +99,8 @@ public class MapTownTechItemInfoWindow : GuiTreeController
         }
         else
         {
-            Color32 c_nameColor = GameUtils.GetCountryNameColor((PlayerCountry)country);
-            occupyName = ColorTools.HandlerTextAddColor(c_nameColor, string.Format("[{0}]", GameUtils.GetCountryName((PlayerCountry)country)));
+            Color32 c_nameColor = GameUtils.GetCountryNameColor(country);
+            occupyName = ColorTools.HandlerTextAddColor(c_nameColor, string.Format("[{0}]", GameUtils.GetCountryName(country)));
         }
         trans.Find("Info2").GetComponent<Text>().text = itemdata.SociatyName + occupyName;
         AorButton BtnPoint = trans.Find("Point").GetComponent<AorButton>();

@@ -186,7 +186,7 @@ public class MapXunFangEventPanel : MonoSwitch
 
     private void CreatItem(bool needInsert)
     {
-        GameObject item = AorUIAssetLoader.Instantiate(Pref.gameObject) as GameObject;
+        GameObject item = AorUIAssetLoader.Instantiate(Pref.gameObject);
         item.SetActive(true);
         item.transform.SetParent(eventList.content);
         item.transform.localScale = Vector3.one;

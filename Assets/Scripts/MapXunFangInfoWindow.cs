@@ -149,8 +149,8 @@ public class MapXunFangInfoWindow : YoukiaUnity.App.MonoSwitch
             return;
         }
         string costTip = GameUtils.ItemListToNameAndNumStr(GetAwardManager.Instance.AwardListToItemList(showdata.mapExploreData.nowCostList));
-        string armyName = GameUtils.GetChineseNumDesc((int)nowShowArmyData.armySid);
-        string numberNow = FormationManager.Instance.FormationDic[(int)nowShowArmyData.armySid].GetCurrentSoilderCount().ToString();
+        string armyName = GameUtils.GetChineseNumDesc(nowShowArmyData.armySid);
+        string numberNow = FormationManager.Instance.FormationDic[nowShowArmyData.armySid].GetCurrentSoilderCount().ToString();
         string costtipStr = !string.IsNullOrEmpty(costTip) ? Lang.get("Map_Explore_CostTip", costTip) : "";
         middleText.text = Lang.get("Map_Explore_Tip", armyName, numberNow) + " " + costtipStr;
     }

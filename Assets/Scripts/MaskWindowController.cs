@@ -13,7 +13,7 @@ public class MaskWindowController : GuiTreeController
     public override void OnAwake()
     {
         base.OnAwake();
-        Main.Inst.GlobalEvent.AddEvent((System.Enum)eNameUI.CloseMaskWindow, Close);
+        Main.Inst.GlobalEvent.AddEvent(eNameUI.CloseMaskWindow, Close);
     }
 
     protected override void Initialization()
@@ -48,6 +48,6 @@ public class MaskWindowController : GuiTreeController
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eNameUI.CloseMaskWindow, Close);
+        Main.Inst.GlobalEvent.RemoveEvent(eNameUI.CloseMaskWindow, Close);
     }
 }

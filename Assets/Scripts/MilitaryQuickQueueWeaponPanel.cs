@@ -293,7 +293,7 @@ public class MilitaryQuickQueueWeaponPanel : GuiTreeController
 
     private void RefreshMakeDownPanel()
     {
-        int maxValue = WeaponModel.Inst.GetCurrentUseItemCanMakeOrPromoteCount(mCurSelectType, (int)mCurSelectLV, 0);
+        int maxValue = WeaponModel.Inst.GetCurrentUseItemCanMakeOrPromoteCount(mCurSelectType, mCurSelectLV, 0);
         int needChooseValue = WeaponModel.Inst.GetCurCanMakeNum();
         mMakeSlider.minValue = 0;
         mMakeSlider.maxValue = needChooseValue;
@@ -314,7 +314,7 @@ public class MilitaryQuickQueueWeaponPanel : GuiTreeController
             PopViewManager.Instance.ShowFloatView(Lang.get("WeaponFactory_Tip21"));
             return;
         }
-        WeaponModel.Inst.MakeOrPromoteWeapon(mCurSelectType, (int)mCurSelectLV, mCurChooseCount, 1, 0, RefreshDataView);
+        WeaponModel.Inst.MakeOrPromoteWeapon(mCurSelectType, mCurSelectLV, mCurChooseCount, 1, 0, RefreshDataView);
     }
 
     //点击正常制造
@@ -325,7 +325,7 @@ public class MilitaryQuickQueueWeaponPanel : GuiTreeController
             PopViewManager.Instance.ShowFloatView(Lang.get("WeaponFactory_Tip21"));
             return;
         }
-        WeaponModel.Inst.MakeOrPromoteWeapon(mCurSelectType, (int)mCurSelectLV, mCurChooseCount, 0, 0);
+        WeaponModel.Inst.MakeOrPromoteWeapon(mCurSelectType, mCurSelectLV, mCurChooseCount, 0, 0);
     }
 
     //界面拉杆数值变化

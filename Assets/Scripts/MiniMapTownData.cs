@@ -111,7 +111,7 @@ public class MiniMapTownData
     public int GetExpByLv(int _lv)
     {
         _lv = Mathf.Min(_lv, config.maxlevel);
-        var result = ConfigManager.Instance.GetConfigFromDic<MapTownLvConfig>((long)_lv);
+        var result = ConfigManager.Instance.GetConfigFromDic<MapTownLvConfig>(_lv);
         return result.Exp;
     }
 

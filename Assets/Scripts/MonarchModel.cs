@@ -364,7 +364,7 @@ public class MonarchModel : ModelBase
         }
 
         long townSid = monarchCfg.city;
-        MiniMapTownData data = MapTownModel.Inst.GetTownData((long)townSid);
+        MiniMapTownData data = MapTownModel.Inst.GetTownData(townSid);
         return data;
     }
 

@@ -131,7 +131,7 @@ public class MonarchOfficeView_Office  {
             m_objItem.SetActive(true);
 
             m_nDataList = OfficialModel.Instance.GetOfficeDataByOffice(playerCountry, config.id);
-            int ownerCount = (int)m_nDataList.Count;
+            int ownerCount = m_nDataList.Count;
             this.m_txtOffical.text =  string.Format("({0}/{1})",ownerCount,config.maxNum) + config.name;
 
             if (m_nDataList.Count == 0) {

@@ -353,7 +353,7 @@ public class MountData : ItemData
         {
             var array = EquipList.Find(item => { return item[1].Equals(uid); });
             data = ItemData.GetNewItemData(array[0], array[1].ToString(), 1) as MountEquipData;
-            (data as MountEquipData).CurrentQuality = (int)array[2];
+            data.CurrentQuality = (int)array[2];
             data.state = 1;
         }
         return data;
@@ -365,9 +365,9 @@ public class MountData : ItemData
         {
             var array = EquipList[i];
             data = ItemData.GetNewItemData(array[0], array[1].ToString(), 1) as MountEquipData;
-            (data as MountEquipData).CurrentQuality = (int)array[2];
+            data.CurrentQuality = (int)array[2];
             data.state = 1;
-            if ((data as MountEquipData).GetBaseData<MountEquipConfig>().equipPart == (int)part)
+            if (data.GetBaseData<MountEquipConfig>().equipPart == (int)part)
             {
                 return data;
             }
@@ -383,9 +383,9 @@ public class MountData : ItemData
         {
             var array = EquipList[i];
             data = ItemData.GetNewItemData(array[0], array[1].ToString(), 1) as MountEquipData;
-            (data as MountEquipData).CurrentQuality = (int)array[2];
-            (data as MountEquipData).state = 1;
-            list.Add(data as MountEquipData);
+            data.CurrentQuality = (int)array[2];
+            data.state = 1;
+            list.Add(data);
         }
         return list;
     }

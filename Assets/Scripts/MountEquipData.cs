@@ -140,7 +140,7 @@ public class MountEquipData : ItemData
             }
         }
 
-        GameUtils.AddToNeedItemList(itemList, (long)ResType.Res_Money.GetHashCode(), strengthCost);
+        GameUtils.AddToNeedItemList(itemList, ResType.Res_Money.GetHashCode(), strengthCost);
         return itemList;
     }
 
@@ -175,7 +175,7 @@ public class MountEquipData : ItemData
         }
         if (goldCost != 0)
         {
-            GameUtils.AddToNeedItemList(itemList, (long)ResType.Res_Money.GetHashCode(), goldCost);
+            GameUtils.AddToNeedItemList(itemList, ResType.Res_Money.GetHashCode(), goldCost);
         }
 
         GameUtils.AddToNeedItemList(itemList, baseConfig.resolveItem[0], (int)baseConfig.resolveItem[1]);

@@ -447,7 +447,7 @@ public class MyScrollList : AorUIComponent
             }
             else
             {
-                GameObject go = AorUIAssetLoader.Instantiate(ItemPref) as GameObject;
+                GameObject go = AorUIAssetLoader.Instantiate(ItemPref);
 
                 go.SetActive(true);
 
