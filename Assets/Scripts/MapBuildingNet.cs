@@ -134,21 +134,21 @@ public class MapBuildingNet : GameNetBase
     /// 维修捐献 城池
     /// </summary>
     /// <param name="puid"></param>
-    /// <param name="A_num"></param>
-    /// <param name="B_num"></param>
-    /// <param name="C_num"></param>
+    /// <param name="woodNum"></param>
+    /// <param name="mineralNum"></param>
+    /// <param name="ironNum"></param>
     /// <param name="callBack"></param>
-    public void RepairDonateMapBuilding(int puid, int A_num, int B_num, int C_num, CallBack<object> callBack = null)
+    public void RepairDonateMapBuilding(int puid, int woodNum, int mineralNum, int ironNum, CallBack<object> callBack = null)
     {
-        if (A_num + B_num + C_num == 0)
+        if (woodNum + mineralNum + ironNum == 0)
             return;
 
         ErlKVMessage _msg;
         _msg = new ErlKVMessage("/game/map_build_port/repair_bvalue");
         _msg.addValue("puid", new ErlInt(puid));
-        _msg.addValue("wnum", new ErlInt(A_num));
-        _msg.addValue("mnum", new ErlInt(B_num));
-        _msg.addValue("inum", new ErlInt(C_num));
+        _msg.addValue("wnum", new ErlInt(woodNum));
+        _msg.addValue("mnum", new ErlInt(mineralNum));
+        _msg.addValue("inum", new ErlInt(ironNum));
         Access(_msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             if (state != NetDef.ReceiveFunState.ok)

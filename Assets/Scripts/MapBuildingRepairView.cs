@@ -214,26 +214,26 @@ public class MapBuildingRepairView : YoukiaUnity.App.MonoSwitch
             }
                 
             bool check = CrossBattleModel.Inst.IsInServer;
-            int aNum=GetUseValueForType( check ?ResType.Res_cb_wood:ResType.Res_Wood);
-            int bNum=GetUseValueForType(check ?ResType.Res_cb_mineral:ResType.Res_Mineral);
-            int cNum=GetUseValueForType(check ? ResType.Res_cb_iron:ResType.Res_Iron);
+            int woodNum=GetUseValueForType( check ?ResType.Res_cb_wood:ResType.Res_Wood);
+            int mineralNum=GetUseValueForType(check ?ResType.Res_cb_mineral:ResType.Res_Mineral);
+            int ironNum=GetUseValueForType(check ? ResType.Res_cb_iron:ResType.Res_Iron);
                 
 
-            if (aNum+bNum+cNum<=0){
+            if (woodNum+mineralNum+ironNum<=0){
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_17") , 0.5f, 0f);
                 return;
             }
                 
             var net = GameNetBase.getNet<MapBuildingNet>();
-            net.RepairDonateMapBuilding(mapBuildingData.GetPosInt, aNum, bNum,cNum,(arr)=>{                        
-                if(aNum>0){
-                    PlayerModel.Inst.UseCoinResource((check ?ResType.Res_cb_wood:ResType.Res_Wood) ,aNum);
+            net.RepairDonateMapBuilding(mapBuildingData.GetPosInt, woodNum, mineralNum,ironNum,(arr)=>{                        
+                if(woodNum>0){
+                    PlayerModel.Inst.UseCoinResource((check ?ResType.Res_cb_wood:ResType.Res_Wood) ,woodNum);
                 }
-                if(bNum>0){
-                    PlayerModel.Inst.UseCoinResource((check ?ResType.Res_cb_mineral:ResType.Res_Mineral),  bNum);
+                if(mineralNum>0){
+                    PlayerModel.Inst.UseCoinResource((check ?ResType.Res_cb_mineral:ResType.Res_Mineral),  mineralNum);
                 }
-                if(cNum>0){
-                    PlayerModel.Inst.UseCoinResource((check ? ResType.Res_cb_iron:ResType.Res_Iron) ,cNum);
+                if(ironNum>0){
+                    PlayerModel.Inst.UseCoinResource((check ? ResType.Res_cb_iron:ResType.Res_Iron) ,ironNum);
                 }
                 ErlArray ErlArr = arr as ErlArray;
                 mapBuildingData = MapModel.Inst.GetMapTileData(mapBuildingData.GetPosInt) as MapTileBuildingData;

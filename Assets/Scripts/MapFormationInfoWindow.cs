@@ -633,9 +633,9 @@ public class MapFormationInfoWindow : GuiTreeController
             {
                 for (int j = 0; j < _formationStateInfoRoot.childCount; j++)
                 {
-                    Transform item1 = _formationStateInfoRoot.GetChild(j);
-                    Transform check1 = item1.Find("Check");
-                    check1.gameObject.SetActive(false);
+                    Transform item = _formationStateInfoRoot.GetChild(j);
+                    Transform check = item.Find("Check");
+                    check.gameObject.SetActive(false);
                 }
 
                 _btn.transform.parent.Find("Check").gameObject.SetActive(true);

@@ -57,8 +57,8 @@ public class MapTileSocBuildingData : MapTileBuildingData
 			{
 				MapTileData tempData = MapTileData.CreateData(u, v, 0);
 				MapModel.Inst.UpdateTileDataMap(tempData);
-				List<MapTileData> list1 = new List<MapTileData>{tempData};
-				Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list1);
+				List<MapTileData> list = new List<MapTileData>{tempData};
+				Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list);
 			}
 			else
 			{

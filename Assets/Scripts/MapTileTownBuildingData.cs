@@ -55,8 +55,8 @@ public class MapTileTownBuildingData : MapTileBuildingData
 			if (buildingServceState == MapBuildingState.Destory) {
 				MapTileData tempData = MapTileData.CreateData(u, v, 0);		//直接本地创建
 				MapModel.Inst.UpdateTileDataMap(tempData);
-				List<MapTileData> list1 = new List<MapTileData>{tempData};
-				Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list1);
+				List<MapTileData> list = new List<MapTileData>{tempData};
+				Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list);
 			} else {
 				List<MapTileData> list = new List<MapTileData>{this};
 				Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list);
