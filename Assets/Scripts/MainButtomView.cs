@@ -270,26 +270,22 @@ public class MainButtomView : MonoSwitch
 
     public Vector2 GetBagScreenAnchorPosition()
     {
-        var po = YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(bagBtn.transform.position);
-        return po;
+        return YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(bagBtn.transform.position);
     }
 
     public Vector2 GetHeroScreenAnchorPosition()
     {
-        var po = YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(heroBtn.transform.position);
-        return po;
+        return YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(heroBtn.transform.position);
     }
 
     public Vector2 GetSocityScreenAnchorPosition()
     {
-        var po = YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(guildBtn.transform.position);
-        return po;
+        return YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(guildBtn.transform.position);
     }
 
     public Vector2 GetMapBtnScreenAnchorPosition()
     {
-        var po = YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(mapViewBtn.transform.position);
-        return po;
+        return YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(mapViewBtn.transform.position);
     }
 
     private void OnMapLoadingComplete()

@@ -608,8 +608,7 @@ public class MainGameBuildingShowItem : MonoSwitch
         {
             if (_Pair.originalClip.name == _ClipName)
             {
-                AnimationClip _AnimClip = _Pair.originalClip;
-                return _AnimClip;
+                return _Pair.originalClip;
             }
         }
         return null;

@@ -142,8 +142,7 @@ public class MainRoleView : MonoSwitch
 
     public Vector2 GetRoleHeadScreenAnchorPosition()
     {
-        var screenPos = YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(iconBtn.transform.position);
-        return screenPos;
+        return YKApplication.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(iconBtn.transform.position);
     }
 
     void OnClickVipBtn()

@@ -350,8 +350,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
         if (data == null) {
             return null;
         }
-        RoleView roleView = data.hurtlist[index];
-        return roleView;
+        return data.hurtlist[index];
     }
 
     public override void InitActor(CinemaCharacter actor)

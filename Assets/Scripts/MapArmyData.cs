@@ -583,8 +583,7 @@ public class MapArmyData
 
     public string GetFormantionStateName(FormationState _state)
     {
-        string tips = Lang.get("Formation_State_" + (int)_state);
-        return tips;
+        return Lang.get("Formation_State_" + (int)_state);
     }
 
     public string ModelPath

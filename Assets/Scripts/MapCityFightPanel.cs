@@ -31,8 +31,7 @@ public class MapCityFightPanel : MonoSwitch
             int len = data.Config.type;
             int u = data.Config.UVCoord[0];
             int v = data.Config.UVCoord[1];
-            string key = MapUtils.UVToStr(u + len - 1, v - (len - 1));
-            return key;
+            return MapUtils.UVToStr(u + len - 1, v - (len - 1));
         }
     }
     public override void OnAwake()

@@ -102,24 +102,21 @@ public class MapCrossServerSpyModel:ModelBase
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
 			return 0;
 		}
-		int arg = PlayerModel.Inst.GetMineCityConfig.SpyMaxQueueNum;
-		return arg;
+		return PlayerModel.Inst.GetMineCityConfig.SpyMaxQueueNum;
 	}
 	public int GetMaxSpyTime()
 	{
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
 			return 0;
 		}
-		int arg = PlayerModel.Inst.GetMineCityConfig.SpyOnceTime;
-		return arg;
+		return PlayerModel.Inst.GetMineCityConfig.SpyOnceTime;
 	}
 	public int GetSpyRecruitOnceLimit()
 	{
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
 			return 0;
 		}
-		int arg = PlayerModel.Inst.GetMineCityConfig.SpyRecruitOnceLimit;
-		return arg;
+		return PlayerModel.Inst.GetMineCityConfig.SpyRecruitOnceLimit;
 	}
 	public MSGQueueItemData GetCurrSpyRecruitQueueData()
 	{

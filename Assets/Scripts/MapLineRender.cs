@@ -219,8 +219,7 @@ public class MapLineRender : MonoBehaviour
             return 0;
 
         var arr = mapView.getLiveTileInWorldPos(armyObj.transform.position);
-        int uvindex = MapUtils.UVToInt(arr[0], arr[1]);
-        return uvindex;
+        return MapUtils.UVToInt(arr[0], arr[1]);
     }
 
     public string GetAnimDirection()
@@ -233,8 +232,7 @@ public class MapLineRender : MonoBehaviour
         Vector2 dir = (endUIPos - beginUIPos).normalized;
         dir.x /= 2f;
         var dirName = Data.Config.animNameFormatStr[MapModel.Inst.IsNightMap ? 1 : 0];
-        var str = string.Format(dirName, GameUtils.GetMapArmyDirectionName(dir, 16, 45f));
-        return str;
+        return string.Format(dirName, GameUtils.GetMapArmyDirectionName(dir, 16, 45f));
     }
 
 

@@ -582,8 +582,7 @@ public class MapMiniWindow : MonoSwitch
 
     private string GetCityOccupyShowString(string _SociatyName, int _Country)
     {
-        string tx = ColorTools.HandlerTextAddColor(Def.WeiHintColor, _SociatyName) + ColorTools.HandlerTextAddColor(mHintColorDic[_Country].Color, "[" + GameUtils.GetCountryName((PlayerCountry)_Country) + "]");
-        return tx;
+        return ColorTools.HandlerTextAddColor(Def.WeiHintColor, _SociatyName) + ColorTools.HandlerTextAddColor(mHintColorDic[_Country].Color, "[" + GameUtils.GetCountryName((PlayerCountry)_Country) + "]");
     }
 
     void OnDragMap(GameObject _ClickGameObject, PointerEventData _ClickData)

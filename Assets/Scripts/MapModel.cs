@@ -151,8 +151,7 @@ public class MapModel  : ModelBase
 		{
 			TileDataMap = new Dictionary<int, MapTileData>();
 		}
-		List<MapTileData> list = new List<MapTileData>(TileDataMap.Values);
-		return list;
+		return new List<MapTileData>(TileDataMap.Values);
 	}
 
 
@@ -714,8 +713,7 @@ public class MapModel  : ModelBase
 	public int ArmyMoveToPiontCostTime( int armySid , Vector2 target ){
 		double speed = FormationManager.Instance.FormationDic[ armySid ].GetNowBaseSpeed();
 		int mapMoveSpeed = GameUtils.Str2Int( GameUtils.GetGlobalDef(GlobalDef.MapNorSize ) );
-		int dis = (int)(Vector2.Distance( myCityMapPos , target ) * mapMoveSpeed / speed) ;
-		return dis;
+		return (int)(Vector2.Distance( myCityMapPos , target ) * mapMoveSpeed / speed);
 	}
 
 	public void RecallFormation_ResourceCollect( int formationSid ){

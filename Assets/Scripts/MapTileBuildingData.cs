@@ -97,8 +97,7 @@ public class MapTileBuildingData : MapTileData {
 			if (shjTime < timeNeed) {
 				int currLVHPMax = this.GetMaxHp(ServerLv);
 				int nextLVHPMax = this.GetMaxHp(ServerLv + 1);
-				int hp =(int)Mathf.Lerp(currLVHPMax, nextLVHPMax, (float)shjTime / (float)timeNeed);
-				return hp;
+				return (int)Mathf.Lerp(currLVHPMax, nextLVHPMax, (float)shjTime / (float)timeNeed);
 			} else {
 				return this.GetMaxHp(ServerLv + 1);
 			}
@@ -141,8 +140,7 @@ public class MapTileBuildingData : MapTileData {
 			return 0;
 		}
 		int lvHP = Mathf.Clamp(_lv - 1, 0, Config.hpValue.Length - 1);
-		int hpV = Config.hpValue[lvHP];
-		return hpV;
+		return Config.hpValue[lvHP];
 	}
 	
 	public int MaxLv{

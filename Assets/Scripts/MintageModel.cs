@@ -205,8 +205,7 @@ public class MintageModel : ModelBase
     {
         BuildingItemData itemData = BuildingManager.Inst.GetMatchBuildingModel(sid);
         double percentByShadow = itemData.GetLinkRoleAddSpeedPercent();
-        double temp = System.Math.Ceiling(config.time / (1 + percentByShadow));
-        return temp;
+        return System.Math.Ceiling(config.time / (1 + percentByShadow));
     }
     #endregion
 

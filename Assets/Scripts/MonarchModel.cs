@@ -364,8 +364,7 @@ public class MonarchModel : ModelBase
         }
 
         long townSid = monarchCfg.city;
-        MiniMapTownData data = MapTownModel.Inst.GetTownData(townSid);
-        return data;
+        return MapTownModel.Inst.GetTownData(townSid);
     }
 
     public bool CheckCapitaclIsOccupyByOtherCountry()

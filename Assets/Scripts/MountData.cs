@@ -342,8 +342,7 @@ public class MountData : ItemData
     //是否可以穿戴装备
     public bool CanWearEquipment(long sid)
     {
-        bool isCan = true;
-        return isCan;
+        return true;
     }
 
     public MountEquipData FindEquipment(long uid)

@@ -88,8 +88,7 @@ public class MountEquipData : ItemData
 
     public override ItemConfig NewBasdData(long sid)
     {
-        var config = ConfigManager.Instance.GetConfigFromDic<MountEquipConfig>(sid);
-        return config;
+        return ConfigManager.Instance.GetConfigFromDic<MountEquipConfig>(sid);
     }
 
     public bool CanStrength()
