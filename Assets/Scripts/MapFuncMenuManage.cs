@@ -780,10 +780,10 @@ public class MapFuncMenuManage
 					#endregion
 					break;
 				case PlayerMapFunc.KuaFuDiTuZhenCha:
-					string _tip = Lang.get("SpyWindow_Tip_1", MapCrossServerSpyModel.Inst.TotalSpyNum, 1000);
+					string _tip = Lang.get("SpyWindow_Tip_1", MapCrossServerSpyModel.Inst.TotalSpyNum, MapCrossServerSpyModel.SpyOnceCost);
 					PopViewManager.Instance.ShowPopView(_tip, Lang.get("Spy_Name"), "", Lang.get("Spy_Name"), delegate (object[] arr)
 					{
-						if (MapCrossServerSpyModel.Inst.TotalSpyNum < 1000)
+						if (MapCrossServerSpyModel.Inst.TotalSpyNum < MapCrossServerSpyModel.SpyOnceCost)
 						{
 							PopViewManager.Instance.ShowFloatView(Lang.get("SpyWindow_Tip_9"), 0.5f);
 							return;
@@ -795,7 +795,7 @@ public class MapFuncMenuManage
 						}
 						GameNetBase.getNet<MapCrossServerNet>().MapSpyMarch(_dataTile.GetPosInt.ToString(), delegate (object msg)
 						{
-							MapCrossServerSpyModel.Inst.TotalSpyNum -= 1000;
+							MapCrossServerSpyModel.Inst.TotalSpyNum -= MapCrossServerSpyModel.SpyOnceCost;
 						});
 					});
 					break;

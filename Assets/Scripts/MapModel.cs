@@ -395,7 +395,7 @@ public class MapModel  : ModelBase
 						GameNetBase.getNet<MapNet>().ArmyArrive(_data.startPosInt.ToString() , _data.IsMineArmy , ( arr )=>{
 							if( _data.ServerState == FormationServerState.Spy_Goback )
 							{
-								MapCrossServerSpyModel.Inst.TotalSpyNum += MapModel.uvLength;
+								MapCrossServerSpyModel.Inst.TotalSpyNum += MapCrossServerSpyModel.SpyOnceCost;
 							}
 						} );
 					}
