@@ -46,7 +46,7 @@ public class MapCrossServerSpyItem : MonoSwitch
         {
             MapArmyData _armydata = msgQueData.Arg as MapArmyData;
             SetNameTitle(_index);
-            infoText1.text = Lang.get("SpyWindow_Tip_3", 1000);
+            infoText1.text = Lang.get("SpyWindow_Tip_3", MapCrossServerSpyModel.SpyOnceCost);
             posTitleText.text = Lang.get("Map_Army_Taget");
             infoText2.text = "";
 
@@ -83,7 +83,7 @@ public class MapCrossServerSpyItem : MonoSwitch
         if (msgQueData != null)
         {
             SetNameTitle(_index);
-            infoText1.text = Lang.get("SpyWindow_Tip_3", 1000);
+            infoText1.text = Lang.get("SpyWindow_Tip_3", MapCrossServerSpyModel.SpyOnceCost);
             infoText2.text = "";
             posTitleText.text = Lang.get("Common_Position");
 
