@@ -312,7 +312,7 @@ public class MapBuildingModel
             return false;
         }
 
-        if ((int)SociatySystemModel.Inst.MySelf.Position > 1)
+        if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President)
         {
             return false;
         }
@@ -346,7 +346,7 @@ public class MapBuildingModel
         {
             return false;
         }
-        if ((int)SociatySystemModel.Inst.MySelf.Position > 1)
+        if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President)
         {
             return false;
         }
@@ -389,7 +389,7 @@ public class MapBuildingModel
         {
             return false;
         }
-        if ((int)SociatySystemModel.Inst.MySelf.Position > 1)
+        if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President)
         {
             return false;
         }
@@ -422,7 +422,7 @@ public class MapBuildingModel
         {
             return false;
         }
-        if ((int)SociatySystemModel.Inst.MySelf.Position > 1)
+        if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President)
         {
             return false;
         }

@@ -233,7 +233,7 @@ public class MapCityFloatingInfoPanel : YoukiaUnity.App.MonoSwitch {
 
     private void RefreshTownOperationBtn() {
         townOperationBtn.onClick = new Button.ButtonClickedEvent();
-        if (CrossBattleModel.Inst.IsInServer || !showcitydata.IsOurCity() || (int)SociatySystemModel.Inst.MySelf.Position > 1) {
+        if (CrossBattleModel.Inst.IsInServer || !showcitydata.IsOurCity() || SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President) {
             townOperationBtn.gameObject.SetActive(false);
             return;
         }

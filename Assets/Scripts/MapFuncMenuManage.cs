@@ -700,7 +700,7 @@ public class MapFuncMenuManage
 					break;
 
 				case PlayerMapFunc.XuanZe_DiTuJianZhu:
-					if (SociatySystemModel.Inst.HasSociaty() && (int)SociatySystemModel.Inst.MySelf.Position <= 1)
+					if (SociatySystemModel.Inst.HasSociaty() && SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President)
 					{
 						if (!SociatySystemModel.Inst.MySociatyData.HasCanBuildSocBuilding())
 						{
@@ -1059,7 +1059,7 @@ public class MapFuncMenuManage
 					if (SociatySystemModel.Inst.HasSociaty())
 					{
 						if (SociatySystemModel.Inst.MySociatyData.IsOpenMapSociatyBuilding() &&
-							SociatySystemModel.Inst.HasSociaty() && (int)SociatySystemModel.Inst.MySelf.Position <= 1)
+							SociatySystemModel.Inst.HasSociaty() && SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President)
 						{
 							funcList.Add(PlayerMapFunc.XuanZe_DiTuJianZhu);
 						}

@@ -93,7 +93,7 @@ public class MapTownTechItemInfoWindow : GuiTreeController
         }, "Ui/TagIcon/TagIcon4");
         trans.Find("Info1").GetComponent<Text>().text = ColorTools.HandlerTextAddColor(nameColor, itemdata.config.name) + " " + lvTxt;
         string occupyName = "";
-        if ((int)country == 0 || country == PlayerCountry.QunXiong)
+        if (country == PlayerCountry.None || country == PlayerCountry.QunXiong)
         {
             occupyName = Lang.get("Map_Town_Tip1");
         }

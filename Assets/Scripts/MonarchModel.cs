@@ -74,7 +74,7 @@ public class MonarchModel : ModelBase
     #region InitData
     public void InitMonarchData(string monarchUid, string kingUid)
     {
-        if ((int)PlayerModel.Inst.Country == 0)
+        if (PlayerModel.Inst.Country == PlayerCountry.None)
             return;
 
         if (!string.IsNullOrEmpty(monarchUid) && monarchUid != "0")
@@ -170,7 +170,7 @@ public class MonarchModel : ModelBase
         List<long> totalBuffIdList = new List<long>();
         for (int i = 0; i < m_nOtherQueueList.Count; i++)
         {
-            if (((int)country != 0 && m_nOtherQueueList[i].Country == country) ||
+            if ((country != PlayerCountry.None && m_nOtherQueueList[i].Country == country) ||
                 (!string.IsNullOrEmpty(sociatyUid) && m_nOtherQueueList[i].SociatyUid == sociatyUid))
             {
                 totalBuffIdList.AddRange(new List<long>(m_nOtherQueueList[i].BuffId));
@@ -373,7 +373,7 @@ public class MonarchModel : ModelBase
         if (data != null)
         {
             PlayerCountry country = (PlayerCountry)data.Country;
-            if ((int)country == 0 || country == PlayerCountry.QunXiong)
+            if (country == PlayerCountry.None || country == PlayerCountry.QunXiong)
             {
                 return false;
             }
@@ -390,7 +390,7 @@ public class MonarchModel : ModelBase
         if (data != null)
         {
             PlayerCountry country = (PlayerCountry)data.Country;
-            if ((int)country == 0 || country == PlayerCountry.QunXiong)
+            if (country == PlayerCountry.None || country == PlayerCountry.QunXiong)
             {
                 return false;
             }
@@ -407,7 +407,7 @@ public class MonarchModel : ModelBase
         if (data != null)
         {
             PlayerCountry country = (PlayerCountry)data.Country;
-            if ((int)country == 0 || country == PlayerCountry.QunXiong)
+            if (country == PlayerCountry.None || country == PlayerCountry.QunXiong)
             {
                 return true;
             }
@@ -429,7 +429,7 @@ public class MonarchModel : ModelBase
         MiniMapTownData data = GetCapitalData();
         if (data != null)
         {
-            if (data.SociatyUid == SociatySystemModel.Inst.GetMySociatyUid() && (int)SociatySystemModel.Inst.MySelf.Position == 0)
+            if (data.SociatyUid == SociatySystemModel.Inst.GetMySociatyUid() && SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President)
             {
                 return true;
             }
