@@ -86,12 +86,12 @@ public class MapCrossServerSpyModel:ModelBase
 
 	public int GetSpyMaxNum()
 	{
-		int arg1 = 4000;
+		int maxNum = 4000;
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
-			return arg1;
+			return maxNum;
 		}
-		int arg2 = PlayerModel.Inst.GetMineCityConfig.SpyMaxNum;
-		return Mathf.Min(arg1,arg2);
+		int cityMaxNum = PlayerModel.Inst.GetMineCityConfig.SpyMaxNum;
+		return Mathf.Min(maxNum,cityMaxNum);
 	}
 	public int GetSpyLeftNum()
 	{

@@ -126,9 +126,9 @@ public class MapCrossServerSpyWindow : MonoSwitch
         RefreshInfoPanel();
 
         MSGQueueItemData _quedata = MapCrossServerSpyModel.Inst.GetCurrSpyRecruitQueueData();
-        bool flag = _quedata != null;
-        beforePanel.gameObject.SetActive(!flag);
-        if (!flag)
+        bool isRecruiting = _quedata != null;
+        beforePanel.gameObject.SetActive(!isRecruiting);
+        if (!isRecruiting)
         {
             RefreshBeforePanel();
         }

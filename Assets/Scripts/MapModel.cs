@@ -233,9 +233,9 @@ public class MapModel  : ModelBase
 			{
 				return;
 			}
-			for (int num = 0; num < list.Count; num++) {
-				if (!querylist.Contains(list[num])) {
-					querylist.Add(list[num]);
+			for (int i = 0; i < list.Count; i++) {
+				if (!querylist.Contains(list[i])) {
+					querylist.Add(list[i]);
 				}
 			}
 		};
