@@ -612,13 +612,13 @@ public class MSGQuequeManager
         }
         if (_Data.QueueType == MSGQueueType.Formation || _Data.QueueType == MSGQueueType.OtherArmyState)
         {
-            MSGQueueItemData itemData11 = m_MSGDic[_Data.QueueType].Find((MSGQueueItemData v) =>
+            MSGQueueItemData itemData = m_MSGDic[_Data.QueueType].Find((MSGQueueItemData v) =>
             {
                 return v.Arg.Equals(_Data.Arg);
             });
-            if (itemData11 != null)
+            if (itemData != null)
             {
-                m_MSGDic[_Data.QueueType].Remove(itemData11);
+                m_MSGDic[_Data.QueueType].Remove(itemData);
                 m_MSGDic[_Data.QueueType].Remove(_Data);
             }
         }

@@ -9,10 +9,9 @@ public class MailNet : GameNetBase
     {
         GlobalNet.addEvent("mail", (CallBack<ErlKVMessage>)delegate (ErlKVMessage _msg)
         {
-            ErlKVMessage errlKVMessage = _msg;
-            GameUtils.PrintCmdInfo(errlKVMessage, "", default(Color));
+            GameUtils.PrintCmdInfo(_msg, "", default(Color));
             MailModel.Instance.NeedRequesMail = true;
-            ErlType erlType = errlKVMessage.getValue("msg");
+            ErlType erlType = _msg.getValue("msg");
             string valueString = erlType.getValueString();
             if (valueString.Equals(MailSourceType.Sociaty.GetHashCode().ToString()) || valueString.Equals(MailSourceType.AttackCity.GetHashCode().ToString()))
             {
@@ -36,19 +35,19 @@ public class MailNet : GameNetBase
             {
                 return;
             }
-            ErlKVMessage errlKVMessage6 = obj as ErlKVMessage;
-            GameUtils.PrintCmdInfo(errlKVMessage6, "", default(Color));
-            if (errlKVMessage6.getValue("msg") is ErlString)
+            ErlKVMessage msg = obj as ErlKVMessage;
+            GameUtils.PrintCmdInfo(msg, "", default(Color));
+            if (msg.getValue("msg") is ErlString)
             {
                 return;
             }
-            ErlArray erlArray = errlKVMessage6.getValue("msg") as ErlArray;
+            ErlArray erlArray = msg.getValue("msg") as ErlArray;
             MailData mailData = null;
             for (int i = 0; i < erlArray.Value.Length; i++)
             {
-                ErlArray erlArray2 = erlArray.Value[i] as ErlArray;
+                ErlArray mailArray = erlArray.Value[i] as ErlArray;
                 mailData = new MailData();
-                mailData.ParseData(erlArray2);
+                mailData.ParseData(mailArray);
                 
                 MailModel.Instance.AddMail(mailData);
             }
@@ -101,9 +100,9 @@ public class MailNet : GameNetBase
             {
                 return;
             }
-            ErlKVMessage errlKVMessage3 = obj as ErlKVMessage;
-            GameUtils.PrintCmdInfo(errlKVMessage3, "", default(Color));
-            ErlArray arg = errlKVMessage3.getValue("msg") as ErlArray;
+            ErlKVMessage msg = obj as ErlKVMessage;
+            GameUtils.PrintCmdInfo(msg, "", default(Color));
+            ErlArray arg = msg.getValue("msg") as ErlArray;
             if (callback != null)
             {
                 callback(arg);
@@ -139,9 +138,9 @@ public class MailNet : GameNetBase
             {
                 return;
             }
-            ErlKVMessage errlKVMessage3 = obj as ErlKVMessage;
-            GameUtils.PrintCmdInfo(errlKVMessage3, "", default(Color));
-            ErlArray arg = errlKVMessage3.getValue("msg") as ErlArray;
+            ErlKVMessage msg = obj as ErlKVMessage;
+            GameUtils.PrintCmdInfo(msg, "", default(Color));
+            ErlArray arg = msg.getValue("msg") as ErlArray;
             if (callback != null)
             {
                 callback(arg);

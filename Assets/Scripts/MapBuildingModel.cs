@@ -84,18 +84,18 @@ public class MapBuildingModel
             //建筑等级
             tileData.ServerLv = GameUtils.Str2Int(sArr.Value[1].getValueString());
 
-            ErlArray sArr2 = (ErlArray)sArr.Value[2];
+            ErlArray stateArr = (ErlArray)sArr.Value[2];
             //建筑状态
-            tileData.buildingServceState = (MapBuildingState)GameUtils.Str2Int(sArr2.Value[0].getValueString());
+            tileData.buildingServceState = (MapBuildingState)GameUtils.Str2Int(stateArr.Value[0].getValueString());
             //建筑处理时间
-            tileData.buildingServceStateTime = GameUtils.Str2Int(sArr2.Value[1].getValueString());
+            tileData.buildingServceStateTime = GameUtils.Str2Int(stateArr.Value[1].getValueString());
 
-            if (CrossBattleModel.Inst.IsInServer && sArr2.Value.Length > 3)
+            if (CrossBattleModel.Inst.IsInServer && stateArr.Value.Length > 3)
             {
                 //总共所需修复次数
-                tileData.RepairNeedTimes = GameUtils.Str2Int(sArr2.Value[2].getValueString());
+                tileData.RepairNeedTimes = GameUtils.Str2Int(stateArr.Value[2].getValueString());
                 //总共应该修复的HP
-                tileData.RepairAllHp = GameUtils.Str2Int(sArr2.Value[3].getValueString());
+                tileData.RepairAllHp = GameUtils.Str2Int(stateArr.Value[3].getValueString());
             }
             data.mapBuildList.Add(tileData);
 
@@ -149,11 +149,11 @@ public class MapBuildingModel
             //建筑等级
             tileData.ServerLv = GameUtils.Str2Int(sArr.Value[1].getValueString());
 
-            ErlArray sArr2 = (ErlArray)sArr.Value[2];
+            ErlArray stateArr = (ErlArray)sArr.Value[2];
             //建筑状态
-            tileData.buildingServceState = (MapBuildingState)GameUtils.Str2Int(sArr2.Value[0].getValueString());
+            tileData.buildingServceState = (MapBuildingState)GameUtils.Str2Int(stateArr.Value[0].getValueString());
             //建筑处理时间
-            tileData.buildingServceStateTime = GameUtils.Str2Int(sArr2.Value[1].getValueString());
+            tileData.buildingServceStateTime = GameUtils.Str2Int(stateArr.Value[1].getValueString());
 
             data.mapBuildList.Add(tileData);
         }
@@ -620,14 +620,14 @@ public class MapBuildingModel
                                 MSGQuequeManager.Inst.RemoveFromMSGQueue(_ArmyData.armySid, MSGQueueType.Formation);
                             }
                         }
-                        List<int> sidArray2 = MapFuncMenuManage.Inst.GetMineArmyIds(endPos, FormationState.MapBuidingDefense);
-                        if (sidArray2.Count <= 0)
+                        List<int> armyIds = MapFuncMenuManage.Inst.GetMineArmyIds(endPos, FormationState.MapBuidingDefense);
+                        if (armyIds.Count <= 0)
                         {
                             FormationRecallModel.Instance.CloseView();
                         }
                         else
                         {
-                            FormationRecallModel.Instance.RefreshView(sidArray2);
+                            FormationRecallModel.Instance.RefreshView(armyIds);
                         }
                         DisEventForBuildUi();
                     }

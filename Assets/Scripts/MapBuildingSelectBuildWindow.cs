@@ -63,9 +63,9 @@ public class MapBuildingSelectBuildWindow : MonoSwitch
         tileData.ServerLv = 1;
         if (TileMapData.IsTownBuilding(config.spriteId))
         {
-            var townData2 = tileData as MapTileTownBuildingData;
-            townData2.SocUid = townData.SociatyUid;
-            townData2.SocName = townData.SociatyName;
+            var townBuildingData = tileData as MapTileTownBuildingData;
+            townBuildingData.SocUid = townData.SociatyUid;
+            townBuildingData.SocName = townData.SociatyName;
         }
         else if (TileMapData.IsSociatyBuilding(config.spriteId))
         {
