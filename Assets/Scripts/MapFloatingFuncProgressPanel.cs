@@ -80,25 +80,25 @@ public class MapFloatingFuncProgressPanel : MonoSwitch
         if (!(data is MapTileBuildingData))
             return;
         
-        MapTileBuildingData data1 = data as MapTileBuildingData;
-        MapBuildingState buildingState = data1.GetBuildingState();
+        MapTileBuildingData buildingData = data as MapTileBuildingData;
+        MapBuildingState buildingState = buildingData.GetBuildingState();
         if (CrossBattleModel.Inst.IsInServer)
         {
-            RepairSlider.maxValue = data1.GetCurrentMaxHP();
-            RepairSlider.value = data1.GetCurrentMaxHP();
+            RepairSlider.maxValue = buildingData.GetCurrentMaxHP();
+            RepairSlider.value = buildingData.GetCurrentMaxHP();
             if (buildingState == MapBuildingState.Repairing)
             {
                 RepairSlider.gameObject.SetActive(true);
-                CheckRepairValue(data1);
+                CheckRepairValue(buildingData);
             }
             else
             {
-                RefreshPanel(null, data1.GetCurrentHP(), data1.GetCurrentMaxHP(), new Vector3(0, 120), Lang.get("MapFloating_Info_3"));
+                RefreshPanel(null, buildingData.GetCurrentHP(), buildingData.GetCurrentMaxHP(), new Vector3(0, 120), Lang.get("MapFloating_Info_3"));
             }
         }
         else
         {
-            RefreshPanel(null, data1.GetCurrentHP(), data1.GetCurrentMaxHP(), new Vector3(0, 120), Lang.get("MapFloating_Info_3"));
+            RefreshPanel(null, buildingData.GetCurrentHP(), buildingData.GetCurrentMaxHP(), new Vector3(0, 120), Lang.get("MapFloating_Info_3"));
         }
         TimerManager.AddTimer(1, RefreshPanelForMapTileBuildingData, true);
     }

@@ -232,7 +232,7 @@ public class MonarchOfficeView_Office  {
                     m_parent.SetDisplay(false);
                     m_bShowPlayer = false;
                     m_btnArrow.interactable = true;
-                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _ReturnVector3)
+                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _Size)
                     {
                         m_parent.RefreshOnce();
                     });
@@ -249,7 +249,7 @@ public class MonarchOfficeView_Office  {
                     m_parent.SetDisplay(false);
                     m_bShowPlayer = true;
                     m_btnArrow.interactable = true;
-                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _ReturnVector3)
+                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _Size)
                     {
                         m_parent.RefreshOnce();
                     });                   
