@@ -154,11 +154,11 @@ public class MapCrossServerSpyModel:ModelBase
 		}
 		List<int> list = new List<int> (SpyStationgDic.Values);
 		int nowTime = TimeKit.GetSecondTime ();
-		int a = list.FindAll (delegate(int value) {
+		int stationNum = list.FindAll (delegate(int value) {
 						return value > nowTime;
 				}).Count;
 		List<MSGQueueItemData> aList = GetCurrSpyQueueData ();
-		return a+aList.Count;
+		return stationNum+aList.Count;
 	}
 
 	public List<ItemData> CalcCostItemWithNum(int num = 1)

@@ -178,17 +178,17 @@ public class MapCrossServerSpyWindow : MonoSwitch
     //刷新使用之前
     private void RefreshBeforePanel()
     {
-        int a = MapCrossServerSpyModel.Inst.GetSpyRecruitOnceLimit();   // 单次最大数量
-        int b = MapCrossServerSpyModel.Inst.GetSpyLeftNum();        // 剩余数量
-        a = Mathf.Min(a, b);                                        //单次最大数量也不能超过剩余数量
-        a = Mathf.Max(a, 0);
+        int maxNum = MapCrossServerSpyModel.Inst.GetSpyRecruitOnceLimit();   // 单次最大数量
+        int leftNum = MapCrossServerSpyModel.Inst.GetSpyLeftNum();        // 剩余数量
+        maxNum = Mathf.Min(maxNum, leftNum);                                        //单次最大数量也不能超过剩余数量
+        maxNum = Mathf.Max(maxNum, 0);
 
-        currRecruitNum = Mathf.Clamp(currRecruitNum, 0, a);
+        currRecruitNum = Mathf.Clamp(currRecruitNum, 0, maxNum);
 
         numInputField.text = currRecruitNum.ToString();
-        numInputField.characterLimit = a.ToString().Length;     //设置输入框内字符的最大长度
-        maxNumText.text = "/" + a;
-        beforeSlider.maxValue = a;
+        numInputField.characterLimit = maxNum.ToString().Length;     //设置输入框内字符的最大长度
+        maxNumText.text = "/" + maxNum;
+        beforeSlider.maxValue = maxNum;
         beforeSlider.value = currRecruitNum;
 
         RefreshCost();
