@@ -130,7 +130,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
             return;
         }
         CinemaCharacter descriptor = actor.GetComponent<CinemaCharacter>();
-        RoleView roleView = (descriptor.CinemaActor as BaseCinemaActor).View as RoleView;
+        RoleView roleView = descriptor.CinemaActor.View as RoleView;
         int hp = data.getHpbyUid(roleView.GetController<BattleRoleController>().BattleRole.Data.Uid, per);
         roleView.DecrHPByClip(hp);
     }
@@ -350,8 +350,7 @@ public class DemoCinemaBridge : BaseCineamBridge {
         if (data == null) {
             return null;
         }
-        RoleView roleView = data.hurtlist[index];
-        return roleView;
+        return data.hurtlist[index];
     }
 
     public override void InitActor(CinemaCharacter actor)

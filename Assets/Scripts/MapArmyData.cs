@@ -583,8 +583,7 @@ public class MapArmyData
 
     public string GetFormantionStateName(FormationState _state)
     {
-        string tips = Lang.get("Formation_State_" + (int)_state);
-        return tips;
+        return Lang.get("Formation_State_" + (int)_state);
     }
 
     public string ModelPath
@@ -740,7 +739,7 @@ public class MapArmyData
 
 	public int GetPointArmyLineToDist(int u,int v)
 	{
-		return GetPointToArmyLineDist(new Vector2((float)u,(float)v));
+		return GetPointToArmyLineDist(new Vector2(u,v));
 	}
 
     public List<PlayerMapFunc> GetTileFuncList()

@@ -59,7 +59,7 @@ public class MapCrossServerSpyModel:ModelBase
 			{
 				SpyStationgDic.Remove(pos);
 			}
-			MSGQuequeManager.Inst.RemoveFromMSGQueue((long)pos, MSGQueueType.MapSpyStationQueue);
+			MSGQuequeManager.Inst.RemoveFromMSGQueue(pos, MSGQueueType.MapSpyStationQueue);
 		} else {
 			SpyStationgDic[pos] = endTime;
 			MSGQueueItemData _queData = new MSGQueueItemData();
@@ -86,12 +86,12 @@ public class MapCrossServerSpyModel:ModelBase
 
 	public int GetSpyMaxNum()
 	{
-		int arg1 = 4000;
+		int maxNum = 4000;
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
-			return arg1;
+			return maxNum;
 		}
-		int arg2 = PlayerModel.Inst.GetMineCityConfig.SpyMaxNum;
-		return Mathf.Min(arg1,arg2);
+		int cityMaxNum = PlayerModel.Inst.GetMineCityConfig.SpyMaxNum;
+		return Mathf.Min(maxNum,cityMaxNum);
 	}
 	public int GetSpyLeftNum()
 	{
@@ -102,24 +102,21 @@ public class MapCrossServerSpyModel:ModelBase
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
 			return 0;
 		}
-		int arg = PlayerModel.Inst.GetMineCityConfig.SpyMaxQueueNum;
-		return arg;
+		return PlayerModel.Inst.GetMineCityConfig.SpyMaxQueueNum;
 	}
 	public int GetMaxSpyTime()
 	{
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
 			return 0;
 		}
-		int arg = PlayerModel.Inst.GetMineCityConfig.SpyOnceTime;
-		return arg;
+		return PlayerModel.Inst.GetMineCityConfig.SpyOnceTime;
 	}
 	public int GetSpyRecruitOnceLimit()
 	{
 		if (PlayerModel.Inst.GetMineCityConfig == null) {
 			return 0;
 		}
-		int arg = PlayerModel.Inst.GetMineCityConfig.SpyRecruitOnceLimit;
-		return arg;
+		return PlayerModel.Inst.GetMineCityConfig.SpyRecruitOnceLimit;
 	}
 	public MSGQueueItemData GetCurrSpyRecruitQueueData()
 	{
@@ -157,11 +154,11 @@ public class MapCrossServerSpyModel:ModelBase
 		}
 		List<int> list = new List<int> (SpyStationgDic.Values);
 		int nowTime = TimeKit.GetSecondTime ();
-		int a = list.FindAll (delegate(int value) {
+		int stationNum = list.FindAll (delegate(int value) {
 						return value > nowTime;
 				}).Count;
 		List<MSGQueueItemData> aList = GetCurrSpyQueueData ();
-		return a+aList.Count;
+		return stationNum+aList.Count;
 	}
 
 	public List<ItemData> CalcCostItemWithNum(int num = 1)

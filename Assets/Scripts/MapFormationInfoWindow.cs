@@ -144,12 +144,12 @@ public class MapFormationInfoWindow : GuiTreeController
 
 
                         AorWindowBase _Window = GetComponent<AorWindowBase>();
-                        mCanUseFormationData = ((object[])_Window.StartArgs)[0] as List<object>;
+                        mCanUseFormationData = _Window.StartArgs[0] as List<object>;
 
-                        _maxBuildingValue = (int)((object[])_Window.StartArgs)[1];
-                        _costBuildingValue = (int)((object[])_Window.StartArgs)[2];
+                        _maxBuildingValue = (int)_Window.StartArgs[1];
+                        _costBuildingValue = (int)_Window.StartArgs[2];
 
-                        _opList = ((object[])_Window.StartArgs)[3] as Dictionary<object, List<MapFormationInfoWindow_Op>>;
+                        _opList = _Window.StartArgs[3] as Dictionary<object, List<MapFormationInfoWindow_Op>>;
 
                         _closeBtn.onClick.AddListener(OnCloseWindow);
 
@@ -633,9 +633,9 @@ public class MapFormationInfoWindow : GuiTreeController
             {
                 for (int j = 0; j < _formationStateInfoRoot.childCount; j++)
                 {
-                    Transform item1 = _formationStateInfoRoot.GetChild(j);
-                    Transform check1 = item1.Find("Check");
-                    check1.gameObject.SetActive(false);
+                    Transform item = _formationStateInfoRoot.GetChild(j);
+                    Transform check = item.Find("Check");
+                    check.gameObject.SetActive(false);
                 }
 
                 _btn.transform.parent.Find("Check").gameObject.SetActive(true);

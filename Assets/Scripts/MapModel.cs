@@ -151,8 +151,7 @@ public class MapModel  : ModelBase
 		{
 			TileDataMap = new Dictionary<int, MapTileData>();
 		}
-		List<MapTileData> list = new List<MapTileData>(TileDataMap.Values);
-		return list;
+		return new List<MapTileData>(TileDataMap.Values);
 	}
 
 
@@ -234,9 +233,9 @@ public class MapModel  : ModelBase
 			{
 				return;
 			}
-			for (int num = 0; num < list.Count; num++) {
-				if (!querylist.Contains(list[num])) {
-					querylist.Add(list[num]);
+			for (int i = 0; i < list.Count; i++) {
+				if (!querylist.Contains(list[i])) {
+					querylist.Add(list[i]);
 				}
 			}
 		};
@@ -396,7 +395,7 @@ public class MapModel  : ModelBase
 						GameNetBase.getNet<MapNet>().ArmyArrive(_data.startPosInt.ToString() , _data.IsMineArmy , ( arr )=>{
 							if( _data.ServerState == FormationServerState.Spy_Goback )
 							{
-								MapCrossServerSpyModel.Inst.TotalSpyNum += MapModel.uvLength;
+								MapCrossServerSpyModel.Inst.TotalSpyNum += MapCrossServerSpyModel.SpyOnceCost;
 							}
 						} );
 					}
@@ -427,7 +426,7 @@ public class MapModel  : ModelBase
 		{
 			return null;
 		}
-		return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>( (long)index );
+		return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>( index );
 	}
 
 	public int GetAreaIdForUV( int u, int v )
@@ -441,9 +440,9 @@ public class MapModel  : ModelBase
 		index = Mathf.Clamp( index, 0 , AreaData.Length - 1 );
 		if( !CrossBattleModel.Inst.IsInServer )
 		{
-			return (int)AreaData[index];
+			return AreaData[index];
 		}
-		return (int)AreaData[index] + uvLength;
+		return AreaData[index] + uvLength;
 	}
 
 	public String GetAreaNameForUV( int u, int v )
@@ -473,7 +472,7 @@ public class MapModel  : ModelBase
 		int[] townIds = areaConfig.ContainTown;
 		for( int i = 0; i < townIds.Length; i++ )
 		{
-			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)townIds[i]);
+			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(townIds[i]);
 			int mapSize = TileMapData.GetDataSpriteSize( _mct.mapShowType );
 			int MoveU = u - _mct.UVCoord[0] ;
 			int MoveV = _mct.UVCoord[1] - v;
@@ -496,7 +495,7 @@ public class MapModel  : ModelBase
 		int[] townIds = areaConfig.ContainTown;
 		for( int i = 0; i < townIds.Length; i++ )
 		{
-			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)townIds[i]);
+			MapAreaTownConfig _mct = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(townIds[i]);
 			if( _mct.IsCapital )return _mct;
 		}
 		return null;
@@ -545,9 +544,9 @@ public class MapModel  : ModelBase
 		for( int i = 0 ; i < areaConfig.ContainTown.Length ; i ++)
 		{
 			int tid = areaConfig.ContainTown[i];
-			MapAreaTownConfig _mcts = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)tid);//本体城池
+			MapAreaTownConfig _mcts = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(tid);//本体城池
 			if ( _mcts.IsCapital ) {
-				return (long)tid;
+				return tid;
 			}
 		}
 		return 0 ;
@@ -714,8 +713,7 @@ public class MapModel  : ModelBase
 	public int ArmyMoveToPiontCostTime( int armySid , Vector2 target ){
 		double speed = FormationManager.Instance.FormationDic[ armySid ].GetNowBaseSpeed();
 		int mapMoveSpeed = GameUtils.Str2Int( GameUtils.GetGlobalDef(GlobalDef.MapNorSize ) );
-		int dis = (int)(Vector2.Distance( myCityMapPos , target ) * mapMoveSpeed / speed) ;
-		return dis;
+		return (int)(Vector2.Distance( myCityMapPos , target ) * mapMoveSpeed / speed);
 	}
 
 	public void RecallFormation_ResourceCollect( int formationSid ){

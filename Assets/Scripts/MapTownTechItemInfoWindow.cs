@@ -93,14 +93,14 @@ public class MapTownTechItemInfoWindow : GuiTreeController
         }, "Ui/TagIcon/TagIcon4");
         trans.Find("Info1").GetComponent<Text>().text = ColorTools.HandlerTextAddColor(nameColor, itemdata.config.name) + " " + lvTxt;
         string occupyName = "";
-        if ((int)country == 0 || country == PlayerCountry.QunXiong)
+        if (country == PlayerCountry.None || country == PlayerCountry.QunXiong)
         {
             occupyName = Lang.get("Map_Town_Tip1");
         }
         else
         {
-            Color32 c_nameColor = GameUtils.GetCountryNameColor((PlayerCountry)country);
-            occupyName = ColorTools.HandlerTextAddColor(c_nameColor, string.Format("[{0}]", GameUtils.GetCountryName((PlayerCountry)country)));
+            Color32 c_nameColor = GameUtils.GetCountryNameColor(country);
+            occupyName = ColorTools.HandlerTextAddColor(c_nameColor, string.Format("[{0}]", GameUtils.GetCountryName(country)));
         }
         trans.Find("Info2").GetComponent<Text>().text = itemdata.SociatyName + occupyName;
         AorButton BtnPoint = trans.Find("Point").GetComponent<AorButton>();

@@ -131,7 +131,7 @@ public class MonarchOfficeView_Office  {
             m_objItem.SetActive(true);
 
             m_nDataList = OfficialModel.Instance.GetOfficeDataByOffice(playerCountry, config.id);
-            int ownerCount = (int)m_nDataList.Count;
+            int ownerCount = m_nDataList.Count;
             this.m_txtOffical.text =  string.Format("({0}/{1})",ownerCount,config.maxNum) + config.name;
 
             if (m_nDataList.Count == 0) {
@@ -232,7 +232,7 @@ public class MonarchOfficeView_Office  {
                     m_parent.SetDisplay(false);
                     m_bShowPlayer = false;
                     m_btnArrow.interactable = true;
-                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _ReturnVector3)
+                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _Size)
                     {
                         m_parent.RefreshOnce();
                     });
@@ -249,7 +249,7 @@ public class MonarchOfficeView_Office  {
                     m_parent.SetDisplay(false);
                     m_bShowPlayer = true;
                     m_btnArrow.interactable = true;
-                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _ReturnVector3)
+                    m_ContentSizeFitter.ChangeCallBack(delegate(Vector2 _Size)
                     {
                         m_parent.RefreshOnce();
                     });                   
