@@ -896,7 +896,7 @@ public class MapMiniWindow : MonoSwitch
     }
 }
 
-#if false // second copy of MiniMapCountryHintColor; the build uses the fuller one in Assets/MyScripts/MapRes.cs
+#if false // second copy of MiniMapCountryHintColor; the build uses the fuller one in Assets/Scripts/MiniMapCountryHintColor.cs
 public class MiniMapCountryHintColor
 {
     public int CountryIndex;
