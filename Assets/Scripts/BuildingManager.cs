@@ -916,7 +916,7 @@ public class BuildingManager
     {
         List<MSGQueueItemData> mBuildingTempQueueMessages = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.BuildingTempQueue);
         int mBuildingTempQueueCount = mBuildingTempQueueMessages == null ? 0 : mBuildingTempQueueMessages.Count;
-        if (mBuildingTempQueueCount == (int)1)
+        if (mBuildingTempQueueCount == 1)
         {
             PopViewManager.Instance.ShowFloatView(Lang.get("BuildingUpgrade_HasReachMaxQueueNum"));
             return;
