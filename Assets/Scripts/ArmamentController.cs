@@ -494,8 +494,8 @@ class ArmamentController : GuiTreeController
             m_txtUpgrading = GameUtils.GetChild<Text>(m_objItem, "Img_Upgrading/Txt_State", true);
             for (int i = 0; i < 5; i++)
             {
-                GameObject obj1 = GameUtils.GetChild(m_objItem, string.Format("Star/Star/{0}", i), true);
-                m_objStarList.Add(obj1);
+                GameObject objStar = GameUtils.GetChild(m_objItem, string.Format("Star/Star/{0}", i), true);
+                m_objStarList.Add(objStar);
             }
         }
 

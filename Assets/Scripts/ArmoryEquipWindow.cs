@@ -362,7 +362,7 @@ public class ArmoryEquipWindow : YoukiaUnity.GUI.GuiTreeController
                 RoleWeaponInfo _equipInfo = _roleList[i].CurrentEquipInfo;
                 if (oldWeapon[i].equip_sid != _equipInfo.equip_sid || oldWeapon[i].equip_count != _equipInfo.equip_count)
                 {
-                    string str1 = ColorTools.HandlerTextAddColor(GameUtils.GetColorByQuality(_roleList[i].baseConfig.quality), _roleList[i].name);
+                    string roleName = ColorTools.HandlerTextAddColor(GameUtils.GetColorByQuality(_roleList[i].baseConfig.quality), _roleList[i].name);
                     int _count = 0;
                     if (oldWeapon[i].equip_sid != _equipInfo.equip_sid)
                     {
@@ -378,7 +378,7 @@ public class ArmoryEquipWindow : YoukiaUnity.GUI.GuiTreeController
                         _sb.AppendLine(Lang.Get("WeaponFactory_Tip13"));
                         isEmpty = true;
                     }
-                    _sb.Append(str1);
+                    _sb.Append(roleName);
                     _sb.Append(Lang.Get("WeaponFactory_Tip14"));
                     if (_count > 0)
                         _sb.Append(ColorTools.HandlerTextAddColor(Def.PropertyUpColor, " +" + _count));
@@ -646,13 +646,13 @@ public class ArmoryEquipWindow : YoukiaUnity.GUI.GuiTreeController
             _roleList[i].OnUpdateProp(RoleData.PropModelType.Weapon, true);
             if (_defaultInfo[i].equip_sid != _roleSaveInfo[i].equip_sid || _defaultInfo[i].equip_count != _roleSaveInfo[i].equip_count)
             {
-                string str1 = ColorTools.HandlerTextAddColor(GameUtils.GetColorByQuality(_roleList[i].baseConfig.quality), _roleList[i].name);
+                string roleName = ColorTools.HandlerTextAddColor(GameUtils.GetColorByQuality(_roleList[i].baseConfig.quality), _roleList[i].name);
                 if (!isdiff)
                 {
                     _sb.AppendLine(Lang.Get("WeaponFactory_Tip13"));
                     isdiff = !isdiff;
                 }
-                _sb.Append(str1);
+                _sb.Append(roleName);
                 _sb.Append(Lang.Get("WeaponFactory_Tip14"));
                 if (_diffCount > 0)
                     _sb.Append(ColorTools.HandlerTextAddColor(Def.PropertyUpColor, " +" + _diffCount));

@@ -560,48 +560,48 @@ public class ArtificeView_ResolveRole
     /// </summary>
     private void AutoSelectBtn()
     {
-        List<RoleData> list1 = BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None);
+        List<RoleData> roleList = BagManager.Inst.GetRoleDataByCountry(PlayerCountry.None);
         Dictionary<ItemQuality, List<RoleData>> listRes = new Dictionary<ItemQuality, List<RoleData>>();
 
-        for (int i = 0; i < list1.Count; i++)
+        for (int i = 0; i < roleList.Count; i++)
         {
             bool flag = false;
 
-            if (list1[i].IsInFormation)
+            if (roleList[i].IsInFormation)
             {
                 flag = true;
             }
 
             //过滤武将府或者大厅中显示的卡片（容错处理）
-            if (list1[i].LinkBuildingItemData != null || list1[i].IsAssignInLordMansion)
+            if (roleList[i].LinkBuildingItemData != null || roleList[i].IsAssignInLordMansion)
             {
                 flag = true;
             }
 
             if (flag)
             {
-                list1.RemoveAt(i);
+                roleList.RemoveAt(i);
                 i--;
             }
             else
             {
-                if (m_nAutoSelectQuality.Contains((ItemQuality)list1[i].baseConfig.quality))
+                if (m_nAutoSelectQuality.Contains((ItemQuality)roleList[i].baseConfig.quality))
                 {
-                    ItemQuality quality = (ItemQuality)list1[i].baseConfig.quality;
+                    ItemQuality quality = (ItemQuality)roleList[i].baseConfig.quality;
                     if (!listRes.ContainsKey(quality))
                     {
                         listRes.Add(quality, new List<RoleData>());
                     }
-                    listRes[quality].Add(list1[i]);
+                    listRes[quality].Add(roleList[i]);
                 }
             }
         }
-        if (list1.Count.Equals(0))
+        if (roleList.Count.Equals(0))
         {
             PopViewManager.Instance.ShowFloatView(Lang.get("ArtificeViewController_1"));//"没有可以分解的卡片"
             return;
         }
-        else if (listRes.Count.Equals(0) && list1.Count < m_nResolveMaxCount)
+        else if (listRes.Count.Equals(0) && roleList.Count < m_nResolveMaxCount)
         {
             string inStr = "";
             for (int i = 0; i < m_nAutoSelectQuality.Count; i++)

@@ -770,18 +770,18 @@ public class BattleManager : MonoBehaviour
                  {
 
                      string atCinemaPath = battle.BattleType == EBattleType.TUTORIAL ? "CinemaClips/fight$fight" : "CinemaClips/dantiao/dantiao_" + (_duelIsWin ? "win" : "lose");
-                     YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(atCinemaPath, obj2 =>
+                     YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(atCinemaPath, res =>
                      {
-                         if (obj2 == null)
+                         if (res == null)
                          {
                              return;
                          }
                          if (this == null)
                          {
-                             Destroy((obj2 as FrameWork.FResourceRefKeeper).gameObject);
+                             Destroy((res as FrameWork.FResourceRefKeeper).gameObject);
                              return;
                          }
-                         var cinemaObj = (obj2 as FrameWork.FResourceRefKeeper).gameObject;
+                         var cinemaObj = (res as FrameWork.FResourceRefKeeper).gameObject;
                          BattleEffectList.Add(cinemaObj);
                          cinemaObj.gameObject.SetActive(false);
                          var cb = cinemaObj.GetComponent<DemoCinemaBridge>();

@@ -26,9 +26,9 @@ public class BuffFloatingView : GuiTreeController
     public void LeaseStateEffect(BattleManager bm, string path, ObjectView target, int offset)
     {
         _bm = bm;
-        YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(path, obj1 =>
+        YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(path, res =>
         {
-            if (obj1 == null)
+            if (res == null)
             {
                 return;
             }
@@ -44,8 +44,8 @@ public class BuffFloatingView : GuiTreeController
             _camera = YKApplication.Instance.GetManager<BattleManager>().GameCamera.GetComponent<Camera>();
             _view = target;
             _image.rectTransform.anchoredPosition += Vector2.up * offset * 30;
-            _ref = (FResourceRef)obj1;
-            _image.texture = ((FResourceRef)obj1).Asset as Texture;
+            _ref = (FResourceRef)res;
+            _image.texture = ((FResourceRef)res).Asset as Texture;
             _image.DOFade(0f, 0.5f).SetDelay(1);
             _image.rectTransform.DOAnchorPos(_image.rectTransform.anchoredPosition + new Vector2(0, 20f), 1.5f, false)
             .OnComplete(() =>

@@ -1312,15 +1312,15 @@ public class CityQuickQueue : GuiTreeController {
 			ResType rType = GameUtils.TypeConvertOf(wType);
             
 			long lastLv = warehouseItemData.GetStorageLimit(rType, warehouseItemData.LV);
-            string str1 = "+" + (warehouseItemData.GetStorageLimit(rType, warehouseItemData.LV + 1) - lastLv);
+            string storageIncrease = "+" + (warehouseItemData.GetStorageLimit(rType, warehouseItemData.LV + 1) - lastLv);
             string writing1 = Lang.get("BuildingUpgrade_WarehouseDisplay_1");
-            string writing2 = lastLv + ColorTools.HandlerTextAddColor(this.promoteColor, str1);
+            string writing2 = lastLv + ColorTools.HandlerTextAddColor(this.promoteColor, storageIncrease);
 			this.AddPromoteItem(writing1, writing2);
 
 			long lastLvBunker = warehouseItemData.GetProtectedLimit(rType, warehouseItemData.LV);
-            string str2 = "+" + (warehouseItemData.GetProtectedLimit(rType, warehouseItemData.LV + 1) - lastLvBunker);
+            string protectedIncrease = "+" + (warehouseItemData.GetProtectedLimit(rType, warehouseItemData.LV + 1) - lastLvBunker);
             string writing3 = Lang.get("BuildingUpgrade_WarehouseDisplay_2");
-            string writing4 = lastLvBunker + ColorTools.HandlerTextAddColor(this.promoteColor, str2); ;
+            string writing4 = lastLvBunker + ColorTools.HandlerTextAddColor(this.promoteColor, protectedIncrease); ;
 			this.AddPromoteItem(writing3, writing4);
 			return;
 		}
@@ -1366,15 +1366,15 @@ public class CityQuickQueue : GuiTreeController {
     {
         int limitStorage = mBuildingItemAreaData.BuildingItemData.GetStorageLimit(false);
         string resName = Lang.get(((ResType)mBuildingItemAreaData.BuildingItemData.GetOutputType()).ToString());
-        string str1 = "+" + (mBuildingItemAreaData.BuildingItemData.GetNextStorageLimit(false) - limitStorage);
+        string storageIncrease = "+" + (mBuildingItemAreaData.BuildingItemData.GetNextStorageLimit(false) - limitStorage);
         string writing1 = resName + Lang.get("BuildingUpgrade_ResourceDisplay_1");
-        string writing2 = limitStorage + ColorTools.HandlerTextAddColor(this.promoteColor, str1);
+        string writing2 = limitStorage + ColorTools.HandlerTextAddColor(this.promoteColor, storageIncrease);
         this.AddPromoteItem(writing1, writing2);
 
         int limitRate = mBuildingItemAreaData.BuildingItemData.GetOutputRate(false);
-        string str2 = "+" + (mBuildingItemAreaData.BuildingItemData.GetNextOutputRate(false) - limitRate);
+        string rateIncrease = "+" + (mBuildingItemAreaData.BuildingItemData.GetNextOutputRate(false) - limitRate);
         string writing3 = resName + Lang.get("BuildingUpgrade_ResourceDisplay_2");
-        string writing4 = limitRate + ColorTools.HandlerTextAddColor(this.promoteColor, str2);
+        string writing4 = limitRate + ColorTools.HandlerTextAddColor(this.promoteColor, rateIncrease);
         this.AddPromoteItem(writing3, writing4);
     }
 

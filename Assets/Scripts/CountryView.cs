@@ -89,7 +89,7 @@ public class CountryView : GuiTreeController
         Main.Inst.GlobalEvent.RemoveEvent(eName.OfficialRank_Update, OnReceiveOfficialRankUpdate);
     }
 
-    private void OnTagChange(int index, GameObject obj1, GameObject obj2)
+    private void OnTagChange(int index, GameObject newObj, GameObject oldObj)
     {
         m_nCurTag = (CountryViewTag)index;
         UpdateView(m_nCurTag);

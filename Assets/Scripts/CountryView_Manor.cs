@@ -63,7 +63,7 @@ public class CountryView_Manor
         }
     }
 
-    private void OnBtnTagClick(int index, GameObject obj1, GameObject obj2)
+    private void OnBtnTagClick(int index, GameObject newObj, GameObject oldObj)
     {
         m_nCurState = (TownState)index;
         UpdateList(m_nCurState);

@@ -8,21 +8,21 @@ public class CrossBattleResultData
     public CrossBattleResultData(ErlArray array)
     {
         //总的
-        ErlArray arrayData1 = array.Value[0] as ErlArray;
-        int unionRank1 = GameUtils.Str2Int(arrayData1.Value[0].getValueString());
-        int personalRank1 = GameUtils.Str2Int(arrayData1.Value[1].getValueString());
-        int personalScore1 = GameUtils.Str2Int(arrayData1.Value[2].getValueString());
-        m_nSeasonResultData = new CrossBattleResultRoundData(0, unionRank1, personalRank1, personalScore1);
+        ErlArray seasonArray = array.Value[0] as ErlArray;
+        int seasonUnionRank = GameUtils.Str2Int(seasonArray.Value[0].getValueString());
+        int seasonPersonalRank = GameUtils.Str2Int(seasonArray.Value[1].getValueString());
+        int seasonPersonalScore = GameUtils.Str2Int(seasonArray.Value[2].getValueString());
+        m_nSeasonResultData = new CrossBattleResultRoundData(0, seasonUnionRank, seasonPersonalRank, seasonPersonalScore);
 
         //各轮次的数据
-		ErlArray array2 = array.Value[1] as ErlArray;
-        for (int i = 0; i < array2.Value.Length; i++)
+		ErlArray roundArrays = array.Value[1] as ErlArray;
+        for (int i = 0; i < roundArrays.Value.Length; i++)
         {
-            var arrayData2 = array2.Value[i] as ErlArray;
+            var roundArray = roundArrays.Value[i] as ErlArray;
             int roundIndex = i + 1;
-            int unionRank = GameUtils.Str2Int(arrayData2.Value[0].getValueString());
-            int personalRank = GameUtils.Str2Int(arrayData2.Value[1].getValueString());
-            int personalScore = GameUtils.Str2Int(arrayData2.Value[2].getValueString());
+            int unionRank = GameUtils.Str2Int(roundArray.Value[0].getValueString());
+            int personalRank = GameUtils.Str2Int(roundArray.Value[1].getValueString());
+            int personalScore = GameUtils.Str2Int(roundArray.Value[2].getValueString());
             
 			if (unionRank == 0 && personalRank == 0 && personalScore == 0)
 			{
