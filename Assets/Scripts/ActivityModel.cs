@@ -526,9 +526,9 @@ public class ActivityModel : ModelBase, IShowRedPoint
         ActivityDataBase _activityData = new ActivityDataBase();
         switch (scriptName)
         {
-            case ("active_ld"): var data = new ActivityDataLottery(); return data;
-            case ("active_cash_award"): var data1 = new ActivityData_TimeLimitGift(); return data1;
-            case ("active_sworn_brothers"): var data2 = new ActivityDataVipLimitLottery(); return data2;
+            case ("active_ld"): return new ActivityDataLottery();
+            case ("active_cash_award"): return new ActivityData_TimeLimitGift();
+            case ("active_sworn_brothers"): return new ActivityDataVipLimitLottery();
             case ("active_consume_target"):
             case ("active_monster_score"):
             case ("active_plunder_score"):
@@ -536,31 +536,29 @@ public class ActivityModel : ModelBase, IShowRedPoint
             case ("active_collect_resource_rank"):
             case ("active_collect_target_rank"):
             case ("active_collect_target"):
-                var data4 = new ActivityDataPersonRank();
-                return data4;
-            case ("active_corps_level"): var data5 = new ActivityDataSociatyRank(); return data5;
+                return new ActivityDataPersonRank();
+            case ("active_corps_level"): return new ActivityDataSociatyRank();
             case ("active_corps_town_rank"):
             case ("active_corps_town_score"):
-                var data6 = new ActivityDataSociatyRank();
-                return data6;
-            case ("active_addition"): var data7 = new ActivityDataBuff(); return data7;
-            case ("active_monster_drop"): var data8 = new ActivityMonsterDrop(); return data8;
-            case ("active_duplicate_drop"): var data9 = new ActivityDuplicateDrop(); return data9;
+                return new ActivityDataSociatyRank();
+            case ("active_addition"): return new ActivityDataBuff();
+            case ("active_monster_drop"): return new ActivityMonsterDrop();
+            case ("active_duplicate_drop"): return new ActivityDuplicateDrop();
 			//元宵公告的活动数据
-			case ("active_exchange"): var data10 = new ActivityExchange (); return data10; //元宵活动
+			case ("active_exchange"): return new ActivityExchange (); //元宵活动
 			//充值活动
-			case ("active_total_cash"):var data11=new ActivityTotalRecharge();return data11;
-			case("active_one_cash"):var data12=new ActivityOneRecharge();return data12;
-			case("active_everday_cash"):var data13=new ActivityEveryDayRecharge();return data13;
-            case ("active_everday_cash_two"): var data14 = new ActivityEveryDayTwoRecharge(); return data14;
-            case ("active_duplicate_star_rank"): var data15 = new ActivityDataLevelStarRank(); return data15;
-            case ("active_castle_rank"): var data16 = new ActivityDataCityLevelRank(); return data16;
-            case ("active_corps_boss"): var data17 = new ActivityDataSociatyMapBoss(); return data17;
-            case ("active_sign_in"): var data18 = new TimeSignInActivityData(); return data18;
+			case ("active_total_cash"):return new ActivityTotalRecharge();
+			case("active_one_cash"):return new ActivityOneRecharge();
+			case("active_everday_cash"):return new ActivityEveryDayRecharge();
+            case ("active_everday_cash_two"): return new ActivityEveryDayTwoRecharge();
+            case ("active_duplicate_star_rank"): return new ActivityDataLevelStarRank();
+            case ("active_castle_rank"): return new ActivityDataCityLevelRank();
+            case ("active_corps_boss"): return new ActivityDataSociatyMapBoss();
+            case ("active_sign_in"): return new TimeSignInActivityData();
             //新春活動
-            case ("active_seek_precious"): var data19 = new ActivityDataPalaceTreasure(); return data19;
+            case ("active_seek_precious"): return new ActivityDataPalaceTreasure();
             case ("active_old_role"): return _activityData;
-            case ("active_spring_red_packet"): var data20 = new RedPackActivityData(); return data20;
+            case ("active_spring_red_packet"): return new RedPackActivityData();
 			default:Log.Error("没有定义的活动类型：" + _activityData.scriptName);return _activityData;
         }
     }
