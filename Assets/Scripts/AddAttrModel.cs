@@ -335,8 +335,7 @@ public class AddAttrModel : ModelBase
                 fFinalValue += attr.m_nFinalConstant;
             }
         }
-        double finalVal = GameUtils.DoubleMul(originValue + fValue, GameUtils.DoubleAdd(1, fPercent)) + fFinalValue;
-        return finalVal;
+        return GameUtils.DoubleMul(originValue + fValue, GameUtils.DoubleAdd(1, fPercent)) + fFinalValue;
     }
 
     public double GetFinalValueAfterAttrInfluence(double originValue, AddAttrType attrType, List<long> attrIdS)
@@ -355,8 +354,7 @@ public class AddAttrModel : ModelBase
                 fFinalValue += attr.m_nFinalConstant;
             }
         }
-        double finalVal = GameUtils.DoubleMul(originValue + fValue, GameUtils.DoubleAdd(1, fPercent)) + fFinalValue;
-        return finalVal;
+        return GameUtils.DoubleMul(originValue + fValue, GameUtils.DoubleAdd(1, fPercent)) + fFinalValue;
 
     }
 
@@ -1640,8 +1638,7 @@ public class AddAttrModel : ModelBase
     public double GetFinalCollectRateAfterInfluence(double originValue, ResType resType)
     {
         List<AddAttrType> attrList = GetAttrTypesWhichInfluenceResOutput(resType);
-        double finalVal = GetFinalValueAfterAttrInfluence(originValue, attrList);
-        return finalVal;
+        return GetFinalValueAfterAttrInfluence(originValue, attrList);
 
     }
 

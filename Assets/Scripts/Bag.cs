@@ -61,8 +61,7 @@ public class Bag
 
     public int GetNullSize()
     {
-        int no = _capacity - list.Count;
-        return no;
+        return _capacity - list.Count;
     }
     /// <summary>
     /// 从该包裹移除某道具

@@ -846,8 +846,7 @@ public class BagManager : ModelBase {
 
 		public List<ItemData> GetAllItemDataByBagType(ItemBagType type){
 			Bag bag = GetBag(type);
-			List<ItemData> itemList = bag.GetAllList;
-			return itemList;
+			return bag.GetAllList;
 		}
 
         public List<ItemData> GetAllCanDealItemData() {

@@ -242,8 +242,7 @@ public class BarracksData : BuildingItemData
     {
         get
         {
-            int num = Mathf.Min(BarracksSurplusCapacity, GetConfigByLv(-1).recruitOnceLimit);
-            return num;
+            return Mathf.Min(BarracksSurplusCapacity, GetConfigByLv(-1).recruitOnceLimit);
         }
     }
 }

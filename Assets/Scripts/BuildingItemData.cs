@@ -471,8 +471,7 @@ public class BuildingItemData
 		//额外数值
         finallCount += (double)originAttr * extralPerc;
 
-        int backValue = (int)finallCount;
-        return backValue;
+        return (int)finallCount;
     }
 
     /// <summary>
@@ -528,8 +527,7 @@ public class BuildingItemData
         {
             finallCount = AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(finallCount, AddAttrType.Storage_Maximum_Wood);
         }
-        int backValue = (int)finallCount;
-        return backValue;
+        return (int)finallCount;
     }
     #endregion
     #region 资源收获界面相关

@@ -278,8 +278,7 @@ public class ChatView_Msg : MonoSwitch
     ChatView_SpecMsgItem CreateNewMsg()
     {
         GameObject obj = GameUtils.addChild(m_objMsgItem, m_rectPanel.transform, true);
-        ChatView_SpecMsgItem item = new ChatView_SpecMsgItem(obj);
-        return item;
+        return new ChatView_SpecMsgItem(obj);
     }
 
     void MoveToPanelBottom(bool bUseAnimation)

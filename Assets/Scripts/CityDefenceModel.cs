@@ -749,14 +749,12 @@ public class CityDefenceModel: ModelBase
     public int GetReduceHurtPhy(CityDefenceConfig config, int lv)
     {
         // 原始值
-        int mResultInt = GetOriginReduceHurtPhy(config, lv);
-        return mResultInt;
+        return GetOriginReduceHurtPhy(config, lv);
     }
     public int GetReduceHurtMag(CityDefenceConfig config, int lv)
     {
         // 原始值
-        int mResultInt = GetOriginReduceHurtMag(config, lv);
-        return mResultInt;
+        return GetOriginReduceHurtMag(config, lv);
     }
 
     /// <summary>

@@ -297,8 +297,7 @@ public class CountryModel : ModelBase
     public bool CanOpSpy()
     {
         long lv = PlayerModel.Inst.OfficialLv;
-        bool assignOrCancelSpy = OfficialModel.Instance.IfCanAssignOrCancelSpy(lv);
-        return assignOrCancelSpy;
+        return OfficialModel.Instance.IfCanAssignOrCancelSpy(lv);
     }
     /// <summary>
     /// 间谍可操作次数
@@ -307,14 +306,12 @@ public class CountryModel : ModelBase
     public int GetOpSpyTimes()
     {
         long lv = PlayerModel.Inst.OfficialLv;
-        int assignOrCancelSpyTimes = OfficialModel.Instance.GetAssignOrCancelSpyTimes(lv);
-        return assignOrCancelSpyTimes;
+        return OfficialModel.Instance.GetAssignOrCancelSpyTimes(lv);
     }
 
     public int GetMaxSpyNum()
     {
-        int maxSpyLv = GameUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.Country_MaxSpyNum));
-        return maxSpyLv;
+        return GameUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.Country_MaxSpyNum));
     }
 
     public bool IsSpy(string roleUid)

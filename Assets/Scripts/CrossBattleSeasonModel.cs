@@ -122,8 +122,7 @@ public class CrossBattleSeasonModel : ModelBase
     public long GetRemainEnableAttackWuchaoTime()
     {
         long nTime = YoukiaCore.TimeKit.GetSecondTime();
-        long nEnbaleTime = CrossBattleModel.Inst.CurOpenTime + CrossBattleModel.Inst.CurDurationTime - m_nWuChaoEnableAttackTime - nTime;
-        return nEnbaleTime;
+        return CrossBattleModel.Inst.CurOpenTime + CrossBattleModel.Inst.CurDurationTime - m_nWuChaoEnableAttackTime - nTime;
     }
 
     // 检查是否可以攻击乌巢

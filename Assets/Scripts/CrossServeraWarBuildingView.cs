@@ -376,8 +376,7 @@ public class CrossServeraWarBuildingView : GuiTreeController
 		{
 			_data = A_data as MapTileBuildingData;
 		}
-		MapBuildingState _result = _data.GetBuildingState();
-		return _result;
+		return _data.GetBuildingState();
 	}
 	// 刷新当前item
 	private void RefreShCurItem()
