@@ -495,7 +495,7 @@ public class BattleReportData:ICloneable
         {
             this.UnilInitData(erlArray);  
             //目标配置
-            ErlArray DefenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
             long defenseUid = GameUtils.Str2Long(DefenseArray.Value[defenseIndex++].getValueString());
             MapResourseConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapResourseConfig>(defenseUid);
@@ -506,7 +506,7 @@ public class BattleReportData:ICloneable
             || this.BattleType == GameBattleType.AttackNanman)
         {
             this.UnilInitData(erlArray);
-            ErlArray defenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray defenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
             long defenseSid = GameUtils.Str2Long(defenseArray.Value[defenseIndex++].getValueString());
             if (GameBattleType.AttackWildMonster == this.BattleType || this.BattleType == GameBattleType.AttackNanman)
@@ -536,22 +536,22 @@ public class BattleReportData:ICloneable
         else if (GameBattleType.Investigation == this.BattleType)
         {
             //侦察
-            ErlArray AttackErlArray = (ErlArray)erlArray.Value[1] as ErlArray;
+            ErlArray AttackErlArray = (ErlArray)erlArray.Value[1];
             this.AttackerBaseInfo = ParseRoleBaseInfo(AttackErlArray);
             this.DefenderBaseInfoList.Clear();
-            ErlArray DefenseErlArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseErlArray = (ErlArray)erlArray.Value[2];
             for (int i = 0; i < DefenseErlArray.Value.Length; i++)
             {
-                ErlArray Item = (ErlArray)DefenseErlArray.Value[i] as ErlArray;
+                ErlArray Item = (ErlArray)DefenseErlArray.Value[i];
                 RoleBaseInfo baseInfo = this.ParseRoleBaseInfo(Item);
                 this.DefenderBaseInfoList.Add(baseInfo);
             }
             //战斗数据
-            ErlArray BefIvestigationed = (ErlArray)erlArray.Value[3] as ErlArray;
-            this.m_BattleData.Init((ErlArray)erlArray.Value[4] as ErlArray);
+            ErlArray BefIvestigationed = (ErlArray)erlArray.Value[3];
+            this.m_BattleData.Init((ErlArray)erlArray.Value[4]);
 
             //战斗结果
-            ErlArray BefIvestigatieed = (ErlArray)erlArray.Value[5] as ErlArray;
+            ErlArray BefIvestigatieed = (ErlArray)erlArray.Value[5];
             this.PointInt = MapUtils.StrToUV(erlArray.Value[6].getValueString());
             this.SendTime = GameUtils.Str2Long(erlArray.Value[7].getValueString());
         }
@@ -562,27 +562,27 @@ public class BattleReportData:ICloneable
             MapResourseConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapResourseConfig>(config_sid);
             this.PointInt = MapUtils.StrToUV(erlArray.Value[2].getValueString());
             this.SendTime = GameUtils.Str2Long(erlArray.Value[3].getValueString());
-            this.Award = (ErlArray)erlArray.Value[4] as ErlArray;
+            this.Award = (ErlArray)erlArray.Value[4];
         }
         else if (GameBattleType.InvestigatieResourceInfo == this.BattleType)
         {
             //侦察资源点
-            ErlArray AttackErlArray = (ErlArray)erlArray.Value[1] as ErlArray;
+            ErlArray AttackErlArray = (ErlArray)erlArray.Value[1];
             this.AttackerBaseInfo = ParseRoleBaseInfo(AttackErlArray);
             this.DefenderBaseInfoList.Clear();
-            ErlArray DefenseErlArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseErlArray = (ErlArray)erlArray.Value[2];
             for (int i = 0; i < DefenseErlArray.Value.Length; i++)
             {
-                ErlArray Item = (ErlArray)DefenseErlArray.Value[i] as ErlArray;
+                ErlArray Item = (ErlArray)DefenseErlArray.Value[i];
                 RoleBaseInfo baseInfo = this.ParseRoleBaseInfo(Item);
                 this.DefenderBaseInfoList.Add(baseInfo);
             }
             //战斗数据
-            ErlArray BefIvestigationed = (ErlArray)erlArray.Value[3] as ErlArray;
-            this.m_BattleData.Init((ErlArray)erlArray.Value[4] as ErlArray);
+            ErlArray BefIvestigationed = (ErlArray)erlArray.Value[3];
+            this.m_BattleData.Init((ErlArray)erlArray.Value[4]);
 
             //战斗结果
-            ErlArray BefIvestigatieed = (ErlArray)erlArray.Value[5] as ErlArray;
+            ErlArray BefIvestigatieed = (ErlArray)erlArray.Value[5];
             this.PointInt = MapUtils.StrToUV(erlArray.Value[6].getValueString());
             this.SendTime = GameUtils.Str2Long(erlArray.Value[7].getValueString());
             //资源
@@ -595,9 +595,9 @@ public class BattleReportData:ICloneable
                 || this.BattleType == GameBattleType.CityPlayerPointDefense)
         {
             this.UnilInitData(erlArray);
-            ErlArray DefenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
-            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++] as ErlArray;
+            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++];
             long AreaTownSid = GameUtils.Str2Long(BefInfo.Value[0].getValueString());
             int cityLv = GameUtils.Str2Int(BefInfo.Value[1].getValueString());
             MapAreaTownConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(AreaTownSid);         
@@ -605,17 +605,17 @@ public class BattleReportData:ICloneable
         else if (GameBattleType.AttackCityWall == this.BattleType)
         {
             //战斗数据
-            this.m_BattleData.Init((ErlArray)erlArray.Value[1] as ErlArray);
+            this.m_BattleData.Init((ErlArray)erlArray.Value[1]);
 
-            ErlArray resultBefs = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray resultBefs = (ErlArray)erlArray.Value[2];
             int i = 0;
 
             //攻击方信息
-            ErlArray AttackBefs = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray AttackBefs = (ErlArray)resultBefs.Value[i++];
             this.AttackerBaseInfo = ParseRoleBaseInfo(AttackBefs);
 
             //城墙血量
-            ErlArray WallBefs = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray WallBefs = (ErlArray)resultBefs.Value[i++];
             this.m_WallRemainHp = GameUtils.Str2Int(WallBefs.Value[0].getValueString());
             this.m_WallMaxHp = GameUtils.Str2Int(WallBefs.Value[1].getValueString());
 
@@ -623,16 +623,16 @@ public class BattleReportData:ICloneable
             this.Result = GameUtils.Str2Int(resultBefs.Value[i++].getValueString());
 
             //伤害数据
-            ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++];
             this.ParseBattleDamage(_BattleDamageArray);
 
             //目标信息
             this.PointInt = MapUtils.StrToUV(resultBefs.Value[i++].getValueString());
             this.SendTime = GameUtils.Str2Long(resultBefs.Value[i++].getValueString());
             //资源
-            this.Award = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            this.Award = (ErlArray)resultBefs.Value[i++];
             //城名
-            ErlArray cityNameInfo = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray cityNameInfo = (ErlArray)resultBefs.Value[i++];
             long AreaTownSid = GameUtils.Str2Long(cityNameInfo.Value[0].getValueString());
             int cityLv = GameUtils.Str2Int(cityNameInfo.Value[1].getValueString());
 
@@ -647,9 +647,9 @@ public class BattleReportData:ICloneable
         else if (GameBattleType.AttackCityMonster == this.BattleType)
         {
             this.UnilInitData(erlArray);
-            ErlArray DefenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
-            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++] as ErlArray;
+            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++];
             long AreaTownSid = GameUtils.Str2Long(BefInfo.Value[0].getValueString());
             int cityLv = GameUtils.Str2Int(BefInfo.Value[1].getValueString());
 
@@ -664,14 +664,14 @@ public class BattleReportData:ICloneable
         else if (GameBattleType.NpcAttackCityPlayer == this.BattleType)
         {
             //战斗数据
-            this.m_BattleData.Init((ErlArray)erlArray.Value[1] as ErlArray);
+            this.m_BattleData.Init((ErlArray)erlArray.Value[1]);
 
-            ErlArray resultBefs = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray resultBefs = (ErlArray)erlArray.Value[2];
             int i = 0;
 
             //防守方信息
             this.DefenderBaseInfoList.Clear();
-            ErlArray DefenseErlArray = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray DefenseErlArray = (ErlArray)resultBefs.Value[i++];
             this.DefenderBaseInfoList.Add(this.ParseRoleBaseInfo(DefenseErlArray));
 
             i++;
@@ -680,16 +680,16 @@ public class BattleReportData:ICloneable
             this.Result = GameUtils.Str2Int(resultBefs.Value[i++].getValueString());
 
             //伤害数据
-            ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++];
             this.ParseBattleDamage(_BattleDamageArray);
 
             //目标信息
             this.PointInt = MapUtils.StrToUV(resultBefs.Value[i++].getValueString());
             this.SendTime = GameUtils.Str2Long(resultBefs.Value[i++].getValueString());
             //资源
-            this.Award = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            this.Award = (ErlArray)resultBefs.Value[i++];
             //城名
-            ErlArray cityNameInfo = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray cityNameInfo = (ErlArray)resultBefs.Value[i++];
             long AreaTownSid = GameUtils.Str2Long(cityNameInfo.Value[0].getValueString());
             int cityLv = GameUtils.Str2Int(cityNameInfo.Value[1].getValueString());
             MapAreaTownConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(AreaTownSid);
@@ -723,35 +723,35 @@ public class BattleReportData:ICloneable
         else if (GameBattleType.LookFor == this.BattleType)
         {
             //战斗数据
-            this.m_BattleData.Init((ErlArray)erlArray.Value[1] as ErlArray);
+            this.m_BattleData.Init((ErlArray)erlArray.Value[1]);
 
-            ErlArray resultBefs = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray resultBefs = (ErlArray)erlArray.Value[2];
             int i = 0;
 
             //攻击方信息
-            ErlArray AttackBefs = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray AttackBefs = (ErlArray)resultBefs.Value[i++];
 
             //侦查额外信息
             this.AttackerBaseInfo = ParseRoleBaseInfo(AttackBefs);
-            ErlArray GoBackTimeBefs = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray GoBackTimeBefs = (ErlArray)resultBefs.Value[i++];
             this.m_LookFor_GoHome = GameUtils.Str2Int(GoBackTimeBefs.Value[0].getValueString());
             this.m_LookFor_CostTime = GameUtils.Str2Int(GoBackTimeBefs.Value[1].getValueString());
-            this.LookForDetailArray = (ErlArray)GoBackTimeBefs.Value[2] as ErlArray;
+            this.LookForDetailArray = (ErlArray)GoBackTimeBefs.Value[2];
 
             //战斗结果
             this.Result = GameUtils.Str2Int( resultBefs.Value[i++].getValueString());
 
             //伤害数据
-            ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++];
             this.ParseBattleDamage(_BattleDamageArray);
 
             //目标信息
             this.PointInt = MapUtils.StrToUV(resultBefs.Value[i++].getValueString());
             this.SendTime = GameUtils.Str2Long(resultBefs.Value[i++].getValueString());
             //资源
-            this.Award = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            this.Award = (ErlArray)resultBefs.Value[i++];
             //城名
-            ErlArray cityNameInfo = (ErlArray)resultBefs.Value[i++] as ErlArray;
+            ErlArray cityNameInfo = (ErlArray)resultBefs.Value[i++];
             long AreaTownSid = GameUtils.Str2Long(cityNameInfo.Value[0].getValueString());
             int cityLv = GameUtils.Str2Int(cityNameInfo.Value[1].getValueString());
 
@@ -759,18 +759,18 @@ public class BattleReportData:ICloneable
         else if (this.BattleType == GameBattleType.AttackStationValue || this.BattleType == GameBattleType.StationBuildingDefence)
         {
             this.UnilInitData(erlArray);
-            ErlArray DefenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
-            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++] as ErlArray;
+            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++];
             this.m_StationRemainValue = GameUtils.Str2Int(BefInfo.Value[0].getValueString());
             this.m_StationMaxValue = GameUtils.Str2Int(BefInfo.Value[1].getValueString());
         }
         else if (this.BattleType == GameBattleType.AttackBuildingPlayer)
         {
             this.UnilInitData(erlArray);
-            ErlArray DefenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
-            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++] as ErlArray;
+            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++];
 
             this.BuildingSid = GameUtils.Str2Long(BefInfo.Value[0].getValueString());
             this.BuildingLv = GameUtils.Str2Int(BefInfo.Value[1].getValueString());
@@ -778,24 +778,24 @@ public class BattleReportData:ICloneable
         else if (this.BattleType == GameBattleType.BuildingPlayerDefence)
         {
             this.UnilInitData(erlArray);
-            ErlArray DefenseArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray DefenseArray = (ErlArray)erlArray.Value[2];
             int defenseIndex = 7;
-            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++] as ErlArray;
+            ErlArray BefInfo = (ErlArray)DefenseArray.Value[defenseIndex++];
 
             this.BuildingSid = GameUtils.Str2Long(BefInfo.Value[0].getValueString());
             this.BuildingLv = GameUtils.Str2Int(BefInfo.Value[1].getValueString());
 
-            ErlArray _ConsumeArray = (ErlArray)BefInfo.Value[2] as ErlArray;
+            ErlArray _ConsumeArray = (ErlArray)BefInfo.Value[2];
             this.LostBuildingValue = GameUtils.Str2Int(_ConsumeArray.Value[0].getValueString());
             this.BuildingValue = GameUtils.Str2Int(_ConsumeArray.Value[1].getValueString());
         }
         else if (this.BattleType == GameBattleType.AttackBuildingValue)
         {
             this.UnilInitData(erlArray);
-            ErlArray _DefenderErlArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray _DefenderErlArray = (ErlArray)erlArray.Value[2];
             int _DefenderIndex = 7;
-            ErlArray _BefInfoErlArray = (ErlArray)_DefenderErlArray.Value[_DefenderIndex++] as ErlArray;
-            ErlArray _ExtraErlArray = (ErlArray)_BefInfoErlArray.Value[0] as ErlArray;
+            ErlArray _BefInfoErlArray = (ErlArray)_DefenderErlArray.Value[_DefenderIndex++];
+            ErlArray _ExtraErlArray = (ErlArray)_BefInfoErlArray.Value[0];
             this.LostBuildingValue = GameUtils.Str2Int(_ExtraErlArray.Value[0].getValueString());
             this.BuildingValue = GameUtils.Str2Int(_ExtraErlArray.Value[1].getValueString());
             this.BuildingSid = GameUtils.Str2Long(_BefInfoErlArray.Value[1].getValueString());
@@ -806,11 +806,11 @@ public class BattleReportData:ICloneable
         else if (this.BattleType == GameBattleType.Tower)
         {
             this.UnilInitData(erlArray);
-            ErlArray _DefenderErlArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray _DefenderErlArray = (ErlArray)erlArray.Value[2];
             int _DefenderIndex = 7;
-            ErlArray _BefInfoErlArray = (ErlArray)_DefenderErlArray.Value[_DefenderIndex++] as ErlArray;
+            ErlArray _BefInfoErlArray = (ErlArray)_DefenderErlArray.Value[_DefenderIndex++];
             this.BuildingSid = GameUtils.Str2Long(_BefInfoErlArray.Value[0].getValueString());
-            ErlArray _ExtraInfoErlArray = (ErlArray)_BefInfoErlArray.Value[1] as ErlArray;
+            ErlArray _ExtraInfoErlArray = (ErlArray)_BefInfoErlArray.Value[1];
             this.m_buildingSociatyName = _ExtraInfoErlArray.Value[0].getValueString();
             this.BuildingCountry = GameUtils.Str2Int(_ExtraInfoErlArray.Value[1].getValueString());
           
@@ -822,7 +822,7 @@ public class BattleReportData:ICloneable
             || GameBattleType.AttackPublicResourceMonster == this.BattleType)
         {
             this.UnilInitData(erlArray);
-            ErlArray _DefenderErlArray = (ErlArray)erlArray.Value[2] as ErlArray;
+            ErlArray _DefenderErlArray = (ErlArray)erlArray.Value[2];
             int _DefenderIndex = 7;
             this.BuildingSid = int.Parse(_DefenderErlArray.Value[_DefenderIndex++].getValueString());
             if (this.DefenderBaseInfoList.Count <= 0 && (GameBattleType.DefencePublicResource == BattleType || GameBattleType.AttackPublicResourceMonster == BattleType))
@@ -857,21 +857,21 @@ public class BattleReportData:ICloneable
     private void UnilInitData(ErlArray erlArray)
     {
         //战斗数据
-        this.m_BattleData.Init((ErlArray)erlArray.Value[1] as ErlArray);
+        this.m_BattleData.Init((ErlArray)erlArray.Value[1]);
 
-        ErlArray resultBefs = (ErlArray)erlArray.Value[2] as ErlArray;
+        ErlArray resultBefs = (ErlArray)erlArray.Value[2];
         int i = 0;
 
         //攻击方信息
-        ErlArray AttackBefs = (ErlArray)resultBefs.Value[i++] as ErlArray;
+        ErlArray AttackBefs = (ErlArray)resultBefs.Value[i++];
         this.AttackerBaseInfo = ParseRoleBaseInfo(AttackBefs);
 
         //防守方信息
         this.DefenderBaseInfoList.Clear();
-        ErlArray DefenseBefs = (ErlArray)resultBefs.Value[i++] as ErlArray;
+        ErlArray DefenseBefs = (ErlArray)resultBefs.Value[i++];
         for (int j = 0; j < DefenseBefs.Value.Length; j++)
         {
-            ErlArray DefenseErlArray = (ErlArray)DefenseBefs.Value[j] as ErlArray;
+            ErlArray DefenseErlArray = (ErlArray)DefenseBefs.Value[j];
             RoleBaseInfo defenerBaseInfo = this.ParseRoleBaseInfo(DefenseErlArray);
             this.DefenderBaseInfoList.Add(defenerBaseInfo);
         }
@@ -880,7 +880,7 @@ public class BattleReportData:ICloneable
         this.Result = GameUtils.Str2Int(resultBefs.Value[i++].getValueString());
 
         //伤害数据
-        ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++] as ErlArray;
+        ErlArray _BattleDamageArray = (ErlArray)resultBefs.Value[i++];
         this.ParseBattleDamage(_BattleDamageArray);
 
 
@@ -889,7 +889,7 @@ public class BattleReportData:ICloneable
         this.SendTime = GameUtils.Str2Long(resultBefs.Value[i++].getValueString());
 
         //资源
-        this.Award = (ErlArray)resultBefs.Value[i++] as ErlArray;
+        this.Award = (ErlArray)resultBefs.Value[i++];
 
 
     }
@@ -916,7 +916,7 @@ public class BattleReportData:ICloneable
         {
             if (fightRoleDataList[i].Uid.Equals(uid))
             {
-                fightRoleData = fightRoleDataList[i] as BattleSystem.FightRoleData;
+                fightRoleData = fightRoleDataList[i];
                 break;
             }
         }
@@ -966,7 +966,7 @@ public class BattleReportData:ICloneable
                 if (YKUtils.GetAtom(ordnanceErlArray.Value, 0) == "ordnance")
                 {
                     BattleSystem.OrdnanceData ordnanceData = new BattleSystem.OrdnanceData();
-                    ordnanceData.Init(ordnanceErlArray as ErlArray);
+                    ordnanceData.Init(ordnanceErlArray);
                     fightRoleDataList.Add(ordnanceData);
                 }
             }
@@ -1044,12 +1044,12 @@ public class BattleReportData:ICloneable
         {
             List<BattleDamage> sub_AttackerBattleDamageList = new List<BattleDamage>();
             List<BattleDamage> sub_DefenderBattleDamageList = new List<BattleDamage>();
-            ErlArray WaveBattleDamageArray = (ErlArray)_BattleDamageArray.Value[i] as ErlArray;
-            ErlArray AttackerBattleDamageArray = (ErlArray)WaveBattleDamageArray.Value[0] as ErlArray;
+            ErlArray WaveBattleDamageArray = (ErlArray)_BattleDamageArray.Value[i];
+            ErlArray AttackerBattleDamageArray = (ErlArray)WaveBattleDamageArray.Value[0];
             for (int j = 0; j < AttackerBattleDamageArray.Value.Length; j++)
             {
                 int index = 0;
-                ErlArray _DamageArray = (ErlArray)AttackerBattleDamageArray.Value[j] as ErlArray;
+                ErlArray _DamageArray = (ErlArray)AttackerBattleDamageArray.Value[j];
                 BattleDamage damage = new BattleDamage();
                 damage.Uid = GameUtils.Str2Long(_DamageArray.Value[index++].getValueString());
                 damage.DeadCount = GameUtils.Str2Int(_DamageArray.Value[index++].getValueString());
@@ -1067,11 +1067,11 @@ public class BattleReportData:ICloneable
             }
             this.m_AttackerBattleDamageList.Add(sub_AttackerBattleDamageList);
 
-            ErlArray DefenderBattleDamageArray = (ErlArray)WaveBattleDamageArray.Value[1] as ErlArray;
+            ErlArray DefenderBattleDamageArray = (ErlArray)WaveBattleDamageArray.Value[1];
             for (int j = 0; j < DefenderBattleDamageArray.Value.Length; j++)
             {
                 int index = 0;
-                ErlArray _DamageArray = (ErlArray)DefenderBattleDamageArray.Value[j] as ErlArray;
+                ErlArray _DamageArray = (ErlArray)DefenderBattleDamageArray.Value[j];
                 BattleDamage damage = new BattleDamage();
                 damage.Uid = GameUtils.Str2Long(_DamageArray.Value[index++].getValueString());
                 damage.DeadCount = GameUtils.Str2Int(_DamageArray.Value[index++].getValueString());
