@@ -83,7 +83,7 @@ public class ActivityDataLottery : ActivityDataBase {
             ErlArray subErlArray = erlArray50000.Value[i] as ErlArray;
             long id = GameUtils.Str2Long(subErlArray.Value[0].getValueString());
             int needScore = GameUtils.Str2Int(subErlArray.Value[1].getValueString());
-            List<AwardData> awards = PlayerModel.Inst.ParseAward(subErlArray.Value[2] as ErlArray, (int)PlayerBagType.Object);
+            List<AwardData> awards = PlayerModel.Inst.ParseAward(subErlArray.Value[2] as ErlArray, PlayerBagType.Object);
             scoreAwards.Add(id, new KeyValuePair<int,List<AwardData>>(needScore, awards));
         }
     }

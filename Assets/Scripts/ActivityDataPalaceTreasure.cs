@@ -115,7 +115,7 @@ public class ActivityDataPalaceTreasure : ActivityDataBase
         PerTenDrawCostRmb = temp[0].num;
 
         
-        temp = PlayerModel.Inst.ParseAward(_turnplate as ErlArray);
+        temp = PlayerModel.Inst.ParseAward(_turnplate);
         TurnplateItems.Clear();
         for (int i = 0; i < temp.Count; i++)
         {

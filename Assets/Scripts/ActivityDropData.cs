@@ -19,6 +19,6 @@ public class ActivityDropData
         Type = type;
         LowLevel = GameUtils.Str2Int(erlArray.Value[0].getValueString());
         HightLevel = GameUtils.Str2Int(erlArray.Value[1].getValueString());
-        PreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[2] as ErlArray, (int)PlayerBagType.Object);
+        PreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[2] as ErlArray, PlayerBagType.Object);
     }
 }

@@ -26,8 +26,8 @@ public class ActivityEveryDayRechargeData
     {
         Sid = GameUtils.Str2Int(erlArray.Value[0].getValueString());
         AllCount = GameUtils.Str2Int(erlArray.Value[1].getValueString());
-        OptionalPreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[2] as ErlArray, (int)PlayerBagType.Object);
-        FixedPreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[3] as ErlArray, (int)PlayerBagType.Object);
-        ExtraPreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[4] as ErlArray, (int)PlayerBagType.Object);
+        OptionalPreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[2] as ErlArray, PlayerBagType.Object);
+        FixedPreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[3] as ErlArray, PlayerBagType.Object);
+        ExtraPreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[4] as ErlArray, PlayerBagType.Object);
     }
 }

@@ -14,7 +14,7 @@ public class ActivityEveryDayTwoRechargeData
         ErlArray subErlArray2 = subErlArray1.Value[1] as ErlArray;
         subErlArray2 = subErlArray2.Value[0] as ErlArray;
         AllCount = GameUtils.Str2Int(subErlArray2.Value[0].getValueString());
-        FixedPreAwardDataList = PlayerModel.Inst.ParseAward(subErlArray2.Value[1] as ErlArray, (int)PlayerBagType.Object);
+        FixedPreAwardDataList = PlayerModel.Inst.ParseAward(subErlArray2.Value[1] as ErlArray, PlayerBagType.Object);
         subErlArray2 = erlArray.Value[1] as ErlArray;
         Current = GameUtils.Str2Int(subErlArray2.Value[0].getValueString());
         if (GameUtils.Str2Int(subErlArray2.Value[1].getValueString()) != TimeKit.GetNowDateTime().DayOfYear)

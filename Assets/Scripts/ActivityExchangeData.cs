@@ -23,13 +23,13 @@ public class ActivityExchangeData
     public ActivityExchangeData(ErlArray erlArray)
     {
         Sid = GameUtils.Str2Int(erlArray.Value[0].getValueString());
-        ConditionList = PlayerModel.Inst.ParseAward(erlArray.Value[1] as ErlArray, (int)PlayerBagType.Object);
+        ConditionList = PlayerModel.Inst.ParseAward(erlArray.Value[1] as ErlArray, PlayerBagType.Object);
         AllCount = GameUtils.Str2Int(erlArray.Value[2].getValueString());
         TargetPreAwardDataList = new List<List<AwardData>>();
         ErlArray targetList = erlArray.Value[3] as ErlArray;
         for (int i = 0, max = targetList.Value.Length; i < max; i++)
         {
-            List<AwardData> targetPreAwardData = PlayerModel.Inst.ParseAward(targetList.Value[i] as ErlArray, (int)PlayerBagType.Object);
+            List<AwardData> targetPreAwardData = PlayerModel.Inst.ParseAward(targetList.Value[i] as ErlArray, PlayerBagType.Object);
             TargetPreAwardDataList.Add(targetPreAwardData);
         }
         if(erlArray.Value.Length>4)

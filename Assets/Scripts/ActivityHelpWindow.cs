@@ -27,7 +27,7 @@ class ActivityHelpWindow : MonoSwitch
         m_btnClose = m_Transform.Find("Window#/closeBtn").GetComponent<AorButton>();
         GameUtils.JustAddOneButtonEvent(m_btnClose, CloseView);
         m_AorWindowBase = m_Transform.GetComponent<AorWindowBase>();
-        nowDataList = ((object[])m_AorWindowBase.StartArgs)[0] as List<string>;
+        nowDataList = m_AorWindowBase.StartArgs[0] as List<string>;
         m_MyScrollList = m_Transform.Find("Window#/Panel/ScrollList").GetComponent<MyScrollList>();
 
         ShowPanel();

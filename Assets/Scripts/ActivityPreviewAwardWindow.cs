@@ -35,7 +35,7 @@ class ActivityPreviewAwardWindow : MonoSwitch
 
         m_MyScrollList = m_Transform.Find("Window#/Panel/ScrollList").GetComponent<MyScrollList>();
         m_AorWindowBase = m_Transform.GetComponent<AorWindowBase>();
-        nowDataList = ((object[])m_AorWindowBase.StartArgs)[0] as List<ActivityRankData>;
+        nowDataList = m_AorWindowBase.StartArgs[0] as List<ActivityRankData>;
        
         m_btnClose = m_Transform.Find("Window#/closeBtn").GetComponent<AorButton>();
         GameUtils.JustAddOneButtonEvent(m_btnClose, CloseView);

@@ -18,10 +18,10 @@ public class ActivityRankData
     {
         Num0 = GameUtils.Str2Int(erlArray.Value[0].getValueString());
         Num1 = GameUtils.Str2Int(erlArray.Value[1].getValueString());
-        PreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[2] as ErlArray, (int)PlayerBagType.Object);
+        PreAwardDataList = PlayerModel.Inst.ParseAward(erlArray.Value[2] as ErlArray, PlayerBagType.Object);
         if (erlArray.Value.Length > 3)
         {
-            PreAwardDataList2 = PlayerModel.Inst.ParseAward(erlArray.Value[3] as ErlArray, (int)PlayerBagType.Object);
+            PreAwardDataList2 = PlayerModel.Inst.ParseAward(erlArray.Value[3] as ErlArray, PlayerBagType.Object);
         }
     }
     public ActivityRankData(long[] _configArray)

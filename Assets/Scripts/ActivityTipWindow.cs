@@ -26,7 +26,7 @@ class ActivityTipWindow : MonoSwitch
         m_btnClose = m_Transform.Find("closeBtn").GetComponent<AorButton>();
         GameUtils.JustAddOneButtonEvent(m_btnClose, CloseView);
         m_AorWindowBase = m_Transform.GetComponent<AorWindowBase>();
-        m_info = ((object[])m_AorWindowBase.StartArgs)[0] as ActivityShortInfo;
+        m_info = m_AorWindowBase.StartArgs[0] as ActivityShortInfo;
         GetInfo();
     }
 

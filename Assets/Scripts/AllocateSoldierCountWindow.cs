@@ -131,9 +131,9 @@ public class AllocateSoldierCountWindow : GuiTreeController
         });
 
         m_kAorWindow = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
-        m_formationIndex = (int)((object[])m_kAorWindow.StartArgs)[0];
+        m_formationIndex = (int)m_kAorWindow.StartArgs[0];
 
-        m_callBack = ((object[])m_kAorWindow.StartArgs)[1] as CallBack;
+        m_callBack = m_kAorWindow.StartArgs[1] as CallBack;
 
         ShowInfo(m_formationIndex);
 

@@ -906,9 +906,9 @@ public class ArmamentModel : ModelBase
         int buildLvMax = BuildingManager.Inst.GetBuildingMaxLevel(BuildingSID.Armoury);
         if (buildLv < buildLvMax)//装备打造
         {
-            int startLvSpped = (int)BuildingManager.Inst.GetBuildingSpeed(BuildingSID.Armoury, 0);
-            int curLvSpeed = (int)BuildingManager.Inst.GetBuildingSpeed(BuildingSID.Armoury, buildLv);
-            int nextLvSpeed = (int)BuildingManager.Inst.GetBuildingSpeed(BuildingSID.Armoury, buildLv + 1);
+            int startLvSpped = BuildingManager.Inst.GetBuildingSpeed(BuildingSID.Armoury, 0);
+            int curLvSpeed = BuildingManager.Inst.GetBuildingSpeed(BuildingSID.Armoury, buildLv);
+            int nextLvSpeed = BuildingManager.Inst.GetBuildingSpeed(BuildingSID.Armoury, buildLv + 1);
             int minCurRat = (int)(((float)curLvSpeed / (float)startLvSpped) * 100);
             int minNextRat = (int)(((float)nextLvSpeed / (float)startLvSpped) * 100);
 

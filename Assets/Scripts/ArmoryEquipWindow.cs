@@ -59,8 +59,8 @@ public class ArmoryEquipWindow : YoukiaUnity.GUI.GuiTreeController
         GameUtils.JustAddOneButtonEvent(BtnOk, OneKeySureBtn);
 
         m_kAorWindow = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
-        m_formationIndex = (int)(((object[])m_kAorWindow.StartArgs)[0]);
-        m_callBack = ((object[])m_kAorWindow.StartArgs)[1] as YoukiaCore.CallBack;
+        m_formationIndex = (int)(m_kAorWindow.StartArgs[0]);
+        m_callBack = m_kAorWindow.StartArgs[1] as YoukiaCore.CallBack;
         
         ShowInfo(m_formationIndex);
     }

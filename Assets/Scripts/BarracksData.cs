@@ -205,7 +205,7 @@ public class BarracksData : BuildingItemData
         List<ItemData> needItemDatas = CalcCostItemWithNum();
         for (int j = 0; j < needItemDatas.Count; j++)
         {
-            int hasCount = BagManager.Inst.GetItemDataCountBySid((long)needItemDatas[j].baseData.id);
+            int hasCount = BagManager.Inst.GetItemDataCountBySid(needItemDatas[j].baseData.id);
             int tmpCount = hasCount / needItemDatas[j].count;
             res = res > tmpCount ? tmpCount : res;
         }

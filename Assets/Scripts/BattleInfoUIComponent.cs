@@ -829,7 +829,7 @@ public class BattleInfoUIComponent : AorUIComponent
                                 _PlaySpriteAnim(anim, 0, "attack", WrapMode.Once, 0.5f, Random.Range(0f, 0.2f));
                             });
 
-                        DOTween.To(() => { return (Color)anim.Color; },
+                        DOTween.To(() => { return anim.Color; },
                             (color) =>
                             {
                                 anim.Color = color;
@@ -1088,7 +1088,7 @@ public class BattleInfoUIComponent : AorUIComponent
                             if (!isArrival && Vector3.Dot(moveV3, pos - army.transform.position - moveV3.normalized * 5) < 0)
                             {
                                 isArrival = true;
-                                DOTween.To(() => { return (Color)anim.Color; },
+                                DOTween.To(() => { return anim.Color; },
                                 (color) =>
                                 {
                                     anim.Color = color;

@@ -322,7 +322,7 @@ public class BattleManager : MonoBehaviour
         // 三打  锦囊  
         for (int i = 0; i < _battle.ThirtySixStratagems.Infos.Length; i++)
         {
-            BattleBehavior battleBehavior = _battle.ThirtySixStratagems.Infos[i].Behavior as BattleBehavior;
+            BattleBehavior battleBehavior = _battle.ThirtySixStratagems.Infos[i].Behavior;
             if (battleBehavior!=default(BattleBehavior))
             {
                 foreach (var path in battleBehavior.Config.Assets)
@@ -333,7 +333,7 @@ public class BattleManager : MonoBehaviour
         }
         for (int i = 0; i < _battle.ThirtySixStratagems2.Infos.Length; i++)
         {
-            BattleBehavior battleBehavior = _battle.ThirtySixStratagems2.Infos[i].Behavior as BattleBehavior;
+            BattleBehavior battleBehavior = _battle.ThirtySixStratagems2.Infos[i].Behavior;
             if (battleBehavior != default(BattleBehavior))
             {
                 foreach (var path in battleBehavior.Config.Assets)
@@ -345,7 +345,7 @@ public class BattleManager : MonoBehaviour
 
         // 预加载 小兵行为 需要在加在特效前面 解决 向前冲 后出现特效的 问题
         var abConfig = ConfigManager.Instance.GetConfigFromDic<BattleBehaviorConfig>(9001);
-        var bab = abConfig.GetObject() as BattleBehavior;
+        var bab = abConfig.GetObject();
         if (bab != default(BattleBehavior))
         {
             foreach (var path in bab.Config.Assets)

@@ -63,7 +63,7 @@ public class BuffModel : ModelBase
                 int buffSid = GameUtils.Str2Int(detail.Value[0].getValueString());
                 int startTime = GameUtils.Str2Int(detail.Value[1].getValueString());
                 int endTime = GameUtils.Str2Int(detail.Value[2].getValueString());
-                int needTime = (int)(endTime - startTime);
+                int needTime = endTime - startTime;
                 MSGQueueItemData itemData = new MSGQueueItemData(MSGQueueType.Buff, buffSid, startTime, needTime);
                 MSGQuequeManager.Inst.AddToMSGQueue(itemData);
                 if (!this.m_nCurBuffIdList.Contains(buffSid))

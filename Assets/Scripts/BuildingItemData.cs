@@ -495,7 +495,7 @@ public class BuildingItemData
             //管理者加成
             double percent = GameUtils.LinkRoleSpeedPercent(_Role.CurrentPoliticalPower);
 
-            value = GetOutputSumNum_WithPromotion((BuildingSID)(int)ConfigData.id, (int)value, false, percent);
+            value = GetOutputSumNum_WithPromotion((BuildingSID)(int)ConfigData.id, value, false, percent);
         }
 
         return value;

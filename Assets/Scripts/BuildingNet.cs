@@ -519,7 +519,7 @@ public class BuildingNet : GameNetBase
 
             ErlKVMessage message = _ReturnMessage as ErlKVMessage;
 
-            ErlType data = message.getValue("msg") as ErlType;
+            ErlType data = message.getValue("msg");
             int time = int.Parse(data.getValueString());
             if (_CallBack != null)
                 _CallBack(time);

@@ -39,7 +39,7 @@ public class ChangeNickNameWindow : YoukiaUnity.GUI.GuiTreeController
     {
         base.Initialization();
 
-        object[] tObjArray = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.ChangeNickNameWindow) as object[];
+        object[] tObjArray = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.ChangeNickNameWindow);
         mHintString = (string)tObjArray[0];
         mCostItemConfig = tObjArray[1] as ItemConfig;
         mCostIngot = (int)tObjArray[2];

@@ -499,7 +499,7 @@ public class ChatModel : ModelBase
         });
 
         if (!IsCanChat) {
-            sendCallBack((long)skinId);
+            sendCallBack(skinId);
             return;
         }
 
@@ -509,7 +509,7 @@ public class ChatModel : ModelBase
         }
         else
         {
-            GameNetBase.getNet<ChatNet>().SendChatInfo((int)channel, content, targetUid, () => { sendCallBack((long)skinId); });
+            GameNetBase.getNet<ChatNet>().SendChatInfo((int)channel, content, targetUid, () => { sendCallBack(skinId); });
         }
 
         

@@ -68,7 +68,7 @@ public class CircleLayout : MonoSwitch
    {
        List<RectTransform> elems = GetActiveChildren();
        var angelArea = mIntervalAngel * (elems.Count - 1);
-       float startAngel = mDownDir ? (270f - (float)(angelArea / 2)) : (90f - angelArea / 2);
+       float startAngel = mDownDir ? (270f - angelArea / 2) : (90f - angelArea / 2);
        for (int i = 0; i < elems.Count; ++i)
        {
            float radian = (startAngel + i * mIntervalAngel) * Mathf.PI / 180;

@@ -285,7 +285,7 @@ public class CityDefence_Instrument
             string iconName = GameUtils.GetResSpriteNameByType_2(type);
             m_imgIcon.LoadImage("Ui/Common_New/Common_New_RGB", iconName);
 
-            string name = GameUtils.GetResChineseNameByType((ResType)type);
+            string name = GameUtils.GetResChineseNameByType(type);
 
             long nCropsCount = PlayerModel.Inst.GetCoinCount(type);
             m_imgState.gameObject.SetActive(true);

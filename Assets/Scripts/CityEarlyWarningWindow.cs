@@ -224,7 +224,7 @@ public class CityEarlyWarningWindow : GuiTreeController
 
     public void RefreshView()
     {
-        scrollList.StartUpdataDragInfo(Mathf.Min(MaxShowCount, dataList.Count), RefreshItem, null, (int)scrollList.NowIndex);
+        scrollList.StartUpdataDragInfo(Mathf.Min(MaxShowCount, dataList.Count), RefreshItem, null, scrollList.NowIndex);
         TimerManager.RemoveTimer(OnTimer);
         TimerManager.AddTimer(1f, OnTimer);
     }

@@ -48,10 +48,10 @@ public class CollectWindowController : GuiTreeController
         nameF = panel.Find("NameInput").GetComponent<AorInputField>();
 
         AorWindowBase win = GetComponent<AorWindowBase>();
-        uF.text = ((int)(win.StartArgs as object[])[0]).ToString();
-        vF.text = ((int)(win.StartArgs as object[])[1]).ToString();
-        info = (win.StartArgs as object[])[2] as TileMapData45R;
-        mapview = (win.StartArgs as object[])[3] as MapTileView;
+        uF.text = ((int)win.StartArgs[0]).ToString();
+        vF.text = ((int)win.StartArgs[1]).ToString();
+        info = win.StartArgs[2] as TileMapData45R;
+        mapview = win.StartArgs[3] as MapTileView;
         nameF.text = GetTileDataName(info);
         posType = info.spriteId;
         OnTypeClick(1);
@@ -137,14 +137,14 @@ public class CollectWindowController : GuiTreeController
     public string GetTileDataName(TileMapData45R _data)
     {
         string result = "";
-        var mapData = MapModel.Inst.GetMapTileData(MapUtils.UVToInt((int)_data.u, (int)_data.v));
+        var mapData = MapModel.Inst.GetMapTileData(MapUtils.UVToInt(_data.u, _data.v));
         if (mapData != null)
         {
             result = mapData.Name;
         }
         else
         {
-            TileMapData45R data45r = MapModel.Inst.FindTileMapData(mapview, (int)_data.u, (int)_data.v);
+            TileMapData45R data45r = MapModel.Inst.FindTileMapData(mapview, _data.u, _data.v);
             //主城
             if (data45r.spriteId == 238)
             {

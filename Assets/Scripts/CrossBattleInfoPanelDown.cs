@@ -74,7 +74,7 @@ public class CrossBattleInfoPanelDown : MonoSwitch
 		var mapData = MapModel.Inst.GetMapTileData(dataTile.GetPosInt);
         MapTileResourceData data = mapData as MapTileResourceData;
 		if (data == null && TileMapData.IsConfigResPoint(dataTile.spriteId))
-			data = MapTileData.CreateData((int)dataTile.u, (int)dataTile.v, dataTile.spriteId, true)
+			data = MapTileData.CreateData(dataTile.u, dataTile.v, dataTile.spriteId, true)
 				as MapTileResourceData;
 
 		MapTileRoleResBuildingData roleResData = null;

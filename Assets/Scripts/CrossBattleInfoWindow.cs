@@ -158,7 +158,7 @@ public class CrossBattleInfoWindow : GuiTreeController
 
     private void RefreshItem(Transform _Trans,int _index)
     {
-        var mData = mShowInfo[mCurSelectGroundIndex].AllTeam[_index] as CrossBattleTeam;
+        var mData = mShowInfo[mCurSelectGroundIndex].AllTeam[_index];
 
 
         bool mIsShowHiLight = false;
