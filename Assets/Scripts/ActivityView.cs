@@ -79,9 +79,9 @@ class ActivityView : GuiTreeController
     private void RefreshPanel(params object[] args)
     {
         List<ActivityShortInfo> nowDataList = new List<ActivityShortInfo>();
-        List<ActivityShortInfo> _1 = new List<ActivityShortInfo>();
-        List<ActivityShortInfo> _2 = new List<ActivityShortInfo>();
-        List<ActivityShortInfo> _3 = new List<ActivityShortInfo>();
+        List<ActivityShortInfo> notStartedList = new List<ActivityShortInfo>();
+        List<ActivityShortInfo> runningList = new List<ActivityShortInfo>();
+        List<ActivityShortInfo> endedList = new List<ActivityShortInfo>();
 
         var normalActivities = ActivityModel.Inst.ActivityShortInfoList;
         int keyCount = normalActivities.Count;
@@ -117,33 +117,33 @@ class ActivityView : GuiTreeController
 
             if (info.config.TimeType == 1)
             {
-                _2.Add(info);
+                runningList.Add(info);
                 continue;
             }
                 
 
             if(info.State == 0)
-                _1.Add(info);
+                notStartedList.Add(info);
             if(info.State == 1)
-                _2.Add(info);
+                runningList.Add(info);
             if(info.State == 2)
-                _3.Add(info); 
+                endedList.Add(info); 
         }
 
-        _2 = _2.OrderBy(v => v.serialNumber).ToList();
+        runningList = runningList.OrderBy(v => v.serialNumber).ToList();
 
-        _3 = _3.OrderBy(v => v.serialNumber).ToList();
+        endedList = endedList.OrderBy(v => v.serialNumber).ToList();
 
-        _1 = _1.OrderBy(v => v.serialNumber).ToList();
+        notStartedList = notStartedList.OrderBy(v => v.serialNumber).ToList();
         
-        for (int i = 0; i < _2.Count; ++i)
-            nowDataList.Add(_2[i]);
+        for (int i = 0; i < runningList.Count; ++i)
+            nowDataList.Add(runningList[i]);
 
-        for (int i = 0; i < _1.Count; ++i)
-            nowDataList.Add(_1[i]);
+        for (int i = 0; i < notStartedList.Count; ++i)
+            nowDataList.Add(notStartedList[i]);
 
-        for (int i = 0; i < _3.Count; ++i)
-            nowDataList.Add(_3[i]);
+        for (int i = 0; i < endedList.Count; ++i)
+            nowDataList.Add(endedList[i]);
 
 
         if (!string.IsNullOrEmpty(m_targetActivityScriptName))

@@ -144,8 +144,8 @@ public class BagNet : GameNetBase
 		}
 		case ItemChildType.barracks_goods:
 		{
-			int value3 = int.Parse(erlArray.Value[1].getValueString());
-			BarracksModel.Inst.Data.IdleSoldierCount = value3;
+			int idleSoldierCount = int.Parse(erlArray.Value[1].getValueString());
+			BarracksModel.Inst.Data.IdleSoldierCount = idleSoldierCount;
 			Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
 			break;
 		}

@@ -566,14 +566,14 @@ public class ChatModel : ModelBase
     /// <returns>true:广告词 false:正常</returns>
     bool CheckIsADStatement(string content)
     {
-        byte[] buf2 = System.Text.Encoding.Default.GetBytes(content);
-        uint adler3 = GameUtils.Adler32(buf2);
+        byte[] contentBytes = System.Text.Encoding.Default.GetBytes(content);
+        uint contentAdler = GameUtils.Adler32(contentBytes);
 
         int CurCountTimes;
-        if (ADRecordDatas.TryGetValue(adler3, out CurCountTimes))
+        if (ADRecordDatas.TryGetValue(contentAdler, out CurCountTimes))
         {
             CurCountTimes ++;
-            ADRecordDatas[adler3] = CurCountTimes;
+            ADRecordDatas[contentAdler] = CurCountTimes;
             if (CurCountTimes> AdCanRepeatCount)
             {
                 //广告词
@@ -590,8 +590,8 @@ public class ChatModel : ModelBase
                 AdRecordOrderKeys.RemoveAt(0);
             }
             //本字符第一次出现
-            ADRecordDatas.Add(adler3,1);
-            AdRecordOrderKeys.Add(adler3);
+            ADRecordDatas.Add(contentAdler,1);
+            AdRecordOrderKeys.Add(contentAdler);
             return false;
         }
     }

@@ -23,15 +23,15 @@ public class CityExlieWindow : MonoSwitch
 
         closeBtn = transform.Find("Close").GetComponent<AorButton>();
         closeBtn.onClick.AddListener(Close);
-        Transform trans1 = transform.Find("Panel");
+        Transform panelTrans = transform.Find("Panel");
 
-        Transform trans2 = trans1.Find("Tip");
-        nameText = trans2.Find("name").GetComponent<Text>();
-        posText = trans2.Find("pos").GetComponent<Text>();
-        tipText = trans2.Find("tip").GetComponent<Text>();
+        Transform tipTrans = panelTrans.Find("Tip");
+        nameText = tipTrans.Find("name").GetComponent<Text>();
+        posText = tipTrans.Find("pos").GetComponent<Text>();
+        tipText = tipTrans.Find("tip").GetComponent<Text>();
 
-        btn1 = trans1.Find("Btn1").GetComponent<AorButton>();
-        btn2 = trans1.Find("Btn2").GetComponent<AorButton>();
+        btn1 = panelTrans.Find("Btn1").GetComponent<AorButton>();
+        btn2 = panelTrans.Find("Btn2").GetComponent<AorButton>();
     }
 
     public void Close()

@@ -97,32 +97,32 @@ public class CityQuickQueue : GuiTreeController {
             mAllBuildingContentSizeFitter = mAllBuildingContent.GetComponent<ContentSizeFitter>();
             mAllBuildingsScorllRect = this.transform.Find("CityQuickQueueLeftPanel").GetComponent<ScrollRect>();
             mAllBuildingMyScrollList = this.transform.Find("CityQuickQueueLeftPanel").GetComponent<MyScrollList>();
-            AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueBuildingItemPref", (GameObject go1) =>
+            AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueBuildingItemPref", (GameObject buildingItemGo) =>
             {
                 //判断当前UIcontrolle是否已经被清空
                 if (this == null)
                 {
-                    GameObject.Destroy(go1.gameObject);
+                    GameObject.Destroy(buildingItemGo.gameObject);
                     return;
                 }
 
                 //将该obj附加在Canvas下，之后才能读取到Component与Transform
-                go1.transform.SetParent(this.transform, false);
+                buildingItemGo.transform.SetParent(this.transform, false);
 
                 //功能: 获得建筑牌预制
                 mBuildingItemPref = this.transform.Find("CityQuickQueueBuildingItemPref").gameObject;
 
                 //右侧上部与下部Panel
-                AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueRightPanel", (GameObject go2) =>{ 
+                AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueRightPanel", (GameObject rightPanelGo) =>{ 
                     //判断当前UIcontrolle是否已经被清空
                     if (this == null)
                     {
-                        GameObject.Destroy(go2.gameObject);
+                        GameObject.Destroy(rightPanelGo.gameObject);
                         return;
                     }
 
                     //将该obj附加在Canvas下，之后才能读取到Component与Transform
-                    go2.transform.SetParent(this.transform, false);
+                    rightPanelGo.transform.SetParent(this.transform, false);
 
                     //功能: 获得与右侧面板显示相关的所有Component与Transform
                     mBuildingIcon = this.transform.Find("CityQuickQueueRightPanel/TopPanel/BuildingIcon/InnerIcon").GetComponent<AorRawImage>();
@@ -140,17 +140,17 @@ public class CityQuickQueue : GuiTreeController {
                     mRightPanelNode = this.transform.Find("CityQuickQueueRightPanel").gameObject;
 
                     //右侧BtnS
-                    AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueBtnS", (GameObject go3) =>
+                    AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueBtnS", (GameObject btnsGo) =>
                     {
                         //判断当前UIcontrolle是否已经被清空
                         if (this == null)
                         {
-                            GameObject.Destroy(go3.gameObject);
+                            GameObject.Destroy(btnsGo.gameObject);
                             return;
                         }
 
                         //将该obj附加在Canvas下，之后才能读取到Component与Transform
-                        go3.transform.SetParent(this.transform, false);
+                        btnsGo.transform.SetParent(this.transform, false);
 
                         //获得右侧所有btn所包裹的panel
                         mBtnS = this.transform.Find("CityQuickQueueBtnS").gameObject;
@@ -168,33 +168,33 @@ public class CityQuickQueue : GuiTreeController {
                         mSociatyHelpOrItemSpeedWriting = mSociatyHelpOrItemSpeed.transform.Find("Writing").GetComponent<Text>();
 
                         //获得左上角升级队列中的所有Component与Transform
-                        AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueQueuePanel", (GameObject go4) =>
+                        AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueQueuePanel", (GameObject queuePanelGo) =>
                         {
                             //判断当前UIcontrolle是否已经被清空
                             if (this == null)
                             {
-                                GameObject.Destroy(go4.gameObject);
+                                GameObject.Destroy(queuePanelGo.gameObject);
                                 return;
                             }
 
                             //将该obj附加在Canvas下，之后才能读取到Component与Transform
-                            go4.transform.SetParent(this.transform, false);
+                            queuePanelGo.transform.SetParent(this.transform, false);
 
                             mQueueContent = this.transform.Find("CityQuickQueueQueuePanel/Content");
                             mQueueItemmPref = this.transform.Find("CityQuickQueueQueuePanel/QueueItemPref").gameObject;
 
                             //Tips界面
-                            AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueQueueTips", (GameObject go5) =>
+                            AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/CityQuickQueueQueueTips", (GameObject queueTipsGo) =>
                             {
                                 //判断当前UIcontrolle是否已经被清空
                                 if (this == null)
                                 {
-                                    GameObject.Destroy(go5.gameObject);
+                                    GameObject.Destroy(queueTipsGo.gameObject);
                                     return;
                                 }
 
                                 //将该obj附加在Canvas下，之后才能读取到Component与Transform
-                                go5.transform.SetParent(this.transform, false);
+                                queueTipsGo.transform.SetParent(this.transform, false);
 
                                 mQueueTipCloseBtn = this.transform.Find("CityQuickQueueQueueTips").GetComponent<AorButton>();
 
@@ -811,12 +811,12 @@ public class CityQuickQueue : GuiTreeController {
                 mSociatyHelpOrItemSpeedWriting.text = Lang.get("AskSociatyHelp");
 
                 //重设取消Btn位置
-                RectTransform c1 = mCancleBtn.GetComponent<RectTransform>();
-                c1.anchoredPosition = new Vector2(mHasItemCanclePos, c1.anchoredPosition.y);
-                RectTransform c2 = mAccelerateBtn.GetComponent<RectTransform>();
-                c2.anchoredPosition = new Vector2(mHasItemRmbSpeedPos, c2.anchoredPosition.y);
-                RectTransform c3 = mSociatyHelpOrItemSpeed.GetComponent<RectTransform>();
-                c3.anchoredPosition = new Vector2(mHasItemItemSpeedPos, c3.anchoredPosition.y);
+                RectTransform cancelRect = mCancleBtn.GetComponent<RectTransform>();
+                cancelRect.anchoredPosition = new Vector2(mHasItemCanclePos, cancelRect.anchoredPosition.y);
+                RectTransform accelerateRect = mAccelerateBtn.GetComponent<RectTransform>();
+                accelerateRect.anchoredPosition = new Vector2(mHasItemRmbSpeedPos, accelerateRect.anchoredPosition.y);
+                RectTransform itemSpeedRect = mSociatyHelpOrItemSpeed.GetComponent<RectTransform>();
+                itemSpeedRect.anchoredPosition = new Vector2(mHasItemItemSpeedPos, itemSpeedRect.anchoredPosition.y);
             }
 			else if (BagManager.Inst.HasRelativeSpeedItem(BuildingSpeedOnType.BuildingUpgrade, (BuildingSID)(int)mBuildingItemAreaData.BuildingItemData.SID))
             {
@@ -824,22 +824,22 @@ public class CityQuickQueue : GuiTreeController {
                 mSociatyHelpOrItemSpeedWriting.text = Lang.get("BuildingUpgradeBar_ItemSpeed");
 
                 //重设取消Btn位置
-                RectTransform c1 = mCancleBtn.GetComponent<RectTransform>();
-                c1.anchoredPosition = new Vector2(mHasItemCanclePos, c1.anchoredPosition.y);
-                RectTransform c2 = mAccelerateBtn.GetComponent<RectTransform>();
-                c2.anchoredPosition = new Vector2(mHasItemRmbSpeedPos, c2.anchoredPosition.y);
-                RectTransform c3 = mSociatyHelpOrItemSpeed.GetComponent<RectTransform>();
-                c3.anchoredPosition = new Vector2(mHasItemItemSpeedPos, c3.anchoredPosition.y);
+                RectTransform cancelRect = mCancleBtn.GetComponent<RectTransform>();
+                cancelRect.anchoredPosition = new Vector2(mHasItemCanclePos, cancelRect.anchoredPosition.y);
+                RectTransform accelerateRect = mAccelerateBtn.GetComponent<RectTransform>();
+                accelerateRect.anchoredPosition = new Vector2(mHasItemRmbSpeedPos, accelerateRect.anchoredPosition.y);
+                RectTransform itemSpeedRect = mSociatyHelpOrItemSpeed.GetComponent<RectTransform>();
+                itemSpeedRect.anchoredPosition = new Vector2(mHasItemItemSpeedPos, itemSpeedRect.anchoredPosition.y);
             }
             else
             {
                 mSociatyHelpOrItemSpeed.gameObject.SetActive(false);
 
                 //重设取消Btn位置
-                RectTransform c1 = mCancleBtn.GetComponent<RectTransform>();
-                c1.anchoredPosition = new Vector2(mNoItemCanclePos, c1.anchoredPosition.y);
-                RectTransform c2 = mAccelerateBtn.GetComponent<RectTransform>();
-                c2.anchoredPosition = new Vector2(mNoItemRmbSpeedPos, c2.anchoredPosition.y);
+                RectTransform cancelRect = mCancleBtn.GetComponent<RectTransform>();
+                cancelRect.anchoredPosition = new Vector2(mNoItemCanclePos, cancelRect.anchoredPosition.y);
+                RectTransform accelerateRect = mAccelerateBtn.GetComponent<RectTransform>();
+                accelerateRect.anchoredPosition = new Vector2(mNoItemRmbSpeedPos, accelerateRect.anchoredPosition.y);
             }
 
             //升级中显示可受VIP免费加速免费的部分
