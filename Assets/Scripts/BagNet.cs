@@ -26,8 +26,7 @@ public class BagNet : GameNetBase
     /// </summary>
 	private void OnGetOneBagInfoCallBack(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
 	{
-		int num = (int)_ReceiveState;
-		if (num != 0)
+		if (_ReceiveState != NetDef.ReceiveFunState.ok)
 		{
 			return;
 		}
@@ -54,8 +53,7 @@ public class BagNet : GameNetBase
     /// </summary>
 	private void OnGetAllBagInfoCallBack(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
 	{
-		int num = (int)_ReceiveState;
-		if (num != 0)
+		if (_ReceiveState != NetDef.ReceiveFunState.ok)
 		{
 			return;
 		}
@@ -84,8 +82,7 @@ public class BagNet : GameNetBase
 		msg.addValue("num", new ErlInt(_count));
 		Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
 		{
-			int num = (int)_ReceiveState;
-			if (num != 0)
+			if (_ReceiveState != NetDef.ReceiveFunState.ok)
 			{
 				return;
 			}
@@ -176,10 +173,10 @@ public class BagNet : GameNetBase
 		case ItemChildType.buff_goods_res:
 		{
 			long buff_id = long.Parse(erlArray2.Value[0].getValueString());
-			int num = int.Parse(erlArray2.Value[1].getValueString());
-			int time = int.Parse(erlArray2.Value[2].getValueString()) - num;
+			int startTime = int.Parse(erlArray2.Value[1].getValueString());
+			int time = int.Parse(erlArray2.Value[2].getValueString()) - startTime;
 			GameAudioManager.Inst.PlaySoundWithConfigID(18L);
-			BuffModel.Instance.AddBuffQueue(buff_id, num, time);
+			BuffModel.Instance.AddBuffQueue(buff_id, startTime, time);
 			YoukiaUnity.App.YKApplication.Instance.GlobalEvent.DispatchEvent(eName.OnResUpdate, ResType.Res_Rmb, 0);
 			break;
 		}
@@ -243,8 +240,7 @@ public class BagNet : GameNetBase
     /// </summary>
 	private void OnRemoveBagPropCallBack(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
 	{
-		int num = (int)_ReceiveState;
-        if (num != 0)
+        if (_ReceiveState != NetDef.ReceiveFunState.ok)
         {
             if (m_callBack2 != null)
                 m_callBack2();
