@@ -565,20 +565,20 @@ public class ArtificeView_ResolveRole
 
         for (int i = 0; i < roleList.Count; i++)
         {
-            bool flag = false;
+            bool skip = false;
 
             if (roleList[i].IsInFormation)
             {
-                flag = true;
+                skip = true;
             }
 
             //过滤武将府或者大厅中显示的卡片（容错处理）
             if (roleList[i].LinkBuildingItemData != null || roleList[i].IsAssignInLordMansion)
             {
-                flag = true;
+                skip = true;
             }
 
-            if (flag)
+            if (skip)
             {
                 roleList.RemoveAt(i);
                 i--;
