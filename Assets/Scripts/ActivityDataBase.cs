@@ -247,11 +247,11 @@ public class ActivityDataBase
         serialNumber = GameUtils.Str2Int(erlArray.Value[i++].getValueString());
         scriptName = erlArray.Value[i++].getValueString();
         activityName = erlArray.Value[i++].getValueString();
-        ErlArray arr1 = erlArray.Value[i++] as ErlArray;
-        startTime = GameUtils.Str2Long(arr1.Value[0].getValueString());
-        durationTime = GameUtils.Str2Long(arr1.Value[1].getValueString());
-        getTime = GameUtils.Str2Long(arr1.Value[2].getValueString());
-        getEndTime = GameUtils.Str2Long(arr1.Value[3].getValueString());
+        ErlArray timeArray = erlArray.Value[i++] as ErlArray;
+        startTime = GameUtils.Str2Long(timeArray.Value[0].getValueString());
+        durationTime = GameUtils.Str2Long(timeArray.Value[1].getValueString());
+        getTime = GameUtils.Str2Long(timeArray.Value[2].getValueString());
+        getEndTime = GameUtils.Str2Long(timeArray.Value[3].getValueString());
         desc = erlArray.Value[i++].getValueString();
         m_nTerm = GameUtils.Str2Int(erlArray.Value[i++].getValueString());
         SetServerState();

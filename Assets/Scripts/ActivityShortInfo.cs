@@ -115,11 +115,11 @@ public class ActivityShortInfo
         scriptChildName = erlArray.Value[i++].getValueString();
 
         m_nTerm = GameUtils.Str2Int(erlArray.Value[i++].getValueString());
-        ErlArray arr1 = erlArray.Value[i++] as ErlArray;
-        startTime = GameUtils.Str2Long(arr1.Value[0].getValueString());
-        durationTime = GameUtils.Str2Long(arr1.Value[1].getValueString());
-        getTime = GameUtils.Str2Long(arr1.Value[2].getValueString());
-        getEndTime = GameUtils.Str2Long(arr1.Value[3].getValueString());
+        ErlArray timeArray = erlArray.Value[i++] as ErlArray;
+        startTime = GameUtils.Str2Long(timeArray.Value[0].getValueString());
+        durationTime = GameUtils.Str2Long(timeArray.Value[1].getValueString());
+        getTime = GameUtils.Str2Long(timeArray.Value[2].getValueString());
+        getEndTime = GameUtils.Str2Long(timeArray.Value[3].getValueString());
         m_bInitShowRedPoint = GameUtils.Str2Bool(erlArray.Value[i++].getValueString());
         AccessedNet = false;
         Desc = Lang.get("ActivityModel_19");

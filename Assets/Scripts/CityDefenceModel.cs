@@ -239,14 +239,14 @@ public class CityDefenceModel: ModelBase
         BagManager.Inst.RemoveItemDataForConfig(mCoinDatList, 1);
         YKApplication.Instance.GlobalEvent.DispatchEvent(eNameUI.CityDefenceView_Upgrade);
         // 添加到队列里
-        MSGQueueItemData mData_1 = new MSGQueueItemData();
-        mData_1.QueueType = MSGQueueType.DefensiveWall;
-        mData_1.SID = sid;
-        mData_1.StartTime = startTime;
-        mData_1.NeedTime = m_nUpgradeNeedTime;
-        mData_1.LeftTime = mData_1.NeedTime;
-        mData_1.DisplayTitle = GetUpgradingDatDesc();
-        MSGQuequeManager.Inst.AddToMSGQueue(mData_1);
+        MSGQueueItemData queueItemData = new MSGQueueItemData();
+        queueItemData.QueueType = MSGQueueType.DefensiveWall;
+        queueItemData.SID = sid;
+        queueItemData.StartTime = startTime;
+        queueItemData.NeedTime = m_nUpgradeNeedTime;
+        queueItemData.LeftTime = queueItemData.NeedTime;
+        queueItemData.DisplayTitle = GetUpgradingDatDesc();
+        MSGQuequeManager.Inst.AddToMSGQueue(queueItemData);
         if (mStar == 0)
         {
             // 提示建造开始
