@@ -210,10 +210,10 @@ public class CrossServeraWarBuildingItem:MonoSwitch
 
 
 
-    private string StateName(MapTileBuildingData data3)
+    private string StateName(MapTileBuildingData buildingData)
     {
         string stateName = "";
-        MapBuildingState state = data3.GetBuildingState();
+        MapBuildingState state = buildingData.GetBuildingState();
         if (state == MapBuildingState.Idle)
             stateName = "peace";
         else if (state == MapBuildingState.Atk)
@@ -321,9 +321,9 @@ public class CrossServeraWarBuildingItem:MonoSwitch
         }
         else if (_DataP is MapTileResourceData)
         {
-            MapTileResourceData _data1 = _DataP as MapTileResourceData;
+            MapTileResourceData resourceData = _DataP as MapTileResourceData;
             P_panel.SetActive(true);
-            InitPersonalData(_data1);
+            InitPersonalData(resourceData);
             return;
         }
 
