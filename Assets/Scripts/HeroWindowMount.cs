@@ -104,23 +104,23 @@ internal class HeroWindowMount : HeroChildPanel
     private void ShowAddEXPPanel()
     {
         this.m_showAddEXPPanel = !this.m_showAddEXPPanel;
-        Text component = this.m_objWgt.transform.Find("Attr/Level/Btn_LevelUp/Text").GetComponent<Text>();
-        component.text = Lang.get("Common_Upgrade", new object[0]);
-        Transform transform = this.m_objWgt.transform.Find("AddEXPPanel");
-        AorButton component2 = transform.Find("mask").GetComponent<AorButton>();
-        GameUtils.JustAddOneButtonEvent(component2, delegate
+        Text btnText = this.m_objWgt.transform.Find("Attr/Level/Btn_LevelUp/Text").GetComponent<Text>();
+        btnText.text = Lang.get("Common_Upgrade", new object[0]);
+        Transform root = this.m_objWgt.transform.Find("AddEXPPanel");
+        AorButton btnMask = root.Find("mask").GetComponent<AorButton>();
+        GameUtils.JustAddOneButtonEvent(btnMask, delegate
         {
             this.ShowAddEXPPanel();
         });
-        Transform transform2 = transform.Find("Panel/root");
-        Transform transform3 = transform2.Find("ListPanel/Grid");
-        GameUtils.ClearChildren(transform3);
+        Transform panel = root.Find("Panel/root");
+        Transform gridRoot = panel.Find("ListPanel/Grid");
+        GameUtils.ClearChildren(gridRoot);
         TimerManager.RemoveTimer(new System.Action(this.delayHandleAddEXPPanel));
-        transform2.DOKill(false);
-        float num = 0.2f;
+        panel.DOKill(false);
+        float during = 0.2f;
         if (this.m_showAddEXPPanel)
         {
-            transform.gameObject.SetActive(true);
+            root.gameObject.SetActive(true);
             List<ItemConfig> itemConfigListByChildType = BagManager.GetItemConfigListByChildType<ItemConfig>(new ItemChildType[]
             {
                 ItemChildType.role_Exp
@@ -172,26 +172,26 @@ internal class HeroWindowMount : HeroChildPanel
                     {
                         this.UseExpProp(_ItemPref, _itemdata);
                     });
-                }, transform3, ItemPref.ItemPrefType.prop);
+                }, gridRoot, ItemPref.ItemPrefType.prop);
             }
-            float num2 = (transform2 as RectTransform).sizeDelta.y * -1f;
-            transform2.localPosition = Vector3.zero;
-            transform2.DOLocalMoveY(num2, num, false);
+            float h = (panel as RectTransform).sizeDelta.y * -1f;
+            panel.localPosition = Vector3.zero;
+            panel.DOLocalMoveY(h, during, false);
         }
         else
         {
-            transform2.DOLocalMoveY(0f, num, false);
-            TimerManager.AddTimer(num, new System.Action(this.delayHandleAddEXPPanel), true, false, 0);
+            panel.DOLocalMoveY(0f, during, false);
+            TimerManager.AddTimer(during, new System.Action(this.delayHandleAddEXPPanel), true, false, 0);
         }
     }
 
     private void delayHandleAddEXPPanel()
     {
-        Transform transform = this.m_objWgt.transform.Find("AddEXPPanel");
-        Transform transform2 = transform.Find("Panel/root");
-        Transform transform3 = transform2.Find("ListPanel/Grid");
-        transform.gameObject.SetActive(false);
-        GameUtils.ClearChildren(transform3);
+        Transform root = this.m_objWgt.transform.Find("AddEXPPanel");
+        Transform panel = root.Find("Panel/root");
+        Transform gridRoot = panel.Find("ListPanel/Grid");
+        root.gameObject.SetActive(false);
+        GameUtils.ClearChildren(gridRoot);
     }
 
     public void OnShowRole(long sid, string uid)
@@ -276,31 +276,31 @@ internal class HeroWindowMount : HeroChildPanel
                     }
                     else
                     {
-                        int num = this.m_costDic[data.baseData.id];
-                        num++;
-                        this.m_costDic[data.baseData.id] = num;
+                        int costNum = this.m_costDic[data.baseData.id];
+                        costNum++;
+                        this.m_costDic[data.baseData.id] = costNum;
                     }
-                    int num2 = GameUtils.Str2Int(data.baseData.propValue[0][0]);
-                    long exp = this.m_MountData.Exp + (long)num2;
-                    this.m_MountData.Exp += (long)num2;
-                    if (exp != this.m_MountData.Exp)
+                    int add = GameUtils.Str2Int(data.baseData.propValue[0][0]);
+                    long newExp = this.m_MountData.Exp + (long)add;
+                    this.m_MountData.Exp += (long)add;
+                    if (newExp != this.m_MountData.Exp)
                     {
-                        this.m_MountData.ExpExtra += exp - this.m_MountData.Exp;
+                        this.m_MountData.ExpExtra += newExp - this.m_MountData.Exp;
                     }
                     data.count--;
                     GameAudioManager.Inst.PlaySoundWithConfigID(23L);
                     BagManager.Inst.RemoveItemData(data, 1, true);
                     itemPref.UpdateCount(data);
                     YKApplication.Instance.GlobalEvent.DispatchEvent(eName.MountExpUpdate, new object[0]);
-                    int num3 = 0;
+                    int consume = 0;
                     int count = this.m_costDic.Count;
-                    int[] array = new int[count];
-                    this.m_costDic.Values.CopyTo(array, 0);
+                    int[] values = new int[count];
+                    this.m_costDic.Values.CopyTo(values, 0);
                     for (int j = 0; j < count; j++)
                     {
-                        num3 += array[j];
+                        consume += values[j];
                     }
-                    if (num3 >= this.m_DomainThreshold || this.m_MountData.IsReachedMaxLevel)
+                    if (consume >= this.m_DomainThreshold || this.m_MountData.IsReachedMaxLevel)
                     {
                         this.upExp(null);
                     }
@@ -317,8 +317,8 @@ internal class HeroWindowMount : HeroChildPanel
             }
             else
             {
-                long nowUnixTime2 = TimeKit.GetNowUnixTime();
-                if (nowUnixTime2 - this.m_useExpTime > 1L)
+                long nowUnixTime = TimeKit.GetNowUnixTime();
+                if (nowUnixTime - this.m_useExpTime > 1L)
                 {
                     PopViewManager.Instance.ShowFloatView(Lang.get("HeroView_NotItem", new object[]
                     {
@@ -327,8 +327,7 @@ internal class HeroWindowMount : HeroChildPanel
                     this.m_useExpTime = TimeKit.GetNowUnixTime();
                 }
             }
-            int num4 = data.count;
-            if (num4.Equals(0))
+            if (data.count.Equals(0))
             {
                 itemPref.SetItemGray(true);
             }
@@ -343,26 +342,26 @@ internal class HeroWindowMount : HeroChildPanel
     private void upExp(CallBack callBack = null)
     {
         this.m_ExpAccessing = true;
-        string text = "";
-        int[] array = new int[this.m_costDic.Count];
-        this.m_costDic.Values.CopyTo(array, 0);
-        List<ItemData> list = new List<ItemData>();
+        string uses = "";
+        int[] values = new int[this.m_costDic.Count];
+        this.m_costDic.Values.CopyTo(values, 0);
+        List<ItemData> items = new List<ItemData>();
         foreach (KeyValuePair<long, int> current in this.m_costDic)
         {
-            text += current.Key.ToString();
-            text += ",";
-            text = text + current.Value.ToString();
-            text += ",";
-            list.Add(ItemData.GetNewItemData(current.Key, null, current.Value));
+            uses += current.Key.ToString();
+            uses += ",";
+            uses = uses + current.Value.ToString();
+            uses += ",";
+            items.Add(ItemData.GetNewItemData(current.Key, null, current.Value));
         }
-        text = text.TrimEnd(new char[]
+        uses = uses.TrimEnd(new char[]
         {
             ','
         });
         this.m_costDic.Clear();
-        if (!string.IsNullOrEmpty(text))
+        if (!string.IsNullOrEmpty(uses))
         {
-            GameNetBase.getNet<MountNet>().UPExp(this.m_MountData.uid, text, delegate
+            GameNetBase.getNet<MountNet>().UPExp(this.m_MountData.uid, uses, delegate
             {
                 this.m_ExpAccessing = false;
                 if (callBack != null)
@@ -388,12 +387,12 @@ internal class HeroWindowMount : HeroChildPanel
 
     private void refreshEquipment()
     {
-        Transform transform = this.m_objWgt.transform.Find("Equip");
-        this._mountName = transform.Find("center/Text").GetComponent<Text>();
-        this._btnReplace = transform.Find("center/btnReplace").GetComponent<AorButton>();
-        AorButton component = transform.Find("center/btnEmboitement").GetComponent<AorButton>();
-        this._btnAdd = transform.Find("center/btnAdd").GetComponent<AorButton>();
-        this.m_mountImage = transform.Find("center/image").GetComponent<RawImage>();
+        Transform equipRoot = this.m_objWgt.transform.Find("Equip");
+        this._mountName = equipRoot.Find("center/Text").GetComponent<Text>();
+        this._btnReplace = equipRoot.Find("center/btnReplace").GetComponent<AorButton>();
+        AorButton emboitementBtn = equipRoot.Find("center/btnEmboitement").GetComponent<AorButton>();
+        this._btnAdd = equipRoot.Find("center/btnAdd").GetComponent<AorButton>();
+        this.m_mountImage = equipRoot.Find("center/image").GetComponent<RawImage>();
         if (null != this.m_mountModel)
         {
             UnityEngine.Object.DestroyImmediate(this.m_mountModel.gameObject);
@@ -463,7 +462,7 @@ internal class HeroWindowMount : HeroChildPanel
                     }
                 }
             }
-            GameUtils.JustAddOneButtonEvent(component, new UnityAction(this.btnEmboitement));
+            GameUtils.JustAddOneButtonEvent(emboitementBtn, new UnityAction(this.btnEmboitement));
             GameUtils.JustAddOneButtonEvent(this._btnReplace, new UnityAction(this.btnReplace));
             this.m_mountImage.gameObject.SetActive(true);
             this._btnAdd.gameObject.SetActive(false);
@@ -496,12 +495,11 @@ internal class HeroWindowMount : HeroChildPanel
                         {
                             return;
                         }
-                        GameObject gameObject = obj;
-                        GameUtils.SetTargetPosition(gameObject.transform, new Vector3(0f, 99999f, 0f));
-                        this.m_ObjectModelView = gameObject.GetComponent<ObjectModelView>();
+                        GameUtils.SetTargetPosition(obj.transform, new Vector3(0f, 99999f, 0f));
+                        this.m_ObjectModelView = obj.GetComponent<ObjectModelView>();
                         if (null == this.m_ObjectModelView)
                         {
-                            this.m_ObjectModelView = gameObject.AddComponent<ObjectModelView>();
+                            this.m_ObjectModelView = obj.AddComponent<ObjectModelView>();
                         }
                         this.m_ObjectModelView.Show(this.m_mountModel, this.m_mountImage, null);
                         GameUtils.SetTargetPosition(this.m_mountModel.transform, new Vector3(0f, -0.5f, 0f));
@@ -520,30 +518,30 @@ internal class HeroWindowMount : HeroChildPanel
 
     private void refreshLevel(bool isInit = false)
     {
-        Transform transform = this.m_objWgt.transform.Find("Attr/Level");
+        Transform levelRoot = this.m_objWgt.transform.Find("Attr/Level");
         float targetValue = 0f;
         Slider _expSlider = this.m_objWgt.transform.Find("Attr/Level/Sld_Exp").GetComponent<Slider>();
-        Text component = this.m_objWgt.transform.Find("Attr/Level/Sld_Exp/Lbl_Exp").GetComponent<Text>();
-        Text component2 = this.m_objWgt.transform.Find("Attr/Level/Lbl_Level").GetComponent<Text>();
-        AorButton component3 = transform.Find("Btn_LevelUp").GetComponent<AorButton>();
+        Text expText = this.m_objWgt.transform.Find("Attr/Level/Sld_Exp/Lbl_Exp").GetComponent<Text>();
+        Text levelText = this.m_objWgt.transform.Find("Attr/Level/Lbl_Level").GetComponent<Text>();
+        AorButton levelUpBtn = levelRoot.Find("Btn_LevelUp").GetComponent<AorButton>();
         if (this.m_MountData == null)
         {
             _expSlider.value = targetValue;
-            component.text = string.Empty;
-            component2.text = string.Empty;
+            expText.text = string.Empty;
+            levelText.text = string.Empty;
         }
         else
         {
-            long num = 0L;
+            long oldLvExp = 0L;
             MountExpConfig configFromDic;
             if (this.m_MountData.Lv > 1)
             {
-                MountExpConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<MountExpConfig>((long)(this.m_MountData.Lv - 1), null);
-                num = configFromDic2.Exp;
+                MountExpConfig oldLvConfig = ConfigManager.Instance.GetConfigFromDic<MountExpConfig>((long)(this.m_MountData.Lv - 1), null);
+                oldLvExp = oldLvConfig.Exp;
             }
             configFromDic = ConfigManager.Instance.GetConfigFromDic<MountExpConfig>((long)this.m_MountData.Lv, null);
-            component.text = this.m_MountData.Exp - num + "/" + (configFromDic.Exp - num);
-            targetValue = (float)(this.m_MountData.Exp - num) / (float)(configFromDic.Exp - num);
+            expText.text = this.m_MountData.Exp - oldLvExp + "/" + (configFromDic.Exp - oldLvExp);
+            targetValue = (float)(this.m_MountData.Exp - oldLvExp) / (float)(configFromDic.Exp - oldLvExp);
             if (isInit)
             {
                 _expSlider.value = targetValue;
@@ -570,16 +568,16 @@ internal class HeroWindowMount : HeroChildPanel
                 }
             }
             this.temp = targetValue;
-            component2.text = Lang.get("BuildingUpgrade_LV1", new object[0]) + this.m_MountData.Lv.ToString();
+            levelText.text = Lang.get("BuildingUpgrade_LV1", new object[0]) + this.m_MountData.Lv.ToString();
             if (this.m_MountData.Lv < 20)
             {
-                component3.SetGray(false);
-                GameUtils.JustAddOneButtonEvent(component3, new UnityAction(this.btnLevelUp));
+                levelUpBtn.SetGray(false);
+                GameUtils.JustAddOneButtonEvent(levelUpBtn, new UnityAction(this.btnLevelUp));
             }
             else
             {
-                component3.SetGray(true);
-                GameUtils.JustAddOneButtonEvent(component3, delegate
+                levelUpBtn.SetGray(true);
+                GameUtils.JustAddOneButtonEvent(levelUpBtn, delegate
                 {
                     PopViewManager.Instance.ShowFloatView(Lang.get("HeroView_HeroReachMaxLevel", new object[0]), 0.5f, 0f, false);
                 });
@@ -589,40 +587,40 @@ internal class HeroWindowMount : HeroChildPanel
 
     private void refreshAttrInfo()
     {
-        Transform transform = this.m_objWgt.transform.Find("Attr/AttrInfo");
-        Text component = transform.Find("Text").GetComponent<Text>();
+        Transform attrInfoRoot = this.m_objWgt.transform.Find("Attr/AttrInfo");
+        Text infoText = attrInfoRoot.Find("Text").GetComponent<Text>();
         if (this.m_MountData == null)
         {
-            component.text = string.Empty;
+            infoText.text = string.Empty;
         }
         else
         {
-            AorButton component2 = transform.Find("btnAttrDes").GetComponent<AorButton>();
-            AorButton component3 = transform.Find("btnBiographyDes").GetComponent<AorButton>();
-            GameUtils.JustAddOneButtonEvent(component2, new UnityAction(this.btnAttrDes));
-            GameUtils.JustAddOneButtonEvent(component3, new UnityAction(this.btnBiographyDes));
+            AorButton attrDesBtn = attrInfoRoot.Find("btnAttrDes").GetComponent<AorButton>();
+            AorButton biographyDesBtn = attrInfoRoot.Find("btnBiographyDes").GetComponent<AorButton>();
+            GameUtils.JustAddOneButtonEvent(attrDesBtn, new UnityAction(this.btnAttrDes));
+            GameUtils.JustAddOneButtonEvent(biographyDesBtn, new UnityAction(this.btnBiographyDes));
         }
     }
 
     private void refreshSkill()
     {
-        Text component = this.m_objWgt.transform.Find("Attr/Skill/Title/Text").GetComponent<Text>();
-        Text component2 = this.m_objWgt.transform.Find("Attr/Skill/skillLevel").GetComponent<Text>();
-        Text component3 = this.m_objWgt.transform.Find("Attr/Skill/desc").GetComponent<Text>();
+        Text nameText = this.m_objWgt.transform.Find("Attr/Skill/Title/Text").GetComponent<Text>();
+        Text levelText = this.m_objWgt.transform.Find("Attr/Skill/skillLevel").GetComponent<Text>();
+        Text descText = this.m_objWgt.transform.Find("Attr/Skill/desc").GetComponent<Text>();
         if (this.m_MountData == null)
         {
-            component.text = string.Empty;
-            component2.text = string.Empty;
-            component3.text = Lang.get("HeroWindowMount_2", new object[0]);
+            nameText.text = string.Empty;
+            levelText.text = string.Empty;
+            descText.text = Lang.get("HeroWindowMount_2", new object[0]);
         }
         else
         {
             MountSkillConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<MountSkillConfig>(this.m_MountData.baseConfig.skills[0], null);
             if (configFromDic != null)
             {
-                component.text = configFromDic.name;
-                component2.text = Lang.get("BuildingUpgrade_LV1", new object[0]) + this.m_MountData.SkillLv.ToString();
-                component3.text = GameUtils.GetDescWithParameterArray(configFromDic.describe, this.m_MountData.SkillLv - 1, configFromDic.ParameterArray);
+                nameText.text = configFromDic.name;
+                levelText.text = Lang.get("BuildingUpgrade_LV1", new object[0]) + this.m_MountData.SkillLv.ToString();
+                descText.text = GameUtils.GetDescWithParameterArray(configFromDic.describe, this.m_MountData.SkillLv - 1, configFromDic.ParameterArray);
             }
         }
     }
