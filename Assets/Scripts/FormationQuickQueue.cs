@@ -38,24 +38,24 @@ public class FormationQuickQueue : GuiTreeController
 			this.mWeaponCount = base.transform.Find("FormationQuickQueueRightPanel/Info/WeaponCount").GetComponent<Text>();
 			this.mBaggageCount = base.transform.Find("FormationQuickQueueRightPanel/Info/BaggageCount").GetComponent<Text>();
 			this.mSkillNode = base.transform.Find("FormationQuickQueueRightPanel/StrategyPanel");
-			YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/FormationQuickQueueFormation", delegate (GameObject go2)
+			YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/FormationQuickQueueFormation", delegate (GameObject formationGo)
 			{
 				if (this == null)
 				{
-					GameObject.Destroy(go2.gameObject);
+					GameObject.Destroy(formationGo.gameObject);
 					return;
 				}
 				this.mRightPanelNode = base.transform.Find("FormationQuickQueueRightPanel").gameObject;
-				go2.transform.SetParent(this.mRightPanelNode.transform, false);
+				formationGo.transform.SetParent(this.mRightPanelNode.transform, false);
 				this.mFormationNode = base.transform.Find("FormationQuickQueueRightPanel/FormationQuickQueueFormation");
-				YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/FormationQuickQueueBtnS", delegate (GameObject go1)
+				YoukiaUnity.GUI.AorUI.Core.AorUIAssetLoader.LoadPrefabFromPool("TSUprefabs/QuickQueue/FormationQuickQueueBtnS", delegate (GameObject btnsGo)
 				{
 					if (this == null)
 					{
-						GameObject.Destroy (go1.gameObject);
+						GameObject.Destroy (btnsGo.gameObject);
 						return;
 					}
-					go1.transform.SetParent(base.transform, false);
+					btnsGo.transform.SetParent(base.transform, false);
 					this.mBtnS = base.transform.Find("FormationQuickQueueBtnS").gameObject;
 					this.mCloseBtn = base.transform.Find("CloseBtn").GetComponent<AorButton>();
 					this.mGoToBtn = base.transform.Find("FormationQuickQueueBtnS/GoToBtn").GetComponent<AorButton>();
@@ -242,8 +242,8 @@ public class FormationQuickQueue : GuiTreeController
 				for (int j = 0; j < this.mAllFormationContent.childCount; j++)
 				{
 					Transform child = this.mAllFormationContent.GetChild(j);
-					Transform transform2 = child.Find("Check");
-					transform2.gameObject.SetActive(false);
+					Transform check = child.Find("Check");
+					check.gameObject.SetActive(false);
 				}
 				_btn.transform.parent.Find("Check").gameObject.SetActive(true);
 				this.mFormationData = itemScript.ThisFormationData;
@@ -535,21 +535,21 @@ public class FormationQuickQueue : GuiTreeController
 
 	private void RefreshSkill()
 	{
-		int num = this.mFormationData.SkillArray.Length;
-		for (int i = 0; i < num; i++)
+		int skillCount = this.mFormationData.SkillArray.Length;
+		for (int i = 0; i < skillCount; i++)
 		{
-			Transform transform = this.mSkillNode.Find(i.ToString());
+			Transform skillItem = this.mSkillNode.Find(i.ToString());
 			long key = this.mFormationData.SkillArray[i];
 			StrategyConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<StrategyConfig>(key, null);
 			if (configFromDic != null)
 			{
-				transform.Find("icon").GetComponent<AorRawImage>().LoadImage(configFromDic.icon, null, "");
-				transform.Find("TextBG").gameObject.SetActive(false);
+				skillItem.Find("icon").GetComponent<AorRawImage>().LoadImage(configFromDic.icon, null, "");
+				skillItem.Find("TextBG").gameObject.SetActive(false);
 			}
 			else
 			{
-				transform.Find("icon").GetComponent<AorRawImage>().color = new Color(1f, 1f, 1f, 0.003921569f);
-				transform.Find("TextBG").gameObject.SetActive(true);
+				skillItem.Find("icon").GetComponent<AorRawImage>().color = new Color(1f, 1f, 1f, 0.003921569f);
+				skillItem.Find("TextBG").gameObject.SetActive(true);
 			}
 		}
 	}
@@ -560,25 +560,25 @@ public class FormationQuickQueue : GuiTreeController
 		for (int num = 0; num < 7; num++)
 		{
 			int i = num;
-			ItemPref component = this.mFormationNode.Find(num.ToString()).GetComponent<ItemPref>();
+			ItemPref itemPref = this.mFormationNode.Find(num.ToString()).GetComponent<ItemPref>();
 			if (i == 6)
 			{
 				ArmamentData currentArmamentData = this.mFormationData.CurrentArmamentData;
 				if (currentArmamentData != null)
 				{
-					component.SetData(currentArmamentData, true, false);
-					string str = (currentArmamentData.Star == 0) ? "" : ("+" + currentArmamentData.Star.ToString());
-					component.ShowName(true, true, currentArmamentData.BaseData.name + str);
+					itemPref.SetData(currentArmamentData, true, false);
+					string starStr = (currentArmamentData.Star == 0) ? "" : ("+" + currentArmamentData.Star.ToString());
+					itemPref.ShowName(true, true, currentArmamentData.BaseData.name + starStr);
 				}
 				else
 				{
-					component.SetData(null, true, false);
-					component.ShowName(true, true, Lang.get("QuickFormationQueuezEmptyArmant"));
+					itemPref.SetData(null, true, false);
+					itemPref.ShowName(true, true, Lang.get("QuickFormationQueuezEmptyArmant"));
 				}
-				component.ShowStar(false, 0, false, 5);
-				component.ShowLevel(false);
-				component.ShowSoldierType(false);
-				component.ShowSlider(0f, false, 0f);
+				itemPref.ShowStar(false, 0, false, 5);
+				itemPref.ShowLevel(false);
+				itemPref.ShowSoldierType(false);
+				itemPref.ShowSlider(0f, false, 0f);
 			}
 			else
 			{
@@ -586,64 +586,64 @@ public class FormationQuickQueue : GuiTreeController
 				{
 					if (j < roleList.Count && i == roleList[j].CurrentPositionIndex)
 					{
-						component.SetData(roleList[j], false, false);
-						component.transform.GetComponentInChildren<ItemPrefBase>().SetData(roleList[j].baseConfig.quality, roleList[j].baseConfig.icon + "_Small", null);
-						component.ShowStar(true, 0, false, 5);
-						component.ShowSoldierType(true);
-						component.ShowLevel(true);
-						component.ShowTroops(false);
+						itemPref.SetData(roleList[j], false, false);
+						itemPref.transform.GetComponentInChildren<ItemPrefBase>().SetData(roleList[j].baseConfig.quality, roleList[j].baseConfig.icon + "_Small", null);
+						itemPref.ShowStar(true, 0, false, 5);
+						itemPref.ShowSoldierType(true);
+						itemPref.ShowLevel(true);
+						itemPref.ShowTroops(false);
 						int star = roleList[j].Star;
-						component.ShowStar(true, star, true, 7);
-						component.transform.Find("Slider/Text").GetComponent<Text>().text = roleList[j].CurrentSoldierCount.ToString();
-						component.ShowSlider((float)roleList[j].CurrentSoldierCount / (float)roleList[j].MaxSoldierCount, true, 0f);
-						component.transform.Find("WeaponSlider/Text").GetComponent<Text>().text = roleList[j].CurrentEquipInfo.equip_count.ToString();
-						component.ShowWeaponSlider((float)roleList[j].CurrentEquipInfo.equip_count / (float)roleList[j].MaxSoldierCount, true, 0f);
-						component.ShowName(true, true, roleList[j].name);
-						string str2 = (roleList[j].Stage == 0) ? "" : ("+" + roleList[j].Stage.ToString());
-						this.nameBg = component.transform.Find("nameBG").gameObject;
-						Text component2 = component.transform.Find("nameBG/Text/Text").GetComponent<Text>();
-						component2.color = GameUtils.GetColorByQuality(roleList[j].Quality);
-						component2.text = str2;
-						component.transform.Find("SoldierIcon").gameObject.SetActive(true);
-						ItemPref component3 = component.transform.Find("WeaponIcon").GetComponent<ItemPref>();
-						component3.gameObject.SetActive(true);
+						itemPref.ShowStar(true, star, true, 7);
+						itemPref.transform.Find("Slider/Text").GetComponent<Text>().text = roleList[j].CurrentSoldierCount.ToString();
+						itemPref.ShowSlider((float)roleList[j].CurrentSoldierCount / (float)roleList[j].MaxSoldierCount, true, 0f);
+						itemPref.transform.Find("WeaponSlider/Text").GetComponent<Text>().text = roleList[j].CurrentEquipInfo.equip_count.ToString();
+						itemPref.ShowWeaponSlider((float)roleList[j].CurrentEquipInfo.equip_count / (float)roleList[j].MaxSoldierCount, true, 0f);
+						itemPref.ShowName(true, true, roleList[j].name);
+						string stageStr = (roleList[j].Stage == 0) ? "" : ("+" + roleList[j].Stage.ToString());
+						this.nameBg = itemPref.transform.Find("nameBG").gameObject;
+						Text stageText = itemPref.transform.Find("nameBG/Text/Text").GetComponent<Text>();
+						stageText.color = GameUtils.GetColorByQuality(roleList[j].Quality);
+						stageText.text = stageStr;
+						itemPref.transform.Find("SoldierIcon").gameObject.SetActive(true);
+						ItemPref weaponIcon = itemPref.transform.Find("WeaponIcon").GetComponent<ItemPref>();
+						weaponIcon.gameObject.SetActive(true);
 						if (CrossBattleModel.Inst.IsInServer)
 						{
-							component3.itembase.SetData(0, null, null);
+							weaponIcon.itembase.SetData(0, null, null);
 						}
 						else
 						{
 							if (roleList[j].CurrentEquipInfo.equip_sid > 0)
 							{
-								component3.SetData(roleList[j].CurrentEquipInfo, true, false);
+								weaponIcon.SetData(roleList[j].CurrentEquipInfo, true, false);
 							}
 							else
 							{
-								component3.itembase.SetData(0, GameUtils.GetWeaponTexture(roleList[j].baseConfig.commanderType), null);
+								weaponIcon.itembase.SetData(0, GameUtils.GetWeaponTexture(roleList[j].baseConfig.commanderType), null);
 							}
 						}
 						break;
 					}
 					else
 					{
-						component.SetData(null, true, false);
-						component.ShowStar(false, 0, false, 5);
-						component.ShowLevel(false);
-						component.ShowTroops(false);
-						component.ShowSoldierType(false);
-						component.ShowSlider(0f, true, 0f);
-						component.ShowWeaponSlider(0f, true, 0f);
-						component.ShowName(true, true, Lang.get("QuickFormationQueuezEmpty3"));
-						component.transform.Find("nameBG/Text/Text").GetComponent<Text>().text = "";
-						nameBg = component.transform.Find("nameBG").gameObject;
-						component.transform.Find("WeaponSlider/Text").GetComponent<Text>().text = Lang.get("QuickFormationQueuezEmpty1");
-						component.transform.Find("Slider/Text").GetComponent<Text>().text = Lang.get("QuickFormationQueuezEmpty1");
-						component.transform.Find("SoldierIcon").gameObject.SetActive(false);
-						component.transform.Find("WeaponIcon").gameObject.SetActive(false);
+						itemPref.SetData(null, true, false);
+						itemPref.ShowStar(false, 0, false, 5);
+						itemPref.ShowLevel(false);
+						itemPref.ShowTroops(false);
+						itemPref.ShowSoldierType(false);
+						itemPref.ShowSlider(0f, true, 0f);
+						itemPref.ShowWeaponSlider(0f, true, 0f);
+						itemPref.ShowName(true, true, Lang.get("QuickFormationQueuezEmpty3"));
+						itemPref.transform.Find("nameBG/Text/Text").GetComponent<Text>().text = "";
+						nameBg = itemPref.transform.Find("nameBG").gameObject;
+						itemPref.transform.Find("WeaponSlider/Text").GetComponent<Text>().text = Lang.get("QuickFormationQueuezEmpty1");
+						itemPref.transform.Find("Slider/Text").GetComponent<Text>().text = Lang.get("QuickFormationQueuezEmpty1");
+						itemPref.transform.Find("SoldierIcon").gameObject.SetActive(false);
+						itemPref.transform.Find("WeaponIcon").gameObject.SetActive(false);
 					}
 				}
 			}
-			nameBg = component.transform.Find("nameBG").gameObject;
+			nameBg = itemPref.transform.Find("nameBG").gameObject;
 		}
 	}
 
