@@ -98,8 +98,7 @@ public class LevelModel : ModelBase
 	public int alltime()
 	{
 		string golalnum = ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(64).value;
-		int num1 = int.Parse(golalnum);
-		return num1;
+		return int.Parse(golalnum);
 	}
 	public int[] GetWillChallengeConfig(long chapetersid, int index)
 	{
@@ -222,16 +221,14 @@ public class LevelModel : ModelBase
 	{
 		get
 		{
-			ChapterConfig idD = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(m_currentChapter.lastCId);
-			return idD;
+			return ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(m_currentChapter.lastCId);
 		}
 	}
 	public ChapterConfig NextChapter
 	{
 		get
 		{
-			ChapterConfig idD = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(m_currentChapter.nextCId);
-			return idD;
+			return ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(m_currentChapter.nextCId);
 		}
 	}
 
@@ -402,8 +399,8 @@ public class LevelModel : ModelBase
 		}
 		else
 		{
-			int num = GameUtils.Str2Int(roleName);
-			ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(num);
+			int chapterId = GameUtils.Str2Int(roleName);
+			ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId);
 			if (chapterConfig == null)
 			{
 				PlayerPrefsManager.Instance.SetNormalLevel(520100.ToString());
@@ -417,8 +414,8 @@ public class LevelModel : ModelBase
 		}
 		else
 		{
-			int num = GameUtils.Str2Int(eliteRole);
-			ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(num);
+			int chapterId = GameUtils.Str2Int(eliteRole);
+			ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId);
 			if (chapterConfig == null)
 			{
 				PlayerPrefsManager.Instance.SetEliteLevel(540100.ToString());
@@ -432,8 +429,8 @@ public class LevelModel : ModelBase
 		}
 		else
 		{
-			int num = GameUtils.Str2Int(purgatoryRole);
-			ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(num);
+			int chapterId = GameUtils.Str2Int(purgatoryRole);
+			ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId);
 			if (chapterConfig == null)
 			{
 				PlayerPrefsManager.Instance.SetEliteLevel(530100.ToString());
@@ -576,17 +573,17 @@ public class LevelModel : ModelBase
 
 	public bool HasPassedChapterBy(long _ChapterID)
 	{
-		ChapterConfig idX = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(_ChapterID);
+		ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(_ChapterID);
 		LevelDifficultyType type = LevelDifficultyType.end;
-		if (idX.style.Equals("PT"))
+		if (chapterConfig.style.Equals("PT"))
 		{
 			type = LevelDifficultyType.Normal;
 		}
-		else if (idX.style.Equals("JY"))
+		else if (chapterConfig.style.Equals("JY"))
 		{
 			type = LevelDifficultyType.Difficulty;
 		}
-		else if (idX.style.Equals("TZ"))
+		else if (chapterConfig.style.Equals("TZ"))
 		{
 			type = LevelDifficultyType.purgatory;
 		}
@@ -918,8 +915,7 @@ public class LevelModel : ModelBase
 	public RoleData WillChellengeHeroData()
 	{
 		int[] herolist = GetWillChallengeConfig(m_currentLevelItemData.config.chapterId, GetTZDiffcultIndex() + 1);
-		RoleData Heros = new RoleData(herolist[m_currentLevelItemData.indexPoint]);
-		return Heros;
+		return new RoleData(herolist[m_currentLevelItemData.indexPoint]);
 	}
 	public LevelDifficultyType GetDifficultType(long chapterId)
 	{
