@@ -119,7 +119,7 @@ public class HeroWindowRiseStar : HeroChildPanel
         }
 
         //进度条的属性处理。
-        List<string> _attributeCollar = ddd();
+        List<string> _attributeCollar = GetAttributeTexts();
         for (int _index = 0; _index < _attributeCollar.Count; _index++)
         {
             Text _text = m_Grid.transform.GetChild(_index).GetComponent<Text>();
@@ -364,9 +364,9 @@ public class HeroWindowRiseStar : HeroChildPanel
     }
 
     //生成进度条的属性数据
-    private List<string> ddd()
+    private List<string> GetAttributeTexts()
     {
-        List<string> _dd = new List<string>();
+        List<string> _attributes = new List<string>();
         //从升星表取得需要的属性数据。
         RiseStarConfig _config = RoleData.GetRiseStarConfig(m_RoleData.Star, m_RoleData.baseConfig.quality);
         string _angerConfig = string.Empty;
@@ -440,12 +440,12 @@ public class HeroWindowRiseStar : HeroChildPanel
 
         }
 
-        _dd.Add(Lang.get("Anger") + _angerConfig);
-        _dd.Add(Lang.get("Crit") + _critConfig);
-        _dd.Add(Lang.get("Tenacity") + _tenacityConfig);
-        _dd.Add(Lang.get("MaxSoldierCount") + _maxSoldier);
+        _attributes.Add(Lang.get("Anger") + _angerConfig);
+        _attributes.Add(Lang.get("Crit") + _critConfig);
+        _attributes.Add(Lang.get("Tenacity") + _tenacityConfig);
+        _attributes.Add(Lang.get("MaxSoldierCount") + _maxSoldier);
 
-        return _dd;
+        return _attributes;
     }
 
     //加上自己的颜色。
