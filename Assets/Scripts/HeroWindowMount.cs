@@ -63,14 +63,14 @@ internal class HeroWindowMount : HeroChildPanel
         for (int i = 1; i < MountEquipPart.end.GetHashCode(); i++)
         {
             int index = i;
-            ItemPref child = GameUtils.GetChild<ItemPref>(this.m_objWgt.transform, "Equip/EquipList/" + index, true);
-            RedPointPref child2 = GameUtils.GetChild<RedPointPref>(this.m_objWgt.transform, "Equip/EquipList/" + index + "/RedPointPref", true);
-            this.m_kRedPointList.Add(child2);
-            GameUtils.SetTargetScale(child.transform, Vector3.one * 0.9f);
-            this.m_ItemPrefList.Add(child);
+            ItemPref itemPref = GameUtils.GetChild<ItemPref>(this.m_objWgt.transform, "Equip/EquipList/" + index, true);
+            RedPointPref redPoint = GameUtils.GetChild<RedPointPref>(this.m_objWgt.transform, "Equip/EquipList/" + index + "/RedPointPref", true);
+            this.m_kRedPointList.Add(redPoint);
+            GameUtils.SetTargetScale(itemPref.transform, Vector3.one * 0.9f);
+            this.m_ItemPrefList.Add(itemPref);
         }
-        GameObject child3 = GameUtils.GetChild(this.m_objWgt, "Equip/Response", true);
-        this.m_kEquipResponse = new HeroView_EquipResponse(child3);
+        GameObject responseObj = GameUtils.GetChild(this.m_objWgt, "Equip/Response", true);
+        this.m_kEquipResponse = new HeroView_EquipResponse(responseObj);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.OnTickOut, new EventCallBack(this.TickOut), false, false);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.RoleLevelUp, new EventCallBack(this.UpdateView), false, false);
         YKApplication.Instance.GlobalEvent.AddEvent(eName.RoleMountUpdate, new EventCallBack(this.RoleMountUpdate), false, false);
