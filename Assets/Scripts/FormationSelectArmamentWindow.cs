@@ -62,8 +62,8 @@ public class FormationSelectArmamentWindow : GuiTreeController
             m_objItemPref.SetActive(false);
             for (int i = 0; i <= 3; i++)
             {
-                var obj1 = GameUtils.addChild(m_objItemPref, m_objGrid.transform);
-                SpecArmamentItem item = new SpecArmamentItem(obj1, this);
+                var itemObj = GameUtils.addChild(m_objItemPref, m_objGrid.transform);
+                SpecArmamentItem item = new SpecArmamentItem(itemObj, this);
                 m_kArmamentList.Add(item);
             }
             m_nDataList = new List<long>(ArmamentModel.Instance.BaseDataDic.Keys);

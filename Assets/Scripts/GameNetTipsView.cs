@@ -133,8 +133,8 @@ public class GameNetTipsView : GuiTreeController
 				if(this == null)Destroy((o as FResourceRefKeeper).gameObject);
 				else
 				{
-					FResourceRefKeeper ler = (FResourceRefKeeper)o;
-					ler.gameObject.transform.SetParent(loading,false);
+					FResourceRefKeeper keeper = (FResourceRefKeeper)o;
+					keeper.gameObject.transform.SetParent(loading,false);
 				}
 					
 			});

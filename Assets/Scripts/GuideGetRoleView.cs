@@ -61,8 +61,8 @@ public class GuideGetRoleView : MonoSwitch
                 Destroy((ma as FResourceRefKeeper).gameObject);
                 return;
             }
-            FResourceRefKeeper ma_ = (FResourceRefKeeper)ma;
-            this.root = ma_.transform;
+            FResourceRefKeeper keeper = (FResourceRefKeeper)ma;
+            this.root = keeper.transform;
             Transform zuodian = root.Find("zuodian");
             // 英雄
             YKApplication.Instance.GetManager<ResourcesManager>().LoadObject(

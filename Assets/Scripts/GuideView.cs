@@ -818,10 +818,10 @@ public class GuideView : MonoSwitch
         AorUIManager uiManager = Main.Inst.GetManager<AorUIManager>();
         Transform trans = uiManager.GetLayerById((int)Def.LayerID.UIPanelLayer).Find("MapViewPage");
 
-        MapViewController mgc = trans.GetComponent<MapViewController>();
+        MapViewController mapViewController = trans.GetComponent<MapViewController>();
 
-        TileDataInfo tdi = mgc.mapView.GetLiveTile(px, py);
-        Vector3 ttpos = mgc.mapView.viewCamera.WorldToScreenPoint(tdi.transform.position);
+        TileDataInfo tdi = mapViewController.mapView.GetLiveTile(px, py);
+        Vector3 ttpos = mapViewController.mapView.viewCamera.WorldToScreenPoint(tdi.transform.position);
         Vector3 desPosi = uiManager.UICamera.ScreenToWorldPoint(ttpos);
         desPosi.x += x_pianyi;
         desPosi.y += y_pianyi;
@@ -838,7 +838,7 @@ public class GuideView : MonoSwitch
 
         btn.onClick.AddListener(() =>
         {
-            mgc.mapView.OnClickMapTile(new Vector2(ttpos.x, ttpos.y));
+            mapViewController.mapView.OnClickMapTile(new Vector2(ttpos.x, ttpos.y));
             OnGuideComplete();
             Destroy(tempObj);
 

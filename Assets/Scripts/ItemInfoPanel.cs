@@ -77,17 +77,17 @@ public class ItemInfoPanel : MonoSwitch
             return;
         }
         
-        string iwt = _data.GetTypeName();       //类型
-        if (!string.IsNullOrEmpty(iwt))
+        string typeName = _data.GetTypeName();       //类型
+        if (!string.IsNullOrEmpty(typeName))
         {
-            iwt = string.Format("[{0}]", iwt);
+            typeName = string.Format("[{0}]", typeName);
             if (_data.GetBagType==ItemBagType.treasure)
             {
-                iwt += Lang.get("ItemTypeTip_1");
+                typeName += Lang.get("ItemTypeTip_1");
             }
         }
         
-        itemType.text = iwt;
+        itemType.text = typeName;
         
 
         if (tip != null)
