@@ -2495,8 +2495,7 @@ public class GameUtils
     public static string SoldierTypeToName(int _type)
     {
         SoldierType soldierType = (SoldierType)_type;
-        string text = Lang.get("HeroView_" + soldierType);
-        return text;
+        return Lang.get("HeroView_" + soldierType);
     }
     /// <summary>
     /// 图集里没有去掉图集（这个图集以及删除，为了减少项目过大减少图集）

@@ -145,8 +145,7 @@ public class InvalidesData : BuildingItemData
     public int CanTreatNum
     {
         get {
-            var num = Mathf.Min(woundedCount, GetConfigByLv().treatOnceLimit);
-            return num;
+            return Mathf.Min(woundedCount, GetConfigByLv().treatOnceLimit);
         }
     }
 
