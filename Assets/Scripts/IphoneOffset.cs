@@ -6,7 +6,7 @@ using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI;
 using YoukiaUnity.GUI.AorUI.Common;
 
-#if false // second copy of IphoneOffsetDir; the build uses Assets/FrameWork/Misc/IphoneOffsetDir.cs, whose members the callers use
+#if false // second copy of IphoneOffsetDir; the build uses IphoneOffsetDir.cs beside this file, whose members the callers use
 public enum IphoneOffsetDir
 {
 	None,
