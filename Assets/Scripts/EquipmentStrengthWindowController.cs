@@ -173,7 +173,7 @@ class EquipmentStrengthWindowController : GuiTreeController
         m_btnStrengthen = GameUtils.GetChild<AorButton>(m_objWindow, "Strengthen/Btn_StrengthOnce");
 
         // 动态设置背景图
-        AorRawImage _bg2 = (AorRawImage)m_objWindow.transform.Find("Strengthen/Bg/Middle/Bg").GetComponent<AorRawImage>();
+        AorRawImage _bg2 = m_objWindow.transform.Find("Strengthen/Bg/Middle/Bg").GetComponent<AorRawImage>();
         _bg2.LoadImage("Textures/Building/EquipmentStrength");
 
         

@@ -601,7 +601,7 @@ public class GameOverViewController : YoukiaUnity.GUI.GuiTreeController
                     float _spaceing = 0.5f;
                     for (int j = 0; j < starCount; j++)
                     {
-                        var _starItem = (GameObject)GameUtils.addChild(_star, _item.transform.Find("star").Find("Star"));
+                        var _starItem = GameUtils.addChild(_star, _item.transform.Find("star").Find("Star"));
                     }
                     bool _isReached = _roleData.IsReachedMaxLevel;
                     var _addExp = _item.transform.Find("exp_add_info").GetComponent<Text>();

@@ -1558,7 +1558,7 @@ public class GameUtils
 
         if(time > 24*3600)
         {
-            int day = ((int)time / (24 * 3600));
+            int day = (time / (24 * 3600));
             str = day + Lang.get("GameUtils_8") + " ";
             time = time - day * 24 * 3600;
         }

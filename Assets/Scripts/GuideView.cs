@@ -69,7 +69,7 @@ public class GuideView : MonoSwitch
             return;
 
         currentGuide = null;
-        long step = (long)PlayerModel.Inst.guideStep;
+        long step = PlayerModel.Inst.guideStep;
         //完成所有指引
         if (step < 0)
         {

@@ -595,7 +595,7 @@ internal class HeroWindowRiseStage : HeroChildPanel
         List<ItemData> _needList = new List<ItemData>();
         for (int i = 0; i < list.Count; i++)
         {
-            _needList.Add(ItemData.GetNewItemData(list[i].sid, (string)null, list[i].NeedCount));
+            _needList.Add(ItemData.GetNewItemData(list[i].sid, null, list[i].NeedCount));
         }
 
         BagManager.Inst.RemoveItemData(_needList);

@@ -114,7 +114,7 @@ class LevelDetailHeroView : GuiTreeController
     {
         GameUtils.ClearChildren(mAwardContent);
         int[] list = LevelModel.Instance.GetWillChallengeAwardConfig(LevelModel.Instance.CurrentChapter.id,index+1);
-        int awardconfigid = (int)list[icurndexPoint];
+        int awardconfigid = list[icurndexPoint];
         AwardConfig config = YoukiaCore.ConfigManager.Instance.GetConfigFromDic<AwardConfig>(awardconfigid);
         if (config == null)
             return;

@@ -69,7 +69,7 @@ public class LevelNet : GameNetBase
     public void GetChangeHeroInfo(int levelId, CallBack<int> callBack = null)
     {
         ErlKVMessage msg = new ErlKVMessage("/game/duplicate_port/famous_duplicate_change_card");
-        msg.addValue("sid", new ErlInt((int)levelId));
+        msg.addValue("sid", new ErlInt(levelId));
         Access(msg, (c, obj, state) =>
         {
             if (state != NetDef.ReceiveFunState.ok) return;

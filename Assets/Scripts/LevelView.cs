@@ -559,7 +559,7 @@ public class LevelView : GuiTreeController
                         GameNetBase.getNet<LevelNet>().StarAward((int)chapterId, _id, (object obj) =>
                         {
                             ErlArray _array = obj as ErlArray;
-                            List<AwardData> _awards = PlayerModel.Inst.ParseAward(_array as ErlArray, 2);
+                            List<AwardData> _awards = PlayerModel.Inst.ParseAward(_array, 2);
                             GetAwardManager.Instance.ShowGetAwardWindow(_awards);
 
                             if (!LevelModel.Instance.StarAwardDic.ContainsKey(chapterId))

@@ -165,7 +165,7 @@ public class LotteryData
             if (m_nNextTime <= 0)
             {
                 if (m_Type != LotteryType.TimeLimitLottery)
-                    m_nNextTime = (int)this.m_BaseData.cd;
+                    m_nNextTime = this.m_BaseData.cd;
                 else
                     m_nNextTime = m_nColdTime;
             }
@@ -210,7 +210,7 @@ public class LotteryData
                 int b = m_BaseData.timePara[1];
                 int c = m_BaseData.timePara[2];
 
-                int time = a + ((int)PlayerModel.Inst.Lv / b) * c;
+                int time = a + (PlayerModel.Inst.Lv / b) * c;
                 return time;
             }
             return m_BaseData.timeLimit;
