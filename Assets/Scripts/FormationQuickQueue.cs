@@ -540,10 +540,10 @@ public class FormationQuickQueue : GuiTreeController
 		{
 			Transform skillItem = this.mSkillNode.Find(i.ToString());
 			long key = this.mFormationData.SkillArray[i];
-			StrategyConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<StrategyConfig>(key, null);
-			if (configFromDic != null)
+			StrategyConfig strategyConfig = ConfigManager.Instance.GetConfigFromDic<StrategyConfig>(key, null);
+			if (strategyConfig != null)
 			{
-				skillItem.Find("icon").GetComponent<AorRawImage>().LoadImage(configFromDic.icon, null, "");
+				skillItem.Find("icon").GetComponent<AorRawImage>().LoadImage(strategyConfig.icon, null, "");
 				skillItem.Find("TextBG").gameObject.SetActive(false);
 			}
 			else
