@@ -182,7 +182,7 @@ public class FormationQuickQueue : GuiTreeController
 		}
 		for (int i = 0; i < this.mCanUseFormationData.Count; i++)
 		{
-			if ((long)this.mFormationData.id == (long)this.mCanUseFormationData[i].id)
+			if (this.mFormationData.id == this.mCanUseFormationData[i].id)
 			{
 				return;
 			}
@@ -201,11 +201,11 @@ public class FormationQuickQueue : GuiTreeController
 		{
 			result = 1;
 		}
-		else if ((long)a.SID > (long)b.SID)
+		else if (a.SID > b.SID)
 		{
 			result = 1;
 		}
-		else if ((long)a.SID < (long)b.SID)
+		else if (a.SID < b.SID)
 		{
 			result = -1;
 		}
