@@ -93,8 +93,8 @@ public class DuelLookHeroWindow : MonoSwitch
 		base.Initialization();
 
 		mAorWindowBase = transform.GetComponent<AorWindowBase>();
-		mSelectDuelFightType = (DuelFightType)((object[])mAorWindowBase.StartArgs)[0];
-		mCallBack = (CallBack)((object[])mAorWindowBase.StartArgs)[1];
+		mSelectDuelFightType = (DuelFightType)mAorWindowBase.StartArgs[0];
+		mCallBack = (CallBack)mAorWindowBase.StartArgs[1];
 		FilterHeroShow();
 		InitHeroPanel();
 

@@ -64,17 +64,17 @@ public class EquipRecycleSelectView : GuiTreeController
         m_ItemPanelRoot = GameUtils.GetChild(gameObject, "ItemPanelRoot");
         m_objListPanelForEquip = GameUtils.GetChild(gameObject, "ListPanelForEquip");
         m_kAorWindow = GetComponent<AorWindowBase>();
-        m_nType = (RecycleType)((object[])m_kAorWindow.StartArgs)[0];
-        m_callBack = ((object[])m_kAorWindow.StartArgs)[1] as CallBack<List<ItemQuality>>;
+        m_nType = (RecycleType)m_kAorWindow.StartArgs[0];
+        m_callBack = m_kAorWindow.StartArgs[1] as CallBack<List<ItemQuality>>;
 
-        m_nSelectedList = (List<KeyValuePair<int, EquipData>>)((object[])m_kAorWindow.StartArgs)[2];
-        m_nAllEquipList = (List<EquipData>)((object[])m_kAorWindow.StartArgs)[3];
+        m_nSelectedList = (List<KeyValuePair<int, EquipData>>)m_kAorWindow.StartArgs[2];
+        m_nAllEquipList = (List<EquipData>)m_kAorWindow.StartArgs[3];
         m_nAllEquipList.Sort(delegate (EquipData a, EquipData b)
         {
             return (a.baseData.quality).CompareTo(b.baseData.quality) * 3 - (a.intersify).CompareTo(b.intersify) * 2 + (a.baseData.sort).CompareTo(b.baseData.sort);
         });
-        m_currenIndex = (int)((object[])m_kAorWindow.StartArgs)[4];
-        m_nSelectQuality.AddRange(((object[])m_kAorWindow.StartArgs)[5] as List<ItemQuality>);
+        m_currenIndex = (int)m_kAorWindow.StartArgs[4];
+        m_nSelectQuality.AddRange(m_kAorWindow.StartArgs[5] as List<ItemQuality>);
 
         mHasSelectNum = transform.Find("buttomRoot/HasSelectNum").GetComponent<Text>();
 

@@ -113,23 +113,23 @@ class EquipmentStrengthWindowController : GuiTreeController
 
         m_kAorWindow = GetComponent<AorWindowBase>();
 
-        m_EquipData = (m_kAorWindow.StartArgs as object[])[0] as EquipData;
+        m_EquipData = m_kAorWindow.StartArgs[0] as EquipData;
 
-        if ((m_kAorWindow.StartArgs as object[]).Length > 1)
+        if (m_kAorWindow.StartArgs.Length > 1)
         {
-            if ((m_kAorWindow.StartArgs as object[])[1] is RoleData)//来自角色强化面板
+            if (m_kAorWindow.StartArgs[1] is RoleData)//来自角色强化面板
             {
-                m_RoleData = (m_kAorWindow.StartArgs as object[])[1] as RoleData;
+                m_RoleData = m_kAorWindow.StartArgs[1] as RoleData;
                 m_currentEquipmentResonanceLv = m_RoleData.EquipmentResonanceLv;//强化的时候判定装备共鸣的等级的变化使用的刷新
                 CurrentEquipData = null;
             }
             else //来自背包
             {
                 m_RoleData = null;
-                CurrentEquipData = (m_kAorWindow.StartArgs as object[])[1] as List<EquipData>;
+                CurrentEquipData = m_kAorWindow.StartArgs[1] as List<EquipData>;
             }
 
-            m_CallBack = (m_kAorWindow.StartArgs as object[])[2] as CallBack;
+            m_CallBack = m_kAorWindow.StartArgs[2] as CallBack;
         }
 
         ParticleHideController m_ParticleHideController = m_FireEffectlayer.gameObject.AddComponent<ParticleHideController>();

@@ -54,11 +54,11 @@ class FightingTipWindow : YoukiaUnity.GUI.GuiTreeController
     {
         base.Initialization();
         AorWindowBase _windowBase = m_Transform.GetComponent<AorWindowBase>();
-        m_value =(int)((object[])(_windowBase.StartArgs))[0];
+        m_value =(int)_windowBase.StartArgs[0];
 
-        if((((object[])(_windowBase.StartArgs)).Length > 1))
+        if((_windowBase.StartArgs.Length > 1))
         {
-            m_forceShow = (bool)((object[])(_windowBase.StartArgs))[1];
+            m_forceShow = (bool)_windowBase.StartArgs[1];
             m_Item.gameObject.SetActive(m_forceShow);
         }
 

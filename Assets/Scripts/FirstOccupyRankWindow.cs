@@ -25,7 +25,7 @@ public class FirstOccupyRankWindow : GuiTreeController
     protected override void Initialization()
     {
         base.Initialization();
-        object[] args = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.FirstOccupyRankWindow) as object[];
+        object[] args = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.FirstOccupyRankWindow);
         showdata = args[0] as CityFirstOccupyRank;
         RefreshView();
     }

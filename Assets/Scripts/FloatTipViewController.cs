@@ -344,7 +344,7 @@ class FloatTipViewController : GuiTreeController
 
     void OnOpen()
     {
-        FloatInfo info = (FloatInfo)((object[])m_kWindow.StartArgs)[0];
+        FloatInfo info = (FloatInfo)m_kWindow.StartArgs[0];
 
         SpecFloatItem item = null;
         GameObject temObj = GameUtils.addChild(m_objItemPref, m_objItemParent.transform);

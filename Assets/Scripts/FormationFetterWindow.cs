@@ -49,8 +49,8 @@ public class FormationFetterWindow : GuiTreeController
     void WidgetInit()
     {
         m_kAorWindow = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>();
-        m_formationIndex = (int)((object[])m_kAorWindow.StartArgs)[0];
-        m_newFetterHeroSidList = ((object[])m_kAorWindow.StartArgs)[1] as List<long>;
+        m_formationIndex = (int)m_kAorWindow.StartArgs[0];
+        m_newFetterHeroSidList = m_kAorWindow.StartArgs[1] as List<long>;
 
         FormationData formationData = FormationManager.Instance.FormationDic[m_formationIndex];
         roleList = formationData.GetRoleList();

@@ -39,8 +39,8 @@ public class FormationSelectArmamentWindow : GuiTreeController
         base.Initialization();
 
         m_kAorWindowBase = this.GetComponent<AorWindowBase>();
-        m_nFormationIndex = (int)((object[])this.m_kAorWindowBase.StartArgs)[0];
-        m_callBack = ((object[])this.m_kAorWindowBase.StartArgs)[1] as CallBack;
+        m_nFormationIndex = (int)this.m_kAorWindowBase.StartArgs[0];
+        m_callBack = this.m_kAorWindowBase.StartArgs[1] as CallBack;
         m_btnClose = GameUtils.GetChild<AorButton>(gameObject, "closeBtn", true);
         m_btnClose.onClick.AddListener(Close);
 

@@ -55,10 +55,10 @@ public class FormationSelectRoleView : GuiTreeController
         m_btnClose = GameUtils.GetChild<AorButton>(transform, "Window#/closeBtn");
         m_btnClose.onClick.AddListener(CloseView);
         m_kAorWindow = GetComponent<AorWindowBase>();
-        m_formationIndex = (int)((object[])m_kAorWindow.StartArgs)[0];
-        m_positionIndex = (int)((object[])m_kAorWindow.StartArgs)[1];
-        m_PositionData = ((object[])m_kAorWindow.StartArgs)[2] as PositionData;
-        m_callBack = ((object[])m_kAorWindow.StartArgs)[3] as CallBack<int>;
+        m_formationIndex = (int)m_kAorWindow.StartArgs[0];
+        m_positionIndex = (int)m_kAorWindow.StartArgs[1];
+        m_PositionData = m_kAorWindow.StartArgs[2] as PositionData;
+        m_callBack = m_kAorWindow.StartArgs[3] as CallBack<int>;
         m_btnSort = transform.Find("Btn_Sort").GetComponent<AorButton>();
         m_btnSort.onClick.AddListener(OnBtnSortClick);
         m_txtSortDesc = m_btnSort.transform.Find("Text").GetComponent<Text>();

@@ -147,10 +147,10 @@ public class GameOverViewController : YoukiaUnity.GUI.GuiTreeController
         base.Initialization();
 
         m_kAorWindow = GetComponent<AorWindowBase>();
-        m_resultInfo = ((object[])m_kAorWindow.StartArgs)[0] as ErlArray;
-        m_myRoleList = ((object[])m_kAorWindow.StartArgs)[1] as List<long>;
-        m_BattleRecordDic = ((object[])m_kAorWindow.StartArgs)[2] as Dictionary<BattleRole, RoleBattleRecord>;
-        m_BattleController = ((object[])m_kAorWindow.StartArgs)[3] as BattleController;
+        m_resultInfo = m_kAorWindow.StartArgs[0] as ErlArray;
+        m_myRoleList = m_kAorWindow.StartArgs[1] as List<long>;
+        m_BattleRecordDic = m_kAorWindow.StartArgs[2] as Dictionary<BattleRole, RoleBattleRecord>;
+        m_BattleController = m_kAorWindow.StartArgs[3] as BattleController;
 
         m_closeBtn = BtnRoot.transform.Find("closeBtn").GetComponent<AorButton>();
         m_closeBtn.onClick.AddListener(OnCloseBtn);

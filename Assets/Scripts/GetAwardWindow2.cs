@@ -39,8 +39,8 @@ public class GetAwardWindow2 : GuiTreeController
 		m_rectWindow = transform.Find("Window#").GetComponent<RectTransform>();
 		sureBtn = transform.Find("Window#/sureBtn").GetComponent<AorButton>();
 		
-		string lbl = ((object[])window.StartArgs)[1] as string;
-		_btnClick = ((object[])window.StartArgs)[2] as CallBack;
+		string lbl = window.StartArgs[1] as string;
+		_btnClick = window.StartArgs[2] as CallBack;
 		mUIManager = YKApplication.Instance.GetManager<AorUIManager>();
 
 		if (string.IsNullOrEmpty(lbl))
@@ -50,7 +50,7 @@ public class GetAwardWindow2 : GuiTreeController
 
 		sureBtn.transform.Find("Text").GetComponent<Text>().text = "";
 
-		OnShowAward(((object[])window.StartArgs)[0] as List<AwardData>);
+		OnShowAward(window.StartArgs[0] as List<AwardData>);
 
 		AorButton.IsDisableAllBtn = false;
 		sureBtn.onClick.AddListener(delegate

@@ -89,21 +89,21 @@ public class HeroRebirthView : GuiTreeController {
 		m_txtSortDesc = m_btnSort.transform.Find ("Text").GetComponent <Text> ();
 
 		m_kAorWindow = GetComponent<AorWindowBase>();
-		m_type = (int)((object[])m_kAorWindow.StartArgs) [0];
+		m_type = (int)m_kAorWindow.StartArgs[0];
 
 		/// 回调事件
-		m_callBack = ((object[])m_kAorWindow.StartArgs) [1] as CallBack<List<ItemQuality>>;
+		m_callBack = m_kAorWindow.StartArgs[1] as CallBack<List<ItemQuality>>;
 
 		//带入视图的时候已选择的英雄数组
-		m_selectedList = (List<KeyValuePair<int, RoleData>>)((object[])m_kAorWindow.StartArgs) [2];
+		m_selectedList = (List<KeyValuePair<int, RoleData>>)m_kAorWindow.StartArgs[2];
 		mHasSelectNum.text = m_selectedList.Count + "/" + m_MaxCount;
 
 		// 被选中的数据下标
-		m_currenIndex = (int)((object[])m_kAorWindow.StartArgs) [3];
+		m_currenIndex = (int)m_kAorWindow.StartArgs[3];
 
 		// 自动转换选择英雄品阶
-		if (((object[])m_kAorWindow.StartArgs).Length > 4) {
-			m_nSelectQuality.AddRange(((object[])m_kAorWindow.StartArgs) [4] as List<ItemQuality>);
+		if (m_kAorWindow.StartArgs.Length > 4) {
+			m_nSelectQuality.AddRange(m_kAorWindow.StartArgs[4] as List<ItemQuality>);
 		}
 
 		if(m_type == 0)//最大数量
