@@ -357,7 +357,7 @@ public class ExchangeActivityItem : MonoBehaviour
             }
 
           
-            if (56 == ((AwardData)data).GetItemData.baseData.childType)
+            if ((int)ItemChildType.activity_box == ((AwardData)data).GetItemData.baseData.childType)
             {
                 if (Trns != null)
                 {

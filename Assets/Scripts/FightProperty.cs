@@ -480,7 +480,7 @@ public class ItemData : ICloneable
     {
         get
         {
-            if (ItemBagType.material == GetBagType || 203 == baseData.childType)
+            if (ItemBagType.material == GetBagType || (int)ItemChildType.activity_prop == baseData.childType)
             {
                 if (baseData.propValue != null)
                 {
