@@ -451,8 +451,8 @@ internal class HeroWindowMount : HeroChildPanel
                 }, true);
                 for (int j = 0; j < equipList.Count; j++)
                 {
-                    MountEquipConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<MountEquipConfig>(equipList[j][0], null);
-                    int equipPart = configFromDic.equipPart;
+                    MountEquipConfig equipConfig = ConfigManager.Instance.GetConfigFromDic<MountEquipConfig>(equipList[j][0], null);
+                    int equipPart = equipConfig.equipPart;
                     if (equipPart.Equals(index))
                     {
                         data = new MountEquipData(equipList[j][0], equipList[j][1].ToString(), (int)equipList[j][2], 1);
@@ -533,15 +533,15 @@ internal class HeroWindowMount : HeroChildPanel
         else
         {
             long oldLvExp = 0L;
-            MountExpConfig configFromDic;
+            MountExpConfig lvConfig;
             if (this.m_MountData.Lv > 1)
             {
                 MountExpConfig oldLvConfig = ConfigManager.Instance.GetConfigFromDic<MountExpConfig>((long)(this.m_MountData.Lv - 1), null);
                 oldLvExp = oldLvConfig.Exp;
             }
-            configFromDic = ConfigManager.Instance.GetConfigFromDic<MountExpConfig>((long)this.m_MountData.Lv, null);
-            expText.text = this.m_MountData.Exp - oldLvExp + "/" + (configFromDic.Exp - oldLvExp);
-            targetValue = (float)(this.m_MountData.Exp - oldLvExp) / (float)(configFromDic.Exp - oldLvExp);
+            lvConfig = ConfigManager.Instance.GetConfigFromDic<MountExpConfig>((long)this.m_MountData.Lv, null);
+            expText.text = this.m_MountData.Exp - oldLvExp + "/" + (lvConfig.Exp - oldLvExp);
+            targetValue = (float)(this.m_MountData.Exp - oldLvExp) / (float)(lvConfig.Exp - oldLvExp);
             if (isInit)
             {
                 _expSlider.value = targetValue;
@@ -615,12 +615,12 @@ internal class HeroWindowMount : HeroChildPanel
         }
         else
         {
-            MountSkillConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<MountSkillConfig>(this.m_MountData.baseConfig.skills[0], null);
-            if (configFromDic != null)
+            MountSkillConfig skillConfig = ConfigManager.Instance.GetConfigFromDic<MountSkillConfig>(this.m_MountData.baseConfig.skills[0], null);
+            if (skillConfig != null)
             {
-                nameText.text = configFromDic.name;
+                nameText.text = skillConfig.name;
                 levelText.text = Lang.get("BuildingUpgrade_LV1", new object[0]) + this.m_MountData.SkillLv.ToString();
-                descText.text = GameUtils.GetDescWithParameterArray(configFromDic.describe, this.m_MountData.SkillLv - 1, configFromDic.ParameterArray);
+                descText.text = GameUtils.GetDescWithParameterArray(skillConfig.describe, this.m_MountData.SkillLv - 1, skillConfig.ParameterArray);
             }
         }
     }
