@@ -674,15 +674,15 @@ public class GameUtils
     public static List<string> TargetStirngList(char begin, char end, string resource)
     {
         List<string> resultArray = new List<string>();
-        bool tart = false;
+        bool started = false;
         string resultStr = "";
         for (int i = 0; i < resource.Length; i++)
         {
-            if (!tart)
+            if (!started)
             {
                 if (resource[i].Equals(begin))
                 {
-                    tart = true;
+                    started = true;
                     resultStr += resource[i].ToString();
                 }
             }
@@ -691,7 +691,7 @@ public class GameUtils
                 resultStr += resource[i].ToString();
                 if (resource[i].Equals(end))
                 {
-                    tart = false;
+                    started = false;
                     resultArray.Add(resultStr);
                     resultStr = "";
                 }
