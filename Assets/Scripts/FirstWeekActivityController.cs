@@ -135,9 +135,9 @@ class FirstWeekActivityController : GuiTreeController
     }
     void SetTaskPanel()
     {
-        bool flag = currType != ShowPanelType.ZheKouQiangGou;
-        taskPanel.gameObject.SetActive(flag);
-        if (!flag)
+        bool showTask = currType != ShowPanelType.ZheKouQiangGou;
+        taskPanel.gameObject.SetActive(showTask);
+        if (!showTask)
             return;
         List<TaskItemData> datalist = FirstWeekActivityModel.Inst.allTaskDataForServer.FindAll(_data =>
         {
@@ -147,9 +147,9 @@ class FirstWeekActivityController : GuiTreeController
     }
     void SetShopPanel()
     {
-        bool flag = currType == ShowPanelType.ZheKouQiangGou;
-        shopPanel.gameObject.SetActive(flag);
-        if (!flag)
+        bool showShop = currType == ShowPanelType.ZheKouQiangGou;
+        shopPanel.gameObject.SetActive(showShop);
+        if (!showShop)
             return;
         shopPanel.GetComponent<FirstWeekShopPanel>().SetPanel(currConfig);
     }

@@ -263,8 +263,8 @@ public class HeroEquipWindow : GuiTreeController
 			for (int i = 0; i < curAttr.Count;i++ )
 			{
 				//需要判断两者的属性个数是否相同
-				bool flag =  befortAttr.Exists(v=>v.Key == curAttr[i].Key);
-				if(flag)
+				bool existedBefore =  befortAttr.Exists(v=>v.Key == curAttr[i].Key);
+				if(existedBefore)
 				{	
 					string curV    = curAttr  [i].Value.Replace("+", "");
 					string beforeV = befortAttr.Find(v=>v.Key == curAttr[i].Key).Value.Replace("+", "");
@@ -306,8 +306,8 @@ public class HeroEquipWindow : GuiTreeController
 			for (int i = 0; i < _targetOriginAttr.Count;i++ )
 			{
 				//需要判断两者的属性个数是否相同
-				bool flag =  beforeOriginAttr.Exists(v=>v.Key == _targetOriginAttr[i].Key);
-				if(flag)
+				bool existedBefore =  beforeOriginAttr.Exists(v=>v.Key == _targetOriginAttr[i].Key);
+				if(existedBefore)
 				{
 					string pic = GameUtils.GetRoleAttributePicPath(_targetOriginAttr[i].Key);
 					
@@ -462,30 +462,30 @@ public class HeroEquipWindow : GuiTreeController
             }
             EquipData nowEquipData = (EquipData)HeroEquipModel.Inst.NowEquipData;
             EquipConfig nowConfig = HeroEquipModel.Inst.NowEquipData.GetBaseData<EquipConfig>();
-            bool flag = false;
+            bool showRedPoint = false;
             if (config.limitLevel > HeroEquipModel.Inst.roleData.Lv)
             {
-                flag = false;
+                showRedPoint = false;
             }
             else if (config.limitLevel > nowConfig.limitLevel)
             {
-                flag = true;
+                showRedPoint = true;
             }
             else if (config.limitLevel == nowConfig.limitLevel)
             {
                 if (config.quality > nowConfig.quality)
                 {
-                    flag = true;
+                    showRedPoint = true;
                 }
                 else if (config.quality == nowConfig.quality)
                 {
                     if (equipData.intersify > nowEquipData.intersify)
                     {
-                        flag = true;
+                        showRedPoint = true;
                     }
                 }
             }
-            RedPoint.SetActive(flag);
+            RedPoint.SetActive(showRedPoint);
             return;
         }
         RedPoint.SetActive(false);

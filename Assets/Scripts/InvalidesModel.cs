@@ -311,14 +311,14 @@ public class InvalidesModel : ModelBase
             if (percent1 != percent2)
             {
                 string acceleration = Lang.get("Common_RecoverSpeed");
-                string num = string.Format("{0}%+<color=#7fb05e>{1}%</color>", percent1, percent2 - percent1);
-                list.Add(new KeyValuePair<string, string>(acceleration, num));
+                string speedText = string.Format("{0}%+<color=#7fb05e>{1}%</color>", percent1, percent2 - percent1);
+                list.Add(new KeyValuePair<string, string>(acceleration, speedText));
             }
             else
             {
                 string acceleration = Lang.get("Common_RecoverSpeed");
-                string num = string.Format("{0}%", percent1);
-                list.Add(new KeyValuePair<string, string>(acceleration, num));
+                string speedText = string.Format("{0}%", percent1);
+                list.Add(new KeyValuePair<string, string>(acceleration, speedText));
             }
         }
 

@@ -418,9 +418,9 @@ public class ItemPref : YoukiaUnity.App.MonoSwitch
         if (debrisObj != null)
         {
             string iconpath = "";
-            var flag = GameUtils.IsDebris(_data.childType, out iconpath);
-            debrisObj.gameObject.SetActive(flag);
-            if (flag == true)
+            var isDebris = GameUtils.IsDebris(_data.childType, out iconpath);
+            debrisObj.gameObject.SetActive(isDebris);
+            if (isDebris == true)
                 debrisObj.LoadImage("Ui/Common_New/Common_New_RGB", iconpath);
         }
     }
@@ -1731,11 +1731,11 @@ public class ItemPref : YoukiaUnity.App.MonoSwitch
 
             for (int i = 0; i < m_txtColorfulNameList.Count; i++)
             {
-                var flag = (int)quality - 1 == i;
+                var isQualityText = (int)quality - 1 == i;
 
-                m_txtColorfulNameList[i].gameObject.SetActive(flag);
+                m_txtColorfulNameList[i].gameObject.SetActive(isQualityText);
 
-                if (flag == true)
+                if (isQualityText == true)
                     m_txtColorfulNameList[i].text = name;
             }
         }
