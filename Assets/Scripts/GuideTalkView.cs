@@ -38,21 +38,21 @@ public class GuideTalkView: YoukiaUnity.App.MonoSwitch
     {
         m_GuideConfig = conf;
         var param = m_GuideConfig.param;
-        bool isL = true;
+        bool isLeft = true;
 
         if (param != null && param.Length >= 4)
         {
-            bool.TryParse(param[3] as string, out isL);
+            bool.TryParse(param[3], out isLeft);
         }
         if (param != null && param.Length > 0)
         {
-            fullStr = param[0] as string;
+            fullStr = param[0];
         }
 
         context.gameObject.SetActive(true);
 
         Transform target = null;
-        if (isL)
+        if (isLeft)
         {
             target = transL;
         }
@@ -68,7 +68,7 @@ public class GuideTalkView: YoukiaUnity.App.MonoSwitch
 
 
         Text name = target.Find("name").GetComponent<Text>();
-        var country = GetCountryParam(param[1] as string);
+        var country = GetCountryParam(param[1]);
         if (country.Length == 4 && m_isFirst)
         {
             m_isFirst = false;
@@ -80,7 +80,7 @@ public class GuideTalkView: YoukiaUnity.App.MonoSwitch
         icon = target.Find("icon").GetComponent<AorRawImage>();
         if (param.Length > 3)
         {
-            icon.LoadImage(GetCountryParam(param[2] as string), null, "");
+            icon.LoadImage(GetCountryParam(param[2]), null, "");
         }
 
         listener =this.gameObject.GetComponent<YoukiaUnity.GUI.AorUI.events.AorUIEventListener>();
@@ -94,8 +94,8 @@ public class GuideTalkView: YoukiaUnity.App.MonoSwitch
         txt.text = "";
         if (param != null && param.Length >= 6)
         {
-            var x = int.Parse(param[4] as string);
-            var y = int.Parse(param[5] as string);
+            var x = int.Parse(param[4]);
+            var y = int.Parse(param[5]);
             context.transform.localPosition = new Vector3(x, y, 0);
         }
         YoukiaCore.TimerManager.AddTimer(0.05f,OnTimer);
