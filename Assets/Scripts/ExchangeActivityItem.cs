@@ -357,7 +357,7 @@ public class ExchangeActivityItem : MonoBehaviour
             }
 
           
-            if ((int)ItemChildType.activity_box == ((AwardData)data).GetItemData.baseData.childType)
+            if ((int)ItemChildType.activity_box == data.GetItemData.baseData.childType)
             {
                 if (Trns != null)
                 {

@@ -711,7 +711,7 @@ public class GuideView : MonoSwitch
         ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GuideTalkView, (win) =>{
             var sorting = YKApplication.Instance.GetManager<AorUIManager>().GetLayerById(1);
 
-            var resRef = ((win as AorSwitchableUI).gameObject.transform).GetComponent<FResourceRefKeeper>();
+            var resRef = win.gameObject.transform.GetComponent<FResourceRefKeeper>();
             resRef.gameObject.transform.SetParent(sorting, false);
             resRef.GetComponent<CanvasGroup>().alpha = 1f;
 
@@ -1198,7 +1198,7 @@ public class GuideView : MonoSwitch
     {
         ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GuideGetRoleView, (win) =>
         {
-            var resRef = ((win as AorSwitchableUI).gameObject.transform).GetComponent<FResourceRefKeeper>();
+            var resRef = win.gameObject.transform.GetComponent<FResourceRefKeeper>();
             resRef.gameObject.transform.SetParent(transform.parent, false);
             resRef.GetComponent<CanvasGroup>().alpha = 1f;
 
@@ -1235,9 +1235,9 @@ public class GuideView : MonoSwitch
             if (this != null)
             {
                 RectTransform layer = Main.Inst.GetManager<AorUIManager>().GetLayerById((int)Def.LayerID.UIPanelLayer);
-                (o as AorSwitchableUI).gameObject.transform.SetParent(layer, false);
-                (o as AorSwitchableUI).GetComponent<CanvasGroup>().alpha = 1f;
-                var mapview = (o as AorSwitchableUI).GetComponent<GuideMapView>();
+                o.gameObject.transform.SetParent(layer, false);
+                o.GetComponent<CanvasGroup>().alpha = 1f;
+                var mapview = o.GetComponent<GuideMapView>();
                 OnGuideComplete();
             }
         });

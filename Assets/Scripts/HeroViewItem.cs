@@ -343,7 +343,7 @@ public class HeroViewItem : MonoBehaviour
         {
             if (data.CurrentFormationIndex != 0)
             {
-                FormationData fdata = FormationManager.Instance.FormationDic[(int)data.CurrentFormationIndex] as FormationData;
+                FormationData fdata = FormationManager.Instance.FormationDic[(int)data.CurrentFormationIndex];
                 if (fdata != null && fdata.CanEdite() == false)
                 {
                     FormationManager.Instance.ShowFormationStateTip(fdata);

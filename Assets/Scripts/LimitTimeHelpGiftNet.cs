@@ -37,7 +37,7 @@ public class LimitTimeHelpGiftNet : GameNetBase
     {
         GlobalNet.addEvent( "push_gift_active_award", delegate( ErlKVMessage _msg )
         {
-            ErlKVMessage msg = _msg as ErlKVMessage;
+            ErlKVMessage msg = _msg;
             ErlArray array = msg.getValue( "msg" ) as ErlArray;
             GameUtils.PrintCmdInfo( msg );
             LimitTimeGiftHelpModel.Instance.PushGiftActiveNextItem( array );
@@ -51,7 +51,7 @@ public class LimitTimeHelpGiftNet : GameNetBase
     {
         GlobalNet.addEvent( "push_gift_active", delegate( ErlKVMessage _msg )
         {
-            ErlKVMessage msg = _msg as ErlKVMessage;
+            ErlKVMessage msg = _msg;
             ErlArray array = msg.getValue( "msg" ) as ErlArray;
 
             GameUtils.PrintCmdInfo( msg );
