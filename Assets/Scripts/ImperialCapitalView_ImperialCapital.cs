@@ -182,13 +182,13 @@ public class ImperialCapitalView_ImperialCapital
         {
             long timestamp = m_kModel.GetImperialCapitalHasFightedTime ();
             m_sldFightingTime.value = timestamp;
-            m_txtFightingTime.text = Lang.get ("ImperialCapitalFight_TimeDesc_1",GameUtils.GetTimeChineseDescWithDay ((long)timestamp));
+            m_txtFightingTime.text = Lang.get ("ImperialCapitalFight_TimeDesc_1",GameUtils.GetTimeChineseDescWithDay (timestamp));
         } 
         else
         {
             long timestamp = m_kModel.GetImperialCapitalRemainUpgradingTime ();
             m_sldUpgradingTime.value = m_nSumUpgradingTime - timestamp;
-            m_txtUpgradingTime.text = Lang.get ("ImperialCapitalFight_TimeDesc_2",GameUtils.GetTimeChineseDescWithDay ((long)timestamp));
+            m_txtUpgradingTime.text = Lang.get ("ImperialCapitalFight_TimeDesc_2",GameUtils.GetTimeChineseDescWithDay (timestamp));
         }
     }
 
