@@ -96,7 +96,7 @@ internal class HeroWindowInfo : HeroChildPanel
 
     private List<RedPointPref> m_kRedPointList = new List<RedPointPref>();
 
-    private float temp;
+    private float m_lastExpValue;
 
     public void RoleExpUpdate(params object[] args)
     {
@@ -124,12 +124,12 @@ internal class HeroWindowInfo : HeroChildPanel
         }
         else
         {
-            if (targetValue == temp)
+            if (targetValue == m_lastExpValue)
             {
                 return;
             }
 
-            if (targetValue < temp)
+            if (targetValue < m_lastExpValue)
             {
                 _expSlider.DOKill();
                 _expSlider.DOValue(1, 0.5f).OnComplete(() =>
@@ -145,7 +145,7 @@ internal class HeroWindowInfo : HeroChildPanel
             }
         }
 
-        temp = targetValue;
+        m_lastExpValue = targetValue;
     }
 
     private int m_oldFighting = 0;

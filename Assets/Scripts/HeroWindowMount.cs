@@ -48,7 +48,7 @@ internal class HeroWindowMount : HeroChildPanel
 
     private int m_DomainThreshold = 10;
 
-    private float temp;
+    private float m_lastExpValue;
 
     private bool m_ExpAccessing;
 
@@ -548,11 +548,11 @@ internal class HeroWindowMount : HeroChildPanel
             }
             else
             {
-                if (targetValue == this.temp)
+                if (targetValue == this.m_lastExpValue)
                 {
                     return;
                 }
-                if (targetValue < this.temp)
+                if (targetValue < this.m_lastExpValue)
                 {
                     _expSlider.DOKill(false);
                     _expSlider.DOValue(1f, 0.5f, false).OnComplete(delegate
@@ -567,7 +567,7 @@ internal class HeroWindowMount : HeroChildPanel
                     _expSlider.DOValue(targetValue, 0.5f, false);
                 }
             }
-            this.temp = targetValue;
+            this.m_lastExpValue = targetValue;
             levelText.text = Lang.get("BuildingUpgrade_LV1", new object[0]) + this.m_MountData.Lv.ToString();
             if (this.m_MountData.Lv < 20)
             {
