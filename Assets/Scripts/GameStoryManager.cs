@@ -657,17 +657,17 @@ public class GameStoryManager
                 PraseStoryItem();
                 return;
             }
-            ShowWindowManager.Instance.OpenUIWindow(_type, delegate(AorSwitchableUI obj)
+            ShowWindowManager.Instance.OpenUIWindow(_type, delegate(AorSwitchableUI chatWindow)
             {
-                WindowDic.Add(_type.ToString(), obj.gameObject);
+                WindowDic.Add(_type.ToString(), chatWindow.gameObject);
                 _type = Def.eWindowType.GameStoryPrefaceWindow;
-                ShowWindowManager.Instance.OpenUIWindow(_type, delegate(AorSwitchableUI obj1)
+                ShowWindowManager.Instance.OpenUIWindow(_type, delegate(AorSwitchableUI prefaceWindow)
                 {
-                    WindowDic.Add(_type.ToString(), obj1.gameObject);
+                    WindowDic.Add(_type.ToString(), prefaceWindow.gameObject);
                     _type = Def.eWindowType.GameStoryDescWindow;
-                    ShowWindowManager.Instance.OpenUIWindow(_type, delegate(AorSwitchableUI obj2)
+                    ShowWindowManager.Instance.OpenUIWindow(_type, delegate(AorSwitchableUI descWindow)
                     {
-                        WindowDic.Add(_type.ToString(), obj2.gameObject);
+                        WindowDic.Add(_type.ToString(), descWindow.gameObject);
                         PraseStoryItem();
                     });
                 });
