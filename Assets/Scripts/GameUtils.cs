@@ -805,12 +805,12 @@ public class GameUtils
 
     public static bool IsDebris(int type, out string _String)
     {
-        if (6 == type || 18 == type)
+        if ((int)ItemChildType.equipment_part == type || (int)ItemChildType.treasure_blueprint_part == type)
         {
             _String = "ItemPref_Debris";
             return true;
         }
-        if (7 == type)
+        if ((int)ItemChildType.card_part == type)
         {
             _String = "ResIcon_Sense";
             return true;
@@ -1946,7 +1946,7 @@ public class GameUtils
                     isPercent = true;
                 }
                 baseValue += GetValue(config.Attribute[i][1]);
-                if (data.baseConfig.bagType == 10)//说明是宝物 宝物有随机属性
+                if (data.baseConfig.bagType == (int)ItemBagType.treasure)//说明是宝物 宝物有随机属性
                 {
                     baseValue += GetValue(data.TreasureOriginAttrOffset[i]);//宝物的随机属性值
                 }
