@@ -39,8 +39,8 @@ public class FormationSelectArmamentWindow : GuiTreeController
         base.Initialization();
 
         m_kAorWindowBase = this.GetComponent<AorWindowBase>();
-        m_nFormationIndex = (int)((object[])this.m_kAorWindowBase.StartArgs)[0];
-        m_callBack = ((object[])this.m_kAorWindowBase.StartArgs)[1] as CallBack;
+        m_nFormationIndex = (int)this.m_kAorWindowBase.StartArgs[0];
+        m_callBack = this.m_kAorWindowBase.StartArgs[1] as CallBack;
         m_btnClose = GameUtils.GetChild<AorButton>(gameObject, "closeBtn", true);
         m_btnClose.onClick.AddListener(Close);
 
@@ -62,8 +62,8 @@ public class FormationSelectArmamentWindow : GuiTreeController
             m_objItemPref.SetActive(false);
             for (int i = 0; i <= 3; i++)
             {
-                var obj1 = GameUtils.addChild(m_objItemPref, m_objGrid.transform);
-                SpecArmamentItem item = new SpecArmamentItem(obj1, this);
+                var itemObj = GameUtils.addChild(m_objItemPref, m_objGrid.transform);
+                SpecArmamentItem item = new SpecArmamentItem(itemObj, this);
                 m_kArmamentList.Add(item);
             }
             m_nDataList = new List<long>(ArmamentModel.Instance.BaseDataDic.Keys);

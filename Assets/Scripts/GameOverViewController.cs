@@ -147,10 +147,10 @@ public class GameOverViewController : YoukiaUnity.GUI.GuiTreeController
         base.Initialization();
 
         m_kAorWindow = GetComponent<AorWindowBase>();
-        m_resultInfo = ((object[])m_kAorWindow.StartArgs)[0] as ErlArray;
-        m_myRoleList = ((object[])m_kAorWindow.StartArgs)[1] as List<long>;
-        m_BattleRecordDic = ((object[])m_kAorWindow.StartArgs)[2] as Dictionary<BattleRole, RoleBattleRecord>;
-        m_BattleController = ((object[])m_kAorWindow.StartArgs)[3] as BattleController;
+        m_resultInfo = m_kAorWindow.StartArgs[0] as ErlArray;
+        m_myRoleList = m_kAorWindow.StartArgs[1] as List<long>;
+        m_BattleRecordDic = m_kAorWindow.StartArgs[2] as Dictionary<BattleRole, RoleBattleRecord>;
+        m_BattleController = m_kAorWindow.StartArgs[3] as BattleController;
 
         m_closeBtn = BtnRoot.transform.Find("closeBtn").GetComponent<AorButton>();
         m_closeBtn.onClick.AddListener(OnCloseBtn);
@@ -601,7 +601,7 @@ public class GameOverViewController : YoukiaUnity.GUI.GuiTreeController
                     float _spaceing = 0.5f;
                     for (int j = 0; j < starCount; j++)
                     {
-                        var _starItem = (GameObject)GameUtils.addChild(_star, _item.transform.Find("star").Find("Star"));
+                        var _starItem = GameUtils.addChild(_star, _item.transform.Find("star").Find("Star"));
                     }
                     bool _isReached = _roleData.IsReachedMaxLevel;
                     var _addExp = _item.transform.Find("exp_add_info").GetComponent<Text>();

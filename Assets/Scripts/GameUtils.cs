@@ -674,15 +674,15 @@ public class GameUtils
     public static List<string> TargetStirngList(char begin, char end, string resource)
     {
         List<string> resultArray = new List<string>();
-        bool tart = false;
+        bool started = false;
         string resultStr = "";
         for (int i = 0; i < resource.Length; i++)
         {
-            if (!tart)
+            if (!started)
             {
                 if (resource[i].Equals(begin))
                 {
-                    tart = true;
+                    started = true;
                     resultStr += resource[i].ToString();
                 }
             }
@@ -691,7 +691,7 @@ public class GameUtils
                 resultStr += resource[i].ToString();
                 if (resource[i].Equals(end))
                 {
-                    tart = false;
+                    started = false;
                     resultArray.Add(resultStr);
                     resultStr = "";
                 }
@@ -805,12 +805,12 @@ public class GameUtils
 
     public static bool IsDebris(int type, out string _String)
     {
-        if (6 == type || 18 == type)
+        if ((int)ItemChildType.equipment_part == type || (int)ItemChildType.treasure_blueprint_part == type)
         {
             _String = "ItemPref_Debris";
             return true;
         }
-        if (7 == type)
+        if ((int)ItemChildType.card_part == type)
         {
             _String = "ResIcon_Sense";
             return true;
@@ -1558,7 +1558,7 @@ public class GameUtils
 
         if(time > 24*3600)
         {
-            int day = ((int)time / (24 * 3600));
+            int day = (time / (24 * 3600));
             str = day + Lang.get("GameUtils_8") + " ";
             time = time - day * 24 * 3600;
         }
@@ -1946,7 +1946,7 @@ public class GameUtils
                     isPercent = true;
                 }
                 baseValue += GetValue(config.Attribute[i][1]);
-                if (data.baseConfig.bagType == 10)//说明是宝物 宝物有随机属性
+                if (data.baseConfig.bagType == (int)ItemBagType.treasure)//说明是宝物 宝物有随机属性
                 {
                     baseValue += GetValue(data.TreasureOriginAttrOffset[i]);//宝物的随机属性值
                 }
@@ -2495,8 +2495,7 @@ public class GameUtils
     public static string SoldierTypeToName(int _type)
     {
         SoldierType soldierType = (SoldierType)_type;
-        string text = Lang.get("HeroView_" + soldierType);
-        return text;
+        return Lang.get("HeroView_" + soldierType);
     }
     /// <summary>
     /// 图集里没有去掉图集（这个图集以及删除，为了减少项目过大减少图集）

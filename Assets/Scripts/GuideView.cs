@@ -69,7 +69,7 @@ public class GuideView : MonoSwitch
             return;
 
         currentGuide = null;
-        long step = (long)PlayerModel.Inst.guideStep;
+        long step = PlayerModel.Inst.guideStep;
         //完成所有指引
         if (step < 0)
         {
@@ -711,7 +711,7 @@ public class GuideView : MonoSwitch
         ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GuideTalkView, (win) =>{
             var sorting = YKApplication.Instance.GetManager<AorUIManager>().GetLayerById(1);
 
-            var resRef = ((win as AorSwitchableUI).gameObject.transform).GetComponent<FResourceRefKeeper>();
+            var resRef = win.gameObject.transform.GetComponent<FResourceRefKeeper>();
             resRef.gameObject.transform.SetParent(sorting, false);
             resRef.GetComponent<CanvasGroup>().alpha = 1f;
 
@@ -818,10 +818,10 @@ public class GuideView : MonoSwitch
         AorUIManager uiManager = Main.Inst.GetManager<AorUIManager>();
         Transform trans = uiManager.GetLayerById((int)Def.LayerID.UIPanelLayer).Find("MapViewPage");
 
-        MapViewController mgc = trans.GetComponent<MapViewController>();
+        MapViewController mapViewController = trans.GetComponent<MapViewController>();
 
-        TileDataInfo tdi = mgc.mapView.GetLiveTile(px, py);
-        Vector3 ttpos = mgc.mapView.viewCamera.WorldToScreenPoint(tdi.transform.position);
+        TileDataInfo tdi = mapViewController.mapView.GetLiveTile(px, py);
+        Vector3 ttpos = mapViewController.mapView.viewCamera.WorldToScreenPoint(tdi.transform.position);
         Vector3 desPosi = uiManager.UICamera.ScreenToWorldPoint(ttpos);
         desPosi.x += x_pianyi;
         desPosi.y += y_pianyi;
@@ -838,7 +838,7 @@ public class GuideView : MonoSwitch
 
         btn.onClick.AddListener(() =>
         {
-            mgc.mapView.OnClickMapTile(new Vector2(ttpos.x, ttpos.y));
+            mapViewController.mapView.OnClickMapTile(new Vector2(ttpos.x, ttpos.y));
             OnGuideComplete();
             Destroy(tempObj);
 
@@ -1198,7 +1198,7 @@ public class GuideView : MonoSwitch
     {
         ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GuideGetRoleView, (win) =>
         {
-            var resRef = ((win as AorSwitchableUI).gameObject.transform).GetComponent<FResourceRefKeeper>();
+            var resRef = win.gameObject.transform.GetComponent<FResourceRefKeeper>();
             resRef.gameObject.transform.SetParent(transform.parent, false);
             resRef.GetComponent<CanvasGroup>().alpha = 1f;
 
@@ -1235,9 +1235,9 @@ public class GuideView : MonoSwitch
             if (this != null)
             {
                 RectTransform layer = Main.Inst.GetManager<AorUIManager>().GetLayerById((int)Def.LayerID.UIPanelLayer);
-                (o as AorSwitchableUI).gameObject.transform.SetParent(layer, false);
-                (o as AorSwitchableUI).GetComponent<CanvasGroup>().alpha = 1f;
-                var mapview = (o as AorSwitchableUI).GetComponent<GuideMapView>();
+                o.gameObject.transform.SetParent(layer, false);
+                o.GetComponent<CanvasGroup>().alpha = 1f;
+                var mapview = o.GetComponent<GuideMapView>();
                 OnGuideComplete();
             }
         });
