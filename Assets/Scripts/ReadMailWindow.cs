@@ -43,7 +43,7 @@ public class ReadMailWindow : GuiTreeController
         AorButton closeBtn = m_Transform.Find("Window#/closeBtn").GetComponent<AorButton>();
         closeBtn.onClick.AddListener(Close);
         m_kAorWindow = this.GetComponent<AorWindowBase>();
-        m_currentMailData = (m_kAorWindow.StartArgs as object[])[0] as MailData;
+        m_currentMailData = m_kAorWindow.StartArgs[0] as MailData;
         InitView();
     }
 

@@ -29,9 +29,9 @@ public class RedPackRecordWindow : GuiTreeController
 
     private void InitView()
     {
-        activity_id = (int)(_window.StartArgs as object[])[0];
-        recharge_id = (int)(_window.StartArgs as object[])[1];
-        item_id = (Int64)(_window.StartArgs as object[])[2];
+        activity_id = (int)_window.StartArgs[0];
+        recharge_id = (int)_window.StartArgs[1];
+        item_id = (Int64)_window.StartArgs[2];
         GameNetBase.getNet<ActivityNet>().RedPackRecord(activity_id, recharge_id, item_id, UpdateView);
     }
 

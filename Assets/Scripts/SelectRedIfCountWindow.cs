@@ -124,8 +124,8 @@ public class SelectRedIfCountWindow : GuiTreeController
         _weaponPanel = this.transform.Find("Window#/WeaponPanel");
 
         AorWindowBase Window = GetComponent<AorWindowBase>();
-        int formationId = (int)((object[])Window.StartArgs)[0];
-        CallBack<int, List<SelectRedIfItem>> sureAction = (CallBack<int, List<SelectRedIfItem>>)((object[])Window.StartArgs)[1];
+        int formationId = (int)Window.StartArgs[0];
+        CallBack<int, List<SelectRedIfItem>> sureAction = (CallBack<int, List<SelectRedIfItem>>)Window.StartArgs[1];
 
         FormationData _data = FormationManager.Instance.FormationDic[formationId];
         int maxCount = (int)(_data.GetMaxSoilderCount() * MapRoleStationModel.Instance.MapRoleStationConfig.IdleSoldierValue);

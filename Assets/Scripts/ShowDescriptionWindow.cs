@@ -32,7 +32,7 @@ public class ShowDescriptionWindow : GuiTreeController
         m_closeBtn.onClick.AddListener(() => { ShowWindowManager.Instance.CloseUI(Def.eWindowType.ShowDescriptionWindow) ;});
 
         m_content = transform.Find("Window#/Panel/Text").GetComponent<Text>();
-        var editorText = ((object[])m_AorWindowBase.StartArgs)[0].ToString();
+        var editorText = m_AorWindowBase.StartArgs[0].ToString();
         editorText = editorText.Replace(@"\n", "\n");
         m_content.text = editorText;
     }
@@ -520,7 +520,7 @@ public class CheckFormationWindow : GuiTreeController
 
         m_kAorWindow = GetComponent<AorWindowBase>();
 
-        checkIndex = (int)((object[])m_kAorWindow.StartArgs)[0];
+        checkIndex = (int)m_kAorWindow.StartArgs[0];
 
         m_kGarrison = new Garrison(gameObject, this);
         m_kGarrison.UpdateData();

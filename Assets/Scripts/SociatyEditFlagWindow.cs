@@ -37,7 +37,7 @@ public class SociatyEditFlagWindow : MonoSwitch
 			ShowWindowManager.Instance.CloseUI(Def.eWindowType.SociatyEditFlagWindow);
 		});
 
-		m_CallBack = ((object[])m_AorWindowBase.StartArgs) [0] as CallBack;
+		m_CallBack = m_AorWindowBase.StartArgs [0] as CallBack;
 
 		_back = transform.Find ("EditIconPanel/SociatyFlag/back");
 		m_currentSociatyFlag = transform.Find ("EditIconPanel/SociatyFlag/iconRoot");

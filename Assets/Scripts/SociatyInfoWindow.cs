@@ -76,7 +76,7 @@ public class SociatyInfoWindow : MonoSwitch
         }
 
         m_AorWindowBase = transform.GetComponent<AorWindowBase>();
-        m_parent = (m_AorWindowBase.StartArgs as object[])[0] as Transform;
+        m_parent = m_AorWindowBase.StartArgs[0] as Transform;
         if (null == m_parent)
         {
             ShowWindowManager.Instance.CloseUI(Def.eWindowType.SociatyInfoWindow);

@@ -30,7 +30,7 @@ public class SociatyMemberInfoView : GuiTreeController
     {
         base.Initialization();
         m_kAorWindow = base.GetComponent<AorWindowBase>();
-        m_SociatyMemberData = (m_kAorWindow.StartArgs as object[])[0] as SociatyMemberData;
+        m_SociatyMemberData = m_kAorWindow.StartArgs[0] as SociatyMemberData;
         m_kRole = GameUtils.GetChild<ItemPref>(this.gameObject, "Info/ItemPref");
         m_txtName_Other = GameUtils.GetChild<Text>(this.gameObject, "Info/root/Txt_Name_Other");
         m_txtName_Self = GameUtils.GetChild<Text>(this.gameObject, "Info/root/Txt_Name_Self");

@@ -32,7 +32,7 @@ public class SociatyRankWindow : MonoSwitch
     {
         base.Initialization();
 
-        m_parent = ((object[])GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs)[0] as Transform;
+        m_parent = GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs[0] as Transform;
 
         transform.SetParent(m_parent);
 

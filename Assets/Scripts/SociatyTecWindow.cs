@@ -49,7 +49,7 @@ public class SociatyTecWindow : GuiTreeController
         m_Mask.SetActive(true);
         m_kAorWindow = GetComponent<AorWindow>();
 
-        m_parent = ((object[])GetComponent<AorWindowBase>().StartArgs)[0] as Transform;
+        m_parent = GetComponent<AorWindowBase>().StartArgs[0] as Transform;
         transform.SetParent(m_parent);
 
         Transform windowTrans = transform.Find("Window#");

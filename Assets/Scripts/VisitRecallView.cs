@@ -446,16 +446,16 @@ public class VisitRecallView : GuiTreeController
         m_btnClose.onClick.AddListener(CloseView);
 
         m_kAorWindow = GetComponent<AorWindowBase>();
-        m_nShowTeams = ((object[])m_kAorWindow.StartArgs)[0] as List<int>;
-        m_kBtnFunc = ((object[])m_kAorWindow.StartArgs)[1] as CallBack<int>;
+        m_nShowTeams = m_kAorWindow.StartArgs[0] as List<int>;
+        m_kBtnFunc = m_kAorWindow.StartArgs[1] as CallBack<int>;
 
-        if (((object[])m_kAorWindow.StartArgs).Length > 2)
+        if (m_kAorWindow.StartArgs.Length > 2)
         {
-            m_kUpDescFunc = ((object[])m_kAorWindow.StartArgs)[2] as Func<int, string>;
+            m_kUpDescFunc = m_kAorWindow.StartArgs[2] as Func<int, string>;
         }
-        if(((object[])m_kAorWindow.StartArgs).Length > 3)
+        if(m_kAorWindow.StartArgs.Length > 3)
         {
-            m_kDownDescFunc = ((object[])m_kAorWindow.StartArgs)[3] as Func<int, string>;
+            m_kDownDescFunc = m_kAorWindow.StartArgs[3] as Func<int, string>;
         }
         
         UpdateData(m_nShowTeams);

@@ -24,16 +24,16 @@ public class WineShopAwardWindow : GuiTreeController
 
         m_kAorWindow = GetComponent<AorWindowBase>();
 
-        m_nDataList = ((object[])m_kAorWindow.StartArgs)[0] as List<object>;
+        m_nDataList = m_kAorWindow.StartArgs[0] as List<object>;
         if(MountShopModel.Instance.ChooseType == 0)
         {
-            m_nType = (LotteryType)((object[])m_kAorWindow.StartArgs)[1];
+            m_nType = (LotteryType)m_kAorWindow.StartArgs[1];
         }
         else
         {
-            m_mountType = (MountShopType)((object[])m_kAorWindow.StartArgs)[1];
+            m_mountType = (MountShopType)m_kAorWindow.StartArgs[1];
         }
-        m_Callback = ((object[])m_kAorWindow.StartArgs)[2] as CallBack<bool>;
+        m_Callback = m_kAorWindow.StartArgs[2] as CallBack<bool>;
 
         m_objEffectWgt = GameUtils.GetChild(gameObject, "Effect");
         m_objWgt = GameUtils.GetChild(gameObject, "Info");

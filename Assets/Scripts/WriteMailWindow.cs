@@ -40,10 +40,10 @@ public class WriteMailWindow:GuiTreeController {
         m_Transform = transform;
         m_kAorWindow = GetComponent<AorWindowBase>();
 
-        m_type = (int)((object[])m_kAorWindow.StartArgs)[0];
-        if (((object[])m_kAorWindow.StartArgs).Length > 1)
+        m_type = (int)m_kAorWindow.StartArgs[0];
+        if (m_kAorWindow.StartArgs.Length > 1)
         {
-            m_Recipient = ((object[])m_kAorWindow.StartArgs)[1].ToString();
+            m_Recipient = m_kAorWindow.StartArgs[1].ToString();
         }
 
         m_remainCount = m_Transform.Find("Window#/Content/remainCount").GetComponent<Text>();
