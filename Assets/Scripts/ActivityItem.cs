@@ -23,19 +23,19 @@ public class ActivityItem : MonoBehaviour
 
         switch (data.scriptName)
         {
-            case "1001":
+            case Def.ActivityScriptName_SignIn:
                 this.SignIn(data);
                 break;
-            case "1002":
+            case Def.ActivityScriptName_GiftCodeExchange:
                 this.GiftCodeExchange(data);
                 break;
-            case "1003":
+            case Def.ActivityScriptName_RewardTheTroops:
                 this.RewardTheTroops(data);
                 break;
             case "active_addition":
                 this.BuffActivity(data);
                 break;
-            case "1004":
+            case Def.ActivityScriptName_VipGift:
                 this.VipGift(data);
                 break;
             case "active_consume_target":

@@ -156,11 +156,11 @@ public class ActivityModel : ModelBase, IShowRedPoint
                 _shortData.serialNumber = cfgs[cfgIndex].serialNumber;
                 _shortData.startTime = TimeKit.GetNowUnixTime();
                 _shortData.durationTime = Int32.MaxValue;
-                if (cfgs[cfgIndex].ScripeType == "1004")
+                if (cfgs[cfgIndex].ScripeType == Def.ActivityScriptName_VipGift)
                 {
                     _shortData.CheakRedPiont = VIPModel.Inst.CheckShowRedPoint;
                 }
-                if (cfgs[cfgIndex].ScripeType == "1003")
+                if (cfgs[cfgIndex].ScripeType == Def.ActivityScriptName_RewardTheTroops)
                 {
                     _shortData.CheakRedPiont = CheckAllRewardTheTroops;
 
@@ -755,7 +755,7 @@ public class ActivityModel : ModelBase, IShowRedPoint
                     {
                         limitActivityCount++;
                     }
-                    if (shortInfo.scriptName.Equals("1004") && VIPModel.Inst.IsCanShowAndOverForActivity)
+                    if (shortInfo.scriptName.Equals(Def.ActivityScriptName_VipGift) && VIPModel.Inst.IsCanShowAndOverForActivity)
                     {
                         return true;
                     }

@@ -110,7 +110,7 @@ class ActivityView : GuiTreeController
             }
 
             //礼包兑换
-            if (info.scriptName.Equals("1002") && !PlayerModel.Inst.IsOpenGM(Def.GMType.Libao))
+            if (info.scriptName.Equals(Def.ActivityScriptName_GiftCodeExchange) && !PlayerModel.Inst.IsOpenGM(Def.GMType.Libao))
             {
                 continue;
             }
