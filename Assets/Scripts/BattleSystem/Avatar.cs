@@ -263,7 +263,7 @@ namespace BattleSystem
         protected void UpdateBehavior()
         {
             //更新时间轴
-            currentBehavior.TimePassed += 0.03333333333333333;
+            currentBehavior.TimePassed += BattleDefine.FRAME_DELTA;
             var awakeTimes = currentBehavior.AwakeTimes;
             //按序执行行动
             if (awakeTimes.Count != 0)
@@ -322,9 +322,9 @@ namespace BattleSystem
         /// </summary>
         protected virtual bool updateEffectRemovePredicate(Effect effect)
         {
-            effect.TimePassed += 0.03333333333333333;         //计算已经生存的时间
+            effect.TimePassed += BattleDefine.FRAME_DELTA;         //计算已经生存的时间
             uint triggerTime = effect.Interval == 0 ? 1 : (uint)Math.Floor((effect.TimePassed - effect.LastTriggerPassed) / effect.Interval); //计算应该触发的次数，瞬发 
-            effect.LastTriggerPassed += effect.Interval == 0 ? 0.03333333333333333 : 0;
+            effect.LastTriggerPassed += effect.Interval == 0 ? BattleDefine.FRAME_DELTA : 0;
 
             if (effect.Disperse) //驱散，结束整个效果
             {

@@ -129,12 +129,12 @@ namespace BattleSystem
                 return;
             }
             base.Update();
-            AITriggerPassed += 1.0 / 30;
-            AggroAndCollisionAggroTriggerPassed += 1.0 / 30;
+            AITriggerPassed += BattleDefine.FRAME_DELTA;
+            AggroAndCollisionAggroTriggerPassed += BattleDefine.FRAME_DELTA;
             if (Aggro.Enable && AggroAndCollisionAggroTriggerPassed > AggroAndCollisionTriggerInterval)
             {
                 GetAggroOrCollisionAvatars();
-                AggroAndCollisionAggroTriggerPassed = 1.0 / 30;
+                AggroAndCollisionAggroTriggerPassed = BattleDefine.FRAME_DELTA;
                 Aggro.Update(aggroCache);
                 if (Collision != null)
                 {

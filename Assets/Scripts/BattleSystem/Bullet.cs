@@ -166,7 +166,7 @@ namespace BattleSystem
 
         protected override bool OnDummyRoleUpdate()
         {
-            TimePassed += 1.0 / 30;
+            TimePassed += BattleDefine.FRAME_DELTA;
             if (TimePassed > TimeOut) return false;
             if (CollisionRadius > 0)
             {

@@ -40,7 +40,7 @@ namespace BattleSystem
 
         protected override bool OnDummyRoleUpdate()
         {
-            TimePassed += 1.0 / 30;
+            TimePassed += BattleDefine.FRAME_DELTA;
             if (TimePassed > TimeOut)
             {
                 return false;
@@ -48,7 +48,7 @@ namespace BattleSystem
 
             if (_jumpInterval > 0 && _chainCount > 0)
             {
-                _jumpInterval -= 1.0 / 30;
+                _jumpInterval -= BattleDefine.FRAME_DELTA;
                 return true;
             }
 
@@ -68,7 +68,7 @@ namespace BattleSystem
                     Direction = dir;
                 }
 
-                if (distance < Speed * (1.0 / 30))
+                if (distance < Speed * BattleDefine.FRAME_DELTA)
                 {
                     Position = _lockedTarget.Position;
                     _chainCount++;
@@ -98,7 +98,7 @@ namespace BattleSystem
                 }
                 else
                 {
-                    Position += dir * Speed * (1.0 / 30);
+                    Position += dir * Speed * BattleDefine.FRAME_DELTA;
 
                 }
                 avatarCache.Clear();
@@ -111,13 +111,13 @@ namespace BattleSystem
 
                 Direction = dir;
 
-                if (distance < Speed * (1.0 / 30))
+                if (distance < Speed * BattleDefine.FRAME_DELTA)
                 {
                     _chainCount++;
                 }
                 else
                 {
-                    Position += dir * Speed * (1.0 / 30);
+                    Position += dir * Speed * BattleDefine.FRAME_DELTA;
 
                 }
             }

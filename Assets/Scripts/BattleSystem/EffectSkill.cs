@@ -111,7 +111,7 @@ namespace BattleSystem
                     BattleRole targetLocal = target;
                     if (this.EffectInterval != 0)
                     {
-                        caster.Battle.Trigger.WaitForTrigger((int)(this.EffectInterval * hitCount / (1.0 / 30)), () =>
+                        caster.Battle.Trigger.WaitForTrigger((int)(this.EffectInterval * hitCount / BattleDefine.FRAME_DELTA), () =>
                         {
                             var blt = Bullet.CreateBullet(cfgLocal);
                             if (blt is ITargetLock)

@@ -33,7 +33,7 @@ namespace BattleSystem
             YKVector2d dir = Dir == YKVector2d.Zero ? avatar.Direction : Dir;
             Speed = SpeedOverride ? Speed : avatar.Data[ERoleProperty.MoveSpeed];
 
-            avatar.Position.Add(dir * Speed * (1.0 / 30));
+            avatar.Position.Add(dir * Speed * BattleDefine.FRAME_DELTA);
             return true;
         }
 

@@ -27,7 +27,7 @@ namespace BattleSystem
             dir /= distance;
 
             Speed = SpeedOverride ? Speed : avatar.Data[ERoleProperty.MoveSpeed];
-            double deltaDistance = Speed * (1.0 / 30);
+            double deltaDistance = Speed * BattleDefine.FRAME_DELTA;
             if (distance < deltaDistance)
             {
                 avatar.Position = Destination;
