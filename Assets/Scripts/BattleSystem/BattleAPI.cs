@@ -176,7 +176,7 @@ namespace BattleSystem
             role.IsCanDuel = roleConfig.IsCanDuel;
             BattleAI ai = new BattleAI();
             ai.Init(role);
-            int alertRange = 36;
+            int alertRange = BattleDefine.ROLE_ALERT_RANGE;
             if (data.ArmsType == EArmsType.Archer || data.PositionIndex == (int)ERolePosType.Far)
             {
                 alertRange += 10;
