@@ -163,7 +163,7 @@ namespace BattleSystem
 			data[ERoleProperty.Hp] = data.RealMaxHp = fortress.Data[ERoleProperty.MaxHp] * 0.2;
 			data[ERoleProperty.MaxHp] = data[ERoleProperty.Hp];
 			data[ERoleProperty.ChiefDefense] = fortress.Data[ERoleProperty.ChiefDefense];
-			data[ERoleProperty.Level] = (double)((int)fortress.Data.Stage);
+			data[ERoleProperty.Level] = fortress.Data.Stage;
 			data[ERoleProperty.Hit] = 1;
 			data[ERoleProperty.DamageFactor] = 1;
 			data[ERoleProperty.HealFactor] = 1;

@@ -70,7 +70,7 @@ namespace BattleSystem
             var ret = false;
             if (IsFlyByTimeout)
             {
-                Position = YKVector2d.Lerp(_startPos, _targetPos, (double)TimePassed / TimeOut);
+                Position = YKVector2d.Lerp(_startPos, _targetPos, TimePassed / TimeOut);
                 ret = TimePassed < TimeOut;
             }
             else
