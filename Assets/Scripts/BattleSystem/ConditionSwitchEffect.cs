@@ -94,27 +94,27 @@ namespace BattleSystem{
 	if (condition)
 	{
 	var r=(BattleRole)target;
-	bool b;
+	bool conditionsMet;
 	if(Conditions.Length!=0){
 	if(IsCombine){
-	b = true;
+	conditionsMet = true;
 	for (int i = 0; i < Conditions.Length; i++)
 	{
-	b&=Conditions[i].GetComparerResult (r,(BattleRole)Caster, 0);
+	conditionsMet&=Conditions[i].GetComparerResult (r,(BattleRole)Caster, 0);
 	}
 	}else{
-	b = false;
+	conditionsMet = false;
 	for (int i = 0; i < Conditions.Length; i++)
 	{
-	b|=Conditions[i].GetComparerResult (r,(BattleRole)Caster, 0);
+	conditionsMet|=Conditions[i].GetComparerResult (r,(BattleRole)Caster, 0);
 	}
 	}
 	}
 	else{
-	b=true;
+	conditionsMet=true;
 	}
-	if(b!=_isActive){
-	_isActive=b;
+	if(conditionsMet!=_isActive){
+	_isActive=conditionsMet;
 	if (Cover)
 	{
 	for (int i = 0; i < _activeEffects.Count; i++)

@@ -165,8 +165,8 @@ public class SceneEventEffect:BattleEffect {
 	var caster=(BattleRole)args[0];
 	var effect=(Effect)args[1];
 	System.Object target;
-	var flag = effect.ProcessData.TryGetValue("SkillChooseRoleList",out target);
-	if (!flag) {
+	var hasRoleList = effect.ProcessData.TryGetValue("SkillChooseRoleList",out target);
+	if (!hasRoleList) {
 	return;
 		}
 
@@ -280,8 +280,8 @@ public class SceneEventEffect:BattleEffect {
 	case EActionEvent.CastSkill:
 	System.Object target;
 	int sum=0;
-	var flag = ProcessData.TryGetValue("SkillChooseRoleList",out target);
-	if (flag) {
+	var hasRoleList = ProcessData.TryGetValue("SkillChooseRoleList",out target);
+	if (hasRoleList) {
 		var roleList =(List<SceneObject>)target;
 		for (int i = 0; i < roleList.Count; i++)
 			{

@@ -69,17 +69,17 @@ namespace BattleSystem{
 	}
 	public override bool OnEffectTrigger (Avatar target)
 	{
-	bool tmp=false;
+	bool hasStatus=false;
 	if(IsCombine){
-	tmp = target.StatusCheck(YKUtils.CombineMask<ERoleStatus>(Status));
+	hasStatus = target.StatusCheck(YKUtils.CombineMask<ERoleStatus>(Status));
 	}else{
 	for (int i = 0; i < Status.Length; i++)
 		{
-		tmp|=target.StatusCheck((uint)Status[i]);
+		hasStatus|=target.StatusCheck((uint)Status[i]);
 		}
 	}
-	if(tmp!=_isActive){
-	_isActive=tmp;
+	if(hasStatus!=_isActive){
+	_isActive=hasStatus;
 	if (Cover)
 	{
 	for (int i = 0; i < _activeEffects.Count; i++)
