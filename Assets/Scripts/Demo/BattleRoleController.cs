@@ -1148,8 +1148,8 @@ namespace Demo
 			var updateTroopNum = Mathf.CeilToInt((float) (_battleRole.Data[ERoleProperty.Hp] / _battleRole.Data[ERoleProperty.MaxHp]) * (_battleRole.Data.ArmsType == EArmsType.Ordnance ? 8 : 12));
 			if (updateTroopNum > Troops.Count)
 			{
-				var num = updateTroopNum - Troops.Count;
-				for (int i = 0; i < num; ++i)
+				var reviveCount = updateTroopNum - Troops.Count;
+				for (int i = 0; i < reviveCount; ++i)
 				{
 					var id = _deathTroops.Dequeue();
 					_bm.ReBirthXiaoBing(id, MirrorRole.Position + PositionOffsetAdd(MirrorRole.Direction, new YKVector2d(UnityEngine.Random.Range(-5, 5), UnityEngine.Random.Range(-3, -6))));
@@ -1167,8 +1167,8 @@ namespace Demo
 			}
 			else if (updateTroopNum < Troops.Count)
 			{
-				var num = Troops.Count - updateTroopNum;
-				for (int i = 0; i < num; ++i)
+				var deathCount = Troops.Count - updateTroopNum;
+				for (int i = 0; i < deathCount; ++i)
 				{
 					var id = Troops.Dequeue();
 					id.Data[ERoleProperty.Hp] = 0;

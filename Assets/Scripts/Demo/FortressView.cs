@@ -56,10 +56,10 @@ namespace Demo
 
             for (int i = 0; i < 8; i++)
             {
-                int num = i;
+                int index = i;
                 TimerManager.AddTimer(UnityEngine.Random.Range(0, 0.4f), () =>
                 {
-                    _PlaySpriteAnim(Anims[num], anim, wrap, speed, startTime);
+                    _PlaySpriteAnim(Anims[index], anim, wrap, speed, startTime);
                 });
             }
         }
@@ -111,18 +111,18 @@ namespace Demo
                         RoleViewConfig rvc = ConfigManager.Instance.GetConfigFromDic<RoleViewConfig>(24302);
                         for (int i = 0; i < Archers.Length; i++)
                         {
-                            int num = i;
+                            int index = i;
                             YKApplication.Instance.GetManager<SceneManager>().AddGameObject(null, rvc.modelPath, (model) =>
                             {
                                 model.transform.localScale = new Vector3(rvc.scale, rvc.scale, rvc.scale);
                                 model.transform.localRotation = Quaternion.identity;
-                                Archers[num] = model;
-                                Archers[num].transform.SetParent(Fortresses.transform.Find("gongbing" + (num + 1)));
+                                Archers[index] = model;
+                                Archers[index].transform.SetParent(Fortresses.transform.Find("gongbing" + (index + 1)));
 
-                                Archers[num].transform.localPosition =  Vector3.zero;
-                                Archers[num].SetActive(true);
-                                Anims[num] = Archers[num].transform.Find("Root").GetComponent<AnimSprite>();
-                                _PlaySpriteAnim(Anims[num], "idle", WrapMode.Loop, 0.5f, UnityEngine.Random.Range(0f, 1f));
+                                Archers[index].transform.localPosition =  Vector3.zero;
+                                Archers[index].SetActive(true);
+                                Anims[index] = Archers[index].transform.Find("Root").GetComponent<AnimSprite>();
+                                _PlaySpriteAnim(Anims[index], "idle", WrapMode.Loop, 0.5f, UnityEngine.Random.Range(0f, 1f));
                             });
                         }
                         this._isInit = true;

@@ -203,26 +203,26 @@ namespace Demo
                 }
             };
 
-            Animation anim01 = base.transform.Find("ma").GetComponent<Animation>();
-            AddHouseAnimationClip(anim01, "dantiao_01", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_02", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_03", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_04", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_hit", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_chongci", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_liangxiang", loadSuccess);
-            AddHouseAnimationClip(anim01, "dantiao_run", loadSuccess);
+            Animation horseAnimation = base.transform.Find("ma").GetComponent<Animation>();
+            AddHouseAnimationClip(horseAnimation, "dantiao_01", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_02", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_03", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_04", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_hit", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_chongci", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_liangxiang", loadSuccess);
+            AddHouseAnimationClip(horseAnimation, "dantiao_run", loadSuccess);
 
 
-            Animation anim02 = base.transform.Find("ma/zuodian/root").GetComponent<Animation>(); ;
-            AddChiefAnimationClip(anim02, "dantiao_01", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_02", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_03", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_04", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_hit", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_liangxiang", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_chongci", loadSuccess);
-            AddChiefAnimationClip(anim02, "dantiao_run", loadSuccess);
+            Animation chiefAnimation = base.transform.Find("ma/zuodian/root").GetComponent<Animation>(); ;
+            AddChiefAnimationClip(chiefAnimation, "dantiao_01", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_02", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_03", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_04", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_hit", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_liangxiang", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_chongci", loadSuccess);
+            AddChiefAnimationClip(chiefAnimation, "dantiao_run", loadSuccess);
         }
 
         private void OnDestroy()
