@@ -387,8 +387,8 @@ namespace BattleSystem
                         {
                             BattleRole role1 = obj1 as BattleRole;
                             BattleRole role2 = obj2 as BattleRole;
-                            double hpp1 = (double)(role1.Data[ERoleProperty.Hp]) / role1.Data[ERoleProperty.MaxHp];
-                            double hpp2 = (double)(role2.Data[ERoleProperty.Hp]) / role2.Data[ERoleProperty.MaxHp];
+                            double hpp1 = role1.Data[ERoleProperty.Hp] / role1.Data[ERoleProperty.MaxHp];
+                            double hpp2 = role2.Data[ERoleProperty.Hp] / role2.Data[ERoleProperty.MaxHp];
                             int rt = hpp1.CompareTo(hpp2);
                             if (sortType == ESortOrderType.HightToLow)
                             {
