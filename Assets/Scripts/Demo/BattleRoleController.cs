@@ -611,10 +611,10 @@ namespace Demo
 
 		private void OnBehaviorEnd(object[] args)
 		{
-			var b = args[1] as Behavior;
-			if (b is BattleBehavior)
+			var behavior = args[1] as Behavior;
+			if (behavior is BattleBehavior)
 			{
-				var battleBehavior = (BattleBehavior)b;
+				var battleBehavior = (BattleBehavior)behavior;
 			}
 		}
 		
@@ -743,15 +743,15 @@ namespace Demo
 
 		private void OnBehaviorStart(object[] args)
 		{
-			var b = args[1] as Behavior;
+			var behavior = args[1] as Behavior;
 			var role = args[0] as BattleRole;
-			if (MirrorRole != null && b is BattleBehavior && role == MirrorRole)
+			if (MirrorRole != null && behavior is BattleBehavior && role == MirrorRole)
 			{
 				return;
 			}
 
 			//远程
-			if (role.Data.BattleRoleType == EBattleRoleType.Chief && role.Data.ArmsType == EArmsType.Archer && role.BattleBehaviors.ContainsKey(EBehaviorType.Attack) && b == role.BattleBehaviors[EBehaviorType.Attack])
+			if (role.Data.BattleRoleType == EBattleRoleType.Chief && role.Data.ArmsType == EArmsType.Archer && role.BattleBehaviors.ContainsKey(EBehaviorType.Attack) && behavior == role.BattleBehaviors[EBehaviorType.Attack])
 			{
 				_bm.AddBattleTimer(0.1f, () =>
 				{
@@ -787,7 +787,7 @@ namespace Demo
 				});
 			}
 
-			if (b is IdleBehavior)
+			if (behavior is IdleBehavior)
 			{
 				View.PlayAnimtation(
 					BattleRole.Data.BattleRoleType == EBattleRoleType.Chief && BattleRole.Data.PosType != ERolePosType.Wall && BattleRole.Data.PosType != ERolePosType.Tower
@@ -796,24 +796,24 @@ namespace Demo
 					, WrapMode.Loop, View is OrdnanceView ? 1f: 0.5f, UnityEngine.Random.Range(0f,1f));
 			}
 
-			if (b is MoveBehavior)
+			if (behavior is MoveBehavior)
 			{
 				View.PlayAnimtation("run"
 					, WrapMode.Loop, View is OrdnanceView ? 1f : (float) BattleRole.Data[ERoleProperty.MoveSpeed] / 15f, UnityEngine.Random.Range(0f, 1f));
 			}
 
-			if (b is AttackBehavior)
+			if (behavior is AttackBehavior)
 			{
 				View.PlayAnimtation("attack"
 					, WrapMode.Once, 0.7f);
 			}
 
-			if (b is StiffBehavior)
+			if (behavior is StiffBehavior)
 			{
-				View.PlayAnimtation(_roleView.Config.beHitAnim, WrapMode.Once, 0.5f / (float)b.Duration);
+				View.PlayAnimtation(_roleView.Config.beHitAnim, WrapMode.Once, 0.5f / (float)behavior.Duration);
 			}
 
-			if (b is DeathBehavior)
+			if (behavior is DeathBehavior)
 			{
 				_isDispose = true;
 				if (MirrorRole != null)
@@ -861,9 +861,9 @@ namespace Demo
 				}
 			}
 
-			if (b is BattleBehavior)
+			if (behavior is BattleBehavior)
 			{
-				var battleBehavior = (BattleBehavior) b;
+				var battleBehavior = (BattleBehavior) behavior;
 				if (role.BattleBehaviors.ContainsKey(EBehaviorType.SuperSkill) && battleBehavior == role.BattleBehaviors[EBehaviorType.SuperSkill])
 				{
 					if (role.Data.PosType == ERolePosType.Vanguard || role.Data.PosType == ERolePosType.Middle)

@@ -46,7 +46,7 @@ namespace Demo
 
 
 
-        public void SetRunEffectVisible(bool b)
+        public void SetRunEffectVisible(bool visible)
         {
             if (null == RunEffect)
             {
@@ -58,9 +58,9 @@ namespace Demo
             {
                 return;
             }
-            if (b != _isRunEffectVisible)
+            if (visible != _isRunEffectVisible)
             {
-                if (!b)
+                if (!visible)
                 {
                     _pas.enableEmission = false;
 
@@ -69,11 +69,11 @@ namespace Demo
                 {
                     _pas.enableEmission = true;
                 }
-                _isRunEffectVisible = b;
+                _isRunEffectVisible = visible;
             }
             else
             {
-                _pas.enableEmission = b;
+                _pas.enableEmission = visible;
             }
         }
 

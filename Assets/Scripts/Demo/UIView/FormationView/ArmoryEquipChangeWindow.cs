@@ -157,10 +157,10 @@ namespace Demo.UIView.FormationView
             }
 
             int result = WeaponModel.Inst.GetAllWeapons[_index];
-            int _ch = 0;
-            if (_mEquip.TryGetValue(_index, out _ch))
+            int equipCount = 0;
+            if (_mEquip.TryGetValue(_index, out equipCount))
             {
-                result = _ch;
+                result = equipCount;
             }
 
             _count.text = result.ToString();
