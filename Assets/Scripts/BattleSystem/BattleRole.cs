@@ -264,9 +264,9 @@ namespace BattleSystem
 
         protected void updateAutoStatus()
         {
-            if (!StatusCheck(1) && Data[ERoleProperty.Hp] <= 0)
+            if (!StatusCheck((uint)ERoleStatus.Death) && Data[ERoleProperty.Hp] <= 0)
             {
-                if (!StatusCheck(0x100000))
+                if (!StatusCheck((uint)ERoleStatus.ShallowGrave))
                 {
                     ClearEffects();
                     if (!(currentBehavior is DeathBehavior))
@@ -277,7 +277,7 @@ namespace BattleSystem
                         {
                             base.Update();
                         }
-                        statusMask |= 1;
+                        statusMask |= (uint)ERoleStatus.Death;
                         _isDead = true;
                     }
                 }
@@ -287,7 +287,7 @@ namespace BattleSystem
                 }
             }
 
-            if (StatusCheck(1))
+            if (StatusCheck((uint)ERoleStatus.Death))
             {
                 if (!(currentBehavior is DeathBehavior))
                 {
@@ -298,7 +298,7 @@ namespace BattleSystem
                 return;
             }
 
-            if (StatusCheck(0x200) || StatusCheck(0x100))
+            if (StatusCheck((uint)ERoleStatus.Freeze) || StatusCheck((uint)ERoleStatus.Stun))
             {
                 if (!(currentBehavior is UncontrollableBehavior))
                 {
@@ -307,7 +307,7 @@ namespace BattleSystem
                 return;
             }
 
-            if (StatusCheck(0x4000) && Aggro.Target == null)
+            if (StatusCheck((uint)ERoleStatus.Confuse) && Aggro.Target == null)
             {
                 DoBehavior(BattleBehaviors[EBehaviorType.UncontrollableBehavior], true);
                 return;
@@ -344,7 +344,7 @@ namespace BattleSystem
             collisionCache.Clear();
             if (Data[ERoleProperty.MoveSpeed] != 0 && AI != null && (AI.Decision == "ABD_Attack" || AI.Decision == "ABD_GetClose"))
             {
-                if(StatusCheck(0x4000))
+                if(StatusCheck((uint)ERoleStatus.Confuse))
                 {
                     Scene.Query(collisionCache, _QueryAggroAndCollisionOnConfuse, aggroCache, 1, true);
                 }
@@ -362,7 +362,7 @@ namespace BattleSystem
         public virtual List<SceneObject> GetInteractiveAvatars(
             ERoleRelationType type, List<SceneObject> buffer = null, bool ignorDeath = true)
         {
-            if(StatusCheck(0x4000))
+            if(StatusCheck((uint)ERoleStatus.Confuse))
             {
                 if(type == ERoleRelationType.Enemy)
                 {
@@ -381,7 +381,7 @@ namespace BattleSystem
             switch (type)
             {
                 case ERoleRelationType.Self:
-                    if (ignorDeath || !StatusCheck(1))
+                    if (ignorDeath || !StatusCheck((uint)ERoleStatus.Death))
                     {
                         buffer.Add(this);
                     }
@@ -414,7 +414,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -444,7 +444,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -474,7 +474,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -498,7 +498,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -521,7 +521,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -537,7 +537,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -560,7 +560,7 @@ namespace BattleSystem
             }
             var p = (BattleRole)obj;
 
-            if (p.StatusCheck(1))
+            if (p.StatusCheck((uint)ERoleStatus.Death))
             {
                 return false;
             }
@@ -620,7 +620,7 @@ namespace BattleSystem
 
         public bool CheckDeath()
         {
-            return StatusCheck(1) || Data[ERoleProperty.Hp] <= 0;
+            return StatusCheck((uint)ERoleStatus.Death) || Data[ERoleProperty.Hp] <= 0;
         }
 
         public void ReBirth()
@@ -733,7 +733,7 @@ namespace BattleSystem
         public void RageAddOnBeHit(BattleRole role, double beHitRage)
         {
             //有无敌屏蔽怒气增加的buff/被击者是无敌状态时
-			if (!role.StatusCheck(0x80000))
+			if (!role.StatusCheck((uint)ERoleStatus.Calm))
             {
                 role.Data[ERoleProperty.Rage] += beHitRage;
             }
@@ -742,7 +742,7 @@ namespace BattleSystem
         public void RageAddOnAtckBeHit(BattleRole role, double AtcRage)
         {
             //有无敌屏蔽怒气增加的buff/被击者是无敌状态时
-			if (!role.StatusCheck(0x80000))
+			if (!role.StatusCheck((uint)ERoleStatus.Calm))
             {
                 role.Data[ERoleProperty.Rage] += AtcRage;
             }
@@ -752,7 +752,7 @@ namespace BattleSystem
         public void RageAddOnKillEnemy(BattleRole role, double KillRage)
         {
             //有无敌屏蔽怒气增加的buff/被击者是无敌状态时
-			if (!role.StatusCheck(0x80000))
+			if (!role.StatusCheck((uint)ERoleStatus.Calm))
             {
                 role.Data[ERoleProperty.Rage] += KillRage;
             }

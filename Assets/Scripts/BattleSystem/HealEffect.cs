@@ -45,7 +45,7 @@ namespace BattleSystem
         /// <returns></returns>
         public override bool OnEffectTrigger(Avatar target)
         {
-            if (!target.StatusCheck(32768u) && target.Data[ERoleProperty.Hp] > 0)
+            if (!target.StatusCheck((uint)ERoleStatus.Injured) && target.Data[ERoleProperty.Hp] > 0)
             {
                 double healValue = target.Data[ERoleProperty.Hp];
                 double realHealValue = healResult;

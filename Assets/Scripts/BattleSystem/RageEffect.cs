@@ -11,11 +11,11 @@ namespace BattleSystem
 
         public override bool OnEffectTrigger(Avatar target)
         {
-            if (!target.StatusCheck(524288u) && ((EffectStatusMask & 524288u) == 0))
+            if (!target.StatusCheck((uint)ERoleStatus.Calm) && ((EffectStatusMask & (uint)ERoleStatus.Calm) == 0))
             {
                 target.Data[ERoleProperty.Rage] += (int)RageValue;
             }
-            return (Duration == 0 && (EffectStatusMask & 524288u) != 0) || Duration != 0;
+            return (Duration == 0 && (EffectStatusMask & (uint)ERoleStatus.Calm) != 0) || Duration != 0;
         }
 
         public override void SetData(params object[] args)

@@ -49,7 +49,7 @@ namespace BattleSystem
             ExtraProp = cfg.ExtraProp;
             ExtraPropFactor = cfg.ExtraPropFactor;
             AllCount = cfg.ShieldCount;
-            EffectStatusMask |= 262144u;
+            EffectStatusMask |= (uint)ERoleStatus.Shield;
             ShieldType = cfg.ShieldType;
             ShieldBreakEffect = cfg.ShieldBreakEffect;
         }

@@ -26,7 +26,7 @@ namespace BattleSystem
         {
             get
             {
-                return 2u;
+                return (uint)ERoleStatus.Stiff;
             }
         }
 

@@ -104,7 +104,7 @@ namespace BattleSystem
 
         private void OnTriggerVampire(Avatar self, Avatar enemy, int damage, DamageEffect effect)
         {
-            if (!_target.StatusCheck(32768u) && _target.Data[ERoleProperty.Hp] > 0)
+            if (!_target.StatusCheck((uint)ERoleStatus.Injured) && _target.Data[ERoleProperty.Hp] > 0)
             {
                 int realDamage = (int)Math.Ceiling(damage * vampireValue / 100);
 
