@@ -90,7 +90,7 @@ namespace BattleSystem
             }
 
             //角色触发事件
-            if((hitType & 1u) != 0)
+            if((hitType & (uint)EAttackCorrectionMask.Dodge) != 0)
             {
                 target.DispatchEvent(EBattleRoleEvent.RoleDodge, target, this);
                 if (AttackType == EAttackType.Attack)
@@ -106,7 +106,7 @@ namespace BattleSystem
             }
             else
             {
-                var isCriticalHit = (hitType & 2u) != 0;
+                var isCriticalHit = (hitType & (uint)EAttackCorrectionMask.Crit) != 0;
                 if (intCorrectedDamage > 0)
                 {
                     target.DoBehavior(((BattleRole)target).BattleBehaviors[EBehaviorType.Stiff]);

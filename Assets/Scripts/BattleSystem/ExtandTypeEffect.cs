@@ -19,12 +19,12 @@ public class ExtandTypeEffect:BattleEffect {
 	public override void OnEffectStart (Avatar target)
 	{
 	base.OnEffectStart (target);
-	target.AddEvent((EAvatarEvent)(IsForSelf?8:7), OnEffect);
+	target.AddEvent(IsForSelf?EAvatarEvent.EffectBeAdd:EAvatarEvent.EffectAdd, OnEffect);
 	}
 	public override void OnEffectEnd (Avatar target)
 	{
 	base.OnEffectEnd (target);
-	target.RemoveEvent((EAvatarEvent)(IsForSelf?8:7), OnEffect);
+	target.RemoveEvent(IsForSelf?EAvatarEvent.EffectBeAdd:EAvatarEvent.EffectAdd, OnEffect);
 	}
 	void OnEffect (params object[] args)
 	{
