@@ -41,13 +41,13 @@ namespace BattleSystem
         public override void OnEffectStart(Avatar target)
         {
             base.OnEffectStart(target);
-            target.AddEvent((EAvatarEvent)(IsForSelf ? EAvatarEvent.EffectBeAdd : EAvatarEvent.EffectAdd), OnEffect);
+            target.AddEvent(IsForSelf ? EAvatarEvent.EffectBeAdd : EAvatarEvent.EffectAdd, OnEffect);
         }
 
         public override void OnEffectEnd(Avatar target)
         {
             base.OnEffectEnd(target);
-            target.RemoveEvent((EAvatarEvent)(IsForSelf ? EAvatarEvent.EffectBeAdd : EAvatarEvent.EffectAdd), OnEffect);
+            target.RemoveEvent(IsForSelf ? EAvatarEvent.EffectBeAdd : EAvatarEvent.EffectAdd, OnEffect);
         }
 
         private void OnEffect(params object[] args)
