@@ -180,7 +180,7 @@ public class BattleTests
         uint brief;
         hero.Data[ERoleProperty.Hit] = 0;
         Assert.Equal(0, BattleUtils.CorrectionDamage(hero, enemy, 100, out brief));
-        Assert.Equal((uint)EBattleBriefErrorKind.Dodge_1, brief);
+        Assert.Equal((uint)EAttackCorrectionMask.Dodge, brief);
         hero.Data[ERoleProperty.Hit] = 1;
         hero.Data[ERoleProperty.Crit] = 1;
         Assert.Equal(135, BattleUtils.CorrectionDamage(hero, enemy, 100, out brief), 6);

@@ -217,7 +217,7 @@ namespace BattleSystem
         {
             int armyRestrainId = ArmyRestrainConfig.GetItem(caster);
 
-            if (armyRestrainId == 0 || caster.StatusCheck((uint)EStatusMask.NullCounteractEffect_2097152) && caster.Data.PosType == ERolePosType.Near)//近程单位最终等于无克制系数
+            if (armyRestrainId == 0 || caster.StatusCheck((uint)ERoleStatus.IgnoreRestraint) && caster.Data.PosType == ERolePosType.Near)//近程单位最终等于无克制系数
             {
                 return damage;
             }
@@ -241,13 +241,13 @@ namespace BattleSystem
             double i = ((RandomBase)attack.Battle.Random).randomDouble(); //判断用
             if (i <= miss)
             {
-                briefMask |= (uint)EBattleBriefErrorKind.Dodge_1;//miss;
+                briefMask |= (uint)EAttackCorrectionMask.Dodge;//miss;
                 return 0;
             }
             else if (i > miss && i <= miss + crit)
             {
                 result *= 1.35;
-                briefMask |= (uint)EBattleBriefErrorKind.Crit_2;//crit;
+                briefMask |= (uint)EAttackCorrectionMask.Crit;//crit;
             }
 
             return result;
@@ -256,7 +256,7 @@ namespace BattleSystem
         //护盾抵挡伤害
         public static double ApplyShield(Avatar target, double damage)
         {
-            if (damage != 0 && (uint)EStatusMask.Shield_262144 == (target.StatusMask & (uint)EStatusMask.Shield_262144))
+            if (damage != 0 && (uint)ERoleStatus.Shield == (target.StatusMask & (uint)ERoleStatus.Shield))
             {
                 int n = ((BattleRole)target).Shields().Count;
                 for (int i = 0; i < n; i++)
