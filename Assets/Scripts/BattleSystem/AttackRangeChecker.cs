@@ -36,7 +36,7 @@ namespace BattleSystem
                     case eCheckMode.InRange:
                         return dist >= this.rangeSquared.x && dist <= this.rangeSquared.y;
                     case eCheckMode.lessMinRange:
-                        return dist < (((int)this.role.Data.BattleRoleType == 0) ? rangeSquared.x : 0.25);
+                        return dist < ((this.role.Data.BattleRoleType == EBattleRoleType.Chief) ? rangeSquared.x : 0.25);
                     case eCheckMode.OutMaxRange:
                         return dist > this.rangeSquared.y;
                 }
