@@ -209,7 +209,7 @@ namespace BattleSystem
                     role.CheckEffectMark(YKUtils.CombineMask(new EEffectType[] { EEffectType.Gain1, EEffectType.Gain2 }), out count);
                     return count;
                 case ComparerDefine.EComparerProperty.NumbersOfDebuff:
-                    role.CheckEffectMark(128u, out count);
+                    role.CheckEffectMark((uint)EEffectType.Debuff, out count);
                     return count;
                 case ComparerDefine.EComparerProperty.NumbersOfMyTeam:
                     List<BattleRole> alRoles1 = role.Camp == 0 ? role.Battle.Attackers : role.Battle.Defensers[role.Battle.BattleIndex];

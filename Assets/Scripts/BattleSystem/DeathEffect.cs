@@ -21,7 +21,7 @@ namespace BattleSystem
         {
             get
             {
-                return 1u;
+                return (uint)ERoleStatus.Death;
             }
         }
 
