@@ -62,8 +62,7 @@ namespace BattleSystem
 
             double distSq1 = role.Position.DistanceSquared(a1.Position);
             double distSq2 = role.Position.DistanceSquared(a2.Position);
-            int sign = Math.Sign(distSq1 - distSq2);
-            return sign;
+            return Math.Sign(distSq1 - distSq2);
 
         }
 

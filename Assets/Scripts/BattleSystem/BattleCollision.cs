@@ -81,8 +81,7 @@ namespace BattleSystem
             double d1 = role.Position.DistanceSquared(a1.Position);
             double d2 = role.Position.DistanceSquared(a2.Position);
             double d = (d1 - d2);
-            int x = Math.Sign(d);//按距离差取符号：1、0、-1
-            return x;
+            return Math.Sign(d);//按距离差取符号：1、0、-1
         }
     }
 }
