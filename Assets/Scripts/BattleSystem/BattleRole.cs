@@ -319,20 +319,20 @@ namespace BattleSystem
             }
         }
 
-        public void SetAIEnable(bool b)
+        public void SetAIEnable(bool enable)
         {
-            AiEnable = b;
-            if (!b)
+            AiEnable = enable;
+            if (!enable)
             {
                 DoBehavior(BattleBehaviors[EBehaviorType.Idle], false);
             }
         }
 
-		public void SetRefreshPause(bool b)
+		public void SetRefreshPause(bool pause)
 		{
-			_isCasterPauseRefreshSkill = b;
+			_isCasterPauseRefreshSkill = pause;
 
-			if (b)
+			if (pause)
 			{
 				DoBehavior(BattleBehaviors[EBehaviorType.Idle], true);
 			}
