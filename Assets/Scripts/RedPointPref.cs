@@ -352,9 +352,9 @@ public partial class RedPointPref : MonoSwitch
     /// <summary>
     /// 初始化第一周运营活动
     /// </summary>
-    public void InitFirstWeekActivity_Type(ShowPanelType type)
+    public void InitFirstWeekActivity_Type(ShowPanelType type, int day)
     {
-        Init(RedPointType.FirstWeekActivity_Type , type);
+        Init(RedPointType.FirstWeekActivity_Type , type, day);
     }
     /// <summary>
     /// 初始化第一周运营活动某一天

@@ -78,6 +78,20 @@ namespace Game.Tests
             Assert.Equal(Play.Settings["rmb"], Play.Text(rmb));
         }
 
+        /// <summary>
+        /// A first-week type red point set up for a type and a day shows that day's state: day 1's discount is on sale, day 2's not yet
+        /// </summary>
+        [Fact]
+        public void TheFirstWeeksTypeRedPointShowsTheDayItIsGiven()
+        {
+            SocialPlay.Enter("Weekday");
+            string week = SocialPlay.Open("UpMoveNode/RightTopView/Mask/activeBtns/Btn_Strategy", "FirstWeekWindow");
+            string point = week + "BottomPageTag/1/UnSelect/RedPointPref";
+            Play.Until(point + "/Tip");
+            Play.Until(point).GetComponent<RedPointPref>().InitFirstWeekActivity_Type(ShowPanelType.ZheKouQiangGou, 2);
+            Assert.False(Play.Until(point).transform.Find("Tip").gameObject.activeSelf);
+        }
+
         [Fact]
         public void ExchangeActivityListsItsStagesAndAnExchangeIsMade()
         {
