@@ -297,14 +297,14 @@ public class MapFormationInfoWindow : GuiTreeController
     /// </summary>
     private void RefreshButtonS()
     {
+        GameUtils.ClearChildren(_opRoot);
+
         if (this._opList.ContainsKey(mFormationData) == false || this._opList[mFormationData] == null)
         {
             return;
         }
 
         List<MapFormationInfoWindow_Op> list = this._opList[mFormationData];
-
-        GameUtils.ClearChildren(_opRoot);
 
         for (int i = 0; i < list.Count; i++)
         {
