@@ -80,6 +80,17 @@ public partial class GameWorld
         { (long)BuildingSID.DefensiveWall, "Game/CityDefenceConfig" },
     };
 
+    /// <summary>
+    /// Research building sid -> its GlobalConfig row: the share of the cost that a cancelled research gives back
+    /// </summary>
+    static readonly Dictionary<long, GlobalDef> studyBacks = new Dictionary<long, GlobalDef>
+    {
+        { (long)BuildingSID.TechnologyAcademy, GlobalDef.Technology_ResetBack },
+        { (long)BuildingSID.Armoury, GlobalDef.Armament_ResetBack },
+        { (long)BuildingSID.StrategyAcademy, GlobalDef.Strategy_ResetBack },
+        { (long)BuildingSID.DefensiveWall, GlobalDef.CityDefence_ResetBack },
+    };
+
     public static int NowSeconds()
     {
         return (int)Now();
@@ -526,7 +537,7 @@ public partial class GameWorld
     }
 
     /// <summary>
-    /// 取消队列（building_sid 为队列类型，sid 为队列里的 sid）：返还奖励列表，这里不返还
+    /// 取消队列（building_sid 为队列类型，sid 为队列里的 sid）：返还奖励列表；研究返还这一级花费的 GlobalConfig 返还比例（向下取整），其余队列不返还
     /// </summary>
     [Request("/game/building_port/queue_cancel")]
     ErlType CancelQueue(Session s, ErlKVMessage req)
@@ -538,7 +549,19 @@ public partial class GameWorld
             throw new RefusedException("no_queue");
         }
         a.CityQueues.Remove(queue);
-        return Array();
+        List<ErlType> back = new List<ErlType>();
+        string table;
+        if (studyTables.TryGetValue(queue.Type, out table))
+        {
+            int lv;
+            a.Studies[queue.Type].TryGetValue(queue.Sid, out lv);
+            double share = double.Parse(Tables.Row("Game/GlobalConfig", ((int)studyBacks[queue.Type]).ToString())["value"]);
+            foreach (long[] item in Cost(Tables.Row(table, queue.Sid.ToString())["cost"], lv))
+            {
+                back.Add(Award(a, item[0], (int)(item[1] * share)));
+            }
+        }
+        return new ErlArray(back.ToArray());
     }
 
     /// <summary>

@@ -73,6 +73,21 @@ namespace Game.Tests
             Assert.Equal(Lang.get("WeaponFactory_Title1", 2), Play.Text(Count));
         }
 
+        const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
+
+        /// <summary>
+        /// A new role opens the city wall's defences and starts building the first one
+        /// </summary>
+        static void BuildFirstDefence()
+        {
+            NewRole();
+            Tap(10008);
+            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
+            Play.Until(Instrument + "Free/Btn_Upgrade");
+            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
+            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
+        }
+
         /// <summary>
         /// The city wall (its ring's function): CityDefenceView lists the defences of CityDefenceConfig; the first one built (a research
         /// of the wall) shows its first level once its queue ends
@@ -80,15 +95,24 @@ namespace Game.Tests
         [Fact]
         public void DefenceBuiltAtTheCityWallGainsItsFirstLevel()
         {
-            const string Instrument = "CityDefenceView/Window#/Info/CityDefenceView_Info/Instrument/";
-            NewRole();
-            Tap(10008);
-            Play.Do("click BuildingFunctionCircle/BtnS/Btn5");
-            Play.Until(Instrument + "Free/Btn_Upgrade");
-            Assert.Equal("箭塔", Play.Text(Instrument + "ItemInfoPanel/Txt_Name"));
-            Play.Do("click " + Instrument + "Free/Btn_Upgrade");
+            BuildFirstDefence();
             Play.Until(Instrument + "Upgrading");
             Wait(() => Play.Text(Instrument + "ItemInfoPanel/Txt_Name") == "箭塔+1", "the defence was not built");
+        }
+
+        /// <summary>
+        /// A defence's building cancelled at the city wall gives back the wall's share (GlobalConfig 5: half) of the forage it took
+        /// </summary>
+        [Fact]
+        public void DefenceCancelledAtTheCityWallGivesHalfItsCostBack()
+        {
+            BuildFirstDefence();
+            Play.Until(Instrument + "Upgrading/Btn_Cancel");
+            Play.Do("click " + Instrument + "Upgrading/Btn_Cancel");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            string forage = "<color=#ffb56c>" + (int.Parse(Play.Settings["forage"]) - 50) + "</color>";
+            Play.Until(() => Play.Text("UpMoveNode/RightTopView/ResTitle/Res4") == forage, "half the forage was not given back");
         }
 
         /// <summary>
