@@ -34,12 +34,13 @@ public class BuildingSelectorController : YoukiaUnity.GUI.GuiTreeController
 
     void init()
     {
+        mBuildingSID = long.Parse(GetComponent<YoukiaUnity.GUI.AorUI.layout.AorWindowBase>().StartArgs[0].ToString());
         var mInfo = BuildingManager.Inst.GetMatchBuildingModel(mBuildingSID);
     }
 
     private void OnUpgradeBtn()
     {
-        ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, mBuildingSID);
+        ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeView, BuildingManager.Inst.GetMatchBuildingAreaModelByBuildingSID(mBuildingSID).BuildingAreaSID);
     }
 
     private void OnSettingBtn()
