@@ -239,6 +239,7 @@ public class CityDefence_Team
         private GameObject m_objArmy;
         private AorImage m_imgBtn;
         private AorImage m_imgFlag;
+        private Sprite m_sprFlag;
         private Text m_txtName;
         private Text m_txtFightValue;
         private OtherFormationData m_nData;
@@ -262,6 +263,7 @@ public class CityDefence_Team
             m_objArmy = GameUtils.GetChild(m_objItem, "Army");
             m_imgBtn = GameUtils.GetChild<AorImage>(m_objArmy, "Button");
             m_imgFlag = GameUtils.GetChild<AorImage>(m_objArmy, "Flag");
+            m_sprFlag = m_imgFlag.sprite;
             m_txtName = GameUtils.GetChild<Text>(m_objArmy, "Txt_Name");
             m_txtFightValue = GameUtils.GetChild<Text>(m_objArmy, "Txt_FightValue");
         }
@@ -278,6 +280,7 @@ public class CityDefence_Team
                 {
                     m_txtName.text = string.Format("{0}{1}", Lang.get("MSGQueue_Formation"), data.TeamId);
                     m_txtName.gameObject.SetActive(false);
+                    m_imgFlag.sprite = m_sprFlag;
                 }
                 else
                 {
