@@ -181,8 +181,8 @@ public class CrossBattleResultView : GuiTreeController
             }
             m_txtPersonalScore.text = m_nResultData.GetSeasonPersonalScore().ToString();
 
-            int unionCoinNum = CrossBattleSeasonModel.Instance.GetRoundUnionRankAwardResNum(unionRank);
-            int personalCoinNum = CrossBattleSeasonModel.Instance.GetRoundPersonalRankAwardResNum(personalRank);
+            int unionCoinNum = CrossBattleSeasonModel.Instance.GetSeasonUnionRankAwardResNum(unionRank);
+            int personalCoinNum = CrossBattleSeasonModel.Instance.GetSeasonPersonalRankAwardResNum(personalRank);
             m_txtUnionAward.text = unionCoinNum.ToString();
             m_txtPersonalAward.text = personalCoinNum.ToString();
             m_txtCoinNum.text = PlayerModel.Inst.GetCoinCount(m_nResType).ToString();
