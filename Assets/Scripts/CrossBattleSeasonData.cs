@@ -7,6 +7,7 @@ public class CrossBattleSeasonData
     private int                                     m_nRound; // -1表示这个赛季的数据 0~4表示某轮数据
     private int                                     m_nPersonalRank; // 个人排名
     private int                                     m_nUnionRank; // 联盟排名
+    private int                                     m_nUnionMemberRank; // 盟员排名
     private List<long>                              m_nUnionOccupyCity; // 被联盟占领的城市
     private List<long>                              m_nUnionOccupyResourceSid; // 被联盟占领的资源点
 
@@ -50,6 +51,10 @@ public class CrossBattleSeasonData
     public int UnionRank
     {
         get { return this.m_nUnionRank; }
+    }
+    public int UnionMemberRank
+    {
+        get { return this.m_nUnionMemberRank; }
     }
     public List<long> UnionOccupyCity
     {
@@ -125,7 +130,7 @@ public class CrossBattleSeasonData
     public void InitUnionMemberInfo(ErlArray array)
     {
         m_nUnionMemberRankList = new List<CrossBattleSeasonPersonalData>();
-        m_nPersonalRank = GameUtils.Str2Int(array.Value[0].getValueString());
+        m_nUnionMemberRank = GameUtils.Str2Int(array.Value[0].getValueString());
         ErlArray arr = (ErlArray)array.Value[1];
 
         for (int i = 0; i < arr.Value.Length; i++)

@@ -102,8 +102,9 @@ public class CrossBattleSeasonGroupRankWindow : GuiTreeController
             {
                 m_nCurRankData = data;
 
-                if (m_nCurRankData.PersonalRank > 0)
-                    m_txtPersonalRank.text = m_nCurRankData.PersonalRank.ToString();
+                int nRank = m_bIsOnlyShowUnionMember ? m_nCurRankData.UnionMemberRank : m_nCurRankData.PersonalRank;
+                if (nRank > 0)
+                    m_txtPersonalRank.text = nRank.ToString();
                 else
                     m_txtPersonalRank.text = Lang.get("CrossBattleSeason_NotRank");
 

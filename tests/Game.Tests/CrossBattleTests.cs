@@ -102,6 +102,25 @@ namespace Game.Tests
             Screen.Wait(() => none.text == Lang.get("CrossServeraWarBuildingViewdes2"));
         }
 
+        /// <summary>
+        /// A ranking reply of the war's server (CrossBattleSeasonData): [the role's rank, [[rank, name, score, server, uid]]]
+        /// </summary>
+        static ErlArray RankReply(int mine)
+        {
+            return new ErlArray(new ErlType[] { new ErlInt(mine), new ErlArray(new ErlType[0]) });
+        }
+
+        [Fact]
+        public void TheUnionMembersRankingLeavesThePersonalRank()
+        {
+            // a past round's group ranking: the personal list, then the guild members' list (the toggle of CrossBattleSeasonGroupRankWindow)
+            CrossBattleSeasonData data = new CrossBattleSeasonData(CrossBattleRankType.Score, 1, 3);
+            data.InitPersonalInfo(RankReply(7));
+            data.InitUnionMemberInfo(RankReply(2));
+            Assert.Equal(7, data.PersonalRank);
+            Assert.Equal(2, data.UnionMemberRank);
+        }
+
         [Fact]
         public void SpiesRecruitedFromTheQuickQueueSpyOnAPoint()
         {
