@@ -650,9 +650,9 @@ public class BagViewController : YoukiaUnity.GUI.GuiTreeController
                         }
                         break;
                     case ItemChildType.activity_prop:
-                        btn.gameObject.SetActive(true);
                         if (_data.CanSell)
                         {
+                            btn.gameObject.SetActive(true);
                             SetBtn(btn, Lang.get("Common_Sell"), SellPropClick);
                         }
                         break;

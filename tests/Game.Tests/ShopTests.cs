@@ -73,6 +73,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnActivityPropThatCannotBeSoldShowsNoButtonAfterAnItemInUse()
+        {
+            string goods = Play.Settings["goods"];
+            Play.Settings["goods"] = goods + "+5806*1";
+            try
+            {
+                SocialPlay.Enter("Holder1");
+            }
+            finally
+            {
+                Play.Settings["goods"] = goods;
+            }
+            string bag = SocialPlay.Open(BagButton, "BagWindow");
+            Play.Do("click " + bag + "TopPageTagPref/4/UnSelect");
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + Item(bag, "攻击令").name);
+            Assert.Equal("使用", Play.Text(bag + "BagItemInfoPanel/Btn/Text"));
+
+            // 灯笼 (an activity prop with no selling value) has nothing to offer
+            Play.Do("click " + bag + "ListPanel/ScrollList/Grid/" + Item(bag, "灯笼").name);
+            Assert.Equal("灯笼", Play.Text(bag + "BagItemInfoPanel/itemPos/nameBG/Text"));
+            Assert.Null(UnityEngine.GameObject.Find(bag + "BagItemInfoPanel/Btn"));
+        }
+
+        [Fact]
         public void PurchaseWithoutEnoughMoneyIsNotMade()
         {
             string shop = OpenMarket("Buyer2");
