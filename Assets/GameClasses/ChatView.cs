@@ -6,7 +6,7 @@ using YoukiaUnity.GUI;
 using YoukiaUnity.GUI.AorUI.layout;
 
 /// <summary>
-/// 聊天界面：频道页（Tabs/0..：本服 世界 国家 联盟 私聊，跨服时 跨服 联盟）、消息列表（Msg）、输入栏（Op）、
+/// 聊天界面：频道页（Tabs/0..：世界 国家 联盟 私聊，跨服时 跨服 联盟）、消息列表（Msg）、输入栏（Op）、
 /// 黑名单（BlackList）、无联盟时的加入提示（JoinSociaty）。打开参数：频道[, 私聊对象]
 /// </summary>
 public class ChatView : GuiTreeController
