@@ -170,7 +170,8 @@ public class GameStoryManager
 
     void HpPercent(params object[] objs)
     {
-        if (TryGetGameStoryByLevelId(LevelModel.Instance.CurrentLevelItemData.config.id, StoryTriggerCondition.HpPercent, 1, YKApplication.Instance.GetManager<BattleManager>().Battle.BattleIndex))
+        Avatar avatar = objs[0] as Avatar;
+        if (TryGetGameStoryByLevelId(LevelModel.Instance.CurrentLevelItemData.config.id, StoryTriggerCondition.HpPercent, 1, YKApplication.Instance.GetManager<BattleManager>().Battle.BattleIndex, avatar.Data.Sid, (float)(avatar.Data[ERoleProperty.Hp] / avatar.Data[ERoleProperty.MaxHp]), avatar.Data.Uid))
         {
             //播放微剧情
             StartGameStory();

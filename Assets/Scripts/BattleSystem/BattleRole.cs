@@ -104,6 +104,7 @@ namespace BattleSystem
         public override void Init(Behavior defaultBehavior, BattleRoleData data)
         {
             base.Init(defaultBehavior, data);
+            data.Role = this;
             Collision = new BattleCollision(this);
         }
 
