@@ -181,6 +181,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStoryRoleMovesAlongASplineAgainAfterAMoveWithTheViewsOwnSplineAnimation()
+        {
+            GameObject path = new GameObject("path");
+            YoukiaUnity.Splines.Spline spline = path.AddComponent<YoukiaUnity.Splines.Spline>();
+            new GameObject("from").transform.SetParent(path.transform);
+            GameObject to = new GameObject("to");
+            to.transform.SetParent(path.transform);
+            to.transform.position = new Vector3(3f, 0f, 0f);
+            GameObject role = new GameObject("role");
+            role.AddComponent<YoukiaUnity.Splines.SplineAnimation>();
+            Demo.StroyRoleController controller = new Demo.StroyRoleController { View = role.AddComponent<YoukiaUnity.View.ObjectView>() };
+            int ends = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                controller.MoveWithSpline(spline, YoukiaUnity.Splines.SplineWalkerMode.Once, Vector3.zero, false, false, false, 0f, false, e => ends++);
+                EngineLoop.Run(10);
+                Assert.Equal(i + 1, ends);
+                Assert.Equal(3f, role.transform.position.x);
+                role.transform.position = Vector3.zero;
+            }
+            Object.Destroy(role);
+            Object.Destroy(path);
+        }
+
+        [Fact]
         public void ALevelsStoriesPlayBeforeItsBattleAfterTheWinAndAfterTheResult()
         {
             CampaignTests.FightFromTheMainPage("story29s", 2);

@@ -97,8 +97,8 @@ namespace Demo
                     {
                         UnityEngine.Object.Destroy(sa);
                     }
-                    _isMoveSpline = false;
                 }
+                _isMoveSpline = false;
 
             }, runAnimTime, EaseCure);
 
