@@ -476,7 +476,7 @@ public class GameUtils
         return Vector2.zero;
     }
 
-    public static Vector2 Str2Vector3(string str, char symbol)
+    public static Vector3 Str2Vector3(string str, char symbol)
     {
         if (string.IsNullOrEmpty(str))
         {

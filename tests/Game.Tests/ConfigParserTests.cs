@@ -68,6 +68,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AThreePartCoordinateOfAStoryActionKeepsItsDepth()
+        {
+            UnityEngine.Vector3 point = GameUtils.Str2Vector3("1,2,3", ',');
+            Assert.Equal(new UnityEngine.Vector3(1f, 2f, 3f), point);
+        }
+
+        [Fact]
         public void ReferenceToAnotherTableResolvesWhenTakenAndAMissingOneNamesTheCell()
         {
             // tables come in any order: the referenced table may be imported later
