@@ -138,6 +138,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRecruitsEndTipShowsTheRecruitSpriteOfItsAtlas()
+        {
+            NewRole();
+            ClickIdleBubble(10002);
+            Play.Until("BarracksWindow/Window#/Before/leftBtn");
+            Play.Do("input BarracksWindow/Window#/Before/chooseCount/InputField 10", "click BarracksWindow/Window#/Before/leftBtn");
+            Play.Until("PopWindow/Confirm/Op/Btn_Sure");
+            Play.Do("click PopWindow/Confirm/Op/Btn_Sure");
+            Transform tip = null;
+            Play.Until(() => (tip = Array.Find(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.gameObject.activeInHierarchy && t.text.EndsWith(Lang.get("Barrack_Finish", "", 10)))?.transform) != null, "no tip of the recruits");
+            Assert.Equal("Recruit", tip.Find("BriefPic").GetComponent<AorImage>()?.sprite.name);
+        }
+
+        [Fact]
         public void ResearchStartedShowsInTheTechnologyView()
         {
             NewRole();

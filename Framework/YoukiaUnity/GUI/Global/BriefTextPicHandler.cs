@@ -6,14 +6,15 @@ using YoukiaCore;
 
 /// <summary>
 /// Pictures inside short texts (costs, rewards). GetPicString / GetImgString give a picture's tag, the rich text's
-/// inline picture: &lt;quad name=PATH [material=PATH] size=N /&gt;. ShowLabel shows a label's pictures: each tag is
-/// sized to the label's font (times scale) and gets a child image (BriefPic) that shows the picture.
+/// inline picture: &lt;quad name=PATH [atlas=PATH] [material=PATH] size=N /&gt; (with an atlas, the name is a sprite of it).
+/// ShowLabel shows a label's pictures: each tag is sized to the label's font (times scale) and gets a child image (BriefPic)
+/// that shows the picture.
 /// In the global namespace: its callers import no namespace for it.
 /// </summary>
 public static class BriefTextPicHandler
 {
     private const string PicName = "BriefPic";
-    private static readonly Regex _quad = new Regex(@"<quad name=(\S+)(?: material=(\S+))? size=\d+ />");
+    private static readonly Regex _quad = new Regex(@"<quad name=(\S+)(?: atlas=(\S+))?(?: material=(\S+))? size=\d+ />");
 
     public static string GetPicString(string iconPath)
     {
@@ -44,7 +45,7 @@ public static class BriefTextPicHandler
     /// <summary>The sprite spriteName of an atlas, drawn with the atlas' material.</summary>
     public static string GetImgString(string atlasPath, string materialPath, string spriteName)
     {
-        return "<quad name=" + atlasPath + "/" + spriteName + (string.IsNullOrEmpty(materialPath) ? "" : " material=" + materialPath) + " size=0 />";
+        return "<quad name=" + spriteName + " atlas=" + atlasPath + (string.IsNullOrEmpty(materialPath) ? "" : " material=" + materialPath) + " size=0 />";
     }
 
     /// <summary>
@@ -64,12 +65,20 @@ public static class BriefTextPicHandler
         label.text = _quad.Replace(label.text, delegate (Match pic)
         {
             string name = pic.Groups[1].Value;
-            string material = pic.Groups[2].Success ? pic.Groups[2].Value : materialPath;
+            string atlas = pic.Groups[2].Success ? pic.Groups[2].Value : name.Contains("/") ? null : atlasPath;
+            string material = pic.Groups[3].Success ? pic.Groups[3].Value : materialPath;
             RectTransform rt = new GameObject(PicName).AddComponent<RectTransform>();
             rt.SetParent(label.transform, false);
             rt.sizeDelta = new Vector2(size, size);
-            rt.gameObject.AddComponent<AorRawImage>().LoadImage(name.Contains("/") || atlasPath == null ? name : atlasPath + "/" + name, null, material);
-            return "<quad name=" + name + (pic.Groups[2].Success ? " material=" + material : "") + " size=" + size + " />";
+            if (atlas == null)
+            {
+                rt.gameObject.AddComponent<AorRawImage>().LoadImage(name, null, material);
+            }
+            else
+            {
+                rt.gameObject.AddComponent<AorImage>().LoadImage(atlas, name, null, material);
+            }
+            return "<quad name=" + name + (pic.Groups[2].Success ? " atlas=" + atlas : "") + (pic.Groups[3].Success ? " material=" + material : "") + " size=" + size + " />";
         });
     }
 }
