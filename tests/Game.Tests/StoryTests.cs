@@ -159,6 +159,53 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStoryOnAHerosHealthPlaysOnlyAtOrBelowItsShare()
+        {
+            CampaignTests.FightFromTheMainPage("story46h", 1);
+            Play.Until(Chat + "/TextBack/Text/Text", 30);
+            Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
+            Assert.False(GameStoryManager.s_instanc.IsPlayStory);
+            BattleManager bm = YKApplication.Instance.GetManager<BattleManager>();
+            BattleRole hero = bm.Battle.Attackers[0];
+            Assert.True(hero.Data[ERoleProperty.Hp] > hero.Data[ERoleProperty.MaxHp] / 2);
+
+            // two talks on the hero's health in this level: the first below half of it, the second at any share of it
+            string wave = bm.Battle.BattleIndex.ToString(), on = "4+" + wave + "+" + hero.Data.Sid + "+" + hero.Camp + "+";
+            YoukiaCore.ConfigManager.Instance.ImportStrInfo<GameStoryConfig>("id\tLevelId\tBoutId\tWaveIndex\tTriggerCondition\tStoryItemList\n" + string.Concat(Enumerable.Repeat("\t\t\t\t\t\n", 3))
+                + "4601\t1\t1\t" + wave + "\t" + on + "50\t1\r\n4602\t1\t1\t" + wave + "\t" + on + "100\t2\r\n");
+            bm.Battle.Scene.DispatchEvent(StoryTriggerCondition.HpPercent, hero);
+            Assert.Equal(4602, GameStoryManager.s_instanc.CurGameStoryConfigID);
+            Assert.Equal("末将领命！", Play.Until(Chat + "/TextBack/Text/Text").GetComponent<UnityEngine.UI.Text>().text);
+            Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
+            Play.Until(() => bm.Battle.IsEnd, "the battle did not end", 60);
+        }
+
+        [Fact]
+        public void AStoryRoleMovesAlongASplineAgainAfterAMoveWithTheViewsOwnSplineAnimation()
+        {
+            GameObject path = new GameObject("path");
+            YoukiaUnity.Splines.Spline spline = path.AddComponent<YoukiaUnity.Splines.Spline>();
+            new GameObject("from").transform.SetParent(path.transform);
+            GameObject to = new GameObject("to");
+            to.transform.SetParent(path.transform);
+            to.transform.position = new Vector3(3f, 0f, 0f);
+            GameObject role = new GameObject("role");
+            role.AddComponent<YoukiaUnity.Splines.SplineAnimation>();
+            Demo.StroyRoleController controller = new Demo.StroyRoleController { View = role.AddComponent<YoukiaUnity.View.ObjectView>() };
+            int ends = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                controller.MoveWithSpline(spline, YoukiaUnity.Splines.SplineWalkerMode.Once, Vector3.zero, false, false, false, 0f, false, e => ends++);
+                EngineLoop.Run(10);
+                Assert.Equal(i + 1, ends);
+                Assert.Equal(3f, role.transform.position.x);
+                role.transform.position = Vector3.zero;
+            }
+            Object.Destroy(role);
+            Object.Destroy(path);
+        }
+
+        [Fact]
         public void ALevelsStoriesPlayBeforeItsBattleAfterTheWinAndAfterTheResult()
         {
             CampaignTests.FightFromTheMainPage("story29s", 2);
