@@ -161,7 +161,7 @@ namespace Game.Tests
         [Fact]
         public void AStoryOnAHerosHealthPlaysOnlyAtOrBelowItsShare()
         {
-            CampaignTests.FightFromTheMainPage("story46h", 1);
+            CampaignTests.FightFromTheMainPage("storyhp", 1);
             Play.Until(Chat + "/TextBack/Text/Text", 30);
             Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
             Assert.False(GameStoryManager.s_instanc.IsPlayStory);
@@ -172,9 +172,9 @@ namespace Game.Tests
             // two talks on the hero's health in this level: the first below half of it, the second at any share of it
             string wave = bm.Battle.BattleIndex.ToString(), on = "4+" + wave + "+" + hero.Data.Sid + "+" + hero.Camp + "+";
             YoukiaCore.ConfigManager.Instance.ImportStrInfo<GameStoryConfig>("id\tLevelId\tBoutId\tWaveIndex\tTriggerCondition\tStoryItemList\n" + string.Concat(Enumerable.Repeat("\t\t\t\t\t\n", 3))
-                + "4601\t1\t1\t" + wave + "\t" + on + "50\t1\r\n4602\t1\t1\t" + wave + "\t" + on + "100\t2\r\n");
+                + "801\t1\t1\t" + wave + "\t" + on + "50\t1\r\n802\t1\t1\t" + wave + "\t" + on + "100\t2\r\n");
             bm.Battle.Scene.DispatchEvent(StoryTriggerCondition.HpPercent, hero);
-            Assert.Equal(4602, GameStoryManager.s_instanc.CurGameStoryConfigID);
+            Assert.Equal(802, GameStoryManager.s_instanc.CurGameStoryConfigID);
             Assert.Equal("末将领命！", Play.Until(Chat + "/TextBack/Text/Text").GetComponent<UnityEngine.UI.Text>().text);
             Play.Do("wait 1", "click " + Chat + "/nextBtn", "click " + Chat + "/nextBtn");
             Play.Until(() => bm.Battle.IsEnd, "the battle did not end", 60);
